@@ -1,0 +1,11 @@
+namespace Accounts
+{
+	public enum SamlType
+	{
+		/// <summary>
+		/// Form is the first member and so the default value.
+		/// </summary>
+		Form,
+		Basic
+	}
+}

@@ -1,0 +1,13 @@
+namespace Encryption
+{
+    public interface IOSCredentialCrypter
+    {
+        byte[] decrypt(byte[] pCipherData);
+
+        string decrypt(string pBase64CipherText);
+
+        byte[] encrypt(byte[] pClearData);
+
+        string encrypt(string pClearText);
+    }
+}

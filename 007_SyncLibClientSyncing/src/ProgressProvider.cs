@@ -1,0 +1,32 @@
+using System;
+using System.Threading.Tasks;
+using IO;
+using SyncLib.Client.Replica;
+
+namespace SyncLib.Client.Syncing
+{
+    public class ProgressProvider : IProgressProvider
+    {
+        /// <summary>
+        /// The monitor is disposed as soon as the task is returned, not when the download finishes.
+        /// </summary>
+        public Task<byte[]> GetDownloadMonitoredFile(GetFileDelegate getFileDelegate, IFileNode node, Guid syncID, long startByte, long endByte, long processedBytes)
+        {
+            // The monitored size is the byte range, e.g. bytes 100 to 400 count as 300.
+            using (new DownloadDataMonitor(syncID, endByte - startByte))
+            {
+                return getFileDelegate(node, startByte, endByte, processedBytes);
+            }
+        }
+
+        public void SendDownloadProgressToHandler(string workspaceName, string relativePath, long processedData)
+		{
+            SyncProgressDelegator.Instance.SendProgressToHandler(SyncDataDirection.Download, workspaceName, relativePath, processedData);
+        }
+
+        public void SendUploadProgressToHandler(string workspaceName, string relativePath, long processedData)
+		{
+            SyncProgressDelegator.Instance.SendProgressToHandler(SyncDataDirection.Upload, workspaceName, relativePath, processedData);
+        }
+    }
+}

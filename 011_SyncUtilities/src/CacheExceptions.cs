@@ -1,0 +1,14 @@
+using System;
+
+namespace Sync.Utilities
+{
+	/// <summary>
+	/// Parameterless exception with no message; callers can tell it apart only by its type.
+	/// </summary>
+	public class CacheExceptions : Exception
+	{
+		public CacheExceptions()
+		{
+		}
+	}
+}

@@ -1,0 +1,15 @@
+namespace DaldeNor
+{
+    /// <summary>
+    /// Enumerated values that indicates the state of cancellation.
+    /// </summary>
+    public enum CanellationState
+    {
+        /// <summary>
+        /// Zero is the default, so a new instance reports Running.
+        /// </summary>
+        Running = 0,
+        Cancelling = 1,
+        Cancelled = 2,
+    }
+}

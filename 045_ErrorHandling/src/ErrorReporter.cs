@@ -1,0 +1,506 @@
+using ClientAPI.DashboardLog;
+using Logging;
+using DaldeNor;
+using System;
+using System.IO;
+using System.Net;
+using System.Reflection;
+using System.Text;
+
+namespace ErrorHandling
+{
+    /// <summary>
+    /// Codes are grouped by hundreds, each group starting with a base value and the members without
+    /// an explicit value counting up by one from the previous member.
+    /// </summary>
+    public enum LogCode
+    {
+        Success = 0,
+        Dashboard_Startup = 1,
+        Invalid_Credentials = 2,
+        Dashboard_Recover = 3,
+        Cancelled = 4,
+        None = 5,
+        Info = 6,
+
+        NoConnection = 100,
+        NC_ProxyError,
+        NC_ProxyUnSupportedAuthentication,
+        NC_InvalidSSLCertificate,
+        NC_ProxyInvalidCredentials,
+        NC_ProxyManagerNotInitialized,
+        NC_PreferredConnectorNotAvailable,
+        NC_NoConnectorsAvailable,
+
+        NoAccess = 200,
+        NA_ServerHostKeyMismatch,
+
+        LocalReplica = 300,
+        LR_MountFailed,
+        LR_PermissionDenied,
+        LR_QuotaExceeded,
+        LR_Corrupt,
+        LR_ChangeDataLocationFailed,
+        LR_ReindexFailed,
+
+        RemoteReplica = 400,
+        RR_QuotaExceeded,
+        RR_PermissionDenied,
+        RR_Activationfailed,
+        RR_CreationFailed,
+
+        Conflict = 500,
+        Conflicts_Solved,
+        ConflictSolvingFailed,
+
+        Unison = 600,
+        Unison_DangerReadme,
+        Unison_ErrorDigesting,
+        Unison_DestinationUpdated,
+        Unison_ErrorCopyingDir,
+        Unison_FileNameTooLong,
+        Unison_GarbledLine,
+        Unison_NoSuchFile,
+        Unison_LogError,
+        Unison_PathNotValid,
+        Unison_PermissionDenied,
+        Unison_NoSuchFile_PathTooLong,
+        Unison_FailedFile,
+        Unison_FailedToCreateProfile,
+        Unison_ArchiveInconsistentState,
+        Unison_Handler,
+        Unison_ErrorWritingCommitLog,
+        Unison_UnixFileNameNotAllowedInWindows,
+        Unison_FileNameNotAllowedUnderWindows,
+        Unison_FileNameNotUnicode,
+        Unison_ArchiveDamaged,
+        Unison_VirusDetected,
+        Unison_RemoteFileNameTooLong,
+
+        Pipe = 700,
+        Pipe_ServerUnreachable,
+        Pipe_ServerBug,
+        Pipe_CreatePipeMsgHandlerFailed,
+        Pipe_NoAccess,
+        Pipe_PipeMsgHandler,
+        Pipe_ClientBug,
+        Pipe_CreatePipeMsgFailed,
+        Pipe_CreatePipeMsgResponseFailed,
+        Pipe_PipeMsgHandlerNotFound,
+        Pipe_PipeTaskHandler,
+        Pipe_InvalidHttpCredentials,
+
+        FileSystem = 800,
+        FS_SolFS_NoDrivers,
+        FS_ResyncedDrive,
+        FS_FailedToRemoveArchives,
+        FS_FailedToLoadvDrive,
+        FS_FailedToRegisterSolFS,
+        FS_FailedToDestroyImage,
+        FS_FormattingFailed,
+        FS_OpenFailed,
+        FS_IncorrectPassword,
+        FS_ImageNotFound,
+        FS_FailedToRemoveMountingPoint,
+        FS_FailedToSetModificationTime,
+        FS_CreateFailed,
+        FS_EncFSFailedToMount,
+        FS_EncFSUnexpectedUnmount,
+        FS_SetPermissionsFailed,
+        FS_EnableSpotlightIndexingFailed,
+
+        /// <summary>
+        /// These continue the FileSystem numbering after FS_EnableSpotlightIndexingFailed, so
+        /// inserting a member above shifts every value below it.
+        /// </summary>
+        FS_WebDAVOpenFailed,
+        FS_WebDAVCloseFailed,
+        FS_MacCorruptionDetection,
+        FS_SolFSFailedToMount,
+        FS_SolFSUnexpectedUnmount,
+
+        Exception = 900,
+        ClientCrash,
+
+        /// <summary>
+        /// Continues after ClientCrash, so these take 902 to 904.
+        /// </summary>
+        EX_InvocationException,
+        EX_AppDomainException,
+        EX_ApplicationException,
+        SendLogFile = 1000,
+        
+        Validation_Error = 1100,
+        VE_InvalidEmailAddress,
+        VE_InvalidWorkspaceLabel,
+        VE_WorkspaceLabelExists,
+        VE_WorkspaceLabelBlackListed,
+        VE_EmailAddressBlackListed,
+        VE_InvalidPassword,
+        VE_EmailAddressExists,
+        /// <summary>
+        /// Explicit values inside a group skip numbers; the members after one count up from it, so
+        /// VE_PasswordsNotEqual is 1110.
+        /// </summary>
+        VE_WorkspaceAlreadyType = 1109,
+        VE_PasswordsNotEqual,
+        VE_InvalidDriveLetter,
+        VE_NoCreateFileserverSelected,
+        VE_InvalidComputerDescription,
+        VE_InvalidPostalCode = 1115,
+
+        Account = 1200,
+        ACC_CreationFailed,
+        ACC_AlreadyLoggedOn,
+        ACC_NotFound,
+        ACC_ConfirmationExpired,
+        ACC_NotConfirmedYet,
+        ACC_FirstNameLastNameMissing,
+        ACC_AddExistingAccountPipeMessageFailed,
+        ACC_AddExistingAccountFailed,
+        ACC_ResendConfirmationMailFailed,
+        ACC_CreateNewAccountAndWorkspaceFailed,
+        ACC_CreateNewAccountAndWorkspacePipeMsgFailed,
+        ACC_SendMarketingQuestionAnswersFailed,
+        ACC_CreationNotAllowed,
+        ACC_CreationNotAllowed_MCK,
+
+        Workspace = 1300,
+        WS_ActivationFailed,
+        WS_NotFound,
+        WS_ChangeTypeFailed,
+        WS_FailedToInitialize = 1305,
+        WS_DeleteLocalWorkspaceFailed,
+        WS_WorkspaceAvailablePipeMessageFailed,
+        WS_CreateNewWorkspaceFailed,
+        WS_RemovedOnServer,
+        WS_RemoveGuestFailedNotOwner,
+        WS_ReinviteFailedNotOwner,
+        WS_AccessSettingsUpdateFailedNotOwner,
+        WS_AccessSettingsUpdateFailed,
+        WS_EmailToFolderUpdateFailedNotOwner,
+        WS_EmailToFolderFailed,
+        WS_NotPaidOwner,
+        WS_NotPaidGuest,
+        WS_MaxWorkspacesReached,
+        WS_FailedAccessFilter,
+        WS_DataBaseNotEmptyOnImport = 1320,
+
+        Authentication = 1400,
+        AUTH_Failed,
+        AUTH_AccountExpired,
+        AUTH_AccountBlocked,
+        AUTH_AccountNotAuthorized,
+
+        ACL = 1500,
+        ACL_ActivationFailed,
+        ACL_DoubleWorkspaceLogonRequired,
+
+        DataBase = 1700,
+        DB_NonQueryFailed,
+        DB_QueryFailed,
+
+        Logging = 1800,
+        Updater = 1900,
+
+        FileSystemWatcher = 2000,
+        FSW_FailedToStart,
+        FSW_BufferOverflow,
+        FSW_TimerFailed,
+        FSW_Factory,
+        FSW_Crashed,
+
+        BI_UpdateFailed = 2100,
+
+        IN_InvitationFailed = 2200,
+        IN_AlreadyHasAccess,
+        IN_EmailInvalid,
+        IN_InvitationSuccess = 2204,
+        IN_ReInviteFailed,
+        IN_NoUsersSelected,
+        IN_NoRights,
+
+        Payment = 2300,
+        Payment_BuyWorkspaceFailed,
+        Payment_UpgradeWorkspaceFailed,
+        Payment_Close,
+
+        WorkspaceFileNote = 2400,
+        WorkspaceFileNotePermissionDenied,
+        WorkspaceFileNote_CreateFromXMLFailed,
+
+        FileHistory = 2500,
+        FH_FileNotFound,
+        FH_FilePathNotFound,
+        FH_FileHasNoHistory,
+
+        WorkspaceFile = 2600,
+        WorkspaceFileState_ChangedFailed,
+        WorkspaceFileState_PermissionDenied,
+        WorkspaceFile_CreateFromXMLFailed,
+        WorkspaceFile_NoChangeRequired,
+        
+        Upgrade = 2700,
+        UpgradeRequired,
+        Upgrade_NotAllowed,
+
+        SyncReport = 2800,
+        SR_WorkspaceFileNotFound,
+
+        SE_Error = 2900,
+        SE_InviteUserError,
+        SE_SendPrideRia,
+        SE_AddWorkspaceFileNote,
+        SE_ViewNotes,
+        SE_ViewFileHistory,
+        SE_ConnectWorkspace,
+        SE_DisconnectWorkspace,
+        SE_SyncWorkspace,
+        SE_UpgradeFileserver,
+        SE_AddFileserver,
+        SE_ChangeFileStatus,
+        SE_SendMessageHandlerRaiseEvent,
+        SE_GetWindowName,
+        SE_GetValue,
+        SE_SendResponse,
+        SE_GetOverLayType,
+        SE_IsDrive,
+        SE_GetToolTip,
+        SE_OnDrive,
+        SE_InviteAllowed,
+        SE_AllowUpgrade,
+        SE_GetFileserverType,
+        SE_HasWriteAccess,
+        SE_GetWorkspaceFileType,
+        SE_SendFolderLink,
+        SE_WidgetAllowed,
+        SE_FolderLinkAllowed,
+        SE_EnableShareWithClient = 2929,
+
+        ConnectionWatcher = 3000,
+        CW_FailedToStart,
+
+        TG_FailedToUpdateName = 3100,
+        TG_FailedToSetStatusToShredded,
+        TG_FailedToShred,
+
+        Syncing = 3200,
+        SNC_ActionRequired,
+        SNC_ChildKilled,
+        SNC_UserActionRequired,
+        SNC_SyncIssueSolvingFailed,
+
+        LogSender = 3300,
+        LS_ZipFileCreationFailed,
+        LS_ZipFilePostFailed,
+        LS_CleanUpFailed,
+
+        Reboot = 3400,
+        RB_RebootFailed,
+        WindowActivationFailed = 3500,
+
+        Ignores = 3600,
+        IGN_InvalidPattern,
+        IGN_PatternExists,
+        PathFilter = 3700,
+        PF_RegexError,
+
+        API = 3800,
+        API_ServerUnreachable,
+        API_InvalidResponse,
+        API_TaskHandler,
+        API_CreateApiResponseFailed,
+        API_InvalidHttpCredentials,
+        Invalid_SSL_Cert,
+
+        DownloadGettingStartedFailed = 3900,
+
+        DashboardApi = 4000,
+        /// <summary>
+        /// Declared out of order with an explicit value; DBAPI_TaskHandler below is still 4001
+        /// because it is set explicitly.
+        /// </summary>
+        ReportStolen = 4081,
+        DBAPI_TaskHandler = 4001,
+
+        Widget = 4100,
+        WI_PersonalNotAllowed = 4101,
+
+        FolderLink = 4200,
+        FOL_PersonalNotAllowed = 4201,
+
+        ApiError_MaxVaultsReached = 4267,
+        API_PasswordExpired = 4302,
+        Trial_Start = 4303,
+        Trial_End = 4304,
+        Invalid_Authentication_method = 4287,
+
+        ApiError_TwoFactorSecret = 4305,
+        ApiError_InvalidTwoFactorCode = 4306,
+
+        LockingError_Lock_Unknown = 5000,
+        LockingError_Unlock_Unknown = 5001,
+        LockingError_FileToUnlockIsNotLocked = 5005,
+        LockingError_FormLoadError = 5010,
+
+        UTIL_TimerFailed = 6000,
+    }
+
+    public interface IErrorReporter
+    {
+        string Version
+        {
+            get;
+        }
+
+        string LocationID { get; set; }
+
+        string SecureLogUrl
+        {
+            get;
+            set;
+        }
+
+        string CurrentOperatingSystem
+        {
+            get;
+        }
+
+        WebProxy SecureProxy
+        {
+            get;
+            set;
+        }
+
+        void Report(LogCode code, string message, Exception ex=null);
+    }
+
+    /// <summary>
+    /// Sends each report to the dashboard log API together with the location, application version
+    /// and operating system.
+    /// </summary>
+    class ErrorReporter : IErrorReporter
+    {
+        private string version;
+
+        private string operatingSystem;
+
+        private readonly IDashboardLogsApi api;
+
+        public ErrorReporter (IDashboardLogsApi api)
+        {
+            this.api = api;
+        }
+
+        public string CurrentOperatingSystem
+        {
+            get
+            {
+                // The value is cached only on success; after a failure the error text is returned
+                // and not stored, so the next read tries again.
+                if (string.IsNullOrEmpty (this.operatingSystem))
+                {
+                    try
+                    {
+                        this.operatingSystem = CurrentEnvironment.CurrentOperatingSystem.ToString();
+                    }
+                    catch (Exception ex)
+                    {
+                        return string.Format("An error occurred while getting the Operating System: {0}{1}{2}", Environment.NewLine, ex.Message, ex.StackTrace);
+                    }
+                }
+                return this.operatingSystem;
+            }
+        }
+
+        public string Version
+        {
+            get
+            {
+                // Same caching rule as the operating system: only a version that was read
+                // successfully is kept.
+                if (string.IsNullOrEmpty(this.version))
+                {
+                    try
+                    {
+                        // This is the version of the assembly holding this class, not necessarily
+                        // of the application entry assembly.
+                        this.version = Assembly.GetExecutingAssembly().GetName().Version.ToString();
+                    }
+                    catch (Exception ex)
+                    {
+                        return string.Format("An error occurred while getting the Assembly version: {0}{1}{2}", Environment.NewLine, ex.Message, ex.StackTrace);
+                    }
+                }
+                return this.version;
+            }
+        }
+
+        public string LocationID {get; set;}
+
+        public string SecureLogUrl { get; set; }
+
+        public WebProxy SecureProxy { get; set; }
+
+        private static readonly ILog log = LogManager.GetClassLogger(typeof(ErrorReporter));
+
+        /// <summary>
+        /// Any int is accepted; a number with no named member still converts and is then sent as
+        /// its plain number text.
+        /// </summary>
+        public static LogCode ToLogCode(int code)
+        {
+            return (LogCode)code;
+        }
+
+        public void Report(LogCode pCode, string pMsg, Exception pEx = null)
+        {
+            try
+            {
+                // A report with an exception has the innermost exception's type, message and stack
+                // trace appended after the caller's message.
+                if (pEx != null)
+                {
+                    try
+                    {
+                        // Walks at most 10 levels of InnerException, so a very deep or looping
+                        // chain ends on the exception reached after 10 steps instead of hanging.
+                        for (int i = 10; pEx.InnerException != null && i > 0; pEx = pEx.InnerException, i--)
+                        {
+                            // do a couple times at max to find the innermost exception
+                        }
+                    }
+                    catch (Exception)
+                    {
+                    }
+                    // A null pMsg gives an empty builder, so the text starts with the newline.
+                    StringBuilder msg = new StringBuilder(pMsg);
+                    msg.Append(Environment.NewLine);
+                    msg.AppendLine(pEx.GetType().Name + ": " + pEx.Message);
+                    msg.AppendLine(pEx.StackTrace);
+                    pMsg = msg.ToString();
+                }
+
+				// Written to the local log before the remote call, so the event is kept locally
+				// even if sending fails.
+				log.Info (string.Format ("Reported event with code {0}[{1}]: {2}", (int)pCode, pCode.ToString(), pMsg));
+
+				var logobject = new LogObject { code = pCode, message = pMsg };
+
+				// The code is sent both as its name and as its number; for a value with no named
+				// member both hold the number.
+				api.Log (this.LocationID, logobject.message, logobject.code.ToString (), (int)logobject.code, this.Version, this.CurrentOperatingSystem);
+			}
+            catch (Exception)
+            {
+                // this function should not throw an exception
+            }
+        }
+    }
+
+	class LogObject
+	{
+		public LogCode code;
+		public string message;
+	}
+}

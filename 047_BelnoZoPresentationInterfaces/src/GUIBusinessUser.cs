@@ -1,0 +1,12 @@
+namespace BelnoZo.Presentation.Interfaces
+{
+    /// <summary>
+    /// None (0) is the default, meaning the question was left unanswered.
+    /// </summary>
+    public enum GUIBusinessUser : byte
+    {
+        None,
+        BusinessUser,
+        Personal,
+    }
+}

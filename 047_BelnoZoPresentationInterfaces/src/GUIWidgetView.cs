@@ -1,0 +1,10 @@
+namespace BelnoZo.Presentation.Interfaces
+{
+    /// <summary>
+    /// Icon is 0, so an unset view reads as Icon.
+    /// </summary>
+    public enum GUIWidgetView : byte
+    {
+        Icon, List, Thumbnail
+    }
+}

@@ -1,0 +1,10 @@
+namespace BelnoZo.Presentation.Interfaces
+{
+    /// <summary>
+    /// Anything that can be shown.
+    /// </summary>
+    public interface IShowable
+    {
+        void Show();
+    }
+}

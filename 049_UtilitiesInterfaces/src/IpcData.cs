@@ -1,0 +1,19 @@
+namespace Utilities.Interfaces
+{
+    /// <summary>
+    /// Payload passed between processes alongside an IpcMessages value; Code and Data are public
+    /// fields set once by the constructor.
+    /// </summary>
+    public class IpcData
+    {
+        public int Code;
+        public string Data;
+
+
+        public IpcData(int pCode, string pData)
+        {
+            Code = pCode;
+            Data = pData;
+        }
+    }
+}

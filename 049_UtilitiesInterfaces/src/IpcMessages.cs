@@ -1,0 +1,19 @@
+using System;
+
+namespace Utilities.Interfaces
+{
+    /// <summary>
+    /// Members carry implicit values from zero upward, so inserting or reordering one shifts every
+    /// later code that both processes must agree on.
+    /// </summary>
+    public enum IpcMessages : Int32
+    {
+        Activate,
+        Quit,
+        Data,
+        ContextEvent,
+        Lookup,
+        RetrieveWorkspaces
+    };
+
+}

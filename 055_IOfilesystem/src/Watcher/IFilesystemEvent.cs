@@ -1,0 +1,59 @@
+namespace IO.filesystem.Watcher
+{
+    using IO.Path;
+    using System;
+
+    /// <summary>
+    /// Rename and sync-rename members let consumers tell a rename apart from a plain delete and
+    /// create.
+    /// </summary>
+    public enum FilesystemEventType
+    {
+        DataUpdated,
+        Deleted,
+        New,
+        RenameDelete,
+        RenameNew,
+        SyncRename
+    }
+
+    public interface IFilesystemEvent
+    {
+        /// <summary>
+        /// Gets the time stamp.
+        /// </summary>
+        /// <value>The time stamp.</value>
+        DateTime TimeStamp
+        {
+            get;
+        }
+
+        /// <summary>
+        /// Gets or sets the type of the event.
+        /// </summary>
+        /// <value>The type of the event.</value>
+        FilesystemEventType EventType
+        {
+            get;
+            set;
+        }
+
+        /// <summary>
+        /// Gets or sets the path.
+        /// </summary>
+        /// <value>The path.</value>
+        IPath Path
+        {
+            get;
+            set;
+        }
+
+        /// <summary>
+        /// Set by the watcher; the queue passes it on unchanged.
+        /// </summary>
+        bool IsRenameCandidate
+        {
+            get; set;
+        }
+    }
+}

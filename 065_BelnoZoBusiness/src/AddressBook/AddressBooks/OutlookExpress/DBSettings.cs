@@ -1,0 +1,14 @@
+namespace BelnoZo.Business.AddressBook.AddressBooks.OutlookExpress
+{
+    /// <summary>
+    /// No settings are needed; the class only marks the source for the factory.
+    /// </summary>
+    public class DBSettings : AddressBookSettings
+    {
+        #region Constructors
+        public DBSettings()
+        {
+        }
+        #endregion	
+    }
+}

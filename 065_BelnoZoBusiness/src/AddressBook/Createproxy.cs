@@ -1,0 +1,6 @@
+using System.Net;
+
+namespace BelnoZo.Business.AddressBook
+{
+    public delegate WebProxy Createproxy(string sUrl);
+}

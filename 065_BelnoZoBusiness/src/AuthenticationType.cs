@@ -1,0 +1,8 @@
+namespace BelnoZo.Business
+{
+    public enum AuthenticationType
+    {
+        Password,
+        Kerberos
+    }
+}

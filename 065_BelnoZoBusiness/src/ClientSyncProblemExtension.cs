@@ -1,0 +1,18 @@
+using Client.Problems.Sync;
+using Problems.Sync;
+using SyncProblem = Sync.Messaging.Objects.SyncProblem;
+
+namespace BelnoZo.Business
+{
+    public static class ClientSyncProblemExtension
+    {
+        /// <summary>
+        /// Transforms an IClientSyncProblem into a messaging SyncProblem.
+        /// </summary>
+        /// <returns>SyncProblem</returns>
+        public static SyncProblem GetMessagingSyncProblem(this IClientSyncProblem problem)
+        {
+            return new SyncProblem(((ISyncProblem)problem).SyncError.ToString(), ((ISyncProblem)problem).Path.Relative);
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace BelnoZo.Business
+{
+    public enum Connector
+    {
+        OpenSSH,
+        Plink,
+        SSLTunnel
+    }
+}

@@ -1,0 +1,166 @@
+using System.Collections.Generic;
+
+namespace BelnoZo.Business
+{
+    /// <summary>
+    /// The explicit numbers may be stored, so do not renumber them.
+    /// </summary>
+    public enum AclState
+    {
+        Active = 0,
+        Inactive = 1,
+        Suspended = 2,
+    }
+
+    public enum AvailabilityStatus
+    {
+        Available,
+        Unavailable,
+        Unknown,
+        InvalidCert,
+        Overloaded
+    }
+
+    public enum BeginType
+    {
+        /// <summary>
+        /// Tells what kind of file operation is starting for one path.
+        /// </summary>
+        Delete = 0, Copy = 1, Update = 2
+    }
+
+    public enum FileEvent
+    {
+        ChangedFile,
+        ChangedDirectory,
+        Deleted,
+        NewFile,
+        Props,
+        Unknown
+    }
+
+    public enum FullSyncState
+    {
+        Required,
+        NotRequired,
+        Busy
+    }
+
+    public enum IgnoreComparisonType
+    {
+        Pattern = 1,
+        CreationDStamp
+    }
+
+    /// <summary>
+    /// AnyLogonStatus is a query wildcard, not a real account state.
+    /// </summary>
+    public enum LogonStatus
+    {
+        LoggedOff,
+        LoggingOn,
+        LoggedOn,
+        /// <summary>
+        /// Any of the LogonStatus Enumerations.<br />
+        /// Useful, for example, when selecting all logged off accounts
+        /// e.g. for query as ToList() representation.
+        /// </summary>
+        AnyLogonStatus
+    }
+
+    public enum ProxyAuthType
+    {
+        None = 0,
+        Basic = 1,
+        NTLM = 2
+    }
+
+    public enum ProxyType
+    {
+        AutoDetect = 0,
+        HTTP = 1,
+        None = 2
+    }
+
+    public enum Service
+    {
+        All,
+        StorageApi,
+        ControllerApi,
+        STunnel,
+        PersistentConnection
+    }
+
+    public enum SyncResolveType
+    {
+        /// <summary>
+        /// Each conflict choice fits only the conflict kinds noted beside it; the last three are
+        /// used only in the dashboard.
+        /// </summary>
+        DeleteLocal = 0, // For new file, deleted remote conflicts only 
+        DeleteRemote = 1, // For new file, deleted local conflicts only
+        OverwriteLocal = 2, // For changed file conflicts only 
+        OverwriteRemote = 3, // For changed file conflicts only
+        Rename = 4, // For changed, new, deleted. Renames conflict file with FileName-Conflict[n].ext
+        RenameLocal = 5, // For changed, new, deleted. Renames the local file only (either the remote file remains or is NEW).
+        Skip = 6, // Dashboard only
+        TempIgnore = 7, // Dashboard only
+        Retry = 8 // Dashboard only
+    }
+
+    public enum UnisonIgnoreType
+    {
+        Name,
+        Path,
+        Regex
+    }
+
+    public enum UserIgnoreType
+    {
+        QuickIgnore,
+        TempIgnore
+    }
+
+    public enum UserStatus
+    {
+        Admin,
+        Guest,
+        Owner,
+        Pending
+    }
+
+    /// <summary>
+    /// ReadOnly is fixed at 0, so ReadWrite is 1 and None is 2.
+    /// </summary>
+    public enum WorkspaceAccessType
+    {
+        ReadOnly = 0,
+        ReadWrite,
+        None
+    }
+
+    public enum WorkspaceConnectState
+    {
+        Connected,
+        Connecting,
+        Disconnected
+    }
+
+    public enum WorkspaceFileState
+    {
+        None,
+        ForReview,
+        CheckedOut,
+        Final
+    }
+
+    /// @brief This struct includes necessary infomation for a sync client to connect to the server.
+    public struct SyncClientConnectionInfo
+    {
+        /// \brief Authenticate error statistics.
+        public Dictionary<string, int> AuthRetries;
+
+        /// \brief Account which authenticated with the server.
+        public List<string> AuthenticatedAccounts;
+    }
+}

@@ -1,0 +1,5 @@
+namespace BelnoZo.Business.Pipe {
+    public interface IPipeMsgHandler {
+        void Handle(BasePipeMsgResponse pResponse);
+    }
+}

@@ -1,0 +1,5 @@
+namespace BelnoZo.Business.Pipe {
+    public interface IPollMsgHandler {
+        void Handle(PollMsgResponse pResponse);
+    }
+}

@@ -1,0 +1,15 @@
+namespace BelnoZo.Business {
+	/// <summary>
+	/// The error reported from server by BackupErrorReportMessage has a status. This enum
+	/// defines the possible values.
+	/// </summary>
+	public enum SyncErrorType {
+			CaseSensitivity,
+			Conflict,
+			InvalidCharacters,
+			LocalPermissionDenied,
+			PathTooLong,
+            Unknown,
+			Virus
+	}
+}

@@ -1,0 +1,9 @@
+namespace BelnoZo.Business {
+	/// <summary>
+	/// FullSync for syncing the whole workspace, PathSync for syncing workspace partially
+	/// </summary>
+	public enum SyncType {
+		FullSync,
+		PathSync
+	}
+}

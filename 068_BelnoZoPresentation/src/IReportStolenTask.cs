@@ -1,0 +1,10 @@
+namespace BelnoZo.Presentation
+{
+    /// <summary>
+    /// Visible only inside this assembly.
+    /// </summary>
+    internal interface IReportStolenTask
+    {
+        void ReportStolen();
+    }
+}

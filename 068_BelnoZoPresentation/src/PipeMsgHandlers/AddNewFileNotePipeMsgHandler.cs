@@ -1,0 +1,17 @@
+using Utilities.ErrorReporting;
+using BelnoZo.Business.Pipe;
+using BelnoZo.Business;
+
+namespace BelnoZo.Presentation.PipeMsgHandlers
+{
+    public class AddNewFileNotePipeMsgHandler : BasePipeMsgHandler
+    {
+        public AddNewFileNotePipeMsgHandler(BasePipeMsg pPipeMsg):base(pPipeMsg)
+        {
+        }
+
+        protected override void ProcessMessage()
+        {
+        }
+    }
+}

@@ -1,0 +1,14 @@
+namespace Ignores {
+	/// <summary>
+	/// Sets whether Unison matches the pattern against the name, the path, or as a regex.
+	/// </summary>
+	public enum UnisonIgnoreType {
+
+		Name = 0,
+
+		Path = 1,
+
+		Regex = 2
+
+	}
+}

@@ -1,0 +1,4 @@
+namespace Messaging.Enum
+{
+    public enum AuthType { Client, Server }
+}

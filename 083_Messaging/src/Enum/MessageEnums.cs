@@ -1,0 +1,96 @@
+namespace Messaging.Enum
+{
+    /// <summary>
+    /// Json is 1 and JsonDepricated is 3; no member has value 2.
+    /// </summary>
+    public enum MessageFormat
+    {
+        Json = 1,
+
+        JsonDepricated = 3
+    }
+
+    /// <summary>
+    /// Codes are sent in messages and have gaps; keep them fixed, as a changed value would break
+    /// the other side.
+    /// </summary>
+    public enum MessageName
+    {
+        ACK = 1,
+        Auth = 2,
+        Ping = 3,
+        Pong = 4,
+        WorkspaceUpdated = 5,
+        LogStatus = 6,
+        Logout = 8,
+        GetNewEvents = 16,
+        Delete = 17,
+        EventHandled = 18,
+        GetChildNodes = 21,
+        UpdateNode = 24,
+        Info = 33,
+        Subscribe = 36,
+        Event = 37,
+        FileDataRequest = 39,
+        SyncRequest = 40,
+        SyncReport = 53,
+        GetNodes = 66,
+        GetFileHash = 67,
+        GetLocks = 69,
+        GetLock = 70,
+        Echo = 73,
+        SetGetEventsConfirmation = 80,
+        FileResumeAllowed = 83,
+        GetDownloadUrl = 84,
+        Error = 255
+    }
+
+    public enum MessageType
+    {
+        Notification = 1,
+        Request = 2,
+        Response = 3,
+        Event = 4,
+        Subscribe = 5,
+        UnSubscribe = 6
+    }
+
+    /// <summary>
+    /// Success must stay 0; Request treats every other code as failure and throws SyncException.
+    /// </summary>
+    public enum ResponseCode
+    {
+        Success = 0, //OK
+        Error = 1, //FAIL
+        UnAuthorized = 2, //ACCESS DENIED
+        SyncNotFound = 3, //SYNC NOT FOUND
+        FileNotFound = 4, //FILE NOT FOUND
+        QuotaExceeded = 5, //USER QUOTA EXCEEDED
+        Stolen = 6, //MACHINE STOLEN
+        WorkspaceNotFound = 7, //BACKUP NOT FOUND
+        AuthenticationFailed = 8, //AUTHENTICATION FAILED
+        DirectoryNotEmpty = 9, //CHILDNODE CANNOT BE DELETED
+        VirusFound = 10, //VIRUS FOUND
+        VirusScanningError = 11, //VIRUS SCANNING ERROR
+        FileContentDifferent = 12, //DIFFERENT FILE CONTENTS
+        DirectoryNotFound = 13, //DIRECTORY NOT FOUND
+        TempFileCouldNotBeDeleted = 14,
+        TimeOut = 15,
+        /// <summary>
+        /// Also used locally when a request is made or fails after the connection closed.
+        /// </summary>
+        Disconnect = 16,
+        /// <summary>
+        /// Also used locally when the caller's cancellation token fired during a request.
+        /// </summary>
+        Cancelled = 17,
+        LocalAccessDenied = 18,
+        InvalidCharacters = 19,
+        Locked = 20,
+        IncompatibleCaseSensitivity = 21,
+        NodeNotFound = 22,
+        ParentNotFound = 23,
+        IncorrectNodeType = 24,
+        ArchiveAddOrUpdateFailed = 25,
+    }
+}

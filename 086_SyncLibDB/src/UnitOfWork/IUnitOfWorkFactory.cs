@@ -1,0 +1,10 @@
+namespace SyncLib.DB.UnitOfWork
+{
+    /// <summary>
+    /// Creates a new unit of work on each call.
+    /// </summary>
+    public interface IUnitOfWorkFactory
+    {
+        IBaseUnitOfWork Get();
+    }
+}

@@ -1,0 +1,117 @@
+using SyncLib.Event;
+using System.Collections.Generic;
+
+namespace SyncLib.Syncing
+{
+    /// <summary>
+    /// Process-wide hub that routes per-file transfer progress to the sync handler registered for
+    /// that path, then refreshes the handler's ETA session.
+    /// </summary>
+    public class SyncProgressDelegator
+    {
+        /// <summary>
+        /// object for locking
+        /// </summary>
+        private static readonly object _syncroot = new object();
+        /// <summary>
+        /// singleton instance
+        /// </summary>
+        private static SyncProgressDelegator _instance = null;
+
+        /// <summary>
+        /// map of subscribers for receiving progress datas [key = handler id, value = handler]
+        /// </summary>
+        private readonly Dictionary<global::System.Guid, ISyncDataHandler> _RegisteredHandlers = new Dictionary<global::System.Guid, ISyncDataHandler>();
+        /// <summary>
+        /// map of subscribers for receiving progress datas [key = file path, value = handler]
+        /// </summary>
+        private readonly Dictionary<string, ISyncDataHandler> _FileListeners = new Dictionary<string, ISyncDataHandler>();
+
+        private SyncProgressDelegator()
+        { }
+
+        public static SyncProgressDelegator Instance
+        {
+            get
+            {
+                // Double-checked lock: the outer test skips locking once the instance exists, the
+                // inner test stops two threads that both saw null from each creating one.
+                if (_instance == null)
+                {
+                    lock (_syncroot)
+                    {
+                        if (_instance == null)
+                            _instance = new SyncProgressDelegator();
+                    }
+                }
+                return _instance;
+            }
+        }
+
+        /// <summary>
+        /// register subscriber
+        /// </summary>
+        /// <param name="subscriber">the subscriber</param>
+        public void Subscribe(ISyncDataHandler subscriber)
+        {
+            lock (_syncroot)
+            {
+                // Re-subscribing replaces any earlier entry with the same id or the same path, so
+                // Add below never throws on a duplicate key and the newest handler for a path
+                // wins.
+                if (_RegisteredHandlers.ContainsKey(subscriber.UniqueId))
+                    _RegisteredHandlers.Remove(subscriber.UniqueId);
+                // The subscriber must also be an ISyncHandler; the cast throws
+                // InvalidCastException otherwise, before anything is added.
+                if (_FileListeners.ContainsKey(((ISyncHandler)subscriber).CompareEvent.Event.Path))
+                    _FileListeners.Remove(((ISyncHandler)subscriber).CompareEvent.Event.Path);
+                this._RegisteredHandlers.Add(subscriber.UniqueId, subscriber);
+                this._FileListeners.Add(((ISyncHandler)subscriber).CompareEvent.Event.Path, subscriber);
+            }
+        }
+
+        /// <summary>
+        /// unregister subscriber
+        /// </summary>
+        /// <param name="subscriber">the subscriber</param>
+        public void Unsubscribe(ISyncDataHandler subscriber)
+        {
+            lock (_syncroot)
+            {
+                if (_RegisteredHandlers.ContainsKey(subscriber.UniqueId))
+                {
+                    _RegisteredHandlers.Remove(subscriber.UniqueId);
+                    // Removes the path entry even if another handler has since taken that path
+                    // over.
+                    _FileListeners.Remove(((ISyncHandler)subscriber).CompareEvent.Event.Path);
+                }
+            }
+        }
+
+        /// <summary>
+        /// sends progression of transfer to one handler
+        /// </summary>
+        /// <param name="direction">sync direction</param>
+        /// <param name="filePath">the currently transfered file</param>
+        /// <param name="processedData">the amount of processed bytes</param>
+        public void SendProgressToHandler(SyncDataDirection direction, string filePath, long processedData)
+        {
+            // Reads the maps without taking _syncroot, so it can run at the same time as Subscribe
+            // or Unsubscribe on another thread.
+            if (!_FileListeners.ContainsKey(filePath)) return;
+
+            ISyncDataHandler handler = _FileListeners[filePath];
+            if (handler != null)
+            {
+                if (handler is IUploadDataHandler)
+                    handler.OnSyncDataProcessed(direction, processedData);
+                if (handler is IDownloadDataHandler)
+                    handler.OnSyncDataProcessed(direction, processedData);
+
+                // Assumes a session exists for the handler's SyncId; the result is used without a
+                // null check.
+                EtaAndProgressManager.Instance.GetSessionByGuid(((ISyncHandler)handler).SyncId).UpdateHandler(handler);
+            }
+        }
+    }
+}

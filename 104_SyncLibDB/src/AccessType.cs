@@ -1,0 +1,13 @@
+namespace SyncLib.DB
+{
+    /// <summary>
+    /// The numbers do not rise with privilege: ReadWrite is 1, PreviewOnly is 3.
+    /// </summary>
+    public enum AccessType : int
+    {
+        PreviewOnly = 3,
+        ReadOnly = 2,
+        ReadWrite = 1,
+        None = 0
+    }
+}

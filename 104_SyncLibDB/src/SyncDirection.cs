@@ -1,0 +1,12 @@
+namespace SyncLib.DB
+{
+    /// <summary>
+    /// TwoWay is the default value.
+    /// </summary>
+    public enum SyncDirection
+    {
+        TwoWay,
+        ServerToClient,
+        ClientToServer
+    }
+}
