@@ -1,0 +1,9 @@
+namespace Logging
+{
+    /// <summary>
+    /// A named log that can be switched on and off.
+    /// </summary>
+    public interface INamedDedicatedLog : IDedicatedLog
+    {
+    }
+}
