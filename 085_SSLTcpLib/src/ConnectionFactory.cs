@@ -1,8 +1,8 @@
-using SSLTcpLib.Bandwidth;
-using SSLTcpLib.Client;
-using SSLTcpLib.Server;
+using Connection.Bandwidth;
+using Connection.Client;
+using Connection.Server;
 
-namespace SSLTcpLib
+namespace Connection
 {
     public static class ConnectionFactory
     {

@@ -1,4 +1,4 @@
-namespace SSLTcpLib
+namespace Connection
 {
     /// <summary>
     /// Values start at 1, so a default zero status matches no named state.
@@ -7,6 +7,10 @@ namespace SSLTcpLib
     {
         Connected = 1,
         Connecting = 2,
-        Disconnected = 3
+        Disconnected = 3,
+        Open = Connected,
+        Opening = Connecting,
+        Closed = Disconnected,
+        Broken = 4
     }
 }

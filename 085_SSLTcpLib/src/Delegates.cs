@@ -1,6 +1,6 @@
-using SSLTcpLib.Client;
+using Connection.Client;
 
-namespace SSLTcpLib
+namespace Connection
 {
     /// <summary>
     /// Error events get the failing client plus an exception and message.

@@ -1,6 +1,6 @@
 using System;
 
-namespace SSLTcpLib
+namespace Connection
 {
     /// <summary>
     /// Immutable after construction, since both setters are private.

@@ -1,6 +1,6 @@
 using System;
 
-namespace SSLTcpLib
+namespace Connection
 {
     /// <summary>
     /// Read-only view so handlers cannot alter error details.

@@ -1,4 +1,4 @@
-namespace SSLTcpLib.Bandwidth
+namespace Connection.Bandwidth
 {
     public interface IBandwidthManager
     {
@@ -7,6 +7,6 @@ namespace SSLTcpLib.Bandwidth
         /// </summary>
         void SetBandwidthLimit(long pDownloadBytesPerSecond, long pUploadBytesPerSecond, int pTrafficTurnoverInMinutes);
 
-        (long DownloadBytesPerSecond, long UploadBytesPerSecond, int TrafficTurnoverInMinutes) GetBandwidthUsage();
+        (long pDownloadBytesPerSecond, long pUploadBytesPerSecond, int pTrafficTurnoverInSeconds) GetBandwidthUsage();
     }
 }

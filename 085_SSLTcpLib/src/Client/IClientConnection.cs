@@ -1,8 +1,8 @@
 using System;
 using System.Net;
-using SSLTcpLib.Proxy;
+using Connection.Client;
 
-namespace SSLTcpLib.Client
+namespace Connection
 {
     /// <summary>
     /// Each connection carries a Guid so handlers can tell clients apart.
@@ -12,13 +12,13 @@ namespace SSLTcpLib.Client
         Guid ID { get; }
         IPAddress IP { get; }
 
-        event ConnectionHandler connected;
+        event ConnectionHandler Connected;
 
-        event ConnectionError error;
+        event ConnectionError Error;
 
-        event DisconnectedEventHandler disconnected;
+        event DisconnectedEventHandler Disconnected;
 
-        event DataTransfer dataReceived;
+        event DataTransfer DataReceived;
 
         ConnectionStatus GetStatus();
 
@@ -27,7 +27,7 @@ namespace SSLTcpLib.Client
         /// <summary>
         /// Proxy, TLS use and keep-alive interval are all chosen per call.
         /// </summary>
-        void Connect(string pHostname, int pPort, ProxySettings pProxySettings, bool pSecure, int pKeepAliveSeconds);
+        void Connect(ConnectionInfo connectionInfo);
 
         void Send(byte[] data);
     }

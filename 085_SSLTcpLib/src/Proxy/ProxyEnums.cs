@@ -1,4 +1,4 @@
-namespace SSLTcpLib.Proxy
+namespace Connection.Proxy
 {
     /// <summary>
     /// LOCAL and TELNET are listed alongside the SOCKS and HTTP methods.

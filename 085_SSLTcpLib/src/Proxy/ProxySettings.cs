@@ -1,7 +1,7 @@
 using System;
 using System.Net;
 
-namespace SSLTcpLib.Proxy
+namespace Connection.Proxy
 {
     public class ProxySettings : IWebProxy
     {

@@ -1,7 +1,7 @@
 using System;
 using System.Net;
 
-namespace SSLTcpLib.Server
+namespace Connection.Server
 {
     public interface IServerConnection
     {
