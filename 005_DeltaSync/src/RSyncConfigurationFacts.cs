@@ -4,12 +4,6 @@ using System.Collections.Generic;
 namespace DeltaSync
 {
     /// <summary>
-    /// Default is 0 and Synchronizer is 1, since the underlying type is int and no values are
-    /// assigned.
-    /// </summary>
-    public enum RSyncConfigurationKeys : int { Default, Synchronizer }
-
-    /// <summary>
     /// Rsync configuration model
     /// </summary>
     public interface IRSyncConfiguration

@@ -10,6 +10,12 @@ namespace DeltaSync
     {
         Discovery,
         DefaultConnection,
+        Default,
+        Synchronizer,
+        // Set under SyncConfig (068) and read under the other two (007, 090): one entry, so one value.
+        SyncConfig,
+        FULL_SYNC_SCENARIO = SyncConfig,
+        transitionChunkSize = SyncConfig,
     }
 
     /// <summary>
