@@ -1,8 +1,8 @@
-using Connection.Bandwidth;
-using Connection.Client;
-using Connection.Server;
+using SSLTcpLib.Bandwidth;
+using SSLTcpLib.Client;
+using SSLTcpLib.Server;
 
-namespace Connection
+namespace SSLTcpLib
 {
     public static class ConnectionFactory
     {

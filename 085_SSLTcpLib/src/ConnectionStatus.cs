@@ -1,4 +1,4 @@
-namespace Connection
+namespace SSLTcpLib
 {
     /// <summary>
     /// Values start at 1, so a default zero status matches no named state.
@@ -7,10 +7,6 @@ namespace Connection
     {
         Connected = 1,
         Connecting = 2,
-        Disconnected = 3,
-        Open = Connected,
-        Opening = Connecting,
-        Closed = Disconnected,
-        Broken = 4
+        Disconnected = 3
     }
 }

@@ -1,6 +1,6 @@
-using Connection.Client;
+using SSLTcpLib.Client;
 
-namespace Connection
+namespace SSLTcpLib
 {
     /// <summary>
     /// Error events get the failing client plus an exception and message.

@@ -1,6 +1,6 @@
 using System;
 
-namespace Connection
+namespace SSLTcpLib
 {
     /// <summary>
     /// Immutable after construction, since both setters are private.

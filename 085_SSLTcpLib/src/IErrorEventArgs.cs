@@ -1,6 +1,6 @@
 using System;
 
-namespace Connection
+namespace SSLTcpLib
 {
     /// <summary>
     /// Read-only view so handlers cannot alter error details.

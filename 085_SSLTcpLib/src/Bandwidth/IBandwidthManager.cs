@@ -1,4 +1,4 @@
-namespace Connection.Bandwidth
+namespace SSLTcpLib.Bandwidth
 {
     public interface IBandwidthManager
     {
@@ -7,6 +7,6 @@ namespace Connection.Bandwidth
         /// </summary>
         void SetBandwidthLimit(long pDownloadBytesPerSecond, long pUploadBytesPerSecond, int pTrafficTurnoverInMinutes);
 
-        (long pDownloadBytesPerSecond, long pUploadBytesPerSecond, int pTrafficTurnoverInSeconds) GetBandwidthUsage();
+        (long DownloadBytesPerSecond, long UploadBytesPerSecond, int TrafficTurnoverInMinutes) GetBandwidthUsage();
     }
 }

@@ -1,8 +1,8 @@
 using System;
 using System.Net;
-using Connection.Client;
+using SSLTcpLib.Proxy;
 
-namespace Connection
+namespace SSLTcpLib.Client
 {
     /// <summary>
     /// Each connection carries a Guid so handlers can tell clients apart.
@@ -12,13 +12,13 @@ namespace Connection
         Guid ID { get; }
         IPAddress IP { get; }
 
-        event ConnectionHandler Connected;
+        event ConnectionHandler connected;
 
-        event ConnectionError Error;
+        event ConnectionError error;
 
-        event DisconnectedEventHandler Disconnected;
+        event DisconnectedEventHandler disconnected;
 
-        event DataTransfer DataReceived;
+        event DataTransfer dataReceived;
 
         ConnectionStatus GetStatus();
 
@@ -27,7 +27,7 @@ namespace Connection
         /// <summary>
         /// Proxy, TLS use and keep-alive interval are all chosen per call.
         /// </summary>
-        void Connect(ConnectionInfo connectionInfo);
+        void Connect(string pHostname, int pPort, ProxySettings pProxySettings, bool pSecure, int pKeepAliveSeconds);
 
         void Send(byte[] data);
     }

@@ -1,4 +1,4 @@
-namespace Connection.Proxy
+namespace SSLTcpLib.Proxy
 {
     /// <summary>
     /// LOCAL and TELNET are listed alongside the SOCKS and HTTP methods.

@@ -1,7 +1,7 @@
 using System;
 using System.Net;
 
-namespace Connection.Proxy
+namespace SSLTcpLib.Proxy
 {
     public class ProxySettings : IWebProxy
     {

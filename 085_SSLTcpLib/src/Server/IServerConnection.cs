@@ -1,7 +1,7 @@
 using System;
 using System.Net;
 
-namespace Connection.Server
+namespace SSLTcpLib.Server
 {
     public interface IServerConnection
     {
