@@ -26,6 +26,8 @@ namespace DaldeNor
 
         Unknown,
         UnknownMacOS,
+        // Later callers' names for a macOS release newer than those listed above.
+        Mac = UnknownMacOS, MacOs = UnknownMacOS, Darwin = UnknownMacOS, OSX = UnknownMacOS,
         UnknownUnix,
 
         Win311,

@@ -1,4 +1,6 @@
 using System;
+using OSPlatform = DaldeNor.OSPlatform;
+using OperatingSystem = DaldeNor.OperatingSystem;
 
 namespace Utils
 {

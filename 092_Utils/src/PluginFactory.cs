@@ -1,3 +1,4 @@
+using DaldeNor;
 using System;
 using System.Collections.Generic;
 using System.Reflection;

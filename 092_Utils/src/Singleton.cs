@@ -1,6 +1,6 @@
 using System.Reflection;
 
-namespace Utils
+namespace DaldeNor
 {
     /// <summary>
     /// Singleton base class. Use this to get singletons. You just need to provide the singleton type.

@@ -1,3 +1,4 @@
+using DaldeNor;
 using System.Collections.Generic;
 
 namespace Utils
