@@ -32,7 +32,7 @@ namespace Logging.NLog
                     return new List<global::NLog.LogLevel>() { global::NLog.LogLevel.Trace };
                 case LogLevel.All:
                     return global::NLog.LogLevel.AllLevels;
-                case LogLevel.Nix:
+                case LogLevel.Off:
                     return new List<global::NLog.LogLevel>() { global::NLog.LogLevel.Off };
                 default:
                     return global::NLog.LogLevel.AllLevels;

@@ -19,7 +19,7 @@ namespace ErrorHandling
 			}
 
 			// With no reporter set, the error is silently dropped.
-			ErrorReporter?.Report(tag, code, message, ex);
+			ErrorReporter?.Report(ErrorHandling.ErrorReporter.ToLogCode(tag), code + ": " + message, ex);
 		}
 	}
 }
