@@ -81,6 +81,9 @@ namespace Messaging.Client
             return accounts;
         }
 
+        /// <summary>The accounts signed in over this client, for log lines.</summary>
+        public string User => string.Join(", ", GetAccounts());
+
         public bool ContainsAccount(string pAccountName)
         {
             return _dicAuthInfo.ContainsKey(pAccountName);

@@ -92,5 +92,20 @@ namespace Messaging.Enum
         ParentNotFound = 23,
         IncorrectNodeType = 24,
         ArchiveAddOrUpdateFailed = 25,
+        RefusedDeniedPath = 26,
+        RefusedLimited = 27,
+        VerificationFailed = 28,
+        IOError = 29,
+
+        // Older names its callers (027, 032, 039, 048, 060, 068) still use for the same codes.
+        OK = Success, Ok = Success, FAIL = Error, General = Error, REFUSED_DENIED = UnAuthorized,
+        REFUSED_DENIED_PATH = RefusedDeniedPath, REFUSED_LIMITED = RefusedLimited, CANCEL = Cancelled,
+        RSYNC_CANCELLED = Cancelled, FILE_NOT_FOUND = FileNotFound, NODE_NOT_FOUND_IN_ARCHIVE = NodeNotFound,
+        NODE_NOT_FOUND_IN_REMOTE_REPLICA = NodeNotFound, ArchiveUnknownFileNode = NodeNotFound,
+        ArchiveNodeDoesNotExistError = NodeNotFound, NODE_NOT_READABLE = LocalAccessDenied,
+        FileAccessDenied = LocalAccessDenied, FILE_SIZE_NOT_EQUAL = FileContentDifferent,
+        CONTAINS_INVALID_CHARACTER = InvalidCharacters, FILE_TRANSFER_VERIFICATION_FAILED = VerificationFailed,
+        VerifyFail = VerificationFailed, TEMP_FILE_NOT_DELETABLE = TempFileCouldNotBeDeleted, IO_ERROR = IOError,
+        FileIOError = IOError, VersionmismatchParentDirectoryNotEmpty = DirectoryNotEmpty,
     }
 }
