@@ -8,6 +8,11 @@ namespace SyncLib.DB
         Access = 0,
         AccessOnChild,
         Locked,
-        NoAccess
+        NoAccess,
+        // Access levels 011 PermissionHelper grades a required AccessType against.
+        Admin,
+        Full,
+        ReadOnly,
+        Deny
     }
 }
