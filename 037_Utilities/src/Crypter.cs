@@ -5,6 +5,7 @@ using System.Security.Cryptography.X509Certificates;
 using System.Linq;
 using System.Security.Cryptography;
 using DaldeNor;
+using Encryption;
 
 namespace Utilities
 {

@@ -13,6 +13,7 @@ namespace Utilities
 {
     using System.Diagnostics;
     using Interfaces;
+    using LogCode = ErrorHandling.LogCode;
 
     public class ProxyManager : UtilitiesAbstractFactory< IProxyDetector >
     {

@@ -9,7 +9,6 @@ using System.Runtime.InteropServices;
 using System.Text;
 using ErrorHandling;
 using Logging;
-using DaldeNor.ComputerSpecific.Utilities;
 
 namespace Utilities
 {

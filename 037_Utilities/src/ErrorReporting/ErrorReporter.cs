@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using Utilities.Threading;
 using log4net;
+using DaldeNor;
 
 namespace Utilities.ErrorReporting
 {

@@ -2,7 +2,6 @@ using System;
 using System.Threading;
 using System.Collections;
 using System.Security.Permissions;
-using Utilities.Utils;
 
 
 namespace Utilities.Threading
