@@ -31,6 +31,7 @@ namespace ErrorHandling
         NC_ProxyManagerNotInitialized,
         NC_PreferredConnectorNotAvailable,
         NC_NoConnectorsAvailable,
+        ProxyErr_UnknownAuthMethod = NC_ProxyUnSupportedAuthentication, // name used by Utilities.ProxyManager
 
         NoAccess = 200,
         NA_ServerHostKeyMismatch,
@@ -199,6 +200,8 @@ namespace ErrorHandling
         DataBase = 1700,
         DB_NonQueryFailed,
         DB_QueryFailed,
+        // Names used by Utilities.Table.
+        SQLITE_TRANSACTION_FAIL, SQLITE_QUERY_FAIL = DB_QueryFailed, SQLITE_NON_QUERY_FAIL = DB_NonQueryFailed,
 
         Logging = 1800,
         Updater = 1900,

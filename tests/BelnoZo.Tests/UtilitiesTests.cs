@@ -1,0 +1,128 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SQLite;
+using System.IO;
+using System.Security.Cryptography;
+using System.Threading;
+using Utilities;
+using Xunit;
+
+namespace BelnoZo.Tests
+{
+    public class UtilitiesTests
+    {
+        // As the program does at start: class loggers exist before Table takes its own.
+        public UtilitiesTests() => Logging.LogManager.ClassLoggerSetup(new Logging.NLog.NLogLogManagerClassLogInitializer());
+
+        private class NoteTable : Table
+        {
+        }
+
+        [Fact]
+        public void Crypter_round_trips_text_with_a_password_and_rejects_another_password()
+        {
+            string cipher = Crypter.encrypt("workspace key", "pass word");
+
+            Assert.NotEqual("workspace key", cipher);
+            Assert.Equal("workspace key", Crypter.decrypt(cipher, "pass word"));
+            Assert.ThrowsAny<CryptographicException>(() => Crypter.decrypt(cipher, "other"));
+        }
+
+        [Fact]
+        public void Wildcard_matches_star_and_question_mark_and_nothing_else()
+        {
+            var wildcard = new Wildcard("*.t?t");
+            Assert.Matches(wildcard, "notes.txt");
+            Assert.DoesNotMatch(wildcard, "notes.text");
+            Assert.Matches(new Wildcard("a+b(1)*"), "a+b(1).doc");
+            Assert.DoesNotMatch(new Wildcard("a+b(1)*"), "aab(1).doc");
+        }
+
+        [Fact]
+        public void Validators_accept_and_reject_form_input()
+        {
+            Assert.True(EmailValidator.Validate("ann@example.com"));
+            Assert.False(EmailValidator.Validate("ann smith@example.com"));
+            Assert.False(PasswordValidator.Validate("12345"));
+            Assert.True(WorkspaceLabelValidator.Validate("team-docs"));
+            Assert.False(WorkspaceLabelValidator.Validate("-docs"));
+        }
+
+        [Fact]
+        public void GoogleAuthenticator_gives_the_RFC6238_code_and_checks_the_current_one()
+        {
+            // RFC 6238 SHA-1 test key "12345678901234567890" in Base32.
+            const string secret = "GEZDGNBVGY3TQOJQGEZDGNBVGY3TQOJQ";
+            var epoch = GoogleAuthenticator.UNIX_EPOCH;
+            Assert.Equal("94287082", GoogleAuthenticator.GetPassword(secret, epoch.AddSeconds(59), epoch, 30, 8));
+            Assert.Equal("081804", GoogleAuthenticator.GetPassword(secret, epoch.AddSeconds(1111111109), epoch, 30, 6));
+
+            Assert.True(GoogleAuthenticator.IsValid(secret, GoogleAuthenticator.GetPassword(secret)));
+            Assert.Null(GoogleAuthenticator.GetPassword(" "));
+        }
+
+        [Fact]
+        public void Table_stores_a_row_in_the_roaming_and_local_database_and_reads_it_back()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "utilities-table-" + Guid.NewGuid());
+            Directory.CreateDirectory(dir);
+            string roaming = Path.Combine(dir, "roaming.db"), local = Path.Combine(dir, "local.db");
+            createDatabase(roaming, "CREATE TABLE Note (ID TEXT PRIMARY KEY, Text TEXT)");
+            createDatabase(local, "CREATE TABLE Note (LocalID TEXT PRIMARY KEY, LocalCreationDstamp TEXT, Pinned TEXT)");
+
+            Assert.Throws<Exception>(() => Table.RoamingDatabaseLocation = Path.Combine(dir, "missing.db"));
+            Table.RoamingDatabaseLocation = roaming;
+            Table.LocalDatabaseLocation = local;
+            var table = new NoteTable();
+            var id = Guid.NewGuid();
+
+            table.update(new Dictionary<string, string> { { "ID", id.ToString() }, { "Text", "first" }, { "Pinned", "True" } });
+            table.update(new Dictionary<string, string> { { "ID", id.ToString() }, { "Text", "second" } });
+
+            var row = table.getByID(id);
+            Assert.Equal("second", row["Text"]);
+            Assert.Equal("True", row["Pinned"]);
+            Assert.NotEqual("", row["LocalCreationDstamp"]);
+            Assert.Single(table.getAll());
+            Assert.Equal("", new NoteTable().getByID(Guid.NewGuid())["ID"]);
+        }
+
+        private static void createDatabase(string path, string sql)
+        {
+            SQLiteConnection.CreateFile(path);
+            using (var connection = new SQLiteConnection("Data Source=" + path))
+            using (var command = new SQLiteCommand(sql, connection))
+            {
+                connection.Open();
+                command.ExecuteNonQuery();
+            }
+        }
+
+        [Fact]
+        public void Tail_raises_the_text_appended_after_run()
+        {
+            string file = Path.GetTempFileName();
+            File.WriteAllText(file, "old line\n");
+            var tail = new Utilities.IO.Tail(file);
+            var received = new List<string>();
+            var seen = new ManualResetEventSlim();
+            tail.tail += (sender, e) => { lock (received) received.Add(e.Tail); seen.Set(); };
+
+            tail.run();
+            File.AppendAllText(file, "new line\n");
+            Assert.True(seen.Wait(TimeSpan.FromSeconds(10)));
+            tail.stop();
+
+            Assert.Equal(new[] { "new line\n" }, received);
+        }
+
+        [Fact]
+        public void Platform_facades_refuse_a_platform_without_a_plugin()
+        {
+            if (DaldeNor.CurrentEnvironment.Platform != DaldeNor.OSPlatform.Linux) return;
+
+            Assert.False(SendMessage.CanSendMessage);
+            Assert.Throws<NotSupportedException>(() => Browser.go("http://127.0.0.1/"));
+        }
+    }
+}
