@@ -61,18 +61,47 @@ namespace BelnoZo.Tests
             Assert.Null(GoogleAuthenticator.GetPassword(" "));
         }
 
-        [Fact]
-        public void Table_stores_a_row_in_the_roaming_and_local_database_and_reads_it_back()
+        private class Note : Business
+        {
+            public Note(Dictionary<string, string> pData) : base(pData)
+            {
+            }
+
+            public string Text { get => Data["Text"]; set => Data["Text"] = value; }
+        }
+
+        private class NoteFactory : CachedFactory<Note>
+        {
+        }
+
+        // A roaming and a local database holding the two halves of the Note table, as Table expects them.
+        private static void useNewDatabases()
         {
             string dir = Path.Combine(Path.GetTempPath(), "utilities-table-" + Guid.NewGuid());
             Directory.CreateDirectory(dir);
             string roaming = Path.Combine(dir, "roaming.db"), local = Path.Combine(dir, "local.db");
             createDatabase(roaming, "CREATE TABLE Note (ID TEXT PRIMARY KEY, Text TEXT)");
             createDatabase(local, "CREATE TABLE Note (LocalID TEXT PRIMARY KEY, LocalCreationDstamp TEXT, Pinned TEXT)");
-
             Assert.Throws<Exception>(() => Table.RoamingDatabaseLocation = Path.Combine(dir, "missing.db"));
             Table.RoamingDatabaseLocation = roaming;
             Table.LocalDatabaseLocation = local;
+        }
+
+        private static void createDatabase(string path, string sql)
+        {
+            SQLiteConnection.CreateFile(path);
+            using (var connection = new SQLiteConnection("Data Source=" + path))
+            using (var command = new SQLiteCommand(sql, connection))
+            {
+                connection.Open();
+                command.ExecuteNonQuery();
+            }
+        }
+
+        [Fact]
+        public void Table_stores_a_row_in_the_roaming_and_local_database_and_reads_it_back()
+        {
+            useNewDatabases();
             var table = new NoteTable();
             var id = Guid.NewGuid();
 
@@ -87,15 +116,29 @@ namespace BelnoZo.Tests
             Assert.Equal("", new NoteTable().getByID(Guid.NewGuid())["ID"]);
         }
 
-        private static void createDatabase(string path, string sql)
+        [Fact]
+        public void CachedFactory_keeps_objects_in_their_table_and_raises_its_events()
         {
-            SQLiteConnection.CreateFile(path);
-            using (var connection = new SQLiteConnection("Data Source=" + path))
-            using (var command = new SQLiteCommand(sql, connection))
-            {
-                connection.Open();
-                command.ExecuteNonQuery();
-            }
+            useNewDatabases();
+            var factory = new NoteFactory();
+            var updated = new List<Note>();
+            var deleted = new List<Note>();
+            factory.ObjectsUpdated += list => updated.AddRange(list);
+            factory.ObjectsDeleted += list => deleted.AddRange(list);
+
+            var note = factory.Create();
+            note.Text = "hello";
+            factory.Update(note);
+            CachedFactory.clearCache();
+
+            var stored = Assert.Single(factory.GetAll());
+            Assert.NotSame(note, stored);
+            Assert.Equal(note.ID, stored.ID);
+            Assert.Equal("hello", stored.Text);
+            factory.Delete(stored);
+            Assert.Empty(new NoteFactory().GetAll());
+            Assert.Equal(new[] { note }, updated);
+            Assert.Equal(new[] { stored }, deleted);
         }
 
         [Fact]
