@@ -142,6 +142,46 @@ namespace BelnoZo.Tests
         }
 
         [Fact]
+        public void ShellDataContextOSX_creates_the_shell_database_saves_changes_and_cleans_up()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "utilities-shell-" + Guid.NewGuid());
+            Directory.CreateDirectory(dir);
+            string db = Path.Combine(dir, "shell.db"), script = Path.Combine(dir, "shell.sql");
+            File.WriteAllLines(script, new[]
+            {
+                "CREATE TABLE Workspace (Name TEXT PRIMARY KEY, MountPoint TEXT, WorkspaceStatus INTEGER, IsFreshImport INTEGER);",
+                "CREATE TABLE Ignore (WorkspaceID TEXT, Pattern TEXT);",
+                "CREATE TABLE PathStatus (WorkspaceID TEXT, SyncPath TEXT, SyncPathStatus INTEGER);",
+                "CREATE TABLE ShellSetting (Name TEXT PRIMARY KEY, Value TEXT);",
+            });
+            int saved = 0;
+            EventHandler onSaved = (o, e) => saved++;
+
+            Assert.True(ShellDataContextOSX.Init(db, script));
+            var context = ShellDataContextOSX.Instance;
+            context.Workspaces.Add(new ShellExtension.Data.Workspace { Name = "Team", MountPoint = "/Volumes/Team" });
+            context.ShellSettings.Add(new ShellExtension.Data.ShellSetting { Name = "AllowFolderSync", Value = "True" });
+            ShellDataContextOSX.ChangesSaved += onSaved;
+            try { context.SaveChanges(); } finally { ShellDataContextOSX.ChangesSaved -= onSaved; }
+
+            Assert.Equal(1, saved);
+            Assert.Equal(1L, count(db, "Workspace"));
+            ShellDataContextOSX.CleanUp();
+            Assert.Equal(0L, count(db, "Workspace"));
+            Assert.Equal(1L, count(db, "ShellSetting"));
+        }
+
+        private static long count(string db, string table)
+        {
+            using (var connection = new SQLiteConnection("Data Source=" + db))
+            using (var command = new SQLiteCommand("SELECT COUNT(*) FROM " + table, connection))
+            {
+                connection.Open();
+                return (long)command.ExecuteScalar();
+            }
+        }
+
+        [Fact]
         public void Tail_raises_the_text_appended_after_run()
         {
             string file = Path.GetTempFileName();
