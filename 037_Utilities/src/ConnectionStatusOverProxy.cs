@@ -7,6 +7,11 @@ namespace Utilities
     {
         DestinationReachable,
         ProxyAuthenticationRequired,
-        DestinationUnreachable
+        DestinationUnreachable,
+
+        // Names the presentation layer (068 ProxyCreator, ProxySettingsController) uses for the same results.
+        Works = DestinationReachable, CAN_CONNECT = DestinationReachable,
+        WrongCredentials = ProxyAuthenticationRequired,
+        Failed = DestinationUnreachable, PROXY_CAN_NOT_ACCESS = DestinationUnreachable
     }
 }
