@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using IO.File;
 using System.IO;
+using FileAttributes = System.IO.FileAttributes;
 using System.Text.RegularExpressions;
 
 namespace IO.Path

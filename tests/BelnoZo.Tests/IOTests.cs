@@ -1,0 +1,31 @@
+using System;
+using IO.Path;
+using Xunit;
+using SysPath = System.IO.Path;
+
+namespace BelnoZo.Tests
+{
+    public class IOTests
+    {
+        static readonly char S = SysPath.DirectorySeparatorChar;
+
+        [Fact]
+        public void RelativePathIsCutFromRootAndNormalized()
+        {
+            Assert.Equal("A" + S + "1.txt", PathHelper.GetRelativePath("/root/", "/root//A\\1.txt"));
+            Assert.Equal("1.txt", PathHelper.GetName("A/1.txt"));
+            Assert.Equal("A", PathHelper.GetParent("A/1.txt/"));
+        }
+
+        [Fact]
+        public void UnsafePathsAreFoundAndSanitized()
+        {
+            Assert.True(PathHelper.IsSafePath("A" + S + "b.txt"));
+            Assert.False(PathHelper.IsSafePath("A" + S + "b?.txt"));
+            Assert.False(PathHelper.IsSafePath("A " + S + "b"));
+            Assert.Equal("A_" + S + "b_.txt", PathHelper.Sanitize("A " + S + "b*.txt"));
+            Assert.Equal("A" + S + "b:c", PathHelper.GetPathWithInvalidChar("A" + S + "b:c" + S + "d"));
+            Assert.Throws<ArgumentException>(() => PathHelper.GetPathWithInvalidChar("A" + S + "b"));
+        }
+    }
+}
