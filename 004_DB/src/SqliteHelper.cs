@@ -80,7 +80,7 @@ namespace DB
                     // assembly's parent directory, not next to the assembly.
                     if (System.Environment.OSVersion.Platform.ToString().ToLower() == "unix")
                     {
-                        AssemblyLocation =  Path.Combine(Directory.GetParent(Assembly.GetEntryAssembly().Location).Parent.FullName, "Resources" , pDatabaseName + ".sql");
+                        AssemblyLocation =  Path.Combine(Directory.GetParent(lEntryAssembly.Location).Parent.FullName, "Resources" , pDatabaseName + ".sql");
                     }
                         
 
