@@ -3,9 +3,11 @@ namespace ShellExtension.Data
     /// <summary>
     /// A row of the ShellSetting table (key Name), e.g. Name "AllowFolderSync", Value "True".
     /// </summary>
-    public class ShellSetting
+    public class ShellSetting : ShellRow
     {
-        public string Name { get; set; }
-        public string Value { get; set; }
+        private string _name, _value;
+
+        public string Name { get => _name; set => Set(ref _name, value); }
+        public string Value { get => _value; set => Set(ref _value, value); }
     }
 }
