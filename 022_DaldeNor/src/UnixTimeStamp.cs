@@ -1,22 +1,24 @@
-// Written from its callers (012, 060, 035, 037, 065, 024, 064): converts between DateTime and Unix seconds.
 using System;
 
 namespace DaldeNor
 {
+    /// <summary>
+    /// Seconds since 1970-01-01 UTC, as the databases and the servers store dates. Written from its
+    /// callers (DB.Client contexts, Sync.Node, BelnoZo.Business): a date of any kind goes in, local
+    /// time comes out.
+    /// </summary>
     public static class UnixTimeStamp
     {
-        private static readonly DateTime Epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+        static readonly DateTime Epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 
-        /// <summary>Whole seconds since 1970-01-01 UTC; a local or unspecified time is taken as local time.</summary>
-        public static long DateTimeToUnixTime(DateTime pDateTime)
+        public static double DateTimeToUnixTime(DateTime dateTime)
         {
-            return (long)Math.Floor((pDateTime.ToUniversalTime() - Epoch).TotalSeconds);
+            return (dateTime.ToUniversalTime() - Epoch).TotalSeconds;
         }
 
-        /// <summary>The UTC time of the given Unix seconds.</summary>
-        public static DateTime UnixTimeToDateTime(double pUnixTime)
+        public static DateTime UnixTimeToDateTime(double unixTime)
         {
-            return Epoch.AddSeconds(pUnixTime);
+            return Epoch.AddSeconds(unixTime).ToLocalTime();
         }
     }
 }
