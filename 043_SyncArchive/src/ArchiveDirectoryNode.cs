@@ -5,6 +5,8 @@ namespace Sync.Archive
 {
     public class ArchiveDirectoryNode : DirectoryNode
     {
+        public SyncLib.DB.Models.Node Node { get; set; }
+
         /// <summary>
         /// The tree path comes from the record's Path, and the record is kept so later reads and
         /// writes go to it.

@@ -5,6 +5,8 @@ namespace Sync.Archive
 {
     public class ArchiveFileNode : FileNode
     {
+        public SyncLib.DB.Models.Node Node { get; set; }
+
         public ArchiveFileNode(ArchiveRootNode pRoot, SyncLib.DB.Models.Node pNode) : base(pRoot, pNode.Path)
         {
             Node = pNode;

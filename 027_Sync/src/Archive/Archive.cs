@@ -12,6 +12,7 @@ using SyncLib.DB.UnitOfWork;
 
 namespace Sync.Archive
 {
+    using Node = SyncLib.DB.Models.Node;
     /// <summary>
     /// Stores one record per file or directory. Every query is scoped by workspaceName, and
     /// subclasses decide how a unit of work is created.
@@ -298,6 +299,41 @@ namespace Sync.Archive
             catch (Exception ex)
             {
                 log.Debug("Rename file failed", ex);
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Written from its callers (048 ClientHybridArchive, 009 WritableIndexComponent): moves the directory record
+        /// and every record below it to the new path, as RenameFile does for one file.
+        /// </summary>
+        public bool RenameDirectory(IPath pOldPath, IPath pNewPath)
+        {
+            try
+            {
+                var workspaceDB = GetCorrectUnitOfWork(workspaceName);
+                using (continuousDatabaseConnection == null ? workspaceDB : null)
+                {
+                    var node = workspaceDB.Nodes.GetByPathKey(pOldPath.Key, workspaceName)
+                        ?? throw new ArchiveNodeNotFoundExceptions($"Couldn't find the node {pOldPath.Key} in the database {workspaceName}");
+                    string childKeyPrefix = pOldPath.Key.TrimEnd('\\', '/') + System.IO.Path.DirectorySeparatorChar;
+                    var nodes = workspaceDB.Nodes.Find(n => n.WorkspaceName == workspaceName && n.PathKey.StartsWith(childKeyPrefix)).ToList();
+                    nodes.Add(node);
+                    foreach (var n in nodes)
+                    {
+                        n.Path = pNewPath.Relative + n.Path.Substring(pOldPath.Relative.Length);
+                        n.PathKey = n.Path.ToLower();
+                        n.Parent = n == node ? (pNewPath.Parent?.Relative ?? "") : pNewPath.Relative + n.Parent.Substring(pOldPath.Relative.Length);
+                        n.ParentKey = n.Parent.ToLower();
+                    }
+                    workspaceDB.Nodes.UpdateRange(nodes);
+                    workspaceDB.Complete();
+                }
+                return true;
+            }
+            catch (Exception ex)
+            {
+                log.Debug("Rename directory failed", ex);
                 return false;
             }
         }

@@ -16,6 +16,7 @@ using System.Timers;
 
 namespace Sync.Archive
 {
+    using Node = SyncLib.DB.Models.Node;
     /// <summary>
     /// Keeps an in-memory copy of a workspace's nodes next to the database. Every change writes to
     /// the database first and then to the cache. Lookups, except GetNodes, read only the cache.

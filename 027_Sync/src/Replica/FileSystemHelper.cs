@@ -1,6 +1,7 @@
 namespace Sync.Replica
 {
     using System;
+    using IPath = IO.Path.IPath;
     using System.Collections.Generic;
     using System.IO;
     using System.IO.Abstractions;

@@ -1,6 +1,7 @@
 namespace Sync.Replica
 {
     using System.Collections.Generic;
+    using IPath = IO.Path.IPath;
     using System.IO;
     using System.IO.Abstractions;
     using IO;

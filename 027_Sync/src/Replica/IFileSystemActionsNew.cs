@@ -4,6 +4,7 @@ using Sync.Node;
 using System.Collections.Generic;
 using System.IO.Abstractions;
 
+using IPath = IO.Path.IPath;
 namespace Sync.Replica
 {
     /// <summary>

@@ -7,13 +7,13 @@ using DeltaSync.DornevioFile;
 using Ignores;
 using IO;
 using IO.Path;
-using IO.Path.Action;
 using Messaging.Enum;
 using DaldeNor;
 using Sync.Archive;
 using Sync.Node;
 using SyncLib.DB;
 
+using IPath = IO.Path.IPath;
 namespace Sync.Replica
 {
     /// <summary>
@@ -43,7 +43,7 @@ namespace Sync.Replica
         /// The same archive instance is stored in both the Archive property and the archive field;
         /// disposal clears only the field.
         /// </summary>
-        public LocalReplica(Sync.Archive.IArchive archive, IIgnoreFilter ignoreFilter, 
+        public LocalReplica(global::Sync.Archive.IArchive archive, IIgnoreFilter ignoreFilter, 
             ILocalRootNode rootNode, IPathFactory pathFactory, IFileSystem filesystem,
             IFileSystemActionsNew fileSystemActionsNew)
         {

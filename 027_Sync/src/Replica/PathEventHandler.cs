@@ -10,7 +10,6 @@ using Unity.Resolution;
 using SyncLib.DB;
 using IO;
 using Sync.Node;
-using IO.Path.Action;
 using Sync.Archive;
 
 namespace Sync.Replica

@@ -11,6 +11,7 @@ using System.IO;
 using Sync.Utilities;
 using Sync.Messaging.Enum;
 using System.Collections.Concurrent;
+using IPath = IO.Path.IPath;
 namespace Sync.Replica
 {
     /// <summary>
