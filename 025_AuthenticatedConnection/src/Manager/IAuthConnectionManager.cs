@@ -8,6 +8,15 @@ using System.Threading.Tasks;
 namespace AuthenticatedConnection.Manager
 {
     /// <summary>
+    /// Taken from 080's Connection.Manager copy (the only one in the tree): both fields are required.
+    /// </summary>
+    public struct AuthConnectionProviders
+    {
+        public IAuthInfoProvider AuthInfoProvider;
+        public IConnectionInfoProvider ConnectionInfoProvider;
+    }
+
+    /// <summary>
     /// Interface for connection manager that uses authentication on top of the main connection to make a seperation of connection from authentication more apperant.
     /// This interface is meant for usage of authentication with SyncLib project.
     /// </summary>

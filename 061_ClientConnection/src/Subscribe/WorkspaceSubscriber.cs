@@ -39,7 +39,7 @@ namespace ClientConnection.Subscribe
                     var taskArray = Task.WhenAll(taskList);
                     taskArray.Wait();
 
-                    if (taskArray.Result.Any(t => t.Status != ResponseStatus.Success))
+                    if (taskArray.Result.Any(t => t.Status != Messaging.Enum.ResponseCode.Success))
                     {
                         // accumulate a failure but continue attempting to subscribe to everything
                         success = false;
