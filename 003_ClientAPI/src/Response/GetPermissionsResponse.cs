@@ -11,7 +11,7 @@ namespace ClientAPI.Response
     /// </summary>
     public class GetPermissionsResponse : Response
     {
-        public List<Permission> Permissions { get; } = new List<Permission>();
+        public List<Object.Permission> Permissions { get; } = new List<Object.Permission>();
 
         public GetPermissionsResponse(Status pStatus, string pMessage) : base(pStatus, pMessage)
         {
@@ -37,7 +37,7 @@ namespace ClientAPI.Response
 
                 // The Access text must name an AccessType member, case-sensitive, or Enum.Parse
                 // throws.
-                var permission = new Permission
+                var permission = new Object.Permission
                 {
                     Email = permissionNode.SelectSingleNode("Email").InnerText,
                     RelativePath = permissionNode.SelectSingleNode("Path").InnerText,

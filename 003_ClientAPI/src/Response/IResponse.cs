@@ -5,7 +5,6 @@ namespace ClientAPI.Response
     /// <summary>
     /// Common shape of every response. Status is checked against Success.
     /// </summary>
-    [ExcludeFromCodeCoverage]
     public interface IResponse
     {
         string Message { get; }

@@ -76,7 +76,7 @@ namespace ClientAPI.Client
         }
 
         #region API
-        public AccountInfo GetAccountInfo(string token, bool getExtendedInfo, string certKey = null)
+        public Account.AccountInfo GetAccountInfo(string token, bool getExtendedInfo, string certKey = null)
         {
             return accountApi.GetAccountInfo(token, getExtendedInfo, certKey);
         }

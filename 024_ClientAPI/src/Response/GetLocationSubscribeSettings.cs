@@ -14,7 +14,7 @@ namespace ClientAPI.Response
         public GetLocationSubscribeSettings(Status pStatus, string pMessage, XmlNode pXml) : base(pStatus, pMessage, pXml) {
             // The body is only read on success; otherwise NotificationType keeps its default
             // value.
-            if (pStatus == Status.UHUB_WEBAPI_SUCCESS) {
+            if (pStatus == Status.Success) {
                 var notificationtypeInnerText = pXml.SelectSingleNode("Settings/SyncProblemNotification").InnerText;
                 // An empty element also leaves the default; an unknown name makes Enum.Parse throw
                 // out of the constructor.

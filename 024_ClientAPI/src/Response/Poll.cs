@@ -46,7 +46,7 @@ namespace ClientAPI.Response {
 
                 // A name that resolves to no type gives null here, and null is then returned
                 // without any log entry.
-                Type tTypetype = Type.GetType("API.Response.Pipe." + task);
+                Type tTypetype = Type.GetType("ClientAPI.Response.Pipe." + task);
 
                 // Creates an object of type PipeMessage with the generic constructor.
                 if (tTypetype != null) {

@@ -25,7 +25,7 @@ namespace ClientAPI.Syncing
             // the method returns false.
             notificationType = response.NotificationType;
             // Any status other than UHUB_WEBAPI_SUCCESS is reported as false rather than thrown.
-            return response.Status == Status.UHUB_WEBAPI_SUCCESS;
+            return response.Status == Status.Success;
         }
 
         public bool SetLocationSubscribeSettings(string token, Guid locationID, Enums.SyncProblemNotification notificationType)
@@ -33,7 +33,7 @@ namespace ClientAPI.Syncing
             var request = new ClientAPI.Request.SetLocationSubscribeSettings(token, locationID, notificationType);
             var requestFactory = new RequestFactory();
             var response = requestFactory.Send<Response.SetLocationSubscribeSettings>(request);
-            return response.Status == Status.UHUB_WEBAPI_SUCCESS;
+            return response.Status == Status.Success;
         }
     }
 }
