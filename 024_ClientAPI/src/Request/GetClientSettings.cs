@@ -10,7 +10,7 @@ namespace ClientAPI.Request
             // Platforms other than MacOSX and Windows send an empty os value.
             string os = "";
             switch (osPlatform) {
-                case OSPlatform.MacOS:
+                case OSPlatform.MacOSX:
                     os = "macosx";
                     break;
                 case OSPlatform.Windows:
