@@ -163,7 +163,6 @@ namespace ClientAPI.Client.Polling
                     case ClientAPI.Response.Pipe.PipeMessageType.UpdateUserList:
                         UserListUpdated?.Invoke(this, new PipeMessageEventArgs<UpdateUserList>(message as UpdateUserList));
                         break;
-                    // The enum value is UpdateSetting, while the message class is UpdateSettings.
                     case ClientAPI.Response.Pipe.PipeMessageType.UpdateSetting:
                         SettingsUpdated?.Invoke(this, new PipeMessageEventArgs<UpdateSettings>(message as UpdateSettings));
                         break;

@@ -11,7 +11,8 @@ namespace ClientAPI.Response.Pipe
         AccountConfirmed,
         UpdateAccountInfo,
         UpdateUserList,
-        UpdateSetting
+        UpdateSetting,
+        UpdateSettings = UpdateSetting
     }
 
     public interface IPipeMessage
