@@ -11,7 +11,7 @@ namespace Sync.Utilities
     /// one derived key to many values. With ReturnCopies, values go in and come out as shallow copies; with
     /// SaveChangedExplicit, writes wait for SaveChanges.
     /// </summary>
-    public class BraberiaCache<TKey, TValue> where TValue : class
+    public class BraberiaCache<TKey, TValue> : IDisposable where TValue : class
     {
         private static readonly MethodInfo cloneMethod =
             typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
@@ -162,6 +162,15 @@ namespace Sync.Utilities
             lock (sync)
             {
                 pendingChanges.ForEach(change => change());
+                pendingChanges.Clear();
+            }
+        }
+
+        public void Dispose()
+        {
+            lock (sync)
+            {
+                objects.Clear();
                 pendingChanges.Clear();
             }
         }

@@ -5,5 +5,7 @@ namespace Ignores {
 	public enum FilterMode {
 		System = 1,
 		User = 2,
+		// Used by 027 Delete: every rule, system and user (the user regex holds both).
+		KeepAllRuleses = 3,
 	}
 }

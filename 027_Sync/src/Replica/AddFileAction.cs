@@ -43,7 +43,7 @@ namespace Sync.Replica
             {
                 await TransferData(pNode, pRemoteReplica, transferType);
             }
-            var node = Sync.Utilities.SynclibContainer.Get().Resolve<ILocalFileNode>("node_info", new Unity.Resolution.DependencyOverride(typeof(IRootNode), new LocalRootNode(((IDirectoryInfoFactory)FileSystem.DirectoryInfo).FromDirectoryName(Replica.Root.Path.Absolute))), new Unity.Resolution.DependencyOverride(typeof(IFileInfo), ((IFileInfoFactory)FileSystem.FileInfo).FromFileName(pNode.Path.Absolute)));
+            var node = global::Sync.Utilities.SynclibContainer.Get().Resolve<ILocalFileNode>("node_info", new Unity.Resolution.DependencyOverride(typeof(IRootNode), new LocalRootNode(((IDirectoryInfoFactory)FileSystem.DirectoryInfo).FromDirectoryName(Replica.Root.Path.Absolute))), new Unity.Resolution.DependencyOverride(typeof(IFileInfo), ((IFileInfoFactory)FileSystem.FileInfo).FromFileName(pNode.Path.Absolute)));
             UpdateNode(node, pNode);
         }
 
@@ -98,7 +98,7 @@ namespace Sync.Replica
                     case TransferType.Binary:
                         await new DataDownloader.BinaryDataProvider().WriteData(this.AsyncFileWriterFactory, this.Replica, pRemoteReplica, pNode, tempPath, offset, cancellationTokens);
                         break;
-                    case TransferType.Url:
+                    case TransferType.Uri:
                         await new DataDownloader.UrlDataProvider().WriteData(this.AsyncFileWriterFactory, this.Replica, pRemoteReplica, pNode, tempPath, offset, cancellationTokens);
                         break;
                     default:
@@ -157,7 +157,7 @@ namespace Sync.Replica
                     // raised as VirusException.
                     if (ex.Message.ToLower().Contains("virus"))
                     {
-                        throw new VirusException(VirusScanResult.Infected);
+                        throw new VirusException(VirusScanResult.VirusDetected);
                     }
 
                     throw;

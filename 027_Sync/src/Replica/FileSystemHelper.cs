@@ -130,7 +130,7 @@ namespace Sync.Replica
         {
             // Only files carry timestamps to copy. Folders are left untouched. Both nodes must be
             // FileNode instances, or the cast yields null and the assignment throws.
-            if (pNode.Type == NodeType.FILE)
+            if (pNode.Type == NodeType.File)
             {
                 (pNode as FileNode).CreationTimeUtc = (pRemoteNode as FileNode).CreationTimeUtc;
                 (pNode as FileNode).LastWriteTimeUtc = (pRemoteNode as FileNode).LastWriteTimeUtc;
@@ -148,7 +148,7 @@ namespace Sync.Replica
         /// </summary>
         public bool RenamedNodeExists(INodeInfo pNode)
         {
-            return pNode.Type != NodeType.DIRECTORY ? fileSystem.File.Exists(pNode.Path.Absolute) : fileSystem.Directory.Exists(pNode.Path.Absolute);
+            return pNode.Type != NodeType.Directory ? fileSystem.File.Exists(pNode.Path.Absolute) : fileSystem.Directory.Exists(pNode.Path.Absolute);
         }
 
         public bool RenamedNodeExists(IPath path)

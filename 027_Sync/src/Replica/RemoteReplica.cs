@@ -106,7 +106,7 @@ namespace Sync.Replica
 
             // Add and update send the same UpdateNode message; the token is taken from the passed
             // replica, not from this one.
-            var ack = await Client.Request<ACK>(new UpdateNode(SyncID, pNode, WorkspaceName), pRemoteReplica.SyncCancellationToken);
+            var ack = await Client.Request<ACK>(new Messaging.Messages.Request.UpdateNode(SyncID, pNode, WorkspaceName), pRemoteReplica.SyncCancellationToken);
         }
 
         public virtual async Task UpdateFile(IFileNode pNode, ILocalReplica pRemoteReplica)
@@ -116,7 +116,7 @@ namespace Sync.Replica
                 throw new global::Messaging.SyncException(ResponseCode.CONTAINS_INVALID_CHARACTER, "Path [" + pNode.Path.Relative + "] contains invalid characters.");
             }
 
-            await Client.Request<ACK>(new UpdateNode(SyncID, pNode, WorkspaceName), pRemoteReplica.SyncCancellationToken);
+            await Client.Request<ACK>(new Messaging.Messages.Request.UpdateNode(SyncID, pNode, WorkspaceName), pRemoteReplica.SyncCancellationToken);
         }
 
 
@@ -127,7 +127,7 @@ namespace Sync.Replica
                 throw new global::Messaging.SyncException(ResponseCode.CONTAINS_INVALID_CHARACTER, "Path [" + pNode.Path.Relative + "] contains invalid characters.");
             }
 
-            await Client.Request<ACK>(new UpdateNode(SyncID, pNode, WorkspaceName), SyncCancellationToken);
+            await Client.Request<ACK>(new Messaging.Messages.Request.UpdateNode(SyncID, pNode, WorkspaceName), SyncCancellationToken);
         }
 
 
@@ -175,7 +175,7 @@ namespace Sync.Replica
                 throw new global::Messaging.SyncException(ResponseCode.CONTAINS_INVALID_CHARACTER, "Path [" + pNode.Path.Relative + "] contains invalid characters.");
             }
 
-            var getNodesTask = Client.Request<ACK>(new UpdateNode(SyncID, pNode, WorkspaceName), SyncCancellationToken);
+            var getNodesTask = Client.Request<ACK>(new Messaging.Messages.Request.UpdateNode(SyncID, pNode, WorkspaceName), SyncCancellationToken);
 
             var r = getNodesTask.GetAwaiter().GetResult();
         }
@@ -200,7 +200,7 @@ namespace Sync.Replica
         public double SyncReport(SyncResult pSyncResult, SyncType pSyncType, List<SyncProblem> problems)
         {
             // This request takes no cancellation token and blocks until the server answers.
-            var ack = Client.Request<Messaging.Messages.Response.SyncReport>(new Messaging.Messages.Request.SyncReport(SyncID, WorkspaceName, pSyncResult, pSyncType, problems));
+            var ack = Client.Request<Messaging.Messages.Response.SyncReport>(new Messaging.Messages.Request.SyncReport(SyncID, WorkspaceName, (Messaging.SyncResult)pSyncResult, (Messaging.SyncType)pSyncType, problems));
             ack.Wait();
             return ack.Result.SecondsSinceLastUpdate;
         }

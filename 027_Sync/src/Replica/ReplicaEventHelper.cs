@@ -77,7 +77,7 @@ namespace Sync.Replica
 
                 // Only renamed directories expand; files and non-rename events give no output, and
                 // the input events themselves are not copied into the result.
-                if (evnt.IsRenameCandidate && evnt.NodeType == NodeType.DIRECTORY)
+                if (evnt.IsRenameCandidate && evnt.NodeType == NodeType.Directory)
                 {
                     // A directory still on disk is the rename target, so its children are reported
                     // as new; one that is missing was the source, so its archived children are
@@ -104,9 +104,9 @@ namespace Sync.Replica
             var newEvents = new List<INodeEvent>();
             foreach (var evnt in pNodeEvents)
             {
-                if (evnt.Node.Type == NodeType.DIRECTORY)
+                if (evnt.Node.Type == NodeType.Directory)
                 {
-                    if (evnt.EventType != EventType.DELETED)
+                    if (evnt.EventType != EventType.Deleted)
                     {
                         newEvents.AddRange(this.GetDirectoryNewNodeEventsFromFilesystem(evnt));
                     }
@@ -177,7 +177,7 @@ namespace Sync.Replica
                     // Path is relative to replica
                     path = path.TrimStart('/', '\\');
 
-                    var evnt = new ReplicaEvent(_Replica.Root.Path.Absolute, file, NodeType.DIRECTORY);
+                    var evnt = new ReplicaEvent(_Replica.Root.Path.Absolute, file, NodeType.Directory);
                     events.Add(evnt);
                     events.AddRange(this.FindChildrenOnFilesystem(evnt));
                 }
@@ -195,7 +195,7 @@ namespace Sync.Replica
                     // Path is relative to replica
                     path = path.TrimStart('/', '\\');
 
-                    var evnt = new ReplicaEvent(this._Replica.Root.Path.Absolute, file, NodeType.FILE);
+                    var evnt = new ReplicaEvent(this._Replica.Root.Path.Absolute, file, NodeType.File);
                     events.Add(evnt);
                 }
 
@@ -236,7 +236,7 @@ namespace Sync.Replica
                         new System.IO.Abstractions.FileSystem().DirectoryInfo.FromDirectoryName(dir));
                     if (node != null)
                     {
-                        var evnt = new NodeEvent(node, EventType.NEW, SyncPathType.FILE);
+                        var evnt = new NodeEvent(node, EventType.New, SyncPathType.FILE);
                         events.Add(evnt);
                         events.AddRange(this.FindNodeEventChildrenOnFilesystem(evnt));
                     }
@@ -262,7 +262,7 @@ namespace Sync.Replica
                         new DependencyOverride(typeof(IFileInfo), Filesystem.FileInfo.FromFileName(file)));
                     if (node != null)
                     {
-                        var evnt = new NodeEvent(node, EventType.NEW, SyncPathType.FILE);
+                        var evnt = new NodeEvent(node, EventType.New, SyncPathType.FILE);
                         events.Add(evnt);
                     }
                 }
@@ -311,7 +311,7 @@ namespace Sync.Replica
 
             foreach (var node in nodes)
             {
-                if (node.Type == NodeType.DIRECTORY)
+                if (node.Type == NodeType.Directory)
                 {
                     var path = node.Path.Absolute.Substring(Filesystem.Path.GetPathRoot(node.Path.Absolute).Length);
                     path = path.TrimStart('/', '\\');
@@ -326,12 +326,12 @@ namespace Sync.Replica
                     
                     // The child event is created with NodeType.FILE even for a directory, and the
                     // recursion then looks up archived children by that child's path.
-                    var subEvent = new ReplicaEvent(_Replica.Root.Path.Absolute, node.Path.Relative, ReplicaEventType.DELETED,
-                        SyncPathType.FILE, NodeType.FILE);
+                    var subEvent = new ReplicaEvent(_Replica.Root.Path.Absolute, node.Path.Relative, ReplicaEventType.Deleted,
+                        SyncPathType.FILE, NodeType.File);
                     events.Add(subEvent);
                     events.AddRange(this.FindChildrenInArchive(subEvent));
                 }
-                if (node.Type == NodeType.FILE)
+                if (node.Type == NodeType.File)
                 {
                     var path = node.Path.Absolute.Substring(Filesystem.Path.GetPathRoot(node.Path.Absolute).Length);
                     path = path.TrimStart('/', '\\');
@@ -342,7 +342,7 @@ namespace Sync.Replica
                     }
                     // Path is relative to replica
                     path = path.TrimStart('/', '\\');
-                    events.Add(new ReplicaEvent(_Replica.Root.Path.Absolute, node.Path.Relative, ReplicaEventType.DELETED, SyncPathType.FILE, NodeType.FILE));
+                    events.Add(new ReplicaEvent(_Replica.Root.Path.Absolute, node.Path.Relative, ReplicaEventType.Deleted, SyncPathType.FILE, NodeType.File));
                 }
             }
 
@@ -360,15 +360,15 @@ namespace Sync.Replica
 
             foreach (var node in nodes)
             {
-                if (node.Type == NodeType.DIRECTORY)
+                if (node.Type == NodeType.Directory)
                 {
-                    var subEvent = new NodeEvent(node, EventType.DELETED, SyncPathType.FILE);
+                    var subEvent = new NodeEvent(node, EventType.Deleted, SyncPathType.FILE);
                     events.Add(subEvent);
                     events.AddRange(this.FindNodeEventChildrenInArchive(subEvent));
                 }
-                if (node.Type == NodeType.FILE)
+                if (node.Type == NodeType.File)
                 {
-                    events.Add(new NodeEvent(node, EventType.DELETED, SyncPathType.FILE));
+                    events.Add(new NodeEvent(node, EventType.Deleted, SyncPathType.FILE));
                 }
             }
 
@@ -382,12 +382,12 @@ namespace Sync.Replica
         {
             switch (pReplicaEvent.EventType)
             {
-                case ReplicaEventType.DELETED:
-                    return EventType.DELETED;
-                case ReplicaEventType.CREATED:
-                    return EventType.NEW;
-                case ReplicaEventType.CHANGED:
-                    return EventType.CHANGED;
+                case ReplicaEventType.Deleted:
+                    return EventType.Deleted;
+                case ReplicaEventType.New:
+                    return EventType.New;
+                case ReplicaEventType.DataUpdated:
+                    return EventType.DataUpdated;
                 default:
                     throw new Exception("Could not determine the Event Type of the filesystem event");
             }
@@ -406,7 +406,7 @@ namespace Sync.Replica
                 return pReplicaEvent.NodeType;
             }
 
-            if (pReplicaEvent.EventType == ReplicaEventType.DELETED)
+            if (pReplicaEvent.EventType == ReplicaEventType.Deleted)
             {
                 if (pProccessedEvents.ContainsKey(pReplicaEvent.Path.Relative))
                 {
@@ -424,11 +424,11 @@ namespace Sync.Replica
             }
             if (Filesystem.Directory.Exists(pReplicaEvent.Path.Absolute))
             {
-                return NodeType.DIRECTORY;
+                return NodeType.Directory;
             }
             if (Filesystem.File.Exists(pReplicaEvent.Path.Absolute))
             {
-                return NodeType.FILE;
+                return NodeType.File;
             }
             // Set before the fallbacks, so it stays true even when a fallback finds the kind.
             notFound = true;

@@ -87,7 +87,7 @@ namespace Sync.Replica
                     await new DataDownloader.BinaryDataProvider().WriteData(AsyncFileWriterFactory, Replica, pRemoteReplica,
                         pNode, tempPath, startByte, tokens);
                     break;
-                case TransferType.Url:
+                case TransferType.Uri:
                     await new DataDownloader.UrlDataProvider().WriteData(AsyncFileWriterFactory, Replica, pRemoteReplica,
                         pNode, tempPath, startByte, tokens);
                     break;

@@ -22,7 +22,7 @@ namespace Sync.Replica
         {
             INodeInfo localNode;
 
-            if (pNode.Type == NodeType.FILE)
+            if (pNode.Type == NodeType.File)
             {
                 // Files are resolved through the container so the node is built from the current
                 // on-disk file info.
