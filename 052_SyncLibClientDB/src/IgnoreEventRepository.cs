@@ -4,7 +4,6 @@ using System.Linq;
 using DB.Data;
 using DB.Repository;
 using SyncLib.DB;
-using SyncLib.DB.Extensions;
 using SyncLib.DB.Models;
 using SyncLib.DB.Models.Info;
 using IO.Path;

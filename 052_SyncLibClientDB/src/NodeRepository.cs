@@ -44,7 +44,7 @@ namespace SyncLib.Client.DB
         /// </summary>
         public override void DeleteNodeByPathKey(String pPathKey, String pWorkspaceName, NodeType pType)
         {
-            if (pType == NodeType.FILE)
+            if (pType == NodeType.File)
             {
                 DeleteByPathKey(pPathKey, pWorkspaceName);
             }

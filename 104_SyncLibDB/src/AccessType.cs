@@ -8,6 +8,15 @@ namespace SyncLib.DB
         PreviewOnly = 3,
         ReadOnly = 2,
         ReadWrite = 1,
-        None = 0
+        None = 0,
+        // Added: members that callers use and no copy of this enum declared.
+        LicenseExpired = 4,
+        Admin = 5,
+        Allow = 6,
+        Deny = 7,
+        Forbidden = 8,
+        Invalid = -1,
+        Read = 9,
+        Write = 10,
     }
 }

@@ -1,6 +1,6 @@
 using SyncLib.DB.Models.Info;
-using SyncLib.IO;
-using SyncLib.IO.Path;
+using IO;
+using IO.Path;
 
 namespace SyncLib.DB
 {

@@ -22,6 +22,8 @@ namespace SyncLib.DB
                     return ReplicaEventType.Deleted;
                 case EventType.New:
                     return ReplicaEventType.New;
+                case EventType.PropertiesUpdated:
+                    return ReplicaEventType.PropertiesUpdated;
                 default:
                     throw new System.Exception("Could not determine the Event Type of the filesystem event");
             }
@@ -43,6 +45,8 @@ namespace SyncLib.DB
                     return EventType.Deleted;
                 case ReplicaEventType.New:
                     return EventType.New;
+                case ReplicaEventType.PropertiesUpdated:
+                    return EventType.PropertiesUpdated;
                 default:
                     throw new System.Exception("Could not determine the Event Type of the filesystem event");
             }

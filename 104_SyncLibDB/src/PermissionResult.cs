@@ -8,6 +8,15 @@ namespace SyncLib.DB
         Access = 0,
         AccessOnChild,
         Locked,
-        NoAccess
+        NoAccess,
+        // Added: members that callers use and no copy of this enum declared.
+        Admin,
+        Allowed,
+        Denied,
+        Deny,
+        Full,
+        Granted,
+        Limited,
+        ReadOnly,
     }
 }

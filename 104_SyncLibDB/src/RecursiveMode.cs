@@ -7,6 +7,13 @@ namespace SyncLib.DB
     {
         None,
         Folder,
-        RootFolder
+        RootFolder,
+        // Added: members that callers use and no copy of this enum declared.
+        AddAndDelete,
+        ForwardRecursive,
+        NotRecursive,
+        OnlyRecursive,
+        RECURSIVE,
+        Recursive,
     }
 }

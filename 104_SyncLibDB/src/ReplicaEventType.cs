@@ -8,6 +8,17 @@ namespace SyncLib.DB
         DataUpdated,
         Deleted,
         New,
-        SyncRename
+        SyncRename,
+        // Added: members that callers use and no copy of this enum declared.
+        PropertiesUpdated,
+        CHANGED,
+        CREATED,
+        DELETED,
+        FullSync,
+        Inaccessible,
+        LocalAdd,
+        LocalDelete,
+        LocalRename,
+        LocalUpdate,
     }
 }

@@ -7,6 +7,31 @@ namespace SyncLib.DB
     {
         FailedPath,
         LocalChange,
-        RemoteChange
+        RemoteChange,
+        // Added: members that callers use and no copy of this enum declared.
+        AbsoluteLocal,
+        CHILD,
+        CONFLICT_LOCAL,
+        CONFLICT_REMOTE,
+        COOKIE,
+        Directory,
+        Failed,
+        FILE,
+        File,
+        Folder,
+        IGNORE,
+        Light,
+        LOCAL,
+        Local,
+        LocalFile,
+        LocalToRemote,
+        Model,
+        Path,
+        Recursive,
+        REMOTE,
+        Remote,
+        RemoteToLocal,
+        Root,
+        Storage,
     }
 }

@@ -7,6 +7,19 @@ namespace SyncLib.DB
     {
         ToSync,
         Syncing,
-        WaitingForSync
+        WaitingForSync,
+        // Added: members that callers use and no copy of this enum declared.
+        BUSY,
+        CreatedForUpload,
+        Failed,
+        Idle,
+        NONE,
+        None,
+        NotProcessed,
+        Open,
+        PENDING,
+        Pending,
+        Queued,
+        WaitingForIndex,
     }
 }

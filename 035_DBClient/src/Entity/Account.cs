@@ -1,4 +1,3 @@
-using DB.Client.Branding;
 using DB.Models;
 using System;
 using System.ComponentModel.DataAnnotations.Schema;

@@ -1,5 +1,4 @@
 using DB.Data;
-using DaldeNor.Logging;
 using System;
 using System.ComponentModel.DataAnnotations.Schema;
 

@@ -10,5 +10,11 @@ namespace SyncLib.DB.Indexing
         /// </summary>
         ToIndex,
         IndexError,
+        // Added: members that callers use and no copy of this enum declared.
+        ChangesSaved,
+        ERROR,
+        Error,
+        NODE,
+        TODO,
     }
 }

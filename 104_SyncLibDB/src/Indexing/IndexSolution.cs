@@ -17,6 +17,15 @@ namespace SyncLib.DB.Indexing
         Ignore,
         Resolved,
         UserAction,
-        Index
+        Index,
+        // Added: members that callers use and no copy of this enum declared.
+        CauseChange,
+        CauseNothing,
+        IGNORE,
+        NONE,
+        Overwrite,
+        RESOLVED,
+        retryPath,
+        Unset,
     }
 }

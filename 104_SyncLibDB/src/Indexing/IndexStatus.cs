@@ -10,6 +10,17 @@ namespace SyncLib.DB.Indexing
         /// </summary>
         Incomplete,
         Indexed,
-        Indexing
+        Indexing,
+        // Added: members that callers use and no copy of this enum declared.
+        complete,
+        FULLY_INDEXED,
+        incomplete,
+        InProgress,
+        IsComplete,
+        NoIndex,
+        None,
+        Ready,
+        Running,
+        ShowStoppedIndexingError,
     }
 }

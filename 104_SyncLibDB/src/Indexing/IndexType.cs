@@ -12,6 +12,18 @@ namespace SyncLib.DB.Indexing
         /// </summary>
         FullIndex,
         PathIndex,
-        FilesystemIndex
+        FilesystemIndex,
+        // Added: members that callers use and no copy of this enum declared.
+        Complete,
+        Fast,
+        FILESYSTEM_INDEX,
+        Full,
+        FULL_INDEX,
+        None,
+        Partial,
+        path,
+        PATH_INDEX,
+        Recover,
+        Slow,
     }
 }

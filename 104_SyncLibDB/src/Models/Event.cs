@@ -2,8 +2,8 @@ using System;
 using DB.Models;
 using SyncLib.DB.Models.Info;
 using System.Runtime.Serialization;
-using SyncLib.IO;
-using SyncLib.IO.Path;
+using IO;
+using IO.Path;
 
 namespace SyncLib.DB.Models
 {

@@ -1,7 +1,7 @@
 using System;
 using DB.Models;
 using SyncLib.DB.Indexing;
-using SyncLib.IO;
+using IO;
 
 namespace SyncLib.DB.Models
 {

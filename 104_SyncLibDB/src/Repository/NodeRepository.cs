@@ -3,7 +3,7 @@ using DB.Repository;
 using System.Collections.Generic;
 using System.Linq.Expressions;
 using SyncLib.DB.Models;
-using SyncLib.IO;
+using IO;
 
 namespace SyncLib.DB.Repository
 {

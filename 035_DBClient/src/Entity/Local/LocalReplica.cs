@@ -1,4 +1,3 @@
-using DB.Client.Branding;
 using DB.Data;
 using DaldeNor;
 using System;
