@@ -8,7 +8,7 @@ namespace SyncLib.Client.DB
     /// <summary>
     /// Unit of work over the workspace database that exposes only the node repository.
     /// </summary>
-    public class WorkspaceUnitOfWork : UnitOfWork, IClientIWorkspaceUnitOfWork
+    public class WorkspaceUnitOfWork : global::DB.UnifOfWork.UnitOfWork, IClientIWorkspaceUnitOfWork
     {
         public IClientNodeRepository Nodes { get; private set; }
         SyncLib.DB.Repository.INodeRepository SyncLib.DB.UnitOfWork.IWorkspaceUnitOfWork.Nodes => Nodes;

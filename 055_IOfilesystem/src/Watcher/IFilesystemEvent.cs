@@ -14,7 +14,9 @@ namespace IO.filesystem.Watcher
         New,
         RenameDelete,
         RenameNew,
-        SyncRename
+        SyncRename,
+        // Added: the default of 052 IndexPath.EventType (SyncLib.Client.DB) that no copy declared.
+        Other
     }
 
     public interface IFilesystemEvent
