@@ -13,6 +13,10 @@ namespace SyncLib.Client.DB
         public ClientUnitOfWorkProvider(ISqlLiteInfo pSqliteInfo)
         {
             this.sqliteInfo = pSqliteInfo;
+            // The workspace (archive) database gets its tables from the ClientContext model when it has none yet;
+            // the tree holds no Archive.sql for SqliteHelper to run.
+            using (var context = new ClientContext(pSqliteInfo))
+                context.Database.EnsureCreated();
         }
         
         public IClientUnitOfWork Get()
