@@ -20,8 +20,6 @@ namespace BelnoZo.Tests
 
         public void Dispose()
         {
-            GC.Collect();
-            GC.WaitForPendingFinalizers();
             try { Directory.Delete(dir, true); } catch (IOException) { }
         }
 

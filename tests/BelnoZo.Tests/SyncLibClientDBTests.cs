@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using DB;
 using IO;
 using SyncLib.Client.DB;
 using SyncLib.DB;
@@ -22,14 +21,11 @@ namespace BelnoZo.Tests
             Directory.CreateDirectory(dir);
             DBInfoFactory.Init(dir);
             var info = DBInfoFactory.Create("Docs");
-            SqliteHelper.CreateSQLiteDataBase(info, "Archive");
             provider = new ClientUnitOfWorkProvider(info);
         }
 
         public void Dispose()
         {
-            GC.Collect();
-            GC.WaitForPendingFinalizers();
             try { Directory.Delete(dir, true); } catch (IOException) { }
         }
 
