@@ -3,23 +3,22 @@ using System;
 namespace DaldeNor
 {
     /// <summary>
-    /// Converts between DateTime and Unix time in seconds (written from its users: 035 ClientRoamingContext and
-    /// ClientLocalContext, 012 LocalFileNode, 024, 037, 060, 064, 065; no copy of it was in the tree).
+    /// Seconds since 1970-01-01 UTC, as the databases and the servers store dates. Written from its
+    /// callers (DB.Client contexts, Sync.Node, BelnoZo.Business): a date of any kind goes in, local
+    /// time comes out.
     /// </summary>
     public static class UnixTimeStamp
     {
-        private static readonly DateTime Epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+        static readonly DateTime Epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 
-        /// <summary>Seconds since 1970-01-01 UTC; a Local or Unspecified time is taken as local time.</summary>
-        public static double DateTimeToUnixTime(DateTime pDateTime)
+        public static double DateTimeToUnixTime(DateTime dateTime)
         {
-            return (pDateTime.ToUniversalTime() - Epoch).TotalSeconds;
+            return (dateTime.ToUniversalTime() - Epoch).TotalSeconds;
         }
 
-        /// <summary>The local time of the given seconds since 1970-01-01 UTC.</summary>
-        public static DateTime UnixTimeToDateTime(double pUnixTime)
+        public static DateTime UnixTimeToDateTime(double unixTime)
         {
-            return Epoch.AddSeconds(pUnixTime).ToLocalTime();
+            return Epoch.AddSeconds(unixTime).ToLocalTime();
         }
     }
 }
