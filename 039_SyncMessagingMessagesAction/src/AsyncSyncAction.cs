@@ -56,7 +56,7 @@ namespace Sync.Messaging.Messages.Action
                 { 
                     PermissionResult result = Authorize();
 
-                    Log.Info($"Authorization result for user {Client.AuthContext.User} and sync {SyncInfo.Id} was {result}");
+                    Log.Info($"Authorization result for user {Client.AuthContext.User} and sync {SyncInfo.SyncID} was {result}");
 
                     // A result not listed here falls through the switch and the action still runs.
                     switch (result)

@@ -53,7 +53,7 @@ namespace Sync.Messaging.Messages.Action
                 {
                     PermissionResult result = Authorize();
 
-                    Log.Info($"Authorization result for user {Client.AuthContext.User} and sync {SyncInfo.Id} was {result}");
+                    Log.Info($"Authorization result for user {Client.AuthContext.User} and sync {SyncInfo.SyncID} was {result}");
 
                     // Results other than the three listed fall through and Run still executes.
                     switch (result)

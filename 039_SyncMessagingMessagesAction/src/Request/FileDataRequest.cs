@@ -5,10 +5,8 @@ using Messaging.Action;
 using Messaging.Client;
 using Messaging.Enum;
 using Messaging.Response;
-using Slicer;
 using IO;
 using IO.Path;
-using Dornevio.Sync;
 using Sync.Messaging.Messages.Request;
 using SyncLib.DB;
 
