@@ -1,7 +1,6 @@
 using System;
 using Logging;
 using DaldeNor;
-using IO.Database;
 using IO.Path;
 
 namespace Vault
