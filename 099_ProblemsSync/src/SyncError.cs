@@ -21,6 +21,10 @@ namespace Problems.Sync
 		FileNotFound = 13,
 		NodeNotFound = 14,
 		DirectoryNotEmpty = 15,
-		QuotaExceeded = 16
+		QuotaExceeded = 16,
+		Invalid = 17,
+		Renaming = 18,
+		CouldNotBeRetrieved = 19,
+		AutoresolvedConflictRename = 20
 	}
 }

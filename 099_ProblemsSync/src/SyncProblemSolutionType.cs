@@ -15,7 +15,9 @@ namespace Problems.Sync
 
 		Quarantine,
 
-		Retry
+		Retry,
+
+		Simple
 
 	}
 }
