@@ -8,6 +8,9 @@ namespace Accounts
 		Password,
 		TwoFactorAuth,
 		Saml,
-		Unknown
+		Unknown,
+		// Added: names the business layer (065) uses; SAML and SAMLAuthentication name Saml.
+		None, Idp, ADFS, Token, JWT, MFA,
+		SAML = Saml, SAMLAuthentication = Saml
 	}
 }

@@ -6,6 +6,8 @@ namespace Accounts
 		/// Form is the first member and so the default value.
 		/// </summary>
 		Form,
-		Basic
+		Basic,
+		// Added: names the business layer (065) uses.
+		None, NotSpecified, IdpLink, Azure, Simple
 	}
 }

@@ -493,6 +493,10 @@ namespace Utilities
 			}
 		}
 
+		// Added: the overloads without a retry count that 030's SyncPathTable calls (5 tries, as elsewhere here).
+		protected static List<Dictionary<string, string>> getDataList(string sql, params string[] args) => getDataList(5, sql, args);
+		protected static int executeNonQuery(string sql, params string[] args) => executeNonQuery(5, sql, args);
+
 		protected static int executeNonQuery(int iRetry, string sql, params string[] args)
 		{
 			int i = 0;

@@ -1,8 +1,8 @@
 using Logging;
 using Logging.Targets;
 using BelnoZo.Data;
-using BelnoZo.DB.Data.Connection;
-using BelnoZo.SyncLib.Client.DB;
+using DB.Data.Connection;
+using SyncLib.Client.DB;
 using SyncLib.Client.Replica;
 using System;
 using System.Collections.Concurrent;
@@ -403,7 +403,7 @@ namespace BelnoZo.Business
             {
                 // Events and nodes are cleared first, so the database is emptied even when the
                 // file itself cannot be deleted afterwards.
-                using (var unitOfWork = new BelnoZo.SyncLib.Client.DB.ClientUnitOfWork(new SqliteInfo($"{Settings.ArchivesDir}{System.IO.Path.DirectorySeparatorChar}{pWorkspace.Name}.db")))
+                using (var unitOfWork = new SyncLib.Client.DB.ClientUnitOfWork(new SqliteInfo($"{Settings.ArchivesDir}{System.IO.Path.DirectorySeparatorChar}{pWorkspace.Name}.db")))
                 {
                     unitOfWork.Events.Clear();
                     unitOfWork.Nodes.Truncate();

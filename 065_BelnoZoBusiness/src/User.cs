@@ -8,7 +8,7 @@ namespace BelnoZo.Business
     /// <summary>
     /// Business object of a workspace user
     /// </summary>
-    public class User : BelnoZo.Business.Utilities.Business
+    public class User : global::Utilities.Business
     {
         public User(Dictionary<String, String> dictData)
             : base(dictData)

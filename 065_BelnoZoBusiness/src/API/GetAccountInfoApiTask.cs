@@ -6,6 +6,7 @@ using BelnoZo.Business.API.ApiResponses;
 
 namespace BelnoZo.Business.API
 {
+    using Accounts = global::Accounts; // Added: the Accounts namespace (002), not BelnoZo.Business.Accounts
     /// <summary>
     /// Fetches account info for a token and creates or refreshes the local Account from the
     /// response.
