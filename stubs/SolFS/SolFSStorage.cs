@@ -6,7 +6,7 @@ using System.IO;
 
 namespace SolFSDrv
 {
-    public class SolFSStorage
+    public partial class SolFSStorage
     {
         static string productName;
 
