@@ -347,6 +347,36 @@ namespace ErrorHandling
         LockingError_FormLoadError = 5010,
 
         UTIL_TimerFailed = 6000,
+
+        // Added: names the business layer (065, 064) uses; where an existing code means the same, the name is an
+        // alias of it, the others form the group below.
+        UNISON_DANGER_README = Unison_DangerReadme, UNISON_GARBLED_LINE = Unison_GarbledLine,
+        UNISON_NO_SUCH_FILE = Unison_NoSuchFile, UNISON_NO_SUCH_FILE_OR_DIRECTORY = Unison_NoSuchFile,
+        UNISON_ERROR_IN_GET_LOGCH = Unison_LogError, UNISON_PATH_NOT_VALID = Unison_PathNotValid,
+        PERMISSION_DENIED = Unison_PermissionDenied, UNISON_Synchroniq_Archives_failed = Unison_ArchiveInconsistentState,
+        UNISON_COMMIT_LOG_ERROR = Unison_ErrorWritingCommitLog, UNISON_FILENAME_NOT_ALLOWED_ON_CILENT = Unison_UnixFileNameNotAllowedInWindows,
+        UNISON_FILENAME_NOT_ALLOWED_UNDER_WINDOWS = Unison_FileNameNotAllowedUnderWindows, UNISON_FILENAME_NOT_UTF_8 = Unison_FileNameNotUnicode,
+        UNISON_ARCHIVE_DAMAGED = Unison_ArchiveDamaged, UNISON_CORRUPT_ARCHIVE = Unison_ArchiveDamaged, VIRUS_DETECTED = Unison_VirusDetected,
+        REMOTE_FILE_NAME_TOO_LONG = Unison_RemoteFileNameTooLong, LOCAL_FILE_NAME_TOO_LONG = Unison_FileNameTooLong, UNISON_ERROR = Unison,
+        PROFILE_FILE_ERROR = Unison_FailedToCreateProfile, SERVER_HOSTKEY_MISMATCH = NA_ServerHostKeyMismatch, DISK_QUOTUM_EXCEEDED = RR_QuotaExceeded,
+        SolFS = FileSystem, SolFSNoDrivers = FS_SolFS_NoDrivers, SolFSOpen = FS_OpenFailed, SolFSPassword = FS_IncorrectPassword,
+        SolFSImageMissing = FS_ImageNotFound, SolFSMountingPoints = FS_FailedToRemoveMountingPoint, SolFSCreate = FS_CreateFailed,
+        SolFSDestroy = FS_FailedToDestroyImage, SolFSRegistrationKey = FS_FailedToRegisterSolFS, SolFSCorrupt = LR_Corrupt,
+        VirtualDriveMountFailed = LR_MountFailed, VirtualDriveFailedToOpen = FS_OpenFailed, VirtualDriveFailedToCreate = FS_CreateFailed,
+        VirtualDriveFailedToDestroy = FS_FailedToDestroyImage, WV_MountFailed = FS_WebDAVOpenFailed, WV_UnmountFailed = FS_WebDAVCloseFailed,
+        EncFSDriveFailedToSetCorrectPermissions = FS_SetPermissionsFailed, ERR_API_Connection = API_ServerUnreachable,
+        ERR_API_ConnectionCertificate = Invalid_SSL_Cert, ERR_API_Handling = API_TaskHandler, ServerResponseInvalid = API_InvalidResponse,
+        FailedToHandleApiResponse = API_TaskHandler, ApiTasksException = API_TaskHandler, API_GETCLIENTSETTINGS_CREATED_RESPONSE_FAILED = API_CreateApiResponseFailed,
+        ERR_LOGON_IncorrectLogonDetails = Invalid_Credentials, EXCEPTION_HANDLED = Exception, AclError = ACL,
+
+        BusinessLayer = 7000,
+        ERR_API_ServerError, API_GETCLIENTSETTINGS_REQUEST_FAILED, UpgradeFailed, ClientUpgradeFailed, Unknown, CONFIGURATION_ERROR,
+        CONNECTOR_CONSTRAINTS, GENERATE_HELPER_SCRIPT_ERROR, PROXY_NOT_SUPPORTED_ERROR, UNISON_KILLED, INCOMPATIBLE_ARCHIVE,
+        UnisonEventParseFailed, InconsistentDatabase, ENCOUD_ERR_CREATING_MKDIR, PERMI_DENIED_CREATE_FOLDER, ERROR_IN_DIRECTORY_CREATION,
+        VDR_CREATION_FAILED, VDR_DESTRUCT_FAILED, VD_EXCEPTION, VirtualDriveFailedToClose, VirtualDriveUnexpectedUnmount, VirtualDriveUnknownError,
+        SMH_EnableShareWithClientFailed, SMH_FolderLinkAllowedFailed, SMH_GetValueFailed, SMH_HandlingError, SMH_InviteAllowedFailed,
+        SMH_IsDriveFailed, SMH_OnDriveFailed, UI_POLLMESSAGE_FAILED_PARSING_MESSAGE, WorkspaceSynchronizerDeleteFailed,
+        registryDriveMappingsFailed, CryptoBadCertificate,
     }
 
     public interface IErrorReporter

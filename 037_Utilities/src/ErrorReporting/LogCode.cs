@@ -419,6 +419,11 @@ namespace Utilities.ErrorReporting {
         /// <summary>
         /// New categories should follow on with the next free hundred, 4300.
         /// </summary>
-        FOL_PersonalNotAllowed = 4201
+        FOL_PersonalNotAllowed = 4201,
+
+        // Added: names the business layer (065 Pipe, 064) uses.
+        BusinessLayer = 7000,
+        BP_RESPONSE_CREATION_ERROR, BasePipeMsgXMLParseFailed, ClientSqlMigrationFailed, ConnectionError, GeneralException, PipeError,
+        PipeMsgCreationError, PipeMsgResponseCreationError, SEND_PIPE_MSG, SQLUpgradeError, SqlUpgradeFailed, SyncProblemForeachFailed
     } ;
 }
