@@ -26,6 +26,7 @@ namespace Client.DB.Entities { }
 namespace Client.Workspace.Interfaces.Objects { }
 namespace Connection.Client { }
 namespace Connection.Proxy { }
+namespace BelnoZo.Data.Actions { }
 namespace Dornevio.Sync.Replica { }
 namespace Sync.DB { }
 namespace Sync.DB.Entities { }

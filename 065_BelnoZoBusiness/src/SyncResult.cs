@@ -7,6 +7,9 @@ namespace BelnoZo.Business {
 		PathsSkipped,
 		PathsFailed,
 		FatalError,
-		Cancelled
+		Cancelled,
+		// Added: results the sync jobs and their callers name.
+		OK = Success, FinishedSuccess = Success, CancelledByUser = Cancelled + 1, NoConnection, Stalled, Failed, Aborted, RequestFailed,
+		ConnectionTimeOut, NotAllowed, Error, PendingSync, ReportFailed, ClientNodeNotIndexed
 	}
 }

@@ -64,7 +64,7 @@ namespace BelnoZo.Business.API
         /// <summary>
         /// The name/value pairs for all arguments that are passed as strings
         /// </summary>
-        public Dictionary<string, string> StringArguments
+        public virtual Dictionary<string, string> StringArguments
         {
             get { return _dicStringArguments; }
         }
@@ -72,7 +72,7 @@ namespace BelnoZo.Business.API
         /// <summary>
         /// The name/value pairs for all arguments that are passed as an array of values
         /// </summary>
-        public Dictionary<string, List<string>> ArrayArguments
+        public virtual Dictionary<string, List<string>> ArrayArguments
         {
             get { return _dicArrayArguments; }
         }

@@ -86,12 +86,12 @@ namespace BelnoZo.Business.API
 			set { _gidRequestId = value; }
 		}
 
-		protected override Dictionary<string, string> StringArguments
+		public override Dictionary<string, string> StringArguments
 		{
 			get { return _dicStringArguments; }
 		}
 
-		protected override Dictionary<string, List<string>> ArrayArguments
+		public override Dictionary<string, List<string>> ArrayArguments
 		{
 			get { return _dicArrayArguments; }
 		}
