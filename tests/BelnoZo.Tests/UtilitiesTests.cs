@@ -9,6 +9,7 @@ using Xunit;
 
 namespace BelnoZo.Tests
 {
+    [Collection("Table databases")] // Table's database files are process-wide: tests that set them run one at a time.
     public class UtilitiesTests
     {
         // As the program does at start: class loggers exist before Table takes its own.
