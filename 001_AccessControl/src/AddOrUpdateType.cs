@@ -7,6 +7,9 @@ namespace AccessControl
 	{
 		Added,
 		Updated,
-		Unchanged
+		Unchanged,
+		// Names PathPermissionUpdater (020) compares with.
+		Add = Added,
+		Update = Updated
 	}
 }

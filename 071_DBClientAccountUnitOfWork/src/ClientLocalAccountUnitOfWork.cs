@@ -30,5 +30,6 @@ namespace DB.Client.Account.UnitOfWork
     /// Reads null if the base context is not a ClientLocalContext.
     /// </summary>
     protected ClientLocalContext Context => _context as ClientLocalContext;
+    public IAccountRepository Accounts { get; private set; }
   }
 }

@@ -26,5 +26,6 @@ namespace DB.Client.Account.UnitOfWork
     {
     }
     protected ClientRoamingContext Context => _context as ClientRoamingContext;
+    public IAccountRepository Accounts { get; private set; }
   }
 }

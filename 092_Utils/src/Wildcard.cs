@@ -2,7 +2,7 @@ using System.IO;
 using System.Text;
 using System.Text.RegularExpressions;
 
-namespace Utils
+namespace DaldeNor
 {
     public class Wildcard : Regex
     {

@@ -11,6 +11,7 @@ using IO.Filesystem;
 using IO.Path;
 using Logging;
 using DaldeNor;
+using SyncLib.DB;
 
 namespace AccessControl.Client.Path
 {

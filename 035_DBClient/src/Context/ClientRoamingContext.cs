@@ -64,6 +64,7 @@ namespace DB.Client.Context
                 v => NullableDateTimeToUnixTimeConverter(v),
                 v => NullableUnixTimeToDateTimeConverter(v));
 
+            ClientDatabase.EnsureCreated(this, databaseInfo);
         }
 
         /// <summary>

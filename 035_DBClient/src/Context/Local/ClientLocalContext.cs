@@ -48,6 +48,7 @@ namespace DB.Client.Context.Local
             encryptionConverter = new ValueConverter<string, string>(
                 v => Crypter.encryptWithOSCredential(v),
                 v => Crypter.decryptWithOSCredential(v));
+            ClientDatabase.EnsureCreated(this, databaseInfo);
         }
 
         /// <summary>

@@ -1,0 +1,127 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using AccessControl;
+using AccessControl.Client.Path;
+using DB.Client.UoW;
+using SyncLib.DB;
+using Xunit;
+using DBPermission = DB.Client.Entity.Permission;
+
+namespace BelnoZo.Tests
+{
+    [Collection("ClientDatabases")]
+    public class AccessControlTests
+    {
+        private readonly TestRelativePathFactory paths = new TestRelativePathFactory();
+        private readonly Guid alice = Guid.NewGuid(), bob = Guid.NewGuid();
+        private readonly string workspace = "ws-" + Guid.NewGuid().ToString("N");
+        private readonly Accounts loggedOn = new Accounts();
+
+        public AccessControlTests() => ClientHome.Use();
+
+        private class Accounts : IAccountIDProvider
+        {
+            public List<Guid> On = new List<Guid>(), Off = new List<Guid>();
+            public IEnumerable<Guid> GetLoggedOnAccountIDs() => On;
+            public IEnumerable<Guid> GetLoggedOffAccountIDs() => Off;
+        }
+
+        private Guid StoreWorkspace(params (Guid account, string path, AccessType access)[] grants)
+        {
+            var id = Guid.NewGuid();
+            using (var uow = new ClientRoamingUnitOfWork())
+            {
+                uow.Workspaces.CreateWorkspace(id, workspace, "Label");
+                foreach (var (account, path, access) in grants)
+                    uow.Permissions.Add(new DBPermission
+                    {
+                        AccountID = account.ToString(), WorkspaceID = id.ToString(), Path = path,
+                        AccessType = access.ToString(), Status = AccountType.User.ToString(), AllowInvite = "True"
+                    });
+                uow.Complete();
+            }
+            return id;
+        }
+
+        [Fact]
+        public void WorkspaceAclFromRoamingDbGrantsAndDeniesPaths()
+        {
+            StoreWorkspace((alice, "docs", AccessType.Allow), (bob, "docs/private", AccessType.Read));
+            loggedOn.On.Add(alice);
+            loggedOn.Off.Add(bob);
+            using (var updater = new PathPermissionUpdater(workspace, paths, loggedOn, 0.1))
+            {
+                updater.Load();
+                Assert.True(updater.IsValid());
+                var acl = updater.PathPermissionInstance;
+                Assert.True(acl.HasPermissionForPath(paths.Create("docs/a.txt")));
+                Assert.Equal(AccessType.Allow, acl.HighestAccessType(paths.Create("docs/a.txt")));
+                Assert.Equal(AccessType.Read, acl.HighestAccessType(paths.Create("docs/private/b.txt")));
+                Assert.False(acl.AllowInvite(paths.Create("docs/private")));
+                Assert.True(acl.AllowInvite(paths.Create("docs")));
+                Assert.False(acl.HasPermissionForPath(paths.Create("music")));
+                Assert.Equal(AccessType.Deny, acl.HighestAccessType(paths.Create("music")));
+            }
+        }
+
+        [Fact]
+        public void LoggedOffAllowIsLoweredToRead()
+        {
+            StoreWorkspace((alice, "docs", AccessType.Allow));
+            loggedOn.Off.Add(alice);
+            using (var updater = new PathPermissionUpdater(workspace, paths, loggedOn, 0.1))
+            {
+                updater.Load();
+                Assert.Equal(AccessType.Read, updater.PathPermissionInstance.HighestAccessType(paths.Create("docs")));
+                loggedOn.Off.Clear();
+                loggedOn.On.Add(alice);
+                updater.ApplyAccesFilters();
+                Assert.Equal(AccessType.Allow, updater.PathPermissionInstance.HighestAccessType(paths.Create("docs")));
+            }
+        }
+
+        [Fact]
+        public void UpdateStoresNewGrantsAndRemovesTheAccountsOthers()
+        {
+            var ws = StoreWorkspace((alice, "docs", AccessType.Allow));
+            loggedOn.On.Add(alice);
+            var updater = new PathPermissionUpdater(workspace, paths, loggedOn, 0.1);
+            updater.Load();
+            var result = updater.Update(Data(ws, "music", AccessType.Read));
+            Assert.Equal("music", Assert.Single(result.New).Path.Path);
+            Assert.Equal("docs", Assert.Single(result.Removed).Path.Path);
+
+            var reloaded = new PathPermissionUpdater(workspace, paths, loggedOn, 0.1);
+            reloaded.Load();
+            Assert.True(reloaded.PathPermissionInstance.HasPermissionForPath(paths.Create("music"), SearchOptions.ExactMatch));
+            Assert.False(reloaded.PathPermissionInstance.HasPermissionForPath(paths.Create("docs"), SearchOptions.ExactMatch));
+        }
+
+        [Fact]
+        public void UnknownWorkspaceEndsTheLoadInItsExceptionState()
+        {
+            var updater = new PathPermissionUpdater("no-such-" + workspace, paths, loggedOn, 0.1);
+            Exception error = null;
+            updater.Loaded += (s, e) => error = e.Exception;
+            updater.Load();
+            Assert.NotNull(error);
+            Assert.False(updater.IsValid());
+            Assert.Equal(DaldeNor.LoadState.Exception, updater.LoadingState.Single().State);
+        }
+
+        private PathPermissionUpdater.PermissionData Data(Guid ws, string path, AccessType access)
+        {
+            var row = new DBPermission
+            {
+                AccountID = alice.ToString(), WorkspaceID = ws.ToString(), Path = path,
+                AccessType = access.ToString(), Status = AccountType.User.ToString()
+            };
+            return new PathPermissionUpdater.PermissionData
+            {
+                AccountID = alice,
+                Permission = new PermissionInfo(new AccessControl.Client.ClientPermission(paths, row))
+            };
+        }
+    }
+}
