@@ -20,6 +20,8 @@ namespace BelnoZo.Tests
             lock (sync)
             {
                 if (root != null) return;
+                // As the program's start does: class loggers first.
+                Logging.LogManager.ClassLoggerSetup(new Logging.NLog.NLogLogManagerClassLogInitializer());
                 root = Path.Combine(Path.GetTempPath(), "client-home-" + Guid.NewGuid().ToString("N"));
                 Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(root, "config"));
                 Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(root, "data"));

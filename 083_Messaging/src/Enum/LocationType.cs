@@ -12,5 +12,8 @@ namespace Messaging.Enum
         Browser = 2,
 
         Server = 3,
+
+        // The name Client.Settings (046) gives the desktop client's location.
+        Computer = Desktop,
     }
 }
