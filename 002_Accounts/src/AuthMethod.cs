@@ -8,6 +8,8 @@ namespace Accounts
 		Password,
 		TwoFactorAuth,
 		Saml,
-		Unknown
+		Unknown,
+		// The name 018 and 065 test SAML accounts by; the logon sends "Saml".
+		SAML2 = Saml
 	}
 }

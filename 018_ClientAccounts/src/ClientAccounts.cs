@@ -4,7 +4,6 @@ using Client.Logon;
 using ClientAPI.Account;
 using ClientAPI.Client.Polling;
 using ClientAPI.Exceptions;
-using ClientAPI.Response.Request;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

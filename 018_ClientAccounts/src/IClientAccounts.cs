@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Accounts;
 using AccessControl;
-using AccessControl.Groups;
 using Client.Accounts.Events;
 using ClientAPI.Account;
 using DB.Client.Data;

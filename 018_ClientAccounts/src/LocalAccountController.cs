@@ -6,7 +6,6 @@ using DB.Client.Data;
 using DB.Client.Entity.Local;
 using DB.Client.UoW;
 using DB.Client.UoW.Local;
-using DB.Models.Sort;
 
 namespace Client.Accounts
 {
