@@ -5,6 +5,8 @@ namespace DB.Client {
     public enum AclState {
         Active,
         Inactive,
-        Suspended
+        Suspended,
+        // The state a new ACL gets before it is applied (029 Acl).
+        Pending
     }
 }

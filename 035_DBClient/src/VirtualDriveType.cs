@@ -45,6 +45,10 @@ namespace DB.Client {
         /// <summary>
         /// Sparse version for Mac
         /// </summary>
-        SparseForMac
+        SparseForMac,
+
+        // Kinds the workspace code (029) reads: a mounted drive, a folder kept in sync.
+        Mounted,
+        EFolderSync
     }
 }

@@ -6,6 +6,10 @@ namespace Client.Vault.Status
     public enum VaultType
     {
         None,
-        Directory
+        Directory,
+        // Kinds the workspace code (029) gives its vaults.
+        Mounted,
+        EsPersonal,
+        EsFolderSync
     }
 }
