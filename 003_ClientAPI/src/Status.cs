@@ -47,6 +47,10 @@ namespace ClientAPI
         InvalidAuthMethod = 4287,
         PasswordExpired = 4302,
         TwoFactorSecret = 4305,
-        InvalidTwoFactorCode = 4306
+        InvalidTwoFactorCode = 4306,
+
+        // Names the sync problem solutions (058) test a move reply with.
+        OK = Success,
+        BadPathNode = FileOrFolderDoesNotExist
     }
 }

@@ -1,6 +1,5 @@
 using IO;
 using IO.Path;
-using IO.Path.PersistenceSeparation;
 using SyncLib.DB;
 
 namespace Client.Problems.Sync {

@@ -5,5 +5,7 @@ namespace Ignores {
 	public enum FilterMode {
 		System = 1,
 		User = 2,
+		// What the vault's offline scan (062) filters with: like User, both lists.
+		Synchronize = 3,
 	}
 }

@@ -1,5 +1,4 @@
 using IO.Path;
-using IO.Path.PersistenceSeparation;
 using System;
 using System.IO;
 using Client.Problems.Sync.Helper;

@@ -66,7 +66,7 @@ namespace Client.Problems.Sync.Solution
                 syncProblemSolutionInfoProvider.AccountToken, syncProblemSolutionInfoProvider.LocationID,
                 syncProblemSolutionInfoProvider.ClientVersion, syncProblem.Path.Relative, pNewPath.Relative);
             var requestFactory = new RequestFactory();
-            ClientAPI.Response.Storage.Mv moveResponse = requestFactory.Send<ClientAPI.Response.Storage.Mv>(moveRequest);
+            FileMoveResponse moveResponse = requestFactory.Send<FileMoveResponse>(moveRequest);
 
             // A missing remote path counts as solved, so old-path events are still removed.
             if (moveResponse.Status == Status.BadPathNode)
