@@ -9,7 +9,10 @@ namespace Accounts
 		TwoFactorAuth,
 		Saml,
 		Unknown,
-		// The name 018 and 065 test SAML accounts by; the logon sends "Saml".
+		// Added: names the business layer (065) uses; SAML and SAMLAuthentication name Saml.
+		None, Idp, ADFS, Token, JWT, MFA,
+		SAML = Saml, SAMLAuthentication = Saml,
+		// The name 018 tests SAML accounts by; the logon sends "Saml".
 		SAML2 = Saml
 	}
 }
