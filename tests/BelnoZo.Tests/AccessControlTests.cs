@@ -110,6 +110,17 @@ namespace BelnoZo.Tests
             Assert.Equal(DaldeNor.LoadState.Exception, updater.LoadingState.Single().State);
         }
 
+        [Fact]
+        public void PermissionManagerKeepsOneUpdaterPerWorkspace()
+        {
+            var manager = AccessControl.Client.PermissionManager.Instance;
+            manager.Initialize(paths);
+            var first = manager.CreatePermissionUpdaterIfNotExists(workspace, loggedOn, 0.1);
+            Assert.Same(first, manager.CreatePermissionUpdaterIfNotExists(workspace, loggedOn, 5));
+            Assert.True(manager.TryGetPermissionUpdater(workspace, out var found) && found == first);
+            Assert.False(manager.TryGetPermissionUpdater("no-such-" + workspace, out _));
+        }
+
         private PathPermissionUpdater.PermissionData Data(Guid ws, string path, AccessType access)
         {
             var row = new DBPermission
