@@ -7,5 +7,7 @@ namespace Ignores {
 		User = 2,
 		// Used by 027 Delete: every rule, system and user (the user regex holds both).
 		KeepAllRuleses = 3,
+		// What the vault's offline scan (062) filters with: like User, both lists.
+		Synchronize = KeepAllRuleses,
 	}
 }
