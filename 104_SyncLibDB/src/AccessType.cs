@@ -5,6 +5,8 @@ namespace SyncLib.DB
     /// </summary>
     public enum AccessType : int
     {
+        Admin = 5,
+        LicenseExpired = 4,
         PreviewOnly = 3,
         ReadOnly = 2,
         ReadWrite = 1,
