@@ -11,7 +11,7 @@ namespace DaldeNor
     {
         static readonly DateTime Epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 
-        public static double DateTimeToUnixTime(DateTime dateTime)
+        public static double DateTimeToUnixTime(this DateTime dateTime)
         {
             return (dateTime.ToUniversalTime() - Epoch).TotalSeconds;
         }

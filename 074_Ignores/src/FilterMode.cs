@@ -3,11 +3,15 @@ namespace Ignores {
 	/// Starts at 1, so default(FilterMode) is 0, which GetRegex treats as User.
 	/// </summary>
 	public enum FilterMode {
+		// Added: the name 048 ClientRemoteReplica gives the default (0), filtered as User.
+		Default = 0,
 		System = 1,
 		User = 2,
 		// Used by 027 Delete: every rule, system and user (the user regex holds both).
 		KeepAllRuleses = 3,
 		// What the vault's offline scan (062) filters with: like User, both lists.
 		Synchronize = KeepAllRuleses,
+		// Added: what 048 ClientRemoteReplica filters child listings with; filtered as User.
+		Children = 4,
 	}
 }

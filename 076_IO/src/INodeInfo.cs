@@ -4,7 +4,9 @@ namespace IO
 {
     public enum NodeType
     {
-        Directory, File
+        Directory, File,
+        // Added: the spelling 009 IndexErrorsComponent compares node types with; the same two kinds.
+        DIRECTORY = Directory, FILE = File
     }
 
     /// <summary>

@@ -51,7 +51,7 @@ namespace SyncLib.Event
 
       #region Database Delete
 
-      List<DB.Models.Event> Delete(DB.Models.Event evnt);
+      bool Delete(DB.Models.Event evnt);
       List<DB.Models.Event> Delete(SyncStatus pEventType);
       List<DB.Models.Event> Delete(string relativePath);
       List<DB.Models.Event> Delete(SyncPathType syncPath);

@@ -33,5 +33,6 @@ namespace SyncLib.DB
         RemoteToLocal,
         Root,
         Storage,
+        Alter,
     }
 }

@@ -10,6 +10,7 @@ using SyncLib.Client.Replica;
 using SyncLib.Index;
 using SyncLib.Indexing;
 using System;
+using Utils.Retry;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;

@@ -39,7 +39,7 @@ namespace SyncLib.Indexing
         /// Each async method mirrors its synchronous counterpart and yields the same bool result.
         /// </summary>
         Task<bool> IndexFilesystemEventsAsync(IEnumerable<IFilesystemEvent> events);
-        (bool, IndexType) GetPreferedIndexMethod();
+        (bool preffered, IndexType indexType) GetPreferedIndexMethod();
         bool InvalidateIndex();
         /// <summary>
         /// Returns false when the index could not be loaded.

@@ -23,10 +23,10 @@ namespace SyncLib.Indexing
         /// </summary>
         bool GetIndexResult(Guid guid);
 
-        (Guid, ManualResetEvent) ScheduleEventIndex(IEnumerable<IFilesystemEvent> events);
-        (Guid, ManualResetEvent) ScheduleFullIndex();
-        (Guid, ManualResetEvent) SchedulePathIndex(IPath path);
-        (Guid, ManualResetEvent) SchedulePathsIndex(IEnumerable<IPath> paths);
+        (Guid scheduleId, ManualResetEvent resetEvent) ScheduleEventIndex(IEnumerable<IFilesystemEvent> events);
+        (Guid scheduleId, ManualResetEvent resetEvent) ScheduleFullIndex();
+        (Guid scheduleId, ManualResetEvent resetEvent) SchedulePathIndex(IPath path);
+        (Guid scheduleId, ManualResetEvent resetEvent) SchedulePathsIndex(IEnumerable<IPath> paths);
 
         void SetEventIndexFunc(Func<IEnumerable<IFilesystemEvent>, bool> func);
         void SetFullIndexFunc(Func<bool> func);

@@ -15,7 +15,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Messaging;
-using Messaging.Model;
+using Utils.Retry;
 
 namespace SyncLib.Indexing
 {

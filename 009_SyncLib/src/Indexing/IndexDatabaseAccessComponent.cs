@@ -1,15 +1,11 @@
 using System;
 using IO;
 using IO.filesystem.Watcher;
-using IO.Ignores;
 using IO.Path;
-using Shared;
 using SyncLib.Archive;
 using SyncLib.DB;
 using SyncLib.DB.Indexing;
 using SyncLib.DB.UnitOfWork;
-using SyncLib.Indexing.Infrastructure;
-using Messaging.Base;
 using Sync.Node;
 using Sync.Archive;
 using DB.Data.Connection;

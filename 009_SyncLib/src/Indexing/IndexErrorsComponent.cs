@@ -5,16 +5,10 @@ using IO;
 using SyncLib.DB;
 using SyncLib.DB.Indexing;
 using SyncLib.DB.Models;
-using SyncLib.DB.Shared;
 using SyncLib.DB.UnitOfWork;
 using Sync.Node;
 using Sync.Utilities;
-using SyncLib.Indexing.Infrastructure;
 using SyncLib.Archive;
-using SyncLib.DB.Identity;
-using Action = SyncLib.DB.Action;
-using SyncLib.DB.Promise;
-using Shared;
 using SyncLib.Index;
 
 namespace SyncLib.Indexing

@@ -6,16 +6,11 @@ using System.Linq;
 using System.Threading.Tasks;
 using DB.Data.Connection;
 using IO;
-using IO.filesystem.Filesystem;
-using IO.filesystem.Filesystem.Fileinfo;
 using IO.Path;
 using Ignores;
 using Logging;
-using Logging.Formatting;
-using Logging.Level;
 using Logging.Targets;
 using DaldeNor;
-using Sync.DB.Indexing;
 using Sync.Node;
 using Sync.Replica;
 using Sync.Utilities;
@@ -24,13 +19,10 @@ using SyncLib.Client.DB;
 using SyncLib.Client.Replica;
 using SyncLib.DB;
 using SyncLib.DB.Indexing;
-using SyncLib.DB.ServerInteraction;
 using SyncLib.Index;
-using SyncLib.Upload;
 
-using FileNotFoundException = Sync.Node.FileNotFoundException;
-using IndexError = SyncLib.DB.ServerInteraction.IndexError;
 using IndexPath = SyncLib.Client.DB.IndexPath;
+using IPath = IO.Path.IPath;
 
 namespace SyncLib.Indexing
 {
@@ -224,7 +216,7 @@ namespace SyncLib.Indexing
         /// </summary>
         protected IIndexscheduler CreateIndexScheduler()
         {
-            return new Indexscheduler(this.logger.GetSubGroup(LogTargets.SyncLog(WorkspaceName)), this.WorkspaceName, this.pathsToIndex, this.pathfactory, GetToken());
+            return new SyncLib.Client.Indexing.ClientIndexscheduler(this.logger.GetSubGroup(LogTargets.SyncLog(WorkspaceName)), this.WorkspaceName, this.pathsToIndex, this.pathfactory, GetToken());
         }
 
         /// <summary>
@@ -265,16 +257,16 @@ namespace SyncLib.Indexing
             {
                 switch (p.Action)
                 {
-                    case IndexPathType.All:
+                    case IndexPathType.FullIndex:
                         indexScheduler?.ScheduleFullIndex();
                         // Returns rather than breaks, so entries after an All entry are never
                         // scheduled.
                         return;
-                    case IndexPathType.Path:
+                    case IndexPathType.PathIndex:
                         indexScheduler?.SchedulePathIndex(this.pathfactory.CreateFromRelativePath(p.Path));
                         break;
 
-                    case IndexPathType.Event:
+                    case IndexPathType.EventIndex:
                         var fsEvent = new IO.filesystem.Watcher.FilesystemEvent(pathfactory.CreateFromRelativePath(p.Path), p.EventType)
                         {
                             IsRenameCandidate = p.IsRenameCandidate

@@ -3,7 +3,7 @@ using Ignores;
 using IO;
 using IO.Path;
 using Logging;
-using DaldeNor.TryExecute;
+using static Utils.Retry.TryExecute;
 using Sync.Archive;
 using Sync.Node;
 using Sync.Replica;

@@ -1,7 +1,6 @@
 using IO;
 using IO.Path;
 using SyncLib.Archive;
-using SyncLib.Indexing.Infrastructure;
 
 namespace SyncLib.Indexing
 {

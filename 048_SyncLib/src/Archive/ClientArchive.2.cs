@@ -9,10 +9,8 @@ using IO.Path;
 using DB;
 using IO;
 using System.Collections.Concurrent;
-using SyncLib.Archive.Node;
 using DaldeNor;
 using Sync.Node;
-using Team = DB.Enum.Team;
 
 namespace SyncLib.Archive
 {

@@ -13,6 +13,7 @@ using Sync.Replica;
 using Sync.Messaging.Enum;
 using Sync.Utilities;
 using SyncLib.Client.Replica;
+using IPath = IO.Path.IPath;
 
 namespace SyncLib.FileSystem
 {

@@ -18,6 +18,7 @@ using SyncLib.Client.Node;
 using SyncLib.Client.Replica;
 using SyncLib.DB;
 using SyncLib.DB.UnitOfWork;
+using IPath = IO.Path.IPath;
 
 namespace SyncLib.FileSystem
 {

@@ -16,7 +16,19 @@ namespace IO.filesystem.Watcher
         RenameNew,
         SyncRename,
         // Added: the default of 052 IndexPath.EventType (SyncLib.Client.DB) that no copy declared.
-        Other
+        Other,
+        // Added: members 009 FilesystemIndexer and FilesystemEventTypeConverter use and no copy declared.
+        ChangeAndCreated,
+        Changed,
+        RenamedFromThis,
+        RenamedToThis,
+        Invalidated,
+        FILE_MODIFIED,
+        FILE_MOVED,
+        FILE_DELETED,
+        DIRECTORY_RENAMED,
+        DIRECTORY_DELETED,
+        FullSync
     }
 
     public interface IFilesystemEvent

@@ -3,7 +3,7 @@ using SyncLib.DB.Indexing;
 using SyncLib.DB.Models;
 using SyncLib.DB.UnitOfWork;
 using SyncLib.Shared.Index;
-using SyncLib.Utilities;
+using Sync.Utilities;
 using System;
 using System.Collections.Generic;
 using System.IO;

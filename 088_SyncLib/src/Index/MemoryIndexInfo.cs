@@ -1,6 +1,6 @@
 using SyncLib.DB.Models;
 using SyncLib.Shared.Index;
-using SyncLib.Utilities;
+using Sync.Utilities;
 using System.Collections.Generic;
 using System.Linq;
 using DBIndex = SyncLib.DB.Models.Index;

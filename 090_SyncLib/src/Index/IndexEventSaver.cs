@@ -2,10 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using SyncLib.Archive;
+using Sync.Archive;
 
-using SyncLib.IO;
-using SyncLib.IO.Path;
+using IO;
+using IO.Path;
 
 
 namespace SyncLib.Index
@@ -35,9 +35,9 @@ namespace SyncLib.Index
 		readonly Dictionary<string, INodeInfo> removedNodes = new Dictionary<string, INodeInfo>();
 
 
-		public IndexEventSaver(IArchive archive, int saveInterval)
+		public IndexEventSaver(IArchive archive, int batchSize)
 		{
-			this.saveInterval = saveInterval;
+			this.saveInterval = batchSize;
 			this.archive = archive;
 		}
 

@@ -8,11 +8,12 @@ using System.Collections.Concurrent;
 
 using Logging;
 
-using SyncLib.Cancellation;
+using DaldeNor;
 
 
-using SyncLib.IO.Path;
-using SyncLib.Event;
+using IO.Path;
+using IO.filesystem.Watcher;
+using SyncLib.Indexing;
 
 
 namespace SyncLib.Index
@@ -60,7 +61,7 @@ namespace SyncLib.Index
 		Func<bool> fullIndexFunc;
 		Func<IPath, bool> pathIndexFunct;
 		Func<IEnumerable<IPath>, bool> pathsIndexFunc;
-		Func<IEnumerable<IReplicaEvent>, bool> eventIndexFunc;
+		Func<IEnumerable<IFilesystemEvent>, bool> eventIndexFunc;
 
 
 		ConcurrentQueue<ScheduleParams> indexQueue = new ConcurrentQueue<ScheduleParams>();
@@ -138,7 +139,7 @@ namespace SyncLib.Index
 		{ pathsIndexFunc = func; }
 
 
-		public void SetEventIndexFunc(Func<IEnumerable<IReplicaEvent>, bool> func)
+		public void SetEventIndexFunc(Func<IEnumerable<IFilesystemEvent>, bool> func)
 		{ eventIndexFunc = func; }
 
 
@@ -243,7 +244,7 @@ namespace SyncLib.Index
 
 			// A job whose data is not an event list is recorded as failed, and its waiter is
 			// released, without calling the event function.
-			if (!(scheduled.Data is List<IReplicaEvent> paths))
+			if (!(scheduled.Data is List<IFilesystemEvent> paths))
 			{
 				indexResults.TryAdd(scheduled.ScheduleId, false);
 
@@ -443,7 +444,7 @@ namespace SyncLib.Index
 		}
 
 
-		public (Guid scheduleId, ManualResetEvent resetEvent) ScheduleEventIndex(IEnumerable<IReplicaEvent> events)
+		public (Guid scheduleId, ManualResetEvent resetEvent) ScheduleEventIndex(IEnumerable<IFilesystemEvent> events)
 		{
 			StartIndexThreadIfNeeded();
 

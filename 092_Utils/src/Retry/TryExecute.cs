@@ -11,12 +11,12 @@ namespace Utils.Retry
             this.maxRetries = maxRetries;
         }
 
-        public void Execute(Action action, object[] exception = null)
+        public void Execute(Action action, params object[] exception)
         {
             Execute(action, maxRetries, exception);
         }
 
-        public void Execute(Action action, int retryCount, object[] exceptionInfo = null)
+        public void Execute(Action action, int retryCount, params object[] exceptionInfo)
         {
             int currentRetryCount = 0;
 
@@ -48,12 +48,12 @@ namespace Utils.Retry
             }
         }
 
-        public R Execute<R>(Func<R> func, object[] exception = null)
+        public R Execute<R>(Func<R> func, params object[] exception)
         {
             return Execute(func, maxRetries, exception);
         }
 
-        public R Execute<R>(Func<R> func, int retryCount, object[] exceptionInfo = null)
+        public R Execute<R>(Func<R> func, int retryCount, params object[] exceptionInfo)
         {
             int currentRetryCount = 0;
 

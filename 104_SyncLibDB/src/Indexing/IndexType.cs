@@ -25,5 +25,7 @@ namespace SyncLib.DB.Indexing
         PATH_INDEX,
         Recover,
         Slow,
+        // Added: the spelling 009 RootIndexer reports a full index with.
+        fullIndex = FullIndex,
     }
 }

@@ -1,4 +1,4 @@
-using SyncLib.Cancellation;
+using DaldeNor;
 using Logging;
 using System;
 using System.Collections.Generic;
@@ -86,18 +86,18 @@ namespace SyncLib.Client.Indexing
 
                 switch (action)
                 {
-                    case ScheduledAction.Root:
+                    case ScheduledAction.FullIndex:
                         // A root request is stored as the empty relative path with the root flag
                         // set, which the loader turns back into a full index.
                         toIndexPaths.Add(new IndexPath(pathfactory.CreateFromRelativePath(""), true));
                         break;
-                    case ScheduledAction.Path:
+                    case ScheduledAction.PathIndex:
                         if (param.Data is IPath data1)
                         {
                             toIndexPaths.Add(new IndexPath(data1, false));
                         }
                         break;
-                    case ScheduledAction.Paths:
+                    case ScheduledAction.PathsIndex:
                         if (param.Data is List<IPath> data2)
                         {
                             // One scheduled Paths entry becomes one IndexPath per contained path,
@@ -108,15 +108,15 @@ namespace SyncLib.Client.Indexing
                             });
                         }
                         break;
-                    case ScheduledAction.Event:
-                        if (param.Data is List<IReplicaEvent> data3)
+                    case ScheduledAction.EventIndex:
+                        if (param.Data is List<IO.filesystem.Watcher.IFilesystemEvent> data3)
                         {
                             data3.ForEach((evnt) =>
                             {
                                 // Event entries keep node, sync path, event type and
                                 // rename-candidate data so the event can be rebuilt exactly on
                                 // reload.
-                                IndexPath o = new IndexPath(evnt.Path, evnt.NodeType, evnt.SyncPathType, evnt.EventType, evnt.IsRenameCandidate);
+                                IndexPath o = new IndexPath(evnt.Path, evnt.EventType, evnt.IsRenameCandidate);
                                 toIndexPaths.Add(o);
                             });
                         }

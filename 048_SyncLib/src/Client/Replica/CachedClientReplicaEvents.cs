@@ -545,7 +545,7 @@ namespace SyncLib.Client.Replica
                             // deleted, so the prefix match itself happens only in the DB.
                             var eventKeys = eventsToDelete.Select((e) => { return e.Path; }).ToList();
 
-                            var removedFromCache = new List<KeyValuePair<bool, Event>>();
+                            var removedFromCache = new List<Event>();
 
                             foreach (var key in eventKeys)
                             {
@@ -593,7 +593,7 @@ namespace SyncLib.Client.Replica
                         {
                             var eventKeys = eventsToDelete.Select((e) => { return e.Path; }).ToList();
 
-                            var removedFromCache = new List<KeyValuePair<bool, Event>>();
+                            var removedFromCache = new List<Event>();
 
                             foreach (var key in eventKeys)
                             {

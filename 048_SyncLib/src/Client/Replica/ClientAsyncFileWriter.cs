@@ -6,12 +6,9 @@ using IO;
 using DB.Models;
 using Sync.Node;
 using Sync.Utilities;
-using Utilities.Cancellation;
-using Messaging.Messages.Delta;
 using System.Threading;
 using IO.Filesystem;
 using AccessControl;
-using SyncLib.Client.IO.FileSystem;
 using SyncLib.Client.Replica.FileSystem;
 
 

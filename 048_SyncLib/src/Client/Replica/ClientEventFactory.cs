@@ -1,6 +1,6 @@
 using SyncLib.DB;
 using SyncLib.DB.Models.Info;
-using SyncLib.IO;
+using IO;
 
 namespace SyncLib.Client.Replica {
     /// <summary>

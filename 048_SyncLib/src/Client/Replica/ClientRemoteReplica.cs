@@ -20,6 +20,7 @@ using System.Threading.Tasks;
 
 namespace SyncLib.Client.Replica
 {
+    using Event = SyncLib.DB.Models.Event;
     /// <summary>
     /// Implementation of the IReplica for the client (sending) side of the sync
     /// </summary>

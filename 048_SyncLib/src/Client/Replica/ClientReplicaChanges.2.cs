@@ -2,7 +2,6 @@ using SyncLib.DB.Models.Info;
 using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
-using DB.Connections.SqlLite;
 using DB.Data.Connection;
 using IO.Path;
 using DaldeNor;
@@ -10,16 +9,11 @@ using Sync;
 using Sync.Archive;
 using SyncLib.Archive;
 using SyncLib.DB;
-using SyncLib.DB.DbAccess;
 using SyncLib.DB.Models;
 using Sync.Replica;
 using Sync.Node;
-using Dornevio.Sync.Replica;
 using DB;
-using Messaging.Payload;
-using Team = DB.Enum.Team;
 using IO;
-using Message = DB.Message;
 
 namespace SyncLib.Client.Replica
 {

@@ -16,11 +16,11 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using DaldeNor;
-using DaldeNor.ExceptionExtensions;
 
 
 namespace SyncLib.Client.Replica
 {
+    using Event = SyncLib.DB.Models.Event;
     public class ClientReplicaChanges : CancellableByToken, IClientReplicaChanges
     {
         private readonly string WorkspaceName;

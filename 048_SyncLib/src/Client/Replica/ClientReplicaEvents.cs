@@ -638,7 +638,7 @@ namespace SyncLib.Client.Replica
                     // matching relies on them being lowercase too.
                     var basePath = PathHelper.EnsurePathEndsWithDirectorySeparatorIfNotEmpty(pRelativePath.ToLower());
                     var alteredEvents = new List<Event>();
-                    foreach (var dbAlteredEvent in handler.Events.Find(e => e.GetSyncType() == SyncType.Alter).ToList())
+                    foreach (var dbAlteredEvent in handler.Events.Find(e => e.GetSyncType() == SyncPathType.Alter).ToList())
                     {
                         // Both sides end in a separator, so the folder itself and its descendants
                         // match but a sibling that shares the prefix does not. Base "Docs" becomes

@@ -4,6 +4,7 @@ using System.Linq;
 
 namespace SyncLib.Client.Replica
 {
+    using Event = SyncLib.DB.Models.Event;
     public class EventChanges
     {
         /// <summary>

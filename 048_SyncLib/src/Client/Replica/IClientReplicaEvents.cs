@@ -4,7 +4,6 @@ using IO.Path;
 using SyncLib.DB.Models.Info;
 using SyncLib.DB.Models;
 using System.Collections.Generic;
-using SyncLib.DB.DbAccess;
 using DaldeNor;
 using SyncLib.DB;
 using Sync;
@@ -13,10 +12,8 @@ using System.Linq.Expressions;
 using SyncLib.Event;
 using Messaging;
 using IO;
-using Team = DB.Enum.Team;
 using System;
 using System.Data.SQLite;
-using Dornevio.Sync.Replica;
 
 namespace SyncLib.Client.Replica
 {

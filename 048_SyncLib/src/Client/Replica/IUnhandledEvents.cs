@@ -4,6 +4,7 @@ using SyncLib.DB.Models;
 
 namespace SyncLib.Client.Replica
 {
+    using Event = SyncLib.DB.Models.Event;
     /// <remarks>
     /// Brief: SyncLib_Client_Replica_IUnhandledEvents interface specifies the methods and properties of SyncLib 
     /// Replica unhandled events.

@@ -4,6 +4,7 @@ using SyncLib.DB.Models;
 
 namespace SyncLib.Client.Replica
 {
+    using Event = SyncLib.DB.Models.Event;
     /// <summary>
     /// Common base type, so callers can catch every replica event failure with one clause.
     /// </summary>
