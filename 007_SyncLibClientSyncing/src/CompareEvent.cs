@@ -3,6 +3,7 @@ using SyncLib.DB.Models;
 
 namespace SyncLib.Client.Syncing
 {
+    using Event = SyncLib.DB.Models.Event;
     /// <summary>
     /// Wraps one sync event with its conflict state. IsConflict is kept equal to whether
     /// ConflictTypes is non-null by every setter except ResolveConflict, which clears both.

@@ -8,6 +8,7 @@ using IO.Path;
 
 namespace SyncLib.Client.Syncing
 {
+    using Event = SyncLib.DB.Models.Event;
     public struct NewPathEntries
     {
         public List<Event> LocalEvents { get; set; }

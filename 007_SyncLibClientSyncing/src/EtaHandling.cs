@@ -1,5 +1,6 @@
 namespace SyncLib.Client.Syncing
 {
+    using DB = SyncLib.DB;
     using System;
     using System.Diagnostics.CodeAnalysis;
     using DaldeNor;

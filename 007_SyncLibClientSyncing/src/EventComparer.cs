@@ -14,10 +14,10 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using IO;
-using Sync.Comparing;
 
 namespace SyncLib.Client.Syncing
 {
+    using DB = SyncLib.DB;
     public class EventComparer : IEventComparer, ITokenCancelled
     {
         private static readonly ILog log = LogManager.GetClassLogger(typeof(SyncEventGatherer));
@@ -180,7 +180,7 @@ namespace SyncLib.Client.Syncing
                 syncLog?.Info("Duplicate PathKeys are: " + string.Join(", ", duplicateStrings));
                 // The duplicates were only logged above. The exception carries the origin and an
                 // empty path key rather than the keys found.
-                throw new DuplicateNodesException(pPathOrigin, pathKey:"");
+                throw new DuplicateNodesException(pPathOrigin, "");
             }
         }
 

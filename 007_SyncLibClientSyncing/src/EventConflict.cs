@@ -2,6 +2,7 @@ using SyncLib.DB;
 
 namespace SyncLib.Client.Syncing
 {
+    using DB = SyncLib.DB;
     /// <summary>
     /// Pairs the event type and sync direction seen on the local and on the remote side of one
     /// path. A side with no event reads as Skip and SyncDirection.None.

@@ -14,6 +14,7 @@ using Sync.Replica;
 
 namespace SyncLib.Client.Syncing
 {
+    using DB = SyncLib.DB;
     /// <summary>
     /// Turns compare events into handlers and runs them, either one at a time on the calling thread
     /// or through the shared async queue keyed by the sync's UniqueId.

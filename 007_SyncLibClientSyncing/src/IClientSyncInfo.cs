@@ -1,5 +1,4 @@
 using Logging;
-using Dornevio.Sync.Replica;
 using Problems.Sync;
 using SyncLib.Client.Replica;
 using SyncLib.Indexing;

@@ -2,6 +2,7 @@ using SyncLib.DB.Models;
 
 namespace SyncLib.Client.Syncing
 {
+    using Event = SyncLib.DB.Models.Event;
     /// <summary>
     /// 
     /// A compare event is the result of comparing an IInfoPair with a ConflictAlgorithm. If the conflict boolean is 

@@ -21,12 +21,12 @@ namespace SyncLib.Client.Syncing
 
         public void SendDownloadProgressToHandler(string workspaceName, string relativePath, long processedData)
 		{
-            SyncProgressDelegator.Instance.SendProgressToHandler(SyncDataDirection.Download, workspaceName, relativePath, processedData);
+            SyncProgressDelegator.Instance.SendProgressToHandler(SyncDataDirection.Download, relativePath, processedData);
         }
 
         public void SendUploadProgressToHandler(string workspaceName, string relativePath, long processedData)
 		{
-            SyncProgressDelegator.Instance.SendProgressToHandler(SyncDataDirection.Upload, workspaceName, relativePath, processedData);
+            SyncProgressDelegator.Instance.SendProgressToHandler(SyncDataDirection.Upload, relativePath, processedData);
         }
     }
 }

@@ -5,15 +5,6 @@ using System;
 
 namespace SyncLib.Client.Syncing
 {
-    public interface ISyncDataHandler : ISyncHandler
-    {
-        long ProcessedDataSize { get; }
-        long RemainingDataSize { get; }
-        long TotalDataSize { get; }
-
-        void OnSyncDataProcessed(SyncDataDirection direction, long processedData);
-    }
-
     /// <summary>
     /// Tracks the bytes processed for one transfer and turns them into Progress, from 0 to 100.
     /// </summary>

@@ -3,6 +3,7 @@ using System;
 
 namespace SyncLib.Client.Syncing
 {
+    using Event = SyncLib.DB.Models.Event;
     /// <summary>
     /// Failure of a sync handler, with the event path and a SyncHandleResult.
     /// </summary>

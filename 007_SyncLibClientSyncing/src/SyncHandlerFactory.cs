@@ -9,6 +9,7 @@ using Logging;
 
 namespace SyncLib.Client.Syncing
 {
+    using DB = SyncLib.DB;
     /// <summary>
     /// Builds handlers by reflection from a type name worked out from each event, so every handler
     /// class must follow that naming scheme and have the six-argument constructor.

@@ -7,6 +7,6 @@ namespace Sync
     {
         public bool IsSyncing => SyncState == SyncState.Syncing;
 
-        public SyncState SyncState { get; internal set; }
+        public SyncState SyncState { get; protected internal set; }
     }
 }

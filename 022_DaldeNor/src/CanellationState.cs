@@ -11,5 +11,7 @@ namespace DaldeNor
         Running = 0,
         Cancelling = 1,
         Cancelled = 2,
+        // Added: what 007 ReplicaComparer checks for "no cancel under way".
+        None = Running,
     }
 }

@@ -13,5 +13,9 @@ namespace Ignores {
 		Synchronize = KeepAllRuleses,
 		// Added: what 048 ClientRemoteReplica filters child listings with; filtered as User.
 		Children = 4,
+		// Added: the modes 007 filters remote events (Include, RelativePath) and local events (Exclude) with; filtered as User.
+		RelativePath = 5,
+		Include = 6,
+		Exclude = 7,
 	}
 }

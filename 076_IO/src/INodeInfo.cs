@@ -6,7 +6,9 @@ namespace IO
     {
         Directory, File,
         // Added: the spelling 009 IndexErrorsComponent compares node types with; the same two kinds.
-        DIRECTORY = Directory, FILE = File
+        DIRECTORY = Directory, FILE = File,
+        // Added: the spellings 007 (node caches, conflict handler, event gatherer) use for the same two kinds.
+        DirectoryNode = Directory, directory = Directory, FileNode = File
     }
 
     /// <summary>

@@ -25,6 +25,17 @@ namespace Problems.Sync
 		Invalid = 17,
 		Renaming = 18,
 		CouldNotBeRetrieved = 19,
-		AutoresolvedConflictRename = 20
+		AutoresolvedConflictRename = 20,
+		// Added: names 007 (SyncLib.Client.Syncing) reports problems with. Where a name means a kind above it is that
+		// kind; the rest are kinds of their own.
+		Sync_Fail = Unknown, Sync_FileNameTooLong = PathTooLong, Local_InvalidCharacters = InvalidCharacters,
+		Local_FileDoesntExist = FileNotFound, Local_Virus = Virus, Sync_PermissionsDenied = RemotePermissionDenied,
+		Local_FileLocked = Locked, Local_IncompatibleCaseSenstivity = CaseSensitivity,
+		Sync_AccountStorageQuotaExceededLocally = QuotaExceeded, CANNOT_STAGE_FILE_PATH_TOO_LONG = PathTooLong,
+		CANNOT_STAGE_FILE_LOCKED_ON_CLIENT = Locked, CANNOT_STAGE_FILE_DOESNT_EXIST = FileNotFound,
+		CANNOT_STAGE_FILE_ACCESS_DENIED = LocalPermissionDenied, CANNOT_STAGE_FILE_GENERAL_FAILURE = Unknown,
+		Local_RecycleBinFull = 21, CANNOT_STAGE_FILE_EXCEEDS_CONFIGURED_MAX_SYNC_FILE_SIZE = 22,
+		CANNOT_STAGE_FILE_OUT_OF_SPACE_ON_DESTINATION = 23, CANNOT_STAGE_FILE_NO_SUCH_ROOT_NODE = 24,
+		CANNOT_STAGE_FILE_NOT_AVAILABLE_ON_SERVER = 25, CANNOT_STAGE_FILE_WRONG_FILE_TYPE = 26, CANNOT_STAGE_FILE_NO_FILENAME = 27,
 	}
 }

@@ -7,6 +7,10 @@ namespace IO.Helpers
     {
         None,
         Folder,
-        RootFolder
+        RootFolder,
+        // Added: the names 007 ReplicaComparer gives the two recursive modes (only recursive: the outermost folder
+        // is kept; add-and-delete: the top-level folder).
+        KeepFirstPath = Folder,
+        KeepLongestPath = RootFolder
     }
 }

@@ -107,5 +107,18 @@ namespace Messaging.Enum
         CONTAINS_INVALID_CHARACTER = InvalidCharacters, FILE_TRANSFER_VERIFICATION_FAILED = VerificationFailed,
         VerifyFail = VerificationFailed, TEMP_FILE_NOT_DELETABLE = TempFileCouldNotBeDeleted, IO_ERROR = IOError,
         FileIOError = IOError, VersionmismatchParentDirectoryNotEmpty = DirectoryNotEmpty,
+
+        // Added: names 007 (SyncLib.Client.Syncing) uses. Where a name means a code above it is that code;
+        // the rest are codes of their own.
+        Error_DirectoryNotEmpty = DirectoryNotEmpty, Error_InfectedFile = VirusFound, Error_Permissions = UnAuthorized,
+        Error_WrongFileName = InvalidCharacters, Error_UnsuccessfulAuthentication = AuthenticationFailed,
+        Error_SyncCancelled = Cancelled, Error_InUse = Locked, Error_IncompatibleCaseSensitivity = IncompatibleCaseSensitivity,
+        Error_AccountStorageQuotaExceededLocally = QuotaExceeded, SynchronizationConflictTargetLocked = Locked,
+        FileLocked = Locked, NoSuchFile = FileNotFound, NotAFile = IncorrectNodeType, AccessDenied = UnAuthorized,
+        Forbidden = RefusedDeniedPath, Offline = Disconnect,
+        Aborted = 30, Error_PathNotFoundLocalOrRemote = 31, Error_SyncRevert = 32, Error_InProgress = 33,
+        Error_UnknownServerError = 34, Error_NoCompareId = 35, Error_OutOfOrderEvent = 36, Error_UnknownCompareState = 37,
+        Successfull_NodesDontMatchAndDestinationNewer = 38, Successfull_SyncDone = 39, FileTooBig = 40, DestinationFull = 41,
+        NotKnownRootStage = 42, NotAvailableStage = 43, NoFilename = 44, PathTooLong = 45,
     }
 }

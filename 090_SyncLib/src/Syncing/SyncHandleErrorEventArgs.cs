@@ -2,8 +2,9 @@ using Problems.Sync;
 using SyncLib.DB.Models;
 using System;
 
-namespace SyncLib.Syncing
+namespace SyncLib.Client.Syncing
 {
+    using Event = SyncLib.DB.Models.Event;
     /// <summary>
     /// Carries the sync error to report for the event whose handler failed.
     /// </summary>

@@ -1,7 +1,7 @@
 using SyncLib.Event;
 using System;
 
-namespace SyncLib.Syncing
+namespace SyncLib.Client.Syncing
 {
     /// <summary>
     /// Eventargs for SyncHandler's events

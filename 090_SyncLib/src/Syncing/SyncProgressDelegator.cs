@@ -1,7 +1,7 @@
 using SyncLib.Event;
 using System.Collections.Generic;
 
-namespace SyncLib.Syncing
+namespace SyncLib.Client.Syncing
 {
     /// <summary>
     /// Process-wide hub that routes per-file transfer progress to the sync handler registered for

@@ -7,7 +7,6 @@ using Messaging.Enum;
 using SyncLib.Client.Replica;
 using SyncLib.DB;
 using SyncLib.DB.Models;
-using Sync.Replica.AccessControl;
 using Sync.Replica;
 using Sync.Utilities;
 using System;
@@ -73,7 +72,7 @@ namespace SyncLib.Client.Syncing.Local.Directory
                         }
 
                         //Remote is not there but local node so delete local and do nothing
-                        LocalReplica.Delete(localPath);
+                        LocalReplica.Delete(localPath, IO.NodeType.Directory);
                         syncLog.Info("-----> Revert local directory delete, remote directory does not exist anymore, " +
                                      $"delete local directory {CompareEvent.Event.Path}");
                         return SyncHandleResult.Success;
@@ -84,7 +83,7 @@ namespace SyncLib.Client.Syncing.Local.Directory
                     if (LocalReplica.Permissions.HighestAccessType(localPath.ToRelativePath(),SearchOptions.None) == AccessType.None)
                     {
                         //local directory does not have permissions to the directory, delete the local directory
-                        LocalReplica.Delete(localPath);
+                        LocalReplica.Delete(localPath, IO.NodeType.Directory);
                         syncLog.Info("-----> Revert local directory delete, delte local no access on directory " +
                                      $"{CompareEvent.Event.Path}");
                         return SyncHandleResult.Success;
@@ -145,7 +144,7 @@ namespace SyncLib.Client.Syncing.Local.Directory
                             if (LocalReplica.Permissions.HighestAccessType(localPath.ToRelativePath(), SearchOptions.None) == AccessType.None)
                             {
                                 // local directory does not have permissions to the directory, delete the local directory
-                                LocalReplica.Delete(localPath);
+                                LocalReplica.Delete(localPath, IO.NodeType.Directory);
                                 syncLog.Info("-----> Revert local directory delete, delte local no access on directory " +
                                              $"{CompareEvent.Event.Path}");
                                 return SyncHandleResult.Success;

@@ -7,7 +7,6 @@ using Messaging.Enum;
 using SyncLib.Client.Replica;
 using SyncLib.DB;
 using SyncLib.DB.Models;
-using Sync.Replica.AccessControl;
 using Sync.Replica;
 using Sync.Utilities;
 using System;
@@ -68,7 +67,7 @@ namespace SyncLib.Client.Syncing.Local.Directory
                         }
 
                         //Remote is not there but local node so delete local and do nothing
-                        LocalReplica.Delete(localPath);
+                        LocalReplica.Delete(localPath, IO.NodeType.Directory);
                         syncLog.Info("-----> Revert local directory new, remote directory does not exist anymore, " +
                                      $"delete local directory {CompareEvent.Event.Path}");
                         return SyncHandleResult.Success;
@@ -79,7 +78,7 @@ namespace SyncLib.Client.Syncing.Local.Directory
                     if (LocalReplica.Permissions.HighestAccessType(localPath.ToRelativePath(), SearchOptions.None) == AccessType.None)
                     {
                         //local directory does not have permissions to the directory, delete the local directory
-                        LocalReplica.Delete(localPath);
+                        LocalReplica.Delete(localPath, IO.NodeType.Directory);
                         syncLog.Info("-----> Revert local directory delnewete, delte local no access on directory " +
                                      $"{CompareEvent.Event.Path}");
                         return SyncHandleResult.Success;
@@ -138,7 +137,7 @@ namespace SyncLib.Client.Syncing.Local.Directory
                             if (LocalReplica.Permissions.HighestAccessType(localPath.ToRelativePath(), SearchOptions.None) == AccessType.None)
                             {
                                 // local directory does not have permissions to the directory, delete the local directory
-                                LocalReplica.Delete(localPath);
+                                LocalReplica.Delete(localPath, IO.NodeType.Directory);
                                 syncLog.Info("-----> Revert local directory new, delte local no access on directory " +
                                              $"{CompareEvent.Event.Path}");
                                 return SyncHandleResult.Success;

@@ -9,7 +9,6 @@ using IO;
 using DaldeNor;
 using Sync.Replica;
 using Sync.Utilities;
-using Path = IO.Path.Path;
 using SyncLib.Client.Indexing;
 using SyncLib.Client.Replica;
 using IO.Path;

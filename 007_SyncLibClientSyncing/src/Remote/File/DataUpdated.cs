@@ -10,7 +10,7 @@ using System.Collections.Generic;
 
 namespace SyncLib.Client.Syncing.Remote.File
 {
-    public class DataUpdated 
+    public partial class DataUpdated 
         : DownloadDataHandler
     {
         #region members

@@ -15,7 +15,7 @@ namespace SyncLib.Client.Syncing.Remote.File
     /// <summary>
     /// Created a file on the local replica
     /// </summary>
-    public class New : DownloadDataHandler
+    public partial class New : DownloadDataHandler
     {
         readonly Sync.Messaging.Enum.TransferType _transferType;
 
