@@ -13,5 +13,7 @@ namespace DaldeNor
         Cancelled = 2,
         // Added: what 007 ReplicaComparer checks for "no cancel under way".
         None = Running,
+        // Added: what 057 FileSystemWatcherWrapper checks for the same state.
+        NotCanceled = Running,
     }
 }

@@ -17,7 +17,7 @@ namespace SyncLib.Client.EventSupply
         public ClientEventSupplier(IClientLocalReplica replica, ILog logger)
         {
             // The gatherer is built here from the replica, so each supplier owns its own gatherer.
-            gatherer = new SyncEventGatherer(replica, logger: logger);
+            gatherer = new SyncEventGatherer(replica, null, logger);
         }
 
         public EventResult GetRecursiveEventsFromPath(IPath path)

@@ -17,11 +17,18 @@ namespace IO.filesystem.Watcher
         SyncRename,
         // Added: the default of 052 IndexPath.EventType (SyncLib.Client.DB) that no copy declared.
         Other,
-        // Added: members 009 FilesystemIndexer and FilesystemEventTypeConverter use and no copy declared.
-        ChangeAndCreated,
-        Changed,
-        RenamedFromThis,
-        RenamedToThis,
+        // Added: the names 009 FilesystemIndexer and 057 EventConverter give the watcher's kinds above.
+        ChangeAndCreated = New,
+        Added = New,
+        Changed = DataUpdated,
+        Modified = DataUpdated,
+        RenamedFromThis = RenameDelete,
+        RenamedFrom = RenameDelete,
+        RenamedToThis = RenameNew,
+        RenamedTo = RenameNew,
+        // Added: further members 009 FilesystemIndexer, FilesystemEventTypeConverter, 048 FilesystemEventPathOptimizer
+        // and 057 EventConverter use and no copy declared.
+        Renamed = Other + 1,
         Invalidated,
         FILE_MODIFIED,
         FILE_MOVED,
