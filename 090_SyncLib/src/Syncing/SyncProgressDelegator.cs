@@ -1,5 +1,6 @@
 using SyncLib.Event;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace SyncLib.Client.Syncing
 {
@@ -84,6 +85,22 @@ namespace SyncLib.Client.Syncing
                     // Removes the path entry even if another handler has since taken that path
                     // over.
                     _FileListeners.Remove(((ISyncHandler)subscriber).CompareEvent.Event.Path);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Added from its caller (065 NewSyncJob, when a sync of the workspace ends): drops the handlers still
+        /// registered for that workspace.
+        /// </summary>
+        public void Cleanup(string workspaceName)
+        {
+            lock (_syncroot)
+            {
+                foreach (var handler in _RegisteredHandlers.Values.Where(h => ((ISyncHandler)h).LocalReplica?.WorkspaceName == workspaceName).ToList())
+                {
+                    _RegisteredHandlers.Remove(handler.UniqueId);
+                    _FileListeners.Remove(((ISyncHandler)handler).CompareEvent.Event.Path);
                 }
             }
         }
