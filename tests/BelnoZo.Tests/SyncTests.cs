@@ -285,6 +285,27 @@ namespace BelnoZo.Tests
         }
 
         [Fact]
+        public void Sync_errors_are_counted_per_path_code_and_direction()
+        {
+            var errors = new SyncErrors(null, null);
+            var a = new RootedPath("/r", "A.txt");
+            errors.AddError(a, ResponseCode.ParentNotFound, true);
+            errors.AddError(new RootedPath("/r", "a.TXT"), ResponseCode.ParentNotFound, true);
+            errors.AddError(a, ResponseCode.Locked, false);
+
+            var (local, remote) = errors.GetErrorCodesForPath(a);
+            Assert.Equal(2, local[ResponseCode.ParentNotFound]);
+            Assert.Equal(ResponseCode.Locked, Assert.Single(remote.Keys));
+            var (localPaths, remotePaths) = errors.GetPathsForError(ResponseCode.ParentNotFound);
+            Assert.Single(localPaths);
+            Assert.Empty(remotePaths);
+
+            Assert.True(errors.RemoveError(a, true));
+            Assert.False(errors.ContainsErrorCode(ResponseCode.ParentNotFound));
+            Assert.Equal(1, errors.GetErrorCountForPath(a, ResponseCode.Locked));
+        }
+
+        [Fact]
         public void Deleting_a_folder_removes_it_when_only_ignored_entries_are_left_and_refuses_otherwise()
         {
             var replica = Replica("d", new IgnoreFilter(new List<string> { @"\.DS_Store$" }, new List<string>()));
