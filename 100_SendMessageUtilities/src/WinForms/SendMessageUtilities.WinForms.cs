@@ -29,7 +29,7 @@ namespace SendMessageUtilities.WinForms {
 	public class IpcClient : Interfaces.IIpcClient {
 		#region DllImport
 		[DllImport("user32.dll",EntryPoint="SendMessage"       )] static extern IntPtr SendMessage       (IntPtr hWnd,WndMsg Msg,IntPtr wParam,ref CopyDataStruct lParam                                 );
-		[DllImport("user32.dll",EntryPoint="SendMessageTimeout")] static extern IntPtr SendMessageTimeout(IntPtr hWnd,WndMsg Msg,IntPtr wParam,ref CopyDataStruct lParam,uint fuFlags,uint uTimeout,long lpdwResult);
+		[DllImport("user32.dll",EntryPoint="SendMessageTimeout")] static extern IntPtr SendMessageTimeout(IntPtr hWnd,WndMsg Msg,IntPtr wParam,ref CopyDataStruct lParam,uint fuFlags,uint uTimeout,IntPtr lpdwResult);
 		[DllImport("user32.dll",EntryPoint="FindWindow"        )] static extern IntPtr FindWindow        (string lpClassName,string lpWindowName);
 		#endregion DllImport
 
@@ -71,7 +71,7 @@ namespace SendMessageUtilities.WinForms {
 				try {
 					// Every message, not only Data, carries the struct in lParam. The call waits
 					// at most 50 ms, and its result is ignored.
-					SendMessageTimeout(lhWnd,dictIpcMsgToWndMsg[pIpcMessage],new IntPtr(pIpcData.Code),ref lgcdata,2,50,0)                              ;
+					SendMessageTimeout(lhWnd,dictIpcMsgToWndMsg[pIpcMessage],new IntPtr(pIpcData.Code),ref lgcdata,2,50,IntPtr.Zero)                           ;
 				} finally {
 					// Freed once the call returns; the listener must copy the text during the
 					// message, as lparamToString does.
