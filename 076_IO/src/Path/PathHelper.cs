@@ -310,7 +310,7 @@ namespace IO.Path
             return results;
         }
 
-        public static string EnsurePathEndsWithDirectorySeparatorIfNotEmpty(string path)
+        public static string EnsurePathEndsWithDirectorySeparatorIfNotEmpty(this string path)
         {
             if (string.IsNullOrEmpty(path))
             {

@@ -124,13 +124,13 @@ namespace IO.filesystem.windows.Watcher
                 switch (e.ChangeType)
                 {
                     case WatcherChangeTypes.Created:
-                        SendChange(new FilesystemEvent(WindowsPath.CreateFromRelativePath(rootPath.Absolute, relPath), FilesystemEventType.CREATED));
+                        SendChange(new FilesystemEvent(WindowsPath.CreateFromRelativePath(rootPath.Absolute, relPath), FilesystemEventType.New));
                         break;
                     case WatcherChangeTypes.Deleted:
-                        SendChange(new FilesystemEvent(WindowsPath.CreateFromRelativePath(rootPath.Absolute, relPath), FilesystemEventType.DELETED));
+                        SendChange(new FilesystemEvent(WindowsPath.CreateFromRelativePath(rootPath.Absolute, relPath), FilesystemEventType.Deleted));
                         break;
                     case WatcherChangeTypes.Changed:
-                        SendChange(new FilesystemEvent(WindowsPath.CreateFromRelativePath(rootPath.Absolute, relPath), FilesystemEventType.EDITED));
+                        SendChange(new FilesystemEvent(WindowsPath.CreateFromRelativePath(rootPath.Absolute, relPath), FilesystemEventType.DataUpdated));
                         break;
                     default:
                         Singleton<ErrorReportManager>.Instance.Report(2000,
@@ -186,7 +186,7 @@ namespace IO.filesystem.windows.Watcher
                 {
                     //above if identifies the Unison Sync Program and a present non permanent  solution is to create an event on the unison temporary file instead of the actual file being changed. This seems to be suggested by the fact that the temporary file strings are always found with the actual file name in an add and a delete file system event.
 
-                    SendChange(new FilesystemEvent(WindowsPath.CreateFromRelativePath(rootPath.Absolute, resultNewName), FilesystemEventType.ADDTEMP));
+                    SendChange(new FilesystemEvent(WindowsPath.CreateFromRelativePath(rootPath.Absolute, resultNewName), FilesystemEventType.New));
 
                     IO.filesystem.windows.Explorer.WindowsExplorer.Refresh(newPath);
                 }
@@ -200,8 +200,8 @@ namespace IO.filesystem.windows.Watcher
                     else // rename
                     {
                         // RENAMED_TO is always sent before RENAMED_FROM.
-                        SendChange(new FilesystemEvent(WindowsPath.CreateFromRelativePath(rootPath.Absolute, resultNewName), FilesystemEventType.RENAMED_TO, true));
-                        SendChange(new FilesystemEvent(WindowsPath.CreateFromRelativePath(rootPath.Absolute, resultOldName), FilesystemEventType.RENAMED_FROM, true));
+                        SendChange(new FilesystemEvent(WindowsPath.CreateFromRelativePath(rootPath.Absolute, resultNewName), FilesystemEventType.RenameNew, true));
+                        SendChange(new FilesystemEvent(WindowsPath.CreateFromRelativePath(rootPath.Absolute, resultOldName), FilesystemEventType.RenameDelete, true));
                     }
                 }
             }
