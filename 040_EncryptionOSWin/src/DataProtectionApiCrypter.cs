@@ -1,7 +1,7 @@
 using System;
 using System.Security.Cryptography;
 using System.Text;
-using Encryption.Basic;
+using Encryption;
 
 namespace Encryption.OS.Win
 {
