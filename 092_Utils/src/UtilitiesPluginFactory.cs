@@ -26,16 +26,16 @@ namespace Utils
             string typeName = typeof(T).Name.Substring(1);
 
             // Prepare the Windows wrapper.
-            string windowWrapperName = "Utils.Windows." + typeName;
+            string windowWrapperName = "Utilities.Windows." + typeName;
             // The typeName comes from dropping the interface's first character, so IFoo becomes
-            // "Utils.Windows.Foo". The DLL is looked up next to this assembly.
+            // "Utilities.Windows.Foo". The DLL is looked up next to this assembly.
             var windowsWrapperFileInfo = new AssemblyLoadInfo(windowWrapperName, System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) +
-                System.IO.Path.DirectorySeparatorChar + "Utils.Windows.dll");
+                System.IO.Path.DirectorySeparatorChar + "Utilities.Windows.dll");
 
             // Prepare the macOS wrapper.
-            string macOSWrapperName = "Utils.MacOS." + typeName;
+            string macOSWrapperName = "Utilities.MacOS." + typeName;
             var macOSWrapperFileInfo = new AssemblyLoadInfo(macOSWrapperName, System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) +
-                System.IO.Path.DirectorySeparatorChar + "Utils.MacOS.dll");
+                System.IO.Path.DirectorySeparatorChar + "Utilities.MacOS.dll");
 
             // Only Windows and MacOS are registered. On Linux or Unknown, detectAndCreateObject
             // throws NotSupportedException.
