@@ -128,6 +128,7 @@ namespace ErrorHandling
         EX_InvocationException,
         EX_AppDomainException,
         EX_ApplicationException,
+        ApplicationError = EX_ApplicationException, // name used by Utilities.Windows.NetworkMonitor
         SendLogFile = 1000,
         
         Validation_Error = 1100,

@@ -13,7 +13,8 @@ namespace Utilities.Interfaces
         Data,
         ContextEvent,
         Lookup,
-        RetrieveWorkspaces
+        RetrieveWorkspaces,
+        WM_ACTIVATE = Activate, QUIT = Quit, WM_COPYDATA = Data // names Utilities.Windows.IpcClient sends them by
     };
 
 }

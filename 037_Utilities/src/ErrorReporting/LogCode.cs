@@ -260,6 +260,7 @@ namespace Utilities.ErrorReporting {
 
         // Logging, not used that much, oldish log mechanism
         Logging = 1800,
+        ERROR_WRITING_MEMORY_TO_FILE = Logging, // name used by Utilities.Windows.CurrentMemoryLogger
 
         // Auto updater
         Updater = 1900,

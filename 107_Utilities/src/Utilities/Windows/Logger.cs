@@ -5,6 +5,7 @@ using log4net.Repository.Hierarchy;
 using log4net.Core;
 using log4net;
 using Utilities.Interfaces;
+using ILogger = Utilities.Interfaces.ILogger;
 
 namespace Utilities.Windows
 {
@@ -50,6 +51,12 @@ namespace Utilities.Windows
             CurrentMemoryLogger.DumpInternalCacheToLogFile(_strLogFile);
 
             
+        }
+
+        /// <summary>Writes the events buffered so far to the log file now, as the timer does every 20 seconds.</summary>
+        void ILogger.dump()
+        {
+            CurrentMemoryLogger.DumpInternalCacheToLogFile(_strLogFile);
         }             
     }
 }

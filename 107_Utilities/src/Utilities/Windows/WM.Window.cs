@@ -8,7 +8,9 @@ namespace Utilities.Windows
         WM_COPYDATA = 0x004A,
         WM_QUIT = 0x0012,
         WM_ENDSESSION = 0x0016,
-        WM_QUERYENDSESSION = 0x0011
+        WM_QUERYENDSESSION = 0x0011,
+        WM_CLOSE = 0x0010,
+        WM_DESTROY = 0x0002
     }
 
     /// <summary>
