@@ -11,7 +11,7 @@ namespace SHDocVw
     }
 
     /// <summary>An Internet Explorer or Explorer window: the IWebBrowser2 of the InternetExplorer coclass.</summary>
-    [Guid("D30C1661-CDAF-11D0-8A3E-00C04FC9E26E"), ComImport, TypeIdentifier]
+    [Guid("D30C1661-CDAF-11D0-8A3E-00C04FC9E26E"), ComImport, TypeIdentifier, InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface InternetExplorer : IWebBrowser2
     {
     }

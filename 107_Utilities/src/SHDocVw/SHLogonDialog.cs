@@ -9,7 +9,7 @@ namespace SHDocVw
     /// This COM interface is matched by its Guid. TypeIdentifier makes it type-equivalent with
     /// other assemblies that embed the same interface.
     /// </summary>
-    [Guid("D30C1661-CDAF-11D0-8A3E-00C04FC9E26E"), ComImport, TypeIdentifier, DefaultMember("Name")]
+    [Guid("D30C1661-CDAF-11D0-8A3E-00C04FC9E26E"), ComImport, TypeIdentifier, DefaultMember("Name"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface IWebBrowser2 : IWebBrowserApp
     {
         /// <summary>
