@@ -32,8 +32,9 @@ using FileSystem = System.IO.Abstractions.FileSystem;
 
 namespace BelnoZo.Tests
 {
-    // What the program's platform path classes (IO.Path.Path and its Unix/Windows subclasses: no copy in the tree) give:
-    // a path under a root, relative with '/', keyed in lower case.
+    // What the program's Unix path classes (081 UnixPath, whose IO.Path.Path base is in no part) give: a path under a
+    // root, relative with '/', keyed in lower case. (078's Windows paths make an absolute Unix path relative when the
+    // root is empty, as for the replica's temp folder.)
     internal class RootedPath : IPath
     {
         public RootedPath(string root, string relative) { Root = root; Relative = relative.Replace('\\', '/').Trim('/'); }
