@@ -5,13 +5,13 @@ namespace SyncLib.DB
     /// </summary>
     public enum AccessType : int
     {
+        Admin = 5,
+        LicenseExpired = 4,
         PreviewOnly = 3,
         ReadOnly = 2,
         ReadWrite = 1,
         None = 0,
         // Added: members that callers use and no copy of this enum declared.
-        LicenseExpired = 4,
-        Admin = 5,
         Allow = 6,
         Deny = 7,
         Forbidden = 8,
