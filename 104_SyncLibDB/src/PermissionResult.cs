@@ -13,6 +13,11 @@ namespace SyncLib.DB
         Admin,
         Full,
         ReadOnly,
-        Deny
+        Deny,
+        // Added: members that callers (027, 039) use and no copy of this enum declared.
+        Allowed,
+        Denied,
+        Granted,
+        Limited
     }
 }
