@@ -58,7 +58,7 @@ namespace ClientAPI
 
                 }
             }
-            catch (Exception ex)
+            catch (Exception ex) when (!(ex is Exceptions.NotLoggedOnException))
             {
                 // Any transport or parse failure becomes a response with Status.Exception instead
                 // of throwing to the caller.

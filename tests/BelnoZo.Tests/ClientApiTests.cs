@@ -19,6 +19,7 @@ using Xunit;
 namespace BelnoZo.Tests
 {
     // Api.Initialize sets process-wide URIs, so these tests run one at a time in one class.
+    [Collection("ClientAPI static URIs")]
     public class ClientApiTests
     {
         private const string Ok = "<Response><Status>Success</Status><Message>ok</Message>";

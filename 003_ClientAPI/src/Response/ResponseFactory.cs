@@ -49,6 +49,10 @@ namespace ClientAPI.Response
                 }
                 return (T)(IResponse)Activator.CreateInstance(typeof(T), status, message, xmlNode);
             }
+            catch (System.Reflection.TargetInvocationException ex) when (ex.InnerException is Exceptions.NotLoggedOnException)
+            {
+                throw ex.InnerException; // a NotLoggedIn reply reaches the caller as TokenResponse throws it
+            }
             catch (Exception ex)
             {
                 // Catches failures from the constructors themselves, such as a parse error in a

@@ -1,0 +1,170 @@
+// Stand-in for the BelnoZo controller and storage API (`/ctrller/api.php`, `/storage/api.php`), which no registry
+// serves: form POSTs with a `Task` field, XML replies `<Response><Status>n</Status><Message>..</Message>..`, status
+// numbers as in ClientAPI.Status (1 = success). Element names follow ClientAPI's and BelnoZo.Business' readers.
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Xml.Linq;
+
+namespace BelnoZoServer
+{
+    public class ApiService
+    {
+        private const int Success = 1, InvalidTask = 1005, FileserverNotFound = 2002, InvalidEmailAddress = 4003,
+            NotLoggedIn = 4004, UnauthorizedAction = 4006, FileserverLabelExists = 4018, InvalidFileserverLabel = 4020;
+        private static readonly Regex LabelRule = new Regex(@"^[\w][\w .-]{0,63}$");
+        private readonly Store store;
+        private readonly Func<bool> syncServerUp;
+
+        public ApiService(Store store, Func<bool> syncServerUp)
+        {
+            this.store = store;
+            this.syncServerUp = syncServerUp;
+        }
+
+        private class Fail : Exception
+        {
+            public readonly int Status;
+            public Fail(int status, string message) : base(message) { Status = status; }
+        }
+
+        /// <summary>The XML reply to one request; baseUrl is scheme://host:port the request came in on.</summary>
+        public string Handle(string path, NameValueCollection form, string baseUrl)
+        {
+            var task = form["Task"] ?? "";
+            var body = new List<object>();
+            int status = Success;
+            string message = "";
+            try
+            {
+                lock (store.Gate)
+                    body.AddRange(Run(task, path, form, baseUrl));
+            }
+            catch (Fail f)
+            {
+                status = f.Status;
+                message = f.Message;
+            }
+            return new XElement("Response", new XElement("Status", status), new XElement("Message", message), body).ToString(SaveOptions.DisableFormatting);
+        }
+
+        private IEnumerable<object> Run(string task, string path, NameValueCollection f, string baseUrl)
+        {
+            var location = Guid.TryParse(f["LocationID"], out var l) ? l : Guid.Empty;
+            switch (task)
+            {
+                case "CreateAccount":
+                {
+                    var email = (f["Email"] ?? "").Trim();
+                    if (!Regex.IsMatch(email, @"^[^@\s]+@[^@\s]+$")) throw new Fail(InvalidEmailAddress, "Invalid email address");
+                    if (store.Accounts.ContainsKey(email)) throw new Fail(UnauthorizedAction, "An account with this email exists");
+                    if (string.IsNullOrEmpty(f["Password"])) throw new Fail(UnauthorizedAction, "Password required");
+                    var account = store.AddAccount(email, f["Password"], f["FirstName"], f["LastName"], string.Equals(f["SkipConfirm"], "true", StringComparison.OrdinalIgnoreCase));
+                    account.Language = f["Language"] ?? account.Language;
+                    account.Brand = f["Brand"] ?? "";
+                    return new object[] { new XElement("Token", store.NewToken(account)) };
+                }
+                case "Logon":
+                {
+                    var name = f["Email"] ?? f["Username"];
+                    if (name == null || !store.Accounts.TryGetValue(name, out var account) || account.Password != f["Password"])
+                        throw new Fail(NotLoggedIn, "Incorrect logon details");
+                    return new object[] { new XElement("Token", store.NewToken(account)) };
+                }
+                case "Logout":
+                    Caller(f);
+                    store.Tokens.Remove(f["Token"]);
+                    return new object[0];
+                case "GetAccountInfo":
+                {
+                    var a = Caller(f);
+                    var expiry = a.Confirmed ? "" : new DateTimeOffset(a.Created.AddDays(14)).ToUnixTimeSeconds().ToString();
+                    return new object[] { new XElement("AccountInfo", new XElement("Name", a.Email), new XElement("FirstName", a.FirstName),
+                        new XElement("LastName", a.LastName), new XElement("Email", a.Email), new XElement("Language", a.Language),
+                        new XElement("BrandingID", a.Brand), new XElement("TwoFactorSecret", ""), new XElement("Confirmed", a.Confirmed ? "true" : "false"),
+                        new XElement("ConfirmationExpiryDateSeconds", expiry), new XElement("IsTrial", "false"), new XElement("TrialExpiryDateSeconds", "")) };
+                }
+                case "GetFileservers":
+                {
+                    var a = Caller(f);
+                    return new object[] { new XElement("Fileservers", store.WorkspacesOf(a).Select(w => Element(w, baseUrl, false))) };
+                }
+                case "GetFileserverInfo":
+                {
+                    var a = f["Token"] == null ? null : Caller(f);
+                    var ws = f["FileserverName"] != null ? store.ByName(f["FileserverName"]) : store.ByLabel(f["FileserverLabel"]);
+                    if (ws == null || a != null && store.PermissionOf(ws, a) == null) throw new Fail(FileserverNotFound, "Fileserver not found");
+                    return new object[] { new XElement("Fileservers", Element(ws, baseUrl, true)) };
+                }
+                case "CheckFileserverLabel":
+                    return new object[] { new XElement("FileserverLabel", FreeLabel(f["FileserverLabel"])) };
+                case "CreateFileserver":
+                {
+                    var a = Caller(f);
+                    var ws = store.CreateWorkspace(a, FreeLabel(f["FileserverLabel"]));
+                    store.Post(a.Email, location, "NewWorkspace", new XElement("Workspace", new XElement("WorkspaceName", ws.Name), new XElement("Label", ws.Label)));
+                    return new object[] { new XElement("Fileservers", Element(ws, baseUrl, false)) };
+                }
+                case "GetPermissions":
+                {
+                    var a = Caller(f);
+                    var ws = store.ByName(f["FileserverName"]);
+                    if (ws == null || store.PermissionOf(ws, a) == null) throw new Fail(FileserverNotFound, "Fileserver not found");
+                    var wanted = ws.Permissions.Where(p => string.IsNullOrEmpty(f["Email"]) || string.Equals(p.Email, f["Email"], StringComparison.OrdinalIgnoreCase))
+                                               .Where(p => string.IsNullOrEmpty(f["Path"]) || p.Path == Store.Norm(f["Path"]));
+                    return new object[] { new XElement("Permissions", wanted.Select(p => new XElement("Permission", new XElement("Email", p.Email),
+                        new XElement("Path", p.Path), new XElement("Access", p.Access), new XElement("AllowInvite", p.AllowInvite),
+                        new XElement("AllowFolderLink", p.AllowFolderLink), new XElement("AllowWidget", p.AllowWidget),
+                        new XElement("AllowEmail2Folder", p.AllowEmail2Folder), new XElement("Status", p.Status)))) };
+                }
+                case "Poll":
+                {
+                    var a = Caller(f);
+                    return new object[] { new XElement("Messages", store.TakePipe(a, location).Select(m => new XElement("PipeMsg",
+                        new XElement("Header", new XElement("Task", m.Task), new XElement("AccountName", a.Email), new XElement("Password", ""),
+                            new XElement("LocationID", m.Origin), new XElement("ClientVersion", ""),
+                            new XElement("CreationTstamp", m.Created.ToString("yyyy-MM-dd HH:mm:ss"))),
+                        new XElement("Body", m.Body)))) };
+                }
+                case "GetClientSettings":
+                    return new object[] { SettingsElement() };
+                case "GetServiceStatus":
+                {
+                    var services = new List<string> { path.StartsWith("/storage") ? "StorageApi" : "ControllerApi" };
+                    if (syncServerUp()) services.Add("PersistentConnection");
+                    return new object[] { new XElement("Services", services.Select(s => new XElement("Service", new XElement("Type", s), new XElement("Status", "Available")))) };
+                }
+                case "DashboardLog":
+                    Console.WriteLine($"DashboardLog from {f["LocationID"]}: {f["LogCode"]} {f["LogMsg"]} - {f["LogDescription"]}");
+                    return new object[0];
+                default:
+                    throw new Fail(InvalidTask, "Unknown task " + task);
+            }
+        }
+
+        public XElement SettingsElement()
+        {
+            lock (store.Gate)
+                return new XElement("Settings", store.Settings.Select(s => new XElement("Setting", new XElement("Name", s.Key), new XElement("Value", s.Value))));
+        }
+
+        private Account Caller(NameValueCollection f) => store.ByToken(f["Token"]) ?? throw new Fail(NotLoggedIn, "Not logged in");
+
+        private string FreeLabel(string label)
+        {
+            label = (label ?? "").Trim();
+            if (!LabelRule.IsMatch(label)) throw new Fail(InvalidFileserverLabel, "Invalid fileserver label");
+            if (store.ByLabel(label) != null) throw new Fail(FileserverLabelExists, "Fileserver label exists");
+            return label;
+        }
+
+        private XElement Element(Workspace w, string baseUrl, bool extended) =>
+            new XElement("Fileserver", new XElement("Name", w.Name), new XElement("Label", w.Label), new XElement("Type", "Workspace"),
+                new XElement("StorageApiUrl", baseUrl + "/storage/api.php"), new XElement("InstallStatus", "Installed"),
+                new XElement("Quota", store.QuotaMB), new XElement("QuotaWarningLevel", store.QuotaMB * 9 / 10),
+                new XElement("SendUserList", w.Permissions.Count > 1), new XElement("OwnerEmail", w.OwnerEmail),
+                new XElement("OpenEmail2Folder", false), new XElement("WebDAVUrl", baseUrl + "/webdav/" + w.Name), extended ? new XElement("Size", w.Size) : null);
+    }
+}
