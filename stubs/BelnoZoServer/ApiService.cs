@@ -14,7 +14,7 @@ namespace BelnoZoServer
     {
         private const int Success = 1, InvalidTask = 1005, FileserverNotFound = 2002, InvalidEmailAddress = 4003,
             NotLoggedIn = 4004, UnauthorizedAction = 4006, FileserverLabelExists = 4018, InvalidFileserverLabel = 4020;
-        private static readonly Regex LabelRule = new Regex(@"^[\w][\w .-]{0,63}$");
+        private static readonly Regex LabelRule = new Regex(@"^[^\x00-\x1f/\\:*?""<>|.][^\x00-\x1f/\\:*?""<>|]{0,63}$"); // a label names a folder
         private readonly Store store;
         private readonly Func<bool> syncServerUp;
 

@@ -114,7 +114,14 @@ namespace BelnoZoServer
                 reply = MessageFactory.GetResponseMessage((RequestMessage)message, (e as SyncException)?.Code ?? ResponseCode.Error);
             }
             reply.ID = message.ID;
-            socket.Client.Send(reply);
+            try
+            {
+                socket.Client.Send(reply);
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine($"Reply to {message.Name} not sent: {e.Message}");
+            }
         }
 
         private async Task<IResponseMessage> Answer(SyncSocket socket, IRequestMessage message)
