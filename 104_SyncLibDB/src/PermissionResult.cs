@@ -14,10 +14,10 @@ namespace SyncLib.DB
         Full,
         ReadOnly,
         Deny,
-        // Added: members that callers use and no copy of this enum declared.
+        // Added: members that callers (027, 039) use and no copy of this enum declared.
         Allowed,
         Denied,
         Granted,
-        Limited,
+        Limited
     }
 }
