@@ -14,13 +14,13 @@ namespace ShellExtension.WaitingForSync
     /// <summary>
     /// Only items in the waiting-for-sync status get this overlay.
     /// </summary>
-    public override IEnumerable<Status> RepresentingStatusses { get { yield return Status.WAITING_FOR_SYNC; } }
+    public override IEnumerable<Status> RepresentingStatusses { get { yield return Status.NotInSync; } }
 
     protected override Icon GetOverlayIcon()
     {
       try
       {
-        return ResourceProvider.GetIcon(ResourceName.WaitingForSyncIcon);
+        return ResourceProvider.GetIcon(ResourceName.WaitingForSync);
       }
       catch (Exception ex)
       {

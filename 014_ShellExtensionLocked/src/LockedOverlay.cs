@@ -19,7 +19,7 @@ namespace ShellExtension.Locked
         {
             get
             {
-                yield return Status.LOCKED;
+                yield return Status.Locked;
             }
         }
 
@@ -27,7 +27,7 @@ namespace ShellExtension.Locked
         {
             try
             {
-                return ResourceProvider.GetIcon(ResourceName.LOCKED_OVERLAY);
+                return ResourceProvider.GetIcon(ResourceName.Locked);
             }
             catch (Exception exc)
             {

@@ -15,7 +15,7 @@ namespace ShellExtension.InSync
 			get
 			{
 				// Only up-to-date files get this overlay.
-				yield return Status.uptodate;
+				yield return Status.InSync;
 			}
 		}
 
@@ -23,7 +23,7 @@ namespace ShellExtension.InSync
 		{
 			try
 			{
-				return ResourceProvider.GetIcon(ResourceName.insync);
+				return ResourceProvider.GetIcon(ResourceName.InSync);
 			}
 			catch (Exception ex)
 			{

@@ -6,7 +6,7 @@ namespace ShellExtension.Logger
 {
     public static class BRABERIALog
     {
-        public static void log(Exception e)
+        public static void log(this Exception e)
         {
             log(e.ToString());
         }

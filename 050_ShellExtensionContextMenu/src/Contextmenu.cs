@@ -88,7 +88,7 @@ namespace ShellExtension.ContextMenu {
 
 		protected void SyncNow_Click(object sender, EventArgs e) {
 			foreach (var path in this.SelectedItemPaths) {
-				MenuItemFactory.SendContextEvent(ContextEventType.Synchronize, path);
+				MenuItemFactory.SendContextEvent(ContextEventType.SyncNow, path);
 			}
 		}
 
@@ -108,7 +108,7 @@ namespace ShellExtension.ContextMenu {
 		/// Only the first selected path is sent, even when several items are selected.
 		/// </summary>
 		protected void Resolve_Click(object sender, EventArgs e) {
-			MenuItemFactory.SendContextEvent(ContextEventType.Resolve, SelectedItemPaths.First());
+			MenuItemFactory.SendContextEvent(ContextEventType.SyncProblemHandler, SelectedItemPaths.First());
 		}
 
 		protected void GetLink_Click(object sender, EventArgs e) {
@@ -119,13 +119,13 @@ namespace ShellExtension.ContextMenu {
 
 		protected void SendFolderLink_Click(object sender, EventArgs e) {
 			foreach (var item in this.SelectedItemPaths) {
-				MenuItemFactory.SendContextEvent(ContextEventType.SendLink, item);
+				MenuItemFactory.SendContextEvent(ContextEventType.Link, item);
 			}
 		}
 
 		protected void SendPrideRia_Click(object sender, EventArgs e) {
 			foreach (var item in this.SelectedItemPaths) {
-				MenuItemFactory.SendContextEvent(ContextEventType.SendLink, item);
+				MenuItemFactory.SendContextEvent(ContextEventType.Link, item);
 			}
 		}
 
@@ -155,7 +155,7 @@ namespace ShellExtension.ContextMenu {
 
 		protected void Unlock_Click(object sender, EventArgs e) {
 			foreach (var item in this.SelectedItemPaths) {
-				MenuItemFactory.SendContextEvent(ContextEventType.Unlock, item);
+				MenuItemFactory.SendContextEvent(ContextEventType.UnLock, item);
 			}
 		}
 

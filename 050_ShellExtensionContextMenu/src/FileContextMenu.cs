@@ -36,7 +36,7 @@ namespace ShellExtension.ContextMenu {
 			if (status == Status.OnServerNewerConflict)
 				menu.Items.Add(resolve);
 
-			if (status != Status.OnServerIgnore) {
+			if (status != Status.Ignored) {
 				addIgnore.Click += (sender, args) => this.AddIgnore_Click(sender, args);
 				menu.Items.Add(addIgnore);
 			}

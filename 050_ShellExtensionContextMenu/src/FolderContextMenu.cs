@@ -35,7 +35,7 @@ namespace ShellExtension.ContextMenu {
 			if (CurrentStatus() == Status.OnServerNewerConflict)
 				menu.Items.Add(resolve);
 
-			if (CurrentStatus() != Status.OnServerIgnore) {
+			if (CurrentStatus() != Status.Ignored) {
 				addIgnore.Click += (sender, args) => this.AddIgnore_Click(sender, args);
 				menu.Items.Add(addIgnore);
 			}

@@ -18,7 +18,7 @@ namespace ShellExtension.ContextMenu {
 		/// <summary>
 		/// Loaded once when the class is first used and shared by every item.
 		/// </summary>
-		private static readonly Image _icon = ResourceProvider.GetBitmap(ResourceName.IconOverlayShared);
+		private static readonly Image _icon = ResourceProvider.GetBitmap(ResourceName.Brand);
 
 		private static MSMQContextConnector Connector {
 			get {

@@ -22,7 +22,7 @@ namespace ShellExtension.ContextMenu {
 			if (ws == null)
 				return false;
 			// Any status other than offline or not-connected counts as connected.
-			return ws.WorkspaceStatus != Status.MountedOffline && ws.WorkspaceStatus != Status.NotConnected;
+			return ws.WorkspaceStatus != Status.UserDisconnected && ws.WorkspaceStatus != Status.NoConnection;
 		}
 
 

@@ -16,8 +16,9 @@ namespace ShellExtension.Disconnected
             get
             {
                 // Both offline states map to this one overlay, whether the item is empty or not.
-                yield return Status.offlineEmpty;
-                yield return Status.offlineNonEmpty;
+                yield return Status.Disconnected;
+                yield return Status.UserDisconnected;
+                yield return Status.NoConnection;
             }
         }
 
