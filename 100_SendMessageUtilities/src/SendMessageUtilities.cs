@@ -20,6 +20,7 @@ namespace SendMessageUtilities {
 		Activate  ,
 		Quit      ,
 		Data       ,
+		WM_ACTIVATE = Activate, WM_NOTIFYTRAYCLICK = Data, // the names the older shell extension (098) sends them by
 	}
 
 }

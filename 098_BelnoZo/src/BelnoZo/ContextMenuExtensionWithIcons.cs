@@ -35,7 +35,7 @@ namespace BelnoZo
             private bool _blnOnDrive = false;
             private bool _blnAllowInvite = false;
             private bool _blnAllowUpgrade = false;
-            private DorneVioCommon.DataObjects.WorkspaceType _objWorkspaceType;
+            private WorkspaceType _objWorkspaceType;
             private bool _blnAllowFolderLink = false;
             private bool _blnAllowWidget = false;
 
@@ -108,7 +108,7 @@ namespace BelnoZo
                     // The drive menu is built only for a single selected drive root (length 3)
                     // that is not a personal workspace. Personal drive roots and all other
                     // selections get the file and folder submenu instead.
-                    if (TargetFiles.Length == 1 && TargetFiles[0].Length == 3 && (_objWorkspaceType != DorneVioCommon.DataObjects.WorkspaceType.PersonalFileserver))
+                    if (TargetFiles.Length == 1 && TargetFiles[0].Length == 3 && (_objWorkspaceType != WorkspaceType.PersonalFileserver))
                     {
                         // Permissions are fetched again each time the menu is built and kept on
                         // this instance for the item handlers.
@@ -221,7 +221,7 @@ namespace BelnoZo
                     {
                         AddSubMenuItem(Localizer.GetText(GUIMessageCode.SendPrideRia), "SendPrideRia", Localizer.GetText(GUIMessageCode.SendPrideRiaHelpString), ref parent,ref submenucount);
                     }
-                    else if (!string.IsNullOrEmpty(TargetFiles[0])  &&_objWorkspaceType.Equals(DorneVioCommon.DataObjects.WorkspaceType.TeamFileserver) && Directory.Exists(TargetFiles[0]))
+                    else if (!string.IsNullOrEmpty(TargetFiles[0])  &&_objWorkspaceType.Equals(WorkspaceType.TeamFileserver) && Directory.Exists(TargetFiles[0]))
                     {
                         if (_blnAllowFolderLink)
                         {

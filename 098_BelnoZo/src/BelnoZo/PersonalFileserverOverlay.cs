@@ -71,7 +71,7 @@ namespace BelnoZo
                         return false;
 
                     Communicator co = new Communicator();
-                    if (co.getWorkspaceType(this.TargetFile) != DorneVioCommon.DataObjects.WorkspaceType.PersonalFileserver)
+                    if (co.getWorkspaceType(this.TargetFile) != WorkspaceType.PersonalFileserver)
                         return false;
 
 

@@ -68,7 +68,7 @@ namespace BelnoZo
 
                     Communicator co = new Communicator();
                     // A new Communicator is created for every query Explorer makes.
-                    if (co.getWorkspaceType(this.TargetFile) != DorneVioCommon.DataObjects.WorkspaceType.TeamFileserver)
+                    if (co.getWorkspaceType(this.TargetFile) != WorkspaceType.TeamFileserver)
                         return false;
 
 

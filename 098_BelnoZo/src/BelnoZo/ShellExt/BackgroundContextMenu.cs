@@ -3,7 +3,6 @@ using System.IO;
 using System.Drawing;
 using System.Runtime.InteropServices;
 using LogicNP.EZShellExtensions;
-using DorneVioCommon.DataObjects;
 
 namespace BelnoZo.ShellExt
 {
