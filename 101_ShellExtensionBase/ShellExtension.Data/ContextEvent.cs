@@ -1,22 +1,18 @@
 namespace ShellExtension.Data
 {
     /// <summary>
-    /// What a context-menu message asks for or answers. Names differ between senders and
-    /// listeners (Synchronize/SyncNow, SendLink/Link, Unlock/UnLock); each is its own value, as
-    /// the messages travel as XML by name.
+    /// What a context-menu message asks for or answers; the messages travel as XML by name, so
+    /// the menus (050) send the names the client's listeners (066) handle.
     /// </summary>
     public enum ContextEventType
     {
         CreateDirectory,
-        Synchronize,
         SyncNow,
         Sync,
         Disconnect,
         Connect,
-        Resolve,
         GetLink,
         CopyLink,
-        SendLink,
         Link,
         Invite,
         ShareFolder,
@@ -25,7 +21,6 @@ namespace ShellExtension.Data
         RemoveIgnore,
         Ignore,
         Lock,
-        Unlock,
         UnLock,
         SyncProblemHandler,
         RequestStatus,

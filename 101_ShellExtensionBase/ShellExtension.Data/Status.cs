@@ -3,8 +3,8 @@ namespace ShellExtension.Data
     /// <summary>
     /// Status of a workspace or path in shell.db, stored as its int value; lookups that rank
     /// statuses take the highest value. The first members carry the names and order of
-    /// Shell.Overlay.Overlay, which 066 writes by name; the rest are the names the overlays, the
-    /// context menus and the macOS shell task use.
+    /// Shell.Overlay.Overlay, which 066 writes by name, and that the overlays and menus ask for; the
+    /// rest are the names only the extensions or the macOS shell task use.
     /// </summary>
     public enum Status
     {
@@ -28,14 +28,7 @@ namespace ShellExtension.Data
         Syncing,
         Warning,
         SyncPaused,
-        WAITING_FOR_SYNC,
-        LOCKED,
-        uptodate,
-        offlineEmpty,
-        offlineNonEmpty,
         OnServerNewerConflict,
-        OnServerIgnore,
-        MountedOffline,
         NotConnected,
         Unknown,
         Pending,

@@ -46,11 +46,4 @@ namespace ShellExtension.Data
         public string SyncPath { get; set; }
         public Status SyncPathStatus { get; set; }
     }
-
-    /// <summary>A row of ShellSetting: a named client setting the extensions read (e.g. AllowFolderSync).</summary>
-    public class ShellSetting
-    {
-        public string Name { get; set; }
-        public string Value { get; set; }
-    }
 }
