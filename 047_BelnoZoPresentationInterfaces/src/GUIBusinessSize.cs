@@ -14,5 +14,7 @@ namespace BelnoZo.Presentation.Interfaces
         FinishAddAccoutWizard_Marketing_Size_6_20,
         FinishAddAccoutWizard_Marketing_Size_21_200,
         FinishAddAccoutWizard_Marketing_Size_200Plus,
+        // Names the callers (068) use.
+        Unknown,
     }
 }

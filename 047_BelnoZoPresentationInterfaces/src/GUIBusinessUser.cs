@@ -8,5 +8,7 @@ namespace BelnoZo.Presentation.Interfaces
         None,
         BusinessUser,
         Personal,
+        // Names the callers (068) use.
+        Unknown,
     }
 }

@@ -5,6 +5,8 @@ namespace BelnoZo.Presentation.Interfaces
     /// </summary>
     public enum GUIUserStatus
     {
-        Guest, Owner
+        Guest, Owner,
+        // Names the callers (068, 097) use.
+        ADMIN, normal, owner,
     }
 }

@@ -5,6 +5,8 @@ namespace BelnoZo.Presentation.Interfaces
     /// </summary>
     public enum GUIWidgetView : byte
     {
-        Icon, List, Thumbnail
+        Icon, List, Thumbnail,
+        // Names the callers (015) use.
+        ListSize, ListSizeDate,
     }
 }

@@ -10,5 +10,7 @@ namespace BelnoZo.Presentation.Interfaces
         Office,
         Home,
         NotApplicable,
+        // Names the callers (068) use.
+        Unknown,
     }
 }

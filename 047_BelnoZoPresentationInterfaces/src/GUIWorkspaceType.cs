@@ -5,6 +5,8 @@ namespace BelnoZo.Presentation.Interfaces
     /// </summary>
     public enum GUIWorkspaceType : byte
     {
-        PersonalFileserver, TeamFileserver
+        PersonalFileserver, TeamFileserver,
+        // Names the callers (068) use.
+        CONTAINER_AND_FILES, DESKSHARE, Generic, Personal,
     }
 }

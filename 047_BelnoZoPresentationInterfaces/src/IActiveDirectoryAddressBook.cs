@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using BelnoZo.Utilities.Interfaces;
+using Utilities.Interfaces;
 
 namespace BelnoZo.Presentation.Interfaces
 {

@@ -1,4 +1,3 @@
-using BelnoZo.Business.Domain;
 
 namespace BelnoZo.Presentation.Interfaces
 {

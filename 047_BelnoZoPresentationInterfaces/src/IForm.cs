@@ -28,6 +28,9 @@ namespace BelnoZo.Presentation.Interfaces
         void SetMessage( LogCode pCode, GUIKnightRiderType pType);
         void SetMessage(GUIMessageCode pCode, GUIKnightRiderType pType);
         void SetMessage(int pCode, GUIKnightRiderType pType, String pMessage);
+        // The forms of 068's controllers are also told a message code alone, and a message code with literal text.
+        void SetMessage(GUIMessageCode pCode);
+        void SetMessage(GUIMessageCode pCode, GUIKnightRiderType pType, String pMessage);
         void ClearMessage();
         void Close();
         void Show();

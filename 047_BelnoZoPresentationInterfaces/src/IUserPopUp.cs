@@ -4,7 +4,9 @@ namespace BelnoZo.Presentation.Interfaces
     {
         Info,
         Warning,
-        Error
+        Error,
+        // Names the callers (015) use.
+        Information,
     }
 
     /// <summary>

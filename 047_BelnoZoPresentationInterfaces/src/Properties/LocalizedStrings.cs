@@ -6432,5 +6432,22 @@ namespace BelnoZo.Presentation.Interfaces.Properties {
                 return ResourceManager.GetString("SET_HOST_Select_Country_Info", resourceCulture);
             }
         }
+
+        // Keys 068 (ShellTask) and 097 (DownloadGettingStarted) read; same form as the others.
+        public static string ServicesWidgetOnFile
+        {
+            get
+            {
+                return ResourceManager.GetString("ServicesWidgetOnFile", resourceCulture);
+            }
+        }
+
+        public static string DownloadGettingStarted_lblDownloadGettingStartedOffline
+        {
+            get
+            {
+                return ResourceManager.GetString("DownloadGettingStarted_lblDownloadGettingStartedOffline", resourceCulture);
+            }
+        }
 	}
 }
