@@ -21,6 +21,7 @@ namespace SendMessageUtilities {
 		Quit      ,
 		Data       ,
 		WM_ACTIVATE = Activate, WM_NOTIFYTRAYCLICK = Data, // the names the older shell extension (098) sends them by
+		Call = Data, // the name the dashboard API (094) sends its WM_COPYDATA requests by
 	}
 
 }
