@@ -7,7 +7,7 @@ using System.Runtime.InteropServices;
 
 namespace Microsoft.Office.Interop.Outlook
 {
-    public class Application
+    public partial class Application
     {
         readonly dynamic com;
 
