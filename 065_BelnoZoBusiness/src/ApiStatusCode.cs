@@ -48,5 +48,6 @@ public enum ApiStatusCode
     /// Negative codes cannot clash with any server code, which are all positive.
     /// </summary>
     DBApiError_UserIgnoreNotFound = -101,
-    DBApiError_UserIgnoreAlreadyExists = -102
+    DBApiError_UserIgnoreAlreadyExists = -102,
+    DashboardApiIgnoreNotRemoved = DBApiError_UserIgnoreNotFound, DashboardApiIgnoreNotAdded = DBApiError_UserIgnoreAlreadyExists // names 068's DashboardApiTask answers by
 }

@@ -79,8 +79,8 @@ namespace BelnoZo.Business.DashboardApi
         internal const string _cstrActiveTag = "Active";
 
         private string _strXml = string.Empty;
-        private UserIgnoreType _enmTypeElement = UserIgnoreType.CUSTOM_IGNORE;
-        private UnisonIgnoreType _enmPatternTypeElement = UnisonIgnoreType.NAME;
+        private UserIgnoreType _enmTypeElement = UserIgnoreType.QuickIgnore;
+        private UnisonIgnoreType _enmPatternTypeElement = UnisonIgnoreType.Name;
         private string _strPatternElement = string.Empty;
         private string _strFileserverNameElement = string.Empty;
         private bool _blnActive = true;
@@ -139,8 +139,8 @@ namespace BelnoZo.Business.DashboardApi
         internal const string _cstrPatternTag = "Pattern";
 
         private string _strXml = string.Empty;
-        private UserIgnoreType _enmTypeElement = UserIgnoreType.CUSTOM_IGNORE;
-        private UnisonIgnoreType _enmPatternTypeElement = UnisonIgnoreType.NAME;
+        private UserIgnoreType _enmTypeElement = UserIgnoreType.QuickIgnore;
+        private UnisonIgnoreType _enmPatternTypeElement = UnisonIgnoreType.Name;
         private string _strPatternElement = string.Empty;
         private string _strFileserverNameElement = string.Empty;
 
@@ -190,8 +190,8 @@ namespace BelnoZo.Business.DashboardApi
         internal const string _cstrSyncDirectionTag = "SyncDirection";
 
         private string _strXml = string.Empty;
-        private UserIgnoreType _enmTypeElement = UserIgnoreType.CUSTOM_IGNORE;
-        private UnisonIgnoreType _enmPatternTypeElement = UnisonIgnoreType.NAME;
+        private UserIgnoreType _enmTypeElement = UserIgnoreType.QuickIgnore;
+        private UnisonIgnoreType _enmPatternTypeElement = UnisonIgnoreType.Name;
         private string _strPatternElement = string.Empty;
         private string _strFileserverNameElement = string.Empty;
         private SyncDirection _enmSyncDirectionElement;
@@ -338,7 +338,7 @@ namespace BelnoZo.Business.DashboardApi
 
                 string sSyncType = node.SelectSingleNode(_cstrSyncTypeTag).InnerText;
                 _enmSyncType = (SyncType)Enum.Parse(typeof(SyncType), sSyncType);
-                if (SyncType == SyncType.TwoWay)
+                if (SyncType == SyncType.PathSync)
                 {
                     // Each SyncPath must contain both Path and SyncDirection. One incomplete entry
                     // aborts the loop, keeping the paths added before it.

@@ -38,7 +38,7 @@ namespace BelnoZo.Business.DashboardApi
         {
             get
             {
-                return (_intStatusElement == (int) ApiStatusCode.SUCCESS);
+                return (_intStatusElement == (int) ApiStatusCode.ApiSuccess);
             }
         }
 
@@ -111,7 +111,7 @@ namespace BelnoZo.Business.DashboardApi
     public class SuccessDashboardApiResponse : BaseDashboardApiResponse
     {
         public SuccessDashboardApiResponse(Guid pRequestId)
-            : base(pRequestId, (int)ApiStatusCode.SUCCESS)
+            : base(pRequestId, (int)ApiStatusCode.ApiSuccess)
         {
 
         }
