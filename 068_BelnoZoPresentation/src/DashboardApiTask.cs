@@ -462,12 +462,12 @@ namespace BelnoZo.Presentation
             {
                 log.Info(string.Format("DashboardApi requested syncing changed files on Workspace {0}, but a Full Sync was already scheduled.)", lobjWorkspace.Label));
             }
-            else if (lobjRequest.SyncType == SyncType.Full)
+            else if (lobjRequest.SyncType == SyncType.FullSync)
             {
                 log.Info(string.Format("DashboardApi requested a Full Sync of Workspace {0} ==> Scheduling Sync)", lobjWorkspace.Label));
                 lobjWorkspace.FullSyncStatus = FullSyncState.Scheduled;
             }
-            else if (lobjRequest.SyncType == SyncType.Partial)
+            else if (lobjRequest.SyncType == SyncType.PathSync)
             {
                 log.Info(string.Format("DashboardApi requested syncing {0} changed files on Workspace {1}. Scheduling Sync!", lobjRequest.SyncPaths.Count,  lobjWorkspace.Label));
 
