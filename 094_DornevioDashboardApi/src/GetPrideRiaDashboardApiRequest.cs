@@ -18,6 +18,7 @@ namespace Dornevio.DashboardApi
             setParamater("AccessPassword", pAccessPassword);
             setParamater("Subject", pSubject);
             setParamater("Message", pMessage);
+            setParamater("Access", string.Empty); // the client reads it last and requires it; empty = the link's default access
         }
     }
 }
