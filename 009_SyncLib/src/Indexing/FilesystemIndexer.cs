@@ -89,7 +89,7 @@ namespace SyncLib.Indexing
 
                     SetupBeforeIndexing();
                     var indexedEvents = IndexPaths(nodeEvents).ToList();
-                    FinishIndexing(filesystemEventPath, DB.Indexing.IndexStatus.IsComplete, indexStartTimestamp);
+                    FinishIndexing(filesystemEventPath, DB.Indexing.IndexStatus.Indexed, indexStartTimestamp);
 
                     //***************************************************
                     // Iteration ready to sync
@@ -105,7 +105,7 @@ namespace SyncLib.Indexing
                 else
                 {
                     indexAndSyncLog.Info("----- Stop path index no paths to index -----");
-                    FinishIndexing(filesystemEventPath, DB.Indexing.IndexStatus.IsComplete, indexStartTimestamp);
+                    FinishIndexing(filesystemEventPath, DB.Indexing.IndexStatus.Indexed, indexStartTimestamp);
                 }
                 // True only when the sync engine returned at least one event. An empty batch, or
                 // one where nothing changed, returns false.
@@ -117,13 +117,13 @@ namespace SyncLib.Indexing
                 indexAndSyncLog.Error("----- Operation cancelled fs path index -----");
                 // After cancellation or an error, the index is recorded as Running rather than
                 // IsComplete, so this run is not counted as a finished index.
-                FinishIndexing(filesystemEventPath, DB.Indexing.IndexStatus.Running, indexStartTimestamp);
+                FinishIndexing(filesystemEventPath, DB.Indexing.IndexStatus.Incomplete, indexStartTimestamp);
                 return false;
             }
             catch (Exception ex)
             {
                 indexAndSyncLog.Error("----- Fatal error during fs path index -----", ex);
-                FinishIndexing(filesystemEventPath, DB.Indexing.IndexStatus.Running, indexStartTimestamp);
+                FinishIndexing(filesystemEventPath, DB.Indexing.IndexStatus.Incomplete, indexStartTimestamp);
                 return false;
             }
             finally
@@ -133,7 +133,7 @@ namespace SyncLib.Indexing
                 if (!indexErrors.CheckNoIndexErrors())
                 {
                     indexAndSyncLog.Error("RunIndexReplicEvents->CheckIfIndexIsCompleteAnd() returned False: Reset Indexstatus to Incomplete");
-                    FinishIndexing(filesystemEventPath, DB.Indexing.IndexStatus.Running, indexStartTimestamp);
+                    FinishIndexing(filesystemEventPath, DB.Indexing.IndexStatus.Incomplete, indexStartTimestamp);
                     InvodeIndexingCompleted(this, IndexerCompletedEventArgs.FailedArgs(DB.Indexing.IndexType.Recover));
                 }
                 else if (!indexingSucessfull)

@@ -113,13 +113,13 @@ namespace SyncLib.Indexing
                     SetupBeforeIndexing();
                     IndexBaseNode(nodeInfo);
 
-                    FinishIndexing(path.Relative, SyncLib.DB.Indexing.IndexStatus.complete, startTime);
+                    FinishIndexing(path.Relative, SyncLib.DB.Indexing.IndexStatus.Indexed, startTime);
                 }
                 else
                 {
                     indexAndSyncLog.Info("----- Stop one path index no path to index -----");
 
-                    FinishIndexing(path.Relative, SyncLib.DB.Indexing.IndexStatus.complete, startTime);
+                    FinishIndexing(path.Relative, SyncLib.DB.Indexing.IndexStatus.Indexed, startTime);
                 }
 
                 return true;
@@ -130,7 +130,7 @@ namespace SyncLib.Indexing
 
                 indexAndSyncLog.Error("----- Operation cancelled indexing one path -----");
 
-                FinishIndexing(path.Relative, SyncLib.DB.Indexing.IndexStatus.incomplete, startTime);
+                FinishIndexing(path.Relative, SyncLib.DB.Indexing.IndexStatus.Incomplete, startTime);
 
                 return false;
             }
@@ -138,7 +138,7 @@ namespace SyncLib.Indexing
             {
                 indexAndSyncLog.Error("----- Fatal error during indexing one path -----", ex);
 
-                FinishIndexing(path.Relative, SyncLib.DB.Indexing.IndexStatus.incomplete, startTime);
+                FinishIndexing(path.Relative, SyncLib.DB.Indexing.IndexStatus.Incomplete, startTime);
 
                 return false;
             }
@@ -151,7 +151,7 @@ namespace SyncLib.Indexing
                     indexAndSyncLog.Error(
                         "RunIndexPath->CheckIfIndexIsCompleteAnd() returned False: Reset Indexstatus to Incomplete");
 
-                    FinishIndexing(path.Relative, SyncLib.DB.Indexing.IndexStatus.incomplete, startTime);
+                    FinishIndexing(path.Relative, SyncLib.DB.Indexing.IndexStatus.Incomplete, startTime);
 
                     InvodeIndexingCompleted(
                         this,
@@ -247,7 +247,7 @@ namespace SyncLib.Indexing
                 if (nodeInfos.Count == 0)
                 {
                     indexAndSyncLog.Info("----- Stop one path index no path to index -----");
-                    FinishIndexing(relativepaths, SyncLib.DB.Indexing.IndexStatus.complete, startTime);
+                    FinishIndexing(relativepaths, SyncLib.DB.Indexing.IndexStatus.Indexed, startTime);
                 }
                 else
                 {
@@ -265,7 +265,7 @@ namespace SyncLib.Indexing
                         IndexBaseNode(node);
                     });
 
-                    FinishIndexing(relativepaths, SyncLib.DB.Indexing.IndexStatus.complete, startTime);
+                    FinishIndexing(relativepaths, SyncLib.DB.Indexing.IndexStatus.Indexed, startTime);
                 }
 
                 return true;
@@ -276,7 +276,7 @@ namespace SyncLib.Indexing
 
                 indexAndSyncLog.Error("----- Operation cancelled indexing paths -----");
 
-                FinishIndexing(relativepaths, SyncLib.DB.Indexing.IndexStatus.incomplete, startTime);
+                FinishIndexing(relativepaths, SyncLib.DB.Indexing.IndexStatus.Incomplete, startTime);
 
                 return false;
             }
@@ -284,7 +284,7 @@ namespace SyncLib.Indexing
             {
                 indexAndSyncLog.Error("----- Fatal error during indexing paths -----", ex);
 
-                FinishIndexing(relativepaths, SyncLib.DB.Indexing.IndexStatus.incomplete, startTime);
+                FinishIndexing(relativepaths, SyncLib.DB.Indexing.IndexStatus.Incomplete, startTime);
 
                 return false;
             }
@@ -295,7 +295,7 @@ namespace SyncLib.Indexing
                     indexAndSyncLog.Error(
                         "RunIndexPaths->CheckIfIndexIsCompleteAnd() returned False: Reset Indexstatus to Incomplete");
 
-                    FinishIndexing(relativepaths, SyncLib.DB.Indexing.IndexStatus.incomplete, startTime);
+                    FinishIndexing(relativepaths, SyncLib.DB.Indexing.IndexStatus.Incomplete, startTime);
 
                     InvodeIndexingCompleted(
                         this,

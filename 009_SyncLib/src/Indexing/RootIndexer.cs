@@ -110,7 +110,7 @@ namespace SyncLib.Indexing
                 // again if any node errors were recorded during the walk.
                 IndexRoot();
 
-                FinishIndexing("", DbModels.Indexing.IndexStatus.complete, startTime);
+                FinishIndexing("", DbModels.Indexing.IndexStatus.Indexed, startTime);
                 return true;
             }
             catch (OperationCanceledException)
@@ -119,7 +119,7 @@ namespace SyncLib.Indexing
 
                 indexAndSyncLog.Error("----- Operation cancelled fill index -----");
 
-                FinishIndexing("", DbModels.Indexing.IndexStatus.incomplete, startTime);
+                FinishIndexing("", DbModels.Indexing.IndexStatus.Incomplete, startTime);
 
                 return false;
             }
@@ -127,7 +127,7 @@ namespace SyncLib.Indexing
             {
                 indexAndSyncLog.Error("----- Fatal error during full index -----", ex);
 
-                FinishIndexing("", DbModels.Indexing.IndexStatus.incomplete, startTime);
+                FinishIndexing("", DbModels.Indexing.IndexStatus.Incomplete, startTime);
 
                 return false;
             }
@@ -152,7 +152,7 @@ namespace SyncLib.Indexing
                             $"IndexSolution: [{indexError.IndexSolution}]");
                     }
 
-                    FinishIndexing("", DbModels.Indexing.IndexStatus.incomplete, startTime);
+                    FinishIndexing("", DbModels.Indexing.IndexStatus.Incomplete, startTime);
 
                     InvodeIndexingCompleted(
                         this,
