@@ -158,7 +158,7 @@ namespace SyncLib.Client.Syncing
 
             // directory exists events on both sides, accept the remote version
             foreach( ICompareEvent lConflictEvent in pConflicts.Where( ce =>
-                ce.Event.GetNodeType() == NodeType.DirectoryNode &&
+                ce.Event.GetNodeType() == NodeType.Directory &&
                 ce.ConflictTypes.LocalEventType == EventType.FileOrDirectoryExists &&
                 ce.ConflictTypes.RemoteEventType == EventType.FileOrDirectoryExists ).ToList() )
             {

@@ -60,7 +60,7 @@ namespace SyncLib.Client.Syncing
 
         public void AddLocal( IPath pPath, INodeInfo pNode )
         {
-            if( pNode.Type == NodeType.FileNode )
+            if( pNode.Type == NodeType.File )
             {
                 IFileNode lFileNode = null;
 
@@ -87,7 +87,7 @@ namespace SyncLib.Client.Syncing
                 }
             }
 
-            if( pNode.Type == NodeType.DirectoryNode )
+            if( pNode.Type == NodeType.Directory )
             {
                 IDirectoryNode lDirectoryNode = null;
                 if( pNode is IDirectoryNode )
@@ -116,7 +116,7 @@ namespace SyncLib.Client.Syncing
 
         public void AddRemote( IPath pPath, INodeInfo pNode )
         {
-            if( pNode.Type == NodeType.FileNode )
+            if( pNode.Type == NodeType.File )
             {
                 IFileNode lFileNode = null;
 
@@ -143,7 +143,7 @@ namespace SyncLib.Client.Syncing
                 }
             }
 
-            if( pNode.Type == NodeType.DirectoryNode )
+            if( pNode.Type == NodeType.Directory )
             {
                 IDirectoryNode lDirectoryNode = null;
                 if( pNode is IDirectoryNode )

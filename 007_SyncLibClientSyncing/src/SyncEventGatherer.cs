@@ -183,7 +183,7 @@ namespace SyncLib.Client.Syncing
 
             var allRecursiveEvents = localEvents
                 .Where(e => e.GetRecursiveMode() != RecursiveMode.None
-                            && e.GetNodeType() == NodeType.directory)
+                            && e.GetNodeType() == NodeType.Directory)
                 .ToList();
 
             // ToDictionary throws on a duplicate key, so two recursive directory events that
@@ -359,7 +359,7 @@ namespace SyncLib.Client.Syncing
                 // When there is no remote replica, or the remote side is offline, this returns
                 // nothing and the walk stops after one round with an empty result.
                 var childs = await this.GetRemoteChildNodes(parentPaths);
-                var childPaths = childs.Where(n => n.Type == NodeType.directory).Select(n => n.Path);
+                var childPaths = childs.Where(n => n.Type == NodeType.Directory).Select(n => n.Path);
 
                 parentPaths.Clear();
                 parentPaths.AddRange(childPaths);
@@ -424,7 +424,7 @@ namespace SyncLib.Client.Syncing
                 syncLog?.Info($"Gathering local childs nodes fom {parentPaths.Count} parent node(s)");
 
                 var childs = await this.GetLocalChildNodes(parentPaths);
-                var childPaths = childs.Where(n => n.Type == NodeType.directory)
+                var childPaths = childs.Where(n => n.Type == NodeType.Directory)
                     .Select(n => n.Path)
                     .ToList();
 

@@ -39,7 +39,7 @@ namespace SyncLib.Client.Syncing
 
         public void AddLocal(INodeInfo node)
         {
-            if (node.Type == NodeType.FileNode)
+            if (node.Type == NodeType.File)
             {
                 IFileNode fileNode = null;
                 if (node is IFileNode)
@@ -55,7 +55,7 @@ namespace SyncLib.Client.Syncing
                 localFileNodes.AddOrUpdate(node.Path.Key, fileNode, (key, oldValue) => fileNode);
             }
 
-            if (node.Type == NodeType.DirectoryNode)
+            if (node.Type == NodeType.Directory)
             {
                 IDirectoryNode directoryNode = null;
                 if (node is IDirectoryNode)
@@ -74,7 +74,7 @@ namespace SyncLib.Client.Syncing
 
         public void AddRemote(INodeInfo node)
         {
-            if (node.Type == NodeType.FileNode)
+            if (node.Type == NodeType.File)
             {
                 IFileNode fileNode = null;
                 if (node is IFileNode)
@@ -90,7 +90,7 @@ namespace SyncLib.Client.Syncing
                 remoteFileNodes.AddOrUpdate(node.Path.Key, fileNode, (key, oldValue) => fileNode);
             }
 
-            if (node.Type == NodeType.DirectoryNode)
+            if (node.Type == NodeType.Directory)
             {
                 IDirectoryNode directoryNode = null;
                 if (node is IDirectoryNode)

@@ -4,11 +4,7 @@ namespace IO
 {
     public enum NodeType
     {
-        Directory, File,
-        // Added: the spelling 009 IndexErrorsComponent compares node types with; the same two kinds.
-        DIRECTORY = Directory, FILE = File,
-        // Added: the spellings 007 (node caches, conflict handler, event gatherer) use for the same two kinds.
-        DirectoryNode = Directory, directory = Directory, FileNode = File
+        Directory, File
     }
 
     /// <summary>

@@ -26,16 +26,14 @@ namespace Problems.Sync
 		Renaming = 18,
 		CouldNotBeRetrieved = 19,
 		AutoresolvedConflictRename = 20,
-		// Added: names 007 (SyncLib.Client.Syncing) reports problems with. Where a name means a kind above it is that
-		// kind; the rest are kinds of their own.
-		Sync_Fail = Unknown, Sync_FileNameTooLong = PathTooLong, Local_InvalidCharacters = InvalidCharacters,
-		Local_FileDoesntExist = FileNotFound, Local_Virus = Virus, Sync_PermissionsDenied = RemotePermissionDenied,
-		Local_FileLocked = Locked, Local_IncompatibleCaseSenstivity = CaseSensitivity,
-		Sync_AccountStorageQuotaExceededLocally = QuotaExceeded, CANNOT_STAGE_FILE_PATH_TOO_LONG = PathTooLong,
-		CANNOT_STAGE_FILE_LOCKED_ON_CLIENT = Locked, CANNOT_STAGE_FILE_DOESNT_EXIST = FileNotFound,
-		CANNOT_STAGE_FILE_ACCESS_DENIED = LocalPermissionDenied, CANNOT_STAGE_FILE_GENERAL_FAILURE = Unknown,
-		Local_RecycleBinFull = 21, CANNOT_STAGE_FILE_EXCEEDS_CONFIGURED_MAX_SYNC_FILE_SIZE = 22,
-		CANNOT_STAGE_FILE_OUT_OF_SPACE_ON_DESTINATION = 23, CANNOT_STAGE_FILE_NO_SUCH_ROOT_NODE = 24,
-		CANNOT_STAGE_FILE_NOT_AVAILABLE_ON_SERVER = 25, CANNOT_STAGE_FILE_WRONG_FILE_TYPE = 26, CANNOT_STAGE_FILE_NO_FILENAME = 27,
+		// Added: names 007 (SyncLib.Client.Syncing) reports problems with (kinds of their own: callers read the names).
+		Sync_Fail = 21, Sync_FileNameTooLong = 22, Local_InvalidCharacters = 23, Local_FileDoesntExist = 24,
+		Local_Virus = 25, Sync_PermissionsDenied = 26, Local_FileLocked = 27, Local_IncompatibleCaseSenstivity = 28,
+		Sync_AccountStorageQuotaExceededLocally = 29, CANNOT_STAGE_FILE_PATH_TOO_LONG = 30,
+		CANNOT_STAGE_FILE_LOCKED_ON_CLIENT = 31, CANNOT_STAGE_FILE_DOESNT_EXIST = 32, CANNOT_STAGE_FILE_ACCESS_DENIED = 33,
+		CANNOT_STAGE_FILE_GENERAL_FAILURE = 34, Local_RecycleBinFull = 35,
+		CANNOT_STAGE_FILE_EXCEEDS_CONFIGURED_MAX_SYNC_FILE_SIZE = 36, CANNOT_STAGE_FILE_OUT_OF_SPACE_ON_DESTINATION = 37,
+		CANNOT_STAGE_FILE_NO_SUCH_ROOT_NODE = 38, CANNOT_STAGE_FILE_NOT_AVAILABLE_ON_SERVER = 39,
+		CANNOT_STAGE_FILE_WRONG_FILE_TYPE = 40, CANNOT_STAGE_FILE_NO_FILENAME = 41,
 	}
 }

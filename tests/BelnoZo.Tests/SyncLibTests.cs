@@ -146,5 +146,28 @@ namespace BelnoZo.Tests
             Assert.True(ws.Archive.TryGetFileNode(ws.P("sub/b.txt"), out var stored));
             Assert.Equal(2L, stored.Size);
         }
+
+        [Fact]
+        public void Local_changes_the_watcher_reports_become_events()
+        {
+            var ws = Open();
+            ws.Write("A.txt", "a");
+            ws.Write("Sub/B.txt", "bb");
+            ws.Write("Same.txt", "s");
+            Assert.True(ws.Indexer.Index());
+
+            ws.Write("A.txt", "changed");
+            File.Delete(ws.P("Sub/B.txt").Absolute);
+            Assert.True(ws.Indexer.IndexFilesystemEvents(new IFilesystemEvent[]
+            {
+                new FilesystemEvent(ws.P("A.txt"), FilesystemEventType.DataUpdated),
+                new FilesystemEvent(ws.P("Sub/B.txt"), FilesystemEventType.Deleted),
+                new FilesystemEvent(ws.P("Same.txt"), FilesystemEventType.DataUpdated), // unchanged: no event
+            }));
+
+            var events = ws.StoredEvents().OrderBy(e => e.Path).Select(e => (e.Path, e.EventType, e.NodeType)).ToList();
+            Assert.Equal(new[] { ("A.txt", "FILE_MODIFIED", "File"), ("Sub/B.txt", "FILE_REMOVED", "File") }, events);
+            Assert.Equal(2, ws.Replica.GetNewEvents().Count);
+        }
     }
 }

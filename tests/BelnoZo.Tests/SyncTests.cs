@@ -47,6 +47,8 @@ namespace BelnoZo.Tests
         public bool IsSafePath => !Relative.Split('/').Contains("..");
         public bool IsSpecialPath() => false;
         public IRelativePath ToRelativePath() => null;
+        public override bool Equals(object other) => other is IPath path && path.Key == Key;
+        public override int GetHashCode() => Key.GetHashCode();
     }
 
     internal class RootedPathFactory : PathFactory, IRootlessPathFactory

@@ -42,11 +42,11 @@ namespace SyncLib.Indexing
                 return false;
             }
 
-            if (leftNode.Type == NodeType.FILE)
+            if (leftNode.Type == NodeType.File)
             {
                 return (leftNode as IFileNode).Equals(rightNode as IFileNode);
             }
-            else if (leftNode.Type == NodeType.DIRECTORY )
+            else if (leftNode.Type == NodeType.Directory )
             {
                 return (leftNode as IDirectoryNode).Equals(rightNode as IDirectoryNode);
             }

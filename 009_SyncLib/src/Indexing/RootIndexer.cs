@@ -156,19 +156,19 @@ namespace SyncLib.Indexing
 
                     InvodeIndexingCompleted(
                         this,
-                        IndexerCompletedEventArgs.FailedArgs(DbModels.Indexing.IndexType.fullIndex));
+                        IndexerCompletedEventArgs.FailedArgs(DbModels.Indexing.IndexType.FullIndex));
                 }
                 else if (cancelled == false)
                 {
                     InvodeIndexingCompleted(
                         this,
-                        IndexerCompletedEventArgs.SuccessArgs(DbModels.Indexing.IndexType.fullIndex));
+                        IndexerCompletedEventArgs.SuccessArgs(DbModels.Indexing.IndexType.FullIndex));
                 }
                 else
                 {
                     InvodeIndexingCompleted(
                         this,
-                        IndexerCompletedEventArgs.FailedArgs(DbModels.Indexing.IndexType.fullIndex));
+                        IndexerCompletedEventArgs.FailedArgs(DbModels.Indexing.IndexType.FullIndex));
                 }
 
                 RemoveIndexerFromIndexingWorkspaces();

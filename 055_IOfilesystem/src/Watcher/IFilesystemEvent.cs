@@ -26,13 +26,14 @@ namespace IO.filesystem.Watcher
         RenamedFrom = RenameDelete,
         RenamedToThis = RenameNew,
         RenamedTo = RenameNew,
+        // Added: the older watcher's names 009 FilesystemEventTypeConverter reads the same kinds under.
+        FILE_MODIFIED = DataUpdated,
+        FILE_DELETED = Deleted,
+        FILE_MOVED = RenameNew,
         // Added: further members 009 FilesystemIndexer, FilesystemEventTypeConverter, 048 FilesystemEventPathOptimizer
         // and 057 EventConverter use and no copy declared.
         Renamed = Other + 1,
         Invalidated,
-        FILE_MODIFIED,
-        FILE_MOVED,
-        FILE_DELETED,
         DIRECTORY_RENAMED,
         DIRECTORY_DELETED,
         FullSync

@@ -25,7 +25,5 @@ namespace SyncLib.DB.Indexing
         PATH_INDEX,
         Recover,
         Slow,
-        // Added: the spelling 009 RootIndexer reports a full index with.
-        fullIndex = FullIndex,
     }
 }

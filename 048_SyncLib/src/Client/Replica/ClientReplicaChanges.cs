@@ -79,11 +79,11 @@ namespace SyncLib.Client.Replica
             List<Event> deletes = eventsToDelete.Select(e => e.Value).ToList();
             List<Event> updates = eventsToUpdate.Select(e => e.Value).ToList();
 
-            // The names are crossed over here: eventsToSave goes to UpdateRange and eventsToUpdate
-            // to AddRange. Both lists are still announced together below.
-            clientReplicaEvents.UpdateRange(saves);
+            // New events are added and existing ones updated (the two calls were crossed over, so new events were
+            // never stored). Both lists are still announced together below.
+            clientReplicaEvents.AddRange(saves);
             clientReplicaEvents.RemoveRange(deletes);
-            clientReplicaEvents.AddRange(updates);
+            clientReplicaEvents.UpdateRange(updates);
             updates.AddRange(saves);
             InvokeEventChanges(updates);
             return updates;
