@@ -5,7 +5,9 @@ namespace Ignores {
 	public enum FilterMode {
 		System = 1,
 		User = 2,
-		// What the vault's offline scan (062) filters with: like User, both lists.
-		Synchronize = 3,
+		// Used by 027 Delete: every rule, system and user (the user regex holds both).
+		KeepAllRuleses = 3,
+		// What the vault's offline scan (062) filters with: every rule as well.
+		Synchronize = KeepAllRuleses,
 	}
 }

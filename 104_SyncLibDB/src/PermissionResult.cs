@@ -9,14 +9,15 @@ namespace SyncLib.DB
         AccessOnChild,
         Locked,
         NoAccess,
-        // Added: members that callers use and no copy of this enum declared.
+        // Access levels 011 PermissionHelper grades a required AccessType against.
         Admin,
+        Full,
+        ReadOnly,
+        Deny,
+        // Added: members that callers (027, 039) use and no copy of this enum declared.
         Allowed,
         Denied,
-        Deny,
-        Full,
         Granted,
-        Limited,
-        ReadOnly,
+        Limited
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Client.Settings;
+using ClientSettings = Client.Settings.Settings;
 using DB.Client.Factory;
 using DB.Client.UoW;
 using Xunit;
@@ -10,12 +11,12 @@ namespace BelnoZo.Tests
     [Collection("ClientDatabases")]
     public class ClientSettingsTests
     {
-        private readonly Settings settings;
+        private readonly ClientSettings settings;
 
         public ClientSettingsTests()
         {
             ClientHome.Use();
-            settings = new Settings(new ClientUnitOfWorkFactory());
+            settings = new ClientSettings(new ClientUnitOfWorkFactory());
         }
 
         [Fact]

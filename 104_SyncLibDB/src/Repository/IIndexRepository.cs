@@ -4,7 +4,7 @@ using SyncLib.DB.Models;
 namespace SyncLib.DB.Repository
 {
     /// <summary>
-    /// Index entries (written from its users: IBaseUnitOfWork.Index and IndexRepository; no copy of it was in the tree).
+    /// Index rows (written from IndexRepository and the unit of work, which name it; no further members are called).
     /// </summary>
     public interface IIndexRepository : IRepository<Index>
     {
