@@ -124,6 +124,7 @@ namespace Client.Settings
                     // so the identity stays stable across runs as long as the local database keeps
                     // it.
                     locationId = uow.LocalSettings.GetOrUpdateSettingByName("LocationID", Guid.NewGuid().ToString());
+                    uow.Complete();
                 }
 
                 // Throws if the stored value is not in a GUID format.

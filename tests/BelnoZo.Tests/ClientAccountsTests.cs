@@ -3,7 +3,10 @@ using System.Linq;
 using Client.Accounts;
 using Client.Accounts.Providers;
 using Client.Logon;
+using ClientAPI;
 using ClientAPI.Account;
+using ClientAPI.Client.Providers;
+using ClientAPI.Logon;
 using ClientAPI.Client.Polling;
 using DB.Client.UoW;
 using DB.Client.UoW.Local;
@@ -22,16 +25,22 @@ namespace BelnoZo.Tests
         {
             ClientHome.Use();
             email = id.ToString("N") + "@mail.test";
-            var log = Logging.LogManager.GetClassLogger(typeof(ClientAccountsTests));
-            accounts = new ClientAccounts(log, new AccountApi(Guid.NewGuid(), new Version(1, 0)),
-                new ApiPoller(null, 60, Guid.NewGuid(), new Version(1, 0)), new LogonController(null, log));
+            accounts = NewAccounts(null);
         }
 
-        private void StoreAccount(bool trial)
+        private static ClientAccounts NewAccounts(ILogonApi logonApi)
+        {
+            var log = Logging.LogManager.GetClassLogger(typeof(ClientAccountsTests));
+            return new ClientAccounts(log, new AccountApi(Guid.NewGuid(), new Version(1, 0)),
+                new ApiPoller(null, 60, Guid.NewGuid(), new Version(1, 0)), new LogonController(logonApi, log));
+        }
+
+        private void StoreAccount(bool trial, string password = null)
         {
             using (var local = new ClientLocalUnitOfWork())
             {
-                local.Accounts.CreateAccount(id);
+                // Remember-me: the password kept encrypted with the OS credential.
+                local.Accounts.CreateAccount(id).PwdEnc = password == null ? null : Encryption.Crypter.encryptWithOSCredential(password);
                 local.Complete();
             }
             using (var roaming = new ClientRoamingUnitOfWork())
@@ -83,6 +92,34 @@ namespace BelnoZo.Tests
             var reloaded = new ClientAccount(id, email, null, "srv", "", "");
             Assert.True(reloaded.IsConfirmed);
             Assert.False(reloaded.IsTrial);
+        }
+    
+        private IClientAccount LogOn(string reply)
+        {
+            StoreAccount(trial: false, password: "s3cret");
+            using (var server = new LoopbackApi(reply))
+            {
+                var withServer = NewAccounts(new LogonApi(new RequestFactory(server.Uri), new ClientApiEncryptionProvider()));
+                var account = withServer.Logon(withServer.GetRememberMeLocalAccounts().Where(a => a.ID == id)).Single();
+                Assert.Contains("Password=s3cret", server.LastForm);
+                Assert.Same(account, withServer.GetAccountById(id));
+                return account;
+            }
+        }
+
+        [Fact]
+        public void RememberedAccountLogsOnWithItsStoredPassword()
+        {
+            var account = LogOn("<Response><Status>Success</Status><Message>ok</Message><Token>T-1</Token></Response>");
+            Assert.True(account.IsLoggedOn);
+            Assert.Equal("T-1", account.Token);
+            Assert.Equal("", account.CryptKey); // no client certificate stored yet
+        }
+
+        [Fact]
+        public void ExpiredAccountStaysLoggedOff()
+        {
+            Assert.False(LogOn("<Response><Status>AccountExpired</Status><Message>expired</Message></Response>").IsLoggedOn);
         }
     }
 }

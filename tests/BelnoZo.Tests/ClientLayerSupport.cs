@@ -22,11 +22,48 @@ namespace BelnoZo.Tests
                 if (root != null) return;
                 // As the program's start does: class loggers first.
                 Logging.LogManager.ClassLoggerSetup(new Logging.NLog.NLogLogManagerClassLogInitializer());
+                Encryption.Crypter.SetOSCredentialCrypter(new Encryption.OS.Win.DataProtectionApiCrypter());
                 root = Path.Combine(Path.GetTempPath(), "client-home-" + Guid.NewGuid().ToString("N"));
                 Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(root, "config"));
                 Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(root, "data"));
             }
         }
+    }
+
+    // The account server for one reply on 127.0.0.1: answers every form POST with it, keeping the last form.
+    public sealed class LoopbackApi : IDisposable
+    {
+        private readonly System.Net.HttpListener listener = new System.Net.HttpListener();
+        public readonly Uri Uri;
+        public string LastForm;
+
+        public LoopbackApi(string reply)
+        {
+            var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            probe.Start();
+            var port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            Uri = new Uri($"http://127.0.0.1:{port}/ctrller/api.php");
+            listener.Prefixes.Add($"http://127.0.0.1:{port}/");
+            listener.Start();
+            new System.Threading.Thread(() =>
+            {
+                try
+                {
+                    while (true)
+                    {
+                        var ctx = listener.GetContext();
+                        LastForm = Uri.UnescapeDataString(new StreamReader(ctx.Request.InputStream).ReadToEnd());
+                        var bytes = System.Text.Encoding.UTF8.GetBytes(reply);
+                        ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                        ctx.Response.Close();
+                    }
+                }
+                catch (Exception) { }
+            }) { IsBackground = true }.Start();
+        }
+
+        public void Dispose() => listener.Close();
     }
 
     // Relative paths as the platform path libraries (not built here) give them: '/'-separated, Key = Path.

@@ -40,6 +40,15 @@ namespace BelnoZo.Tests
         }
 
         [Fact]
+        public void LocationIdIsKeptEncryptedInLocalDb()
+        {
+            var id = settings.LocationId;
+            Assert.Equal(id, new ClientSettings(new ClientUnitOfWorkFactory()).LocationId);
+            using (var uow = new DB.Client.UoW.Local.ClientLocalUnitOfWork())
+                Assert.DoesNotContain(id.ToString(), uow.LocalSettings.Find(s => s.Name == "LocationID").Single().Value);
+        }
+
+        [Fact]
         public void ServerSettingsAreAppliedTypedAndStored()
         {
             Assert.True(settings.ApplyClientSettings(new[]
