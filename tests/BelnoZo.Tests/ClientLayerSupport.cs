@@ -3,6 +3,13 @@ using System.IO;
 using IO.Path;
 using Xunit;
 
+namespace System.Runtime.CompilerServices
+{
+    // Declared for net48, which lacks it; the compiler then emits a module initializer.
+    [AttributeUsage(AttributeTargets.Method, Inherited = false)]
+    internal sealed class ModuleInitializerAttribute : Attribute { }
+}
+
 namespace BelnoZo.Tests
 {
     // The client layer opens roaming.db (ApplicationData) and local.db (LocalApplicationData) by
@@ -13,19 +20,26 @@ namespace BelnoZo.Tests
     public static class ClientHome
     {
         private static readonly object sync = new object();
-        private static string root;
+        private static bool started;
+
+        // Set when the test assembly loads, before any test runs, so no test sees the folders move.
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void PointAppDataAtScratch()
+        {
+            var root = Path.Combine(Path.GetTempPath(), "client-home-" + Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(root, "config"));
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(root, "data"));
+        }
 
         public static void Use()
         {
             lock (sync)
             {
-                if (root != null) return;
-                // As the program's start does: class loggers first.
+                if (started) return;
+                started = true;
+                // As the program's start does: class loggers first, then the OS credential crypter.
                 Logging.LogManager.ClassLoggerSetup(new Logging.NLog.NLogLogManagerClassLogInitializer());
                 Encryption.Crypter.SetOSCredentialCrypter(new Encryption.OS.Win.DataProtectionApiCrypter());
-                root = Path.Combine(Path.GetTempPath(), "client-home-" + Guid.NewGuid().ToString("N"));
-                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(root, "config"));
-                Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(root, "data"));
             }
         }
     }
