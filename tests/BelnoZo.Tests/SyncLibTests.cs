@@ -169,5 +169,59 @@ namespace BelnoZo.Tests
             Assert.Equal(new[] { ("A.txt", "FILE_MODIFIED", "File"), ("Sub/B.txt", "FILE_REMOVED", "File") }, events);
             Assert.Equal(2, ws.Replica.GetNewEvents().Count);
         }
+
+        private static Event Ev(string path, EventType type, NodeType node, SyncDirection direction, SyncPathType syncType) =>
+            new Event(path, new ClientEventInfo(path, type, node) { SyncDirection = direction, SyncType = syncType, SyncStatus = SyncStatus.None });
+
+        private static Event Local(string path, EventType type, NodeType node = NodeType.File) =>
+            Ev(path, type, node, SyncDirection.LocalToRemote, SyncPathType.LocalToRemote);
+
+        private static Event Remote(string path, EventType type, NodeType node = NodeType.File) =>
+            Ev(path, type, node, SyncDirection.RemoteToLocal, SyncPathType.RemoteToLocal);
+
+        [Fact]
+        public void The_comparer_pairs_local_and_remote_events_and_they_are_ordered_and_filtered()
+        {
+            var ws = Open();
+            var comparer = new EventComparer(null, ws.Replica, null);
+            var compared = comparer.Compare(new NewPathEntries
+            {
+                LocalEvents = new List<Event> { Local("Docs/A.txt", EventType.Create), Local("Docs", EventType.Create, NodeType.Directory), Local("Old.txt", EventType.Delete) },
+                RemoteEvents = new List<Event> { Remote("B.txt", EventType.Update), Remote("C?.txt", EventType.Create), Remote("Docs/a.TXT", EventType.Update) },
+            });
+
+            // One compare event per path (by key), local ones first; the path both sides changed is a conflict.
+            Assert.Equal(new[] { "Docs/A.txt", "Docs", "Old.txt", "B.txt", "C?.txt" }, compared.Select(c => c.Event.Path));
+            Assert.Equal(new[] { "Docs/A.txt" }, compared.Where(c => c.IsConflict).Select(c => c.Event.Path));
+
+            // Directories first, then creates before updates before deletes, shorter paths first.
+            var ordered = new EventOrderer().SortEvents(compared.Where(c => !c.IsConflict).ToList());
+            Assert.Equal(new[] { "Docs", "C?.txt", "B.txt", "Old.txt" }, ordered.Select(c => c.Event.Path));
+
+            var filtered = new InvalidCharactersFilter(ws.Paths).Filter(ordered);
+            Assert.Equal("C?.txt", Assert.Single(filtered.FilteredEvents).Event.Path);
+            Assert.Equal(new[] { "Docs", "B.txt", "Old.txt" }, filtered.RemainingEvents.Select(c => c.Event.Path));
+        }
+
+        [Fact]
+        public void A_conflict_is_recorded_with_both_sides_and_only_safe_conflicts_are_solved_without_the_user()
+        {
+            var ws = Open();
+            var compared = new EventComparer(null, ws.Replica, null).Compare(new NewPathEntries
+            {
+                LocalEvents = new List<Event> { Local("A.txt", EventType.Update), Local("Gone.txt", EventType.FileDeleted) },
+                RemoteEvents = new List<Event> { Remote("A.txt", EventType.Delete), Remote("Gone.txt", EventType.FileDeleted) },
+            });
+            var conflict = compared.Single(c => c.Event.Path == "A.txt");
+            Assert.True(conflict.IsConflict);
+            Assert.Equal((EventType.Update, EventType.Delete), (conflict.ConflictTypes.LocalEventType, conflict.ConflictTypes.RemoteEventType));
+            Assert.Equal((SyncDirection.LocalToRemote, SyncDirection.RemoteToLocal), (conflict.ConflictTypes.LocalSyncDirection, conflict.ConflictTypes.RemoteSyncDirection));
+
+            // Deleted on both sides is solved on its own; the update/delete clash is left for the user.
+            var unsolved = new ConflictHandler(null, ws.Replica).HandleConflicts(compared, false);
+            Assert.Equal("A.txt", Assert.Single(unsolved).Event.Path);
+            Assert.DoesNotContain(compared, c => c.Event.Path == "A.txt");
+            Assert.False(compared.Single(c => c.Event.Path == "Gone.txt").IsConflict);
+        }
     }
 }
