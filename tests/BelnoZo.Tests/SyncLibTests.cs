@@ -223,5 +223,38 @@ namespace BelnoZo.Tests
             Assert.DoesNotContain(compared, c => c.Event.Path == "A.txt");
             Assert.False(compared.Single(c => c.Event.Path == "Gone.txt").IsConflict);
         }
+
+        private class Job : IIdentifiable
+        {
+            public Guid UniqueId { get; } = Guid.NewGuid();
+        }
+
+        [Fact]
+        public async System.Threading.Tasks.Task A_handler_is_found_for_each_event_kind_and_a_remote_delete_removes_the_local_file()
+        {
+            var ws = Open();
+            ws.Write("A.txt", "a");
+            var job = new Job();
+            var log = LogManager.GetClassLogger(typeof(SyncLibTests));
+            ISyncHandler Handler(SyncPathType side, EventType type, NodeType node, bool revert = false) =>
+                SyncHandlerFactory.Instance.CreateHandler(job, new CompareEvent(new Event("A.txt",
+                    new ClientEventInfo("A.txt", type, node) { SyncType = side, Revert = revert })), ws.Replica, null, new SyncNodeCache(ws.RootNode), log);
+
+            foreach (var side in new[] { SyncPathType.LocalChange, SyncPathType.RemoteChange })
+                foreach (var node in new[] { NodeType.File, NodeType.Directory })
+                    foreach (var type in new[] { EventType.New, EventType.DataUpdated, EventType.Deleted })
+                        Assert.Equal($"SyncLib.Client.Syncing.{side.ToString().Replace("Change", "")}.{node}.{type}", Handler(side, type, node).GetType().FullName);
+            // A local change the server refused is reverted by the Revert handler of its kind.
+            Assert.IsType<SyncLib.Client.Syncing.Local.Directory.RevertDeleted>(Handler(SyncPathType.LocalChange, EventType.Deleted, NodeType.Directory, revert: true));
+            // Kinds without a handler class (a property change) give none; the executor reports them as failed paths.
+            Assert.Null(Handler(SyncPathType.LocalChange, EventType.PropertiesUpdated, NodeType.File));
+
+            var delete = Handler(SyncPathType.RemoteChange, EventType.Deleted, NodeType.File);
+            SyncHandleEventArgs done = null;
+            delete.OnComplete += (s, e) => done = e;
+            await delete.Run();
+            Assert.Equal(SyncHandleResult.Success, done.Code);
+            Assert.False(File.Exists(ws.P("A.txt").Absolute));
+        }
     }
 }
