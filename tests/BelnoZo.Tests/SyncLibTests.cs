@@ -256,5 +256,34 @@ namespace BelnoZo.Tests
             Assert.Equal(SyncHandleResult.Success, done.Code);
             Assert.False(File.Exists(ws.P("A.txt").Absolute));
         }
+
+        [Fact]
+        public void A_later_change_of_a_path_merges_into_its_pending_event()
+        {
+            var ws = Open();
+            Event Change(string path, EventType type) => Ev(path, type, NodeType.File, SyncDirection.LocalToRemote, SyncPathType.LocalChange);
+            ws.Changes.HandleEvents(new List<Event> { Change("A.txt", EventType.Create), Change("B.txt", EventType.Create) });
+            ws.Changes.HandleEvents(new List<Event> { Change("A.txt", EventType.Modified), Change("B.txt", EventType.Delete) });
+
+            // A change over a pending create keeps the create, now both ways; a delete replaces it.
+            var stored = ws.StoredEvents().OrderBy(e => e.Path).Select(e => (e.Path, e.EventType, e.SyncDirection)).ToList();
+            Assert.Equal(new[] { ("A.txt", "Create", "Both"), ("B.txt", "Delete", "LocalToRemote") }, stored);
+        }
+
+        [Fact]
+        public void Index_work_saved_in_the_workspace_database_is_replayed_when_the_indexer_loads()
+        {
+            var ws = Open();
+            ws.Write("A.txt", "a");
+            new PathsToIndex(ws.Db).Create(new IndexPath(ws.P(""), true));
+
+            Assert.True(ws.Indexer.Load());
+
+            var until = DateTime.Now.AddSeconds(20);
+            while (ws.StoredNodes().Count == 0 && DateTime.Now < until)
+                System.Threading.Thread.Sleep(50);
+            Assert.Equal(new[] { "A.txt" }, ws.StoredNodes());
+            Assert.Empty(new PathsToIndex(ws.Db).GetAll());
+        }
     }
 }
