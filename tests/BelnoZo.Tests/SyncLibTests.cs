@@ -285,5 +285,63 @@ namespace BelnoZo.Tests
             Assert.Equal(new[] { "A.txt" }, ws.StoredNodes());
             Assert.Empty(new PathsToIndex(ws.Db).GetAll());
         }
+
+        [Fact]
+        public void The_event_supplier_gathers_the_local_events_and_nodes_under_a_path()
+        {
+            var ws = Open();
+            ws.Write("Docs/A.txt", "a");
+            ws.Write("B.txt", "b");
+            ws.Changes.HandleEvents(new List<Event> { Local("Docs/A.txt", EventType.Create), Local("B.txt", EventType.Create) });
+
+            var result = new SyncLib.Client.EventSupply.ClientEventSupplier(ws.Replica, null).GetRecursiveEventsFromPath(ws.P("Docs"));
+
+            Assert.Equal("Docs/A.txt", Assert.Single(result.LocalEvents).Path);
+            Assert.Equal("Docs/A.txt", Assert.Single(result.LocalNodes).Path.Relative);
+            Assert.Empty(result.RemoteEvents); // no remote side given: nothing fetched
+            Assert.Empty(result.RemoteNodes);
+        }
+
+        // The platform watcher (055 IFilesystemWatcher) the program's watcher factory would give.
+        private class TestWatcher : IFilesystemWatcher
+        {
+            public event EventHandler Started, Pauzed, Stopped;
+            public event EventHandler<ErrorHandling.ErrorEventArgs> Error;
+            public event EventHandler<FSChangeEventArgs> PathsChanged;
+            public string Name => "test";
+            public int MaxRetriesOnError { get; set; }
+            public void Raise(IFilesystemEvent change) => PathsChanged?.Invoke(this, new FSChangeEventArgs(change));
+            public void Start() => Started?.Invoke(this, EventArgs.Empty);
+            public void Stop() { } public void Pauze() { } public void Flush() { } public void Dispose() { }
+        }
+
+        private class Watching : SyncLib.FilesystemChanges.FileSystemWatcherWrapper
+        {
+            public readonly TestWatcher Watcher = new TestWatcher();
+            public Watching(IClientLocalReplica replica) : base(replica, 0.05) { }
+            protected override IFilesystemWatcher GetWatcher(string name, IPath rootPath, int buffer) => Watcher;
+        }
+
+        [Fact]
+        public void Watched_changes_are_raised_and_changes_kept_from_a_cancelled_run_are_replayed_on_start()
+        {
+            var ws = Open();
+            new SyncLib.FilesystemChanges.UnhandledFileSystemEvents(ws.Db).Create(new FilesystemEvent(ws.P("Kept.txt"), FilesystemEventType.Deleted, true));
+            var changes = new System.Collections.Concurrent.BlockingCollection<IFilesystemEvent>();
+            using (var watching = new Watching(ws.Replica))
+            {
+                watching.PathsChanged += (s, e) => { foreach (var c in e.Changes) changes.Add(c); };
+                Assert.True(watching.Initialize());
+                Assert.True(watching.Start());
+
+                Assert.True(changes.TryTake(out var kept, 5000));
+                Assert.Equal(("Kept.txt", FilesystemEventType.Deleted, true), (kept.Path.Relative, kept.EventType, kept.IsRenameCandidate));
+                Assert.Empty(new SyncLib.FilesystemChanges.UnhandledFileSystemEvents(ws.Db).GetAll());
+
+                watching.Watcher.Raise(new FilesystemEvent(ws.P("New.txt"), FilesystemEventType.New));
+                Assert.True(changes.TryTake(out var live, 5000));
+                Assert.Equal("New.txt", live.Path.Relative);
+            }
+        }
     }
 }
