@@ -343,5 +343,42 @@ namespace BelnoZo.Tests
                 Assert.Equal("New.txt", live.Path.Relative);
             }
         }
+
+        [Fact]
+        public async System.Threading.Tasks.Task A_remote_new_file_is_downloaded_into_the_workspace_by_its_handler()
+        {
+            var ws = Open();
+            // The other side: a folder replica serving its archive's files by FileDataRequest, over an in-memory connection.
+            var serverRoot = Path.Combine(dir, "server");
+            Directory.CreateDirectory(serverRoot);
+            var serverDb = DBInfoFactory.Create("server");
+            new ClientUnitOfWorkProvider(serverDb);
+            var server = new SyncTests.FolderReplica(serverRoot, new ClientArchive(new LocalRootNode(new FileSystem().DirectoryInfo.FromDirectoryName(serverRoot)), "server", serverDb), null);
+            File.WriteAllText(serverRoot + "/A.txt", "hello world");
+            var served = new ClientLocalFileNode(server.Root.Root, new FileSystem().FileInfo.FromFileName(serverRoot + "/A.txt")) { Hash = HashCalculator.CalculateHashForFile(serverRoot + "/A.txt") };
+            server.Archive.AddFile(served);
+            new Messaging.MessageProvider().Load(new List<System.Reflection.AssemblyName> { typeof(Sync.Messaging.Messages.Action.Request.FileDataRequest).Assembly.GetName() });
+            var clientEnd = new SyncTests.PipeEnd();
+            var serverEnd = new SyncTests.PipeEnd { Other = clientEnd };
+            clientEnd.Other = serverEnd;
+            var info = new Connection.Client.ConnectionInfo { LocationId = Guid.NewGuid() };
+            var serverClient = new Messaging.Client.SyncClient(serverEnd) { ConnectionInfo = info };
+            serverClient.MessageReceived += async (c, m) => await Messaging.MessageHandler.Handle(c, m);
+            var remote = new ClientRemoteReplica(new Messaging.Client.SyncClient(clientEnd) { ConnectionInfo = info }, ws.Replica, "ws", null);
+            Singleton<SyncManager>.Instance.Initialize(new ClientSyncList());
+            Singleton<SyncManager>.Instance.Add(new Sync.Sync(remote.SyncID.ToString(), serverClient, server, null, false, Sync.Messaging.Enum.TransferType.Binary));
+
+            // The remote node as the gatherer put it into the sync's node cache.
+            var cache = new SyncNodeCache(ws.RootNode);
+            cache.AddRemote(new RemoteFileNode(ws.RootNode, new JsonNodeInfo { Path = "A.txt", Size = served.Size, Mtime = served.LastWriteTimeUtc, Ctime = served.CreationTimeUtc, Hash = served.Hash, Type = NodeType.File }, true));
+            var handler = SyncHandlerFactory.Instance.CreateHandler(new Job(), new CompareEvent(new Event("A.txt",
+                new ClientEventInfo("A.txt", EventType.New, NodeType.File) { SyncType = SyncPathType.RemoteChange })), ws.Replica, remote, cache, LogManager.GetClassLogger(typeof(SyncLibTests)));
+            SyncHandleEventArgs done = null;
+            handler.OnComplete += (s, e) => done = e;
+            await handler.Run();
+
+            Assert.Equal(SyncHandleResult.Success, done.Code);
+            Assert.Equal("hello world", File.ReadAllText(ws.P("A.txt").Absolute));
+        }
     }
 }
