@@ -55,7 +55,7 @@ namespace BelnoZo.Tests
             public System.Collections.Generic.IEnumerable<AccountInfo> GetLoggedOffAccountInfos() => new AccountInfo[0];
         }
 
-        private static int FreePort()
+        internal static int FreePort()
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();

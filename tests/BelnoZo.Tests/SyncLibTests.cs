@@ -39,6 +39,7 @@ namespace BelnoZo.Tests
     /// The SyncLib client assemblies (009+048+088, 007, 041, 057, 067) on a local folder and its archive database,
     /// wired the way 065 ReplicaManager wires a workspace.
     /// </summary>
+    [Collection("ClientDatabases")]
     public class SyncLibTests : IDisposable
     {
         private readonly string dir = Path.Combine(Path.GetTempPath(), "slib-" + Guid.NewGuid().ToString("N"));
@@ -105,27 +106,28 @@ namespace BelnoZo.Tests
             }
         }
 
-        private Workspace Open(IIgnoreFilter filter = null)
+        private Workspace Open(IIgnoreFilter filter = null, string name = "ws")
         {
             filter = filter ?? new IgnoreFilter(new List<string>(), new List<string>());
-            var ws = new Workspace { Root = Path.Combine(dir, "ws"), Db = DBInfoFactory.Create("ws") };
+            Directory.CreateDirectory(Path.Combine(dir, name));
+            var ws = new Workspace { Root = Path.Combine(dir, name), Db = DBInfoFactory.Create(name) };
             ws.Provider = new ClientUnitOfWorkProvider(ws.Db);
             ws.RootNode = new LocalRootNode(new FileSystem().DirectoryInfo.FromDirectoryName(ws.Root));
             ws.Paths = new RootedPathFactory(ws.Root);
-            ws.Archive = new ClientHybridArchive(ws.RootNode, "ws", ws.Db);
+            ws.Archive = new ClientHybridArchive(ws.RootNode, name, ws.Db);
             ws.Events = new CachedClientReplicaEvents(ws.Provider);
-            ws.Changes = new ClientReplicaChanges(ws.Events, filter, new IgnoredEvents(ws.Provider), new UnhandledEvents(ws.Provider), "ws");
+            ws.Changes = new ClientReplicaChanges(ws.Events, filter, new IgnoredEvents(ws.Provider), new UnhandledEvents(ws.Provider), name);
             var fsActions = new FilesystemActionsNew(ws.RootNode, new FileSystem(), ws.Paths);
             var logs = new LogGroup();
-            ws.Indexer = new Indexer(logs, ws.RootNode, ws.Archive, "ws", new ClientIndexInfo(ws.Db), filter, ws.Paths,
+            ws.Indexer = new Indexer(logs, ws.RootNode, ws.Archive, name, new ClientIndexInfo(ws.Db), filter, ws.Paths,
                 new PathsToIndex(ws.Db), ws.Changes, ws.Db, fsActions);
             var initializer = new ClientLocalReplicaInitializer
             {
-                LocationId = Guid.NewGuid(), Root = new FileSystem().DirectoryInfo.FromDirectoryName(ws.Root), WorkspaceName = "ws",
+                LocationId = Guid.NewGuid(), Root = new FileSystem().DirectoryInfo.FromDirectoryName(ws.Root), WorkspaceName = name,
                 Info = ws.Db, Filter = filter, TempDirectoryPath = ws.Root + "/.Sync/",
             };
             ws.Replica = new ClientLocalReplica(initializer, ws.Archive, ws.RootNode, ws.Paths, new FileSystem(), fsActions, ws.Events, ws.Changes,
-                new PathPermissionUpdater("ws", null, new NoAccounts(), 2), new ProgressProvider(), new IndexProvider(ws.Indexer),
+                new PathPermissionUpdater(name, new TestRelativePathFactory(), new NoAccounts(), 2), new ProgressProvider(), new IndexProvider(ws.Indexer),
                 new WorkspaceSettings(ws.Db), new NoAccounts(), logs);
             ws.Replica.InitialiseFileSystemActions();
             return ws;
@@ -158,16 +160,23 @@ namespace BelnoZo.Tests
 
             ws.Write("A.txt", "changed");
             File.Delete(ws.P("Sub/B.txt").Absolute);
+            ws.Write("C.txt", "c");
             Assert.True(ws.Indexer.IndexFilesystemEvents(new IFilesystemEvent[]
             {
                 new FilesystemEvent(ws.P("A.txt"), FilesystemEventType.DataUpdated),
                 new FilesystemEvent(ws.P("Sub/B.txt"), FilesystemEventType.Deleted),
+                new FilesystemEvent(ws.P("C.txt"), FilesystemEventType.New),
                 new FilesystemEvent(ws.P("Same.txt"), FilesystemEventType.DataUpdated), // unchanged: no event
             }));
 
-            var events = ws.StoredEvents().OrderBy(e => e.Path).Select(e => (e.Path, e.EventType, e.NodeType)).ToList();
-            Assert.Equal(new[] { ("A.txt", "FILE_MODIFIED", "File"), ("Sub/B.txt", "FILE_REMOVED", "File") }, events);
-            Assert.Equal(2, ws.Replica.GetNewEvents().Count);
+            // Stored as local changes under the names of the handlers that upload them.
+            var events = ws.StoredEvents().OrderBy(e => e.Path).ToList();
+            Assert.Equal(new[] { ("A.txt", "DataUpdated", "File", "LocalChange"), ("C.txt", "New", "File", "LocalChange"), ("Sub/B.txt", "Deleted", "File", "LocalChange") },
+                events.Select(e => (e.Path, e.EventType, e.NodeType, e.SyncType)));
+            Assert.Equal(new[] { "Local.File.DataUpdated", "Local.File.New", "Local.File.Deleted" }, events.Select(e => SyncHandlerFactory.Instance.CreateHandler(new Job(), new CompareEvent(e),
+                ws.Replica, null, new SyncNodeCache(ws.RootNode), LogManager.GetClassLogger(typeof(SyncLibTests))).GetType().FullName.Replace("SyncLib.Client.Syncing.", "")));
+            Assert.Equal(new[] { "A.txt", "C.txt", "Same.txt", "Sub" }, ws.StoredNodes());
+            Assert.Equal(3, ws.Replica.GetNewEvents().Count);
         }
 
         private static Event Ev(string path, EventType type, NodeType node, SyncDirection direction, SyncPathType syncType) =>
@@ -379,6 +388,89 @@ namespace BelnoZo.Tests
 
             Assert.Equal(SyncHandleResult.Success, done.Code);
             Assert.Equal("hello world", File.ReadAllText(ws.P("A.txt").Absolute));
+        }
+        /// <summary>
+        /// One sync of a workspace with the steps NewSyncJob runs (a path sync): sync request on both replicas, the sync
+        /// registered with SyncManager (so server requests find the replica), gather/compare/order, the handlers run by the
+        /// executor (a handled event leaves the store, as NewSyncJob's endSyncingPath does), SyncReport.
+        /// </summary>
+        private List<string> SyncOnce(Workspace ws, int port, string token, string workspace)
+        {
+            var client = MessagingTests.ConnectClient(port);
+            client.MessageReceived += async (c, m) => await Messaging.MessageHandler.Handle(c, m);
+            try
+            {
+                client.Request<Messaging.Response.ACK>(new Sync.Messaging.Messages.Request.Auth(token)).Wait();
+                var remote = new ClientRemoteReplica(client, ws.Replica, workspace, null);
+                ws.Replica.Load(); // ReplicaManager loads the replica once it is built
+                var local = ws.Replica.SyncRequest();
+                Assert.True(local.Item1, local.Item2 + string.Join(",", ws.Replica.LoadingState.Select(l => l.Type.Name + l.State)));
+                var request = remote.SyncRequest();
+                Assert.True(request.Item1, request.Item2);
+                Singleton<SyncManager>.Instance.Add(new Sync.Sync(request.Item2, client, ws.Replica, remote, false, request.Item3));
+                var job = new Job();
+                var cache = new SyncNodeCache(ws.RootNode);
+                var events = new ReplicaComparer(ws.Replica, remote, null, cache, new EventComparer(null, ws.Replica, remote),
+                    new SyncEventGatherer(ws.Replica, remote, null)).FindNewChanges(null);
+                new EventOrderer().SortEvents(events);
+                var executor = new EventHandlerExecutor(LogManager.GetClassLogger(typeof(SyncLibTests)), ws.Replica, remote, cache, job)
+                    { SyncHandlerFactory = SyncHandlerFactory.Instance, SyncHandleActionFactory = SyncHandleActionFactory.Instance };
+                var done = new List<string>();
+                executor.OnFailedPath += (s, e) => done.Add($"{e.FailedEvent.Path} failed: {e.Error}");
+                executor.OnComplete += (s, e) =>
+                {
+                    done.Add($"{s.GetType().FullName.Replace("SyncLib.Client.Syncing.", "")} {e.Event.Event.Path} {e.Code}");
+                    if (e.Code == SyncHandleResult.Success)
+                        ws.Changes.DeleteEvent(e.Event.Event);
+                };
+                executor.AddEvents(events);
+                executor.Execute();
+                remote.SyncReport(Sync.SyncResult.Success, Sync.SyncType.PathSync, new List<Sync.Messaging.Objects.SyncProblem>());
+                Singleton<SyncManager>.Instance.Remove(request.Item2, false);
+                return done;
+            }
+            finally
+            {
+                client.Close();
+            }
+        }
+
+        [Fact]
+        public void A_file_created_in_one_clients_folder_is_uploaded_and_downloaded_into_anothers()
+        {
+            var port = ServerStandInTests.FreePort();
+            using (var server = new BelnoZoServer.Server(port))
+            {
+                server.Start();
+                var account = server.Store.AddAccount("ann@example.org", "s3cret", "Ann", "Lee", true);
+                var token = server.Store.NewToken(account);
+                var workspace = server.Store.CreateWorkspace(account, "Shared").Name;
+                new Messaging.MessageProvider().Load(new List<System.Reflection.AssemblyName> { typeof(Sync.Messaging.Messages.Action.Request.FileDataRequest).Assembly.GetName() });
+                Singleton<SyncManager>.Instance.Initialize(new ClientSyncList());
+                // Two locations of the workspace, each with its workspace and permission rows as the client stores them.
+                ClientHome.Use();
+                string[] names = { "a" + Guid.NewGuid().ToString("N"), "b" + Guid.NewGuid().ToString("N") };
+                using (var uow = new DB.Client.UoW.ClientRoamingUnitOfWork())
+                {
+                    foreach (var name in names)
+                        uow.Permissions.Add(new DB.Client.Entity.Permission { AccountID = Guid.Empty.ToString(), WorkspaceID = uow.Workspaces.CreateWorkspace(Guid.NewGuid(), name, "Shared").ID, Path = "", AccessType = "Allow", Status = "User", AllowInvite = "True" });
+                    uow.Complete();
+                }
+                var a = Open(name: names[0]);
+                var b = Open(name: names[1]);
+
+                // The watcher reports the new file; the indexer turns it into a local event.
+                a.Write("A.txt", "hello");
+                Assert.True(a.Indexer.IndexFilesystemEvents(new IFilesystemEvent[] { new FilesystemEvent(a.P("A.txt"), FilesystemEventType.New) }));
+
+                var upload = SyncOnce(a, port, token, workspace);
+                Assert.Equal(new[] { "Local.File.New A.txt Success" }, upload);
+                Assert.Empty(a.StoredEvents());
+
+                var download = SyncOnce(b, port, token, workspace);
+                Assert.Equal(new[] { "Remote.File.New A.txt Success" }, download);
+                Assert.Equal("hello", File.ReadAllText(b.P("A.txt").Absolute));
+            }
         }
     }
 }

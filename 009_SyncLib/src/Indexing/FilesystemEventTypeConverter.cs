@@ -30,20 +30,26 @@ namespace SyncLib.Indexing
 
         public static SyncLib.DB.EventType Convert(IO.filesystem.Watcher.FilesystemEventType evnt)
         {
+            // Events are stored under the names the handlers carry (Local.File.New, DataUpdated, Deleted); they were
+            // stored as FILE_MODIFIED/FILE_RENAMED/FILE_REMOVED, which no handler, merge rule or comparer reads, and a
+            // new node (New, RenameNew) raised no event. A rename is a delete of the old path and a new one.
             switch (evnt)
             {
+                case IO.filesystem.Watcher.FilesystemEventType.New:
+                    return DB.EventType.New;
                 case IO.filesystem.Watcher.FilesystemEventType.FILE_MODIFIED:
-                    return DB.EventType.FILE_MODIFIED;
+                    return DB.EventType.DataUpdated;
                 case IO.filesystem.Watcher.FilesystemEventType.FILE_MOVED:
-                    return DB.EventType.FILE_RENAMED;
+                    return DB.EventType.New;
                 case IO.filesystem.Watcher.FilesystemEventType.FILE_DELETED:
-                    return DB.EventType.FILE_REMOVED;
+                case IO.filesystem.Watcher.FilesystemEventType.RenameDelete:
+                    return DB.EventType.Deleted;
                 // Directory events are stored with the file event types, so converting back always
                 // yields a file event.
                 case IO.filesystem.Watcher.FilesystemEventType.DIRECTORY_RENAMED:
                     return DB.EventType.FILE_RENAMED;
                 case IO.filesystem.Watcher.FilesystemEventType.DIRECTORY_DELETED:
-                    return DB.EventType.FILE_REMOVED;
+                    return DB.EventType.Deleted;
                 default:
                     // Watcher types not listed here, such as directory creation or modification if
                     // present, throw instead of being mapped.

@@ -82,7 +82,7 @@ namespace SyncLib.Indexing
                     // of "a/b.txt" comes before a change of "a", and a change of "a" comes before
                     // a change of "a/c".
                     nodeEvents = nodeEvents
-                        .OrderByDescending(ne => ne.EventType == SyncLib.DB.EventType.Delete)
+                        .OrderByDescending(ne => ne.EventType == SyncLib.DB.EventType.Deleted)
                         .ThenBy(ne => ne.Node.Type == IO.NodeType.Directory)
                         .ThenBy(ne => ne.Node.Path.Relative.Length)
                         .ToList();
@@ -284,7 +284,7 @@ namespace SyncLib.Indexing
                         // Change, and Rename followed by Delete keeps the Delete.
                         switch (singlePath.EventType)
                         {
-                            case SyncLib.DB.EventType.Delete:
+                            case SyncLib.DB.EventType.Deleted:
                             case SyncLib.DB.EventType.Change:
                                 newEvent = singlePath;
                                 break;
@@ -376,7 +376,7 @@ namespace SyncLib.Indexing
                             tryExecute.Execute(() =>
                             {
                                 // if the node event is not a delete -> get child nodeEvents from the filesystem
-                                if (nodeEvent.EventType != SyncLib.DB.EventType.Delete)
+                                if (nodeEvent.EventType != SyncLib.DB.EventType.Deleted)
                                     createdEvents.AddRange(filesystemActions.GetChildNodeEvents(nodeEvent));
                                 else // This is a delete -> get child nodeEvents from the archive
                                     createdEvents.AddRange(archive.GetChildNodeEvents(nodeEvent));

@@ -218,7 +218,7 @@ namespace SyncLib.Indexing
             // Save/remove the node in the index
             try
             {
-                if (nodeEvent.EventType == SyncLib.DB.EventType.Delete)
+                if (nodeEvent.EventType == SyncLib.DB.EventType.Deleted)
                 {
                     archive.RemoveNode(nodeEvent.Node);
                 }

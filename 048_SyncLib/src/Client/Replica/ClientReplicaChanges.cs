@@ -221,7 +221,7 @@ namespace SyncLib.Client.Replica
                     // UploadToClient.
                     eventInfo.SyncStatus = SyncStatus.Idle;
                     eventInfo.SyncDirection = SyncDirection.UploadToClient;
-                    eventInfo.SyncType = evnt.SyncPathType;
+                    eventInfo.SyncType = SyncPathType.LocalChange; // was the node event's origin (Root, Directory, CHILD, Model), which no handler reads
                     eventInfo.HighPriority = false;
                     processedEvents.Add(new Event(eventInfo));
                 }
