@@ -11,6 +11,8 @@ namespace Accounts
 		Unknown,
 		// Added: names the business layer (065) uses; SAML and SAMLAuthentication name Saml.
 		None, Idp, ADFS, Token, JWT, MFA,
-		SAML = Saml, SAMLAuthentication = Saml
+		SAML = Saml, SAMLAuthentication = Saml,
+		// The name 018 tests SAML accounts by; the logon sends "Saml".
+		SAML2 = Saml
 	}
 }
