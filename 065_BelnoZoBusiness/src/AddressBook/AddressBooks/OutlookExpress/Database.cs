@@ -48,7 +48,7 @@ namespace BelnoZo.Business.AddressBook.AddressBooks.OutlookExpress
                   // The collection is indexed from 1, hence starting at 1 and including Count.
                   for (int i = 1; i <= nktwab.DefaultFolder.Contacts.Count; i++)
                   {
-                      Contact cont = contacts[i];
+                      NKTWABLib.Contact cont = contacts[i];
                       // Only contacts whose first e-mail is non-blank are kept.
                       if (!String.IsNullOrEmpty(cont.Email1Address.Trim()))
                       {
