@@ -17,6 +17,18 @@ namespace Sync
         SyncReportFailed,
         SyncRequestFailed,
         SyncNotRequired,
-        QuotaExceeded
+        QuotaExceeded,
+        // Added: names the business layer's sync job (065 NewSyncJob) reports.
+        OK = Success,
+        CancelledByUser = Cancelled,
+        RequestFailed = SyncRequestFailed,
+        ConnectionTimeOut = QuotaExceeded + 1,
+        Failed,
+        Aborted,
+        Stalled,
+        Error,
+        NotAllowed,
+        ReportFailed,
+        ClientNodeNotIndexed
     }
 }

@@ -6,6 +6,10 @@ namespace Sync
     public enum SyncType
     {
         FullSync,
-        PathSync
+        PathSync,
+        // Added: names the business layer uses (065 NewSyncJob, SyncRequestApiResponse, legacy SyncJob).
+        PathsSync = PathSync,
+        Delta = PathSync,
+        Verification
     }
 }

@@ -9,6 +9,14 @@ namespace Utilities
         Basic,
         Ntlm,
         Unknown,
-        Err
+        Err,
+        // Names the business layer (065 Settings, SyncScriptBuilder) uses: older names of the same kinds, and
+        // Detect (not chosen yet: find out) and System (the system's own proxy credentials).
+        NoAuth = None,
+        NTLM = Ntlm,
+        Error = Err,
+        UnknownServer = Unknown,
+        Detect,
+        System
     }
 }

@@ -14,7 +14,8 @@ namespace Utilities.Interfaces
         ContextEvent,
         Lookup,
         RetrieveWorkspaces,
-        WM_ACTIVATE = Activate, QUIT = Quit, WM_COPYDATA = Data // names Utilities.Windows.IpcClient sends them by
+        WM_ACTIVATE = Activate, QUIT = Quit, WM_COPYDATA = Data, // names Utilities.Windows.IpcClient sends them by
+        WMWRITE = Data // a reply to a helper (065 SendMessageHandler): the text goes as WM_COPYDATA
     };
 
 }

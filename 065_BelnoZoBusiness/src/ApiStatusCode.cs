@@ -8,6 +8,8 @@ public enum ApiStatusCode
     /// Only this value means success; callers must not treat other low numbers as success.
     /// </summary>
     ApiSuccess = 1,
+    // The dashboard API's name for it (DashboardApiResponse).
+    SUCCESS = ApiSuccess,
     ApiError_ServiceUnavailable = 101,
     ApiError_TimedOut = 102,
     ApiError_Exception = 999,

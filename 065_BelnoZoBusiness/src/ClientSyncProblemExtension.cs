@@ -10,9 +10,9 @@ namespace BelnoZo.Business
         /// Transforms an IClientSyncProblem into a messaging SyncProblem.
         /// </summary>
         /// <returns>SyncProblem</returns>
-        public static SyncProblem GetMessagingSyncProblem(this IClientSyncProblem problem)
+        public static Sync.Messaging.Objects.SyncProblem GetMessagingSyncProblem(this IClientSyncProblem problem)
         {
-            return new SyncProblem(((ISyncProblem)problem).SyncError.ToString(), ((ISyncProblem)problem).Path.Relative);
+            return new Sync.Messaging.Objects.SyncProblem(((ISyncProblem)problem).SyncError.ToString(), ((ISyncProblem)problem).Path.Relative);
         }
     }
 }

@@ -26,7 +26,9 @@ namespace BelnoZo.Business
         /// <summary>
         /// Tells what kind of file operation is starting for one path.
         /// </summary>
-        Delete = 0, Copy = 1, Update = 2
+        Delete = 0, Copy = 1, Update = 2,
+        // Added: the end of a transfer (legacy SyncJob).
+        End = 3
     }
 
     public enum FileEvent
@@ -88,7 +90,9 @@ namespace BelnoZo.Business
         StorageApi,
         ControllerApi,
         STunnel,
-        PersistentConnection
+        PersistentConnection,
+        // Added: the legacy pipe (ServiceMonitorAdapter).
+        Pipe
     }
 
     public enum SyncResolveType
@@ -112,13 +116,17 @@ namespace BelnoZo.Business
     {
         Name,
         Path,
-        Regex
+        Regex,
+        // Added: the dashboard API's name (DashboardApi).
+        NAME = Name
     }
 
     public enum UserIgnoreType
     {
         QuickIgnore,
-        TempIgnore
+        TempIgnore,
+        // Added: an ignore the user made in the dashboard (DashboardApi).
+        CUSTOM_IGNORE
     }
 
     public enum UserStatus

@@ -74,7 +74,7 @@ namespace BelnoZo.Business
                 _drive.Key = Key;
                 _drive.DataLocation = DataLocation;
                 _drive.MountPoint = string.IsNullOrEmpty(CurrentPath) ? PreferredPath : CurrentPath;
-                if (_drive is WebDAV.vDrive web && Credentials != null)
+                if (_drive is VirtualDrive.WebDAV.vDrive web && Credentials != null)
                     web.Credentials = Credentials;
                 return _drive;
             }

@@ -19,12 +19,12 @@ namespace BelnoZo.Business
 
 		private IAclFactory AclFactory
 		{
-			get { return Business.AclFactory.getInstance(); }
+			get { return BelnoZo.Business.AclFactory.getInstance(); }
 		}
 
 		private IAccountFactory AccountFactory
 		{
-			get { return Business.AccountFactory.getInstance(); }
+			get { return BelnoZo.Business.AccountFactory.getInstance(); }
 		}
 
 		public static IPermissionFactory getInstance()

@@ -1,3 +1,4 @@
+using ErrorEventArgs = ErrorHandling.ErrorEventArgs;
 using ErrorHandling;
 using Ignores;
 using DaldeNor;

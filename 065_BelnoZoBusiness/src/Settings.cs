@@ -22,7 +22,7 @@ namespace BelnoZo.Business
     /// fields, while most options are read through SettingFactory on every access, so a change made
     /// elsewhere shows on the next read.
     /// </summary>
-    public class Settings
+    public partial class Settings
     {
         #region Fixed Settings
         /// --- Fixed Setting : cannot be changed in the Client ---

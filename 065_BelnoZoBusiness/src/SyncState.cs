@@ -13,6 +13,15 @@ namespace BelnoZo.Business {
 		NotPaid,
 		LookingForChanges,
 		UnableToSync,
-        UserActionRequired
+        UserActionRequired,
+        // Added: states the sync jobs and the replica wrapper set (older names where the meaning is the same).
+        SS_SYNCED = InSync,
+        SS_SYNCWARN = NotInSync,
+        failed = UnableToSync,
+        WaitingForServer = UserActionRequired + 1,
+        Scheduled,
+        Sending,
+        Started,
+        fullSync
 	}
 }

@@ -4,6 +4,8 @@ namespace BelnoZo.Business {
 	/// </summary>
 	public enum SyncType {
 		FullSync,
-		PathSync
+		PathSync,
+		// Added: the dashboard request's kind (DashboardApi).
+		TwoWay
 	}
 }

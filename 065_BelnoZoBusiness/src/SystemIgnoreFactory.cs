@@ -66,7 +66,7 @@ namespace BelnoZo.Business
 							{
 								var newIgnore = Create();
 								ignores.Add(newIgnore);
-								newIgnore.FSWatcherPattern = Wildcard.WildcardToRegex(ign);
+								newIgnore.FSWatcherPattern = DaldeNor.Wildcard.WildcardToRegex(ign);
 								var temp = ign.Replace(Path.DirectorySeparatorChar.ToString(), "/");
 								// Entries with a slash become "Path" rules, and bare names become
 								// "Name" rules, e.g. "\tmp\x" gives "Path tmp/x" and "*.bak" gives

@@ -22,7 +22,7 @@ namespace BelnoZo.Business
 
 		private WorkspaceFactory WorkspaceFactory
 		{
-			get { return Business.WorkspaceFactory.getInstance(); }
+			get { return BelnoZo.Business.WorkspaceFactory.getInstance(); }
 		}
 
 		public List<UserIgnore> getActiveForWorkspace(Workspace objWorkspace)

@@ -109,7 +109,7 @@ namespace BelnoZo.Business
             {
                 // No unsubscribe is sent unless the connection is up, and UnSubscribed is not
                 // raised in that case either.
-                if (objConn.Status == Connection.ConnectionStatus.connected)
+                if (objConn.Status == Connection.ConnectionStatus.Connected)
                 {
                     Task.Run(() =>
                     {

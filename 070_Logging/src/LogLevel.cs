@@ -15,6 +15,8 @@ namespace Logging
         Fatal = 0x10,
         Trace = 0x20,
         All = Debug | Info | Warn | Error | Fatal | Trace,
-        Off = 0xFF
+        Off = 0xFF,
+        // The name the business layer's settings (065) use.
+        INFO = Info
     }
 }

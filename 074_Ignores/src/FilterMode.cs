@@ -9,5 +9,8 @@ namespace Ignores {
 		KeepAllRuleses = 3,
 		// What the vault's offline scan (062) filters with: like User, both lists.
 		Synchronize = KeepAllRuleses,
+		// Names the business layer (065 sync jobs) filters with: the user rules, as any mode but System.
+		Processing = User,
+		Inclusive = User,
 	}
 }

@@ -4,7 +4,9 @@ namespace IO
 {
     public enum NodeType
     {
-        Directory, File
+        Directory, File,
+        // The name the business layer (065) uses for a directory.
+        Folder = Directory
     }
 
     /// <summary>

@@ -25,6 +25,13 @@ namespace Problems.Sync
 		Invalid = 17,
 		Renaming = 18,
 		CouldNotBeRetrieved = 19,
-		AutoresolvedConflictRename = 20
+		AutoresolvedConflictRename = 20,
+		// Older names the business layer (065 Unison handlers, NewSyncJob, SyncProblem) uses for the same kinds.
+		AMBIGUOUS_FILE_NAME = CaseSensitivity, CHANGES_DURING_SYNC = ChangesMadeWhileSyncing, ConcurrencyErrorOnFile = Conflict,
+		DirectoryNotEmptyOnDelete = DirectoryNotEmpty, FILE_NAME_NOT_ALLOWED = InvalidCharacters, FILE_NAME_TOO_LONG = PathTooLong,
+		RemotePathToLong = PathTooLong, FILE_OR_DIRECTORY_IS_LOCKED = Locked, ItemLocked = Locked, LOCKED_OR_DISAPPEARED = Locked,
+		FileChanged = FileContentDifferent, GENERIC_ERROR = Unknown, Other = Unknown, PERMISSION_DENIED = LocalPermissionDenied,
+		READ_ONLY_ACCESS_ERROR = RemotePermissionDenied, VIRUS = Virus,
+		FailedToWriteDatabase = 21, IndexError = 22
 	}
 }

@@ -31,6 +31,18 @@ namespace SolFSDrv
 
         public static void SetRegistrationKey(string key) => registrationKey = key;
 
+        public SolFSStorage()
+        {
+        }
+
+        /// <summary>Creates a new container file: refused, there is no SolFS library on this system to format it.</summary>
+        public SolFSStorage(string fileName, bool overwrite, int pageSize, bool useTransactions, bool useAccessTime, char separator, string logo)
+        {
+            FileName = fileName;
+            Logo = logo;
+            throw new IOException(string.Format("SolFS stand-in: no SolFS library is installed on this system to create '{0}' ({1} byte pages, label {2})", fileName, pageSize, logo));
+        }
+
         /// <summary>Module pModule (2: driver, 4: helper) of the product: never installed here.</summary>
         public static void GetModuleStatus(string productName, int module, out bool installed, out uint latestVersion, out uint currentVersion, out ModuleStatus status)
         {

@@ -1,3 +1,4 @@
+using LogCode = ErrorHandling.LogCode;
 using ErrorHandling;
 using Logging;
 using DaldeNor;

@@ -8,7 +8,7 @@ namespace BelnoZo.Business.API
     {
         private static readonly ILog log = LogManager.GetClassLogger(typeof(SyncReportApiTask).Name);
 
-        public SyncReportApiTask(Workspace pWs, string pSyncToken, SyncResult pSyncResult, SyncType pType)
+        public SyncReportApiTask(Workspace pWs, string pSyncToken, Sync.SyncResult pSyncResult, Sync.SyncType pType)
             : base(pWs)
         {
             StringArguments["Task"] = "SyncReport";
@@ -22,7 +22,7 @@ namespace BelnoZo.Business.API
         {
             if (_objWorkspace == null) return;
             // Results that arrive after the workspace has disconnected are dropped.
-            if (_objWorkspace.ConnectStatus != SolFSConnectionTask.Status.Connected) return;
+            if (_objWorkspace.ConnectStatus != WorkspaceConnectState.Connected) return;
 
             if (pResponse.Success)
             {

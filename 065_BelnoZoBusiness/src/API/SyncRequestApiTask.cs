@@ -12,6 +12,11 @@ using IO.Path;
 
 namespace BelnoZo.Business.API
 {
+    // BelnoZo.Business's own enums of these names hide the ones the reply and SyncLib's event info use.
+    using SyncType = Sync.SyncType;
+    using SyncPathType = SyncLib.DB.SyncPathType;
+    using SyncDirection = SyncLib.DB.SyncDirection;
+
     /**
      * This Api Task is used to sync with the server. It will make the same checks that we do with the SyncEngine and SyncManager.
      * It also repairs your connect status if it is offline.
@@ -38,7 +43,7 @@ namespace BelnoZo.Business.API
         public override void runHandler(SyncRequestApiResponse pResponse)
         {
             // Our connect status has been changed to off-line don't do anything here, someone has called SetoOffline()
-            if (_objWorkspace == null || _objWorkspace.ConnectStatus != ConnectStatus.Online)
+            if (_objWorkspace == null || _objWorkspace.ConnectStatus != WorkspaceConnectState.Connected)
             {
                 return;
             }

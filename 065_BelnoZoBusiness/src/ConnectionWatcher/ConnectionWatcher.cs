@@ -276,7 +276,7 @@ namespace BelnoZo.Business.ConnectionWatcher
                 return;
             }
 
-            WebRequestArgs argsRequest = new WebRequestArgs(Settings.ConnectionWatcherUrl, ProxyManager.getProxy(Settings.ConnectionWatcherUrl, true));
+            WebRequestArgs argsRequest = new WebRequestArgs(Settings.ConnectionWatcherUrl, ProxyManager.getProxy(Settings.ConnectionWatcherUrl, true, Settings.ProxyAutodetection));
             WebRequestWorker<WebRequestArgs, String> task = GetWebRequestWorker();
             task.executeOnComplete(CheckConnectionStateComplete);
             task.RunAsync(CheckConnectionState, argsRequest);

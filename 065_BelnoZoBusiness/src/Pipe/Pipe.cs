@@ -68,7 +68,7 @@ namespace BelnoZo.Business.Pipe
 
             // The proxy is resolved once per URL at construction. Changing URL later keeps this
             // proxy.
-            _objProxy = ProxyManager.getProxy(pURL, true);
+            _objProxy = ProxyManager.getProxy(pURL, true, Settings.ProxyAutodetection);
         }
 
         /// <summary>

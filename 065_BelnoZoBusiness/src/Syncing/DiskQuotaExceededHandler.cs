@@ -21,7 +21,7 @@ namespace BelnoZo.Business.Syncing
             {
                 pHandlerCallback.onErrorReport(ErrorHandling.LogCode.DISK_QUOTUM_EXCEEDED,
                     "Quota exceeded.");
-                pHandlerCallback.onError(Errors.ErrorCode.DiskQuotaExceeded);
+                pHandlerCallback.onError(ErrorCode.DiskQuotaExceeded);
                 pHandlerCallback.onQuotaExceeded();
             }
         }

@@ -191,9 +191,9 @@ namespace BelnoZo.Business.Syncing
             _objSyncInfo.fetchAsync();
         }
 
-        public void start(SyncType pSyncType, List<Event> pEvents)
+        public void start(Sync.SyncType pSyncType, List<Event> pEvents)
         {
-            if (pSyncType == SyncType.Verification)
+            if (pSyncType == Sync.SyncType.Verification)
             {
                 // Verification data is only pushed for a Verification sync. Other types start with
                 // whatever SyncInfo already holds.

@@ -97,7 +97,7 @@ namespace BelnoZo.Business.Syncing
                         var job = _dicQueue[workspaceName][i];
                         if (job.Busy)
                         {
-                            job.Cancel(SyncResult.Cancelled, true);
+                            job.Cancel(Sync.SyncResult.Cancelled, true);
                         }
                         else
                         {
@@ -128,7 +128,7 @@ namespace BelnoZo.Business.Syncing
 
                     if (job != null)
                     {
-                        job.Cancel(SyncResult.Cancelled, true);
+                        job.Cancel(Sync.SyncResult.Cancelled, true);
                     }
                     else
                         return;

@@ -219,7 +219,7 @@ namespace BelnoZo.Business.Syncing
 
             int replicaRootItemCount = 0;
             IEnumerable<string> syncPaths;
-            if (_objSyncInfo.SyncDirection == SyncDirection.FULL)
+            if (_objSyncInfo.SyncDirection == SyncLib.DB.SyncDirection.FULL)
             {
                 syncPaths = _objSyncInfo.SyncPaths
                     .Select(RewritePathsWithoutLeadingSpacesInFolders)
@@ -256,11 +256,11 @@ namespace BelnoZo.Business.Syncing
 
             // force makes the named root win every difference: the remote root for ONE_WAY, the
             // local folder for ONE_WAY_SERVER.
-            if (_objSyncInfo.SyncDirection == SyncDirection.ONE_WAY)
+            if (_objSyncInfo.SyncDirection == SyncLib.DB.SyncDirection.ONE_WAY)
             {
                 objBuilder.AppendLine($"force = {RemoteRoot}");
             }
-            else if (_objSyncInfo.SyncDirection == SyncDirection.ONE_WAY_SERVER)
+            else if (_objSyncInfo.SyncDirection == SyncLib.DB.SyncDirection.ONE_WAY_SERVER)
             {
                 objBuilder.AppendLine($"force = {_objSyncInfo.LocalFolder.Replace("\\", "/")}");
             }

@@ -7,6 +7,8 @@ namespace IO.Helpers
     {
         None,
         Folder,
-        RootFolder
+        RootFolder,
+        // The name the business layer (065 NewSyncJob) uses for a folder kept recursively.
+        Recursive = Folder
     }
 }

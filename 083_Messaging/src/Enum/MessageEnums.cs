@@ -107,5 +107,9 @@ namespace Messaging.Enum
         CONTAINS_INVALID_CHARACTER = InvalidCharacters, FILE_TRANSFER_VERIFICATION_FAILED = VerificationFailed,
         VerifyFail = VerificationFailed, TEMP_FILE_NOT_DELETABLE = TempFileCouldNotBeDeleted, IO_ERROR = IOError,
         FileIOError = IOError, VersionmismatchParentDirectoryNotEmpty = DirectoryNotEmpty,
+
+        // Names the business layer's sync job (065 NewSyncJob, WorkspaceSubscriptionManager) handles.
+        Sucess = Success, Conflict = 30, NotFound = 31, Forbidden = 32, Unauthorized = 33, ItemLocked = 34, NoConnection = 35,
+        PathIsNewer = 36, SubTreeException = 37, BadGateway = 38,
     }
 }

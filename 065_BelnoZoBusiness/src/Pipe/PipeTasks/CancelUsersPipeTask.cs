@@ -22,7 +22,7 @@ namespace BelnoZo.Business.Pipe.PipeTasks
                 lstEmails.Add(Ignoree.Email);
             }
 
-            PipeMsg = new CancelUsersPipeMsg(pAccount.ServerUserName, pAccount.Password, Data.Settings.LocationID.ToString(), pWorkspace.Name, lstEmails);
+            PipeMsg = new CancelUsersPipeMsg(pAccount.ServerUserName, pAccount.Password, Settings.LocationID.ToString(), pWorkspace.Name, lstEmails);
         }
 
         /// <summary>

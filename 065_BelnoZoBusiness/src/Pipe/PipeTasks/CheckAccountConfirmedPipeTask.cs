@@ -17,7 +17,7 @@ namespace BelnoZo.Business.Pipe.PipeTasks
 		public CheckAccountConfirmedPipeTask(Account pAccount)
         {
             _objAccount = pAccount;
-			PipeMsg      = new CheckAccountConfirmedPipeMsg(pAccount.ServerUserName, pAccount.Password, Data.Settings.LocationID.ToString());
+			PipeMsg      = new CheckAccountConfirmedPipeMsg(pAccount.ServerUserName, pAccount.Password, Settings.LocationID.ToString());
         }
 
         public Account Account

@@ -11,7 +11,7 @@ namespace BelnoZo.Business.Pipe.PipeTasks
     {
         public CheckAccountStatusPipeTask(string pEmail)
         {
-            this.PipeMsg = new CheckAccountStatusPipeMsg(Data.Settings.LocationID.ToString(), pEmail);
+            this.PipeMsg = new CheckAccountStatusPipeMsg(Settings.LocationID.ToString(), pEmail);
         }
 
         public override void RunHandler(CheckAccountStatusPipeMsgResponse pResponse)

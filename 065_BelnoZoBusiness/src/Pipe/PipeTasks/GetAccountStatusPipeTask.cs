@@ -10,7 +10,7 @@ namespace BelnoZo.Business.Pipe.PipeTasks
     {
         public GetAccountStatusPipeTask(string pEmail)
         {
-            this.PipeMsg = new GetAccountStatusPipeMsg(Data.Settings.LocationID.ToString(), pEmail);
+            this.PipeMsg = new GetAccountStatusPipeMsg(Settings.LocationID.ToString(), pEmail);
         }
 
         public override void RunHandler(GetAccountStatusPipeMsgResponse pResponse)

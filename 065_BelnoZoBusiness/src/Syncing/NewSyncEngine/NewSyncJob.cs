@@ -37,6 +37,12 @@ using TransferType = Sync.Messaging.Enum.TransferType;
 
 namespace BelnoZo.Business.Syncing.NewSyncEngine
 {
+    // The file-level aliases above are hidden by BelnoZo.Business's own enums of these names; these are the ones meant.
+    using SyncResult = Sync.SyncResult;
+    using SyncType = Sync.SyncType;
+    using SyncPathType = SyncLib.DB.SyncPathType;
+    using SyncDirection = SyncLib.DB.SyncDirection;
+
     public class NewSyncJob : IIdentifiable
     {
         private static readonly ILog log = LogManager.GetClassLogger(typeof(NewSyncJob));

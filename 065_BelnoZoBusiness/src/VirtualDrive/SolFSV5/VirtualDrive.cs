@@ -76,7 +76,7 @@ namespace BelnoZo.Business.VirtualDrive.SolFSV5
             {
                 // The size is the sum of file lengths seen through the mounted drive, not the size
                 // of the image file; it is 0 when the drive is not mounted.
-                if (Directory.Exists(_strMountPoint))
+                if (System.IO.Directory.Exists(_strMountPoint))
                 {
                     return getDirectorySize(new DirectoryInfo(_strMountPoint));
                 }
@@ -193,7 +193,7 @@ namespace BelnoZo.Business.VirtualDrive.SolFSV5
         {
             try
             {
-                var di_datalocation = Directory.GetParent(_strDataLocation);
+                var di_datalocation = System.IO.Directory.GetParent(_strDataLocation);
                 if (!di_datalocation.Exists)
                     di_datalocation.Create();
             }

@@ -143,9 +143,9 @@ namespace BelnoZo.Business.VirtualDrive.SparseForMac
             _volumePath = filesystem.GetMountDir();
             try
             {
-                if (!Directory.Exists(_volumePath))
+                if (!System.IO.Directory.Exists(_volumePath))
                 {
-                    Directory.CreateDirectory(_volumePath);
+                    System.IO.Directory.CreateDirectory(_volumePath);
                 }
                 SetMountDirPermissions();
             }
@@ -263,7 +263,7 @@ namespace BelnoZo.Business.VirtualDrive.SparseForMac
         {
             try
             {
-                DirectoryInfo parent = Directory.GetParent(DataLocation);
+                DirectoryInfo parent = System.IO.Directory.GetParent(DataLocation);
                 if (!parent.Exists)
                 {
                     parent.Create();
@@ -285,7 +285,7 @@ namespace BelnoZo.Business.VirtualDrive.SparseForMac
         {
             try
             {
-                Directory.CreateDirectory(MountPoint);
+                System.IO.Directory.CreateDirectory(MountPoint);
             }
             catch (Exception)
             {
@@ -294,7 +294,7 @@ namespace BelnoZo.Business.VirtualDrive.SparseForMac
                     return false;
                 try
                 {
-                    Directory.CreateDirectory(MountPoint);
+                    System.IO.Directory.CreateDirectory(MountPoint);
                 }
                 catch (Exception ex)
                 {
@@ -363,13 +363,13 @@ namespace BelnoZo.Business.VirtualDrive.SparseForMac
             {
                 this.MountPoint = _volumePath + this.Label;
             }
-            if (Directory.Exists(this.MountPoint) && !_volumePath.Equals(this.MountPoint))
+            if (System.IO.Directory.Exists(this.MountPoint) && !_volumePath.Equals(this.MountPoint))
             {
                 try
                 {
                     // Directory.Delete without recursion throws if the folder still has content.
                     // That failure is reported and makes the result false.
-                    Directory.Delete(this.MountPoint);
+                    System.IO.Directory.Delete(this.MountPoint);
                 }
                 catch (Exception ex)
                 {
