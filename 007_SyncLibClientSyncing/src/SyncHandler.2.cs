@@ -41,6 +41,9 @@ namespace SyncLib.Client.Syncing
         Virus,
         DirectoryNotEmpty,
         QuotaExceeded,
+        // Added: names the business layer's sync job (065 NewSyncJob) checks a handler's result with.
+        OK = Success,
+        ErrorSyncDb = QuotaExceeded + 1,
         /// <summary>
         /// Pinned to 0xFFFF so that adding new members before it does not change its value.
         /// </summary>

@@ -148,7 +148,7 @@ namespace BelnoZo.Business
             newConnection.Connect(new ConnectionInfo()
             {
                 Hostname = pHostName,
-                Port = 443,
+                Port = new Uri("https://" + Settings.ServerHostname).Port,
                 KeepAliveSeconds = 30,
                 AuthTokens = new List<string>(),
                 ClientVersion = Settings.ClientVersion,

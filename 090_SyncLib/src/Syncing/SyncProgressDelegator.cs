@@ -89,6 +89,22 @@ namespace SyncLib.Client.Syncing
         }
 
         /// <summary>
+        /// Added from its caller (065 NewSyncJob): drops the subscribers of a workspace whose sync has ended.
+        /// </summary>
+        public void Cleanup(string workspaceName)
+        {
+            lock (_syncroot)
+            {
+                foreach (ISyncDataHandler handler in global::System.Linq.Enumerable.ToList(_RegisteredHandlers.Values))
+                {
+                    if (handler.LocalReplica?.WorkspaceName != workspaceName) continue;
+                    _RegisteredHandlers.Remove(handler.UniqueId);
+                    _FileListeners.Remove(handler.CompareEvent.Event.Path);
+                }
+            }
+        }
+
+        /// <summary>
         /// sends progression of transfer to one handler
         /// </summary>
         /// <param name="direction">sync direction</param>

@@ -22,6 +22,7 @@ using IO.Path;
 using SyncLib.DB.Indexing;
 using SyncLib.DB;
 using IO;
+using Sync;
 using SyncLib.DB.Models;
 using SyncLib.DB.Models.Info;
 using AccessControl;
@@ -1231,8 +1232,8 @@ namespace BelnoZo.Business.Syncing.NewSyncEngine
                 try
                 {
                     double eventReportDstamp = this._remoteReplica.SyncReport(
-                        (Sync.Messaging.SyncResult)Enum.Parse(typeof(Sync.Messaging.SyncResult), this._enmSyncResult.ToString()),
-                        (Sync.Messaging.SyncType)Enum.Parse(typeof(Sync.Messaging.SyncType), this._enmSyncType.ToString()),
+                        (Sync.SyncResult)Enum.Parse(typeof(Sync.SyncResult), this._enmSyncResult.ToString()),
+                        (Sync.SyncType)Enum.Parse(typeof(Sync.SyncType), this._enmSyncType.ToString()),
                         this._syncProblems.GetAll().Select((p) => p.GetMessagingSyncProblem()).ToList());
 
                     this.Workspace.LastUpdateDstamp = DateTime.Now.AddSeconds(-eventReportDstamp);
