@@ -79,7 +79,7 @@ namespace BelnoZo.Upgrade
                 {
                     if (lr.Type == VirtualDriveImportOptions.Unknown)
                     {
-                        lr.Type = Business.VirtualDrive.vDriveFactory.autoDetect();
+                        lr.Type = BelnoZo.Business.VirtualDrive.vDriveFactory.autoDetect();
                         convertedReplicas.Add(lr);
                     }
 
@@ -118,7 +118,7 @@ namespace BelnoZo.Upgrade
             {
                 // The request is started but never awaited, so the upgrade does not wait for the
                 // server.
-                Business.API.ApiTaskFactory.getInstance().GetClientSettings().sendAsync();
+                BelnoZo.Business.API.ApiTaskFactory.getInstance().GetClientSettings().sendAsync();
             }
         }
     }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using BelnoZo.Business;
 using Utilities;
+using DaldeNor;
 
 namespace BelnoZo.Upgrade {
 internal class SqlQueries {

@@ -96,7 +96,7 @@ namespace BelnoZo.Business
                     // workspace, e.g. "Docs" gives "Docs.db"; DestroyLocalArchiveDbs rebuilds the
                     // same path.
                     SqliteInfo pDBInfo = new SqliteInfo($"{Settings.ArchivesDir}{System.IO.Path.DirectorySeparatorChar}{pWorkspace.Name}.db");
-                    SqliteHelper.CreateSQLiteDataBase(pDBInfo, "Archive");
+                    DB.SqliteHelper.CreateSQLiteDataBase(pDBInfo, "Archive");
 
                     var clientUnitOfWorkProvider = new ClientUnitOfWorkProvider(pDBInfo);
 
@@ -166,7 +166,7 @@ namespace BelnoZo.Business
         {
             var container = new UnityContainer();
 
-            container.RegisterInstance<BelnoZo.DB.Data.Connection.ISqlLiteInfo>(initializer.Info, new ContainerControlledLifetimeManager());
+            container.RegisterInstance<DB.Data.Connection.ISqlLiteInfo>(initializer.Info, new ContainerControlledLifetimeManager());
             // Factories resolve their dependencies lazily from the container, so their
             // registrations may come later in this method as long as they precede the first
             // Resolve.
@@ -180,7 +180,7 @@ namespace BelnoZo.Business
                             container.Resolve<IPathFactory>(),
                             container.Resolve<IPathsToIndex>(),
                             container.Resolve<IClientReplicaChanges>(),
-                            container.Resolve<BelnoZo.DB.Data.Connection.ISqlLiteInfo>(),
+                            container.Resolve<DB.Data.Connection.ISqlLiteInfo>(),
                             container.Resolve<IFileSystemActionsNew>()), new ContainerControlledLifetimeManager());
 
             // IArchive is mapped to IClientArchive so both resolve to the one ClientHybridArchive
@@ -189,10 +189,10 @@ namespace BelnoZo.Business
             container.RegisterFactory<IClientArchive>(c => new ClientHybridArchive(
                 container.Resolve<IRootNode>(),
                 pWorkspace.Name,
-                container.Resolve<BelnoZo.DB.Data.Connection.ISqlLiteInfo>()), new ContainerControlledLifetimeManager());
+                container.Resolve<DB.Data.Connection.ISqlLiteInfo>()), new ContainerControlledLifetimeManager());
 
             container.RegisterFactory<IReplicaSettings>(c => new SyncLib.Client.ClientReplicaSettings(pWorkspace.Name), new ContainerControlledLifetimeManager());
-            container.RegisterFactory<IPathsToIndex>(c => new PathsToIndex(container.Resolve<BelnoZo.DB.Data.Connection.ISqlLiteInfo>()), new ContainerControlledLifetimeManager());
+            container.RegisterFactory<IPathsToIndex>(c => new PathsToIndex(container.Resolve<DB.Data.Connection.ISqlLiteInfo>()), new ContainerControlledLifetimeManager());
 
             container.RegisterFactory<IUnhandledEvents>(c => new UnhandledEvents(pClientUnitOfWorkProvider), new ContainerControlledLifetimeManager());
             container.RegisterFactory<IClientReplicaEvents>(c => new CachedClientReplicaEvents(pClientUnitOfWorkProvider), new ContainerControlledLifetimeManager());

@@ -41,11 +41,12 @@ namespace BelnoZo.Business
             set => SettingFactory.updateByName("MaxSSHNoConnectionCount", value.ToString());
         }
 
-        public static string GoogleAnalyticsCampaign { get => Stored("GoogleAnalyticsCampaign", ""); set => SettingFactory.updateByName("GoogleAnalyticsCampaign", value); }
-        public static string GoogleAnalyticsSource { get => Stored("GoogleAnalyticsSource", ""); set => SettingFactory.updateByName("GoogleAnalyticsSource", value); }
-        public static string GoogleAnalyticsTerm { get => Stored("GoogleAnalyticsTerm", ""); set => SettingFactory.updateByName("GoogleAnalyticsTerm", value); }
-        public static string GoogleAnalyticsMedium { get => Stored("GoogleAnalyticsMedium", ""); set => SettingFactory.updateByName("GoogleAnalyticsMedium", value); }
-        public static string GoogleAnalyticsContent { get => Stored("GoogleAnalyticsContent", ""); set => SettingFactory.updateByName("GoogleAnalyticsContent", value); }
+        // The campaign values are stored under the Tracking.* names 064's Migration copies.
+        public static string GoogleAnalyticsCampaign { get => Stored("Tracking.Campaign", ""); set => SettingFactory.updateByName("Tracking.Campaign", value); }
+        public static string GoogleAnalyticsSource { get => Stored("Tracking.Source", ""); set => SettingFactory.updateByName("Tracking.Source", value); }
+        public static string GoogleAnalyticsTerm { get => Stored("Tracking.Term", ""); set => SettingFactory.updateByName("Tracking.Term", value); }
+        public static string GoogleAnalyticsMedium { get => Stored("Tracking.Medium", ""); set => SettingFactory.updateByName("Tracking.Medium", value); }
+        public static string GoogleAnalyticsContent { get => Stored("Tracking.Content", ""); set => SettingFactory.updateByName("Tracking.Content", value); }
 
         public static string ChangeAccountInfoUrl { get => Stored("ChangeAccountInfoUrl", MyDorneVioUrl); set => SettingFactory.updateByName("ChangeAccountInfoUrl", value); }
         public static string SecureLogSenderUrl { get => Stored("SecureLogSenderUrl", ""); set => SettingFactory.updateByName("SecureLogSenderUrl", value); }

@@ -118,6 +118,14 @@ namespace BelnoZo.Business
             set { Data["Name"] = value; }
         }
 
+        /// <summary>Added from its callers (UpgradeWorkspacePipeTask, 068): personal or team workspace, stored under
+        /// Type (a personal one when not stored).</summary>
+        public WorkspaceType Type
+        {
+            get { return Data.TryGetValue("Type", out string v) && Enum.TryParse(v, out WorkspaceType t) ? t : WorkspaceType.PersonalFileserver; }
+            set { Data["Type"] = value.ToString(); }
+        }
+
         public string WebDAVUrl
         {
             get

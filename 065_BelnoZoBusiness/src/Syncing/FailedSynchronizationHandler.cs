@@ -38,7 +38,7 @@ namespace BelnoZo.Business.Syncing
 
                     // A null permission, or any access type other than READ, falls through to
                     // GENERIC_ERROR.
-                    if (permission != null && permission.AccessType == Permission.PermissionType.READ)
+                    if (permission != null && permission.AccessType == WorkspaceAccessType.ReadOnly)
                     {
                         pHandlerCallback.addFailedPath(path, Problems.Sync.SyncError.READ_ONLY_ACCESS_ERROR);
                     }
