@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Client.Settings;
+using Settings = Client.Settings.Settings; // 098 (BelnoZo.ShellExt) declares a global Settings too
 using DB.Client.Factory;
 using DB.Client.UoW;
 using Xunit;
