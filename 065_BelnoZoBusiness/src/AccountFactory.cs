@@ -1,3 +1,4 @@
+using System.Linq;
 using Accounts;
 using Client.StaticSettings;
 using DaldeNor;
@@ -420,6 +421,8 @@ namespace BelnoZo.Business
             return lAccountStrings;
         }
 
+
+        public List<Account> GetByIDs(List<Guid> pIDs) => pIDs.Select(GetObject).Where(a => a != null).ToList();
 
         public List<Guid> getAllLoggedOffAccountIDsByWorkspace(Guid pWorkspaceId)
         {

@@ -49,6 +49,9 @@ namespace BelnoZo.Business
 
         List<System.Guid> getAllLoggedOffAccountIDsByWorkspace(System.Guid pWorkspaceId);
 
+        /// <summary>Added from its caller (DashboardAccounts): the known accounts of these IDs.</summary>
+        List<Account> GetByIDs(List<System.Guid> pIDs);
+
         #region Implemented in interface for the first time.
         Account getLoggedOnWithHighestPermissionsForWorkspace(Workspace pWorkspace);
 

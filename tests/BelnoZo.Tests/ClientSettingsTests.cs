@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Client.Settings;
-using Settings = Client.Settings.Settings; // 098 (BelnoZo.ShellExt) declares a global Settings too
 using DB.Client.Factory;
 using DB.Client.UoW;
 using Xunit;
@@ -11,12 +10,12 @@ namespace BelnoZo.Tests
     [Collection("ClientDatabases")]
     public class ClientSettingsTests
     {
-        private readonly Settings settings;
+        private readonly Client.Settings.Settings settings; // named in full: 098 (BelnoZo.ShellExt) has a global Settings
 
         public ClientSettingsTests()
         {
             ClientHome.Use();
-            settings = new Settings(new ClientUnitOfWorkFactory());
+            settings = new Client.Settings.Settings(new ClientUnitOfWorkFactory());
         }
 
         [Fact]

@@ -3,6 +3,7 @@ using Client.Accounts.Events;
 using BelnoZo.Business;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace BelnoZo.Business.Accounts
 {
@@ -67,6 +68,49 @@ namespace BelnoZo.Business.Accounts
         }
 
         public event EventHandler<AccountsChangedEventArgs> AccountsChanged;
+
+        // Added: the rest of IClientAccounts/ILocalAccountController, over the same business-layer accounts. The
+        // accounts are read on every call and belong to the business layer, so this view is read-only.
+
+        public void Load()
+        {
+        }
+
+        public List<IClientAccount> GetAll() => GetLoggedOnAccounts().Concat(GetLoggedOffAccounts()).ToList();
+
+        public IClientAccount GetAccountById(Guid id) => GetAll().FirstOrDefault(a => a.ID == id);
+
+        public IClientAccount GetAccountByEmail(string pEmail) => GetAll().FirstOrDefault(a => string.Equals(a.Email, pEmail, StringComparison.OrdinalIgnoreCase));
+
+        public IClientAccount GetAccountByServerServerName(string pServerUserName) => GetAll().FirstOrDefault(a => a.ServerUserName == pServerUserName);
+
+        /// <summary>The paths the workspace's accounts have permissions on.</summary>
+        public List<string> GetPathPermissionsForWorkspace(string workspaceName)
+        {
+            Workspace workspace = WorkspaceFactory.getInstance().getByName(workspaceName);
+            return workspace == null ? new List<string>()
+                : PermissionFactory.getInstance().getHighestPermissionsForWorkspace(workspace).Select(p => p.RelativePath).Distinct().ToList();
+        }
+
+        /// <summary>The workspace's accounts are logged on by the business layer; these are the ones that are.</summary>
+        public IEnumerable<IClientAccount> Logon() => GetLoggedOnAccounts();
+
+        public IEnumerable<IClientAccount> Logon(IEnumerable<IClientAccount> accounts) => GetLoggedOnAccounts().Where(a => accounts.Any(b => b.ID == a.ID)).ToList();
+
+        public IEnumerable<IClientAccount> Logon(IEnumerable<LocalAccount> accounts) => GetLoggedOnAccounts().Where(a => accounts.Any(b => b.ID == a.ID)).ToList();
+
+        public List<LocalAccount> GetLocalAccounts() => GetAll().Select(a => new LocalAccount(a.ID, a.Email, a.EncryptedPassword, a.ServerUserName, a.CryptKey, "")).ToList();
+
+        public List<LocalAccount> GetRememberMeLocalAccounts() => GetLocalAccounts().Where(l => !string.IsNullOrEmpty(l.Password)).ToList();
+
+        public void Add(IClientAccount pAccount) => throw ReadOnly();
+        public void AddRange(IEnumerable<IClientAccount> pAccounts) => throw ReadOnly();
+        public void Remove(IClientAccount pAccount) => throw ReadOnly();
+        public void Remove(string pEmail) => throw ReadOnly();
+        public void UpdateAccount(Guid id) => throw ReadOnly();
+        public void UpdateAccount(IClientAccount pAccount) => throw ReadOnly();
+
+        static NotSupportedException ReadOnly() => new NotSupportedException("The dashboard's accounts are kept by the business layer (AccountFactory)");
 
         /// <summary>
         /// Only sets the flag; a second call returns early and nothing else is released.
