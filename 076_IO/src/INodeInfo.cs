@@ -5,8 +5,6 @@ namespace IO
     public enum NodeType
     {
         Directory, File,
-        // The name the business layer (065) uses for a directory.
-        Folder = Directory,
         // Added: the spelling 009 IndexErrorsComponent compares node types with; the same two kinds.
         DIRECTORY = Directory, FILE = File,
         // Added: the spellings 007 (node caches, conflict handler, event gatherer) use for the same two kinds.

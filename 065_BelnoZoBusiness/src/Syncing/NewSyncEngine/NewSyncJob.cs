@@ -670,7 +670,7 @@ namespace BelnoZo.Business.Syncing.NewSyncEngine
                             pathType = SyncPathType.Folder;
                         }
 
-                        AddSyncProblem(new SyncProblemInfo(p, pathType, NodeType.Folder, false), SyncError.InvalidCharacters);
+                        AddSyncProblem(new SyncProblemInfo(p, pathType, NodeType.Directory, false), SyncError.InvalidCharacters);
                     });
                 }
 
@@ -831,7 +831,7 @@ namespace BelnoZo.Business.Syncing.NewSyncEngine
         {
             if(e.Error == SyncError.DirectoryNotEmptyOnDelete
                 && e.FailedEvent.GetEventType() == EventType.Delete
-                && e.FailedEvent.GetNodeType() == NodeType.Folder)
+                && e.FailedEvent.GetNodeType() == NodeType.Directory)
             {
                 Workspace.FullSyncStatus = FullSyncState.Required;
                 //remove delete event from tracker, but not from sync
@@ -1147,7 +1147,7 @@ namespace BelnoZo.Business.Syncing.NewSyncEngine
                 INodeInfo remoteNodeSingle = remoteNode.FirstOrDefault<INodeInfo>();
 
                 ConflictInfo conflictInfo;
-                if (pEvent.GetNodeType() == NodeType.Folder)
+                if (pEvent.GetNodeType() == NodeType.Directory)
                 {
                     _localReplica.TryGetDirectoryNode(path, out var localFolderNode);
                     
@@ -1334,7 +1334,7 @@ namespace BelnoZo.Business.Syncing.NewSyncEngine
 
                 foreach (IPath path in pathsToUpload)
                 {
-                    ClientEventInfo eventDataToSubmit = new ClientEventInfo(path, EventType.ForceCreateRemote, NodeType.Folder)
+                    ClientEventInfo eventDataToSubmit = new ClientEventInfo(path, EventType.ForceCreateRemote, NodeType.Directory)
                     {
                         SyncDirection = SyncDirection.Upward,
                         HighPriority = false,
