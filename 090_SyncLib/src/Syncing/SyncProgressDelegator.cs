@@ -1,7 +1,7 @@
 using SyncLib.Event;
 using System.Collections.Generic;
 
-namespace SyncLib.Syncing
+namespace SyncLib.Client.Syncing
 {
     /// <summary>
     /// Process-wide hub that routes per-file transfer progress to the sync handler registered for
@@ -84,6 +84,22 @@ namespace SyncLib.Syncing
                     // Removes the path entry even if another handler has since taken that path
                     // over.
                     _FileListeners.Remove(((ISyncHandler)subscriber).CompareEvent.Event.Path);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Added from its caller (065 NewSyncJob): drops the subscribers of a workspace whose sync has ended.
+        /// </summary>
+        public void Cleanup(string workspaceName)
+        {
+            lock (_syncroot)
+            {
+                foreach (ISyncDataHandler handler in global::System.Linq.Enumerable.ToList(_RegisteredHandlers.Values))
+                {
+                    if (handler.LocalReplica?.WorkspaceName != workspaceName) continue;
+                    _RegisteredHandlers.Remove(handler.UniqueId);
+                    _FileListeners.Remove(handler.CompareEvent.Event.Path);
                 }
             }
         }

@@ -22,6 +22,7 @@ using IO.Path;
 using SyncLib.DB.Indexing;
 using SyncLib.DB;
 using IO;
+using Sync;
 using SyncLib.DB.Models;
 using SyncLib.DB.Models.Info;
 using AccessControl;
@@ -37,6 +38,12 @@ using TransferType = Sync.Messaging.Enum.TransferType;
 
 namespace BelnoZo.Business.Syncing.NewSyncEngine
 {
+    // The file-level aliases above are hidden by BelnoZo.Business's own enums of these names; these are the ones meant.
+    using SyncResult = Sync.SyncResult;
+    using SyncType = Sync.SyncType;
+    using SyncPathType = SyncLib.DB.SyncPathType;
+    using SyncDirection = SyncLib.DB.SyncDirection;
+
     public class NewSyncJob : IIdentifiable
     {
         private static readonly ILog log = LogManager.GetClassLogger(typeof(NewSyncJob));
@@ -663,7 +670,7 @@ namespace BelnoZo.Business.Syncing.NewSyncEngine
                             pathType = SyncPathType.Folder;
                         }
 
-                        AddSyncProblem(new SyncProblemInfo(p, pathType, NodeType.Folder, false), SyncError.InvalidCharacters);
+                        AddSyncProblem(new SyncProblemInfo(p, pathType, NodeType.Directory, false), SyncError.InvalidCharacters);
                     });
                 }
 
@@ -824,7 +831,7 @@ namespace BelnoZo.Business.Syncing.NewSyncEngine
         {
             if(e.Error == SyncError.DirectoryNotEmptyOnDelete
                 && e.FailedEvent.GetEventType() == EventType.Delete
-                && e.FailedEvent.GetNodeType() == NodeType.Folder)
+                && e.FailedEvent.GetNodeType() == NodeType.Directory)
             {
                 Workspace.FullSyncStatus = FullSyncState.Required;
                 //remove delete event from tracker, but not from sync
@@ -1140,7 +1147,7 @@ namespace BelnoZo.Business.Syncing.NewSyncEngine
                 INodeInfo remoteNodeSingle = remoteNode.FirstOrDefault<INodeInfo>();
 
                 ConflictInfo conflictInfo;
-                if (pEvent.GetNodeType() == NodeType.Folder)
+                if (pEvent.GetNodeType() == NodeType.Directory)
                 {
                     _localReplica.TryGetDirectoryNode(path, out var localFolderNode);
                     
@@ -1225,8 +1232,8 @@ namespace BelnoZo.Business.Syncing.NewSyncEngine
                 try
                 {
                     double eventReportDstamp = this._remoteReplica.SyncReport(
-                        (Sync.Messaging.SyncResult)Enum.Parse(typeof(Sync.Messaging.SyncResult), this._enmSyncResult.ToString()),
-                        (Sync.Messaging.SyncType)Enum.Parse(typeof(Sync.Messaging.SyncType), this._enmSyncType.ToString()),
+                        (Sync.SyncResult)Enum.Parse(typeof(Sync.SyncResult), this._enmSyncResult.ToString()),
+                        (Sync.SyncType)Enum.Parse(typeof(Sync.SyncType), this._enmSyncType.ToString()),
                         this._syncProblems.GetAll().Select((p) => p.GetMessagingSyncProblem()).ToList());
 
                     this.Workspace.LastUpdateDstamp = DateTime.Now.AddSeconds(-eventReportDstamp);
@@ -1327,7 +1334,7 @@ namespace BelnoZo.Business.Syncing.NewSyncEngine
 
                 foreach (IPath path in pathsToUpload)
                 {
-                    ClientEventInfo eventDataToSubmit = new ClientEventInfo(path, EventType.ForceCreateRemote, NodeType.Folder)
+                    ClientEventInfo eventDataToSubmit = new ClientEventInfo(path, EventType.ForceCreateRemote, NodeType.Directory)
                     {
                         SyncDirection = SyncDirection.Upward,
                         HighPriority = false,
