@@ -1,5 +1,6 @@
 using SyncLib.Event;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace SyncLib.Client.Syncing
 {
@@ -89,17 +90,17 @@ namespace SyncLib.Client.Syncing
         }
 
         /// <summary>
-        /// Added from its caller (065 NewSyncJob): drops the subscribers of a workspace whose sync has ended.
+        /// Added from its caller (065 NewSyncJob, when a sync of the workspace ends): drops the handlers still
+        /// registered for that workspace.
         /// </summary>
         public void Cleanup(string workspaceName)
         {
             lock (_syncroot)
             {
-                foreach (ISyncDataHandler handler in global::System.Linq.Enumerable.ToList(_RegisteredHandlers.Values))
+                foreach (var handler in _RegisteredHandlers.Values.Where(h => ((ISyncHandler)h).LocalReplica?.WorkspaceName == workspaceName).ToList())
                 {
-                    if (handler.LocalReplica?.WorkspaceName != workspaceName) continue;
                     _RegisteredHandlers.Remove(handler.UniqueId);
-                    _FileListeners.Remove(handler.CompareEvent.Event.Path);
+                    _FileListeners.Remove(((ISyncHandler)handler).CompareEvent.Event.Path);
                 }
             }
         }
