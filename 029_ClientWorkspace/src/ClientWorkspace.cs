@@ -240,7 +240,7 @@ namespace Client.Workspace
                 var authInfoProvider = new ClientConnection.Provider.AuthInfoProvider(this.accounts, 60000);
                 // Connects to the storage API host on port 443 with the flag set to true, whatever
                 // port or scheme StorageApiUrl itself carries.
-                var connectionInfo = new AuthenticatedConnection.Providers.ConnectionInfoProvider(this.StorageApiUrl.Host.ToString(), 443, true);
+                var connectionInfo = new AuthenticatedConnection.Providers.ConnectionInfoProvider(this.StorageApiUrl.Host.ToString(), this.StorageApiUrl.Port, true);
                 var workspaceConnProviders = new ClientWorkspaceManager.WorkspaceConnectionProviders
                 {
                     AuthInfoProvider = authInfoProvider,
