@@ -11,6 +11,8 @@ using ArchiveNumberingMode = global::NLog.Targets.ArchiveNumberingMode;
 
 namespace Logging.NLog
 {
+    using LogManager = global::NLog.LogManager; // NLog's, not Logging's
+    using LogLevel = global::NLog.LogLevel;
     public class ClientNamedDedicatedTextNLog  : NamedDedicatedTextNLog
     {
         /// <summary>

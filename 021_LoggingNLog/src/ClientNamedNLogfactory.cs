@@ -4,6 +4,7 @@ using global::NLog;
 
 namespace Logging.NLog
 {
+    using LogManager = global::NLog.LogManager; // NLog's, not Logging's
     /// <summary>
     /// Each log wraps the NLog logger of the same name, so logs created with equal names share one
     /// NLog logger.

@@ -6,6 +6,8 @@ using global::NLog.Targets;
 
 namespace Logging.NLog
 {
+    using LogManager = global::NLog.LogManager; // NLog's, not Logging's
+    using LogLevel = global::NLog.LogLevel;
     public class DashboardNLogManagerInitializer : NLogLogManagerInitializer
     {
         /// <summary>

@@ -33,7 +33,9 @@ namespace Client.Vault
         Closed,
         Open,
         Opening,
-        OpenFailed
+        OpenFailed,
+        // Added: the drive states the business layer (065 workspaces, connection manager) sets and reads.
+        enUp, enUnmounted, enDisabled, mounted, outOfSpace, Initialized
     } 
     /// <summary>
     /// Subclasses must set LocalReplica and Indexer before calling InitializeOfflineChanges,

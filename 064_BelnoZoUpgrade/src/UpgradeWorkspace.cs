@@ -34,7 +34,7 @@ namespace BelnoZo.Upgrade
             public bool Changed;
         }
 
-        public static void Upgrade(Workspace workspace, string pDbLocation)
+        public static void Upgrade(BelnoZo.Business.Workspace workspace, string pDbLocation)
         {
             ArchiveVersion archiveVersion;
             if (IsUpgradeNeeded(pDbLocation, out archiveVersion))
@@ -130,7 +130,7 @@ namespace BelnoZo.Upgrade
             }
         }
 
-		private static bool Upgrade(Workspace workspace, string pDbLocation, Version dbVersion)
+		private static bool Upgrade(BelnoZo.Business.Workspace workspace, string pDbLocation, Version dbVersion)
         {
 			// Errors are logged and reported as false, never thrown, so startup continues on the
 			// old schema.
@@ -667,7 +667,7 @@ namespace BelnoZo.Upgrade
         /// LogDir/&lt;workspace&gt;/old/. For example, with workspace "Work", "Work_sync.log" goes
         /// to LogDir/Work/old/Work_sync.log.
         /// </summary>
-        public static void UpgradeLogFiles(Workspace workspace)
+        public static void UpgradeLogFiles(BelnoZo.Business.Workspace workspace)
         {
             string logDir = string.Format("{0}{1}", Settings.LogDir, Path.DirectorySeparatorChar);
             string workspaceLogDir = string.Format("{0}{1}{2}{1}", Settings.LogDir, Path.DirectorySeparatorChar, workspace.Name);

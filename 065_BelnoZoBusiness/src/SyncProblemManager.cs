@@ -30,30 +30,30 @@ namespace BelnoZo.Business
         /// type only when the stored type is Unknown and the new type is known.
         /// </summary>
         public static SyncProblem CreateIfNotExists(Workspace pWorkspace
-            , SyncPath pSyncPath
-            , SyncErrorType pErrorType)
+            , SyncLib.DB.Models.Event pSyncPath
+            , Problems.Sync.SyncError pErrorType)
         {
             SyncProblem objSyncProblem = getBySyncPath(pSyncPath);
             if (objSyncProblem != null)
             {
                 objSyncProblem.SyncErrorCount += 1;
-                if (pErrorType != SyncErrorType.Unknown
-                    && objSyncProblem.SyncErrorType == SyncErrorType.Unknown)
+                if (pErrorType != Problems.Sync.SyncError.Unknown
+                    && objSyncProblem.SyncError == Problems.Sync.SyncError.Unknown)
                 {
-                    objSyncProblem.SyncErrorType = pErrorType;
+                    objSyncProblem.SyncError = pErrorType;
                 }
 
                 return objSyncProblem;
             }
 
 
-            objSyncProblem = new SyncProblem(pSyncPath, pErrorType);
+            objSyncProblem = new SyncProblem(pWorkspace, pSyncPath, pErrorType);
 
             // With no type given, the file path is checked for invalid characters, so a bad name
             // is classed at once and not retried as Unknown.
-            if (pErrorType == SyncErrorType.Unknown)
+            if (pErrorType == Problems.Sync.SyncError.Unknown)
             {
-                objSyncProblem.SyncErrorType = detectSyncErrorType(objSyncProblem.FilePath);
+                objSyncProblem.SyncError = detectSyncErrorType(objSyncProblem.FilePath);
             }
 
             // The list for a workspace is made on first use, so a workspace with no problems has
@@ -74,7 +74,7 @@ namespace BelnoZo.Business
         /// and replaced, and its count plus one carries over.
         /// </summary>
         public static ConflictSyncProblem CreateConflictIfNotExists(Workspace pWorkspace
-            , SyncPath pSyncPath
+            , SyncLib.DB.Models.Event pSyncPath
             , string pLocalEvent
             , string pRemoteEvent
             , long pLocalSize
@@ -87,7 +87,7 @@ namespace BelnoZo.Business
             int intLastSyncErrorCount = 0;
             SyncProblem objSyncProblem = getBySyncPath(pSyncPath);
             if (objSyncProblem != null
-                && objSyncProblem.SyncErrorType == SyncErrorType.Conflict)
+                && objSyncProblem.SyncError == Problems.Sync.SyncError.Conflict)
             {
                 // The cast assumes every problem typed Conflict is a ConflictSyncProblem, which
                 // only this method creates.
@@ -102,7 +102,7 @@ namespace BelnoZo.Business
                 intLastSyncErrorCount = objSyncProblem.SyncErrorCount + 1;
                 delete(objSyncProblem);
             }
-            ConflictSyncProblem objNewConflictSyncProblem = new ConflictSyncProblem(pSyncPath
+            ConflictSyncProblem objNewConflictSyncProblem = new ConflictSyncProblem(pWorkspace, pSyncPath
                 , pLocalDstamp
                 , pLocalSize
                 , pLocalEvent
@@ -125,7 +125,7 @@ namespace BelnoZo.Business
         /// Linear search over all workspaces. It returns the first match, or null when the path is
         /// not held.
         /// </summary>
-        protected static SyncProblem getBySyncPath(SyncPath pSyncPath)
+        protected static SyncProblem getBySyncPath(SyncLib.DB.Models.Event pSyncPath)
         {
             foreach (List<SyncProblem> lstSyncProblem in _dicWorkspaceSyncProblems.Values)
             {
@@ -167,11 +167,11 @@ namespace BelnoZo.Business
             {
                 try
                 {
-                    if (objSyncProblem.SyncErrorType != SyncErrorType.Virus)
+                    if (objSyncProblem.SyncError != Problems.Sync.SyncError.Virus)
                     {
                         // These are recoverale problems, they do not require user interaction
-                        if ((objSyncProblem.SyncErrorType == SyncErrorType.Unknown
-                            || objSyncProblem.SyncErrorType == SyncErrorType.LocalPermissionDenied)
+                        if ((objSyncProblem.SyncError == Problems.Sync.SyncError.Unknown
+                            || objSyncProblem.SyncError == Problems.Sync.SyncError.LocalPermissionDenied)
                             && objSyncProblem.SyncErrorCount < Settings.MaxFilePathSyncErrorCount)
                         {
                             continue;
@@ -179,7 +179,7 @@ namespace BelnoZo.Business
 
                         bool blnIsDirectoryConflict = false;
                         // check to see if the conflict is because of a directory
-                        if (objSyncProblem.SyncErrorType == SyncErrorType.Conflict)
+                        if (objSyncProblem.SyncError == Problems.Sync.SyncError.Conflict)
                         {
                             ConflictSyncProblem objConflictSyncProblem = (ConflictSyncProblem)objSyncProblem;
                             if (objConflictSyncProblem.RemoteEvent == FileEvent.ChangedDirectory
@@ -217,7 +217,7 @@ namespace BelnoZo.Business
         /// Walks backwards so that RemoveAt does not shift the entries still to be visited.
         /// Problems with no sync path are kept.
         /// </summary>
-        public static void deleteByWorkspaceAndSyncPathStatus(Workspace pWorkspace, SyncPathState pSyncPathState)
+        public static void deleteByWorkspaceAndSyncPathStatus(Workspace pWorkspace, SyncLib.DB.SyncStatus pSyncStatus)
         {
             if (_dicWorkspaceSyncProblems.ContainsKey(pWorkspace))
             {
@@ -226,7 +226,7 @@ namespace BelnoZo.Business
                 {
                     SyncProblem objSyncProblem = _dicWorkspaceSyncProblems[pWorkspace][i];
                     if (objSyncProblem.SyncPath != null
-                        && objSyncProblem.SyncPath.Status == pSyncPathState)
+                        && objSyncProblem.SyncPath.GetSyncStatus() == pSyncStatus)
                     {
                         _dicWorkspaceSyncProblems[pWorkspace].RemoveAt(i);
                     }
@@ -275,21 +275,21 @@ namespace BelnoZo.Business
         /// A path holding any character from Path.GetInvalidPathChars, or ending in a dot, counts
         /// as InvalidCharacters. Everything else stays Unknown.
         /// </summary>
-        private static SyncErrorType detectSyncErrorType(string pFileName)
+        private static Problems.Sync.SyncError detectSyncErrorType(string pFileName)
         {
             foreach (char objInvalidPathCharacter in Path.GetInvalidPathChars())
             {
                 if (pFileName.Contains(objInvalidPathCharacter.ToString()))
                 {
-                    return SyncErrorType.InvalidCharacters;
+                    return Problems.Sync.SyncError.InvalidCharacters;
                 }
             }
             if (pFileName.EndsWith("."))
             {
-                return SyncErrorType.InvalidCharacters;
+                return Problems.Sync.SyncError.InvalidCharacters;
             }
 
-            return SyncErrorType.Unknown;
+            return Problems.Sync.SyncError.Unknown;
         }
     }
 }

@@ -12,6 +12,8 @@ namespace Client.Workspace.Enums
         SolFSV5,
         SolFSForMac,
         WebDAV,
-        SparseForMac
+        SparseForMac,
+        // Added: names the business layer (065, 064) stores, parses and switches on; kinds of their own.
+        Auto, SparseImageDrive, SparseImage, SafetySync, WindowsOnDemandFilesystem, ArchiveReadOnly, Unknown
     }
 }
