@@ -1,8 +1,6 @@
 using Client.Accounts;
 using Client.Accounts.Events;
-using Client.DB;
 using ClientAPI.Client.Polling;
-using ClientAPI.Request.API.Workspace;
 using ClientAPI.Response.Object;
 using ClientAPI.Response.Pipe;
 using ClientAPI.Workspace;
@@ -20,6 +18,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Vault = Client.Vault;
+using Permission = ClientAPI.Response.Object.Permission;
 
 namespace Client.Workspace
 {
@@ -27,7 +26,6 @@ namespace Client.Workspace
     using Enums;
     using Factory;
     using Logon;
-    using Roaming.Virtual;
     using Settings;
     using Vault.Status;
     using WSFactory = global::Workspace.Factory;

@@ -1,7 +1,6 @@
 using Client.Accounts;
 using Client.Problems.Sync;
 using Client.Problems.Sync.Solution;
-using Client.Vault.Dashboard.IndexStats;
 using Client.Vault.Offline;
 using Ignores;
 using Logging;
@@ -11,7 +10,6 @@ using Problems.Sync.Solution;
 using SyncLib.Client.Replica;
 using SyncLib.DB.Indexing;
 using SyncLib.FileSystem;
-using SyncLib.FileSystem.Client;
 using SyncLib.Indexing;
 using System;
 using System.IO.Abstractions;

@@ -12,7 +12,6 @@ namespace Client.Workspace.Info
     using System;
     using Accounts;
     using DB.Client.Entity.Local;
-    using DB.Client.Entity.Roaming;
     using DB.Client.Workspace.UnitOfWork.Factory;
 
     internal class ClientWorkspaceInfoController<WorkspaceType, VaultType> : WSInfo.WorkspaceInfoController<WorkspaceType, VaultType>, IClientWorkspaceInfoController<WorkspaceType, VaultType>
