@@ -9,7 +9,7 @@ namespace Ignores {
 		User = 2,
 		// Used by 027 Delete: every rule, system and user (the user regex holds both).
 		KeepAllRuleses = 3,
-		// What the vault's offline scan (062) filters with: like User, both lists.
+		// What the vault's offline scan (062) filters with: every rule as well.
 		Synchronize = KeepAllRuleses,
 		// Added: what 048 ClientRemoteReplica filters child listings with; filtered as User.
 		Children = 4,
