@@ -31,6 +31,8 @@ namespace BelnoZo.Tests
         private readonly BelnoZoServer.Account owner;
         private readonly ClientAccounts accounts;
         private readonly ClientWorkspaces<IClientWorkspace<IClientVault>, IClientVault> workspaces;
+        private readonly ClientWorkspaceFactory<IClientWorkspace<IClientVault>, IClientVault> factory;
+        private readonly ClientSettings settings = new ClientSettings(new ClientUnitOfWorkFactory());
 
         private static int FreePort()
         {
@@ -59,9 +61,9 @@ namespace BelnoZo.Tests
             Assert.True(accounts.Logon(new IClientAccount[] { new ClientAccount(Guid.NewGuid(), email, password, "srv", "", "") }).Single().IsLoggedOn);
 
             var units = new ClientWorkspaceUnitOfWorkFactory();
+            factory = new ClientWorkspaceFactory<IClientWorkspace<IClientVault>, IClientVault>(new TestRelativePathFactory(), units);
             workspaces = new ClientWorkspaces<IClientWorkspace<IClientVault>, IClientVault>(new Acls(log, accounts),
-                new ClientSettings(new ClientUnitOfWorkFactory()), log, accounts, new WorkspaceApi(log), logon, poller, null, units,
-                new ClientWorkspaceFactory<IClientWorkspace<IClientVault>, IClientVault>(new TestRelativePathFactory(), units));
+                settings, log, accounts, new WorkspaceApi(log), logon, poller, null, units, factory);
         }
 
         public void Dispose() => server.Dispose();
@@ -93,6 +95,25 @@ namespace BelnoZo.Tests
             Assert.Same(workspace, workspaces.GetByName(ws.Name));
             Assert.Equal(ws.Label, workspace.Label);
             Assert.Equal(ws.Label, Stored(ws.Name).Label);
+        }
+
+        [Fact]
+        public async System.Threading.Tasks.Task ARecreatedWorkspaceKeepsItsStoredIdAndUrlUntilDestroyed()
+        {
+            var name = "ws-" + Guid.NewGuid().ToString("N");
+            ClientWorkspaceCreateDescriptor Describe(Uri url) =>
+                new ClientWorkspaceCreateDescriptor { Name = name, Label = "A", StorageApiUrl = url, Settings = settings, Accounts = accounts };
+            var first = factory.CreateWorkspace(Guid.NewGuid(), Describe(new Uri("http://127.0.0.1:1/storage/api.php")));
+            var again = factory.CreateWorkspace(Guid.NewGuid(), Describe(null));
+            Assert.Equal(first.ID, again.ID);
+            Assert.Equal(first.StorageApiUrl, again.StorageApiUrl);
+            await Assert.ThrowsAsync<InvalidOperationException>(() => again.Open()); // no vault set
+
+            var replicaID = Stored(name).LocalReplicaID;
+            await again.Destroy();
+            Assert.Null(Stored(name));
+            using (var uow = new ClientRoamingUnitOfWork())
+                Assert.Null(uow.LocalReplicas.Get(replicaID));
         }
     }
 }
