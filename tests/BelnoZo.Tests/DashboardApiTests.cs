@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Utilities.Interfaces;
 using Xunit;
 using Addin = Dornevio.DashboardApi;
-using Client = BelnoZo.Business.DashboardApi;
+using Dash = BelnoZo.Business.DashboardApi; // not "Client": a global namespace Client exists
 
 namespace BelnoZo.Tests
 {
@@ -14,13 +14,13 @@ namespace BelnoZo.Tests
     {
         public DashboardApiTests() => Logging.LogManager.ClassLoggerSetup(new Logging.NLog.NLogLogManagerClassLogInitializer());
 
-        static Client.IDashboardApiRequest Receive(string xml, int code = Client.DashboardApi.MessageCode)
+        static Dash.IDashboardApiRequest Receive(string xml, int code = Dash.DashboardApi.MessageCode)
         {
-            Client.IDashboardApiRequest received = null;
-            Client.RequestReceivedEventHandler handler = r => received = r;
-            Client.DashboardApi.RequestReceived += handler;
-            try { Client.DashboardApi.handleData(new IpcData(code, xml)); }
-            finally { Client.DashboardApi.RequestReceived -= handler; }
+            Dash.IDashboardApiRequest received = null;
+            Dash.RequestReceivedEventHandler handler = r => received = r;
+            Dash.DashboardApi.RequestReceived += handler;
+            try { Dash.DashboardApi.handleData(new IpcData(code, xml)); }
+            finally { Dash.DashboardApi.RequestReceived -= handler; }
             return received;
         }
 
@@ -32,7 +32,7 @@ namespace BelnoZo.Tests
             Assert.Equal(request.RequestId, received.RequestId);
             Assert.Equal("GetActiveFileservers", received.Task);
 
-            var answer = new Client.GetActiveFileserversDashboardApiResponse(received.RequestId, 1);
+            var answer = new Dash.GetActiveFileserversDashboardApiResponse(received.RequestId, 1);
             answer.addFileserver("ws1", "Team & <Co>", @"D:\", true, "");
             var parsed = new Addin.GetActiveFileserversDashboardApiResponse(request.RequestId, answer.toXml());
             Assert.True(parsed.Success);
@@ -47,7 +47,7 @@ namespace BelnoZo.Tests
         public void LinkRequestCarriesItsSettingsAndTheLinkOrTheErrorComesBack()
         {
             var request = new Addin.GetPrideRiaDashboardApiRequest("ws1", @"Mail\a & b.pdf", 7, -1, true, "p<w>", "Subject", "Hi");
-            var received = Assert.IsType<Client.GetPrideRiaDashboardApiRequest>(Receive(request.toXml()));
+            var received = Assert.IsType<Dash.GetPrideRiaDashboardApiRequest>(Receive(request.toXml()));
             Assert.Equal(@"Mail\a & b.pdf", received.Path);
             Assert.Equal(7, received.ExpiryDays);
             Assert.Equal(-1, received.ExpiryDownloads);
@@ -55,11 +55,11 @@ namespace BelnoZo.Tests
             Assert.Equal("p<w>", received.AccessPassword);
 
             var link = new Addin.GetPrideRiaDashboardApiResponse(request.RequestId,
-                new Client.GetPrideRiaDashboardApiResponse(received.RequestId, 1, "https://x/l?a=1&b=2").toXml());
+                new Dash.GetPrideRiaDashboardApiResponse(received.RequestId, 1, "https://x/l?a=1&b=2").toXml());
             Assert.Equal("https://x/l?a=1&b=2", link.PrideRia);
 
             var error = new Addin.GetPrideRiaDashboardApiResponse(request.RequestId,
-                new Client.ErrorDashboardApiResponse(received.RequestId, 2002, "The Fileserver was not found in the client.").toXml());
+                new Dash.ErrorDashboardApiResponse(received.RequestId, 2002, "The Fileserver was not found in the client.").toXml());
             Assert.False(error.Success);
             Assert.Equal(2002, error.Status);
             Assert.Equal("The Fileserver was not found in the client.", error.Message);
@@ -69,7 +69,7 @@ namespace BelnoZo.Tests
         public void PathSyncRequestBringsItsPathsAndDirections()
         {
             var paths = new List<Addin.SyncPath> { new Addin.SyncPath { Path = @"docs\x & y.xlsx", SyncDirection = Addin.SyncDirection.ClientToServer } };
-            var received = Assert.IsType<Client.SyncDashboardApiRequest>(Receive(new Addin.SyncDashboardApiRequest("ws1", paths).toXml()));
+            var received = Assert.IsType<Dash.SyncDashboardApiRequest>(Receive(new Addin.SyncDashboardApiRequest("ws1", paths).toXml()));
             Assert.Equal("ws1", received.FileserverName);
             Assert.Equal(BelnoZo.Business.SyncType.PathSync, received.SyncType);
             var path = Assert.Single(received.SyncPaths);

@@ -62,7 +62,7 @@ namespace BelnoZo.Tests
             Assert.Null(GoogleAuthenticator.GetPassword(" "));
         }
 
-        private class Note : Business
+        private class Note : Utilities.Business
         {
             public Note(Dictionary<string, string> pData) : base(pData)
             {
