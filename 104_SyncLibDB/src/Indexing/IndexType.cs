@@ -14,8 +14,9 @@ namespace SyncLib.DB.Indexing
         PathIndex,
         FilesystemIndex,
         // Added: members that callers use and no copy of this enum declared.
-        Complete,
-        Fast,
+        // The vault (062) names the full index Complete (the indexer reports FullIndex); Fast keeps its number.
+        Complete = FullIndex,
+        Fast = 4,
         FILESYSTEM_INDEX,
         Full,
         FULL_INDEX,
