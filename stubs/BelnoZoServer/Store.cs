@@ -20,7 +20,7 @@ namespace BelnoZoServer
 
     public class Permission
     {
-        public string Email, Path = "", Access = "ReadWrite", Status = "Active";
+        public string Email, Path = "", Access = "ReadWrite", Status = "Owner"; // Status: the account's kind on the workspace (Owner, Guest, Admin, None), parsed by the client
         public bool AllowInvite = true, AllowFolderLink = true, AllowWidget = true, AllowEmail2Folder = true;
     }
 

@@ -81,6 +81,16 @@ namespace BelnoZo.Tests
             }
         }
 
+        public static object Scalar(string db, string sql)
+        {
+            using (var connection = new SQLiteConnection("Data Source=" + db))
+            using (var command = new SQLiteCommand(sql, connection))
+            {
+                connection.Open();
+                return command.ExecuteScalar();
+            }
+        }
+
         static int FreePort()
         {
             var probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
@@ -114,6 +124,8 @@ namespace BelnoZo.Tests
         {
             home = pHome;
             home.Use();
+            // As the Windows program's start (017 AppConfig) does; other tests set their own.
+            IO.Path.GlobalPathFactory.SetFactories(new IO.filesystem.windows.Path.WindowsRootlessPathFactory(), new IO.filesystem.windows.Path.WindowsRelativePathFactory());
         }
 
         [Fact]
@@ -126,20 +138,81 @@ namespace BelnoZo.Tests
             Assert.False(account.Trial);
         }
 
+        /// <summary>Creates a workspace on the server and stores it as the server lists it.</summary>
+        private static BelnoZo.Business.Workspace CreateWorkspace(Account account, string label)
+        {
+            var created = new CreateVaultApiTask(account, label).send();
+            Assert.True(created.Success, created.Message);
+            var listed = ApiTaskFactory.getInstance().CreateGetFileserversApiTask(account).send();
+            var fileserver = Assert.Single(listed.FileserversXmlNodes.Cast<System.Xml.XmlNode>(), n => n.SelectSingleNode("Name").InnerText == created.FileserverName);
+            var workspace = WorkspaceFactory.getInstance().createFromApiXml(fileserver);
+            WorkspaceFactory.getInstance().Update(workspace);
+            return workspace;
+        }
+
         [Fact]
         public void A_created_workspace_is_listed_and_stored_locally()
         {
+            var workspace = CreateWorkspace(home.LogOn(), "Team Docs");
+            Assert.Equal("Team Docs", WorkspaceFactory.getInstance().getByName(workspace.Name).Label);
+        }
+
+        [Fact]
+        public void The_owner_gets_full_rights_on_the_workspace_root()
+        {
             var account = home.LogOn();
-            var created = new CreateVaultApiTask(account, "Team Docs").send();
-            Assert.True(created.Success, created.Message);
+            var workspace = CreateWorkspace(account, "Rights");
+            var reply = ApiTaskFactory.getInstance().CreateGetPermissionsApiTask(account, workspace).send();
+            Assert.True(reply.Success, reply.Message);
+            var root = Assert.Single(reply.Permissions);
+            Assert.Equal("", root.RelativePath);
+            Assert.Equal(account.ID, root.AccountID);
+            Assert.Equal(WorkspaceAccessType.ReadWrite, root.AccessType);
+            Assert.True(root.AllowInvite);
+        }
 
-            var listed = ApiTaskFactory.getInstance().CreateGetFileserversApiTask(account).send();
-            var fileserver = Assert.Single(listed.FileserversXmlNodes.Cast<System.Xml.XmlNode>(), n => n.SelectSingleNode("Label").InnerText == "Team Docs");
-            var workspace = WorkspaceFactory.getInstance().createFromApiXml(fileserver);
-            WorkspaceFactory.getInstance().Update(workspace);
+        [Fact]
+        public void A_poll_turns_each_server_message_into_its_pipe_message()
+        {
+            var account = home.LogOn();
+            home.Server.Store.Post(BusinessHome.Email, Guid.NewGuid(), "NewWorkspace", new System.Xml.Linq.XElement("Workspace",
+                new System.Xml.Linq.XElement("WorkspaceName", "ws-shared"), new System.Xml.Linq.XElement("Label", "Shared & Co")));
+            var reply = new PollApiTask(account).send();
+            Assert.True(reply.Success, reply.Message);
+            var message = Assert.IsType<NewWorkspacePipeMsg>(Assert.Single(reply.Messages));
+            Assert.Equal("ws-shared", message.WorkspaceName);
+            Assert.Equal("Shared & Co", message.WorkspaceLabel);
+            Assert.Empty(new PollApiTask(account).send().Messages);
+        }
 
-            Assert.Equal(created.FileserverName, WorkspaceFactory.getInstance().getByName(created.FileserverName).Name);
-            Assert.Equal("Team Docs", workspace.Label);
+        [Fact]
+        public void A_setting_is_stored_encrypted_and_read_back_after_the_cache_is_dropped()
+        {
+            BelnoZo.Business.Settings.ReplicaWatcherBufferSize = 100000;
+            Utilities.CachedFactory.clearCache();
+            Assert.Equal(100000, BelnoZo.Business.Settings.ReplicaWatcherBufferSize);
+            Assert.NotEqual("100000", BusinessHome.Scalar(home.Roaming, "SELECT Value FROM Setting WHERE Name = 'ReplicaWatcherBufferSize'"));
+            // Buffers of 4096 bytes or less are not kept: the default stands instead.
+            BelnoZo.Business.Settings.ReplicaWatcherBufferSize = 1000;
+            Assert.Equal(512000, BelnoZo.Business.Settings.ReplicaWatcherBufferSize);
+        }
+
+        [Fact]
+        public void An_old_archive_database_is_upgraded_to_the_client_version()
+        {
+            string archive = Path.Combine(home.Dir, "old-archive.db");
+            // A 9.8 archive: events unique per path and sync kind only.
+            BusinessHome.Run(archive, "CREATE TABLE Settings (ID TEXT, Name TEXT, Value TEXT); INSERT INTO Settings VALUES ('1', 'Version', '9.8.0.0');" +
+                "CREATE TABLE Event (ID CHAR(36), SyncType TEXT, SyncStatus TEXT, SyncDirection TEXT, EventType TEXT, NodeType TEXT, Path TEXT, Parent TEXT);" +
+                "CREATE UNIQUE INDEX unique_path_synctype ON Event(Path, SyncType);" +
+                "INSERT INTO Event VALUES ('a', 'Delta', 'Open', 'Up', 'New', 'File', 'x.txt', '');");
+
+            BelnoZo.Upgrade.UpgradeWorkspace.Upgrade(null, archive);
+
+            // A second event kind for the same path is now allowed, and the queues of 9.10 exist.
+            BusinessHome.Run(archive, "INSERT INTO Event VALUES ('b', 'Delta', 'Open', 'Up', 'Delete', 'File', 'x.txt', '')");
+            Assert.Equal(4L, BusinessHome.Scalar(archive, "SELECT count(*) FROM sqlite_master WHERE name IN ('EventsToHandle', 'IgnoreEvents', 'PathsToIndex', 'FileSystemEventsToHandle')"));
+            Assert.Equal(BelnoZo.Business.Settings.ClientVersion.ToString(), BusinessHome.Scalar(archive, "SELECT Value FROM Settings WHERE Name = 'Version'"));
         }
     }
 }
