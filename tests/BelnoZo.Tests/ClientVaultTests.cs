@@ -140,6 +140,18 @@ namespace BelnoZo.Tests
         }
 
         [Fact]
+        public void AFailedScanFallsBackToAFullIndexAndStillAsksForASync()
+        {
+            Write("Sub/B.txt", "b");
+            Assert.True(indexer.Index());
+            Directory.Delete(Path.Combine(root, "Sub"), true);
+            Write("Sub", "now a file"); // the archive's folder is a file on disk: its children cannot be listed
+            vault.CheckOfflineChanges();
+            Assert.Equal(IndexStatus.NoIndex, indexer.GetIndexStatus());
+            Assert.Equal(1, syncRequests);
+        }
+
+        [Fact]
         public void OnlyAnIndexThatIsNotCompleteAsksForASync()
         {
             Write("A.txt", "a");
