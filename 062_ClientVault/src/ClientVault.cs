@@ -124,7 +124,7 @@ namespace Client.Vault
         private void Indexer_IndexingCompleted(object sender, IndexerCompletedEventArgs e)
         {
             // Only a successful index that is not a complete one triggers a sync.
-            if (e.Success && e.IndexType != IndexType.Complete)
+            if (e.Success && e.IndexType != IndexType.FullIndex) // the indexer reports a complete index as FullIndex
                 Sync(CALLER, "Vault indexed");
         }
 

@@ -14,9 +14,8 @@ namespace SyncLib.DB.Indexing
         PathIndex,
         FilesystemIndex,
         // Added: members that callers use and no copy of this enum declared.
-        // The vault (062) names the full index Complete (the indexer reports FullIndex); Fast keeps its number.
-        Complete = FullIndex,
-        Fast = 4,
+        Complete,
+        Fast,
         FILESYSTEM_INDEX,
         Full,
         FULL_INDEX,
