@@ -92,13 +92,18 @@ namespace Utilities
             return (T)Activator.CreateInstance(typeof(T), pData);
         }
 
-        /// <summary>A new, unsaved object with a new ID and every stored column empty.</summary>
+        /// <summary>A new, unsaved object with a new ID and every stored column empty. It is cached at once (068
+        /// AccountTask finds the local replica WorkspaceFactory.createFromApiXml created before storing it); Update
+        /// stores it.</summary>
         public virtual T Create()
         {
             Guid id = Guid.NewGuid();
             Dictionary<string, string> data = Store != null ? Store.getByID(id) : new Dictionary<string, string>();
             data["ID"] = id.ToString();
-            return construct(data);
+            T obj = construct(data);
+            lock (_lock)
+                CachedObjects.Add(obj);
+            return obj;
         }
 
         public virtual T GetObject(Guid id)

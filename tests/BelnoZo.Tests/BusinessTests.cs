@@ -198,6 +198,24 @@ namespace BelnoZo.Tests
         }
 
         [Fact]
+        public void A_workspace_gets_a_sync_timer_at_its_replicas_interval()
+        {
+            var workspace = CreateWorkspace(home.LogOn(), "Timed");
+            var replica = LocalReplicaFactory.getInstance().getByWorkspace(workspace);
+            replica.AutoSyncInterval = 15;
+            LocalReplicaFactory.getInstance().Update(replica);
+
+            var timer = SyncTimerManager.CreateSyncTimer(workspace);
+            Assert.Equal(15 * 60 * 1000, timer.Interval);
+            Assert.True(timer.Enabled);
+            Assert.Same(timer, SyncTimerManager.CreateSyncTimer(workspace));
+            Assert.Same(workspace, SyncTimerManager.GetWorkspaceByTimer(timer));
+
+            SyncTimerManager.StopTimer(workspace);
+            Assert.Null(SyncTimerManager.GetTimerByWorkspace(workspace));
+        }
+
+        [Fact]
         public void An_old_archive_database_is_upgraded_to_the_client_version()
         {
             string archive = Path.Combine(home.Dir, "old-archive.db");
