@@ -29,6 +29,9 @@ namespace BelnoZo.Tests
             var root = Path.Combine(Path.GetTempPath(), "client-home-" + Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(root, "config"));
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(root, "data"));
+            // Class loggers too: a class whose static logger is made before the setup keeps a null one, whichever
+            // test touches it first.
+            Logging.LogManager.ClassLoggerSetup(new Logging.NLog.NLogLogManagerClassLogInitializer());
         }
 
         public static void Use()
