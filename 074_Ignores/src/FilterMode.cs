@@ -11,6 +11,9 @@ namespace Ignores {
 		KeepAllRuleses = 3,
 		// What the vault's offline scan (062) filters with: every rule as well.
 		Synchronize = KeepAllRuleses,
+		// Names the business layer (065 sync jobs) filters with: the user rules, as any mode but System.
+		Processing = User,
+		Inclusive = User,
 		// Added: what 048 ClientRemoteReplica filters child listings with; filtered as User.
 		Children = 4,
 		// Added: the modes 007 filters remote events (Include, RelativePath) and local events (Exclude) with; filtered as User.

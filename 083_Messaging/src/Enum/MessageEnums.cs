@@ -120,5 +120,8 @@ namespace Messaging.Enum
         Error_UnknownServerError = 34, Error_NoCompareId = 35, Error_OutOfOrderEvent = 36, Error_UnknownCompareState = 37,
         Successfull_NodesDontMatchAndDestinationNewer = 38, Successfull_SyncDone = 39, FileTooBig = 40, DestinationFull = 41,
         NotKnownRootStage = 42, NotAvailableStage = 43, NoFilename = 44, PathTooLong = 45,
+        // Names the business layer's sync job (065 NewSyncJob, WorkspaceSubscriptionManager) handles.
+        Sucess = Success, Conflict = 46, NotFound = 47, Unauthorized = 48, ItemLocked = 49, NoConnection = 50, PathIsNewer = 51,
+        SubTreeException = 52, BadGateway = 53,
     }
 }
