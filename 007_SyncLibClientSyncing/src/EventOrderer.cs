@@ -150,13 +150,14 @@ namespace SyncLib.Client.Syncing
                 {1, 1, 1, 1, 0}
             };
 
+            // The stored names (indexer, server events, handlers); read as Create/Update/Delete before, which nothing stores.
             var eventTypeDictionary = new Dictionary<EventType, int>
             {
-                {EventType.Create, 0},
-                {EventType.Update, 1},
+                {EventType.New, 0},
+                {EventType.DataUpdated, 1},
                 {EventType.MoveLeft, 2},
                 {EventType.MoveRight, 3},
-                {EventType.Delete, 4}
+                {EventType.Deleted, 4}
             };
             // Event types missing from the table sort after known ones.
             if (!eventTypeDictionary.TryGetValue(fistType, out var firstEventPositionOnTable))

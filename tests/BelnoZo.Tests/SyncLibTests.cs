@@ -195,8 +195,8 @@ namespace BelnoZo.Tests
             var comparer = new EventComparer(null, ws.Replica, null);
             var compared = comparer.Compare(new NewPathEntries
             {
-                LocalEvents = new List<Event> { Local("Docs/A.txt", EventType.Create), Local("Docs", EventType.Create, NodeType.Directory), Local("Old.txt", EventType.Delete) },
-                RemoteEvents = new List<Event> { Remote("B.txt", EventType.Update), Remote("C?.txt", EventType.Create), Remote("Docs/a.TXT", EventType.Update) },
+                LocalEvents = new List<Event> { Local("Docs/A.txt", EventType.New), Local("Docs", EventType.New, NodeType.Directory), Local("Old.txt", EventType.Deleted) },
+                RemoteEvents = new List<Event> { Remote("B.txt", EventType.DataUpdated), Remote("C?.txt", EventType.New), Remote("Docs/a.TXT", EventType.DataUpdated) },
             });
 
             // One compare event per path (by key), local ones first; the path both sides changed is a conflict.
@@ -270,13 +270,16 @@ namespace BelnoZo.Tests
         public void A_later_change_of_a_path_merges_into_its_pending_event()
         {
             var ws = Open();
-            Event Change(string path, EventType type) => Ev(path, type, NodeType.File, SyncDirection.LocalToRemote, SyncPathType.LocalChange);
-            ws.Changes.HandleEvents(new List<Event> { Change("A.txt", EventType.Create), Change("B.txt", EventType.Create) });
-            ws.Changes.HandleEvents(new List<Event> { Change("A.txt", EventType.Modified), Change("B.txt", EventType.Delete) });
+            ws.Write("A.txt", "a");
+            ws.Write("B.txt", "b");
+            Assert.True(ws.Indexer.IndexFilesystemEvents(new IFilesystemEvent[] { new FilesystemEvent(ws.P("A.txt"), FilesystemEventType.New), new FilesystemEvent(ws.P("B.txt"), FilesystemEventType.New) }));
+            ws.Write("A.txt", "changed");
+            File.Delete(ws.P("B.txt").Absolute);
+            Assert.True(ws.Indexer.IndexFilesystemEvents(new IFilesystemEvent[] { new FilesystemEvent(ws.P("A.txt"), FilesystemEventType.DataUpdated), new FilesystemEvent(ws.P("B.txt"), FilesystemEventType.Deleted) }));
 
             // A change over a pending create keeps the create, now both ways; a delete replaces it.
             var stored = ws.StoredEvents().OrderBy(e => e.Path).Select(e => (e.Path, e.EventType, e.SyncDirection)).ToList();
-            Assert.Equal(new[] { ("A.txt", "Create", "Both"), ("B.txt", "Delete", "LocalToRemote") }, stored);
+            Assert.Equal(new[] { ("A.txt", "New", "Both"), ("B.txt", "Deleted", "UploadToClient") }, stored);
         }
 
         [Fact]
@@ -390,9 +393,11 @@ namespace BelnoZo.Tests
             Assert.Equal("hello world", File.ReadAllText(ws.P("A.txt").Absolute));
         }
         /// <summary>
-        /// One sync of a workspace with the steps NewSyncJob runs (a path sync): sync request on both replicas, the sync
-        /// registered with SyncManager (so server requests find the replica), gather/compare/order, the handlers run by the
-        /// executor (a handled event leaves the store, as NewSyncJob's endSyncingPath does), SyncReport.
+        /// One sync of a workspace with the steps NewSyncJob runs for a path sync: sync request on both replicas, the sync
+        /// registered with SyncManager (so server requests find the replica), gather/compare (with SetGetEventsConfirmation)
+        /// and order, the handlers run by the executor (a handled event leaves the store, as NewSyncJob's endSyncingPath
+        /// does), SyncReport. (The new engine's full sync, ReplicaComparer.RecursiveState, does not map its compare results
+        /// to events yet, so the path sync is run even where the server asks for a full one.)
         /// </summary>
         private List<string> SyncOnce(Workspace ws, int port, string token, string workspace)
         {
@@ -404,7 +409,7 @@ namespace BelnoZo.Tests
                 var remote = new ClientRemoteReplica(client, ws.Replica, workspace, null);
                 ws.Replica.Load(); // ReplicaManager loads the replica once it is built
                 var local = ws.Replica.SyncRequest();
-                Assert.True(local.Item1, local.Item2 + string.Join(",", ws.Replica.LoadingState.Select(l => l.Type.Name + l.State)));
+                Assert.True(local.Item1, local.Item2);
                 var request = remote.SyncRequest();
                 Assert.True(request.Item1, request.Item2);
                 Singleton<SyncManager>.Instance.Add(new Sync.Sync(request.Item2, client, ws.Replica, remote, false, request.Item3));
@@ -419,7 +424,7 @@ namespace BelnoZo.Tests
                 executor.OnFailedPath += (s, e) => done.Add($"{e.FailedEvent.Path} failed: {e.Error}");
                 executor.OnComplete += (s, e) =>
                 {
-                    done.Add($"{s.GetType().FullName.Replace("SyncLib.Client.Syncing.", "")} {e.Event.Event.Path} {e.Code}");
+                    done.Add($"{s.GetType().FullName.Replace("SyncLib.Client.Syncing.", "")} {e.Event.Event.Path} {(e.Code == SyncHandleResult.Success ? "done" : "failed")}");
                     if (e.Code == SyncHandleResult.Success)
                         ws.Changes.DeleteEvent(e.Event.Event);
                 };
@@ -463,12 +468,18 @@ namespace BelnoZo.Tests
                 a.Write("A.txt", "hello");
                 Assert.True(a.Indexer.IndexFilesystemEvents(new IFilesystemEvent[] { new FilesystemEvent(a.P("A.txt"), FilesystemEventType.New) }));
 
+                // Refused by the server (quota): the handler fails and the event stays for the next sync.
+                server.Store.QuotaMB = 0;
+                Assert.Equal(new[] { "A.txt failed: Sync_AccountStorageQuotaExceededLocally", "Local.File.New A.txt failed" }, SyncOnce(a, port, token, workspace));
+                Assert.Equal("A.txt", Assert.Single(a.StoredEvents()).Path);
+                server.Store.QuotaMB = 1;
+
                 var upload = SyncOnce(a, port, token, workspace);
-                Assert.Equal(new[] { "Local.File.New A.txt Success" }, upload);
+                Assert.Equal(new[] { "Local.File.New A.txt done" }, upload);
                 Assert.Empty(a.StoredEvents());
 
                 var download = SyncOnce(b, port, token, workspace);
-                Assert.Equal(new[] { "Remote.File.New A.txt Success" }, download);
+                Assert.Equal(new[] { "Remote.File.New A.txt done" }, download);
                 Assert.Equal("hello", File.ReadAllText(b.P("A.txt").Absolute));
             }
         }

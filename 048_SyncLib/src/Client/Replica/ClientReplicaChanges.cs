@@ -219,7 +219,7 @@ namespace SyncLib.Client.Replica
                     var eventInfo = clientEventFactory.Create(evnt.Node.Path, evnt.EventType, evnt.Node.Type);
                     // Every new local change starts idle, normal priority, with direction
                     // UploadToClient.
-                    eventInfo.SyncStatus = SyncStatus.Idle;
+                    eventInfo.SyncStatus = SyncStatus.None; // was Idle, which nothing reads; the merge rules (EventHelperOverrideNew) merge only events at None
                     eventInfo.SyncDirection = SyncDirection.UploadToClient;
                     eventInfo.SyncType = SyncPathType.LocalChange; // was the node event's origin (Root, Directory, CHILD, Model), which no handler reads
                     eventInfo.HighPriority = false;

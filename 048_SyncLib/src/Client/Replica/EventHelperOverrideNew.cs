@@ -108,6 +108,8 @@ namespace SyncLib.Client.Replica
                 return result.AddNew(pNewEvent);
             }
 
+            // Read under the names the indexer stores and the handlers carry (New, DataUpdated, Deleted); they were read
+            // as Create/Modified/Delete, which the indexer never writes.
             EventType newEventType = pNewEvent.GetEventType();
 
             switch (newEventType)
@@ -116,7 +118,7 @@ namespace SyncLib.Client.Replica
                 {
                         // Only a pending delete is cancelled by a rename; otherwise the result
                         // reports nothing to do.
-                        if (oldEvent.GetEventType() == EventType.Delete)
+                        if (oldEvent.GetEventType() == EventType.Deleted)
                         {
                             DeleteEvent(oldEvent);
                             result.AddDeleted(oldEvent);
@@ -125,7 +127,7 @@ namespace SyncLib.Client.Replica
                             {
                                 // A directory reappearing after a pending delete is queued as a
                                 // create so its full contents are sent.
-                                pNewEvent.SetEventType(EventType.Create);
+                                pNewEvent.SetEventType(EventType.New);
                             }
 
                             return result.AddNew(pNewEvent);
@@ -134,7 +136,7 @@ namespace SyncLib.Client.Replica
 
                     return result.SetNothingToDo();
 
-                case EventType.Delete:
+                case EventType.Deleted:
                 {
                         // Unlike EventHelperOverride, a pending rename is not merged here: the
                         // delete is queued after the rename is dropped.
@@ -147,7 +149,7 @@ namespace SyncLib.Client.Replica
                         return result.AddNew(pNewEvent);
                     }
 
-                case EventType.Create:
+                case EventType.New:
                 {
                         // A create over a pending rename keeps the rename and turns it into a
                         // two-way sync.
@@ -171,15 +173,15 @@ namespace SyncLib.Client.Replica
                         }
                     }
 
-                case EventType.Modified:
+                case EventType.DataUpdated:
                 {
                         switch (oldEvent.GetEventType())
                         {
-                            case EventType.Create:
+                            case EventType.New:
                             case EventType.Rename:
                             // A modification over a pending create, rename or modify keeps the old
                             // event and widens it to both directions.
-                            case EventType.Modified:
+                            case EventType.DataUpdated:
                             {
                                     //Override old event with new event
                                     this.UpdateExistingEventSyncDirection(oldEvent, SyncDirection.Both);
@@ -189,7 +191,7 @@ namespace SyncLib.Client.Replica
                                     return result.AddUpdated(oldEvent);
                                 }
 
-                            case EventType.Delete:
+                            case EventType.Deleted:
                             {
                                     DeleteEvent(oldEvent);
 
@@ -197,7 +199,7 @@ namespace SyncLib.Client.Replica
                                     // create.
                                     if (pNewEvent.GetNodeType() == IO.NodeType.Directory)
                                     {
-                                        pNewEvent.SetEventType(EventType.Create);
+                                        pNewEvent.SetEventType(EventType.New);
                                     }
 
                                     result.AddDeleted(oldEvent);
