@@ -399,45 +399,44 @@ namespace BelnoZo.Tests
         /// does), SyncReport. (The new engine's full sync, ReplicaComparer.RecursiveState, does not map its compare results
         /// to events yet, so the path sync is run even where the server asks for a full one.)
         /// </summary>
-        private List<string> SyncOnce(Workspace ws, int port, string token, string workspace)
+        private List<string> SyncOnce(Workspace ws, Messaging.Client.SyncClient client, string workspace)
+        {
+            var remote = new ClientRemoteReplica(client, ws.Replica, workspace, null);
+            ws.Replica.Load(); // ReplicaManager loads the replica once it is built
+            var local = ws.Replica.SyncRequest();
+            Assert.True(local.Item1, local.Item2);
+            var request = remote.SyncRequest();
+            Assert.True(request.Item1, request.Item2);
+            Singleton<SyncManager>.Instance.Add(new Sync.Sync(request.Item2, client, ws.Replica, remote, false, request.Item3));
+            var job = new Job();
+            var cache = new SyncNodeCache(ws.RootNode);
+            var events = new ReplicaComparer(ws.Replica, remote, null, cache, new EventComparer(null, ws.Replica, remote),
+                new SyncEventGatherer(ws.Replica, remote, null)).FindNewChanges(null);
+            new EventOrderer().SortEvents(events);
+            var executor = new EventHandlerExecutor(LogManager.GetClassLogger(typeof(SyncLibTests)), ws.Replica, remote, cache, job)
+                { SyncHandlerFactory = SyncHandlerFactory.Instance, SyncHandleActionFactory = SyncHandleActionFactory.Instance };
+            var done = new List<string>();
+            executor.OnFailedPath += (s, e) => done.Add($"{e.FailedEvent.Path} failed: {e.Error}");
+            executor.OnComplete += (s, e) =>
+            {
+                done.Add($"{s.GetType().FullName.Replace("SyncLib.Client.Syncing.", "")} {e.Event.Event.Path} {(e.Code == SyncHandleResult.Success ? "done" : "failed")}");
+                if (e.Code == SyncHandleResult.Success)
+                    ws.Changes.DeleteEvent(e.Event.Event);
+            };
+            executor.AddEvents(events);
+            executor.Execute();
+            remote.SyncReport(Sync.SyncResult.Success, Sync.SyncType.PathSync, new List<Sync.Messaging.Objects.SyncProblem>());
+            Singleton<SyncManager>.Instance.Remove(request.Item2, false);
+            return done;
+        }
+
+        /// <summary>A location's connection to the sync server (038 wss), authenticated; server requests go to the actions.</summary>
+        private static Messaging.Client.SyncClient Connect(int port, string token)
         {
             var client = MessagingTests.ConnectClient(port);
             client.MessageReceived += async (c, m) => await Messaging.MessageHandler.Handle(c, m);
-            try
-            {
-                client.Request<Messaging.Response.ACK>(new Sync.Messaging.Messages.Request.Auth(token)).Wait();
-                var remote = new ClientRemoteReplica(client, ws.Replica, workspace, null);
-                ws.Replica.Load(); // ReplicaManager loads the replica once it is built
-                var local = ws.Replica.SyncRequest();
-                Assert.True(local.Item1, local.Item2);
-                var request = remote.SyncRequest();
-                Assert.True(request.Item1, request.Item2);
-                Singleton<SyncManager>.Instance.Add(new Sync.Sync(request.Item2, client, ws.Replica, remote, false, request.Item3));
-                var job = new Job();
-                var cache = new SyncNodeCache(ws.RootNode);
-                var events = new ReplicaComparer(ws.Replica, remote, null, cache, new EventComparer(null, ws.Replica, remote),
-                    new SyncEventGatherer(ws.Replica, remote, null)).FindNewChanges(null);
-                new EventOrderer().SortEvents(events);
-                var executor = new EventHandlerExecutor(LogManager.GetClassLogger(typeof(SyncLibTests)), ws.Replica, remote, cache, job)
-                    { SyncHandlerFactory = SyncHandlerFactory.Instance, SyncHandleActionFactory = SyncHandleActionFactory.Instance };
-                var done = new List<string>();
-                executor.OnFailedPath += (s, e) => done.Add($"{e.FailedEvent.Path} failed: {e.Error}");
-                executor.OnComplete += (s, e) =>
-                {
-                    done.Add($"{s.GetType().FullName.Replace("SyncLib.Client.Syncing.", "")} {e.Event.Event.Path} {(e.Code == SyncHandleResult.Success ? "done" : "failed")}");
-                    if (e.Code == SyncHandleResult.Success)
-                        ws.Changes.DeleteEvent(e.Event.Event);
-                };
-                executor.AddEvents(events);
-                executor.Execute();
-                remote.SyncReport(Sync.SyncResult.Success, Sync.SyncType.PathSync, new List<Sync.Messaging.Objects.SyncProblem>());
-                Singleton<SyncManager>.Instance.Remove(request.Item2, false);
-                return done;
-            }
-            finally
-            {
-                client.Close();
-            }
+            client.Request<Messaging.Response.ACK>(new Sync.Messaging.Messages.Request.Auth(token)).Wait();
+            return client;
         }
 
         [Fact]
@@ -464,23 +463,31 @@ namespace BelnoZo.Tests
                 var a = Open(name: names[0]);
                 var b = Open(name: names[1]);
 
-                // The watcher reports the new file; the indexer turns it into a local event.
+                // The watcher reports a new file and a new folder; the indexer turns them (and the folder's file) into local events.
                 a.Write("A.txt", "hello");
-                Assert.True(a.Indexer.IndexFilesystemEvents(new IFilesystemEvent[] { new FilesystemEvent(a.P("A.txt"), FilesystemEventType.New) }));
+                a.Write("Docs/B.txt", "bb");
+                Assert.True(a.Indexer.IndexFilesystemEvents(new IFilesystemEvent[] { new FilesystemEvent(a.P("A.txt"), FilesystemEventType.New), new FilesystemEvent(a.P("Docs"), FilesystemEventType.New) }));
 
-                // Refused by the server (quota): the handler fails and the event stays for the next sync.
-                server.Store.QuotaMB = 0;
-                Assert.Equal(new[] { "A.txt failed: Sync_AccountStorageQuotaExceededLocally", "Local.File.New A.txt failed" }, SyncOnce(a, port, token, workspace));
-                Assert.Equal("A.txt", Assert.Single(a.StoredEvents()).Path);
-                server.Store.QuotaMB = 1;
+                var (clientA, clientB) = (Connect(port, token), Connect(port, token));
+                try
+                {
+                    // Refused by the server (quota): the file handlers fail and their events stay for the next sync.
+                    server.Store.QuotaMB = 0;
+                    Assert.Contains("Local.File.New A.txt failed", SyncOnce(a, clientA, workspace));
+                    Assert.Equal(new[] { "A.txt", "Docs/B.txt" }, a.StoredEvents().Select(e => e.Path).OrderBy(p => p));
+                    server.Store.QuotaMB = 1;
 
-                var upload = SyncOnce(a, port, token, workspace);
-                Assert.Equal(new[] { "Local.File.New A.txt done" }, upload);
-                Assert.Empty(a.StoredEvents());
+                    Assert.Equal(new[] { "Local.File.New A.txt done", "Local.File.New Docs/B.txt done" }, SyncOnce(a, clientA, workspace));
+                    Assert.Empty(a.StoredEvents());
 
-                var download = SyncOnce(b, port, token, workspace);
-                Assert.Equal(new[] { "Remote.File.New A.txt done" }, download);
-                Assert.Equal("hello", File.ReadAllText(b.P("A.txt").Absolute));
+                    Assert.Equal(new[] { "Remote.Directory.New Docs done", "Remote.File.New A.txt done", "Remote.File.New Docs/B.txt done" }, SyncOnce(b, clientB, workspace));
+                }
+                finally
+                {
+                    clientA.Close();
+                    clientB.Close();
+                }
+                Assert.Equal(("hello", "bb"), (File.ReadAllText(b.P("A.txt").Absolute), File.ReadAllText(b.P("Docs/B.txt").Absolute)));
             }
         }
     }
