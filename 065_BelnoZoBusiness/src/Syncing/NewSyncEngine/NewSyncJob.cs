@@ -650,8 +650,8 @@ namespace BelnoZo.Business.Syncing.NewSyncEngine
                 outEvents = this.FilterPathPermissions(outEvents);
 
                 this._syncLog?.Debug("Filtering events with InvalidCharactersFilter..");
-                var conflictingAndUploadEvents = outEvents.Where(c => c.Event.GetEventType() == EventType.Delete || c.IsConflict).ToList();
-                outEvents = outEvents.Where(c => c.Event.GetEventType() != EventType.Delete && !c.IsConflict).ToList();
+                var conflictingAndUploadEvents = outEvents.Where(c => c.Event.GetEventType() == EventType.Deleted || c.IsConflict).ToList();
+                outEvents = outEvents.Where(c => c.Event.GetEventType() != EventType.Deleted && !c.IsConflict).ToList();
 
                 var resultFilter = invalidCharactersFilter.Filter(outEvents);
                 outEvents = resultFilter.RemainingEvents;
@@ -830,7 +830,7 @@ namespace BelnoZo.Business.Syncing.NewSyncEngine
         private bool CancelAndFullSyncIfRemoteDirectoryNotEmpty(SyncHandleErrorEventArgs e)
         {
             if(e.Error == SyncError.DirectoryNotEmptyOnDelete
-                && e.FailedEvent.GetEventType() == EventType.Delete
+                && e.FailedEvent.GetEventType() == EventType.Deleted
                 && e.FailedEvent.GetNodeType() == NodeType.Directory)
             {
                 Workspace.FullSyncStatus = FullSyncState.Required;
@@ -1139,7 +1139,7 @@ namespace BelnoZo.Business.Syncing.NewSyncEngine
 
                 List<INodeInfo> remoteNode = new List<INodeInfo>();
 
-                if (compareEvent.ConflictTypes.RemoteEventType != EventType.Delete)
+                if (compareEvent.ConflictTypes.RemoteEventType != EventType.Deleted)
                 {
                     _remoteReplica.GetNodes(new List<IPath>() { path }, out remoteNode, out var _);
                 }
