@@ -113,17 +113,17 @@ namespace SyncLib.Client.Syncing
                 {
                     // remote deleted conflict with local deleted (both deleted)
                     case EventType.FileDeleted:
-                        this.ProvideConflictSolution( pEvents, pConflicts, lConflictEvent, lConflictEvent.ConflictTypes.LocalEventType, SyncDirection.BOTH, SyncPathType.LOCAL );
+                        this.ProvideConflictSolution( pEvents, pConflicts, lConflictEvent, lConflictEvent.ConflictTypes.LocalEventType, SyncDirection.BOTH, SyncPathType.LocalChange );
                     break;
 
                     // remote move conflict with local delete
                     case EventType.Moved:
-                        this.ProvideConflictSolution( pEvents, pConflicts, lConflictEvent, lConflictEvent.ConflictTypes.LocalEventType, SyncDirection.BOTH, SyncPathType.LOCAL );
+                        this.ProvideConflictSolution( pEvents, pConflicts, lConflictEvent, lConflictEvent.ConflictTypes.LocalEventType, SyncDirection.BOTH, SyncPathType.LocalChange );
                     break;
 
                     // all other cases resolve to accepting the remote resolution
                     default:
-                        this.ProvideConflictSolution( pEvents, pConflicts, lConflictEvent, lConflictEvent.ConflictTypes.RemoteEventType, SyncDirection.UP, SyncPathType.REMOTE );
+                        this.ProvideConflictSolution( pEvents, pConflicts, lConflictEvent, lConflictEvent.ConflictTypes.RemoteEventType, SyncDirection.UP, SyncPathType.RemoteChange );
                     break;
                 }
             }
@@ -135,15 +135,15 @@ namespace SyncLib.Client.Syncing
                 {
                     // remote deleted conflict with local move
                     case EventType.Moved:
-                        this.ProvideConflictSolution( pEvents, pConflicts, lConflictEvent, lConflictEvent.ConflictTypes.RemoteEventType, SyncDirection.UP, SyncPathType.REMOTE );
+                        this.ProvideConflictSolution( pEvents, pConflicts, lConflictEvent, lConflictEvent.ConflictTypes.RemoteEventType, SyncDirection.UP, SyncPathType.RemoteChange );
                     break;
 
                     case EventType.FileDeleted:
-                        this.ProvideConflictSolution( pEvents, pConflicts, lConflictEvent, lConflictEvent.ConflictTypes.LocalEventType, SyncDirection.BOTH, SyncPathType.LOCAL );
+                        this.ProvideConflictSolution( pEvents, pConflicts, lConflictEvent, lConflictEvent.ConflictTypes.LocalEventType, SyncDirection.BOTH, SyncPathType.LocalChange );
                     break;
 
                     default:
-                        this.ProvideConflictSolution( pEvents, pConflicts, lConflictEvent, lConflictEvent.ConflictTypes.LocalEventType, SyncDirection.BOTH, SyncPathType.LOCAL );
+                        this.ProvideConflictSolution( pEvents, pConflicts, lConflictEvent, lConflictEvent.ConflictTypes.LocalEventType, SyncDirection.BOTH, SyncPathType.LocalChange );
                     break;
                 }
             }
@@ -153,7 +153,7 @@ namespace SyncLib.Client.Syncing
                 ce.ConflictTypes.LocalEventType == EventType.Moved &&
                 ce.ConflictTypes.RemoteEventType == EventType.Moved ).ToList() )
             {
-                this.ProvideConflictSolution( pEvents, pConflicts, lConflictEvent, lConflictEvent.ConflictTypes.RemoteEventType, SyncDirection.UP, SyncPathType.REMOTE );
+                this.ProvideConflictSolution( pEvents, pConflicts, lConflictEvent, lConflictEvent.ConflictTypes.RemoteEventType, SyncDirection.UP, SyncPathType.RemoteChange );
             }
 
             // directory exists events on both sides, accept the remote version
@@ -162,7 +162,7 @@ namespace SyncLib.Client.Syncing
                 ce.ConflictTypes.LocalEventType == EventType.FileOrDirectoryExists &&
                 ce.ConflictTypes.RemoteEventType == EventType.FileOrDirectoryExists ).ToList() )
             {
-                this.ProvideConflictSolution( pEvents, pConflicts, lConflictEvent, lConflictEvent.ConflictTypes.RemoteEventType, SyncDirection.UP, SyncPathType.REMOTE );
+                this.ProvideConflictSolution( pEvents, pConflicts, lConflictEvent, lConflictEvent.ConflictTypes.RemoteEventType, SyncDirection.UP, SyncPathType.RemoteChange );
             }
         }
 
@@ -178,15 +178,15 @@ namespace SyncLib.Client.Syncing
                 // remote wins when the local side has moved the item
                 if( lConflictEvent.ConflictTypes.LocalEventType == EventType.Moved )
                 {
-                    this.ProvideConflictSolution( pEvents, pConflicts, lConflictEvent, lConflictEvent.ConflictTypes.RemoteEventType, SyncDirection.UP, SyncPathType.REMOTE );
+                    this.ProvideConflictSolution( pEvents, pConflicts, lConflictEvent, lConflictEvent.ConflictTypes.RemoteEventType, SyncDirection.UP, SyncPathType.RemoteChange );
                 }
                 else if( lConflictEvent.ConflictTypes.RemoteEventType == EventType.Moved )
                 {
-                    this.ProvideConflictSolution( pEvents, pConflicts, lConflictEvent, lConflictEvent.ConflictTypes.LocalEventType, SyncDirection.BOTH, SyncPathType.LOCAL );
+                    this.ProvideConflictSolution( pEvents, pConflicts, lConflictEvent, lConflictEvent.ConflictTypes.LocalEventType, SyncDirection.BOTH, SyncPathType.LocalChange );
                 }
                 else // all other cases -> the local version wins
                 {
-                    this.ProvideConflictSolution( pEvents, pConflicts, lConflictEvent, lConflictEvent.ConflictTypes.LocalEventType, SyncDirection.BOTH, SyncPathType.LOCAL );
+                    this.ProvideConflictSolution( pEvents, pConflicts, lConflictEvent, lConflictEvent.ConflictTypes.LocalEventType, SyncDirection.BOTH, SyncPathType.LocalChange );
                 }
             }
         }
@@ -218,10 +218,10 @@ namespace SyncLib.Client.Syncing
             pConflicts.Remove( pConflictEvent );
 
             // clean old information since event is resolved now, using new event instead
-            if( pTargetSyncPathType == SyncPathType.REMOTE )
+            if( pTargetSyncPathType == SyncPathType.RemoteChange )
             {
                 // remove local event entry for conflict
-                localReplica.ReplicaEvents.Delete( lConflictSolutionEvent.Event.Path, SyncPathType.LOCAL );
+                localReplica.ReplicaEvents.Delete( lConflictSolutionEvent.Event.Path, SyncPathType.LocalChange );
 
                 lWinnerEventType = lRemove;
                 lLooserEventType = lLocal;
@@ -229,7 +229,7 @@ namespace SyncLib.Client.Syncing
             else
             {
                 // remove remote event entry for conflict
-                this.localReplica.ReplicaEvents.Delete( lConflictSolutionEvent.Event.Path, SyncPathType.REMOTE );
+                this.localReplica.ReplicaEvents.Delete( lConflictSolutionEvent.Event.Path, SyncPathType.RemoteChange );
 
                 lWinnerEventType = lLocal;
                 lLooserEventType = lRemove;

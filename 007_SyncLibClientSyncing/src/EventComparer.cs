@@ -131,8 +131,8 @@ namespace SyncLib.Client.Syncing
 
             syncLog?.Info($"Converting recursive path entries to compare info...");
 
-            var localInfo = GetCompareInfoFromNodes(localOnlyNodes, SyncPathType.LocalToRemote);
-            var remoteInfo = GetCompareInfoFromNodes(remoteOnlyNodes, SyncPathType.RemoteToLocal);
+            var localInfo = GetCompareInfoFromNodes(localOnlyNodes, SyncPathType.LocalChange);
+            var remoteInfo = GetCompareInfoFromNodes(remoteOnlyNodes, SyncPathType.RemoteChange);
 
             syncLog?.Info("Prioritize existing events");
             ApplyExistingEventsToCompareInfo(localInfo,
@@ -185,7 +185,7 @@ namespace SyncLib.Client.Syncing
         }
 
         /// <summary>
-        /// Removes the <see cref="SyncPathType.RemoteToLocal"/> events from <paramref name="localEvents"/>
+        /// Removes the <see cref="SyncPathType.RemoteChange"/> events from <paramref name="localEvents"/>
         /// and adds those to <paramref name="remoteEvents"/> for which no event with the same <see cref="Event.PathKey"/>
         /// exists in <paramref name="remoteEvents"/>
         /// </summary>
@@ -194,8 +194,8 @@ namespace SyncLib.Client.Syncing
             var remoteLocalEvents = new List<DB.Models.Event>();
             var remoteOldLocalEvents = new List<DB.Models.Event>();
 
-            remoteLocalEvents = localEvents.Where(e => e.GetSyncType() == SyncPathType.RemoteToLocal).ToList();
-            localEvents.RemoveAll(e => e.GetSyncType() == SyncPathType.RemoteToLocal);
+            remoteLocalEvents = localEvents.Where(e => e.GetSyncType() == SyncPathType.RemoteChange).ToList();
+            localEvents.RemoveAll(e => e.GetSyncType() == SyncPathType.RemoteChange);
 
             foreach (var remoteLocalEvent in remoteLocalEvents)
             {
@@ -266,7 +266,7 @@ namespace SyncLib.Client.Syncing
             // LocalToRemote delete with no remote node has nothing left to do.
             if (eventToCheck.GetEventType() == EventType.Deleted)
             {
-                return eventToCheck.GetSyncType() == SyncPathType.LocalToRemote ?
+                return eventToCheck.GetSyncType() == SyncPathType.LocalChange ?
                             !remoteNodes.ContainsKey(eventToCheck.PathKey) :
                             !localNodes.ContainsKey(eventToCheck.PathKey);
             }
@@ -649,7 +649,7 @@ namespace SyncLib.Client.Syncing
                 Path = conflictNode.Path.Relative,
                 EventType = EventType.Modified,
                 SyncDirection = SyncDirection.Conflict,
-                SyncType = SyncPathType.LocalToRemote,
+                SyncType = SyncPathType.LocalChange,
                 HighPriority = false,
                 PathKey = conflictNode.Path.Key
             };
@@ -750,7 +750,7 @@ namespace SyncLib.Client.Syncing
 
         private void RemoveOldRemoteEvemts(List<DB.Models.Event> remoteEvents, List<DB.Models.Event> localEvents)
         {
-            var localPathKeys = localEvents.Where(e => e.GetSyncType() == SyncPathType.RemoteToLocal 
+            var localPathKeys = localEvents.Where(e => e.GetSyncType() == SyncPathType.RemoteChange 
                                                           && e.GetEventType() != EventType.Conflict)
                                            .Select(e => e.PathKey)
                                            .ToList();
@@ -766,7 +766,7 @@ namespace SyncLib.Client.Syncing
                 {
                     localEvents.RemoveAll(e => 
                         e.PathKey == keyTodelete 
-                        && e.GetSyncType() == SyncPathType.RemoteToLocal 
+                        && e.GetSyncType() == SyncPathType.RemoteChange 
                         && e.GetEventType() != EventType.Conflict);
                 }
             }
@@ -780,11 +780,11 @@ namespace SyncLib.Client.Syncing
 
                 if(@event.GetSyncDirection() == SyncDirection.RemoteToLocal)
                 {
-                    @event.SetSyncType(SyncPathType.RemoteToLocal);
+                    @event.SetSyncType(SyncPathType.RemoteChange);
                 }
                 else if(@event.GetSyncDirection() == SyncDirection.LocalToRemote)
                 {
-                    @event.SetSyncType(SyncPathType.LocalToRemote);
+                    @event.SetSyncType(SyncPathType.LocalChange);
                 }
             }
         }
@@ -843,7 +843,7 @@ namespace SyncLib.Client.Syncing
                 // carries the side.
                 var retCompareEvent = new ClientEventInfo(node.Path, EventType.Modified, node.Type)
                 {
-                    EventType = EventType.Recursive,
+                    EventType = EventType.New,
                     SyncDirection = SyncDirection.Conflict,
                     SyncType = pType,
                     HighPriority = false
@@ -886,7 +886,7 @@ namespace SyncLib.Client.Syncing
                     }
 
                     //creates a conflict if both events are conflicts
-                    if (compareEvent.Event.GetSyncType() == SyncPathType.LocalToRemote)
+                    if (compareEvent.Event.GetSyncType() == SyncPathType.LocalChange)
                     {
                         compareEvent.SetConflict(compareEvent.Event, @event);
                     }
@@ -900,7 +900,7 @@ namespace SyncLib.Client.Syncing
                     if (@event.GetSyncDirection() != SyncDirection.Conflict)
                     {
                         //creates a conflict if both events are unidirectional(nothing happens if both are Conflict)
-                        if (compareEvent.Event.GetSyncType() == SyncPathType.LocalToRemote)
+                        if (compareEvent.Event.GetSyncType() == SyncPathType.LocalChange)
                         {
                             compareEvent.SetConflict(compareEvent.Event, @event);
                         }

@@ -257,7 +257,7 @@ namespace SyncLib.Client.Syncing
             syncLog?.Info("Removing old remote events...");
             // Only remote events below the path are cleared before new ones are saved. Local
             // events are kept and passed as the ignore set instead.
-            RemoveEventsByPathAndSyncType(path, SyncPathType.Remote);
+            RemoveEventsByPathAndSyncType(path, SyncPathType.RemoteChange);
             
             ThrowWhenCancelled();
 
@@ -372,17 +372,17 @@ namespace SyncLib.Client.Syncing
                 if (!result.ContainsKey(ev.PathKey))
                 {
                     EventCombo newEv = new EventCombo();
-                    newEv.Local = ev.GetSyncType() == SyncPathType.Local ? ev : null;
-                    newEv.Remote = ev.GetSyncType() == SyncPathType.Remote ? ev : null;
+                    newEv.Local = ev.GetSyncType() == SyncPathType.LocalChange ? ev : null;
+                    newEv.Remote = ev.GetSyncType() == SyncPathType.RemoteChange ? ev : null;
                     result.Add(ev.PathKey, newEv);
                 }
                 else
                 {
-                    if (ev.GetSyncType() == SyncPathType.Local)
+                    if (ev.GetSyncType() == SyncPathType.LocalChange)
                     {
                         result[ev.PathKey].Local = ev;
                     }
-                    if (ev.GetSyncType() == SyncPathType.Remote)
+                    if (ev.GetSyncType() == SyncPathType.RemoteChange)
                     {
                         result[ev.PathKey].Remote = ev;
                     }
@@ -413,7 +413,7 @@ namespace SyncLib.Client.Syncing
                         ClientEventInfo localEvent = new ClientEventInfo(newEv.EventInfo);
                         localEvent.EventType = newEv.ConflictTypes.LocalEventType;
                         localEvent.SyncDirection = newEv.ConflictTypes.LocalSyncDirection;
-                        localEvent.SyncType = SyncPathType.Local;
+                        localEvent.SyncType = SyncPathType.LocalChange;
                         localEventToCreateDic.Add(newEv.EventInfo.PathKey, localEvent);
                     }
                     else
@@ -426,7 +426,7 @@ namespace SyncLib.Client.Syncing
                         ClientEventInfo remoteEvent = new ClientEventInfo(newEv.EventInfo);
                         remoteEvent.EventType = newEv.ConflictTypes.RemoteEventType;
                         remoteEvent.SyncDirection = newEv.ConflictTypes.RemoteSyncDirection;
-                        remoteEvent.SyncType = SyncPathType.Remote;
+                        remoteEvent.SyncType = SyncPathType.RemoteChange;
                         remoteEventToCreateDic.Add(newEv.EventInfo.PathKey, remoteEvent);
                     }
                     else
@@ -438,7 +438,7 @@ namespace SyncLib.Client.Syncing
                 {
                     if (!localEventToCreateDic.ContainsKey(newEv.EventInfo.PathKey))
                     {
-                        if(newEv.EventInfo.SyncType == SyncPathType.Local)
+                        if(newEv.EventInfo.SyncType == SyncPathType.LocalChange)
                         {
                             localEventToCreateDic.Add(newEv.EventInfo.PathKey, newEv.EventInfo);
                         }
@@ -450,7 +450,7 @@ namespace SyncLib.Client.Syncing
 
                     if (!remoteEventToCreateDic.ContainsKey(newEv.EventInfo.PathKey))
                     {
-                        if (newEv.EventInfo.SyncType == SyncPathType.Remote)
+                        if (newEv.EventInfo.SyncType == SyncPathType.RemoteChange)
                         {
                             remoteEventToCreateDic.Add(newEv.EventInfo.PathKey, newEv.EventInfo);
                         }

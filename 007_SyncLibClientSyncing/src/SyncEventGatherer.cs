@@ -258,7 +258,7 @@ namespace SyncLib.Client.Syncing
                 
                 //fix missing data
                 if (string.IsNullOrEmpty(change.SyncType)) {
-                    change.SetSyncType(SyncPathType.Remote);
+                    change.SetSyncType(SyncPathType.RemoteChange);
                 }
                 // A missing parent is taken from the path itself, for example "a/b/c.txt" gives
                 // "a/b". A top-level path whose parent is null falls back to "".
@@ -310,7 +310,7 @@ namespace SyncLib.Client.Syncing
 
                 //fix missing data
                 if (string.IsNullOrEmpty(change.SyncType)) {
-                    change.SetSyncType(SyncPathType.Local);
+                    change.SetSyncType(SyncPathType.LocalChange);
                 }
 
                 // The parent here is only defaulted to "" and not derived from the path, unlike

@@ -183,10 +183,10 @@ namespace BelnoZo.Tests
             new Event(path, new ClientEventInfo(path, type, node) { SyncDirection = direction, SyncType = syncType, SyncStatus = SyncStatus.None });
 
         private static Event Local(string path, EventType type, NodeType node = NodeType.File) =>
-            Ev(path, type, node, SyncDirection.LocalToRemote, SyncPathType.LocalToRemote);
+            Ev(path, type, node, SyncDirection.LocalToRemote, SyncPathType.LocalChange);
 
         private static Event Remote(string path, EventType type, NodeType node = NodeType.File) =>
-            Ev(path, type, node, SyncDirection.RemoteToLocal, SyncPathType.RemoteToLocal);
+            Ev(path, type, node, SyncDirection.RemoteToLocal, SyncPathType.RemoteChange);
 
         [Fact]
         public void The_comparer_pairs_local_and_remote_events_and_they_are_ordered_and_filtered()
@@ -393,11 +393,10 @@ namespace BelnoZo.Tests
             Assert.Equal("hello world", File.ReadAllText(ws.P("A.txt").Absolute));
         }
         /// <summary>
-        /// One sync of a workspace with the steps NewSyncJob runs for a path sync: sync request on both replicas, the sync
+        /// One sync of a workspace with the steps NewSyncJob runs: sync request on both replicas, the sync
         /// registered with SyncManager (so server requests find the replica), gather/compare (with SetGetEventsConfirmation)
         /// and order, the handlers run by the executor (a handled event leaves the store, as NewSyncJob's endSyncingPath
-        /// does), SyncReport. (The new engine's full sync, ReplicaComparer.RecursiveState, does not map its compare results
-        /// to events yet, so the path sync is run even where the server asks for a full one.)
+        /// does), SyncReport; a full sync (archive and local tree against the remote tree) where the server asks for one.
         /// </summary>
         private List<string> SyncOnce(Workspace ws, Messaging.Client.SyncClient client, string workspace)
         {
@@ -410,8 +409,9 @@ namespace BelnoZo.Tests
             Singleton<SyncManager>.Instance.Add(new Sync.Sync(request.Item2, client, ws.Replica, remote, false, request.Item3));
             var job = new Job();
             var cache = new SyncNodeCache(ws.RootNode);
-            var events = new ReplicaComparer(ws.Replica, remote, null, cache, new EventComparer(null, ws.Replica, remote),
-                new SyncEventGatherer(ws.Replica, remote, null)).FindNewChanges(null);
+            var comparer = new ReplicaComparer(ws.Replica, remote, null, cache, new EventComparer(null, ws.Replica, remote),
+                new SyncEventGatherer(ws.Replica, remote, null));
+            var events = request.Item4 ? comparer.RecursiveState(null) : comparer.FindNewChanges(null);
             new EventOrderer().SortEvents(events);
             var executor = new EventHandlerExecutor(LogManager.GetClassLogger(typeof(SyncLibTests)), ws.Replica, remote, cache, job)
                 { SyncHandlerFactory = SyncHandlerFactory.Instance, SyncHandleActionFactory = SyncHandleActionFactory.Instance };

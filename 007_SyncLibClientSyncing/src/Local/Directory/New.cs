@@ -94,7 +94,7 @@ namespace SyncLib.Client.Syncing.Local.Directory
             IReplicaEvent event_ = new ReplicaEvent(((LocalReplica as ILocalReplica).Root as INodeInfo).Path.Absolute,
                 dbEvent.Path,
                 SyncLib.DB.EventTypeConverter.Convert(dbEvent.GetEventType()),
-                SyncLib.DB.SyncPathType.Path,
+                SyncLib.DB.SyncPathType.RemoteChange,
                 dbEvent.GetNodeType()
                 );
             var notifyvalue = LocalReplica.ReplicaChanges.NotifyEventChanges;

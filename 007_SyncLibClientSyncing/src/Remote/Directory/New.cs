@@ -86,7 +86,7 @@ namespace SyncLib.Client.Syncing.Remote.Directory
         }
 
         /// <summary>
-        /// Writes an Add event for this directory with SyncPathType.Local. Notifications are turned
+        /// Writes an Add event for this directory with SyncPathType.LocalChange. Notifications are turned
         /// off during the write and the previous setting is restored afterwards, so the write does
         /// not fire a change notification of its own. If CreateEvent throws, the flag stays off.
         /// </summary>
@@ -97,7 +97,7 @@ namespace SyncLib.Client.Syncing.Remote.Directory
             IReplicaEvent event_ = new ReplicaEvent(((LocalReplica as ILocalReplica).Root as INodeInfo).Path.Absolute,
                 dbEvent.Path,
                 SyncLib.DB.EventTypeConverter.Convert(dbEvent.GetEventType()),
-                SyncLib.DB.SyncPathType.Local,
+                SyncLib.DB.SyncPathType.LocalChange,
                 dbEvent.GetNodeType()
                 );
             var notifyvalue = LocalReplica.ReplicaChanges.NotifyEventChanges;

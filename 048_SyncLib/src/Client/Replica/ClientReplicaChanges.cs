@@ -295,7 +295,7 @@ namespace SyncLib.Client.Replica
                     PathKey = e.PathKey,
                     Revert = e.IsRevertEvent,
                     HighPriority = false,
-                    SyncStatus = SyncStatus.Idle,
+                    SyncStatus = SyncStatus.None,
                     SyncDirection = e.GetSyncDirection(),
                     SyncType = e.GetSyncType(),
                 };
@@ -312,7 +312,7 @@ namespace SyncLib.Client.Replica
         public Event CreateEvent(IReplicaEvent replicaEvent, EventType eventType, NodeType nodeType)
         {
             var eventInfo = clientEventFactory.Create(replicaEvent.Path, eventType, nodeType);
-            eventInfo.SyncStatus = SyncStatus.Idle;
+            eventInfo.SyncStatus = SyncStatus.None;
             eventInfo.SyncDirection = SyncDirection.UploadToClient;
             eventInfo.SyncType = replicaEvent.SyncPathType;
             eventInfo.HighPriority = false;
@@ -655,7 +655,7 @@ namespace SyncLib.Client.Replica
                     PathKey = e.PathKey,
                     Revert = e.IsRevert(),
                     HighPriority = false,
-                    SyncStatus = SyncStatus.Idle,
+                    SyncStatus = SyncStatus.None,
                     SyncDirection = e.GetSyncDirection(),
                     SyncType = e.GetSyncType(),
                 };
@@ -681,7 +681,7 @@ namespace SyncLib.Client.Replica
                     PathKey = e.PathKey,
                     Revert = e.IsRevert(),
                     HighPriority = false,
-                    SyncStatus = SyncStatus.Idle,
+                    SyncStatus = SyncStatus.None,
                     SyncDirection = e.GetSyncDirection(),
                     SyncType = e.GetSyncType(),
                 };
