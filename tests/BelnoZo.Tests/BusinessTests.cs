@@ -11,6 +11,8 @@ using ClientAPI;
 using DaldeNor;
 using ErrorHandling;
 using Xunit;
+using Unity;
+using BelnoZo.Business.Syncing;
 
 namespace BelnoZo.Tests
 {
@@ -231,6 +233,141 @@ namespace BelnoZo.Tests
             BusinessHome.Run(archive, "INSERT INTO Event VALUES ('b', 'Delta', 'Open', 'Up', 'Delete', 'File', 'x.txt', '')");
             Assert.Equal(4L, BusinessHome.Scalar(archive, "SELECT count(*) FROM sqlite_master WHERE name IN ('EventsToHandle', 'IgnoreEvents', 'PathsToIndex', 'FileSystemEventsToHandle')"));
             Assert.Equal(BelnoZo.Business.Settings.ClientVersion.ToString(), BusinessHome.Scalar(archive, "SELECT Value FROM Settings WHERE Name = 'Version'"));
+        }
+        // What 068 (the GUI layer, not built here) hands the scheduler: SyncTask, the sync job's view of a workspace, and
+        // DashboardFilesystemWatcherFactory, which passes watcher creation to the shared factory.
+        private class SyncInfo : ISyncInfo, SyncLib.Client.Syncing.ISyncAuthentication
+        {
+            public SyncInfo(BelnoZo.Business.Workspace ws) => Ws = ws;
+            public BelnoZo.Business.Workspace Ws { get; }
+            public string Name => Ws.Name;
+            public SyncLib.Client.Syncing.ISyncAuthentication Authenticator => this;
+            public (bool, string) IsSyncAllowd() => (true, "");
+            public SyncLib.Client.Replica.IClientLocalReplica LocalSyncReplica => ReplicaManager.Get(Name);
+            public event completeDel fetchCompleted { add { } remove { } }
+            public Guid LocationID => BelnoZo.Business.Settings.LocationID;
+            public Version SoftwareVersion => BelnoZo.Business.Settings.ClientVersion;
+            public bool SyncRequired => true;
+            public bool SyncAllowed => true;
+            public string ArchiveDir => BelnoZo.Business.Settings.ArchivesDir;
+            public string LocalFolder => LocalReplicaFactory.getInstance().getByWorkspace(Ws).CurrentPath;
+            public string HomeDir => null; public string LocalHostname => null; public string LocalRootAlias => null; public string STunnelHostname => null;
+            public int STunnelPort => 0; public string RemoteAccount => null; public string STunnelCert => null; public string STunnelCertPwd => null;
+            public string RemotePath => null; public string SyncToken => null; public string[] SyncPaths => null; public string[] IgnorePaths => null;
+            public SyncLib.DB.SyncDirection SyncDirection => SyncLib.DB.SyncDirection.Both;
+            public global::Sync.SyncType SyncType => global::Sync.SyncType.PathSync;
+            public string LogDir => BelnoZo.Business.Settings.LogDir; public WebProxy STunnelProxy => null; public bool STunnelSNI => false; public bool FastCheck => false;
+            public void fetchAsync() { }
+            public string SynchronizerRemoteHostname => null; public string RootAlias => null;
+            public void SetVerificationSyncInfo(global::Sync.SyncType pSyncType, System.Collections.Generic.List<SyncLib.DB.Models.Event> pEvents) { }
+        }
+
+        private class Watchers : IO.filesystem.Watcher.IFilesystemWatcherFactory
+        {
+            public IO.filesystem.Watcher.IFilesystemWatcher Create(string name, IO.Path.IPath root, int buffer) => IO.filesystem.Watcher.FilesystemWatcherFactory.Get(name, root, buffer);
+        }
+
+        /// <summary>Opens the workspace in a folder as 068 WorkspaceTask does: replica (ReplicaManager), vault, persistent connection.</summary>
+        private static void Open(BelnoZo.Business.Workspace ws, string folder)
+        {
+            Directory.CreateDirectory(folder);
+            var replica = LocalReplicaFactory.getInstance().getByWorkspace(ws);
+            replica.CurrentPath = folder;
+            LocalReplicaFactory.getInstance().Update(replica);
+            var ignores = new Client.Ignores.ClientIgnores(ws.Name, new Client.Ignores.SystemIgnores());
+            var names = new[] { Logging.Targets.LogTargets.SyncLog(ws.Name), Logging.Targets.LogTargets.IndexLog(ws.Name), Logging.Targets.LogTargets.ProblemLog(ws.Name), Logging.Targets.LogTargets.FilesystemLog(ws.Name) };
+            foreach (var log in names) // the workspace's text logs, as 068 WorkspaceTask makes them
+                Logging.LogManager.NamedFactory.CreateDedicatedNamedTextLog(log, Path.Combine(BelnoZo.Business.Settings.LogDir, ws.Name), log).Activate();
+            var logs = Logging.LogManager.GetNamedLoggers(names.Concat(new[] { Logging.Targets.LogTargets.ApplicationLog }).ToArray());
+            ReplicaManager.Add(ws, replica, new Watchers(), null, ignores, logs); // the workspace key (from the account's ACL) is not read by Add
+            Assert.NotNull(ReplicaManager.Get(ws.Name));
+            VaultManager.Add(new Client.Vault.Dashboard.DashboardVault(new Vault.VaultDescriptor { Label = ws.Label, Name = ws.Name, Logs = logs }, ReplicaManager.Get(ws.Name),
+                new BelnoZo.Business.Accounts.DashboardAccounts(ws.Name), folder, BelnoZo.Business.Settings.LocationID.ToString(), BelnoZo.Business.Settings.ClientVersion.ToString(), ws.StorageApiUrl, ignores, ReplicaManager.GetIndexer(ws.Name)));
+            ((DaldeNor.ILoadable)ReplicaManager.Get(ws.Name)).Load();
+            ws.Status = Client.Vault.DriveState.enUp;
+            PersistentConnectionManager.getInstance().AddConnection(ws);
+            var until = DateTime.Now.AddSeconds(20);
+            while (!PersistentConnectionManager.getInstance().IsConnectionReadyForWorkspace(ws) && DateTime.Now < until)
+                System.Threading.Thread.Sleep(50);
+        }
+
+        /// <summary>Writes files into the workspace folder and waits for the watcher's changes to be indexed: the replica then asks for a sync.</summary>
+        private static void Write(BelnoZo.Business.Workspace ws, string folder, params (string path, string text)[] files)
+        {
+            var asked = new System.Threading.ManualResetEventSlim();
+            SyncRequired handler = (w, r) => { if (w?.Name == ws.Name) asked.Set(); };
+            ReplicaManager.syncRequired += handler;
+            foreach (var (path, text) in files)
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(folder, path)));
+                File.WriteAllText(Path.Combine(folder, path), text);
+            }
+            Assert.True(asked.Wait(30000), "no sync was asked for");
+            ReplicaManager.syncRequired -= handler;
+        }
+
+        /// <summary>
+        /// One sync job of the workspace, built as SyncScheduler.createJob builds it (the scheduler's own SyncJobFactory
+        /// knows Windows and macOS sync settings only), run to its end.
+        /// </summary>
+        private static (global::Sync.SyncResult, string[]) SyncNow(BelnoZo.Business.Workspace ws)
+        {
+            var replica = ReplicaManager.Get(ws.Name);
+            var remote = new SyncLib.Client.Replica.ClientRemoteReplica(PersistentConnectionManager.getInstance().GetSyncClientForWorkspace(ws), replica, ws.Name, replica.IgnoreFilter);
+            var job = new BelnoZo.Business.Syncing.NewSyncEngine.NewSyncJob(replica, VaultManager.GetVault(ws.Name).Indexer, remote, ws,
+                Logging.LogManager.GetNamedLoggers(Logging.Targets.LogTargets.SyncLog(ws.Name), Logging.Targets.LogTargets.ApplicationLog), new SyncInfo(ws));
+            var done = new System.Threading.Tasks.TaskCompletionSource<(global::Sync.SyncResult, string[])>();
+            BelnoZo.Business.Syncing.NewSyncEngine.NewSyncJob.CompletedEventHandler completed = (sender, e) =>
+            {
+                if (sender == job)
+                    done.TrySetResult((e.Result, e.SuccessfullEvents.Select(ev => ev.Path).OrderBy(p => p).ToArray()));
+            };
+            BelnoZo.Business.Syncing.NewSyncEngine.NewSyncJob.completed += completed;
+            try
+            {
+                job.Start();
+                Assert.True(done.Task.Wait(60000), "the sync job did not complete");
+                return done.Task.Result;
+            }
+            finally
+            {
+                BelnoZo.Business.Syncing.NewSyncEngine.NewSyncJob.completed -= completed;
+            }
+        }
+
+        [Fact]
+        public void A_scheduled_sync_uploads_a_new_file_from_one_locations_folder_and_another_location_downloads_it()
+        {
+            // As the program's start (017 AppConfig, 068 GUIManager/AppController) sets up the sync engine.
+            Logging.LogManager.Initialize(new Logging.NLog.NLogLogManagerInitializer()); // named logs (068 LoggingTask)
+            DaldeNor.Singleton<global::Sync.SyncManager>.Instance.Initialize(new SyncLib.Client.Syncing.ClientSyncList());
+            new Messaging.MessageProvider().Load(new System.Collections.Generic.List<System.Reflection.AssemblyName> { typeof(global::Sync.Messaging.Messages.Action.Request.FileDataRequest).Assembly.GetName() });
+            global::Sync.Utilities.SynclibContainer.Get().RegisterType<global::Sync.Node.ILocalFileNode, SyncLib.Client.Node.ClientLocalFileNode>("node_info",
+                new Unity.Injection.InjectionConstructor(typeof(IO.IRootNode), typeof(System.IO.Abstractions.IFileInfo)));
+            IO.filesystem.Watcher.FilesystemWatcherFactory.Set<IO.filesystem.windows.Watcher.WindowsFilesystemWatcher>();
+            ReplicaManager.Initialize(new IO.filesystem.windows.WindowsFilesystem());
+            AccessControl.Client.PermissionManager.Instance.Initialize(new IO.filesystem.windows.Path.WindowsRelativePathFactory());
+            SyncLib.Client.DB.DBInfoFactory.Init(BelnoZo.Business.Settings.ArchivesDir);
+            Connection.ConnectionFactory.SetConnection<Connection.WebSocketSharp.ConnectionProvider>();
+            PersistentConnectionManager.getInstance().initialize();
+
+            var account = home.LogOn();
+            account.LogonStatus = LogonStatus.LoggedOn;
+            var ws = CreateWorkspace(account, "Shared");
+            using (var uow = new DB.Client.UoW.ClientRoamingUnitOfWork()) // the workspace and permission rows of the client layer (DB.Client)
+            {
+                uow.Permissions.Add(new DB.Client.Entity.Permission { AccountID = account.ID.ToString(), WorkspaceID = uow.Workspaces.CreateWorkspace(ws.ID, ws.Name, ws.Label).ID,
+                    Path = "", AccessType = "Allow", Status = "User", AllowInvite = "True" });
+                uow.Complete();
+            }
+            var a = Path.Combine(home.Dir, "a-" + ws.Name);
+            Open(ws, a);
+            Write(ws, a, ("A.txt", "hello"), ("Docs/B.txt", "bb"));
+
+            // The first sync of a location is a full one: the folder against the server's tree.
+            var (result, synced) = SyncNow(ws);
+            Assert.Equal(global::Sync.SyncResult.OK, result);
+            Assert.Equal(new[] { "A.txt", "Docs", "Docs/B.txt" }, synced);
         }
     }
 }

@@ -17,7 +17,13 @@ namespace BelnoZo.Business.ReplicaWatcher
         /// <summary>The watcher of the replica's workspace: changes are reported pDelayInSeconds after they settle.</summary>
         public static IFileSystemWatcherWrapper create(IFilesystemWatcherFactory pFactory, IClientLocalReplica pReplica, double pDelayInSeconds, int pBuffer)
         {
-            return _watchers.GetOrAdd(pReplica.WorkspaceName, name => new DashboardFileSystemWatcherWrapper(pFactory, pReplica, pDelayInSeconds, pBuffer));
+            // Initialized here (it gets its platform watcher and stored changes): ReplicaWrapper only starts it.
+            return _watchers.GetOrAdd(pReplica.WorkspaceName, name =>
+            {
+                var watcher = new DashboardFileSystemWatcherWrapper(pFactory, pReplica, pDelayInSeconds, pBuffer);
+                watcher.Initialize();
+                return watcher;
+            });
         }
 
         /// <summary>The workspace's watcher, or null when it has none.</summary>
