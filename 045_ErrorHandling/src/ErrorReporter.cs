@@ -31,6 +31,7 @@ namespace ErrorHandling
         NC_ProxyManagerNotInitialized,
         NC_PreferredConnectorNotAvailable,
         NC_NoConnectorsAvailable,
+        UTILITIES_MACOS_GET_PROXY_ERROR = NC_ProxyError, // name used by Utilities.MacOS.ProxyDetector
         ProxyErr_UnknownAuthMethod = NC_ProxyUnSupportedAuthentication, // name used by Utilities.ProxyManager
 
         NoAccess = 200,
@@ -213,6 +214,7 @@ namespace ErrorHandling
         FSW_TimerFailed,
         FSW_Factory,
         FSW_Crashed,
+        FSWatcherMacStartFailed = FSW_FailedToStart, // name used by Utilities.MacOS.FileSystemWatcher
 
         BI_UpdateFailed = 2100,
 

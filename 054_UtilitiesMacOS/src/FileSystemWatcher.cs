@@ -12,7 +12,6 @@ using DaldeNor;
 using ErrorHandling;
 using Utilities.Delay;
 using Utilities.Interfaces;
-using Utilities.Singleton;
 
 namespace Utilities.MacOS
 {
@@ -73,12 +72,12 @@ namespace Utilities.MacOS
                 _strWatchPath = pWatchPath.Trim();
 
                 // remove ending '/'
-                if (_strWatchPath != Path.DirectorySeparatorChar.ToString())
+                if (_strWatchPath != System.IO.Path.DirectorySeparatorChar.ToString())
                 {
                     // A lone separator is kept so the root folder stays watchable; any other
                     // trailing separator is removed so the prefix checks in GetRelativePath and
                     // the root-event skip compare equal.
-                    _strWatchPath = _strWatchPath.TrimEnd(Path.DirectorySeparatorChar);
+                    _strWatchPath = _strWatchPath.TrimEnd(System.IO.Path.DirectorySeparatorChar);
                 }
 
                 if (Directory.Exists(_strWatchPath))
@@ -301,14 +300,14 @@ namespace Utilities.MacOS
         {
             if(pPath.Equals(_strWatchPath))
             {
-                return Path.DirectorySeparatorChar.ToString();
+                return System.IO.Path.DirectorySeparatorChar.ToString();
             }
             else if (pPath.StartsWith(_strWatchPath))
             {
                 // The prefix test is textual, so a sibling such as "/Users/a/SyncOld/x" passes it
                 // and yields "Old/x".
                 string pRelPath = pPath.Remove(0, _strWatchPath.Length);
-                if(pRelPath.StartsWith(Path.DirectorySeparatorChar.ToString()))
+                if(pRelPath.StartsWith(System.IO.Path.DirectorySeparatorChar.ToString()))
                 {
                     pRelPath = pRelPath.Remove(0, 1);
                 }

@@ -16,7 +16,7 @@ namespace Utilities.MacOS
 		/// Mount points under this directory get the fallback handling below that creates the
 		/// directory and sets its permissions.
 		/// </summary>
-		private static string _strVolumePath = IO.Filesystem.Filesystem.Instance.GetMountDir ();
+		private static string _strVolumePath = global::IO.Filesystem.Filesystem.Instance.GetMountDir ();
 
 		#region IWebDAV implementation
 

@@ -2,12 +2,9 @@ using System;
 using System.IO;
 using System.Diagnostics;
 using AppKit;
-using Common.Static;
 using Foundation;
 using Logging;
 using IO.Path;
-using IO.Path.Rules;
-using Common;
 using System.Collections.Generic;
 using BelnoZo.Branding;
 using IO.Filesystem;
@@ -411,7 +408,7 @@ namespace IO.filesystem.unix.mac.Filesystem
 		{
 			// The file is opened before the try block, so a missing icon file throws to the caller
 			// instead of returning false.
-			using (FileStream stream = File.Open (iconLocation, FileMode.Open)) {
+			using (FileStream stream = System.IO.File.Open (iconLocation, FileMode.Open)) {
 				
 				try {
 					NSImage iconNSImage = NSImage.FromStream (stream);

@@ -1,4 +1,4 @@
-using IO.Filesystem.Unix.Path;
+using UnixPath = IO.filesystem.unix.Path.UnixPath;
 using IO.Path;
 using Mono.Unix;
 

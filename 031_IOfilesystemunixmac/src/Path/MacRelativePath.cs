@@ -1,5 +1,4 @@
-using Common;
-using IO.Filesystem.Unix.Path;
+using IO.filesystem.unix.Path;
 using IO.Path;
 
 namespace IO.filesystem.unix.mac.Path

@@ -286,18 +286,18 @@ namespace IO.filesystem.unix.mac.Watcher
                 //if the item actually doesnt exist we need te send deletion event. Weird but true.
                 if (!System.IO.File.Exists(filesystemEvent.Path) && !System.IO.Directory.Exists(filesystemEvent.Path))
                 {
-                    return new FilesystemEvent(pathFactory.CreateFromRelativePath(rootPath.Absolute, relativePath), FilesystemEventType.Deletion);
+                    return new FilesystemEvent(pathFactory.CreateFromRelativePath(rootPath.Absolute, relativePath), FilesystemEventType.Deleted);
                 }
                 else
                 {
-                    return new FilesystemEvent(pathFactory.CreateFromRelativePath(rootPath.Absolute, relativePath), FilesystemEventType.Creation);
+                    return new FilesystemEvent(pathFactory.CreateFromRelativePath(rootPath.Absolute, relativePath), FilesystemEventType.New);
                 }
             }
 
             //File or Directory item was removed
             if (flags.HasFlag(FSEventStreamEventFlags.ItemRemoved))
             {
-                return new FilesystemEvent(pathFactory.CreateFromRelativePath(rootPath.Absolute, relativePath), FilesystemEventType.Deletion);
+                return new FilesystemEvent(pathFactory.CreateFromRelativePath(rootPath.Absolute, relativePath), FilesystemEventType.Deleted);
             }
 
             // File or Directory item was renamed.
@@ -306,18 +306,18 @@ namespace IO.filesystem.unix.mac.Watcher
                 //the file or directory pointed to by kFSEventStreamEventFlagItemRenamed no longer exists
                 if (!System.IO.File.Exists(filesystemEvent.Path) && !System.IO.Directory.Exists(filesystemEvent.Path))
                 {
-                    return new FilesystemEvent(pathFactory.CreateFromRelativePath(rootPath.Absolute, relativePath), FilesystemEventType.Rename, true);
+                    return new FilesystemEvent(pathFactory.CreateFromRelativePath(rootPath.Absolute, relativePath), FilesystemEventType.RenameDelete, true);
                 }
                 else
                 {
                     //File or Directory system object’s extended attributes were modified
                     if (flags.HasFlag(FSEventStreamEventFlags.ItemXattrMod))
                     {
-                        return new FilesystemEvent(pathFactory.CreateFromRelativePath(rootPath.Absolute, relativePath), FilesystemEventType.Modify);
+                        return new FilesystemEvent(pathFactory.CreateFromRelativePath(rootPath.Absolute, relativePath), FilesystemEventType.DataUpdated);
                     }
                     else
                     {
-                        return new FilesystemEvent(pathFactory.CreateFromRelativePath(rootPath.Absolute, relativePath), FilesystemEventType.Move, true);
+                        return new FilesystemEvent(pathFactory.CreateFromRelativePath(rootPath.Absolute, relativePath), FilesystemEventType.RenameNew, true);
                     }
 
                 }
@@ -326,13 +326,13 @@ namespace IO.filesystem.unix.mac.Watcher
             //File or Directory system object was inode-metadata-modified
             if (flags.HasFlag(FSEventStreamEventFlags.ItemInodeMetaMod))
             {
-                return new FilesystemEvent(pathFactory.CreateFromRelativePath(rootPath.Absolute, relativePath), FilesystemEventType.Modify);
+                return new FilesystemEvent(pathFactory.CreateFromRelativePath(rootPath.Absolute, relativePath), FilesystemEventType.DataUpdated);
             }
 
             //File or Directory owner was changed
             if (flags.HasFlag(FSEventStreamEventFlags.ItemChangeOwner))
             {
-                return new FilesystemEvent(pathFactory.CreateFromRelativePath(rootPath.Absolute, relativePath), FilesystemEventType.Modify);
+                return new FilesystemEvent(pathFactory.CreateFromRelativePath(rootPath.Absolute, relativePath), FilesystemEventType.DataUpdated);
             }
 
             //File item was modified
@@ -340,7 +340,7 @@ namespace IO.filesystem.unix.mac.Watcher
             {
                 if (flags.HasFlag(FSEventStreamEventFlags.ItemModified) || flags.HasFlag(FSEventStreamEventFlags.ItemXattrMod))
                 {
-                    return new FilesystemEvent(pathFactory.CreateFromRelativePath(rootPath.Absolute, relativePath), FilesystemEventType.Modify);
+                    return new FilesystemEvent(pathFactory.CreateFromRelativePath(rootPath.Absolute, relativePath), FilesystemEventType.DataUpdated);
                 }
             }
 

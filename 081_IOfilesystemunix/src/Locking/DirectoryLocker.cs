@@ -1,5 +1,5 @@
 using System;
-using IO.filesystem.Locking;
+using IO.Filesystem.Locking;
 using IO.Path;
 
 namespace IO.filesystem.unix.Locking
@@ -24,6 +24,17 @@ namespace IO.filesystem.unix.Locking
 		public void Unlock ()
 		{
 			throw new NotSupportedException ("Locking directories is not supported.");
+		}
+
+		/// <summary>
+		/// Nothing is held on a directory, so there is nothing to let go or take again.
+		/// </summary>
+		public void OpenForceWrite ()
+		{
+		}
+
+		public void CloseForceWrite ()
+		{
 		}
 	}
 }

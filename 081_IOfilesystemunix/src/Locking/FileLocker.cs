@@ -1,5 +1,6 @@
 using System.IO;
-using IO.filesystem.Locking;
+using IO.Filesystem;
+using IO.Filesystem.Locking;
 using IO.Path;
 
 namespace IO.filesystem.unix.Locking
@@ -7,6 +8,7 @@ namespace IO.filesystem.unix.Locking
 	public class FileLocker : IPathLocker
 	{
 		FileStream _lock;
+		bool forceWrite;
 		IFilesystemLocking filesystemLocking;
 
 		public IPath Path { get; private set; }
@@ -31,8 +33,31 @@ namespace IO.filesystem.unix.Locking
 			// Unlock may run without a prior Lock; the path is still unregistered.
 			if (_lock != null)
 				_lock.Dispose ();
+			forceWrite = false;
 			
 			filesystemLocking.UnlockPath (Path);
+		}
+
+		/// <summary>
+		/// Lets writes through: the hold on the file is let go while the path stays registered as locked.
+		/// </summary>
+		public void OpenForceWrite ()
+		{
+			if (_lock == null || forceWrite)
+				return;
+			_lock.Dispose ();
+			forceWrite = true;
+		}
+
+		/// <summary>
+		/// Takes the hold on the file again after OpenForceWrite.
+		/// </summary>
+		public void CloseForceWrite ()
+		{
+			if (!forceWrite)
+				return;
+			_lock = new FileStream (Path.Absolute, FileMode.Open, FileAccess.ReadWrite, FileShare.Read);
+			forceWrite = false;
 		}
 		
 	}

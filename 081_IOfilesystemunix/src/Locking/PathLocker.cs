@@ -1,5 +1,6 @@
 using System.IO;
-using IO.filesystem.Locking;
+using IO.Filesystem;
+using IO.Filesystem.Locking;
 using IO.Path;
 
 namespace IO.filesystem.unix.Locking
@@ -41,6 +42,22 @@ namespace IO.filesystem.unix.Locking
 				return;
 			
 			lockedPath.Unlock ();
+		}
+
+		public void OpenForceWrite ()
+		{
+			if (lockedPath == null)
+				return;
+
+			lockedPath.OpenForceWrite ();
+		}
+
+		public void CloseForceWrite ()
+		{
+			if (lockedPath == null)
+				return;
+
+			lockedPath.CloseForceWrite ();
 		}
 	}
 }

@@ -1,4 +1,5 @@
-using IO.filesystem.Locking;
+using IO.Filesystem;
+using IO.Filesystem.Locking;
 
 namespace IO.filesystem.unix.Locking
 {
