@@ -21,6 +21,14 @@ namespace BelnoZo.Presentation.macOS
 
 		public event ClickEventHandler cancelClicked;
 
+		/// <summary>
+		/// IActivateWorkspaces' form: the workspace type plays no part in this window.
+		/// </summary>
+		public void AddWorkspace(string pLabel, string pReservedDriveLetter, bool pFixed, GUIMessageCode pMessage, GUIWorkspaceType pTypeWorkspace, long pRequiredDiskSpace)
+		{
+			AddWorkspace(pLabel, pReservedDriveLetter, pFixed, pMessage, pRequiredDiskSpace, false, pFixed);
+		}
+
 		public void AddWorkspace(string pLabel, string pReservedDriveLetter, bool pFixed, GUIMessageCode pMessage, long pRequiredDiskSpace, bool pUseNoneCache, bool pDriveTypeFixed)
 		{
 			strLabel = new NSString (pLabel);
@@ -444,7 +452,7 @@ namespace BelnoZo.Presentation.macOS
 					{
 						// Keys are the labels, so two selected workspaces with the same label make
 						// Dictionary.Add throw.
-						dicWs.Add(vwmWs.Label, FileSystem.GetMountDir(vwmWs.Label));
+						dicWs.Add(vwmWs.Label, IO.Filesystem.Filesystem.Instance.GetMountDir(vwmWs.Label));
 					}
 				}
 

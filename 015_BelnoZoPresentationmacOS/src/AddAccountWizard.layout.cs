@@ -7,7 +7,6 @@ namespace BelnoZo.Presentation.macOS
 	using CoreAnimation;
 	using CoreGraphics;
 	using BelnoZo.Presentation.Interfaces.Properties;
-	using BelnoZo.ErrorHandling.Exceptions;
 	using BelnoZo.Branding;
 
 	public partial class AddAccountWizardController : BaseWindowController, IAddAccountWizard

@@ -3,7 +3,6 @@ using AppKit;
 using Foundation;
 using BelnoZo.Presentation.Interfaces;
 using DorneVioEasySoftware.Mac.UIAdditions;
-using Version = BelnoZo.Presentation.Interfaces.Version;
 using DorneVioEasySoftware.Mac;
 using Logging;
 using BelnoZo.Presentation.macOS.UIAdditions;
@@ -154,6 +153,7 @@ namespace BelnoZo.Presentation.macOS
 		private bool _autoSolveConflict;
 		private bool _allowImportAsWebDrive;
 		private bool _allowFolderSync;
+		private bool _mountForAllUsers;
 		private bool _EnableBandwidthControl;
 		private bool _EnableBandwidthUpload;
 		private bool _EnableBandwidthDownload;
@@ -274,6 +274,19 @@ namespace BelnoZo.Presentation.macOS
 			}
 		}
 
+
+		[Export ("mountForAllUsers")]
+		public bool MountForAllUsers {
+			get { return _mountForAllUsers; }
+			[Export ("setMountForAllUsers:")]
+			set {
+				if (_mountForAllUsers != value) {
+					this.WillChangeValue ("mountForAllUsers");
+					_mountForAllUsers = value;
+					this.DidChangeValue ("mountForAllUsers");
+				}
+			}
+		}
 
         [Export("enableBandwidthControl")]
         public bool EnableBandwidthControl

@@ -114,6 +114,14 @@ namespace BelnoZo.Presentation.macOS {
 			this.KnightRider.SetMessage(pCode, pType, pMessage);
 		}
 
+		public void SetMessage (GUIMessageCode pCode) {
+			this.KnightRider.SetMessage(pCode, GUIKnightRiderType.Info);
+		}
+
+		public void SetMessage (GUIMessageCode pCode, GUIKnightRiderType pType, string pMessage) {
+			this.KnightRider.SetMessage(pCode, pType, pMessage);
+		}
+
 		public void ClearMessage () {
 			this.KnightRider.ClearMessage ();
 		}

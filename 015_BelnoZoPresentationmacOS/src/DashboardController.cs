@@ -1414,7 +1414,7 @@ namespace BelnoZo.Presentation.macOS
 
         private static string DateTimeToLastUpdatedOnString(DateTime pLastUpdateDStamp)
         {
-            var dtfmt = DateTimeFormatter.GetShortDateTimeFormatFromCurrentWindowsUser();
+            var dtfmt = Utilities.DateTimeFormatter.GetShortDateTimeFormatFromCurrentWindowsUser();
             return string.Format(LocalizedStrings.Dashboard_txbLastUpdatedOn, pLastUpdateDStamp.ToString(dtfmt));
         }
 

@@ -14,6 +14,7 @@ namespace BelnoZo.Presentation.macOS
         #region Constructors
 
         private NSString _strTitle = new NSString();
+        private NSString _strWebsite = new NSString();
         private int _intWidth;
         private int _intHeight;
         private bool _blnShowDate;
@@ -81,6 +82,14 @@ namespace BelnoZo.Presentation.macOS
         /// <summary>
         /// Throws if Title has been set to null.
         /// </summary>
+        /// <summary>
+        /// The site the widget is for, as bound to "website".
+        /// </summary>
+        public string GetWebsite()
+        {
+            return this.Website.ToString();
+        }
+
         public string GetTitle()
         {
             return this.Title.ToString();
@@ -198,6 +207,22 @@ namespace BelnoZo.Presentation.macOS
             }
         }
 
+        [Export("website")]
+        public NSString Website
+        {
+            get
+            {
+                return this._strWebsite;
+            }
+            [Export("setWebsite:")]
+            set
+            {
+                this.WillChangeValue("website");
+                this._strWebsite = value;
+                this.DidChangeValue("website");
+            }
+        }
+
         /// <summary>
         /// Builds a new string on every read from the localized format and the app display name; it
         /// is read-only and raises no change notices.
@@ -207,7 +232,7 @@ namespace BelnoZo.Presentation.macOS
         {
             get
             {
-                return new NSString(string.Format(LocalizedStrings.Widget_lblTitle, Branding.AppDisplayName));
+                return new NSString(string.Format(LocalizedStrings.Widget_lblTitle, BelnoZo.Branding.Properties.Branding.AppDisplayName));
             }
         }
 

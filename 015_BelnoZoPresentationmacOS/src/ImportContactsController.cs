@@ -94,6 +94,15 @@ namespace BelnoZo.Presentation.macOS
         /// <summary>
         /// Returns the bound path; when no file has been chosen it is the initial empty string.
         /// </summary>
+        // This window offers the CSV import only: no Outlook, Outlook Express or Gmail source, so no Gmail
+        // credentials; the CSV import is chosen once a file has been picked.
+        public bool ImportOutlook() { return false; }
+        public bool ImportOutlookExpress() { return false; }
+        public bool ImportGmail() { return false; }
+        public bool ImportCSV() { return !string.IsNullOrEmpty(GetCSVPath()); }
+        public string GetGmailUserName() { return null; }
+        public string GetGmailPassword() { return null; }
+
         public string GetCSVPath()
         {
             return this.CSVPath;

@@ -196,6 +196,18 @@ namespace BelnoZo.Presentation.macOS
 		}
 
 		/// <summary>
+		/// The localized text of the code with pMessage put in its placeholder; without a translation, pMessage
+		/// alone.
+		/// </summary>
+		public void SetMessage (GUIMessageCode pCode, GUIKnightRiderType pType, string pMessage)
+		{
+			this.Status = pType;
+			string lLocalized = LocalizedStrings.getString (pCode.ToString ());
+			this.Message = new NSString (string.IsNullOrEmpty (lLocalized) ? (pMessage ?? string.Empty) : string.Format (lLocalized, pMessage));
+			show();
+		}
+
+		/// <summary>
 		/// Codes that are not defined in LogCode show pMessage unchanged. Known codes without a
 		/// translation show "Error &lt;code&gt;: &lt;message&gt;".
 		/// </summary>

@@ -9,7 +9,6 @@ using ObjCRuntime;
 using Logging;
 using BelnoZo.Presentation.Interfaces;
 using BelnoZo.Presentation.Interfaces.Properties;
-using BelnoZo.Presentation.Branding;
 
 namespace BelnoZo.Presentation.macOS
 {

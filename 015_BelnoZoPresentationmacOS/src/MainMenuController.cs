@@ -202,6 +202,8 @@ namespace BelnoZo.Presentation.macOS {
 		public void SetMessage (LogCode pCode, GUIKnightRiderType pType) { }
 		public void SetMessage (GUIMessageCode pCode, GUIKnightRiderType pType) { }
 		public void SetMessage (int pCode, GUIKnightRiderType pType, string pMessage) { }
+		public void SetMessage (GUIMessageCode pCode) { }
+		public void SetMessage (GUIMessageCode pCode, GUIKnightRiderType pType, string pMessage) { }
 		public void ClearMessage () { }
 		public void Close () { }
 		public void Show () { }

@@ -137,7 +137,7 @@ namespace BelnoZo.Presentation.macOS
 			get
 			{
 				// Built fresh on every read, so each binding read gets a new NSString.
-				return new NSString(string.Format(LocalizedStrings.WidgetHTML_Text, Branding.AppDisplayName));
+				return new NSString(string.Format(LocalizedStrings.WidgetHTML_Text, BelnoZo.Branding.Properties.Branding.AppDisplayName));
 			}
 		}
 

@@ -79,6 +79,7 @@ namespace CoreGraphics
         public CGRect(CGPoint location, CGSize size) { Location = location; Size = size; }
 
         public static readonly CGRect Empty = new CGRect();
+        public static CGRect FromLTRB(nfloat left, nfloat top, nfloat right, nfloat bottom) => new CGRect(left, top, right - left, bottom - top);
 
         public nfloat X { get => Location.X; set => Location.X = value; }
         public nfloat Y { get => Location.Y; set => Location.Y = value; }
@@ -106,6 +107,8 @@ namespace CoreGraphics
     public static class RectangleFExtensions
     {
         public static CGRect ToCGRect(this System.Drawing.RectangleF rect) => new CGRect(rect.X, rect.Y, rect.Width, rect.Height);
+        public static nfloat GetMidX(CGRect rect) => rect.GetMidX();
+        public static nfloat GetMidY(CGRect rect) => rect.GetMidY();
         public static System.Drawing.RectangleF ToRectangleF(this CGRect rect) => new System.Drawing.RectangleF((float)rect.X, (float)rect.Y, (float)rect.Width, (float)rect.Height);
     }
 }

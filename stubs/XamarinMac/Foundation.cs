@@ -135,6 +135,14 @@ namespace Foundation
 
         public virtual bool RespondsToSelector(Selector sel) => true;
 
+        /// <summary>Calls the exported method on the given thread's turn: here the main thread's, as the callers ask.</summary>
+        public void PerformSelector(Selector sel, NSThread onThread, NSObject arg, bool waitUntilDone) => PerformSelector(sel, arg, waitUntilDone);
+
+        public NSObject Self => this;
+        public virtual bool IsEqual(NSObject anObject) => Equals(anObject);
+        public void DangerousRetain() { }
+        public void DangerousRelease() { }
+
         public NSObject MutableCopy() => (NSObject)MemberwiseClone();
         public NSObject Copy() => (NSObject)MemberwiseClone();
         public void Release() { }
@@ -193,7 +201,9 @@ namespace Foundation
 
     public class NSMutableString : NSString
     {
+        internal Action<string> changed;
         public NSMutableString(string str) : base(str) { }
+        public void SetString(NSString aString) => changed?.Invoke(aString);
     }
 
     public class NSNumber : NSObject
@@ -406,12 +416,15 @@ namespace Foundation
         public nuint LastIndex => indexes.Count == 0 ? (nuint)NSRange.NotFound : indexes.Max;
         public bool Contains(nuint index) => indexes.Contains(index);
         public nuint[] ToArray() => indexes.ToArray();
+        /// <summary>The next index above the given one, or NSRange.NotFound.</summary>
+        public nuint IndexGreaterThan(nuint index) => indexes.Where(i => i > index).DefaultIfEmpty((nuint)NSRange.NotFound).First();
     }
 
     public class NSMutableIndexSet : NSIndexSet
     {
         public NSMutableIndexSet() { }
         public NSMutableIndexSet(nint index) : base(index) { }
+        public NSMutableIndexSet(NSIndexSet other) { foreach (var i in other.ToArray()) indexes.Add(i); }
         public void Add(nuint index) => indexes.Add(index);
         public void Remove(nuint index) => indexes.Remove(index);
         public void Clear() => indexes.Clear();
@@ -463,6 +476,7 @@ namespace Foundation
 
     public class NSAttributedString : NSObject
     {
+        public NSAttributedString() : this("") { }
         public NSAttributedString(string str) { Value = str; }
         public NSAttributedString(string str, NSDictionary attributes) { Value = str; Attributes = attributes; }
         public NSAttributedString(string str, NSStringAttributes attributes) { Value = str; Attributes = attributes?.Dictionary; }
@@ -475,7 +489,10 @@ namespace Foundation
     public class NSMutableAttributedString : NSAttributedString
     {
         readonly List<(NSRange range, NSDictionary attributes)> runs = new List<(NSRange, NSDictionary)>();
+        public NSMutableAttributedString() : base("") { }
         public NSMutableAttributedString(string str) : base(str) { }
+        public NSMutableString MutableString => new NSMutableString(Value) { changed = s => { Value = s; runs.Clear(); } };
+        public void Replace(NSRange range, string newValue) => Value = Value.Substring(0, (int)range.Location) + newValue + Value.Substring((int)(range.Location + range.Length));
         public NSMutableAttributedString(string str, NSDictionary attributes) : base(str, attributes) { }
         public NSMutableAttributedString(NSAttributedString str) : base(str.Value, str.Attributes) { }
         public void BeginEditing() { }

@@ -6449,5 +6449,30 @@ namespace BelnoZo.Presentation.Interfaces.Properties {
                 return ResourceManager.GetString("DownloadGettingStarted_lblDownloadGettingStartedOffline", resourceCulture);
             }
         }
+
+        // Keys 015 (GetWidgetController, WidgetHTMLController) reads; same form as the others.
+        public static string Widget_lblTitle
+        {
+            get
+            {
+                return ResourceManager.GetString("Widget_lblTitle", resourceCulture);
+            }
+        }
+
+        public static string WidgetHTML_Text
+        {
+            get
+            {
+                return ResourceManager.GetString("WidgetHTML_Text", resourceCulture);
+            }
+        }
+
+        public static string WidgetHTML_HTML
+        {
+            get
+            {
+                return ResourceManager.GetString("WidgetHTML_HTML", resourceCulture);
+            }
+        }
 	}
 }
