@@ -16,7 +16,7 @@ using Logging;
 using IO.filesystem.unix.mac.Path;
 using IO.filesystem.Watcher;
 using IO.filesystem.Monitor;
-using IO.Filesystem.Unix.Locking;
+using IO.filesystem.unix.Locking;
 using Logging.NLog;
 using Encryption;
 using Utilities.ProtectedData;
