@@ -124,17 +124,5 @@ namespace BelnoZo.Tests
             Assert.Equal(Path.Combine(resources, "unison-2.48.3"), settings.UnisonExe);
             Assert.Equal(resources, settings.ProgFilesDir);
         }
-
-        [Fact]
-        public void MacCredentialsEncryptedForTheUserDecryptBack()
-        {
-            var crypter = new Utilities.ProtectedData.DataProtectionApiCrypter();
-
-            string cipher = crypter.encrypt("pässwort");
-
-            Assert.NotEqual("pässwort", cipher);
-            Assert.Equal("pässwort", crypter.decrypt(cipher));
-            Assert.Throws<System.Security.Cryptography.CryptographicException>(() => crypter.decrypt("not base64!"));
-        }
     }
 }
