@@ -110,11 +110,10 @@ namespace Foundation
             else ctx.Post(_ => action(), null);
         }
 
-        /// <summary>Calls the method exported under the selector name, with the argument, on the main thread.</summary>
+        /// <summary>Calls the method exported under the selector name, with the argument, on the main thread once the delay (seconds) has passed.</summary>
         public virtual void PerformSelector(Selector sel, NSObject obj, double delay)
         {
-            if (delay > 0) Thread.Sleep(TimeSpan.FromSeconds(delay));
-            InvokeOnMainThread(() => CallSelector(sel, obj));
+            System.Threading.Tasks.Task.Delay(TimeSpan.FromSeconds(Math.Max(0, delay))).ContinueWith(_ => BeginInvokeOnMainThread(() => CallSelector(sel, obj)));
         }
 
         public void PerformSelector(Selector sel, NSObject arg, bool waitUntilDone)
