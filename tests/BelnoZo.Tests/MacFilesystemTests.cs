@@ -1,15 +1,15 @@
+extern alias unix;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using IO.Filesystem;
 using IO.Filesystem.Locking;
-using IO.filesystem.unix.Locking;
+using unix::IO.filesystem.unix.Locking;
 using IO.filesystem.unix.mac.Filesystem;
 using IO.filesystem.unix.mac.Path;
 using IO.filesystem.unix.mac.Settings;
 using IO.Path;
 using Xunit;
-using Path = System.IO.Path;
 
 namespace BelnoZo.Tests
 {
