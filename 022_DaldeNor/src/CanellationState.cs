@@ -11,5 +11,9 @@ namespace DaldeNor
         Running = 0,
         Cancelling = 1,
         Cancelled = 2,
+        // Added: what 007 ReplicaComparer checks for "no cancel under way".
+        None = Running,
+        // Added: what 057 FileSystemWatcherWrapper checks for the same state.
+        NotCanceled = Running,
     }
 }

@@ -33,7 +33,9 @@ namespace Client.Vault
         Closed,
         Open,
         Opening,
-        OpenFailed
+        OpenFailed,
+        // Added: the drive states the business layer (065 workspaces, connection manager) sets and reads.
+        enUp, enUnmounted, enDisabled, mounted, outOfSpace, Initialized
     } 
     /// <summary>
     /// Subclasses must set LocalReplica and Indexer before calling InitializeOfflineChanges,
@@ -124,7 +126,7 @@ namespace Client.Vault
         private void Indexer_IndexingCompleted(object sender, IndexerCompletedEventArgs e)
         {
             // Only a successful index that is not a complete one triggers a sync.
-            if (e.Success && e.IndexType != IndexType.Complete)
+            if (e.Success && e.IndexType != IndexType.FullIndex) // the indexer reports a complete index as FullIndex
                 Sync(CALLER, "Vault indexed");
         }
 

@@ -5,16 +5,10 @@ using IO;
 using SyncLib.DB;
 using SyncLib.DB.Indexing;
 using SyncLib.DB.Models;
-using SyncLib.DB.Shared;
 using SyncLib.DB.UnitOfWork;
 using Sync.Node;
 using Sync.Utilities;
-using SyncLib.Indexing.Infrastructure;
 using SyncLib.Archive;
-using SyncLib.DB.Identity;
-using Action = SyncLib.DB.Action;
-using SyncLib.DB.Promise;
-using Shared;
 using SyncLib.Index;
 
 namespace SyncLib.Indexing
@@ -48,11 +42,11 @@ namespace SyncLib.Indexing
                 return false;
             }
 
-            if (leftNode.Type == NodeType.FILE)
+            if (leftNode.Type == NodeType.File)
             {
                 return (leftNode as IFileNode).Equals(rightNode as IFileNode);
             }
-            else if (leftNode.Type == NodeType.DIRECTORY )
+            else if (leftNode.Type == NodeType.Directory )
             {
                 return (leftNode as IDirectoryNode).Equals(rightNode as IDirectoryNode);
             }

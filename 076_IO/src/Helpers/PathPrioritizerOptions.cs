@@ -7,6 +7,12 @@ namespace IO.Helpers
     {
         None,
         Folder,
-        RootFolder
+        RootFolder,
+        // The name the business layer (065 NewSyncJob) uses for a folder kept recursively.
+        Recursive = Folder,
+        // Added: the names 007 ReplicaComparer gives the two recursive modes (only recursive: the outermost folder
+        // is kept; add-and-delete: the top-level folder).
+        KeepFirstPath = Folder,
+        KeepLongestPath = RootFolder
     }
 }

@@ -1,0 +1,236 @@
+using System;
+using System.Data.SQLite;
+using System.IO;
+using System.Linq;
+using System.Net;
+using BelnoZo.Business;
+using BelnoZo.Business.API;
+using BelnoZo.Business.API.ApiResponses.PipeMsgs;
+using ClientAPI.DashboardLog;
+using ClientAPI;
+using DaldeNor;
+using ErrorHandling;
+using Xunit;
+
+namespace BelnoZo.Tests
+{
+    /// <summary>
+    /// The business layer's roaming.db and local.db (the tables its factories keep) and the server stand-in on
+    /// loopback, which the controller URL (https://{ServerHostname}/ctrller/api.php) points at. Made once: the
+    /// factories and tables cache their rows and columns for the process.
+    /// </summary>
+    public sealed class BusinessHome : IDisposable
+    {
+        public const string Email = "ann@example.org", Password = "s3cret";
+        public readonly BelnoZoServer.Server Server;
+        public readonly string Roaming, Local, Dir;
+
+        static readonly (string db, string table, string columns)[] Tables =
+        {
+            ("r", "Setting", "Name, Value"),
+            ("r", "Account", "Name, Email, ServerUserName, PwdEnc, PwdSalt, AuthMethod, SamlType, SamlUsername, Confirmed, ConfirmationExpiryDStamp, Trial, TrialExpiryDstamp, PasswordExpiryDstamp, TwoFactorSecret, AllowRememberPassword, SSLTunnelCert, ServerPrivateKey, OpenSSHServerPrivateKey, HeaderColor, HeaderImage, LinkColor, Version"),
+            ("r", "Workspace", "Name, Label, Type, StorageApiUrl, WebdavUrl, AutoConnect, LocalReplicaID, SynchronizerID, Indexed, FullSyncStatus, LastSyncDstamp, LastFullSyncDstamp, LastUpdateDstamp"),
+            ("r", "Permission", "AccountID, WorkspaceID, Path, AccessType, AllowFolderLink, AllowInvite, AllowWidget, AllowEmail2Folder, Status"),
+            ("r", "Acl", "AccountID, WorkspaceID, Status, WorkspaceKeyEnc"),
+            ("r", "User", "WorkspaceID, Name, AccountName, Email, AccessType, AllowFolderLink, AllowInvite, AllowWidget, Status"),
+            ("l", "LocalSetting", "Name, Value"),
+            ("l", "LocalReplica", "Type, CurrentPath, PreferredPath, DataLocation, AutoSyncInterval, FileSystemSyncDelay, Version"),
+        };
+
+        public BusinessHome()
+        {
+            ClientHome.Use();
+            // Utilities' plugin factory loads its OS wrapper for Windows or macOS only: on Linux the layer gets the
+            // Windows credential crypter (DPAPI, which Mono provides) as that factory would load it there.
+            typeof(Utils.UtilitiesAbstractFactory<Utilities.IOSCredentialCrypter>).GetField("_objConcreteFactory",
+                System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, new Utilities.Windows.OSCredentialCrypter());
+            Dir = Path.Combine(Path.GetTempPath(), "belnozo-business-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Dir);
+            Roaming = Path.Combine(Dir, "roaming.db");
+            Local = Path.Combine(Dir, "local.db");
+            foreach (var t in Tables)
+                Run(t.db == "r" ? Roaming : Local, $"CREATE TABLE IF NOT EXISTS [{t.table}] (ID TEXT PRIMARY KEY, {t.columns})");
+            Use();
+
+            int port = FreePort(), httpPort = FreePort();
+            Server = new BelnoZoServer.Server(port, httpPort, Dir);
+            Server.Store.AddAccount(Email, Password, "Ann", "Lee", true);
+            Server.Start();
+            // The stand-in's certificate is its own (self-signed): trusted for loopback only.
+            ServicePointManager.ServerCertificateValidationCallback = (s, cert, chain, errors) =>
+                s is HttpWebRequest r && r.RequestUri.IsLoopback;
+            BelnoZo.Business.Settings.ForceSetServerHostname("127.0.0.1:" + port);
+            // Errors the layer reports go to the stand-in's dashboard log, as the program's start wires it.
+            DaldeNor.Singleton<ErrorReportManager>.Instance.Initialize(new DashboardLogsApi(new RequestFactory(new Uri($"http://127.0.0.1:{httpPort}/ctrller/api.php"))));
+        }
+
+        /// <summary>Other tests point Table at their own files: each business test points it back.</summary>
+        public void Use()
+        {
+            Utilities.Table.RoamingDatabaseLocation = Roaming;
+            Utilities.Table.LocalDatabaseLocation = Local;
+        }
+
+        public static void Run(string db, string sql)
+        {
+            using (var connection = new SQLiteConnection("Data Source=" + db))
+            using (var command = new SQLiteCommand(sql, connection))
+            {
+                connection.Open();
+                command.ExecuteNonQuery();
+            }
+        }
+
+        public static object Scalar(string db, string sql)
+        {
+            using (var connection = new SQLiteConnection("Data Source=" + db))
+            using (var command = new SQLiteCommand(sql, connection))
+            {
+                connection.Open();
+                return command.ExecuteScalar();
+            }
+        }
+
+        static int FreePort()
+        {
+            var probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int free = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return free;
+        }
+
+        /// <summary>Logs on through the layer and stores the account the server describes, as the logon screen does.</summary>
+        public Account LogOn()
+        {
+            var logon = ApiTaskFactory.getInstance().CreateLogonApiTask(Email, Password).send();
+            Assert.True(logon.Success, logon.Message);
+            var info = ApiTaskFactory.getInstance().CreateGetAccountInfoApiTask(logon.Token, Password, Accounts.AuthMethod.Password, true).send();
+            Assert.True(info.Success, info.Message);
+            var account = AccountFactory.getInstance().getByEmail(Email);
+            account.Token = logon.Token;
+            return account;
+        }
+
+        public void Dispose() => Server.Dispose();
+    }
+
+    [Collection("Table databases")]
+    public class BusinessTests : IClassFixture<BusinessHome>
+    {
+        private readonly BusinessHome home;
+
+        public BusinessTests(BusinessHome pHome)
+        {
+            home = pHome;
+            home.Use();
+            // As the Windows program's start (017 AppConfig) does; other tests set their own.
+            IO.Path.GlobalPathFactory.SetFactories(new IO.filesystem.windows.Path.WindowsRootlessPathFactory(), new IO.filesystem.windows.Path.WindowsRelativePathFactory());
+        }
+
+        [Fact]
+        public void LogOn_stores_the_account_the_server_describes()
+        {
+            var account = home.LogOn();
+            Assert.Equal("Ann Lee", account.Name);
+            Assert.Equal(BusinessHome.Email, account.ServerUserName);
+            Assert.True(account.Confirmed);
+            Assert.False(account.Trial);
+        }
+
+        /// <summary>Creates a workspace on the server and stores it as the server lists it.</summary>
+        private static BelnoZo.Business.Workspace CreateWorkspace(Account account, string label)
+        {
+            var created = new CreateVaultApiTask(account, label).send();
+            Assert.True(created.Success, created.Message);
+            var listed = ApiTaskFactory.getInstance().CreateGetFileserversApiTask(account).send();
+            var fileserver = Assert.Single(listed.FileserversXmlNodes.Cast<System.Xml.XmlNode>(), n => n.SelectSingleNode("Name").InnerText == created.FileserverName);
+            var workspace = WorkspaceFactory.getInstance().createFromApiXml(fileserver);
+            WorkspaceFactory.getInstance().Update(workspace);
+            return workspace;
+        }
+
+        [Fact]
+        public void A_created_workspace_is_listed_and_stored_locally()
+        {
+            var workspace = CreateWorkspace(home.LogOn(), "Team Docs");
+            Assert.Equal("Team Docs", WorkspaceFactory.getInstance().getByName(workspace.Name).Label);
+        }
+
+        [Fact]
+        public void The_owner_gets_full_rights_on_the_workspace_root()
+        {
+            var account = home.LogOn();
+            var workspace = CreateWorkspace(account, "Rights");
+            var reply = ApiTaskFactory.getInstance().CreateGetPermissionsApiTask(account, workspace).send();
+            Assert.True(reply.Success, reply.Message);
+            var root = Assert.Single(reply.Permissions);
+            Assert.Equal("", root.RelativePath);
+            Assert.Equal(account.ID, root.AccountID);
+            Assert.Equal(WorkspaceAccessType.ReadWrite, root.AccessType);
+            Assert.True(root.AllowInvite);
+        }
+
+        [Fact]
+        public void A_poll_turns_each_server_message_into_its_pipe_message()
+        {
+            var account = home.LogOn();
+            home.Server.Store.Post(BusinessHome.Email, Guid.NewGuid(), "NewWorkspace", new System.Xml.Linq.XElement("Workspace",
+                new System.Xml.Linq.XElement("WorkspaceName", "ws-shared"), new System.Xml.Linq.XElement("Label", "Shared & Co")));
+            var reply = new PollApiTask(account).send();
+            Assert.True(reply.Success, reply.Message);
+            var message = Assert.IsType<NewWorkspacePipeMsg>(Assert.Single(reply.Messages));
+            Assert.Equal("ws-shared", message.WorkspaceName);
+            Assert.Equal("Shared & Co", message.WorkspaceLabel);
+            Assert.Empty(new PollApiTask(account).send().Messages);
+        }
+
+        [Fact]
+        public void A_setting_is_stored_encrypted_and_read_back_after_the_cache_is_dropped()
+        {
+            BelnoZo.Business.Settings.ReplicaWatcherBufferSize = 100000;
+            Utilities.CachedFactory.clearCache();
+            Assert.Equal(100000, BelnoZo.Business.Settings.ReplicaWatcherBufferSize);
+            Assert.NotEqual("100000", BusinessHome.Scalar(home.Roaming, "SELECT Value FROM Setting WHERE Name = 'ReplicaWatcherBufferSize'"));
+            // Buffers of 4096 bytes or less are not kept: the default stands instead.
+            BelnoZo.Business.Settings.ReplicaWatcherBufferSize = 1000;
+            Assert.Equal(512000, BelnoZo.Business.Settings.ReplicaWatcherBufferSize);
+        }
+
+        [Fact]
+        public void A_workspace_gets_a_sync_timer_at_its_replicas_interval()
+        {
+            var workspace = CreateWorkspace(home.LogOn(), "Timed");
+            var replica = LocalReplicaFactory.getInstance().getByWorkspace(workspace);
+            replica.AutoSyncInterval = 15;
+            LocalReplicaFactory.getInstance().Update(replica);
+
+            var timer = SyncTimerManager.CreateSyncTimer(workspace);
+            Assert.Equal(15 * 60 * 1000, timer.Interval);
+            Assert.True(timer.Enabled);
+            Assert.Same(timer, SyncTimerManager.CreateSyncTimer(workspace));
+            Assert.Same(workspace, SyncTimerManager.GetWorkspaceByTimer(timer));
+
+            SyncTimerManager.StopTimer(workspace);
+            Assert.Null(SyncTimerManager.GetTimerByWorkspace(workspace));
+        }
+
+        [Fact]
+        public void An_old_archive_database_is_upgraded_to_the_client_version()
+        {
+            string archive = Path.Combine(home.Dir, "old-archive.db");
+            // A 9.8 archive: events unique per path and sync kind only.
+            BusinessHome.Run(archive, "CREATE TABLE Settings (ID TEXT, Name TEXT, Value TEXT); INSERT INTO Settings VALUES ('1', 'Version', '9.8.0.0');" +
+                "CREATE TABLE Event (ID CHAR(36), SyncType TEXT, SyncStatus TEXT, SyncDirection TEXT, EventType TEXT, NodeType TEXT, Path TEXT, Parent TEXT);" +
+                "CREATE UNIQUE INDEX unique_path_synctype ON Event(Path, SyncType);" +
+                "INSERT INTO Event VALUES ('a', 'Delta', 'Open', 'Up', 'New', 'File', 'x.txt', '');");
+
+            BelnoZo.Upgrade.UpgradeWorkspace.Upgrade(null, archive);
+
+            // A second event kind for the same path is now allowed, and the queues of 9.10 exist.
+            BusinessHome.Run(archive, "INSERT INTO Event VALUES ('b', 'Delta', 'Open', 'Up', 'Delete', 'File', 'x.txt', '')");
+            Assert.Equal(4L, BusinessHome.Scalar(archive, "SELECT count(*) FROM sqlite_master WHERE name IN ('EventsToHandle', 'IgnoreEvents', 'PathsToIndex', 'FileSystemEventsToHandle')"));
+            Assert.Equal(BelnoZo.Business.Settings.ClientVersion.ToString(), BusinessHome.Scalar(archive, "SELECT Value FROM Settings WHERE Name = 'Version'"));
+        }
+    }
+}
