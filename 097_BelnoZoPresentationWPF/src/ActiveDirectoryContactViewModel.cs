@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using BelnoZo.Presentation.WPF.Controls;
 using Utilities;
 using Utilities.Interfaces;
 using System.Linq;

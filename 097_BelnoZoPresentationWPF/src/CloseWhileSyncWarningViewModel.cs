@@ -1,5 +1,4 @@
 using Logging;
-using BelnoZo.Presentation.SharedPluginInterface;
 
 namespace BelnoZo.Presentation.WPF
 {

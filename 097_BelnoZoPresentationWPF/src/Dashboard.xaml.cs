@@ -1,4 +1,5 @@
 using DaldeNor;
+using Utilities;
 using BelnoZo.Branding;
 using BelnoZo.Presentation.Interfaces;
 using BelnoZo.Presentation.Interfaces.Properties;

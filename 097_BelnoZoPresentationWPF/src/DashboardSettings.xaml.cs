@@ -3,8 +3,6 @@ using System.Windows.Controls;
 
 using System;
 using BelnoZo.Presentation.Interfaces;
-using BelnoZo.Presentation.Interfaces.EventArgs;
-using BelnoZo.Presentation.Interfaces.Utilities;
 
 using System.Collections.Generic;
 using System.Text.RegularExpressions;

@@ -6,11 +6,8 @@ using System.Collections.Specialized;
 using System.Linq;
 using BelnoZo.Branding;
 using BelnoZo.Presentation.Interfaces;
-using BelnoZo.Presentation.Interfaces.Dialogs;
-using BelnoZo.Presentation.Interfaces.MainWindow;
 using BelnoZo.Presentation.Interfaces.Properties;
 using DaldeNor;
-using BelnoZo.Presentation.WPF.Utilities;
 using System.Windows.Media.Imaging;
 
 namespace BelnoZo.Presentation.WPF

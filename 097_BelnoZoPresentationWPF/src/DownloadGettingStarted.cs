@@ -1,9 +1,6 @@
 using System.Windows;
 
-using BelnoZo.Presentation.WPF.Resources;
-using BelnoZo.Presentation.WPF.Skin;
 using BelnoZo.Presentation.Interfaces;
-using BelnoZo.Presentation.Interfaces.Skin;
 using BelnoZo.Presentation.Interfaces.Properties;
 
 namespace BelnoZo.Presentation.WPF

@@ -7,7 +7,7 @@ using System.Windows.Controls;
 
 using BelnoZo.Presentation.Interfaces;
 
-using PathHelper = BelnoZo.IO.Path.PathHelper;
+using PathHelper = IO.Path.PathHelper;
 using LocalizedStrings = BelnoZo.Presentation.Interfaces.Properties.LocalizedStrings;
 using BelnoZo.Branding;
 
