@@ -4,7 +4,7 @@ using System.Reflection;
 
 namespace Utilities
 {
-    public abstract class PluginFactory< I, F > : Singleton< F >
+    public abstract class PluginFactory< I, F > : DaldeNor.Singleton< F >
         where F : class
     {
         protected struct AssemblyLoadInfo

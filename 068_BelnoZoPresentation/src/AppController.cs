@@ -27,6 +27,7 @@ using Sync.Utilities;
 using SyncLib.Client.DB;
 using Unity;
 using Threading;
+using LogCode = ErrorHandling.LogCode;
 using Utilities;
 using Utilities.Interfaces;
 using Sync.Messaging;

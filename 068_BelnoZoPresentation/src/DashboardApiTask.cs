@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using ErrorHandling;
 using Threading;
+using LogCode = ErrorHandling.LogCode;
 
 using BelnoZo.Business;
 using BelnoZo.Business.DashboardApi;

@@ -93,7 +93,7 @@ namespace BelnoZo.Presentation
 
             public static IGUIManager create()
             {
-                return Utilities.Singleton<GUIManagerPluginFactory>.Instance.detectAndCreateObject();
+                return DaldeNor.Singleton<GUIManagerPluginFactory>.Instance.detectAndCreateObject();
             }
         }
 

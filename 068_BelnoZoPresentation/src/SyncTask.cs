@@ -21,6 +21,7 @@ using SyncLib.DB;
 using SyncLib.DB.Models;
 using SyncLib.DB.Models.Info;
 using Threading;
+using LogCode = ErrorHandling.LogCode;
 using Sync;
 using Utilities;
 using Utilities.Drive;

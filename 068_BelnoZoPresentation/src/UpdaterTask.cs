@@ -5,6 +5,7 @@ using ErrorHandling;
 using DaldeNor;
 using BelnoZo.Business;
 using Threading;
+using LogCode = ErrorHandling.LogCode;
 using Utilities;
 
 namespace BelnoZo.Presentation

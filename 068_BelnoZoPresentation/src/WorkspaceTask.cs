@@ -35,6 +35,7 @@ using ErrorHandling;
 using ErrorHandling.filesystem;
 using Utilities.ExceptionTextExtensions;
 using Threading;
+using LogCode = ErrorHandling.LogCode;
 
 namespace BelnoZo.Presentation
 {

@@ -13,6 +13,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Threading;
+using LogCode = ErrorHandling.LogCode;
 
 namespace BelnoZo.Presentation.Tasks
 {
