@@ -3,6 +3,13 @@ using System.IO;
 using IO.Path;
 using Xunit;
 
+namespace System.Runtime.CompilerServices
+{
+    // Declared for net48, which lacks it; the compiler then emits a module initializer.
+    [AttributeUsage(AttributeTargets.Method, Inherited = false)]
+    internal sealed class ModuleInitializerAttribute : Attribute { }
+}
+
 namespace BelnoZo.Tests
 {
     // The client layer opens roaming.db (ApplicationData) and local.db (LocalApplicationData) by
@@ -13,20 +20,64 @@ namespace BelnoZo.Tests
     public static class ClientHome
     {
         private static readonly object sync = new object();
-        private static string root;
+        private static bool started;
+
+        // Set when the test assembly loads, before any test runs, so no test sees the folders move.
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void PointAppDataAtScratch()
+        {
+            var root = Path.Combine(Path.GetTempPath(), "client-home-" + Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(root, "config"));
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(root, "data"));
+        }
 
         public static void Use()
         {
             lock (sync)
             {
-                if (root != null) return;
-                // As the program's start does: class loggers first.
+                if (started) return;
+                started = true;
+                // As the program's start does: class loggers first, then the OS credential crypter.
                 Logging.LogManager.ClassLoggerSetup(new Logging.NLog.NLogLogManagerClassLogInitializer());
-                root = Path.Combine(Path.GetTempPath(), "client-home-" + Guid.NewGuid().ToString("N"));
-                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(root, "config"));
-                Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(root, "data"));
+                Encryption.Crypter.SetOSCredentialCrypter(new Encryption.OS.Win.DataProtectionApiCrypter());
             }
         }
+    }
+
+    // The account server for one reply on 127.0.0.1: answers every form POST with it, keeping the last form.
+    public sealed class LoopbackApi : IDisposable
+    {
+        private readonly System.Net.HttpListener listener = new System.Net.HttpListener();
+        public readonly Uri Uri;
+        public string LastForm;
+
+        public LoopbackApi(string reply)
+        {
+            var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            probe.Start();
+            var port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            Uri = new Uri($"http://127.0.0.1:{port}/ctrller/api.php");
+            listener.Prefixes.Add($"http://127.0.0.1:{port}/");
+            listener.Start();
+            new System.Threading.Thread(() =>
+            {
+                try
+                {
+                    while (true)
+                    {
+                        var ctx = listener.GetContext();
+                        LastForm = Uri.UnescapeDataString(new StreamReader(ctx.Request.InputStream).ReadToEnd());
+                        var bytes = System.Text.Encoding.UTF8.GetBytes(reply);
+                        ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                        ctx.Response.Close();
+                    }
+                }
+                catch (Exception) { }
+            }) { IsBackground = true }.Start();
+        }
+
+        public void Dispose() => listener.Close();
     }
 
     // Relative paths as the platform path libraries (not built here) give them: '/'-separated, Key = Path.

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Client.Settings;
+using ClientSettings = Client.Settings.Settings;
 using DB.Client.Factory;
 using DB.Client.UoW;
 using Xunit;
@@ -13,12 +14,12 @@ namespace BelnoZo.Tests
     [Collection("ClientDatabases")]
     public class ClientSettingsTests
     {
-        private readonly Settings settings;
+        private readonly ClientSettings settings;
 
         public ClientSettingsTests()
         {
             ClientHome.Use();
-            settings = new Settings(new ClientUnitOfWorkFactory());
+            settings = new ClientSettings(new ClientUnitOfWorkFactory());
         }
 
         [Fact]
@@ -39,6 +40,15 @@ namespace BelnoZo.Tests
             }
             Assert.Equal(new Uri("https://127.0.0.1:8080/ctrller/api.php"), settings.ControllerApiUrl);
             Assert.Equal(new Uri("https://127.0.0.1:8080/storage/api.php"), settings.StorageApiUrl);
+        }
+
+        [Fact]
+        public void LocationIdIsKeptEncryptedInLocalDb()
+        {
+            var id = settings.LocationId;
+            Assert.Equal(id, new ClientSettings(new ClientUnitOfWorkFactory()).LocationId);
+            using (var uow = new DB.Client.UoW.Local.ClientLocalUnitOfWork())
+                Assert.DoesNotContain(id.ToString(), uow.LocalSettings.Find(s => s.Name == "LocationID").Single().Value);
         }
 
         [Fact]
