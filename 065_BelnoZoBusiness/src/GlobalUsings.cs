@@ -9,7 +9,7 @@ namespace BelnoZo.Business
     /// DaldeNor's singleton under the layer's namespace, so that files importing both DaldeNor and Utilities (which
     /// each name it) find one: the same instance per type.
     /// </summary>
-    public class Singleton<T> : DaldeNor.Singleton<T> where T : class
+    internal class Singleton<T> : DaldeNor.Singleton<T> where T : class
     {
         protected Singleton()
         {

@@ -117,6 +117,9 @@ namespace BelnoZo.Presentation
             get { return m_MyFormInfo; }
         }
 
+        // The name 15 controllers read the form info under.
+        protected FI _FormInfo => m_MyFormInfo;
+
         private void BaseController_escapePressed()
         {
             if (_GuiInterface is IForm)
