@@ -71,6 +71,10 @@ namespace BelnoZo.Presentation
         NoClientSettings,
         LockItem,
         UnlockItem,
-        ServiceInfo
+        ServiceInfo,
+        // Forms whose FormInfo, controller and invoker stand in this layer.
+        ActivateWorkspaces, ActiveDirectoryAddressBook, AddDomainAccountWizard, EditYourContacts, GetWidget,
+        ImportContacts, KerberosAddAccountWizard, KerberosLogon, ProxyCredentialResetter, RenameWorkspace,
+        SetNotification, WidgetHTML
     }
 }

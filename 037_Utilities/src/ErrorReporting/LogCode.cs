@@ -425,6 +425,29 @@ namespace Utilities.ErrorReporting {
         // Added: names the business layer (065 Pipe, 064) uses.
         BusinessLayer = 7000,
         BP_RESPONSE_CREATION_ERROR, BasePipeMsgXMLParseFailed, ClientSqlMigrationFailed, ConnectionError, GeneralException, PipeError,
-        PipeMsgCreationError, PipeMsgResponseCreationError, SEND_PIPE_MSG, SQLUpgradeError, SqlUpgradeFailed, SyncProblemForeachFailed
+        PipeMsgCreationError, PipeMsgResponseCreationError, SEND_PIPE_MSG, SQLUpgradeError, SqlUpgradeFailed, SyncProblemForeachFailed,
+        // Added: names the presentation layer (068) uses.
+        PresentationLayer = 8000, ACCOUNT_NOT_FOUND, ADDRESSBOOK_ERROR, APINotAvailable, APP_CREATE_ACCOUNT_ERROR,
+        APP_CREATE_ACCOUNT_INVALID_FILESERVER_NAME, APP_INVALID_DRIVE_LABEL,
+        APP_TEAM_OR_PERSONAL_FILESERVER_REQUIRED, AccessSettings1404, AccountCreationDisabled,
+        AccountCreationProhibited, AccountDoesNotExist, AccountsFactoryCouldNotReturnLoggedOnWithHighestPermissions,
+        AddAccountResponseError, AddAccountWizardHasNoWorkspacePermissions, AddExistingAccountResponded,
+        CSV_IMPORT_FAILED, CSV_PARAMETERS_NOT_SET, CreateAccountResponded, DatabaseOperationFailed,
+        EXCEPTION_OCCURED_WHILE_ADDING_ACCOUNT, EXCEPTION_WHILE_OPENING_EMAIL_CERTIFICATE,
+        ErrorSuccessfullyLoggedOnWithInvitePermissionsForWorkspace, FailedToDownloadGettingStarted, FileSyncRelated,
+        GMAIL_CREDENTIALS_NOT_SET, GMAIL_IMPORT_FAILED, GMAIL_LOGIN_FAILED, GMAIL_PARAMETERS_NOT_SET,
+        GUI_ADDING_ACCOUNT_FAILED, GUI_ADD_ACCOUNT_INVALID_CREDENTIALS, GUI_ADD_EXISTING_ACCOUNT_FAILED,
+        GUI_PASSWORD_NOT_VALID, GuestCancellationNoGuestsSelected, GuiAddingExistingAccountError,
+        GuiAddingExistingAccountFailed, GuiError, GuiFailResendConfirmation, GuiFailedResendInvitation,
+        INVALID_WORKSPACE_LABEL, LOCAL_DATABASE_INCORRECT, LOCAL_REPLICA_NOT_FOUND, LetItThrow,
+        LogonEmailNotConfirmed, LogonInvalidEmail, LogonWorkspaceInviteSent, MISC_EVENT,
+        NEED_AT_LEAST_ONE_BOX_SELECTED, NoAccountLoggedOnWithPermissionsForWorkspace, NoError,
+        NotAuthorisedForDatabaseAction, OUTLOOK_CFI_RETRIEVEING_FAILED, OUTLOOK_CFS_RETRIEVEING_FAILED,
+        OUTLOOK_CONSIDERED_UNSAFE, OUTLOOK_EXPRESS_IMPORT_FAILED, OUTLOOK_IMPORT_FAILED,
+        OUTLOOK_NS_RETRIEVING_FAILED, OUTLOOK_WEB_ACCESS_ENABLED, PIPE_RESPONSE_ERROR, PipeMessage,
+        ResendConfirmationMailResponded, S_005_006_GENERAL_ERROR, SetNotification_PathNeitherFileNorDirectory,
+        SyncProblemDirectoryCleanup, SyncProblems, TheftGuardRelated, UNABLE_TO_VALIDATE_LABEL_UNIQUENESS,
+        UPGRADE_WORKSPACE_FAILED_NO_PERMISSIONS, UserBehaviourRelated, WORKSPACE_LABEL_NOT_VALIDATED,
+        WORKSPACE_TYPE_OFF, WorkspaceAccountNotInvitedToWorkspace
     } ;
 }
