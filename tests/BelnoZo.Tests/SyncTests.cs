@@ -32,8 +32,9 @@ using FileSystem = System.IO.Abstractions.FileSystem;
 
 namespace BelnoZo.Tests
 {
-    // What the program's platform path classes (IO.Path.Path and its Unix/Windows subclasses: no copy in the tree) give:
-    // a path under a root, relative with '/', keyed in lower case.
+    // What the program's Unix path classes (081 UnixPath, whose IO.Path.Path base is in no part) give: a path under a
+    // root, relative with '/', keyed in lower case. (078's Windows paths make an absolute Unix path relative when the
+    // root is empty, as for the replica's temp folder.)
     internal class RootedPath : IPath
     {
         public RootedPath(string root, string relative) { Root = root; Relative = relative.Replace('\\', '/').Trim('/'); }
@@ -282,6 +283,27 @@ namespace BelnoZo.Tests
             var outside = new Sync.Messaging.Messages.Request.FileDataRequest(remote.SyncID, "../server/A.txt", 0, 5, "ws");
             var refused = await Assert.ThrowsAsync<SyncException>(() => remote.Client.Request<Sync.Messaging.Messages.Response.FileDataRequest>(outside));
             Assert.Equal(ResponseCode.RefusedDeniedPath, refused.Code);
+        }
+
+        [Fact]
+        public void Sync_errors_are_counted_per_path_code_and_direction()
+        {
+            var errors = new SyncErrors(null, null);
+            var a = new RootedPath("/r", "A.txt");
+            errors.AddError(a, ResponseCode.ParentNotFound, true);
+            errors.AddError(new RootedPath("/r", "a.TXT"), ResponseCode.ParentNotFound, true);
+            errors.AddError(a, ResponseCode.Locked, false);
+
+            var (local, remote) = errors.GetErrorCodesForPath(a);
+            Assert.Equal(2, local[ResponseCode.ParentNotFound]);
+            Assert.Equal(ResponseCode.Locked, Assert.Single(remote.Keys));
+            var (localPaths, remotePaths) = errors.GetPathsForError(ResponseCode.ParentNotFound);
+            Assert.Single(localPaths);
+            Assert.Empty(remotePaths);
+
+            Assert.True(errors.RemoveError(a, true));
+            Assert.False(errors.ContainsErrorCode(ResponseCode.ParentNotFound));
+            Assert.Equal(1, errors.GetErrorCountForPath(a, ResponseCode.Locked));
         }
 
         [Fact]
