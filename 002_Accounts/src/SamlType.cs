@@ -8,6 +8,8 @@ namespace Accounts
 		Form,
 		Basic,
 		// Added: names the business layer (065) uses.
-		None, NotSpecified, IdpLink, Azure, Simple
+		None, NotSpecified, IdpLink, Azure, Simple,
+		// Added: names the presentation layer (068) uses (aliases where the meaning is an existing member's).
+		FormWindowsCredentials, STANDARD, Saml, activeDirectory, browser, direct, ie
 	}
 }

@@ -3,6 +3,8 @@ namespace BelnoZo.Business
     public enum AuthenticationType
     {
         Password,
-        Kerberos
+        Kerberos,
+        // Added: names the presentation layer (068) uses (aliases where the meaning is an existing member's).
+        KERBEROS = Kerberos, Basic, IWA
     }
 }

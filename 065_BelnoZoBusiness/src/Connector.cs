@@ -4,6 +4,8 @@ namespace BelnoZo.Business
     {
         OpenSSH,
         Plink,
-        SSLTunnel
+        SSLTunnel,
+        // Added: names the presentation layer (068) uses (aliases where the meaning is an existing member's).
+        SHHConnector = OpenSSH, StunnelConnector = SSLTunnel, HttpConnector
     }
 }

@@ -10,6 +10,11 @@ namespace BelnoZo.Business
         Active = 0,
         Inactive = 1,
         Suspended = 2,
+        // Added: names the presentation layer (068) uses (aliases where the meaning is an existing member's).
+        ACTIVE = Active, Accepted, ACCEPTED = Accepted, ActionRequired, Activated, AllowednotCreated, Applied, Born,
+        CREATE_FOR_API_CALL, Confirmed, Created, Disabled, Imported, Initialising, Invited, LOCAL, Locked,
+        LogoffPermission, NotUpdated, Pending, PendingToApply, PendingToDelete, Ready, SHREDDED, ToBeDeleted,
+        UPTODATE, Updated, WAITING_FOR_OWNER
     }
 
     public enum AvailabilityStatus
@@ -18,7 +23,9 @@ namespace BelnoZo.Business
         Unavailable,
         Unknown,
         InvalidCert,
-        Overloaded
+        Overloaded,
+        // Added: names the presentation layer (068) uses (aliases where the meaning is an existing member's).
+        NotAvailable = Unavailable
     }
 
     public enum BeginType
@@ -38,14 +45,20 @@ namespace BelnoZo.Business
         Deleted,
         NewFile,
         Props,
-        Unknown
+        Unknown,
+        // Added: names the presentation layer (068) uses (aliases where the meaning is an existing member's).
+        CHANGED, DirectoryDeleted
     }
 
     public enum FullSyncState
     {
         Required,
         NotRequired,
-        Busy
+        Busy,
+        // Added: names the presentation layer (068) uses (aliases where the meaning is an existing member's).
+        REQUIRED = Required, Syncing = Busy, IN_PROGRESS = Busy, Normal = NotRequired, NONE = NotRequired,
+        NeedNone = NotRequired, NotInProgress = NotRequired, DONE = NotRequired, PERFORMED = NotRequired, Scheduled,
+        SCHEDULED = Scheduled
     }
 
     public enum IgnoreComparisonType
@@ -67,7 +80,9 @@ namespace BelnoZo.Business
         /// Useful, for example, when selecting all logged off accounts
         /// e.g. for query as ToList() representation.
         /// </summary>
-        AnyLogonStatus
+        AnyLogonStatus,
+        // Added: names the presentation layer (068) uses (aliases where the meaning is an existing member's).
+        LOGGED_ON = LoggedOn, loggedOn = LoggedOn, loggedOff = LoggedOff, Online, NotSet, Unknown, LoginFailed
     }
 
     public enum ProxyAuthType
@@ -81,7 +96,9 @@ namespace BelnoZo.Business
     {
         AutoDetect = 0,
         HTTP = 1,
-        None = 2
+        None = 2,
+        // Added: names the presentation layer (068) uses (aliases where the meaning is an existing member's).
+        NO_PROXY = None, NoProxy = None, AUTO_PROXY = AutoDetect, Static = HTTP
     }
 
     public enum Service
@@ -92,7 +109,9 @@ namespace BelnoZo.Business
         STunnel,
         PersistentConnection,
         // Added: the legacy pipe (ServiceMonitorAdapter).
-        Pipe
+        Pipe,
+        // Added: names the presentation layer (068) uses (aliases where the meaning is an existing member's).
+        API
     }
 
     public enum SyncResolveType
@@ -144,14 +163,19 @@ namespace BelnoZo.Business
     {
         ReadOnly = 0,
         ReadWrite,
-        None
+        None,
+        // Added: names the presentation layer (068) uses (aliases where the meaning is an existing member's).
+        READ = ReadOnly, READ_WRITE = ReadWrite, RW = ReadWrite, WRITE = ReadWrite, FullAccess, FULL = FullAccess,
+        Owner, OWNER = Owner
     }
 
     public enum WorkspaceConnectState
     {
         Connected,
         Connecting,
-        Disconnected
+        Disconnected,
+        // Added: names the presentation layer (068) uses (aliases where the meaning is an existing member's).
+        CONNECTED = Connected, Failed
     }
 
     public enum WorkspaceFileState

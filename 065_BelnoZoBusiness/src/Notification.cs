@@ -9,7 +9,9 @@ namespace BelnoZo.Business
     {
         Immediate,
         Daily,
-        Weekly
+        Weekly,
+        // Added: names the presentation layer (068) uses (aliases where the meaning is an existing member's).
+        Watch
     }
 
     /// <summary>

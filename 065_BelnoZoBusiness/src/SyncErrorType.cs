@@ -10,6 +10,8 @@ namespace BelnoZo.Business {
 			LocalPermissionDenied,
 			PathTooLong,
             Unknown,
-			Virus
+			Virus,
+			// Added: names the presentation layer (068) uses (aliases where the meaning is an existing member's).
+			VirusDetected = Virus, TooManyChanges
 	}
 }

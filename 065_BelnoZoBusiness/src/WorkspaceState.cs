@@ -8,6 +8,8 @@ namespace BelnoZo.Business
         Closed,
         Open,
         Opening,
-        OpenFailed
+        OpenFailed,
+        // Added: names the presentation layer (068) uses (aliases where the meaning is an existing member's).
+        Active
     } ;
 }

@@ -4,6 +4,9 @@ namespace BelnoZo.Business {
 	/// </summary>
 	public enum WorkspaceType {
 		PersonalFileserver,
-        TeamFileserver
+        TeamFileserver,
+		// Added: names the presentation layer (068) uses (aliases where the meaning is an existing member's).
+		PERSONAL = PersonalFileserver, Personal = PersonalFileserver, TEAM = TeamFileserver, FILESERVER = TeamFileserver,
+		DESKSHARE, On
 	}
 }

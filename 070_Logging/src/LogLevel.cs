@@ -17,6 +17,8 @@ namespace Logging
         All = Debug | Info | Warn | Error | Fatal | Trace,
         Off = 0xFF,
         // The name the business layer's settings (065) use.
-        INFO = Info
+        INFO = Info,
+        // Added: names the presentation layer (068) uses (aliases where the meaning is an existing member's).
+        ALL = All, DEBUG = Debug, ERROR = Error, FATAL = Fatal, OFF = Off, WARN = Warn
     }
 }

@@ -20,5 +20,7 @@ namespace Ignores {
 		RelativePath = 5,
 		Include = 6,
 		Exclude = 7,
+		// Added: names the presentation layer (068) uses (aliases where the meaning is an existing member's).
+		ALLOW = User
 	}
 }

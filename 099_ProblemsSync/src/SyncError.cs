@@ -43,6 +43,9 @@ namespace Problems.Sync
 		RemotePathToLong = PathTooLong, FILE_OR_DIRECTORY_IS_LOCKED = Locked, ItemLocked = Locked, LOCKED_OR_DISAPPEARED = Locked,
 		FileChanged = FileContentDifferent, GENERIC_ERROR = Unknown, Other = Unknown, PERMISSION_DENIED = LocalPermissionDenied,
 		READ_ONLY_ACCESS_ERROR = RemotePermissionDenied, VIRUS = Virus,
-		FailedToWriteDatabase = 28, IndexError = 29
+		FailedToWriteDatabase = 28, IndexError = 29,
+		// Added: names the presentation layer (068) uses (aliases where the meaning is an existing member's).
+		QUOTA_EXCEEDED = QuotaExceeded, TooLongPathname = PathTooLong, AccessDenied, DuplicateName, FileAlreadyExists,
+		FileDeletedRemotely, InvalidPathName
 	}
 }

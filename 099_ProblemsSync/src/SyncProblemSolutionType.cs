@@ -17,7 +17,9 @@ namespace Problems.Sync
 
 		Retry,
 
-		Simple
-
+		Simple,
+		// Added: the names the sync problem handler (068) picks solutions by; the solution factory (058) builds each.
+		NonProblematival = Conflict, Relocatable = Rename, Renominatible = RenameLocal, Ignorandificatible = Ignore,
+		Noncommittaficible = Retry
 	}
 }
