@@ -1,5 +1,4 @@
 using System;
-using BelnoZo.Business.Presentation;
 using BelnoZo.Business;
 using BelnoZo.Presentation.Interfaces;
 using Utilities.LogSender;

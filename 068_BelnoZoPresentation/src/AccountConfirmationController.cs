@@ -3,7 +3,6 @@ using System;
 using BelnoZo.Business;
 using BelnoZo.Business.API;
 using BelnoZo.Business.API.ApiResponses;
-using BelnoZo.Business.Presentation;
 using BelnoZo.Exceptions;
 using BelnoZo.Presentation.Interfaces;
 using Utilities;

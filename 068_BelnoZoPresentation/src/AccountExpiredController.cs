@@ -4,7 +4,6 @@ using BelnoZo.Presentation.Interfaces;
 using BelnoZo.Business;
 using BelnoZo.Business.API;
 using BelnoZo.Business.API.ApiResponses;
-using BelnoZo.Business.Presentation;
 using BelnoZo.Exceptions;
 
 namespace BelnoZo.Presentation

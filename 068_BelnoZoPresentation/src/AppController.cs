@@ -469,7 +469,7 @@ namespace BelnoZo.Presentation
             {
                 TimeSpan creationTime = new TimeSpan();
                 TimeSpan uptime = new TimeSpan();
-                var fileInfo = new FileInfo(rebootRequiredFilePath);
+                var fileInfo = new System.IO.FileInfo(rebootRequiredFilePath);
                 if (fileInfo != null)
                 {
                     // creationTime is the age of the marker file, so a system uptime longer than
@@ -994,7 +994,7 @@ namespace BelnoZo.Presentation
         /// </summary>
         private static void logonAllAccounts()
         {
-            var accounts = AccountFactory.getInstance().GetAll();
+            var accounts = BelnoZo.Business.AccountFactory.getInstance().GetAll();
             foreach (Account account in accounts)
             {
                 var task = ApiTaskFactory.getInstance().CreateCheckAccountStatusApiTask(account.Email);
@@ -1018,7 +1018,7 @@ namespace BelnoZo.Presentation
                 return;
             }
 
-            List<Account> accs = AccountFactory.getInstance().getLoggedOffAccounts();
+            List<Account> accs = BelnoZo.Business.AccountFactory.getInstance().getLoggedOffAccounts();
             if (accs.Count > 0)
             {
                 if (AreAllAccountsSetToAutoLogin(accs))
@@ -1099,7 +1099,7 @@ namespace BelnoZo.Presentation
             if (Settings.Running)
             {
                 // lst is lazy, so the Where filter is evaluated again by the Any() call below.
-                IEnumerable<Workspace> lst = WorkspaceFactory.getInstance().getActive().Where(FilterFullSyncWS);
+                IEnumerable<Workspace> lst = BelnoZo.Business.WorkspaceFactory.getInstance().getActive().Where(FilterFullSyncWS);
                 foreach (Workspace ws in lst)
                 {
                     if (ws.FullSyncStatus != FullSyncState.NotInProgress)
@@ -1126,7 +1126,7 @@ namespace BelnoZo.Presentation
         /// </summary>
         private static bool FilterFullSyncWS(Workspace ws)
         {
-            VirtualDriveImportOptions pVirtualDriveImportOption = LocalReplicaFactory.getInstance().getByWorkspace(ws).Type;
+            VirtualDriveImportOptions pVirtualDriveImportOption = BelnoZo.Business.LocalReplicaFactory.getInstance().getByWorkspace(ws).Type;
 
             var SystemVirtualDrivers = new List<VirtualDriveImportOptions>() {
               VirtualDriveImportOptions.VDR_NOVDRIVE,

@@ -9,7 +9,6 @@ using LogCode = ErrorHandling.LogCode;
 using BelnoZo.Business;
 using BelnoZo.Business.DashboardApi;
 using BelnoZo.Business.API;
-using BelnoZo.Business.Singletons;
 using BelnoZo.Branding;
 using Client.Vault;
 using Client.Vault.Dashboard;

@@ -9,7 +9,6 @@ using BelnoZo.Upgrade;
 using Unity;
 using Connection;
 using ClientAPI;
-using BelnoZo.Business.ControllerFacade;
 using static BelnoZo.Business.API.GetServiceStatusApiResponse;
 
 namespace BelnoZo.Presentation

@@ -24,7 +24,6 @@ using Threading;
 using LogCode = ErrorHandling.LogCode;
 using Sync;
 using Utilities;
-using Utilities.Drive;
 
 namespace BelnoZo.Presentation
 {

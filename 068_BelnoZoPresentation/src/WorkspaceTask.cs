@@ -14,7 +14,6 @@ using Ignores;
 using Vault;
 using AccessControl.Client;
 using Client.Accounts;
-using Client.IO.filesystem.Watcher;
 using Client.Ignores;
 using Client.Vault.Dashboard;
 using SyncLib.Client.DB;
@@ -30,10 +29,7 @@ using SyncLib.DB.Repository;
 using DB.UnifOfWork;
 using SyncLib.Client.Node;
 using Client.Workspace.Enums;
-using BelnoZo.Business.Singletons;
 using ErrorHandling;
-using ErrorHandling.filesystem;
-using Utilities.ExceptionTextExtensions;
 using Threading;
 using LogCode = ErrorHandling.LogCode;
 

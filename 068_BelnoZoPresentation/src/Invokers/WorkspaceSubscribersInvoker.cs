@@ -1,6 +1,5 @@
 using BelnoZo.Presentation;
 using BelnoZo.Business;
-using BelnoZo.Presentation.Misc;
 using Utilities.ErrorReporting;
 using Utilities.Threading;
 using BelnoZo.Presentation.Interfaces;

@@ -1,5 +1,5 @@
 using Utilities.ErrorReporting;
-using BelnoZo.Business.Pipe;
+using BelnoZo.Business.API.ApiResponses.PipeMsgs;
 using BelnoZo.Business;
 
 namespace BelnoZo.Presentation.PipeMsgHandlers

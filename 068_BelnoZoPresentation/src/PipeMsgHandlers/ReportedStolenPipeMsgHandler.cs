@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using BelnoZo.Business;
-using BelnoZo.Business.Pipe;
+using BelnoZo.Business.API.ApiResponses.PipeMsgs;
 using BelnoZo.Business.Pipe.PipeMsgs.Receive;
 using BelnoZo.Business.Pipe.PipeMsgs.Response;
 using BelnoZo.Business.Pipe.PipeTasks;

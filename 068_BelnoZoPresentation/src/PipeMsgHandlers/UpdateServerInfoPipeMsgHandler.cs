@@ -1,10 +1,9 @@
 using System;
 using Utilities.ErrorReporting;
-using BelnoZo.Business.Pipe;
+using BelnoZo.Business.API.ApiResponses.PipeMsgs;
 using BelnoZo.Business.Pipe.PipeMsgs.Receive;
 using BelnoZo.Business;
 using Utilities;
-using Utilities.Remoting;
 
 namespace BelnoZo.Presentation.PipeMsgHandlers
 {

@@ -44,7 +44,9 @@ namespace BelnoZo.Business.API.ApiResponses
                 // UpdateSettingsPipeMsg in this namespace.
                 string task = pPipeMsg.Element("Header").Element("Task").Value;
                 Type classType =
-                    Type.GetType("BelnoZo.Business.API.ApiResponses.PipeMsgs." + task + "PipeMsg");
+                    Type.GetType("BelnoZo.Business.API.ApiResponses.PipeMsgs." + task + "PipeMsg")
+                    // The messages only the older pipe namespace holds (SendLogFiles, ReportedStolen, ...) read the same XML.
+                    ?? Type.GetType("BelnoZo.Business.Pipe.PipeMsgs.Receive." + task + "PipeMsg");
 
                 // An unknown task gives a null type and the message becomes null instead of
                 // throwing.

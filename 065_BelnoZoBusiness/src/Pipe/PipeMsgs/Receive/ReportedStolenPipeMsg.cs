@@ -3,7 +3,7 @@ namespace BelnoZo.Business.Pipe.PipeMsgs.Receive
     /// <summary>
     /// No body is read. ToString is the same as the base output.
     /// </summary>
-    public class ReportedStolenPipeMsg : BasePipeMsg
+    public class ReportedStolenPipeMsg : API.ApiResponses.PipeMsgs.BasePipeMsg
     {
         public ReportedStolenPipeMsg(string xml)
             : base(xml)

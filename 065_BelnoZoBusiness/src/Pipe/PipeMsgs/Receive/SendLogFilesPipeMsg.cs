@@ -6,7 +6,7 @@ namespace BelnoZo.Business.Pipe.PipeMsgs.Receive
     /// <summary>
     /// Reads the location ID and the maximum log file age from the Body.
     /// </summary>
-    public class SendLogFilesPipeMsg : BasePipeMsg
+    public class SendLogFilesPipeMsg : API.ApiResponses.PipeMsgs.BasePipeMsg
     {
         protected string locationIdElement = "";
         protected const string locationIdTag = "LocationId";

@@ -7,7 +7,7 @@ namespace BelnoZo.Business.Pipe.PipeMsgs.Receive
     /// Reads the user key and the server host key from the Body. Both are required, and a missing
     /// element throws.
     /// </summary>
-    public class UpdateOpenSSHKeyPipeMsg : BasePipeMsg
+    public class UpdateOpenSSHKeyPipeMsg : API.ApiResponses.PipeMsgs.BasePipeMsg
     {
         protected string openSSHKeyElement = "";
         protected const string openSSHKeyTag = "OpenSSHKey";

@@ -6,7 +6,7 @@ namespace BelnoZo.Business.Pipe.PipeMsgs.Receive
 	/// <summary>
 	/// Carries a replacement SSL certificate in the body's Certificate element.
 	/// </summary>
-	public class UpdateSSLCertificatePipeMsg : BasePipeMsg
+	public class UpdateSSLCertificatePipeMsg : API.ApiResponses.PipeMsgs.BasePipeMsg
 	{
 		public string SSLCertificate
 		{

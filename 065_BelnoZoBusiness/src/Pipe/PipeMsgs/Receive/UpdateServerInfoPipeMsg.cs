@@ -6,7 +6,7 @@ namespace BelnoZo.Business.Pipe.PipeMsgs.Receive
     /// Reads the user name, the keys and the tunnel certificate from the Body. The element names
     /// differ from the property names: PrivateKey and SSLTunnelCert.
     /// </summary>
-    public class UpdateServerInfoPipeMsg : BasePipeMsg
+    public class UpdateServerInfoPipeMsg : API.ApiResponses.PipeMsgs.BasePipeMsg
     {
         protected string userNameElement = "";
         protected const string userNameTag = "UserName";
