@@ -15,7 +15,7 @@ namespace Accounts
 		// The name 018 tests SAML accounts by; the logon sends "Saml".
 		SAML2 = Saml,
 		// Added: names the presentation layer (068) uses (aliases where the meaning is an existing member's).
-		saml = Saml, twoFactor = TwoFactorAuth, twofactor = TwoFactorAuth, none = None, EmailAndPassword = Password,
-		ApiKey, Basic, basic = Basic, Dornevio, DornevioV1, LDAP, LOCAL, OpenId, Windows, auto
+		ApiKey = 100, Basic, Dornevio, DornevioV1, LDAP, LOCAL, OpenId, Windows, auto, saml = Saml, twoFactor = TwoFactorAuth,
+		twofactor = TwoFactorAuth, none = None, EmailAndPassword = Password, basic = Basic
 	}
 }

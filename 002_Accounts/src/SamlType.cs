@@ -10,6 +10,6 @@ namespace Accounts
 		// Added: names the business layer (065) uses.
 		None, NotSpecified, IdpLink, Azure, Simple,
 		// Added: names the presentation layer (068) uses (aliases where the meaning is an existing member's).
-		FormWindowsCredentials, STANDARD, Saml, activeDirectory, browser, direct, ie
+		FormWindowsCredentials = 100, STANDARD, Saml, activeDirectory, browser, direct, ie
 	}
 }

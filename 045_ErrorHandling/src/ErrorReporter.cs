@@ -413,7 +413,7 @@ namespace ErrorHandling
         ND_ACTIVATE_WORKSPACE_TASK_DB_EMPTY, ND_CREATE_DRIVE, ND_INIT, ND_MOUNT_DRIVE,
         ND_UNISON_RUNNING_BEFORE_INITIALIZED, ND_WORKSPACE_TASK_NO_LOGGEDON_USERS, ND_WS_TASK_APPLY_ACCESS_FILTERS,
         NEED_AT_LEAST_ONE_BOX_SELECTED, NO_ACCOUNT_LOGGED_ON, NO_PERMISSION_TO_INVITE, NewSyncTaskFailed,
-        NewSyncTaskFailure, NoAccountLoggedOnWithPermissionsForWorkspace, NoError, NoPermissionsForWorkspace,
+        NewSyncTaskFailure, NoAccountLoggedOnWithPermissionsForWorkspace, NoPermissionsForWorkspace,
         NotAuthorisedForDatabaseAction, OUTLOOK_CFI_RETRIEVEING_FAILED, OUTLOOK_CFS_RETRIEVEING_FAILED,
         OUTLOOK_CONSIDERED_UNSAFE, OUTLOOK_EXPRESS_IMPORT_FAILED, OUTLOOK_IMPORT_FAILED,
         OUTLOOK_NS_RETRIEVING_FAILED, OUTLOOK_WEB_ACCESS_ENABLED, PARSE_VERSION_RESPONSE,
@@ -436,7 +436,7 @@ namespace ErrorHandling
         accountAlreadyLoggedOnError, accountDeletedPendingRemoval, accountLogOnBannedError, accountStatusCheckFailed,
         addExistingAccountGetPermsError, addexistingaccountAccountAddingFailed, certOrKeyInvalid,
         loadCertErrorCouldNotOpenCert, passwordOrUsernameWrong, resendConfirmationMailResponseFailed,
-        samlCanceledMessage
+        samlCanceledMessage, NoError = Success
     }
 
     public interface IErrorReporter

@@ -5,6 +5,6 @@ namespace BelnoZo.Business
         Password,
         Kerberos,
         // Added: names the presentation layer (068) uses (aliases where the meaning is an existing member's).
-        KERBEROS = Kerberos, Basic, IWA
+        Basic = 100, IWA, KERBEROS = Kerberos
     }
 }

@@ -6,6 +6,6 @@ namespace BelnoZo.Business
         Plink,
         SSLTunnel,
         // Added: names the presentation layer (068) uses (aliases where the meaning is an existing member's).
-        SHHConnector = OpenSSH, StunnelConnector = SSLTunnel, HttpConnector
+        HttpConnector = 100, SHHConnector = OpenSSH, StunnelConnector = SSLTunnel
     }
 }

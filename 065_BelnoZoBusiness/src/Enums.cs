@@ -11,10 +11,10 @@ namespace BelnoZo.Business
         Inactive = 1,
         Suspended = 2,
         // Added: names the presentation layer (068) uses (aliases where the meaning is an existing member's).
-        ACTIVE = Active, Accepted, ACCEPTED = Accepted, ActionRequired, Activated, AllowednotCreated, Applied, Born,
-        CREATE_FOR_API_CALL, Confirmed, Created, Disabled, Imported, Initialising, Invited, LOCAL, Locked,
-        LogoffPermission, NotUpdated, Pending, PendingToApply, PendingToDelete, Ready, SHREDDED, ToBeDeleted,
-        UPTODATE, Updated, WAITING_FOR_OWNER
+        Accepted = 100, ActionRequired, Activated, AllowednotCreated, Applied, Born, CREATE_FOR_API_CALL, Confirmed,
+        Created, Disabled, Imported, Initialising, Invited, LOCAL, Locked, LogoffPermission, NotUpdated, Pending,
+        PendingToApply, PendingToDelete, Ready, SHREDDED, ToBeDeleted, UPTODATE, Updated, WAITING_FOR_OWNER,
+        ACTIVE = Active, ACCEPTED = Accepted
     }
 
     public enum AvailabilityStatus
@@ -47,7 +47,7 @@ namespace BelnoZo.Business
         Props,
         Unknown,
         // Added: names the presentation layer (068) uses (aliases where the meaning is an existing member's).
-        CHANGED, DirectoryDeleted
+        CHANGED = 100, DirectoryDeleted
     }
 
     public enum FullSyncState
@@ -56,8 +56,8 @@ namespace BelnoZo.Business
         NotRequired,
         Busy,
         // Added: names the presentation layer (068) uses (aliases where the meaning is an existing member's).
-        REQUIRED = Required, Syncing = Busy, IN_PROGRESS = Busy, Normal = NotRequired, NONE = NotRequired,
-        NeedNone = NotRequired, NotInProgress = NotRequired, DONE = NotRequired, PERFORMED = NotRequired, Scheduled,
+        Scheduled = 100, REQUIRED = Required, Syncing = Busy, IN_PROGRESS = Busy, Normal = NotRequired, NONE = NotRequired,
+        NeedNone = NotRequired, NotInProgress = NotRequired, DONE = NotRequired, PERFORMED = NotRequired,
         SCHEDULED = Scheduled
     }
 
@@ -82,7 +82,7 @@ namespace BelnoZo.Business
         /// </summary>
         AnyLogonStatus,
         // Added: names the presentation layer (068) uses (aliases where the meaning is an existing member's).
-        LOGGED_ON = LoggedOn, loggedOn = LoggedOn, loggedOff = LoggedOff, Online, NotSet, Unknown, LoginFailed
+        Online = 100, NotSet, Unknown, LoginFailed, LOGGED_ON = LoggedOn, loggedOn = LoggedOn, loggedOff = LoggedOff
     }
 
     public enum ProxyAuthType
@@ -111,7 +111,7 @@ namespace BelnoZo.Business
         // Added: the legacy pipe (ServiceMonitorAdapter).
         Pipe,
         // Added: names the presentation layer (068) uses (aliases where the meaning is an existing member's).
-        API
+        API = 100
     }
 
     public enum SyncResolveType
@@ -165,8 +165,8 @@ namespace BelnoZo.Business
         ReadWrite,
         None,
         // Added: names the presentation layer (068) uses (aliases where the meaning is an existing member's).
-        READ = ReadOnly, READ_WRITE = ReadWrite, RW = ReadWrite, WRITE = ReadWrite, FullAccess, FULL = FullAccess,
-        Owner, OWNER = Owner
+        FullAccess = 100, Owner, READ = ReadOnly, READ_WRITE = ReadWrite, RW = ReadWrite, WRITE = ReadWrite,
+        FULL = FullAccess, OWNER = Owner
     }
 
     public enum WorkspaceConnectState
@@ -175,7 +175,7 @@ namespace BelnoZo.Business
         Connecting,
         Disconnected,
         // Added: names the presentation layer (068) uses (aliases where the meaning is an existing member's).
-        CONNECTED = Connected, Failed
+        Failed = 100, CONNECTED = Connected
     }
 
     public enum WorkspaceFileState

@@ -35,6 +35,8 @@ namespace BelnoZo.Business
 
         Workspace getByName(string sName);
 
+        Workspace getByLabel(string sLabel);
+
         Workspace getByPath(string sPath);
 
         Workspace getByFilePath(string sFilePath);

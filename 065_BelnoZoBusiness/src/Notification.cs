@@ -11,7 +11,7 @@ namespace BelnoZo.Business
         Daily,
         Weekly,
         // Added: names the presentation layer (068) uses (aliases where the meaning is an existing member's).
-        Watch
+        Watch = 100
     }
 
     /// <summary>

@@ -12,6 +12,6 @@ namespace BelnoZo.Business {
             Unknown,
 			Virus,
 			// Added: names the presentation layer (068) uses (aliases where the meaning is an existing member's).
-			VirusDetected = Virus, TooManyChanges
+			TooManyChanges = 100, VirusDetected = Virus
 	}
 }

@@ -76,6 +76,20 @@ namespace BelnoZo.Business
             return null;
         }
 
+        // Added: the workspace import controllers (068) find a workspace by the label they list it under.
+        public Workspace getByLabel(string sLabel)
+        {
+            foreach (Workspace objWorkspace in CachedObjects)
+            {
+                if (objWorkspace.Label == sLabel)
+                {
+                    return objWorkspace;
+                }
+            }
+
+            return null;
+        }
+
         public Workspace getByLocalReplica(LocalReplica objLR)
         {
             foreach (Workspace objWorkspace in CachedObjects)

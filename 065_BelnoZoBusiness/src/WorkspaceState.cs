@@ -10,6 +10,6 @@ namespace BelnoZo.Business
         Opening,
         OpenFailed,
         // Added: names the presentation layer (068) uses (aliases where the meaning is an existing member's).
-        Active
+        Active = 100
     } ;
 }

@@ -6,7 +6,7 @@ namespace BelnoZo.Business {
 		PersonalFileserver,
         TeamFileserver,
 		// Added: names the presentation layer (068) uses (aliases where the meaning is an existing member's).
-		PERSONAL = PersonalFileserver, Personal = PersonalFileserver, TEAM = TeamFileserver, FILESERVER = TeamFileserver,
-		DESKSHARE, On
+		DESKSHARE = 100, On, PERSONAL = PersonalFileserver, Personal = PersonalFileserver, TEAM = TeamFileserver,
+		FILESERVER = TeamFileserver
 	}
 }

@@ -139,7 +139,7 @@ namespace BelnoZo.Presentation
                 _GuiInterface.SetMessage(GUIMessageCode.FORM_ACTIVATEWORKSPACES_NO_WORKSPACES_COMPATIBLE_TO_LOGGEDON_ACCOUNTS, GUIKnightRiderType.BLOCKING);
             }
 
-            List<String> arrDriveLetters = LocalReplicaTask.getInstance().GetUnusedDriveLetters();
+            List<String> arrDriveLetters = LocalReplicaTask.getInstance().getUnusedDriveLetters();
             // The messages are blocking, yet the drive letters and free space are still passed to
             // the view even when the lists are empty.
             if(arrDriveLetters.Count == 0) {
@@ -233,7 +233,7 @@ namespace BelnoZo.Presentation
                    LocalReplicaFactory.Update(objLr);
                }
                this.AclTask.ActivateAcls(pWs, arrAcls[0].WorkspaceKey);
-               this.WorkspaceTask.Initialize(pWs);
+               this.WorkspaceTask.Open(pWs);
            } 
            else
            {
@@ -248,8 +248,8 @@ namespace BelnoZo.Presentation
                } else{
                    // No ACL in a usable state for any account, so the workspace is set up on the
                    // chosen drive letter before it is initialised.
-                   WorkspaceTask.Setup(pWs, pDriveLetter);
-                   WorkspaceTask.Initialize(pWs);
+                   WorkspaceTask.setup(pWs, pDriveLetter);
+                   WorkspaceTask.Open(pWs);
                }
            }
         }

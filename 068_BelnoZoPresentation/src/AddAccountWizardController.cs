@@ -318,10 +318,10 @@ namespace BelnoZo.Presentation
 
                     switch (e.Response.Status)
                     {
-                        case (LogCode)ResponseCode.AccountIsBanned:
+                        case (int)ResponseCode.AccountIsBanned:
                             this._GuiInterface.SetMessage(LogCode.accountLogOnBannedError, GUIKnightRiderType.inactive);
                             return;
-                        case (LogCode)ResponseCode.AccountDeletedPendingRemoval:
+                        case (int)ResponseCode.AccountDeletedPendingRemoval:
                             this._GuiInterface.SetMessage(LogCode.accountDeletedPendingRemoval, GUIKnightRiderType.inactive);
                             return;
                         default:
@@ -403,10 +403,10 @@ namespace BelnoZo.Presentation
 
                 switch (e.Response.Status)
                 {
-                    case (LogCode)ResponseCode.AccountIsBanned:
+                    case (int)ResponseCode.AccountIsBanned:
                         this._GuiInterface.SetMessage(LogCode.accountLogOnBannedError, GUIKnightRiderType.inactive);
                         return;
-                    case (LogCode)ResponseCode.AccountDeletedPendingRemoval:
+                    case (int)ResponseCode.AccountDeletedPendingRemoval:
                         this._GuiInterface.SetMessage(LogCode.accountDeletedPendingRemoval, GUIKnightRiderType.inactive);
                         return;
                     default:
@@ -614,19 +614,19 @@ namespace BelnoZo.Presentation
             {
                 switch (resp.Status)
                 {
-                    case (LogCode)ResponseCode.WrongPasswordOrUsername:
+                    case (int)ResponseCode.WrongPasswordOrUsername:
                         _GuiInterface.SetMessage(LogCode.samlCanceledMessage, GUIKnightRiderType.inactive);
                         break;
-                    case (LogCode)ResponseCode.AccountIsBanned:
+                    case (int)ResponseCode.AccountIsBanned:
                         _GuiInterface.SetMessage(LogCode.accountLogOnBannedError, GUIKnightRiderType.inactive);
                         break;
-                    case (LogCode)ResponseCode.AccountDeletedPendingRemoval:
+                    case (int)ResponseCode.AccountDeletedPendingRemoval:
                         _GuiInterface.SetMessage(LogCode.accountDeletedPendingRemoval, GUIKnightRiderType.inactive);
                         break;
-                    case (LogCode)ResponseCode.CertificateOrPrivateKeyNotValid:
+                    case (int)ResponseCode.CertificateOrPrivateKeyNotValid:
                         _GuiInterface.SetMessage(LogCode.certOrKeyInvalid, GUIKnightRiderType.inactive);
                         break;
-                    case (LogCode)ResponseCode.AuthenticationFailed:
+                    case (int)ResponseCode.AuthenticationFailed:
                         _GuiInterface.SetMessage(LogCode.passwordOrUsernameWrong, GUIKnightRiderType.inactive);
                         break;
                     default:
@@ -703,13 +703,13 @@ namespace BelnoZo.Presentation
             {
                 switch (e.Response.Status)
                 {
-                    case (LogCode)ResponseCode.AccountIsBanned:
+                    case (int)ResponseCode.AccountIsBanned:
                         this._GuiInterface.SetMessage(LogCode.accountLogOnBannedError, GUIKnightRiderType.inactive);
                         break;
-                    case (LogCode)ResponseCode.AccountDeletedPendingRemoval:
+                    case (int)ResponseCode.AccountDeletedPendingRemoval:
                         this._GuiInterface.SetMessage(LogCode.accountDeletedPendingRemoval, GUIKnightRiderType.inactive);
                         break;
-                    case (LogCode)ResponseCode.WrongPasswordOrUsername:
+                    case (int)ResponseCode.WrongPasswordOrUsername:
                         this._GuiInterface.SetMessage(LogCode.accountAddingPasswordNotComplex, GUIKnightRiderType.inactive);
                         this._GuiInterface.SetPassword(string.Empty);
                         break;
@@ -794,13 +794,13 @@ namespace BelnoZo.Presentation
             {
                 switch (e.Response.Status)
                 {
-                    case (LogCode)ResponseCode.AccountIsBanned:
+                    case (int)ResponseCode.AccountIsBanned:
                         this._GuiInterface.SetMessage(LogCode.accountLogOnBannedError, GUIKnightRiderType.inactive);
                         break;
-                    case (LogCode)ResponseCode.AccountDeletedPendingRemoval:
+                    case (int)ResponseCode.AccountDeletedPendingRemoval:
                         this._GuiInterface.SetMessage(LogCode.accountDeletedPendingRemoval, GUIKnightRiderType.inactive);
                         break;
-                    case (LogCode)ResponseCode.WrongPasswordOrUsername:
+                    case (int)ResponseCode.WrongPasswordOrUsername:
                         this._GuiInterface.SetMessage(LogCode.accountAddingPasswordNotComplex, GUIKnightRiderType.inactive);
                         this._GuiInterface.SetPassword(string.Empty);
                         break;

@@ -45,7 +45,7 @@ namespace BelnoZo.Presentation
         {
             // An empty list only shows a warning. The form still loads and leaves it to validation
             // to block continuing.
-            List<string> unusedDriveLetters = LocalReplicaTask.getInstance().GetUnusedDriveLetters();
+            List<string> unusedDriveLetters = LocalReplicaTask.getInstance().getUnusedDriveLetters();
             if (unusedDriveLetters.Count == 0)
                 _GuiInterface.SetMessage(GUIMessageCode.APP_MAX_FILESERVERS_AVAILABLE, GUIKnightRiderType.Warning);
 
@@ -458,8 +458,8 @@ namespace BelnoZo.Presentation
 
                         // Setup assigns the drive letter before Initialize is called on the
                         // workspace.
-                        WorkspaceTask.getInstance().Setup(workspace, workspaceDriveLetter);
-                        WorkspaceTask.getInstance().Initialize(workspace);
+                        WorkspaceTask.getInstance().setup(workspace, workspaceDriveLetter);
+                        WorkspaceTask.getInstance().Open(workspace);
                     }
 
                     _GuiInterface.ClearMessage();

@@ -83,7 +83,7 @@ namespace BelnoZo.Presentation
 			}
 			else
 			{
-				List<string> lstUnusedDriveLetters = LocalReplicaTask.getInstance().GetUnusedDriveLetters();
+				List<string> lstUnusedDriveLetters = LocalReplicaTask.getInstance().getUnusedDriveLetters();
 				if (lstUnusedDriveLetters.Count == 0)
 				{
 					_GuiInterface.SetMessage(GUIMessageCode.NoDriveAvailable, GUIKnightRiderType.Static);
@@ -180,7 +180,7 @@ namespace BelnoZo.Presentation
 					LocalReplicaFactory.Update(objLocalReplica);
 				}
 				AclTask.getInstance().ActivateAcls(pWs, lstAcls[0].WorkspaceKey);
-				WorkspaceTask.getInstance().Initialize(pWs);
+				WorkspaceTask.getInstance().Open(pWs);
 				return;
 			}
 			
@@ -192,8 +192,8 @@ namespace BelnoZo.Presentation
 				return;
 			}
 			
-			WorkspaceTask.getInstance().Setup(pWs, pDriveLetter);
-			WorkspaceTask.getInstance().Initialize(pWs);
+			WorkspaceTask.getInstance().setup(pWs, pDriveLetter);
+			WorkspaceTask.getInstance().Open(pWs);
 		}
 		
 		private void RequestPwd(Acl pAcl, string pDriveLetter)

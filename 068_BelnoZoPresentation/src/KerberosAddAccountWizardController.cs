@@ -276,7 +276,7 @@ namespace BelnoZo.Presentation
             // only when its code is not NoError.
             if (String.IsNullOrEmpty(e.Response.Email))
             {
-                if (e.Response.Code != LogCode.NoError)
+                if (e.Response.Code != (int)LogCode.NoError)
                 {
                     _GuiInterface.SetMessage(e.Response.Code, GUIKnightRiderType.Error, e.Response.Description);
                 }
@@ -535,17 +535,17 @@ namespace BelnoZo.Presentation
             {
                 // These known server codes get a specific message and are not reported; any other
                 // failure is reported and shows a general error.
-                if (e.Response.Code == LogCode.WorkspaceAccountNotInvitedToWorkspace)
+                if (e.Response.Code == (int)LogCode.WorkspaceAccountNotInvitedToWorkspace)
                 {
                     _GuiInterface.SetMessage(LogCode.AddAccountWizardHasNoWorkspacePermissions, GUIKnightRiderType.Error);
                     return;
                 }
-                else if (e.Response.Code == LogCode.DatabaseOperationFailed)
+                else if (e.Response.Code == (int)LogCode.DatabaseOperationFailed)
                 {
                     _GuiInterface.SetMessage(LogCode.NotAuthorisedForDatabaseAction, GUIKnightRiderType.Error);
                     return;
                 }
-                else if (e.Response.Code == LogCode.NotAuthorisedForDatabaseAction)
+                else if (e.Response.Code == (int)LogCode.NotAuthorisedForDatabaseAction)
                 {
                     _GuiInterface.SetMessage(LogCode.NotAuthorisedForDatabaseAction, GUIKnightRiderType.Error);
                     return;    

@@ -45,7 +45,7 @@ namespace Problems.Sync
 		READ_ONLY_ACCESS_ERROR = RemotePermissionDenied, VIRUS = Virus,
 		FailedToWriteDatabase = 28, IndexError = 29,
 		// Added: names the presentation layer (068) uses (aliases where the meaning is an existing member's).
-		QUOTA_EXCEEDED = QuotaExceeded, TooLongPathname = PathTooLong, AccessDenied, DuplicateName, FileAlreadyExists,
-		FileDeletedRemotely, InvalidPathName
+		AccessDenied = 100, DuplicateName, FileAlreadyExists, FileDeletedRemotely, InvalidPathName,
+		QUOTA_EXCEEDED = QuotaExceeded, TooLongPathname = PathTooLong
 	}
 }

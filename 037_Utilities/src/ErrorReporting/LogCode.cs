@@ -441,13 +441,13 @@ namespace Utilities.ErrorReporting {
         GuiAddingExistingAccountFailed, GuiError, GuiFailResendConfirmation, GuiFailedResendInvitation,
         INVALID_WORKSPACE_LABEL, LOCAL_DATABASE_INCORRECT, LOCAL_REPLICA_NOT_FOUND, LetItThrow,
         LogonEmailNotConfirmed, LogonInvalidEmail, LogonWorkspaceInviteSent, MISC_EVENT,
-        NEED_AT_LEAST_ONE_BOX_SELECTED, NoAccountLoggedOnWithPermissionsForWorkspace, NoError,
+        NEED_AT_LEAST_ONE_BOX_SELECTED, NoAccountLoggedOnWithPermissionsForWorkspace,
         NotAuthorisedForDatabaseAction, OUTLOOK_CFI_RETRIEVEING_FAILED, OUTLOOK_CFS_RETRIEVEING_FAILED,
         OUTLOOK_CONSIDERED_UNSAFE, OUTLOOK_EXPRESS_IMPORT_FAILED, OUTLOOK_IMPORT_FAILED,
         OUTLOOK_NS_RETRIEVING_FAILED, OUTLOOK_WEB_ACCESS_ENABLED, PIPE_RESPONSE_ERROR, PipeMessage,
         ResendConfirmationMailResponded, S_005_006_GENERAL_ERROR, SetNotification_PathNeitherFileNorDirectory,
         SyncProblemDirectoryCleanup, SyncProblems, TheftGuardRelated, UNABLE_TO_VALIDATE_LABEL_UNIQUENESS,
         UPGRADE_WORKSPACE_FAILED_NO_PERMISSIONS, UserBehaviourRelated, WORKSPACE_LABEL_NOT_VALIDATED,
-        WORKSPACE_TYPE_OFF, WorkspaceAccountNotInvitedToWorkspace
+        WORKSPACE_TYPE_OFF, WorkspaceAccountNotInvitedToWorkspace, NoError = Success
     } ;
 }

@@ -55,5 +55,23 @@ namespace BelnoZo.Business.API
         {
             get { return (this._fileserver); }
         }
+
+        // Added: every file server of the reply, as the presentation's workspace import controllers (068) list them.
+        public System.Collections.Generic.List<FileserverElement> Fileservers
+        {
+            get
+            {
+                var lst = new System.Collections.Generic.List<FileserverElement>();
+                if (FileserversXmlNodes != null)
+                    foreach (XmlNode fsNode in FileserversXmlNodes)
+                        lst.Add(new FileserverElement(fsNode));
+                return lst;
+            }
+        }
+
+        public class FileserverElement : ExtendedInfoFileserverElement
+        {
+            public FileserverElement(XmlNode pNode) : base(pNode) { }
+        }
     }
 }
