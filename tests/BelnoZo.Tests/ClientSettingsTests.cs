@@ -10,12 +10,12 @@ namespace BelnoZo.Tests
     [Collection("ClientDatabases")]
     public class ClientSettingsTests
     {
-        private readonly Settings settings;
+        private readonly Client.Settings.Settings settings; // named in full: 098 (BelnoZo.ShellExt) has a global Settings
 
         public ClientSettingsTests()
         {
             ClientHome.Use();
-            settings = new Settings(new ClientUnitOfWorkFactory());
+            settings = new Client.Settings.Settings(new ClientUnitOfWorkFactory());
         }
 
         [Fact]
