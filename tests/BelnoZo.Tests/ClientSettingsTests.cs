@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Client.Settings;
+using ClientSettings = Client.Settings.Settings;
 using DB.Client.Factory;
 using DB.Client.UoW;
 using Xunit;
@@ -10,12 +11,12 @@ namespace BelnoZo.Tests
     [Collection("ClientDatabases")]
     public class ClientSettingsTests
     {
-        private readonly Client.Settings.Settings settings; // named in full: 098 (BelnoZo.ShellExt) has a global Settings
+        private readonly ClientSettings settings;
 
         public ClientSettingsTests()
         {
             ClientHome.Use();
-            settings = new Client.Settings.Settings(new ClientUnitOfWorkFactory());
+            settings = new ClientSettings(new ClientUnitOfWorkFactory());
         }
 
         [Fact]
@@ -36,6 +37,15 @@ namespace BelnoZo.Tests
             }
             Assert.Equal(new Uri("https://127.0.0.1:8080/ctrller/api.php"), settings.ControllerApiUrl);
             Assert.Equal(new Uri("https://127.0.0.1:8080/storage/api.php"), settings.StorageApiUrl);
+        }
+
+        [Fact]
+        public void LocationIdIsKeptEncryptedInLocalDb()
+        {
+            var id = settings.LocationId;
+            Assert.Equal(id, new ClientSettings(new ClientUnitOfWorkFactory()).LocationId);
+            using (var uow = new DB.Client.UoW.Local.ClientLocalUnitOfWork())
+                Assert.DoesNotContain(id.ToString(), uow.LocalSettings.Find(s => s.Name == "LocationID").Single().Value);
         }
 
         [Fact]
