@@ -127,5 +127,10 @@ namespace BelnoZo.Business
         {
             return createSecureHash(pAccount.PwdSalt, pWithoutPassword ? "" : pAccount.Password);
         }
+
+        // Added: what the presentation (068) reads: the code a two-factor logon is made with (not stored), and the
+        // header image of the account's theme as bytes (stored as base64).
+        public string TwoFactorCode { get; set; }
+        public byte[] HeaderImageData => HeaderImage == null ? null : Convert.FromBase64String(HeaderImage);
     }
 }

@@ -10,6 +10,8 @@ namespace BelnoZo.Business
     /// </summary>
     public interface IAccountFactory : ICachedFactory<Account>
     {
+        Account createFromXml(XmlNode pXmlNode, string pPassword = null);
+
         Account createFromApiXml(XmlNode pXmlNode, string pPassword, string salt=null, AuthMethod authmethod=AuthMethod.Idp, SamlType samlType = SamlType.IdpLink);
 
         List<Account> getAllLoggedOnAccountsByWorkspace(Workspace pWorkspace);

@@ -481,5 +481,11 @@ namespace BelnoZo.Business
         {
             return Label;
         }
+
+        // Added: what the presentation's screens (068 access settings, rename, upgrade, widget, Kerberos logon) read.
+        public bool Initialized => Status == Client.Vault.DriveState.Initialized;
+        /// <summary>The logged-on account holding the highest permissions on this workspace; else the stored owner.</summary>
+        public string OwnerEmail => AccountFactory.getInstance().getLoggedOnWithHighestPermissionsForWorkspace(this)?.Email ?? _sOwnerEmail;
+        public bool OwnerLoggedOn => AccountFactory.getInstance().getLoggedOnWithHighestPermissionsForWorkspace(this) != null;
     }
 }

@@ -58,6 +58,12 @@ namespace BelnoZo.Presentation
             get { return BelnoZo.Business.WorkspaceFactory.getInstance(); }
         }
 
+        // The factories the guest, contact and proxy screens call by their class names (the property bears the class's
+        // name, so those calls reach the instance).
+        protected virtual UserFactory UserFactory => (UserFactory)BelnoZo.Business.UserFactory.getInstance();
+        protected virtual ContactFactory ContactFactory => (ContactFactory)BelnoZo.Business.ContactFactory.getInstance();
+        protected virtual ProxyCredentialFactory ProxyCredentialFactory => (ProxyCredentialFactory)BelnoZo.Business.ProxyCredentialFactory.getInstance();
+
         public BaseController(I pGuiInterface, FI pMyFormInfo)
         {
             this._GuiInterface = pGuiInterface;

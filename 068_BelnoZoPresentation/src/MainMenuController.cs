@@ -481,7 +481,7 @@ namespace BelnoZo.Presentation
 
         public static bool GetHasAccounts()
         {
-            return AccountFactory.getInstance().GetAll().Any();
+            return BelnoZo.Business.AccountFactory.getInstance().GetAll().Any();
         }
 
         static bool GetWorkspacesInitialized()
@@ -496,7 +496,7 @@ namespace BelnoZo.Presentation
 
         private List<string> GetAccountEmails()
         {
-            return AccountFactory.getInstance().GetAll()
+            return BelnoZo.Business.AccountFactory.getInstance().GetAll()
                     .Select(a => a.Email)
                     .OrderBy(e => e, StringComparer.CurrentCultureIgnoreCase)
                     .ToList();

@@ -556,7 +556,7 @@ namespace BelnoZo.Presentation
         private static void open()
         {
             // At least one account present
-            if (AccountFactory.getInstance().GetAll().Count == 0)
+            if (BelnoZo.Business.AccountFactory.getInstance().GetAll().Count == 0)
             {
                 log.Info("StatusIcon > Open: No Accounts Found ==> showing Add Account Wizard.");
                 GUIManager.show(new AddAccountWizardFormInfo());
@@ -564,7 +564,7 @@ namespace BelnoZo.Presentation
             }
 
             // At least one account logged on
-            if (AccountFactory.getInstance().getLoggedOnAccounts().Count == 0)
+            if (BelnoZo.Business.AccountFactory.getInstance().getLoggedOnAccounts().Count == 0)
             {
                 log.Info("StatusIcon > Open: No Logged on Accounts Found: showing Logon form.");
                 GUIManager.show(new LogonFormInfo());
