@@ -16,4 +16,10 @@ namespace Utilities.Interfaces
             Data = pData;
         }
     }
+
+    /// <summary>Written from its caller (068 ShellExtensionTask): the code of an IpcData that carries no data.</summary>
+    public static class IpcDataType
+    {
+        public const int NoType = 0;
+    }
 }

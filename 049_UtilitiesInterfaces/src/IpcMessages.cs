@@ -15,7 +15,8 @@ namespace Utilities.Interfaces
         Lookup,
         RetrieveWorkspaces,
         WM_ACTIVATE = Activate, QUIT = Quit, WM_COPYDATA = Data, // names Utilities.Windows.IpcClient sends them by
-        WMWRITE = Data // a reply to a helper (065 SendMessageHandler): the text goes as WM_COPYDATA
+        WMWRITE = Data, // a reply to a helper (065 SendMessageHandler): the text goes as WM_COPYDATA
+        WM_SHOW_SERVICES = Activate // a second start asks the running client (068 ShellExtensionTask) to show itself
     };
 
 }

@@ -137,7 +137,9 @@ namespace BelnoZo.Business
         Path,
         Regex,
         // Added: the dashboard API's name (DashboardApi).
-        NAME = Name
+        NAME = Name,
+        // Added: names the presentation layer (068) uses (aliases where the meaning is an existing member's).
+        OneWay = 100
     }
 
     public enum UserIgnoreType
@@ -145,7 +147,9 @@ namespace BelnoZo.Business
         QuickIgnore,
         TempIgnore,
         // Added: an ignore the user made in the dashboard (DashboardApi).
-        CUSTOM_IGNORE
+        CUSTOM_IGNORE,
+        // Added: names the presentation layer (068) uses (aliases where the meaning is an existing member's).
+        Temporary = TempIgnore
     }
 
     public enum UserStatus

@@ -23,6 +23,9 @@ using BelnoZo.Presentation.Interfaces.Properties;
 using Client.Vault.Dashboard;
 using LogCode = ErrorHandling.LogCode;
 using TimerAlias = System.Timers.Timer;
+using UserIgnoreType = Ignores.UserIgnoreType;
+using UnisonIgnoreType = Ignores.UnisonIgnoreType;
+using IIgnores = Ignores.IIgnores;
 
 namespace BelnoZo.Presentation
 {

@@ -12,6 +12,8 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using IIgnores = BelnoZo.Presentation.Interfaces.IIgnores;
+using UserIgnoreType = Ignores.UserIgnoreType;
+using UnisonIgnoreType = Ignores.UnisonIgnoreType;
 namespace BelnoZo.Presentation
 {
     public class IgnoresController : BaseController<IIgnores, IgnoresFormInfo>

@@ -15,6 +15,8 @@ using System.IO;
 using System.Threading;
 using Utilities;
 using Utilities.Interfaces;
+using UserIgnoreType = Ignores.UserIgnoreType;
+using UnisonIgnoreType = Ignores.UnisonIgnoreType;
 
 namespace BelnoZo.Presentation {
     ///<summary>

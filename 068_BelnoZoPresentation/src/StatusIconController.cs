@@ -9,6 +9,7 @@ using Client.Problems.Sync;
 using System.Linq;
 using Client.Vault;
 using Client.Vault.Dashboard;
+using IIgnores = Ignores.IIgnores;
 
 namespace BelnoZo.Presentation
 {

@@ -97,5 +97,27 @@ namespace BelnoZo.Presentation
 
             return objRes;
         }
+
+        /// <summary>
+        /// Written from its caller (KerberosLogonController, the v4.1.2 upgrade): an account that still holds the
+        /// old password hash gets its SSL tunnel certificate protected with the new certificate password instead
+        /// (opened with the hash, else with the installation's key), and the hash is dropped.
+        /// </summary>
+        public static void updateAccountToCertificates(Account pAccount, string pKey, string pNewPassword)
+        {
+            byte[] arrCert = Convert.FromBase64String(pAccount.SSLTunnelCert);
+            System.Security.Cryptography.X509Certificates.X509Certificate2 objCert;
+            try
+            {
+                objCert = new System.Security.Cryptography.X509Certificates.X509Certificate2(arrCert, pAccount.Hash, System.Security.Cryptography.X509Certificates.X509KeyStorageFlags.Exportable);
+            }
+            catch (System.Security.Cryptography.CryptographicException)
+            {
+                objCert = new System.Security.Cryptography.X509Certificates.X509Certificate2(arrCert, pKey, System.Security.Cryptography.X509Certificates.X509KeyStorageFlags.Exportable);
+            }
+            pAccount.SSLTunnelCert = Convert.ToBase64String(objCert.Export(System.Security.Cryptography.X509Certificates.X509ContentType.Pkcs12, pNewPassword));
+            pAccount.Hash = null;
+            AccountFactory.getInstance().Update(pAccount);
+        }
     }
 }

@@ -8,7 +8,8 @@ namespace Ignores {
 
 		Path = 1,
 
-		Regex = 2
-
+		Regex = 2,
+		// Added: names the presentation layer (068) uses (aliases where the meaning is an existing member's).
+		WHOLE_ENTITY = Path
 	}
 }

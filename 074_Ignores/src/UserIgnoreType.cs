@@ -6,7 +6,8 @@ namespace Ignores {
 
 		QuickIgnore = 0,
 
-		TempIgnore = 1
-
+		TempIgnore = 1,
+		// Added: names the presentation layer (068) uses (aliases where the meaning is an existing member's).
+		Temp = TempIgnore, FILE = QuickIgnore, ByUser = QuickIgnore, Standard = QuickIgnore
 	}
 }

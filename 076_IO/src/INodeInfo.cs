@@ -10,7 +10,9 @@ namespace IO
         // Added: the spellings 007 (node caches, conflict handler, event gatherer) use for the same two kinds.
         DirectoryNode = Directory, directory = Directory, FileNode = File,
         // Added: names the presentation layer (068) uses (aliases where the meaning is an existing member's).
-        FOLDER = Directory
+        FOLDER = Directory,
+        // Added: names the presentation layer (068) uses (aliases where the meaning is an existing member's).
+        Folder = Directory
     }
 
     /// <summary>
