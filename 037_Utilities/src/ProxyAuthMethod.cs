@@ -17,6 +17,8 @@ namespace Utilities
         Error = Err,
         UnknownServer = Unknown,
         Detect,
-        System
+        System,
+        // Added: the name the presentation layer (068 ProxyCreator) uses.
+        BASIC_AUTH = Basic
     }
 }

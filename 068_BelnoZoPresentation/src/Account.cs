@@ -30,7 +30,7 @@ namespace BelnoZo.Presentation
         
         bool canCreateWidgetOnWorkspace(Account pAccount, Workspace pWorkspace, string path);
 
-        bool canInviteOnWorkspace(Account pAccount, Workspace pWorkspace, string path);
+        bool canInviteOnWorkspace(Account pAccount, Workspace pWorkspace, string path = null);
 
         bool hasWriteAccessOnWorkspace(Account pAccount, Workspace pWorkspace, string path);
 

@@ -583,7 +583,7 @@ namespace BelnoZo.Presentation
 		    return objPermission.AllowWidget;
 	    }
 
-		public bool canInviteOnWorkspace(Account pAccount, Workspace pWorkspace, string path)
+		public bool canInviteOnWorkspace(Account pAccount, Workspace pWorkspace, string path = null)
 		{
 			if (pWorkspace.Status != Client.Vault.DriveState.Active)
 			{

@@ -564,7 +564,6 @@ namespace BelnoZo.Presentation
                     _FormInfo.Password,
                     _FormInfo.FirstName,
                     _FormInfo.LastName,
-                    _FormInfo.Phone,
                     _FormInfo.AccountStatus));
             }
         }

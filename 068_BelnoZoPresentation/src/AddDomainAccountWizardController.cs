@@ -576,7 +576,7 @@ namespace BelnoZo.Presentation
                     // The handler is attached before logonAccount is called, so a logged-on event
                     // raised during that call still reaches this wizard and opens the next window
                     // for the account.
-                    AccountTask.getInstance().AccountLogedOnEvent += new AccountLogedOn(AddAccountWizardController_AccountLogedOnEvent);
+                    AccountTask.getInstance().AccountLoggedOnEvent += new AccountLogedOn(AddAccountWizardController_AccountLogedOnEvent);
                     AccountTask.getInstance().logonAccount(objAccount);
                     // The drive mapping handler is seeded with the current paths of all active
                     // workspaces, the configured drive mappings and the drives not yet in use, so

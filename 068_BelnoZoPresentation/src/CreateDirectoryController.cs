@@ -173,7 +173,7 @@ namespace BelnoZo.Presentation
 
             if (e.Response.Success)
             {
-                IApiTask<GetFileserverInfoApiResponse> getFileserverInfoApiTask = ApiTaskFactory.getInstance().CreateGetFileserverInfoApiTask(_objAccount, e.Response.FileserverName);
+                IApiTask<GetFileserverInfoApiResponse> getFileserverInfoApiTask = ApiTaskFactory.getInstance().CreateGetFileserverInfoApiTask(_objAccount, e.Response.FileserverName, false);
                 getFileserverInfoApiTask.OnApiMsgHandled += GetFilerserverInfo_OnApiMsgHandled;
                 getFileserverInfoApiTask.sendAsync();
             }
@@ -213,7 +213,7 @@ namespace BelnoZo.Presentation
 
                 // The creator gets owner access with all sharing options before the directory is
                 // activated.
-                Permission p = PermissionFactory.CreateNew(createdWorkspace.ID, _objAccount.ID);
+                Permission p = PermissionFactory.CreateNew(createdWorkspace.ID, _objAccount.ID, "");
                 p.AccessType = WorkspaceAccessType.Owner;
                 p.AllowEmail2Folder = true;
                 p.AllowFolderLink = true;

@@ -237,7 +237,7 @@ namespace BelnoZo.Presentation
 
         private VirtualDriveImportOptions getCachedDriveType()
         {
-            return VirtualDrive.vDriveFactory.autoDetect();
+            return Business.VirtualDrive.vDriveFactory.autoDetect();
         }
 
         private VirtualDriveImportOptions getNonCachedDriveType()

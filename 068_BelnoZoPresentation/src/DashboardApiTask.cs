@@ -19,6 +19,7 @@ using SyncLib.DB;
 using SyncLib.DB.Models.Info;
 using IO;
 using IO.Path;
+using SyncType = BelnoZo.Business.SyncType;
 
 namespace BelnoZo.Presentation
 {

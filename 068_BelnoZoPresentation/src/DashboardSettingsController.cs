@@ -4,6 +4,7 @@ using BelnoZo.Presentation.FormInfo;
 using BelnoZo.Business;
 using System.Threading;
 using System.Globalization;
+using BelnoZo.Business.API;
 
 namespace BelnoZo.Presentation
 {

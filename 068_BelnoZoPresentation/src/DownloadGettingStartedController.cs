@@ -98,7 +98,7 @@ namespace BelnoZo.Presentation
 		
 		private void DownloadGettingStarted()
 		{
-			_webClient.Proxy = ProxyManager.getProxy(Settings.DownloadGettingStartedUrl, true);
+			_webClient.Proxy = ProxyManager.getProxy(Settings.DownloadGettingStartedUrl, true, Settings.ProxyAutodetection);
 			string strDownloadFile = Settings.BrandingID + "_GettingStarted_" + _FormInfo.Language + ".{0}";
 
 			string strDownloadPath = Settings.DownloadGettingStartedUrl.TrimEnd(new Char[] {'/'}) + '/' + _FormInfo.Version.Major + '.' + _FormInfo.Version.Minor + '.' + _FormInfo.Version.Build + '/';

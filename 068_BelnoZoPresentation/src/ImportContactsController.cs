@@ -78,7 +78,7 @@ namespace BelnoZo.Presentation
                                 BelnoZo.Business.AddressBook.AddressBooks.GMail.DBSettings gmailSettings = new BelnoZo.Business.AddressBook.AddressBooks.GMail.DBSettings();
                                 gmailSettings.Username = _GuiInterface.GetGmailUserName();
                                 gmailSettings.Password = _GuiInterface.GetGmailPassword();
-                                gmailSettings.Proxy = ProxyManager.getProxy(gmailSettings.Url, true);
+                                gmailSettings.Proxy = ProxyManager.getProxy(gmailSettings.Url, true, BelnoZo.Business.Settings.ProxyAutodetection);
                                 dicAddressbookSettings.Add(dicEntry.Key, gmailSettings);
                             }
                             catch (Exception e)

@@ -67,7 +67,7 @@ namespace BelnoZo.Presentation {
 								// counts as a file.
 								LockManager.Instance.Lock(vLock.WorkspaceName, vLock.Email, vPath,
 									System.IO.Directory.Exists(vPath.Absolute) ? IO.NodeType.FOLDER : IO.NodeType.FILE,
-									vLock.Expiry, vLock.LocationID);
+									(long)vLock.Expiry, vLock.LocationID);
 							}
 							break;
 						}
@@ -128,7 +128,7 @@ namespace BelnoZo.Presentation {
 					var vLock = vTask.Result.Lock;
 					LockManager.Instance.Lock(vLock.WorkspaceName, vLock.Email, vPath,
 						System.IO.Directory.Exists(vPath.Absolute) ? IO.NodeType.FOLDER : IO.NodeType.FILE,
-						vLock.Expiry, vLock.LocationID);
+						(long)vLock.Expiry, vLock.LocationID);
 				}
 				else
 				{

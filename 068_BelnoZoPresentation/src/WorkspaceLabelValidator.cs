@@ -38,6 +38,9 @@ namespace BelnoZo.Presentation
       return false;
     }
 
+    // The form the wizard and rename controllers call: the same checks, without telling a form.
+    public static bool Validate(string strVaultName) => ValidateLength(strVaultName) && ValidateAlphaNumeric(strVaultName);
+
     public static bool ValidateLength(string strVaultName)
     {
       const int MinLength = 2;

@@ -27,11 +27,11 @@ namespace BelnoZo.Presentation.PipeMsgHandlers
                 // matching LocationID shows it.
                 if (string.IsNullOrEmpty(_objPipeMsg.LocationId)){
                     // All clients
-                    GUIManager.notify(string.Empty, _objPipeMsg.Message, showInLogView:true, _objPipeMsg.URL);
+                    GUIManager.notify(string.Empty, _objPipeMsg.Message, true, _objPipeMsg.URL);
                     
                 } else if (_objPipeMsg.LocationId==Settings.LocationID.ToString()) {
                     // Specific location
-                    GUIManager.notify(string.Empty, _objPipeMsg.Message, showInLogView: true, _objPipeMsg.URL);
+                    GUIManager.notify(string.Empty, _objPipeMsg.Message, true, _objPipeMsg.URL);
                 }
             }
             catch (Exception ex)

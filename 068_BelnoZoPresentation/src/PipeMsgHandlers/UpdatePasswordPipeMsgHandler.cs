@@ -30,7 +30,7 @@ namespace BelnoZo.Presentation.PipeMsgHandlers
                     // Check password by logging on again
                     objAccount.Token = string.Empty;
 
-                    BaseApiTask<LogonApiResponse> task = ApiTaskFactory.getInstance().CreateLogonApiTask(objAccount, pUsername: null, pPassword: null);
+                    BaseApiTask<LogonApiResponse> task = ApiTaskFactory.getInstance().CreateLogonApiTask(objAccount);
 
                     // Runs when the logon response comes back, after ProcessMessage has returned;
                     // the catch below does not cover it.

@@ -42,7 +42,7 @@ namespace BelnoZo.Presentation.PipeMsgHandlers
                         Account account = AccountFactory.getInstance().GetObject(acl.AccountID);
 
                         // create task to get new permissions
-                        GetPermissionsApiTask getPermissionsApiTask = ApiTaskFactory.getInstance().CreateGetPermissionsApiTask(account, workspace);
+                        var getPermissionsApiTask = ApiTaskFactory.getInstance().CreateGetPermissionsApiTask(account, workspace);
 
                         // send the api message
                         getPermissionsApiTask.sendAsync();
