@@ -436,7 +436,7 @@ namespace ErrorHandling
         accountAlreadyLoggedOnError, accountDeletedPendingRemoval, accountLogOnBannedError, accountStatusCheckFailed,
         addExistingAccountGetPermsError, addexistingaccountAccountAddingFailed, certOrKeyInvalid,
         loadCertErrorCouldNotOpenCert, passwordOrUsernameWrong, resendConfirmationMailResponseFailed,
-        samlCanceledMessage, NoError = Success
+        samlCanceledMessage, InvalidContactEmail, MustSelectContact, NoError = Success
     }
 
     public interface IErrorReporter

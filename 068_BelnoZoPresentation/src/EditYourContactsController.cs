@@ -220,7 +220,7 @@ namespace BelnoZo.Presentation
             }
             else
             {
-                this._GuiInterface.SetMessage(ErrorReporting.LogCode.InvalidContactEmail, GUIKnightRiderType.Up);
+                this._GuiInterface.SetMessage(Utilities.ErrorReporting.LogCode.InvalidContactEmail, GUIKnightRiderType.Up);
             }
         }
 
@@ -238,7 +238,7 @@ namespace BelnoZo.Presentation
         {
             if (_GuiInterface.GetSelectedContacts().Count == 0 && this._FormInfo.MustSelectContacts)
             {
-                this._GuiInterface.SetMessage(ErrorReporting.LogCode.MustSelectContact, GUIKnightRiderType.Up);
+                this._GuiInterface.SetMessage(Utilities.ErrorReporting.LogCode.MustSelectContact, GUIKnightRiderType.Up);
                 return;
             }
             if (contactsSelected != null)

@@ -158,7 +158,7 @@ namespace BelnoZo.Presentation
             {
                 //Wrong password provided ==> Get new certificate...
                 //Create client certificate and store it in the database:
-                GetAccountInfoApiTask objGetCertificateTask = new GetAccountInfoApiTask(objAcc, hashingpassword, true);
+                GetAccountInfoApiTask objGetCertificateTask = new GetAccountInfoApiTask(objAcc.Token, hashingpassword, objAcc.AuthMethod, true);
                 // The handler unsubscribes itself when it fires, so each task notifies this
                 // controller exactly once.
                 objGetCertificateTask.OnApiMsgHandled += objGetCertificateTask_OnApiMsgHandled;

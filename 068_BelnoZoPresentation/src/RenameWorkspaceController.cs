@@ -2,6 +2,7 @@ using System;
 using System.Timers;
 using BelnoZo.Business;
 using BelnoZo.Business.API;
+using BelnoZo.Business.API.ApiResponses;
 using BelnoZo.Presentation.FormInfo;
 using BelnoZo.Presentation.Interfaces;
 using Utilities;
@@ -134,8 +135,8 @@ namespace BelnoZo.Presentation
         {
             _tmrWorkspaceLabelCheck.Stop();
             _GuiInterface.SetValidationStatus(GUIValidationStatus.NONE);
-            CheckFileserverLabelApiTask objCheckFileserverLabelTask = new CheckFileserverLabelApiTask(_objAccount, _GuiInterface.GetFileserverLabel());
-            objCheckFileserverLabelTask.OnApiMsgHandled += new BaseApiTask<BaseApiResponse>.ApiMsgHandledEventHandler(objCheckFileserverLabelTask_OnApiMsgHandled);
+            CheckFileserverLabelApiTask objCheckFileserverLabelTask = new CheckFileserverLabelApiTask(_GuiInterface.GetFileserverLabel());
+            objCheckFileserverLabelTask.OnApiMsgHandled += new BaseApiTask<CheckFileserverLabelApiResponse>.ApiMsgHandledEventHandler(objCheckFileserverLabelTask_OnApiMsgHandled);
             objCheckFileserverLabelTask.sendAsync();
         }
 
@@ -144,10 +145,10 @@ namespace BelnoZo.Presentation
         /// RequestedLabel still matches the form's text; otherwise it is dropped and the newer
         /// check decides.
         /// </summary>
-        void objCheckFileserverLabelTask_OnApiMsgHandled(object sender, ApiMsgHandledEventArgs<BaseApiResponse> e)
+        void objCheckFileserverLabelTask_OnApiMsgHandled(object sender, ApiMsgHandledEventArgs<CheckFileserverLabelApiResponse> e)
         {
             CheckFileserverLabelApiTask objCheckFileserverLabelTask = (CheckFileserverLabelApiTask)sender;
-            objCheckFileserverLabelTask.OnApiMsgHandled -= new BaseApiTask<BaseApiResponse>.ApiMsgHandledEventHandler(objCheckFileserverLabelTask_OnApiMsgHandled);
+            objCheckFileserverLabelTask.OnApiMsgHandled -= new BaseApiTask<CheckFileserverLabelApiResponse>.ApiMsgHandledEventHandler(objCheckFileserverLabelTask_OnApiMsgHandled);
             if(objCheckFileserverLabelTask.RequestedLabel.Equals(_GuiInterface.GetFileserverLabel()))
             {
                 if(e.Response.Success)
@@ -199,7 +200,7 @@ namespace BelnoZo.Presentation
                         objLocalReplica.PreferredPath = "/Volumes/Fileservers/" + _GuiInterface.GetFileserverLabel();
                     }
                 }
-                WorkspaceTask.getInstance().Initialize(_FormInfo.Workspace);
+                WorkspaceTask.getInstance().Open(_FormInfo.Workspace);
                 _GuiInterface.ClearMessage();
                 _GuiInterface.Close();
             }

@@ -15,6 +15,10 @@ using DaldeNor;
 using Problems.Sync;
 using SyncLib.DB;
 using Utilities;
+// The solutions the form offers are the presentation's own (Client.Problems.Sync.Solution holds the ones solving).
+using RenameLocalSyncProblemSolution = BelnoZo.Presentation.SyncProblemSolutions.RenameLocalSyncProblemSolution;
+using RenameSyncProblemSolution = BelnoZo.Presentation.SyncProblemSolutions.RenameSyncProblemSolution;
+using IgnoreSyncProblemSolution = BelnoZo.Presentation.SyncProblemSolutions.IgnoreSyncProblemSolution;
 
 namespace BelnoZo.Presentation
 {

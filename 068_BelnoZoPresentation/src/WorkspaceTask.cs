@@ -32,6 +32,7 @@ using Client.Workspace.Enums;
 using ErrorHandling;
 using Threading;
 using LogCode = ErrorHandling.LogCode;
+using UserIgnoreType = Ignores.UserIgnoreType;
 
 namespace BelnoZo.Presentation
 {
@@ -94,7 +95,7 @@ namespace BelnoZo.Presentation
 			// Only a non-empty existing folder needs confirmation; a missing or empty folder
 			// continues without a prompt.
 			if (Directory.Exists(location) && Directory.EnumerateFileSystemEntries(location).Any()
-				&& !Factory.PopUpProvider.Get().ShowAcceptCancelPopUp(LocalizedStrings.Dashboard_mniContextImportAsSyncedFolder, LocalizedStrings.Import_As_Synchronized_Folder_Warning))
+				&& !Factory.PopUpProvider.Get().ShowAcceptCancelPopUp(LocalizedStrings.Dashboard_mniContextImportAsSyncedFolder, LocalizedStrings.Import_As_Synchronized_Folder_Warning, BelnoZo.Presentation.Interfaces.PopUpIcon.Warning))
 			{
 				return false;
 			}
@@ -212,11 +213,11 @@ namespace BelnoZo.Presentation
 							unitOfWork.Complete();
 							if (unitOfWork.Events.Count() != 0)
 							{
-								throw new Exceptions.ActivateWorkpaceException("Could not empty existing archive db : " + pWorkspace.Name + ".db", ErrorHandling.LogCode.ND_ACTIVATE_WORKSPACE_TASK_DB_EMPTY);
+								throw new Exceptions.ActivateWorkpaceException("Could not empty existing archive db : " + pWorkspace.Name + ".db", (int)ErrorHandling.LogCode.ND_ACTIVATE_WORKSPACE_TASK_DB_EMPTY);
 							}
 							if (unitOfWork.Nodes.Count() != 0)
 							{
-								throw new Exceptions.ActivateWorkpaceException("Could not empty existing archive db : " + pWorkspace.Name + ".db", ErrorHandling.LogCode.ND_ACTIVATE_WORKSPACE_TASK_DB_EMPTY);
+								throw new Exceptions.ActivateWorkpaceException("Could not empty existing archive db : " + pWorkspace.Name + ".db", (int)ErrorHandling.LogCode.ND_ACTIVATE_WORKSPACE_TASK_DB_EMPTY);
 							}
 						}
 					}
@@ -225,12 +226,12 @@ namespace BelnoZo.Presentation
 				{
 					System.IO.File.Delete(string.Format("{0}{1}{2}.db", Settings.ArchivesDir, Path.DirectorySeparatorChar, pWorkspace.Name));
 					log.Error("Could not empty existing archive db: " + pWorkspace.Name + ".db deleted db from disc", ex);
-					throw new Exceptions.ActivateWorkpaceException("Could not empty existing archive db : " + pWorkspace.Name + ".db", ex, ErrorHandling.LogCode.ND_ACTIVATE_WORKSPACE_TASK_DB_EMPTY);
+					throw new Exceptions.ActivateWorkpaceException("Could not empty existing archive db : " + pWorkspace.Name + ".db", ex, (int)ErrorHandling.LogCode.ND_ACTIVATE_WORKSPACE_TASK_DB_EMPTY);
 				}
 				catch (Exception ex)
 				{
 					log.Error("Could not empty existing archive db : " + pWorkspace.Name + ".db", ex);
-					throw new Exceptions.ActivateWorkpaceException("Could not empty existing archive db : " + pWorkspace.Name + ".db", ex, ErrorHandling.LogCode.ND_ACTIVATE_WORKSPACE_TASK_DB_EMPTY);
+					throw new Exceptions.ActivateWorkpaceException("Could not empty existing archive db : " + pWorkspace.Name + ".db", ex, (int)ErrorHandling.LogCode.ND_ACTIVATE_WORKSPACE_TASK_DB_EMPTY);
 				}
 
 
@@ -834,7 +835,7 @@ namespace BelnoZo.Presentation
 				}
 
 				SynchronizerFactory.getInstance().Delete(iSynchronizer);
-				VaultManager.RemoveVault(pWorkspace.Name);
+				VaultManager.RemoveVault(pWorkspace.Name, true);
 			}
 
 			try

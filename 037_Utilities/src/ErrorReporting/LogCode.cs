@@ -448,6 +448,6 @@ namespace Utilities.ErrorReporting {
         ResendConfirmationMailResponded, S_005_006_GENERAL_ERROR, SetNotification_PathNeitherFileNorDirectory,
         SyncProblemDirectoryCleanup, SyncProblems, TheftGuardRelated, UNABLE_TO_VALIDATE_LABEL_UNIQUENESS,
         UPGRADE_WORKSPACE_FAILED_NO_PERMISSIONS, UserBehaviourRelated, WORKSPACE_LABEL_NOT_VALIDATED,
-        WORKSPACE_TYPE_OFF, WorkspaceAccountNotInvitedToWorkspace, NoError = Success
+        WORKSPACE_TYPE_OFF, WorkspaceAccountNotInvitedToWorkspace, InvalidContactEmail, MustSelectContact, NoError = Success
     } ;
 }

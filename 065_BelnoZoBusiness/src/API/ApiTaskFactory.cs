@@ -44,6 +44,7 @@ namespace BelnoZo.Business.API
         public IApiTask<ResendConfirmationEmailApiResponse> CreateResendConfirmationEmailApiTask(string pEmail) => new ResendConfirmationEmailApiTask(pEmail);
         public IApiTask<GetPasswordPolicyApiResponse> CreateGetPasswordPolicyApiTask(Account pAccount) => new GetPasswordPolicyApiTask(pAccount);
         public IApiTask<GetFileserversApiResponse> CreateGetFileserversApiTask(Account pAccount) => new GetFileserversApiTask(pAccount);
+        public IApiTask<CreateNotificationApiResponse> CreateNotificationApiTask(Account pAccount, Workspace pWorkspace, NotificationType pType, string pPath) => new CreateNotificationApiTask(pAccount, pWorkspace, pType, pPath);
         public IApiTask<GetFileserverInfoApiResponse> CreateGetFileserverInfoApiTask(Account pAccount, Workspace ws, bool pExtendedInfo) => new GetFileserverInfoApiTask(pAccount, ws, pExtendedInfo);
         public IApiTask<GetFileserverInfoApiResponse> CreateGetFileserverInfoApiTask(Account pAccount, string pFileserverName, bool pExtendedInfo) => new GetFileserverInfoApiTask(pAccount, pFileserverName, pExtendedInfo);
         public IApiTask<CheckFileserverLabelApiResponse> CheckFileserverLabelApiTask(string pLabel) => new CheckFileserverLabelApiTask(pLabel);

@@ -44,6 +44,9 @@ namespace BelnoZo.Business.API
 
         IApiTask<CheckAccountStatusApiResponse> CreateCheckAccountStatusApiTask(string pEmail);
 
+        // Added: the watch notification the presentation's SetNotification screen (068) asks for.
+        IApiTask<CreateNotificationApiResponse> CreateNotificationApiTask(Account pAccount, Workspace pWorkspace, NotificationType pType, string pPath);
+
         IApiTask<CreateAccountApiResponse> CreateCreateAccountApiTask(string pEmail, string pPassword, string pFirstName, string pLastName, bool pExtendedInfo, string pBrand, string pLanguage, string pComputerDescription, string pLocationID, bool pSkipConfirm);
 
         /// <summary>

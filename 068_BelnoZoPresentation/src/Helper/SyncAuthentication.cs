@@ -15,7 +15,7 @@ namespace BelnoZo.Presentation.Helper
         /// Sync is refused only while offline changes are being checked; the message is meant for
         /// display to the user when ok is false.
         /// </summary>
-        public (bool ok, string message ) IsSyncAllowd()
+        public (bool, string) IsSyncAllowd()
         {
             if (offlineEvents.IsUpdating)
             {
