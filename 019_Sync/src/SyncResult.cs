@@ -29,6 +29,12 @@ namespace Sync
         Error,
         NotAllowed,
         ReportFailed,
-        ClientNodeNotIndexed
+        ClientNodeNotIndexed,
+        // Added: names the presentation layer (068) uses (aliases where the meaning is an existing member's).
+        SUCCESS = Success, FAILED_PATHS = PathsFailed, SOFT_ERROR = PathsSkipped, FATAL_ERROR = FatalError,
+        CANCELLED = Cancelled, DISK_QUOTA_EXCEEDED = QuotaExceeded, FAILED_PATH = PathsFailed,
+        LICENCE_EXPIRED = NotAllowed,
+        // Added: the names the business layer's older copy of this enum held (065 SyncJob).
+        PendingSync = 100, FinishedSuccess = Success
     }
 }

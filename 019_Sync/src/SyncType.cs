@@ -10,6 +10,8 @@ namespace Sync
         // Added: names the business layer uses (065 NewSyncJob, SyncRequestApiResponse, legacy SyncJob).
         PathsSync = PathSync,
         Delta = PathSync,
-        Verification
+        Verification,
+        // Added: names the presentation layer (068) uses (aliases where the meaning is an existing member's).
+        FULL = FullSync, NEWER = PathSync
     }
 }

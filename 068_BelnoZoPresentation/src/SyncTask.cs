@@ -24,6 +24,13 @@ using Threading;
 using LogCode = ErrorHandling.LogCode;
 using Sync;
 using Utilities;
+// The sync info the business layer's scheduler takes (065 ISyncInfo) and the kinds it, the sync job and the events name.
+using ISyncInfo = BelnoZo.Business.Syncing.ISyncInfo;
+using SyncType = Sync.SyncType;
+using SyncResult = Sync.SyncResult;
+using SyncDirection = SyncLib.DB.SyncDirection;
+using SyncPathType = SyncLib.DB.SyncPathType;
+using ErrorEventArgs = BelnoZo.Business.Syncing.ErrorEventArgs;
 
 namespace BelnoZo.Presentation
 {
