@@ -204,7 +204,7 @@ namespace BelnoZo.Presentation.Tasks
 
             if (sender.Workspace.SyncErrorCount > Business.Settings.MaxSyncErrorCount)
             {
-              WorkspaceTask.getInstance().Disconnect(sender.Workspace);
+              WorkspaceTask.getInstance().Disconnect(sender.Workspace, Sync.SyncState.ActionRequired);
               GUIManager.notify<ActionRequiredNotification>();
               DaldeNor.Singleton<ErrorReportManager>.Instance.Report(LogCode.WorkspaceOutOfSync, $"New synchronizer returned Error, retrying {Settings.MaxSyncErrorCount} times didn't help. Workspace now has the ActionRequired status.");
             }
