@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Collections.Specialized;
@@ -26,6 +28,21 @@ namespace Utilities
         {
             foreach (var item in Items.OfType<INotifyPropertyChanged>()) item.PropertyChanged -= Item_PropertyChanged;
             base.ClearItems();
+        }
+
+        // Written from the shell's writer (066 DBWriter), which uses the collections of ShellDataContextOSX as it uses
+        // tables: a new row to fill in, and rows added or removed in a batch (the batch is read first, so it may be a
+        // query over this collection).
+        public T Create() => Activator.CreateInstance<T>();
+
+        public void AddRange(IEnumerable<T> pItems)
+        {
+            foreach (T item in pItems.ToList()) Add(item);
+        }
+
+        public void RemoveRange(IEnumerable<T> pItems)
+        {
+            foreach (T item in pItems.ToList()) Remove(item);
         }
 
         private void Item_PropertyChanged(object sender, PropertyChangedEventArgs e)
