@@ -1,3 +1,4 @@
+using System.Linq;
 using Accounts;
 using Client.StaticSettings;
 using DaldeNor;
@@ -43,6 +44,9 @@ namespace BelnoZo.Business
         /// ServerInfo child, then stores it in the cache. Email, FirstName, LastName, Name and
         /// ConfirmationExpiryDateSeconds must be present or this throws; other fields are optional.
         /// </summary>
+        // Added: the name the presentation's account wizards (068) create an account from a reply body by.
+        public Account createFromXml(XmlNode pXmlNode, string pPassword = null) => createFromApiXml(pXmlNode, pPassword);
+
         public Account createFromApiXml(XmlNode pXmlNode, string pPassword, string salt = null, AuthMethod authmethod = AuthMethod.Unknown, SamlType samlType = SamlType.NotSpecified)
         {
             XmlNode accInfo = pXmlNode.SelectSingleNode("AccountInfo");
@@ -420,6 +424,8 @@ namespace BelnoZo.Business
             return lAccountStrings;
         }
 
+
+        public List<Account> GetByIDs(List<Guid> pIDs) => pIDs.Select(GetObject).Where(a => a != null).ToList();
 
         public List<Guid> getAllLoggedOffAccountIDsByWorkspace(Guid pWorkspaceId)
         {

@@ -10,6 +10,8 @@ namespace BelnoZo.Business
     /// </summary>
     public interface IAccountFactory : ICachedFactory<Account>
     {
+        Account createFromXml(XmlNode pXmlNode, string pPassword = null);
+
         Account createFromApiXml(XmlNode pXmlNode, string pPassword, string salt=null, AuthMethod authmethod=AuthMethod.Idp, SamlType samlType = SamlType.IdpLink);
 
         List<Account> getAllLoggedOnAccountsByWorkspace(Workspace pWorkspace);
@@ -48,6 +50,9 @@ namespace BelnoZo.Business
         List<string> getAllLoggedOffAccountStringsByWorkspace(Workspace pWorkspace);
 
         List<System.Guid> getAllLoggedOffAccountIDsByWorkspace(System.Guid pWorkspaceId);
+
+        /// <summary>Added from its caller (DashboardAccounts): the known accounts of these IDs.</summary>
+        List<Account> GetByIDs(List<System.Guid> pIDs);
 
         #region Implemented in interface for the first time.
         Account getLoggedOnWithHighestPermissionsForWorkspace(Workspace pWorkspace);
