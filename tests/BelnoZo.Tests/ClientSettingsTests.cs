@@ -8,9 +8,6 @@ using Xunit;
 
 namespace BelnoZo.Tests
 {
-    // Client.Settings' Settings, not the global-namespace Settings of the legacy shell extension (098).
-    using Settings = Client.Settings.Settings;
-
     [Collection("ClientDatabases")]
     public class ClientSettingsTests
     {
