@@ -452,10 +452,15 @@ namespace Shell
                 if (DaldeNor.CurrentEnvironment.Platform == DaldeNor.OSPlatform.Win)
                 {
                     using var context = new ShellDataContext();
-                    // The row is chosen by the fixed name AllowFolderSync, not by pSetting.Name.
-                    // Nothing is written when the row is missing or the value is unchanged.
-                    var shellSetting = context.ShellSetting.FirstOrDefault(s => s.Name == "AllowFolderSync");
-                    if (shellSetting != null)
+                    // The row of the setting's own name (it was always AllowFolderSync's, so
+                    // EnableImportThisFolder never got there); a missing row is added.
+                    var shellSetting = context.ShellSetting.FirstOrDefault(s => s.Name == pSetting.Name);
+                    if (shellSetting == null)
+                    {
+                        context.ShellSetting.Add(new ShellSetting() { Name = pSetting.Name, Value = pSetting.Value });
+                        context.SaveChanges();
+                    }
+                    else
                     {
                         if (pSetting.Value != shellSetting.Value)
                         {
@@ -467,9 +472,13 @@ namespace Shell
                 else
                 {
                     var ctx = Utilities.ShellDataContextOSX.Instance;
-                    var shellSetting = ctx.ShellSettings.FirstOrDefault(s => s.Name == "AllowFolderSync");
-                    
-                    if (shellSetting != null && shellSetting.Value != pSetting.Value)
+                    var shellSetting = ctx.ShellSettings.FirstOrDefault(s => s.Name == pSetting.Name);
+                    if (shellSetting == null)
+                    {
+                        ctx.ShellSettings.Add(new ShellSetting() { Name = pSetting.Name, Value = pSetting.Value });
+                        ctx.SaveChanges();
+                    }
+                    else if (shellSetting.Value != pSetting.Value)
                     {
                         shellSetting.Value = pSetting.Value;
                         ctx.SaveChanges();
