@@ -104,7 +104,7 @@ namespace BelnoZo.Presentation
 
 		private async Task<bool> LockAsync()
 		{
-			var nodeType = PathHelper.IsFile(_ControllerFilePath) ? NodeType.File : NodeType.Folder;
+			var nodeType = PathHelper.IsFile(_ControllerFilePath) ? NodeType.File : NodeType.Directory;
 			var duration = _GuiInterface.GetDuration();
 			// Expiry is Unix seconds: now plus the chosen minutes times 60. For example, 120
 			// minutes gives now + 7200.

@@ -239,7 +239,7 @@ namespace BelnoZo.Presentation
             {
                 case EventType.Modify:
                     if (pNodeType == NodeType.File) return GUIFileEvent.FileChanged;
-                    else if (pNodeType == NodeType.Folder) return GUIFileEvent.FolderChanged;
+                    else if (pNodeType == NodeType.Directory) return GUIFileEvent.FolderChanged;
                     break;
                 case EventType.Move:
                     return GUIFileEvent.Move;

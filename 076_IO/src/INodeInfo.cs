@@ -8,11 +8,7 @@ namespace IO
         // Added: the spelling 009 IndexErrorsComponent compares node types with; the same two kinds.
         DIRECTORY = Directory, FILE = File,
         // Added: the spellings 007 (node caches, conflict handler, event gatherer) use for the same two kinds.
-        DirectoryNode = Directory, directory = Directory, FileNode = File,
-        // Added: names the presentation layer (068) uses (aliases where the meaning is an existing member's).
-        FOLDER = Directory,
-        // Added: names the presentation layer (068) uses (aliases where the meaning is an existing member's).
-        Folder = Directory
+        DirectoryNode = Directory, directory = Directory, FileNode = File
     }
 
     /// <summary>
