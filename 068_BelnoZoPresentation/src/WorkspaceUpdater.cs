@@ -75,20 +75,20 @@ namespace BelnoZo.Presentation {
             {
                 switch (e.Message.UpdatedType)
                 {
-                    case WorkspaceUpdatedType.SYNC:
+                    case WorkspaceUpdatedType.DataUpdated:
                         log.Info(string.Format("WorkspaceUpdated event received for {0}: schedule Sync", vWorkspace.Label));
                         // A server SYNC update starts a sync directly; Syncer still checks status
                         // and may reconnect instead.
                         Syncer.sync(vWorkspace);
                         break;
 
-                    case WorkspaceUpdatedType.LOCK:
+                    case WorkspaceUpdatedType.Lock:
                         // LOCK and UNLOCK are passed on only when a listener is subscribed; with
                         // none they are dropped.
                         LockReceived?.Invoke(this, e.Message);
                         break;
 
-                    case WorkspaceUpdatedType.UNLOCK:
+                    case WorkspaceUpdatedType.UnLock:
                         UnLockReceived?.Invoke(this, e.Message);
                         break;
                 }

@@ -8,8 +8,6 @@ namespace Sync.Messaging.Enum
         DataUpdated,
         Lock,
         UnLock,
-        PermissionsUpdated,
-        // Added: names the presentation layer (068) uses (aliases where the meaning is an existing member's).
-        LOCK = Lock, UNLOCK = UnLock, SYNC = DataUpdated
+        PermissionsUpdated
     }
 }
