@@ -9,7 +9,7 @@ namespace Ignores {
 		User = 2,
 		// Used by 027 Delete: every rule, system and user (the user regex holds both).
 		KeepAllRuleses = 3,
-		// What the vault's offline scan (062) filters with: like User, both lists.
+		// What the vault's offline scan (062) filters with: every rule as well.
 		Synchronize = KeepAllRuleses,
 		// Names the business layer (065 sync jobs) filters with: the user rules, as any mode but System.
 		Processing = User,
@@ -20,7 +20,7 @@ namespace Ignores {
 		RelativePath = 5,
 		Include = 6,
 		Exclude = 7,
-		// Added: names the presentation layer (068) uses (aliases where the meaning is an existing member's).
-		ALLOW = User
+		// Added: the mode the presentation layer (068) filters with; filtered as User.
+		ALLOW = 8,
 	}
 }
