@@ -485,7 +485,7 @@ namespace BelnoZo.Business
         // Added: what the presentation's screens (068 access settings, rename, upgrade, widget, Kerberos logon) read.
         public bool Initialized => Status == Client.Vault.DriveState.Initialized;
         /// <summary>The logged-on account holding the highest permissions on this workspace; else the stored owner.</summary>
-        public string OwnerEmail => AccountFactory.getInstance().getLoggedOnWithHighestPermissionsForWorkspace(this)?.Email ?? _sOwnerEmail;
-        public bool OwnerLoggedOn => AccountFactory.getInstance().getLoggedOnWithHighestPermissionsForWorkspace(this) != null;
+        public string OwnerEmail => BelnoZo.Business.AccountFactory.getInstance().getLoggedOnWithHighestPermissionsForWorkspace(this)?.Email ?? _sOwnerEmail;
+        public bool OwnerLoggedOn => BelnoZo.Business.AccountFactory.getInstance().getLoggedOnWithHighestPermissionsForWorkspace(this) != null;
     }
 }
