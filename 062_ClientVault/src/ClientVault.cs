@@ -35,7 +35,12 @@ namespace Client.Vault
         Opening,
         OpenFailed,
         // Added: the drive states the business layer (065 workspaces, connection manager) sets and reads.
-        enUp, enUnmounted, enDisabled, mounted, outOfSpace, Initialized
+        enUp, enUnmounted, enDisabled, mounted, outOfSpace, Initialized,
+        // Added: the drive states the presentation layer (068 workspace and account tasks, sync, dashboard) sets and
+        // reads; kinds of their own, but for the spellings of states above.
+        AccessDenied, Active, Connected, Connecting, Encrypted, LOCAL, Locked, MountFailed, Offline, Ok, Online,
+        Running, MountingOrCreating, MountedOrOpened, Failed, Mounted = mounted, MOUNTED = mounted, Unmounted = enUnmounted,
+        OPEN = Open
     } 
     /// <summary>
     /// Subclasses must set LocalReplica and Indexer before calling InitializeOfflineChanges,

@@ -8,7 +8,6 @@ using BelnoZo.Business;
 using BelnoZo.Business.API;
 using BelnoZo.Presentation.FormInfo;
 using DaldeNor;
-using Dornevio.Sync;
 using Sync;
 using Sync.Messaging.Messages.Request;
 using Messaging.Client;

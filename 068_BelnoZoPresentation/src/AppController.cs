@@ -20,7 +20,6 @@ using BelnoZo.Presentation.Interfaces.Properties;
 using BelnoZo.Presentation.Notifications;
 using BelnoZo.Presentation.Tasks;
 using BelnoZo.Upgrade;
-using Dornevio.Sync.Replica;
 using DaldeNor;
 using Sync;
 using Sync.Utilities;

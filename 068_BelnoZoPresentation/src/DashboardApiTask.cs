@@ -414,7 +414,7 @@ namespace BelnoZo.Presentation
 				{
 					return new ErrorDashboardApiResponse(pRequest.RequestId, ApiStatusCode.DashboardApiIgnoreNotAdded, "UserIgnore already exists.");
 				}
-				lobjVault.Ignores.AddUserIgnore(strPattern, lobjRequest.Type, lobjRequest.PatternType, true);
+				lobjVault.Ignores.AddUserIgnore(strPattern, (Ignores.UserIgnoreType)lobjRequest.Type, (Ignores.UnisonIgnoreType)lobjRequest.PatternType, true);
 			}
 			catch (Exception ex)
 			{

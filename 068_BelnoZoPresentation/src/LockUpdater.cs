@@ -66,7 +66,7 @@ namespace BelnoZo.Presentation {
 								// folder; anything else, including a path not present locally,
 								// counts as a file.
 								LockManager.Instance.Lock(vLock.WorkspaceName, vLock.Email, vPath,
-									System.IO.Directory.Exists(vPath.Absolute) ? IO.NodeType.Directory : IO.NodeType.FILE,
+									System.IO.Directory.Exists(vPath.Absolute) ? IO.NodeType.Directory : IO.NodeType.File,
 									(long)vLock.Expiry, vLock.LocationID);
 							}
 							break;
@@ -127,7 +127,7 @@ namespace BelnoZo.Presentation {
 				{
 					var vLock = vTask.Result.Lock;
 					LockManager.Instance.Lock(vLock.WorkspaceName, vLock.Email, vPath,
-						System.IO.Directory.Exists(vPath.Absolute) ? IO.NodeType.Directory : IO.NodeType.FILE,
+						System.IO.Directory.Exists(vPath.Absolute) ? IO.NodeType.Directory : IO.NodeType.File,
 						(long)vLock.Expiry, vLock.LocationID);
 				}
 				else

@@ -96,7 +96,7 @@ namespace BelnoZo.Presentation
 
 			foreach( Workspace objWorkspace in lstWorkspaces )
 			{
-				Client.Workspace.Replica objReplica = ReplicaManager.Get( objWorkspace.Name );
+				var objReplica = ReplicaManager.Get( objWorkspace.Name );
 				/// ONLY Update the Permissions for the Replica if it exists
 				/// In a scenario where the account is added but the mount
 				/// was unsuccessful, then the permissions for all others

@@ -14,6 +14,7 @@ using BelnoZo.Presentation.SyncProblemSolutions;
 using DaldeNor;
 using Problems.Sync;
 using SyncLib.DB;
+using SyncLib.Shared.Utilities;
 using Utilities;
 // The solutions the form offers are the presentation's own (Client.Problems.Sync.Solution holds the ones solving).
 using RenameLocalSyncProblemSolution = BelnoZo.Presentation.SyncProblemSolutions.RenameLocalSyncProblemSolution;

@@ -644,20 +644,20 @@ namespace BelnoZo.Presentation
             Event localEvent = oldConflictsPathEventes.FirstOrDefault(e => e.GetSyncType() == SyncPathType.CONFLICT_LOCAL);
             Event remoteEvent = oldConflictsPathEventes.FirstOrDefault(e => e.GetSyncType() == SyncPathType.CONFLICT_REMOTE);
             IO.Path.IPath path = LocalSyncReplica.PathFactory.CreateFromRelativePath(objCi.FileName);
-            NodeType conflictNodeType = NodeType.FILE;
+            NodeType conflictNodeType = NodeType.File;
 
             // When both sides already have events, the conflict counts as a directory if either
             // side is one. Otherwise the node type of the existing side is used, with FILE as the
             // default.
             if (localEvent != null && remoteEvent != null)
             {
-                if (localEvent.GetNodeType() == NodeType.DIRECTORY)
+                if (localEvent.GetNodeType() == NodeType.Directory)
                 {
-                    conflictNodeType = NodeType.DIRECTORY;
+                    conflictNodeType = NodeType.Directory;
                 }
-                else if (remoteEvent.GetNodeType() == NodeType.DIRECTORY)
+                else if (remoteEvent.GetNodeType() == NodeType.Directory)
                 {
-                    conflictNodeType = NodeType.DIRECTORY;
+                    conflictNodeType = NodeType.Directory;
                 }
             }
             else
@@ -705,14 +705,14 @@ namespace BelnoZo.Presentation
             // here both new
             if (objCi.LocalEventType != FileEvent.CHANGED && objCi.RemoteEventType != FileEvent.CHANGED)
             {
-                ClientEventInfo eventInfoLocal = new ClientEventInfo(path, localEventtype, NodeType.FILE)
+                ClientEventInfo eventInfoLocal = new ClientEventInfo(path, localEventtype, NodeType.File)
                 {
                     SyncDirection = SyncDirection.BOTH,
                     SyncType = SyncPathType.CONFLICT_LOCAL ,
                     HighPriority = false
                 };
 
-                ClientEventInfo eventInfoRemote = new ClientEventInfo(path, remoteEventtype, NodeType.FILE)
+                ClientEventInfo eventInfoRemote = new ClientEventInfo(path, remoteEventtype, NodeType.File)
                 {
                     SyncDirection = SyncDirection.BOTH,
                     SyncType = SyncPathType.CONFLICT_REMOTE,
@@ -724,7 +724,7 @@ namespace BelnoZo.Presentation
             }
             else
             {
-                ClientEventInfo newEventInfo = new ClientEventInfo(path, remoteEventtype, NodeType.DIRECTORY)
+                ClientEventInfo newEventInfo = new ClientEventInfo(path, remoteEventtype, NodeType.Directory)
                 {
                     SyncDirection = SyncDirection.BOTH,
                     RecursiveMode = RecursiveMode.RECURSIVE,
@@ -1036,7 +1036,7 @@ namespace BelnoZo.Presentation
             try
             {
                 //now find all events for s2c-sync
-                objSyncInfo = new ClientEventInfo("", EventType.ANY, NodeType.FILE)
+                objSyncInfo = new ClientEventInfo("", EventType.ANY, NodeType.File)
                 {
                     SyncStatus = SyncStatus.NONE,
                     SyncDirection = SyncDirection.SERVER_TO_CLIENT
@@ -1067,7 +1067,7 @@ namespace BelnoZo.Presentation
             else
             {
                 //try to find client events
-                objSyncInfo = new ClientEventInfo("", EventType.ANY, NodeType.FILE)
+                objSyncInfo = new ClientEventInfo("", EventType.ANY, NodeType.File)
                 {
                     SyncStatus = SyncStatus.NONE,
                     SyncDirection = SyncDirection.CLIENT_TO_SERVER
@@ -1085,7 +1085,7 @@ namespace BelnoZo.Presentation
                     // even if the later queries find nothing.
                     _enmSyncDirection = SyncDirection.BOTH;
                     //find all events which have haighpriority set
-                    objSyncInfo = new ClientEventInfo("", EventType.ANY, NodeType.FILE)
+                    objSyncInfo = new ClientEventInfo("", EventType.ANY, NodeType.File)
                     {
                         SyncStatus = SyncStatus.NONE,
                         SyncDirection = SyncDirection.BOTH,
@@ -1120,7 +1120,7 @@ namespace BelnoZo.Presentation
                             //default behavior
 
                             _enmSyncType = SyncType.NEWER;
-                            objSyncInfo = new ClientEventInfo("", EventType.ANY, NodeType.FILE)
+                            objSyncInfo = new ClientEventInfo("", EventType.ANY, NodeType.File)
                             {
                                 SyncStatus = SyncStatus.NONE,
                                 SyncDirection = SyncDirection.BOTH

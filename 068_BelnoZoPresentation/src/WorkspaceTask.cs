@@ -33,6 +33,7 @@ using ErrorHandling;
 using Threading;
 using LogCode = ErrorHandling.LogCode;
 using UserIgnoreType = Ignores.UserIgnoreType;
+using DriveState = Client.Vault.DriveState;
 
 namespace BelnoZo.Presentation
 {
