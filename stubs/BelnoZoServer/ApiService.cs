@@ -126,7 +126,8 @@ namespace BelnoZoServer
                         new XElement("Header", new XElement("Task", m.Task), new XElement("AccountName", a.Email), new XElement("Password", ""),
                             new XElement("LocationID", m.Origin), new XElement("ClientVersion", ""),
                             new XElement("CreationTstamp", m.Created.ToString("yyyy-MM-dd HH:mm:ss"))),
-                        new XElement("Body", m.Body)))) };
+                        // A message posted as a whole Body element carries its fields as they are.
+                        new XElement("Body", m.Body.Name == "Body" ? (object)m.Body.Elements() : m.Body)))) };
                 }
                 case "GetClientSettings":
                     return new object[] { SettingsElement() };

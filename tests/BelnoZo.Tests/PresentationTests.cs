@@ -1,0 +1,145 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SQLite;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
+using System.Threading;
+using System.Xml.Linq;
+using BelnoZo.Business;
+using BelnoZo.Presentation;
+using BelnoZo.Presentation.Interfaces;
+using Xunit;
+
+namespace BelnoZo.Tests
+{
+    /// <summary>
+    /// The GUI toolkit GUIManager loads through its plugin factory (in the program BelnoZo.Presentation.WPF's
+    /// GUIManager), supplied by the tests: a GUI thread of its own and a record of what it was asked to show.
+    /// </summary>
+    public class TestToolkit : IGUIManager
+    {
+        public static readonly Threading.ThreadSynchronizer Gui = Threading.ThreadSwitcherFactory.Create("Test GUI Thread");
+        public static readonly List<object> Notified = new List<object>();
+
+        public void bootstrap() { }
+        public void run() { }
+        public void exit(bool pShowWarning) { }
+        public object createGui(string pName) => null;
+        public void show(object pGui) { }
+        public void notify(INotification pNotification) { lock (Notified) Notified.Add(pNotification); }
+        public void notify(ISpecificNotification pNotification) { lock (Notified) Notified.Add(pNotification); }
+        public void RunInstaller() { }
+        public Threading.ThreadSwitcher getGuiSynchronizer() => Gui;
+        public void showDialog(object pGui) { }
+        public void setCulture(string pCulture) { }
+
+        /// <summary>Names this class and this assembly to GUIManager's plugin factory before GUIManager starts.</summary>
+        public static void Install()
+        {
+            Type factory = typeof(GUIManager).GetNestedType("GUIManagerPluginFactory", BindingFlags.NonPublic);
+            Type plugin = typeof(Utilities.PluginFactory<,>).MakeGenericType(typeof(IGUIManager), factory);
+            Type info = plugin.GetNestedType("AssemblyLoadInfo", BindingFlags.NonPublic).MakeGenericType(typeof(IGUIManager), factory);
+            var map = (System.Collections.IDictionary)Activator.CreateInstance(typeof(Dictionary<,>).MakeGenericType(typeof(string), info));
+            map["WPF"] = Activator.CreateInstance(info, typeof(TestToolkit).FullName, typeof(TestToolkit).Assembly.Location);
+            plugin.GetField("_dicAss", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, map);
+        }
+    }
+
+    /// <summary>
+    /// A form (or other toolkit object) of interface T as the toolkit would hand it over: calls into it are recorded,
+    /// the handlers its events get are kept so a test can raise them as the user would.
+    /// </summary>
+    public class FakeForm<T> : RealProxy
+    {
+        public readonly List<(string Name, object[] Args)> Calls = new List<(string, object[])>();
+        public Func<string, object[], object> Answer = (name, args) => null;
+        private readonly Dictionary<string, Delegate> events = new Dictionary<string, Delegate>();
+
+        public FakeForm() : base(typeof(T)) { }
+
+        public T Form => (T)GetTransparentProxy();
+
+        public override IMessage Invoke(IMessage pMessage)
+        {
+            var call = (IMethodCallMessage)pMessage;
+            var method = (MethodInfo)call.MethodBase;
+            object result = null;
+            lock (events)
+            {
+                if (method.Name.StartsWith("add_"))
+                    events[method.Name.Substring(4)] = Delegate.Combine(events.TryGetValue(method.Name.Substring(4), out var d) ? d : null, (Delegate)call.Args[0]);
+                else if (method.Name.StartsWith("remove_"))
+                    events[method.Name.Substring(7)] = Delegate.Remove(events.TryGetValue(method.Name.Substring(7), out var d) ? d : null, (Delegate)call.Args[0]);
+                else
+                {
+                    Calls.Add((method.Name, call.Args));
+                    result = Answer(method.Name, call.Args);
+                    if (result == null && method.ReturnType.IsValueType && method.ReturnType != typeof(void))
+                        result = Activator.CreateInstance(method.ReturnType);
+                }
+            }
+            return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
+        }
+
+        public void Raise(string pEvent, params object[] pArgs)
+        {
+            Delegate handler;
+            lock (events) events.TryGetValue(pEvent, out handler);
+            handler?.DynamicInvoke(pArgs);
+        }
+
+        public bool Called(string pName, Func<object[], bool> pArgs = null)
+        {
+            lock (events) return Calls.Any(c => c.Name == pName && (pArgs == null || pArgs(c.Args)));
+        }
+    }
+
+    [Collection("Table databases")]
+    public class PresentationTests : IClassFixture<BusinessHome>
+    {
+        private readonly BusinessHome home;
+
+        public PresentationTests(BusinessHome pHome)
+        {
+            home = pHome;
+            home.Use();
+            TestToolkit.Install();
+        }
+
+        internal static void WaitFor(Func<bool> pCondition, string pWhat)
+        {
+            for (int i = 0; i < 200 && !pCondition(); i++)
+                Thread.Sleep(50);
+            Assert.True(pCondition(), pWhat);
+        }
+
+        [Fact]
+        public void Poll_message_from_the_server_shows_its_notification()
+        {
+            Account account = home.LogOn();
+            home.Server.Store.Post(BusinessHome.Email, Guid.NewGuid(), "SendNotifier",
+                new XElement("Body", new XElement("LocationId", ""), new XElement("Message", "Maintenance tonight"), new XElement("URL", "")));
+
+            PollTask.Poll(account);
+
+            WaitFor(() => { lock (TestToolkit.Notified) return TestToolkit.Notified.OfType<ISpecificNotification>().Any(n => n.Text == "Maintenance tonight"); },
+                "the toolkit was asked to show the server's notification");
+        }
+
+        [Fact]
+        public void Poll_message_of_the_older_pipe_reaches_its_handler()
+        {
+            Account account = home.LogOn();
+            home.Server.Store.Post(BusinessHome.Email, Guid.NewGuid(), "UpdateServerInfo",
+                new XElement("Body", new XElement("OpenSSHPrivateKey", Utilities.Crypter.encrypt("ssh-key-2", "Password"))));
+
+            PollTask.Poll(account);
+
+            WaitFor(() => AccountFactory.getInstance().getByEmail(BusinessHome.Email).OpenSSHKey == "ssh-key-2",
+                "the UpdateServerInfo handler stored the key the message carries");
+        }
+    }
+}
