@@ -26,26 +26,22 @@ namespace Problems.Sync
 		Renaming = 18,
 		CouldNotBeRetrieved = 19,
 		AutoresolvedConflictRename = 20,
-		// Added: names 007 (SyncLib.Client.Syncing) reports problems with. Where a name means a kind above it is that
-		// kind; the rest are kinds of their own.
-		Sync_Fail = Unknown, Sync_FileNameTooLong = PathTooLong, Local_InvalidCharacters = InvalidCharacters,
-		Local_FileDoesntExist = FileNotFound, Local_Virus = Virus, Sync_PermissionsDenied = RemotePermissionDenied,
-		Local_FileLocked = Locked, Local_IncompatibleCaseSenstivity = CaseSensitivity,
-		Sync_AccountStorageQuotaExceededLocally = QuotaExceeded, CANNOT_STAGE_FILE_PATH_TOO_LONG = PathTooLong,
-		CANNOT_STAGE_FILE_LOCKED_ON_CLIENT = Locked, CANNOT_STAGE_FILE_DOESNT_EXIST = FileNotFound,
-		CANNOT_STAGE_FILE_ACCESS_DENIED = LocalPermissionDenied, CANNOT_STAGE_FILE_GENERAL_FAILURE = Unknown,
-		Local_RecycleBinFull = 21, CANNOT_STAGE_FILE_EXCEEDS_CONFIGURED_MAX_SYNC_FILE_SIZE = 22,
-		CANNOT_STAGE_FILE_OUT_OF_SPACE_ON_DESTINATION = 23, CANNOT_STAGE_FILE_NO_SUCH_ROOT_NODE = 24,
-		CANNOT_STAGE_FILE_NOT_AVAILABLE_ON_SERVER = 25, CANNOT_STAGE_FILE_WRONG_FILE_TYPE = 26, CANNOT_STAGE_FILE_NO_FILENAME = 27,
-		// Older names the business layer (065 Unison handlers, NewSyncJob, SyncProblem) uses for the same kinds.
-		AMBIGUOUS_FILE_NAME = CaseSensitivity, CHANGES_DURING_SYNC = ChangesMadeWhileSyncing, ConcurrencyErrorOnFile = Conflict,
-		DirectoryNotEmptyOnDelete = DirectoryNotEmpty, FILE_NAME_NOT_ALLOWED = InvalidCharacters, FILE_NAME_TOO_LONG = PathTooLong,
-		RemotePathToLong = PathTooLong, FILE_OR_DIRECTORY_IS_LOCKED = Locked, ItemLocked = Locked, LOCKED_OR_DISAPPEARED = Locked,
-		FileChanged = FileContentDifferent, GENERIC_ERROR = Unknown, Other = Unknown, PERMISSION_DENIED = LocalPermissionDenied,
-		READ_ONLY_ACCESS_ERROR = RemotePermissionDenied, VIRUS = Virus,
-		FailedToWriteDatabase = 28, IndexError = 29,
-		// Added: names the presentation layer (068) uses (aliases where the meaning is an existing member's).
-		AccessDenied = 100, DuplicateName, FileAlreadyExists, FileDeletedRemotely, InvalidPathName,
-		QUOTA_EXCEEDED = QuotaExceeded, TooLongPathname = PathTooLong
+		// Added: names 007 (SyncLib.Client.Syncing) reports problems with (kinds of their own: callers read the names).
+		Sync_Fail = 21, Sync_FileNameTooLong = 22, Local_InvalidCharacters = 23, Local_FileDoesntExist = 24,
+		Local_Virus = 25, Sync_PermissionsDenied = 26, Local_FileLocked = 27, Local_IncompatibleCaseSenstivity = 28,
+		Sync_AccountStorageQuotaExceededLocally = 29, CANNOT_STAGE_FILE_PATH_TOO_LONG = 30,
+		CANNOT_STAGE_FILE_LOCKED_ON_CLIENT = 31, CANNOT_STAGE_FILE_DOESNT_EXIST = 32, CANNOT_STAGE_FILE_ACCESS_DENIED = 33,
+		CANNOT_STAGE_FILE_GENERAL_FAILURE = 34, Local_RecycleBinFull = 35,
+		CANNOT_STAGE_FILE_EXCEEDS_CONFIGURED_MAX_SYNC_FILE_SIZE = 36, CANNOT_STAGE_FILE_OUT_OF_SPACE_ON_DESTINATION = 37,
+		CANNOT_STAGE_FILE_NO_SUCH_ROOT_NODE = 38, CANNOT_STAGE_FILE_NOT_AVAILABLE_ON_SERVER = 39,
+		CANNOT_STAGE_FILE_WRONG_FILE_TYPE = 40, CANNOT_STAGE_FILE_NO_FILENAME = 41,
+		// Older names the business layer (065 Unison handlers, NewSyncJob, SyncProblem) reports with: kinds of their own.
+		AMBIGUOUS_FILE_NAME = 42, CHANGES_DURING_SYNC = 43, ConcurrencyErrorOnFile = 44, DirectoryNotEmptyOnDelete = 45,
+		FILE_NAME_NOT_ALLOWED = 46, FILE_NAME_TOO_LONG = 47, RemotePathToLong = 48, FILE_OR_DIRECTORY_IS_LOCKED = 49,
+		ItemLocked = 50, LOCKED_OR_DISAPPEARED = 51, FileChanged = 52, GENERIC_ERROR = 53, Other = 54, PERMISSION_DENIED = 55,
+		READ_ONLY_ACCESS_ERROR = 56, VIRUS = 57, FailedToWriteDatabase = 58, IndexError = 59,
+		// Added: names the presentation layer (068) reads (kinds of their own).
+		AccessDenied = 60, DuplicateName = 61, FileAlreadyExists = 62, FileDeletedRemotely = 63, InvalidPathName = 64,
+		QUOTA_EXCEEDED = 65, TooLongPathname = 66,
 	}
 }
