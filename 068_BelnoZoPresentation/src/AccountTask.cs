@@ -8,7 +8,6 @@ using BelnoZo.Business;
 using BelnoZo.Business.API;
 using BelnoZo.Presentation.FormInfo;
 using DaldeNor;
-using Dornevio.Sync;
 using Sync;
 using Sync.Messaging.Messages.Request;
 using Messaging.Client;
@@ -583,7 +582,7 @@ namespace BelnoZo.Presentation
 		    return objPermission.AllowWidget;
 	    }
 
-		public bool canInviteOnWorkspace(Account pAccount, Workspace pWorkspace, string path)
+		public bool canInviteOnWorkspace(Account pAccount, Workspace pWorkspace, string path = null)
 		{
 			if (pWorkspace.Status != Client.Vault.DriveState.Active)
 			{

@@ -66,8 +66,8 @@ namespace BelnoZo.Presentation {
 								// folder; anything else, including a path not present locally,
 								// counts as a file.
 								LockManager.Instance.Lock(vLock.WorkspaceName, vLock.Email, vPath,
-									System.IO.Directory.Exists(vPath.Absolute) ? IO.NodeType.FOLDER : IO.NodeType.FILE,
-									vLock.Expiry, vLock.LocationID);
+									System.IO.Directory.Exists(vPath.Absolute) ? IO.NodeType.Directory : IO.NodeType.File,
+									(long)vLock.Expiry, vLock.LocationID);
 							}
 							break;
 						}
@@ -127,8 +127,8 @@ namespace BelnoZo.Presentation {
 				{
 					var vLock = vTask.Result.Lock;
 					LockManager.Instance.Lock(vLock.WorkspaceName, vLock.Email, vPath,
-						System.IO.Directory.Exists(vPath.Absolute) ? IO.NodeType.FOLDER : IO.NodeType.FILE,
-						vLock.Expiry, vLock.LocationID);
+						System.IO.Directory.Exists(vPath.Absolute) ? IO.NodeType.Directory : IO.NodeType.File,
+						(long)vLock.Expiry, vLock.LocationID);
 				}
 				else
 				{

@@ -14,7 +14,12 @@ using BelnoZo.Presentation.SyncProblemSolutions;
 using DaldeNor;
 using Problems.Sync;
 using SyncLib.DB;
+using SyncLib.Shared.Utilities;
 using Utilities;
+// The solutions the form offers are the presentation's own (Client.Problems.Sync.Solution holds the ones solving).
+using RenameLocalSyncProblemSolution = BelnoZo.Presentation.SyncProblemSolutions.RenameLocalSyncProblemSolution;
+using RenameSyncProblemSolution = BelnoZo.Presentation.SyncProblemSolutions.RenameSyncProblemSolution;
+using IgnoreSyncProblemSolution = BelnoZo.Presentation.SyncProblemSolutions.IgnoreSyncProblemSolution;
 
 namespace BelnoZo.Presentation
 {
@@ -235,7 +240,7 @@ namespace BelnoZo.Presentation
             {
                 case EventType.Modify:
                     if (pNodeType == NodeType.File) return GUIFileEvent.FileChanged;
-                    else if (pNodeType == NodeType.Folder) return GUIFileEvent.FolderChanged;
+                    else if (pNodeType == NodeType.Directory) return GUIFileEvent.FolderChanged;
                     break;
                 case EventType.Move:
                     return GUIFileEvent.Move;

@@ -20,5 +20,7 @@ namespace Ignores {
 		RelativePath = 5,
 		Include = 6,
 		Exclude = 7,
+		// Added: the mode the presentation layer (068) filters with; filtered as User.
+		ALLOW = 8,
 	}
 }
