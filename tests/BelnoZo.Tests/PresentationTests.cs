@@ -109,6 +109,12 @@ namespace BelnoZo.Tests
             TestToolkit.Install();
         }
 
+        /// <summary>The platform part Utilities' facade for I hands calls to (its plugin factory knows Windows and macOS).</summary>
+        internal static void UsePlatform<I>(I pPart)
+        {
+            typeof(Utils.UtilitiesAbstractFactory<I>).GetField("_objConcreteFactory", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, pPart);
+        }
+
         internal static void WaitFor(Func<bool> pCondition, string pWhat)
         {
             for (int i = 0; i < 200 && !pCondition(); i++)
@@ -140,6 +146,27 @@ namespace BelnoZo.Tests
 
             WaitFor(() => AccountFactory.getInstance().getByEmail(BusinessHome.Email).OpenSSHKey == "ssh-key-2",
                 "the UpdateServerInfo handler stored the key the message carries");
+        }
+    
+        [Fact]
+        public void Create_a_workspace_from_the_CreateWorkspace_screen()
+        {
+            Account account = home.LogOn();
+            account.LogonStatus = LogonStatus.LoggedOn;
+            AccountFactory.getInstance().Update(account);
+            UsePlatform(new FakeForm<Utilities.Interfaces.IDrive> { Answer = (name, args) => name == "getUnusedDrives" ? new List<string> { "X:" } : null }.Form);
+            string label = "Plans" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            var screen = new FakeForm<ICreateWorkspace> { Answer = (name, args) => name == "GetFileserverLabel" ? label : name == "GetSelectedDriveLetter" ? "X:" : null };
+            GUIManager.createController(GUIManager.createInvoker<ICreateWorkspace>(screen.Form));
+
+            screen.Raise("load");
+            WaitFor(() => screen.Called("SetAccounts"), "the screen listed the logged-on accounts");
+            screen.Raise("labelChanged", label);
+            WaitFor(() => screen.Called("SetValidationStatus", a => (GUIValidationStatus)a[0] == GUIValidationStatus.Success), "the server found the label free");
+            screen.Raise("okClicked", BusinessHome.Email, label, "X:");
+
+            WaitFor(() => WorkspaceFactory.getInstance().GetAll().Any(w => w.Label == label), "the workspace was created and stored");
+            Assert.NotNull(home.Server.Store.ByLabel(label));
         }
     }
 }
