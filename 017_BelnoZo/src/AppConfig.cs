@@ -20,7 +20,6 @@ using IO.Path;
 using Logging;
 using Logging.NLog;
 using BelnoZo.Business;
-using BelnoZo.Business.Singletons;
 using BelnoZo.Presentation.WPF;
 using DaldeNor;
 using Sync;

@@ -12,8 +12,7 @@ namespace BelnoZo
         [STAThread]
          static void Main(string[] args)
          {
-             System.Threading.Thread.CurrentThread.Name = "GUI Thread";
-             GUIManager.run();
+             new Application().Startup(args);
          }
     }
     

@@ -14,6 +14,9 @@ namespace BelnoZo.Business
     {
         private ILocalDiskSpaceMonitor _monitor;
 
+        // Made through Singleton<T>, which calls a non-public constructor.
+        private LocalDiskSpaceMonitorManager() { }
+
         public event EventHandler<LocalDiskSpaceChangedEventArgs> LocalDiskSpaceChanged;
 
         public void Initialize(ILocalDiskSpaceMonitor pMonitor)
