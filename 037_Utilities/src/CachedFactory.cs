@@ -100,6 +100,8 @@ namespace Utilities
             Guid id = Guid.NewGuid();
             Dictionary<string, string> data = Store != null ? Store.getByID(id) : new Dictionary<string, string>();
             data["ID"] = id.ToString();
+            // Stamped as Table stamps a new local half (LocalCreationDstamp); dropped where the table has no such column.
+            data["CreationDstamp"] = UnixTimeStamp.DateTimeToUnixTime(DateTime.Now).ToString();
             T obj = construct(data);
             lock (_lock)
                 CachedObjects.Add(obj);

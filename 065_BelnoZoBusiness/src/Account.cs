@@ -39,7 +39,7 @@ namespace BelnoZo.Business
         public string Hash { get => get("PwdMD5"); set => Data["PwdMD5"] = value; }
 
         /// <summary>The client certificate (PKCS#12, base64) the server issued for this account.</summary>
-        public string ClientCertificate { get => get("SSLTunnelCert"); set => Data["SSLTunnelCert"] = value; }
+        public string ClientCertificate { get => get("ClientCertificate"); set => Data["ClientCertificate"] = value; }
         public string SSLTunnelCert { get => ClientCertificate; set => ClientCertificate = value; }
 
         public global::Accounts.AuthMethod AuthMethod

@@ -6,7 +6,7 @@ namespace BelnoZo.Business
 {
     /// <summary>
     /// Written from its callers (AclFactory, AccountFactory, 068): an account's access to a workspace, a row of
-    /// the Acl table. The workspace key is stored encrypted with the OS credential (WorkspaceKeyEnc).
+    /// the Acl table. The workspace key is stored encrypted with the OS credential (WorkspaceKeyEnc, in the column WorkspaceKey that AclTable queries).
     /// </summary>
     public class Acl : global::Utilities.Business
     {
@@ -27,8 +27,8 @@ namespace BelnoZo.Business
 
         public string WorkspaceKeyEnc
         {
-            get => Data.TryGetValue("WorkspaceKeyEnc", out string v) ? v : null;
-            set => Data["WorkspaceKeyEnc"] = value;
+            get => Data.TryGetValue("WorkspaceKey", out string v) ? v : null;
+            set => Data["WorkspaceKey"] = value;
         }
 
         public string WorkspaceKey

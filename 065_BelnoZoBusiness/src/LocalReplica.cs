@@ -33,7 +33,7 @@ namespace BelnoZo.Business
         public string CurrentPath { get => get("CurrentPath"); set => Data["CurrentPath"] = value; }
         public string PreferredPath { get => get("PreferredPath"); set => Data["PreferredPath"] = value; }
         /// <summary>Where the drive keeps its data (the container file or the folder).</summary>
-        public string DataLocation { get => get("DataLocation"); set => Data["DataLocation"] = value; }
+        public string DataLocation { get => get("DataPath"); set => Data["DataPath"] = value; }
         public string Version { get => get("Version"); set => Data["Version"] = value; }
 
         public VirtualDriveImportOptions Type

@@ -25,18 +25,6 @@ namespace BelnoZo.Tests
         public readonly BelnoZoServer.Server Server;
         public readonly string Roaming, Local, Dir;
 
-        static readonly (string db, string table, string columns)[] Tables =
-        {
-            ("r", "Setting", "Name, Value"),
-            ("r", "Account", "Name, Email, ServerUserName, PwdEnc, PwdSalt, AuthMethod, SamlType, SamlUsername, Confirmed, ConfirmationExpiryDStamp, Trial, TrialExpiryDstamp, PasswordExpiryDstamp, TwoFactorSecret, AllowRememberPassword, SSLTunnelCert, ServerPrivateKey, OpenSSHServerPrivateKey, HeaderColor, HeaderImage, LinkColor, Version"),
-            ("r", "Workspace", "Name, Label, Type, StorageApiUrl, WebdavUrl, AutoConnect, LocalReplicaID, SynchronizerID, Indexed, FullSyncStatus, LastSyncDstamp, LastFullSyncDstamp, LastUpdateDstamp"),
-            ("r", "Permission", "AccountID, WorkspaceID, Path, AccessType, AllowFolderLink, AllowInvite, AllowWidget, AllowEmail2Folder, Status"),
-            ("r", "Acl", "AccountID, WorkspaceID, Status, WorkspaceKeyEnc"),
-            ("r", "User", "WorkspaceID, Name, AccountName, Email, AccessType, AllowFolderLink, AllowInvite, AllowWidget, Status"),
-            ("l", "LocalSetting", "Name, Value"),
-            ("l", "LocalReplica", "Type, CurrentPath, PreferredPath, DataLocation, AutoSyncInterval, FileSystemSyncDelay, Version"),
-        };
-
         public BusinessHome()
         {
             ClientHome.Use();
@@ -48,8 +36,9 @@ namespace BelnoZo.Tests
             Directory.CreateDirectory(Dir);
             Roaming = Path.Combine(Dir, "roaming.db");
             Local = Path.Combine(Dir, "local.db");
-            foreach (var t in Tables)
-                Run(t.db == "r" ? Roaming : Local, $"CREATE TABLE IF NOT EXISTS [{t.table}] (ID TEXT PRIMARY KEY, {t.columns})");
+            // From the program's own scripts (017 sql/), as its first start makes them.
+            Utilities.Table.CreateDatabase(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "roaming.sql"), Roaming);
+            Utilities.Table.CreateDatabase(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "local.sql"), Local);
             Use();
 
             int port = FreePort(), httpPort = FreePort();
@@ -136,6 +125,17 @@ namespace BelnoZo.Tests
             Assert.Equal(BusinessHome.Email, account.ServerUserName);
             Assert.True(account.Confirmed);
             Assert.False(account.Trial);
+        }
+
+        [Fact]
+        public void The_client_layer_reads_the_account_the_business_layer_stored_in_the_same_files()
+        {
+            var account = home.LogOn();
+            string id = account.ID.ToString();
+            using (var roaming = new DB.Client.Context.ClientRoamingContext(new DB.Data.Connection.SqliteInfo(home.Roaming)))
+                Assert.Equal("Ann Lee", roaming.Accounts.Single(a => a.ID == id).Name);
+            using (var local = new DB.Client.Context.Local.ClientLocalContext(new DB.Data.Connection.SqliteInfo(home.Local)))
+                Assert.Equal(account.PwdSalt, local.Accounts.Single(a => a.ID == id).PwdSalt);
         }
 
         /// <summary>Creates a workspace on the server and stores it as the server lists it.</summary>
