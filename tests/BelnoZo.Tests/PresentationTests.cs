@@ -168,5 +168,22 @@ namespace BelnoZo.Tests
             WaitFor(() => WorkspaceFactory.getInstance().GetAll().Any(w => w.Label == label), "the workspace was created and stored");
             Assert.NotNull(home.Server.Store.ByLabel(label));
         }
+    
+        [Fact]
+        public void An_account_with_a_stored_password_logs_on_at_start_without_the_logon_screen()
+        {
+            Account account = home.LogOn();
+            account.StoredPwdEnc = BusinessHome.Password;
+            account.Token = null;
+            account.LogonStatus = LogonStatus.LoggedOff;
+            AccountFactory.getInstance().Update(account);
+
+            var controller = new HeadlessLogonController();
+            controller.initialise();
+            Assert.True(controller.loadAccount());
+
+            WaitFor(() => AccountFactory.getInstance().getByEmail(BusinessHome.Email).LogonStatus == LogonStatus.LoggedOn, "the account logged on");
+            Assert.False(string.IsNullOrEmpty(account.Token));
+        }
     }
 }
