@@ -1,6 +1,7 @@
 using System;
 using System.Data.SQLite;
 using System.IO;
+using System.Linq;
 using BelnoZo.Business;
 using Xunit;
 
@@ -50,6 +51,14 @@ namespace BelnoZo.Tests
             {
                 Shell.Provider.Initialize();
                 Assert.True(control.Called("StartOverlay"));
+                // Shell also listens to the sync engine's process-wide event changes, which other tests' replicas (of
+                // workspaces this Shell does not know) raise: detached, as this test does not use them.
+                foreach (string name in new[] { "EventsUpdated", "EventsDeleted" })
+                {
+                    var field = typeof(SyncLib.Client.Replica.EventChanges).GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+                    var handlers = ((Delegate)field.GetValue(null))?.GetInvocationList() ?? new Delegate[0];
+                    field.SetValue(null, Delegate.Combine(handlers.Where(h => h.Target?.GetType().Namespace != "Shell.Overlay").ToArray()));
+                }
 
                 LocalReplica replica = LocalReplicaFactory.getInstance().Create();
                 replica.CurrentPath = "/tmp/Reports";
