@@ -10,6 +10,11 @@ namespace BelnoZo.Business
         Active = 0,
         Inactive = 1,
         Suspended = 2,
+        // Added: names the presentation layer (068) uses (aliases where the meaning is an existing member's).
+        Accepted = 100, ActionRequired, Activated, AllowednotCreated, Applied, Born, CREATE_FOR_API_CALL, Confirmed,
+        Created, Disabled, Imported, Initialising, Invited, LOCAL, Locked, LogoffPermission, NotUpdated, Pending,
+        PendingToApply, PendingToDelete, Ready, SHREDDED, ToBeDeleted, UPTODATE, Updated, WAITING_FOR_OWNER,
+        ACTIVE = Active, ACCEPTED = Accepted
     }
 
     public enum AvailabilityStatus
@@ -18,7 +23,9 @@ namespace BelnoZo.Business
         Unavailable,
         Unknown,
         InvalidCert,
-        Overloaded
+        Overloaded,
+        // Added: names the presentation layer (068) uses (aliases where the meaning is an existing member's).
+        NotAvailable = Unavailable
     }
 
     public enum BeginType
@@ -38,14 +45,20 @@ namespace BelnoZo.Business
         Deleted,
         NewFile,
         Props,
-        Unknown
+        Unknown,
+        // Added: names the presentation layer (068) uses (aliases where the meaning is an existing member's).
+        CHANGED = 100, DirectoryDeleted
     }
 
     public enum FullSyncState
     {
         Required,
         NotRequired,
-        Busy
+        Busy,
+        // Added: names the presentation layer (068) uses (aliases where the meaning is an existing member's).
+        Scheduled = 100, REQUIRED = Required, Syncing = Busy, IN_PROGRESS = Busy, Normal = NotRequired, NONE = NotRequired,
+        NeedNone = NotRequired, NotInProgress = NotRequired, DONE = NotRequired, PERFORMED = NotRequired,
+        SCHEDULED = Scheduled
     }
 
     public enum IgnoreComparisonType
@@ -67,7 +80,9 @@ namespace BelnoZo.Business
         /// Useful, for example, when selecting all logged off accounts
         /// e.g. for query as ToList() representation.
         /// </summary>
-        AnyLogonStatus
+        AnyLogonStatus,
+        // Added: names the presentation layer (068) uses (aliases where the meaning is an existing member's).
+        Online = 100, NotSet, Unknown, LoginFailed, LOGGED_ON = LoggedOn, loggedOn = LoggedOn, loggedOff = LoggedOff
     }
 
     public enum ProxyAuthType
@@ -81,7 +96,9 @@ namespace BelnoZo.Business
     {
         AutoDetect = 0,
         HTTP = 1,
-        None = 2
+        None = 2,
+        // Added: names the presentation layer (068) uses (aliases where the meaning is an existing member's).
+        NO_PROXY = None, NoProxy = None, AUTO_PROXY = AutoDetect, Static = HTTP
     }
 
     public enum Service
@@ -92,7 +109,9 @@ namespace BelnoZo.Business
         STunnel,
         PersistentConnection,
         // Added: the legacy pipe (ServiceMonitorAdapter).
-        Pipe
+        Pipe,
+        // Added: names the presentation layer (068) uses (aliases where the meaning is an existing member's).
+        API = 100
     }
 
     public enum SyncResolveType
@@ -118,7 +137,9 @@ namespace BelnoZo.Business
         Path,
         Regex,
         // Added: the dashboard API's name (DashboardApi).
-        NAME = Name
+        NAME = Name,
+        // Added: names the presentation layer (068) uses (aliases where the meaning is an existing member's).
+        OneWay = 100
     }
 
     public enum UserIgnoreType
@@ -126,7 +147,9 @@ namespace BelnoZo.Business
         QuickIgnore,
         TempIgnore,
         // Added: an ignore the user made in the dashboard (DashboardApi).
-        CUSTOM_IGNORE
+        CUSTOM_IGNORE,
+        // Added: names the presentation layer (068) uses (aliases where the meaning is an existing member's).
+        Temporary = TempIgnore
     }
 
     public enum UserStatus
@@ -144,14 +167,19 @@ namespace BelnoZo.Business
     {
         ReadOnly = 0,
         ReadWrite,
-        None
+        None,
+        // Added: names the presentation layer (068) uses (aliases where the meaning is an existing member's).
+        FullAccess = 100, Owner, READ = ReadOnly, READ_WRITE = ReadWrite, RW = ReadWrite, WRITE = ReadWrite,
+        FULL = FullAccess, OWNER = Owner
     }
 
     public enum WorkspaceConnectState
     {
         Connected,
         Connecting,
-        Disconnected
+        Disconnected,
+        // Added: names the presentation layer (068) uses (aliases where the meaning is an existing member's).
+        Failed = 100, CONNECTED = Connected
     }
 
     public enum WorkspaceFileState
