@@ -29,13 +29,21 @@ namespace BelnoZo.Tests
             new Failing().Fail(2001); // errors the thread switchers report reach the error report manager
             AppDomain.CurrentDomain.SetData("configured", string.Join(" ",
                 IO.Path.GlobalPathFactory.GetRootless().GetType().Name, IO.Filesystem.Filesystem.Instance.GetType().Name,
-                ReferenceEquals(IO.Filesystem.Filesystem.Instance, BelnoZo.Business.LocalReplicaFactory.FileSystem), logs.Code));
+                ReferenceEquals(IO.Filesystem.Filesystem.Instance, BelnoZo.Business.LocalReplicaFactory.FileSystem), logs.Code,
+                BelnoZo.Business.Settings.ServerHostname));
         }
+
+        // Utilities' plug-in loader loads its OS wrappers on Windows and macOS only: here the program's domain gets the
+        // Windows credential crypter (DPAPI, which Mono provides) as the loader would load it on Windows.
+        private static void LoadWindowsCrypter() =>
+            typeof(Utils.UtilitiesAbstractFactory<Utilities.IOSCredentialCrypter>).GetField("_objConcreteFactory",
+                System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, new Utilities.Windows.OSCredentialCrypter());
 
         /// <summary>
         /// BelnoZo.exe's Main in a domain of its own (the start moves the working folder and sets process-wide
         /// factories; the entry assembly it looks for is set by running it): the configuration runs, then GUIManager
-        /// stops at the WPF toolkit, which Mono can't load.
+        /// stops at the WPF toolkit, which Mono can't load. The server named in BELNOZO_SERVER is the one stored, in the
+        /// databases a first start makes (application data in a folder of its own).
         /// </summary>
         [Fact]
         public void Main_configures_the_program_before_the_toolkit()
@@ -46,6 +54,13 @@ namespace BelnoZo.Tests
                 ApplicationBase = Path.GetDirectoryName(exe),
                 ConfigurationFile = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile
             });
+            string home = Path.Combine(Path.GetTempPath(), "belnozo-start-" + Guid.NewGuid().ToString("N"));
+            var variables = new[] { "XDG_CONFIG_HOME", "XDG_DATA_HOME", "BELNOZO_SERVER" };
+            var saved = Array.ConvertAll(variables, Environment.GetEnvironmentVariable);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(home, "config"));
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(home, "data"));
+            Environment.SetEnvironmentVariable("BELNOZO_SERVER", "127.0.0.1:8443");
+            domain.DoCallBack(LoadWindowsCrypter);
             Exception error = null;
             // On a thread of its own: the start names its thread, which can be named once.
             var main = new Thread(() =>
@@ -57,12 +72,14 @@ namespace BelnoZo.Tests
             main.Start();
             main.Join();
             Directory.SetCurrentDirectory(dir);
+            for (int i = 0; i < variables.Length; i++)
+                Environment.SetEnvironmentVariable(variables[i], saved[i]);
 
             Assert.IsType<TypeInitializationException>(error);
             Assert.Contains("BelnoZo.Presentation.WPF.GUIManager", error.InnerException.Message);
             Assert.Equal("GUI Thread", name);
             domain.DoCallBack(ReadConfiguration);
-            Assert.Equal("WindowsRootlessPathFactory WindowsFilesystem True 2001", domain.GetData("configured"));
+            Assert.Equal("WindowsRootlessPathFactory WindowsFilesystem True 2001 127.0.0.1:8443", domain.GetData("configured"));
             AppDomain.Unload(domain);
         }
     }
