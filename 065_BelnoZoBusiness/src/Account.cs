@@ -39,7 +39,7 @@ namespace BelnoZo.Business
         public string Hash { get => get("PwdMD5"); set => Data["PwdMD5"] = value; }
 
         /// <summary>The client certificate (PKCS#12, base64) the server issued for this account.</summary>
-        public string ClientCertificate { get => get("SSLTunnelCert"); set => Data["SSLTunnelCert"] = value; }
+        public string ClientCertificate { get => get("ClientCertificate"); set => Data["ClientCertificate"] = value; }
         public string SSLTunnelCert { get => ClientCertificate; set => ClientCertificate = value; }
 
         public global::Accounts.AuthMethod AuthMethod
@@ -127,5 +127,10 @@ namespace BelnoZo.Business
         {
             return createSecureHash(pAccount.PwdSalt, pWithoutPassword ? "" : pAccount.Password);
         }
+
+        // Added: what the presentation (068) reads: the code a two-factor logon is made with (not stored), and the
+        // header image of the account's theme as bytes (stored as base64).
+        public string TwoFactorCode { get; set; }
+        public byte[] HeaderImageData => HeaderImage == null ? null : Convert.FromBase64String(HeaderImage);
     }
 }

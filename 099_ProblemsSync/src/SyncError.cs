@@ -40,5 +40,8 @@ namespace Problems.Sync
 		FILE_NAME_NOT_ALLOWED = 46, FILE_NAME_TOO_LONG = 47, RemotePathToLong = 48, FILE_OR_DIRECTORY_IS_LOCKED = 49,
 		ItemLocked = 50, LOCKED_OR_DISAPPEARED = 51, FileChanged = 52, GENERIC_ERROR = 53, Other = 54, PERMISSION_DENIED = 55,
 		READ_ONLY_ACCESS_ERROR = 56, VIRUS = 57, FailedToWriteDatabase = 58, IndexError = 59,
+		// Added: names the presentation layer (068) reads (kinds of their own).
+		AccessDenied = 60, DuplicateName = 61, FileAlreadyExists = 62, FileDeletedRemotely = 63, InvalidPathName = 64,
+		QUOTA_EXCEEDED = 65, TooLongPathname = 66,
 	}
 }
