@@ -4,7 +4,6 @@ using AppKit;
 using ErrorHandling;
 using DaldeNor;
 using BelnoZo.Business;
-using BelnoZo.Business.Singletons;
 using BelnoZo.Presentation;
 using IO.filesystem.unix.mac.Watcher;
 using BelnoZo.Providers;
