@@ -4,11 +4,11 @@ using System.Collections.Generic;
 using System.Linq;
 using ErrorHandling;
 using Threading;
+using LogCode = ErrorHandling.LogCode;
 
 using BelnoZo.Business;
 using BelnoZo.Business.DashboardApi;
 using BelnoZo.Business.API;
-using BelnoZo.Business.Singletons;
 using BelnoZo.Branding;
 using Client.Vault;
 using Client.Vault.Dashboard;
@@ -19,6 +19,7 @@ using SyncLib.DB;
 using SyncLib.DB.Models.Info;
 using IO;
 using IO.Path;
+using SyncType = BelnoZo.Business.SyncType;
 
 namespace BelnoZo.Presentation
 {
@@ -413,7 +414,7 @@ namespace BelnoZo.Presentation
 				{
 					return new ErrorDashboardApiResponse(pRequest.RequestId, ApiStatusCode.DashboardApiIgnoreNotAdded, "UserIgnore already exists.");
 				}
-				lobjVault.Ignores.AddUserIgnore(strPattern, lobjRequest.Type, lobjRequest.PatternType, true);
+				lobjVault.Ignores.AddUserIgnore(strPattern, (Ignores.UserIgnoreType)lobjRequest.Type, (Ignores.UnisonIgnoreType)lobjRequest.PatternType, true);
 			}
 			catch (Exception ex)
 			{
