@@ -308,19 +308,19 @@ namespace BelnoZo.Tests
 
         /// <summary>
         /// One sync job of the workspace, built as SyncScheduler.createJob builds it (the scheduler's own SyncJobFactory
-        /// knows Windows and macOS sync settings only), run to its end.
+        /// knows Windows and macOS sync settings only), run to its end: its result and the paths it synced.
         /// </summary>
-        private static (global::Sync.SyncResult, string[]) SyncNow(BelnoZo.Business.Workspace ws)
+        private static (global::Sync.SyncResult, string) SyncNow(BelnoZo.Business.Workspace ws)
         {
             var replica = ReplicaManager.Get(ws.Name);
             var remote = new SyncLib.Client.Replica.ClientRemoteReplica(PersistentConnectionManager.getInstance().GetSyncClientForWorkspace(ws), replica, ws.Name, replica.IgnoreFilter);
             var job = new BelnoZo.Business.Syncing.NewSyncEngine.NewSyncJob(replica, VaultManager.GetVault(ws.Name).Indexer, remote, ws,
                 Logging.LogManager.GetNamedLoggers(Logging.Targets.LogTargets.SyncLog(ws.Name), Logging.Targets.LogTargets.ApplicationLog), new SyncInfo(ws));
-            var done = new System.Threading.Tasks.TaskCompletionSource<(global::Sync.SyncResult, string[])>();
+            var done = new System.Threading.Tasks.TaskCompletionSource<(global::Sync.SyncResult, string)>();
             BelnoZo.Business.Syncing.NewSyncEngine.NewSyncJob.CompletedEventHandler completed = (sender, e) =>
             {
                 if (sender == job)
-                    done.TrySetResult((e.Result, e.SuccessfullEvents.Select(ev => ev.Path).OrderBy(p => p).ToArray()));
+                    done.TrySetResult((e.Result, string.Join(", ", e.SuccessfullEvents.Select(ev => ev.Path).OrderBy(p => p))));
             };
             BelnoZo.Business.Syncing.NewSyncEngine.NewSyncJob.completed += completed;
             try
@@ -346,7 +346,10 @@ namespace BelnoZo.Tests
                 new Unity.Injection.InjectionConstructor(typeof(IO.IRootNode), typeof(System.IO.Abstractions.IFileInfo)));
             IO.filesystem.Watcher.FilesystemWatcherFactory.Set<IO.filesystem.windows.Watcher.WindowsFilesystemWatcher>();
             ReplicaManager.Initialize(new IO.filesystem.windows.WindowsFilesystem());
-            AccessControl.Client.PermissionManager.Instance.Initialize(new IO.filesystem.windows.Path.WindowsRelativePathFactory());
+            // The program's Unix paths (081) are not built: the tests' stand-in for them (Windows paths on Linux would
+            // make the replica's absolute temp folder relative).
+            IO.Path.GlobalPathFactory.SetFactories(new RootedPathFactory(), new TestRelativePathFactory());
+            AccessControl.Client.PermissionManager.Instance.Initialize(new TestRelativePathFactory());
             SyncLib.Client.DB.DBInfoFactory.Init(BelnoZo.Business.Settings.ArchivesDir);
             Connection.ConnectionFactory.SetConnection<Connection.WebSocketSharp.ConnectionProvider>();
             PersistentConnectionManager.getInstance().initialize();
@@ -364,10 +367,26 @@ namespace BelnoZo.Tests
             Open(ws, a);
             Write(ws, a, ("A.txt", "hello"), ("Docs/B.txt", "bb"));
 
-            // The first sync of a location is a full one: the folder against the server's tree.
-            var (result, synced) = SyncNow(ws);
-            Assert.Equal(global::Sync.SyncResult.OK, result);
-            Assert.Equal(new[] { "A.txt", "Docs", "Docs/B.txt" }, synced);
+            // The first sync of a location is a full one (the folder against the server's tree). Refused by the server
+            // (quota), the file uploads fail and their events stay for the next sync, a path sync.
+            home.Server.Store.QuotaMB = 0;
+            try
+            {
+                Assert.Equal((global::Sync.SyncResult.Error, "Docs"), SyncNow(ws));
+            }
+            finally
+            {
+                home.Server.Store.QuotaMB = 1;
+            }
+            Assert.Equal((global::Sync.SyncResult.OK, "A.txt, Docs/B.txt"), SyncNow(ws));
+
+            // Another client folder: the workspace removed from this computer (its archive dropped) and opened in a new
+            // folder; the new archive's first sync is a full one, which downloads the server's tree.
+            ReplicaManager.DestroyLocalArchiveDbs(ws);
+            var b = Path.Combine(home.Dir, "b-" + ws.Name);
+            Open(ws, b);
+            Assert.Equal((global::Sync.SyncResult.OK, "A.txt, Docs, Docs/B.txt"), SyncNow(ws));
+            Assert.Equal(("hello", "bb"), (File.ReadAllText(Path.Combine(b, "A.txt")), File.ReadAllText(Path.Combine(b, "Docs", "B.txt"))));
         }
     }
 }

@@ -87,7 +87,7 @@ namespace BelnoZo.Tests
     public class TestRelativePathFactory : IRelativePathFactory
     {
         public IRelativePath Create(string relativePath) => new TestRelativePath(relativePath);
-        public IPathFactory GetFactory(string pRoot) => throw new NotSupportedException();
+        public IPathFactory GetFactory(string pRoot) => new RootedPathFactory(pRoot);
 
         private class TestRelativePath : IRelativePath
         {
