@@ -12,7 +12,6 @@ using DaldeNor;
 using ErrorHandling;
 using Xunit;
 using Unity;
-using BelnoZo.Business.Syncing;
 
 namespace BelnoZo.Tests
 {
@@ -234,32 +233,12 @@ namespace BelnoZo.Tests
             Assert.Equal(4L, BusinessHome.Scalar(archive, "SELECT count(*) FROM sqlite_master WHERE name IN ('EventsToHandle', 'IgnoreEvents', 'PathsToIndex', 'FileSystemEventsToHandle')"));
             Assert.Equal(BelnoZo.Business.Settings.ClientVersion.ToString(), BusinessHome.Scalar(archive, "SELECT Value FROM Settings WHERE Name = 'Version'"));
         }
-        // What 068 (the GUI layer, not built here) hands the scheduler: SyncTask, the sync job's view of a workspace, and
-        // DashboardFilesystemWatcherFactory, which passes watcher creation to the shared factory.
-        private class SyncInfo : ISyncInfo, SyncLib.Client.Syncing.ISyncAuthentication
+        // What 068 (the GUI layer, not built here) gives the sync engine: SyncAuthentication, which allows a sync unless
+        // the vault's offline changes are being checked, and DashboardFilesystemWatcherFactory, which passes watcher
+        // creation to the shared factory.
+        private class Allowed : SyncLib.Client.Syncing.ISyncAuthentication
         {
-            public SyncInfo(BelnoZo.Business.Workspace ws) => Ws = ws;
-            public BelnoZo.Business.Workspace Ws { get; }
-            public string Name => Ws.Name;
-            public SyncLib.Client.Syncing.ISyncAuthentication Authenticator => this;
-            public (bool, string) IsSyncAllowd() => (true, "");
-            public SyncLib.Client.Replica.IClientLocalReplica LocalSyncReplica => ReplicaManager.Get(Name);
-            public event completeDel fetchCompleted { add { } remove { } }
-            public Guid LocationID => BelnoZo.Business.Settings.LocationID;
-            public Version SoftwareVersion => BelnoZo.Business.Settings.ClientVersion;
-            public bool SyncRequired => true;
-            public bool SyncAllowed => true;
-            public string ArchiveDir => BelnoZo.Business.Settings.ArchivesDir;
-            public string LocalFolder => LocalReplicaFactory.getInstance().getByWorkspace(Ws).CurrentPath;
-            public string HomeDir => null; public string LocalHostname => null; public string LocalRootAlias => null; public string STunnelHostname => null;
-            public int STunnelPort => 0; public string RemoteAccount => null; public string STunnelCert => null; public string STunnelCertPwd => null;
-            public string RemotePath => null; public string SyncToken => null; public string[] SyncPaths => null; public string[] IgnorePaths => null;
-            public SyncLib.DB.SyncDirection SyncDirection => SyncLib.DB.SyncDirection.Both;
-            public global::Sync.SyncType SyncType => global::Sync.SyncType.PathSync;
-            public string LogDir => BelnoZo.Business.Settings.LogDir; public WebProxy STunnelProxy => null; public bool STunnelSNI => false; public bool FastCheck => false;
-            public void fetchAsync() { }
-            public string SynchronizerRemoteHostname => null; public string RootAlias => null;
-            public void SetVerificationSyncInfo(global::Sync.SyncType pSyncType, System.Collections.Generic.List<SyncLib.DB.Models.Event> pEvents) { }
+            public (bool, string) IsSyncAllowd() => (true, "Sync Allowed");
         }
 
         private class Watchers : IO.filesystem.Watcher.IFilesystemWatcherFactory
@@ -315,7 +294,7 @@ namespace BelnoZo.Tests
             var replica = ReplicaManager.Get(ws.Name);
             var remote = new SyncLib.Client.Replica.ClientRemoteReplica(PersistentConnectionManager.getInstance().GetSyncClientForWorkspace(ws), replica, ws.Name, replica.IgnoreFilter);
             var job = new BelnoZo.Business.Syncing.NewSyncEngine.NewSyncJob(replica, VaultManager.GetVault(ws.Name).Indexer, remote, ws,
-                Logging.LogManager.GetNamedLoggers(Logging.Targets.LogTargets.SyncLog(ws.Name), Logging.Targets.LogTargets.ApplicationLog), new SyncInfo(ws));
+                Logging.LogManager.GetNamedLoggers(Logging.Targets.LogTargets.SyncLog(ws.Name), Logging.Targets.LogTargets.ApplicationLog), new Allowed());
             var done = new System.Threading.Tasks.TaskCompletionSource<(global::Sync.SyncResult, string)>();
             BelnoZo.Business.Syncing.NewSyncEngine.NewSyncJob.CompletedEventHandler completed = (sender, e) =>
             {
@@ -336,7 +315,7 @@ namespace BelnoZo.Tests
         }
 
         [Fact]
-        public void A_scheduled_sync_uploads_a_new_file_from_one_locations_folder_and_another_location_downloads_it()
+        public void A_sync_job_uploads_a_new_file_from_one_client_folder_and_another_folder_downloads_it()
         {
             // As the program's start (017 AppConfig, 068 GUIManager/AppController) sets up the sync engine.
             Logging.LogManager.Initialize(new Logging.NLog.NLogLogManagerInitializer()); // named logs (068 LoggingTask)
@@ -368,7 +347,8 @@ namespace BelnoZo.Tests
             Write(ws, a, ("A.txt", "hello"), ("Docs/B.txt", "bb"));
 
             // The first sync of a location is a full one (the folder against the server's tree). Refused by the server
-            // (quota), the file uploads fail and their events stay for the next sync, a path sync.
+            // (quota), the file uploads fail and their events stay for the next sync.
+            var quota = home.Server.Store.QuotaMB;
             home.Server.Store.QuotaMB = 0;
             try
             {
@@ -376,7 +356,7 @@ namespace BelnoZo.Tests
             }
             finally
             {
-                home.Server.Store.QuotaMB = 1;
+                home.Server.Store.QuotaMB = quota;
             }
             Assert.Equal((global::Sync.SyncResult.OK, "A.txt, Docs/B.txt"), SyncNow(ws));
 
