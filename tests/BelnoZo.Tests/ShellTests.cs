@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Data.SQLite;
 using System.IO;
 using System.Linq;
@@ -85,6 +87,54 @@ namespace BelnoZo.Tests
             {
                 Directory.Delete(Path.GetDirectoryName(db), true);
             }
+        }
+
+        /// <summary>
+        /// Each context-menu item (050) sends its action on the per-user queue the client listens to (MSMQ; under Mono
+        /// a RabbitMQ broker on localhost, which .ci/run starts), and the client's queue listener (107) hands it to
+        /// Shell's action handler (066). Mono's MessageQueue never raises ReceiveCompleted, so the test takes each
+        /// message off the queue and reads it as the listener's receive loop does; the listener's window (a Form,
+        /// which forwards the event) is the platform part the test supplies.
+        /// </summary>
+        [Fact]
+        public void Each_context_menu_item_reaches_the_handler_for_its_action()
+        {
+            var ipc = new FakeForm<Utilities.Interfaces.IIpcListener>();
+            UsePlatform(ipc.Form);
+            var listener = new Shell.ContextMenu.ContextMenuActionListener(BelnoZo.Branding.BrandSettings.AppWndHandle);
+            var reached = new BlockingCollection<string>();
+            foreach (var ev in listener.GetType().GetEvents())
+                ev.AddEventHandler(listener, ev.EventHandlerType == typeof(EventHandler) ? (Delegate)(EventHandler)((s, e) => reached.Add(ev.Name))
+                    : (EventHandler<string>)((s, path) => reached.Add(ev.Name + " " + path)));
+            var connector = (Utilities.Windows.MSMQConnector)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(Utilities.Windows.MSMQConnector));
+            connector.ipcContextEvent += (s, e) => ipc.Raise("ipcContextEvent", s, e);
+            var received = typeof(Utilities.Windows.MSMQConnector).GetMethod("OnContextmessageReceived", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+
+            string folder = Path.GetTempPath();
+            var menu = new ShellExtension.ContextMenu.FolderContextMenu();
+            typeof(SharpShell.SharpContextMenu.SharpContextMenu).GetProperty("SelectedItemPaths").SetValue(menu, new[] { folder });
+            // The name the client's listener is started with (DashboardApiTask), as MSMQConnector makes its queue path.
+            string queuePath = $@".\Private$\{$"{BelnoZo.Branding.BrandSettings.AppWndHandle}.WndMsgForm".Replace(" ", "")}-{Environment.UserName}";
+            var queue = new System.Messaging.MessageQueue(queuePath);
+            var expected = new Dictionary<string, string> { ["CreateDirectory"] = "CreateDirectory", ["SyncNow"] = "SyncNow", ["Disconnect"] = "Disconnect",
+                ["Connect"] = "Connect", ["Resolve"] = "SyncProblemHandler", ["GetLink"] = "GetLink", ["SendFolderLink"] = "SendFolderLink",
+                ["SendPrideRia"] = "SendFolderLink", ["Invite"] = "Invite", ["AddIgnore"] = "AddIgnore", ["RemoveIgnore"] = "RemoveIgnore",
+                ["Lock"] = "Lock", ["Unlock"] = "UnLock" };
+            var actual = new Dictionary<string, string>();
+            foreach (string item in expected.Keys)
+            {
+                typeof(ShellExtension.ContextMenu.Contextmenu).GetMethod(item + "_Click", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(menu, new object[] { null, EventArgs.Empty });
+                using (var message = queue.Receive(TimeSpan.FromSeconds(10)))
+                {
+                    Assert.Equal("Context", message.Label);
+                    message.BodyStream.Position = 0; // Mono leaves a received body at its end
+                    received.Invoke(connector, new[] { new System.Xml.Serialization.XmlSerializer(typeof(ShellExtension.Data.ContextEventMessage)).Deserialize(message.BodyStream) });
+                }
+                Assert.True(reached.TryTake(out string handled, 10000), item + " reached no handler");
+                actual[item] = handled;
+            }
+            Assert.Equal(expected.ToDictionary(e => e.Key, e => e.Value == "SyncProblemHandler" ? e.Value : e.Value + " " + folder), actual);
         }
     }
 }
