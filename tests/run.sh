@@ -4,5 +4,10 @@ set -euo pipefail
 cd "$(dirname "$0")/.."
 out="$PWD/tests/BelnoZo.Tests/bin/Debug/net48"
 dotnet build BelnoZo.sln -nologo -v q
+# Mono's System.Messaging (the context menu's queue) runs on a RabbitMQ broker on localhost: start it if it is down.
+if ! (echo >/dev/tcp/127.0.0.1/5672) 2>/dev/null; then
+  nohup /usr/sbin/rabbitmq-server >/tmp/rabbitmq.log 2>&1 &
+  for i in $(seq 60); do (echo >/dev/tcp/127.0.0.1/5672) 2>/dev/null && break; sleep 1; done
+fi
 export LD_LIBRARY_PATH="$out${LD_LIBRARY_PATH:+:$LD_LIBRARY_PATH}" MONO_IOMAP=all
 dotnet test tests/BelnoZo.Tests/BelnoZo.Tests.csproj --no-build -nologo
