@@ -84,7 +84,8 @@ namespace BelnoZoServer
                     return new object[] { new XElement("AccountInfo", new XElement("Name", a.Email), new XElement("FirstName", a.FirstName),
                         new XElement("LastName", a.LastName), new XElement("Email", a.Email), new XElement("Language", a.Language),
                         new XElement("BrandingID", a.Brand), new XElement("TwoFactorSecret", ""), new XElement("Confirmed", a.Confirmed ? "true" : "false"),
-                        new XElement("ConfirmationExpiryDateSeconds", expiry), new XElement("IsTrial", "false"), new XElement("TrialExpiryDateSeconds", "")) };
+                        new XElement("ConfirmationExpiryDateSeconds", expiry), new XElement("IsTrial", "false"), new XElement("TrialExpiryDateSeconds", "")),
+                        string.Equals(f["ExtendedInfo"], "true", StringComparison.OrdinalIgnoreCase) ? ServerInfo(a, f["CertKey"]) : null };
                 }
                 case "GetFileservers":
                 {
@@ -149,6 +150,18 @@ namespace BelnoZoServer
         {
             lock (store.Gate)
                 return new XElement("Settings", store.Settings.Select(s => new XElement("Setting", new XElement("Name", s.Key), new XElement("Value", s.Value))));
+        }
+
+        /// <summary>The account's client certificate as the client opens it: SSLTunnelCertHash under the short MD5 of the
+        /// password (Utilities.Crypter.ShortMD5), SSLTunnelCert under the CertKey a single sign-on client sends, else the same.</summary>
+        private static XElement ServerInfo(Account a, string certKey)
+        {
+            var c = a.ClientCertificate ?? (a.ClientCertificate = Certificate.Issue("CN=" + a.Email)).Value;
+            string hash;
+            using (var md5 = System.Security.Cryptography.MD5.Create())
+                hash = string.Concat(md5.ComputeHash(System.Text.Encoding.UTF8.GetBytes(a.Password)).Select(b => b.ToString("x2"))).Substring(0, 30);
+            string Pfx(string password) => Convert.ToBase64String(Certificate.Pfx(c.Keys, c.Certificate, a.Email, password));
+            return new XElement("ServerInfo", new XElement("SSLTunnelCert", Pfx(string.IsNullOrWhiteSpace(certKey) ? hash : certKey)), new XElement("SSLTunnelCertHash", Pfx(hash)));
         }
 
         private Account Caller(NameValueCollection f) => store.ByToken(f["Token"]) ?? throw new Fail(NotLoggedIn, "Not logged in");

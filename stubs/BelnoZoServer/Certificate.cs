@@ -1,6 +1,7 @@
 // Part of the stand-in for the BelnoZo servers: the TLS certificate of its https/wss listener. A self-signed
 // certificate for 127.0.0.1/localhost is made at run time (Mono lacks CertificateRequest, so with BouncyCastle);
 // given a folder, it is kept there as server.pfx (reused on the next start) and server.pem (to trust it).
+// Also each account's client (SSL tunnel) certificate, handed out as PKCS#12 under the password the client opens it with.
 using System;
 using System.IO;
 using System.Security.Cryptography.X509Certificates;
@@ -39,11 +40,18 @@ namespace BelnoZoServer
 
         private static byte[] Make()
         {
+            var (keys, certificate) = Issue("CN=127.0.0.1", new GeneralName(GeneralName.IPAddress, "127.0.0.1"), new GeneralName(GeneralName.DnsName, "localhost"));
+            return Pfx(keys, certificate, "server", Password);
+        }
+
+        /// <summary>A new key pair and a self-signed certificate for it (2 years).</summary>
+        public static (AsymmetricCipherKeyPair, Org.BouncyCastle.X509.X509Certificate) Issue(string subject, params GeneralName[] alternativeNames)
+        {
             var random = new SecureRandom();
             var generator = new RsaKeyPairGenerator();
             generator.Init(new KeyGenerationParameters(random, 2048));
             AsymmetricCipherKeyPair keys = generator.GenerateKeyPair();
-            var name = new X509Name("CN=127.0.0.1");
+            var name = new X509Name(subject);
             var builder = new X509V3CertificateGenerator();
             builder.SetSerialNumber(BigInteger.ProbablePrime(120, random));
             builder.SetIssuerDN(name);
@@ -51,14 +59,19 @@ namespace BelnoZoServer
             builder.SetNotBefore(DateTime.UtcNow.AddDays(-1));
             builder.SetNotAfter(DateTime.UtcNow.AddYears(2));
             builder.SetPublicKey(keys.Public);
-            builder.AddExtension(X509Extensions.SubjectAlternativeName, false,
-                new GeneralNames(new[] { new GeneralName(GeneralName.IPAddress, "127.0.0.1"), new GeneralName(GeneralName.DnsName, "localhost") }));
-            var certificate = builder.Generate(new Asn1SignatureFactory("SHA256WITHRSA", keys.Private, random));
+            if (alternativeNames.Length > 0)
+                builder.AddExtension(X509Extensions.SubjectAlternativeName, false, new GeneralNames(alternativeNames));
+            return (keys, builder.Generate(new Asn1SignatureFactory("SHA256WITHRSA", keys.Private, random)));
+        }
+
+        /// <summary>Key and certificate as PKCS#12 bytes protected by password.</summary>
+        public static byte[] Pfx(AsymmetricCipherKeyPair keys, Org.BouncyCastle.X509.X509Certificate certificate, string alias, string password)
+        {
             var store = new Pkcs12StoreBuilder().Build();
-            store.SetKeyEntry("server", new AsymmetricKeyEntry(keys.Private), new[] { new X509CertificateEntry(certificate) });
+            store.SetKeyEntry(alias, new AsymmetricKeyEntry(keys.Private), new[] { new X509CertificateEntry(certificate) });
             using (var stream = new MemoryStream())
             {
-                store.Save(stream, Password.ToCharArray(), random);
+                store.Save(stream, password.ToCharArray(), new SecureRandom());
                 return stream.ToArray();
             }
         }

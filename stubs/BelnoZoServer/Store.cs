@@ -16,6 +16,8 @@ namespace BelnoZoServer
         public string Email, Password, FirstName, LastName, Language = "en", Brand = "";
         public bool Confirmed;
         public DateTime Created = DateTime.UtcNow;
+        /// <summary>The account's client (SSL tunnel) key and certificate, made on first request.</summary>
+        public (Org.BouncyCastle.Crypto.AsymmetricCipherKeyPair Keys, Org.BouncyCastle.X509.X509Certificate Certificate)? ClientCertificate;
     }
 
     public class Permission

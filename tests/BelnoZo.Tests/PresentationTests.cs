@@ -185,5 +185,23 @@ namespace BelnoZo.Tests
             WaitFor(() => AccountFactory.getInstance().getByEmail(BusinessHome.Email).LogonStatus == LogonStatus.LoggedOn, "the account logged on");
             Assert.False(string.IsNullOrEmpty(account.Token));
         }
+
+        [Fact]
+        public void Log_on_from_the_Logon_screen_opens_the_account_certificate_from_the_server()
+        {
+            Account account = home.LogOn();
+            account.Token = account.ClientCertificate = null;
+            account.LogonStatus = LogonStatus.LoggedOff;
+            AccountFactory.getInstance().Update(account);
+            DaldeNor.CurrentEnvironment.InitializeDomainProvider(new FakeForm<DaldeNor.IActiveDirectoryDomainProvider>().Form); // no domain, as the program's start asks the OS
+            var screen = new FakeForm<ILogon>();
+            GUIManager.createController(GUIManager.createInvoker<ILogon>(screen.Form));
+
+            screen.Raise("logonClicked", BusinessHome.Email, BusinessHome.Password, null, false);
+
+            WaitFor(() => screen.Called("Close"), "the logon screen closed after the logon");
+            Assert.Equal(LogonStatus.LoggedOn, account.LogonStatus);
+            Assert.Equal("CN=" + BusinessHome.Email, account.Certificate.Subject);
+        }
     }
 }
