@@ -72,6 +72,7 @@ namespace BelnoZo.Business
                 if (_drive == null)
                     _drive = vDriveFactory.create(Type, LocalReplicaFactory.FileSystem);
                 _drive.Key = Key;
+                _drive.Label = _drive.Label ?? WorkspaceFactory.getInstance().getByLocalReplica(this)?.Label; // drives are made and opened by their workspace's label
                 _drive.DataLocation = DataLocation;
                 _drive.MountPoint = string.IsNullOrEmpty(CurrentPath) ? PreferredPath : CurrentPath;
                 if (_drive is VirtualDrive.WebDAV.vDrive web && Credentials != null)

@@ -12,7 +12,7 @@ namespace BelnoZoServer
 {
     public class ApiService
     {
-        private const int Success = 1, InvalidTask = 1005, FileserverNotFound = 2002, InvalidEmailAddress = 4003,
+        private const int Success = 1, InvalidTask = 1005, FileserverNotFound = 2002, FileOrFolderDoesNotExist = 2003, RequiredPath = 3032, InvalidEmailAddress = 4003,
             NotLoggedIn = 4004, UnauthorizedAction = 4006, FileserverLabelExists = 4018, InvalidFileserverLabel = 4020;
         private static readonly Regex LabelRule = new Regex(@"^[^\x00-\x1f/\\:*?""<>|.][^\x00-\x1f/\\:*?""<>|]{0,63}$"); // a label names a folder
         private readonly Store store;
@@ -129,6 +129,29 @@ namespace BelnoZoServer
                             new XElement("CreationTstamp", m.Created.ToString("yyyy-MM-dd HH:mm:ss"))),
                         // A message posted as a whole Body element carries its fields as they are.
                         new XElement("Body", m.Body.Name == "Body" ? (object)m.Body.Elements() : m.Body)))) };
+                }
+                case "CreateLock":
+                case "UnLock":
+                {
+                    var a = Caller(f);
+                    var ws = store.ByName(f["FileserverName"]);
+                    var permission = store.PermissionOf(ws, a);
+                    if (permission == null) throw new Fail(FileserverNotFound, "Fileserver not found");
+                    var lockPath = Store.Norm(f["Path"]);
+                    if (lockPath == "") throw new Fail(RequiredPath, "Path required");
+                    ws.Locks.TryGetValue(lockPath, out var held);
+                    if (held != null && !string.Equals(held.Email, a.Email, StringComparison.OrdinalIgnoreCase))
+                        throw new Fail(UnauthorizedAction, "Locked by " + held.Email);
+                    if (task == "UnLock")
+                    {
+                        if (held == null) throw new Fail(FileOrFolderDoesNotExist, "No lock on " + lockPath);
+                        ws.Locks.Remove(lockPath);
+                        return new object[0];
+                    }
+                    if (permission.Access != "ReadWrite") throw new Fail(UnauthorizedAction, "No write access");
+                    if (!int.TryParse(f["Duration"], out var seconds) || seconds <= 0) throw new Fail(UnauthorizedAction, "Invalid duration");
+                    ws.Locks[lockPath] = new PathLock { Path = lockPath, Email = a.Email, Location = location, Expiry = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + seconds };
+                    return new object[0];
                 }
                 case "GetClientSettings":
                     return new object[] { SettingsElement() };

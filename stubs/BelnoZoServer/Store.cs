@@ -43,12 +43,31 @@ namespace BelnoZoServer
         public Guid Location;
     }
 
+    public class PathLock
+    {
+        public string Path, Email;
+        public Guid Location;
+        public long Expiry; // unix seconds
+    }
+
     public class Workspace
     {
         public string Name, Label, OwnerEmail;
         public readonly List<Permission> Permissions = new List<Permission>();
         public readonly Dictionary<string, Node> Nodes = new Dictionary<string, Node>();
         public readonly List<Change> Changes = new List<Change>();
+        private readonly Dictionary<string, PathLock> locks = new Dictionary<string, PathLock>();
+        /// <summary>The locks held now, by path (expired ones are dropped).</summary>
+        public Dictionary<string, PathLock> Locks
+        {
+            get
+            {
+                var now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+                foreach (var gone in locks.Values.Where(l => l.Expiry <= now).ToList())
+                    locks.Remove(gone.Path);
+                return locks;
+            }
+        }
         public DateTime LastChange = DateTime.UtcNow;
         public long Size => Nodes.Values.Sum(n => (long)n.Data.Length);
     }

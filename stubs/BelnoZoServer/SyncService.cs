@@ -124,6 +124,9 @@ namespace BelnoZoServer
             }
         }
 
+        private static Sync.Shared.Messaging.Messages.Objects.Lock Lock(string workspace, PathLock l) =>
+            new Sync.Shared.Messaging.Messages.Objects.Lock(workspace, l.Email, l.Path, l.Expiry, l.Location.ToString());
+
         private async Task<IResponseMessage> Answer(SyncSocket socket, IRequestMessage message)
         {
             var id = message.ID;
@@ -155,8 +158,11 @@ namespace BelnoZoServer
                     return new ACK(id, ResponseCode.Success);
                 case Req.GetLocks getLocks:
                     lock (store.Gate)
-                        Workspace(account, getLocks.WorkspaceName);
-                    return new Resp.GetLocks(id, new List<Sync.Shared.Messaging.Messages.Objects.Lock>()); // no task makes locks yet
+                        return new Resp.GetLocks(id, Workspace(account, getLocks.WorkspaceName).Locks.Values.Select(l => Lock(getLocks.WorkspaceName, l)).ToList());
+                case Req.GetLock getLock:
+                    lock (store.Gate)
+                        return Workspace(account, getLock.WorkspaceName).Locks.TryGetValue(Store.Norm(getLock.Path), out var held)
+                            ? new Resp.GetLock(id, Lock(getLock.WorkspaceName, held)) : new Resp.GetLock(id, ResponseCode.NodeNotFound);
                 case Req.SyncRequest request:
                     lock (store.Gate)
                     {

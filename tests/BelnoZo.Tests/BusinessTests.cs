@@ -35,6 +35,7 @@ namespace BelnoZo.Tests
             ("r", "User", "WorkspaceID, Name, AccountName, Email, AccessType, AllowFolderLink, AllowInvite, AllowWidget, Status"),
             ("l", "LocalSetting", "Name, Value"),
             ("l", "LocalReplica", "Type, CurrentPath, PreferredPath, DataLocation, AutoSyncInterval, FileSystemSyncDelay, Version"),
+            ("l", "Synchronizer", "WorkspaceArchiveDir, LocalRootAlias"),
         };
 
         public BusinessHome()

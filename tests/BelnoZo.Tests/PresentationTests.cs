@@ -203,5 +203,48 @@ namespace BelnoZo.Tests
             Assert.Equal(LogonStatus.LoggedOn, account.LogonStatus);
             Assert.Equal("CN=" + BusinessHome.Email, account.Certificate.Subject);
         }
+
+        /// <summary>A new workspace of the logged-on account imported as a synced folder, as the dashboard's import does.</summary>
+        private BelnoZo.Business.Workspace ImportedWorkspace(out string pFolder)
+        {
+            Account account = home.LogOn();
+            account.LogonStatus = LogonStatus.LoggedOn;
+            AccountFactory.getInstance().Update(account);
+            var created = new BelnoZo.Business.API.CreateVaultApiTask(account, "Folder" + Guid.NewGuid().ToString("N").Substring(0, 6)).send();
+            var workspace = WorkspaceTask.getInstance().CreateFromXml(created.ResponseXML, account);
+            // As the program's start (017 AppConfig) sets them: Windows paths, and the OS file system part (supplied here).
+            IO.Path.GlobalPathFactory.SetFactories(new IO.filesystem.windows.Path.WindowsRootlessPathFactory(), new IO.filesystem.windows.Path.WindowsRelativePathFactory());
+            LocalReplicaFactory.FileSystem = new FakeForm<IO.Filesystem.IFilesystem>().Form;
+            Logging.LogManager.Initialize(new Logging.NLog.DashboardNLogManagerInitializer()); // as LoggingTask.init at the start: per-workspace logs
+            pFolder = Directory.CreateDirectory(Path.Combine(home.Dir, workspace.Name)).FullName; // the folder the user picked
+            Assert.True(WorkspaceTask.getInstance().activateDirectory(workspace, pFolder));
+            WaitFor(() => LocalReplicaFactory.getInstance().getByWorkspace(workspace).Mounted, "the folder was opened as the workspace's replica");
+            return workspace;
+        }
+
+        [Fact]
+        public void Lock_and_unlock_an_item_from_its_screens()
+        {
+            var workspace = ImportedWorkspace(out string folder);
+            string file = Path.Combine(folder, "plan.txt");
+            File.WriteAllText(file, "v1");
+            LockManager.Instance.Initialize(new IO.filesystem.windows.Locking.WindowsLockedPathFactory(new FakeForm<IO.Filesystem.IFilesystemLocking>().Form));
+            var lockScreen = new FakeForm<ILockItem> { Answer = (name, args) => name == "GetDuration" ? (object)60 : null };
+            new LockItemController(GUIManager.createInvoker<ILockItem>(lockScreen.Form), new BelnoZo.Presentation.FormInfo.LockFormInfo(file));
+
+            lockScreen.Raise("load");
+            lockScreen.Raise("LockClicked");
+
+            WaitFor(() => lockScreen.Called("Close"), "the lock screen closed after locking");
+            var held = Assert.Single(home.Server.Store.ByName(workspace.Name).Locks.Values);
+            Assert.Equal("plan.txt", held.Path);
+
+            var unlockScreen = new FakeForm<IUnlockItem>();
+            new UnlockItemController(GUIManager.createInvoker<IUnlockItem>(unlockScreen.Form), new BelnoZo.Presentation.FormInfo.UnlockFormInfo(file));
+            unlockScreen.Raise("load"); // a lock of this location is released at once
+
+            WaitFor(() => unlockScreen.Called("Close"), "the unlock screen closed after unlocking");
+            Assert.Empty(home.Server.Store.ByName(workspace.Name).Locks);
+        }
     }
 }

@@ -16,8 +16,9 @@ namespace Client.Workspace.Enums
         // Added: names the business layer (065, 064) stores, parses and switches on; kinds of their own.
         Auto, SparseImageDrive, SparseImage, SafetySync, WindowsOnDemandFilesystem, ArchiveReadOnly, Unknown,
         // Added: names the presentation layer (068) stores and switches on; kinds of their own, but for WebDAV's spelling.
-        ActiveDirectory, CreateEmptyIfNotExists, DRIVE_NOT_CACHED, ExistingImage, FOLDER_SYNC_REPLICA, MacSparseImage,
+        CreateEmptyIfNotExists, DRIVE_NOT_CACHED, ExistingImage, FOLDER_SYNC_REPLICA, MacSparseImage,
         None, SYNCED_FOLDER, VDR_NOVDRIVE, VDR_VDRIVE, VDR_VDRIVEALTERED, VDR_VDRIVEREADONLY, VDR_VDRIVEREADONLYALTERED,
-        WEB_DRIVE, WebDav = WebDAV
+        WEB_DRIVE, WebDav = WebDAV,
+        ActiveDirectory = Directory // the synced folder 068 imports (WorkspaceTask.setupDirectory) is the Directory drive vDriveFactory makes
     }
 }
