@@ -12,7 +12,7 @@ namespace BelnoZoServer
 {
     public class ApiService
     {
-        private const int Success = 1, InvalidTask = 1005, FileserverNotFound = 2002, InvalidEmailAddress = 4003,
+        private const int Success = 1, InvalidTask = 1005, FileserverNotFound = 2002, FileOrFolderDoesNotExist = 2003, RequiredPath = 3032, InvalidEmailAddress = 4003,
             NotLoggedIn = 4004, UnauthorizedAction = 4006, FileserverLabelExists = 4018, InvalidFileserverLabel = 4020;
         private static readonly Regex LabelRule = new Regex(@"^[^\x00-\x1f/\\:*?""<>|.][^\x00-\x1f/\\:*?""<>|]{0,63}$"); // a label names a folder
         private readonly Store store;
@@ -84,7 +84,8 @@ namespace BelnoZoServer
                     return new object[] { new XElement("AccountInfo", new XElement("Name", a.Email), new XElement("FirstName", a.FirstName),
                         new XElement("LastName", a.LastName), new XElement("Email", a.Email), new XElement("Language", a.Language),
                         new XElement("BrandingID", a.Brand), new XElement("TwoFactorSecret", ""), new XElement("Confirmed", a.Confirmed ? "true" : "false"),
-                        new XElement("ConfirmationExpiryDateSeconds", expiry), new XElement("IsTrial", "false"), new XElement("TrialExpiryDateSeconds", "")) };
+                        new XElement("ConfirmationExpiryDateSeconds", expiry), new XElement("IsTrial", "false"), new XElement("TrialExpiryDateSeconds", "")),
+                        string.Equals(f["ExtendedInfo"], "true", StringComparison.OrdinalIgnoreCase) ? ServerInfo(a, f["CertKey"]) : null };
                 }
                 case "GetFileservers":
                 {
@@ -129,6 +130,29 @@ namespace BelnoZoServer
                         // A message posted as a whole Body element carries its fields as they are.
                         new XElement("Body", m.Body.Name == "Body" ? (object)m.Body.Elements() : m.Body)))) };
                 }
+                case "CreateLock":
+                case "UnLock":
+                {
+                    var a = Caller(f);
+                    var ws = store.ByName(f["FileserverName"]);
+                    var permission = store.PermissionOf(ws, a);
+                    if (permission == null) throw new Fail(FileserverNotFound, "Fileserver not found");
+                    var lockPath = Store.Norm(f["Path"]);
+                    if (lockPath == "") throw new Fail(RequiredPath, "Path required");
+                    ws.Locks.TryGetValue(lockPath, out var held);
+                    if (held != null && !string.Equals(held.Email, a.Email, StringComparison.OrdinalIgnoreCase))
+                        throw new Fail(UnauthorizedAction, "Locked by " + held.Email);
+                    if (task == "UnLock")
+                    {
+                        if (held == null) throw new Fail(FileOrFolderDoesNotExist, "No lock on " + lockPath);
+                        ws.Locks.Remove(lockPath);
+                        return new object[0];
+                    }
+                    if (permission.Access != "ReadWrite") throw new Fail(UnauthorizedAction, "No write access");
+                    if (!int.TryParse(f["Duration"], out var seconds) || seconds <= 0) throw new Fail(UnauthorizedAction, "Invalid duration");
+                    ws.Locks[lockPath] = new PathLock { Path = lockPath, Email = a.Email, Location = location, Expiry = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + seconds };
+                    return new object[0];
+                }
                 case "GetClientSettings":
                     return new object[] { SettingsElement() };
                 case "GetServiceStatus":
@@ -149,6 +173,18 @@ namespace BelnoZoServer
         {
             lock (store.Gate)
                 return new XElement("Settings", store.Settings.Select(s => new XElement("Setting", new XElement("Name", s.Key), new XElement("Value", s.Value))));
+        }
+
+        /// <summary>The account's client certificate as the client opens it: SSLTunnelCertHash under the short MD5 of the
+        /// password (Utilities.Crypter.ShortMD5), SSLTunnelCert under the CertKey a single sign-on client sends, else the same.</summary>
+        private static XElement ServerInfo(Account a, string certKey)
+        {
+            var c = a.ClientCertificate ?? (a.ClientCertificate = Certificate.Issue("CN=" + a.Email)).Value;
+            string hash;
+            using (var md5 = System.Security.Cryptography.MD5.Create())
+                hash = string.Concat(md5.ComputeHash(System.Text.Encoding.UTF8.GetBytes(a.Password)).Select(b => b.ToString("x2"))).Substring(0, 30);
+            string Pfx(string password) => Convert.ToBase64String(Certificate.Pfx(c.Keys, c.Certificate, a.Email, password));
+            return new XElement("ServerInfo", new XElement("SSLTunnelCert", Pfx(string.IsNullOrWhiteSpace(certKey) ? hash : certKey)), new XElement("SSLTunnelCertHash", Pfx(hash)));
         }
 
         private Account Caller(NameValueCollection f) => store.ByToken(f["Token"]) ?? throw new Fail(NotLoggedIn, "Not logged in");

@@ -185,5 +185,66 @@ namespace BelnoZo.Tests
             WaitFor(() => AccountFactory.getInstance().getByEmail(BusinessHome.Email).LogonStatus == LogonStatus.LoggedOn, "the account logged on");
             Assert.False(string.IsNullOrEmpty(account.Token));
         }
+
+        [Fact]
+        public void Log_on_from_the_Logon_screen_opens_the_account_certificate_from_the_server()
+        {
+            Account account = home.LogOn();
+            account.Token = account.ClientCertificate = null;
+            account.LogonStatus = LogonStatus.LoggedOff;
+            AccountFactory.getInstance().Update(account);
+            DaldeNor.CurrentEnvironment.InitializeDomainProvider(new FakeForm<DaldeNor.IActiveDirectoryDomainProvider>().Form); // no domain, as the program's start asks the OS
+            var screen = new FakeForm<ILogon>();
+            GUIManager.createController(GUIManager.createInvoker<ILogon>(screen.Form));
+
+            screen.Raise("logonClicked", BusinessHome.Email, BusinessHome.Password, null, false);
+
+            WaitFor(() => screen.Called("Close"), "the logon screen closed after the logon");
+            Assert.Equal(LogonStatus.LoggedOn, account.LogonStatus);
+            Assert.Equal("CN=" + BusinessHome.Email, account.Certificate.Subject);
+        }
+
+        /// <summary>A new workspace of the logged-on account imported as a synced folder, as the dashboard's import does.</summary>
+        private BelnoZo.Business.Workspace ImportedWorkspace(out string pFolder)
+        {
+            Account account = home.LogOn();
+            account.LogonStatus = LogonStatus.LoggedOn;
+            AccountFactory.getInstance().Update(account);
+            var created = new BelnoZo.Business.API.CreateVaultApiTask(account, "Folder" + Guid.NewGuid().ToString("N").Substring(0, 6)).send();
+            var workspace = WorkspaceTask.getInstance().CreateFromXml(created.ResponseXML, account);
+            // As the program's start (017 AppConfig) sets them: Windows paths, and the OS file system part (supplied here).
+            IO.Path.GlobalPathFactory.SetFactories(new IO.filesystem.windows.Path.WindowsRootlessPathFactory(), new IO.filesystem.windows.Path.WindowsRelativePathFactory());
+            LocalReplicaFactory.FileSystem = new FakeForm<IO.Filesystem.IFilesystem>().Form;
+            Logging.LogManager.Initialize(new Logging.NLog.DashboardNLogManagerInitializer()); // as LoggingTask.init at the start: per-workspace logs
+            pFolder = Directory.CreateDirectory(Path.Combine(home.Dir, workspace.Name)).FullName; // the folder the user picked
+            Assert.True(WorkspaceTask.getInstance().activateDirectory(workspace, pFolder));
+            WaitFor(() => LocalReplicaFactory.getInstance().getByWorkspace(workspace).Mounted, "the folder was opened as the workspace's replica");
+            return workspace;
+        }
+
+        [Fact]
+        public void Lock_and_unlock_an_item_from_its_screens()
+        {
+            var workspace = ImportedWorkspace(out string folder);
+            string file = Path.Combine(folder, "plan.txt");
+            File.WriteAllText(file, "v1");
+            LockManager.Instance.Initialize(new IO.filesystem.windows.Locking.WindowsLockedPathFactory(new FakeForm<IO.Filesystem.IFilesystemLocking>().Form));
+            var lockScreen = new FakeForm<ILockItem> { Answer = (name, args) => name == "GetDuration" ? (object)60 : null };
+            new LockItemController(GUIManager.createInvoker<ILockItem>(lockScreen.Form), new BelnoZo.Presentation.FormInfo.LockFormInfo(file));
+
+            lockScreen.Raise("load");
+            lockScreen.Raise("LockClicked");
+
+            WaitFor(() => lockScreen.Called("Close"), "the lock screen closed after locking");
+            var held = Assert.Single(home.Server.Store.ByName(workspace.Name).Locks.Values);
+            Assert.Equal("plan.txt", held.Path);
+
+            var unlockScreen = new FakeForm<IUnlockItem>();
+            new UnlockItemController(GUIManager.createInvoker<IUnlockItem>(unlockScreen.Form), new BelnoZo.Presentation.FormInfo.UnlockFormInfo(file));
+            unlockScreen.Raise("load"); // a lock of this location is released at once
+
+            WaitFor(() => unlockScreen.Called("Close"), "the unlock screen closed after unlocking");
+            Assert.Empty(home.Server.Store.ByName(workspace.Name).Locks);
+        }
     }
 }
