@@ -7,6 +7,7 @@ using System.Collections.Specialized;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
+using IO;
 
 namespace BelnoZoServer
 {
@@ -153,6 +154,35 @@ namespace BelnoZoServer
                     ws.Locks[lockPath] = new PathLock { Path = lockPath, Email = a.Email, Location = location, Expiry = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + seconds };
                     return new object[0];
                 }
+                case "GetPrideRia":
+                case "GetFolderLink":
+                {
+                    var a = Caller(f);
+                    var ws = store.ByName(f["FileserverName"]);
+                    var permission = store.PermissionOf(ws, a);
+                    if (permission == null) throw new Fail(FileserverNotFound, "Fileserver not found");
+                    if (!permission.AllowFolderLink) throw new Fail(UnauthorizedAction, "No link rights");
+                    var folder = task == "GetFolderLink";
+                    var linkPath = Store.Norm(f["Path"]);
+                    if (!(ws.Nodes.TryGetValue(linkPath, out var node) ? node.Type == (folder ? NodeType.Directory : NodeType.File) : folder && linkPath == ""))
+                        throw new Fail(FileOrFolderDoesNotExist, (folder ? "No folder " : "No file ") + linkPath);
+                    var link = new Link { Workspace = ws.Name, Path = linkPath, Email = a.Email, Folder = folder, Password = f["AccessPassword"],
+                        ExpiryDays = int.TryParse(f["ExpiryDays"], out var days) ? days : -1, ExpiryDownloads = int.TryParse(f["ExpiryDownloads"], out var n) ? n : -1 };
+                    store.Links.Add(link);
+                    return new object[] { new XElement(folder ? "FolderLink" : "PrideRia", baseUrl + "/link/" + link.Token) };
+                }
+                case "ls":
+                {
+                    var ws = store.ByName(f["FileserverName"]);
+                    if (store.PermissionOf(ws, Caller(f)) == null) throw new Fail(FileserverNotFound, "Fileserver not found");
+                    var lsPath = Store.Norm(f["Path"]);
+                    var listed = ws.Nodes.TryGetValue(lsPath, out var one) && one.Type == NodeType.File ? new[] { one }
+                        : lsPath == "" || one != null ? ws.Nodes.Values.Where(x => Store.Parent(x.Path) == lsPath).ToArray()
+                        : throw new Fail(FileOrFolderDoesNotExist, "No such path " + lsPath);
+                    return new object[] { new XElement("FileInfos", listed.Select(x => new XElement("FileInfo", new XElement("Name", x.Path.Substring(x.Path.LastIndexOf('/') + 1)),
+                        new XElement("Path", "/" + x.Path), new XElement("IsFolder", x.Type == NodeType.Directory), new XElement("Size", x.Data.Length),
+                        new XElement("LastModifiedDstamp", x.Mtime)))) };
+                }
                 case "GetClientSettings":
                     return new object[] { SettingsElement() };
                 case "GetServiceStatus":
@@ -167,6 +197,13 @@ namespace BelnoZoServer
                 default:
                     throw new Fail(InvalidTask, "Unknown task " + task);
             }
+        }
+
+        /// <summary>The JSON reply of /api/controller/Client/Version/{brand}/{os}: the client release the store offers.</summary>
+        public string ClientVersion()
+        {
+            lock (store.Gate)
+                return $"{{\"status\":200,\"message\":\"success\",\"data\":{{\"availableVersion\":\"{store.AvailableVersion}\",\"forceVersion\":\"{store.ForceVersion}\",\"deadline\":\"{store.UpdateDeadline}\"}}}}";
         }
 
         public XElement SettingsElement()

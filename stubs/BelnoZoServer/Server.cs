@@ -64,9 +64,10 @@ namespace BelnoZoServer
             var request = e.Request;
             var path = request.Url.AbsolutePath;
             var form = HttpUtility.ParseQueryString(request.Url.Query);
+            var version = path.StartsWith("/api/controller/Client/Version/");
             if (path.StartsWith("/api/controller/Client/Settings/"))
                 form["Task"] = "GetClientSettings";
-            else if (path != "/ctrller/api.php" && path != "/storage/api.php")
+            else if (!version && path != "/ctrller/api.php" && path != "/storage/api.php")
             {
                 e.Response.StatusCode = 404;
                 e.Response.Close();
@@ -75,8 +76,8 @@ namespace BelnoZoServer
             if (request.HasEntityBody)
                 using (var reader = new StreamReader(request.InputStream, Encoding.UTF8))
                     form.Add(HttpUtility.ParseQueryString(reader.ReadToEnd()));
-            var bytes = Encoding.UTF8.GetBytes(api.Handle(path, form, request.Url.GetLeftPart(UriPartial.Authority)));
-            e.Response.ContentType = "text/xml; charset=utf-8";
+            var bytes = Encoding.UTF8.GetBytes(version ? api.ClientVersion() : api.Handle(path, form, request.Url.GetLeftPart(UriPartial.Authority)));
+            e.Response.ContentType = version ? "application/json; charset=utf-8" : "text/xml; charset=utf-8";
             e.Response.ContentLength64 = bytes.Length;
             e.Response.OutputStream.Write(bytes, 0, bytes.Length);
             e.Response.Close();

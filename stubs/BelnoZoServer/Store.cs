@@ -72,6 +72,14 @@ namespace BelnoZoServer
         public long Size => Nodes.Values.Sum(n => (long)n.Data.Length);
     }
 
+    /// <summary>A share link made on a file (GetPrideRia) or folder (GetFolderLink); -1 = no limit.</summary>
+    public class Link
+    {
+        public string Token = Guid.NewGuid().ToString("N"), Workspace, Path, Email, Password;
+        public bool Folder;
+        public int ExpiryDays = -1, ExpiryDownloads = -1;
+    }
+
     public class PipeMessage
     {
         public long Seq;
@@ -103,6 +111,9 @@ namespace BelnoZoServer
         public readonly Dictionary<(string, Guid), long> Confirmed = new Dictionary<(string, Guid), long>();
         public readonly Dictionary<Guid, SyncSession> Sessions = new Dictionary<Guid, SyncSession>();
         public readonly Dictionary<string, string> Settings = new Dictionary<string, string>();
+        public readonly List<Link> Links = new List<Link>();
+        /// <summary>The client release offered: newest, oldest still allowed, and the unix time that is enforced from ("" = none).</summary>
+        public string AvailableVersion = "", ForceVersion = "", UpdateDeadline = "";
         private long seq;
 
         public long NextSeq() => ++seq;

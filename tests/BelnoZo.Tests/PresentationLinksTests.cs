@@ -1,0 +1,154 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Reflection;
+using BelnoZo.Business;
+using BelnoZo.Presentation;
+using BelnoZo.Presentation.FormInfo;
+using BelnoZo.Presentation.Interfaces;
+using Xunit;
+using static BelnoZo.Tests.PresentationTests;
+
+namespace BelnoZo.Tests
+{
+    /// <summary>Screen jobs of links (job 9), client updates (16) and logs (17), through their controllers and the business layer.</summary>
+    [Collection("Table databases")]
+    public class PresentationLinksTests : IClassFixture<BusinessHome>
+    {
+        private readonly BusinessHome home;
+
+        public PresentationLinksTests(BusinessHome pHome)
+        {
+            home = pHome;
+            home.Use();
+            TestToolkit.Install();
+        }
+
+        /// <summary>A new workspace of the logged-on account imported as a synced folder (as PresentationTests.ImportedWorkspace).</summary>
+        private BelnoZo.Business.Workspace ImportedWorkspace(out string pFolder)
+        {
+            Account account = home.LogOn();
+            account.LogonStatus = LogonStatus.LoggedOn;
+            AccountFactory.getInstance().Update(account);
+            var created = new BelnoZo.Business.API.CreateVaultApiTask(account, "Folder" + Guid.NewGuid().ToString("N").Substring(0, 6)).send();
+            var workspace = WorkspaceTask.getInstance().CreateFromXml(created.ResponseXML, account);
+            IO.Path.GlobalPathFactory.SetFactories(new IO.filesystem.windows.Path.WindowsRootlessPathFactory(), new IO.filesystem.windows.Path.WindowsRelativePathFactory());
+            LocalReplicaFactory.FileSystem = new FakeForm<IO.Filesystem.IFilesystem>().Form;
+            Logging.LogManager.Initialize(new Logging.NLog.DashboardNLogManagerInitializer());
+            pFolder = Directory.CreateDirectory(Path.Combine(home.Dir, workspace.Name)).FullName;
+            Assert.True(WorkspaceTask.getInstance().activateDirectory(workspace, pFolder));
+            WaitFor(() => LocalReplicaFactory.getInstance().getByWorkspace(workspace).Mounted, "the folder was opened as the workspace's replica");
+            // The open goes on (vault, connect; here it fails, reported to the stand-in): ended before the test ends and the stand-in stops.
+            WaitFor(() => { lock (TestToolkit.Notified) return workspace.ConnectStatus == WorkspaceConnectState.Connected
+                || TestToolkit.Notified.OfType<BelnoZo.Presentation.Notifications.MountFailedNotification>().Any(n => n.TextFormatArgs.Contains(workspace.Label)); }, "the open of the workspace ended");
+            return workspace;
+        }
+
+        [Fact]
+        public void Get_a_link_for_a_file_from_the_GetLink_screen_copies_the_link_the_server_made()
+        {
+            var workspace = ImportedWorkspace(out string folder);
+            string file = Path.Combine(folder, "plan.txt");
+            File.WriteAllText(file, "v1");
+            var store = home.Server.Store;
+            lock (store.Gate) // the file as a sync uploaded it
+                store.Put(store.ByName(workspace.Name), "plan.txt", IO.NodeType.File, 0, 0, new byte[] { 1 }, "h1", Guid.Empty);
+            var clipboard = new FakeForm<Utilities.Interfaces.IClipboard>();
+            UsePlatform(clipboard.Form);
+            var screen = new FakeForm<IGetLink>();
+            new GetLinkController(GUIManager.createInvoker<IGetLink>(screen.Form), new GetLinkFormInfo(file));
+
+            screen.Raise("load");
+            WaitFor(() => screen.Called("activate"), "the screen found the file's workspace and account");
+            screen.Raise("copyToClipboardClicked", 7, -1, false, "", "", false);
+
+            WaitFor(() => screen.Called("Close"), "the screen closed once the link was copied");
+            BelnoZoServer.Link link;
+            lock (store.Gate) link = Assert.Single(store.Links, l => l.Workspace == workspace.Name);
+            Assert.Equal(("plan.txt", false, 7, -1), (link.Path, link.Folder, link.ExpiryDays, link.ExpiryDownloads));
+            Assert.True(clipboard.Called("SetText", a => ((string)a[0]).EndsWith("/link/" + link.Token)), "the link is on the clipboard");
+        }
+
+        /// <summary>The toolkit as WPF's is to GUIManager.show: it hands over the view named (here a test's form) and shows it.</summary>
+        private class FormsToolkit : TestToolkit, IGUIManager
+        {
+            public readonly Dictionary<string, object> Forms = new Dictionary<string, object>();
+            public readonly List<object> Shown = new List<object>();
+            object IGUIManager.createGui(string pName) { lock (Forms) return Forms.TryGetValue(pName, out var form) ? form : null; }
+            void IGUIManager.show(object pGui) { lock (Shown) Shown.Add(pGui); }
+        }
+
+        /// <summary>A form of the name of the toolkit's view, as GUIManager finds its invoker and controller by that name.</summary>
+        public interface UpdateAvailable : IUpdateAvailable { }
+
+        [Fact]
+        public void Check_for_updates_from_the_About_screen_shows_the_newer_version_the_server_offers()
+        {
+            Utilities.ProxyManager.initialize(new ProxyCreator()); // as the program's start does
+            UsePlatform(new FakeForm<Utilities.Interfaces.IProxyDetector>().Form); // the OS finds no proxy
+            var version = BelnoZo.Business.Settings.ClientVersion;
+            var store = home.Server.Store;
+            lock (store.Gate)
+            {
+                store.AvailableVersion = new Version(version.Major + 1, 0, 0, 0).ToString();
+                store.UpdateDeadline = DateTimeOffset.Now.AddDays(3).ToUnixTimeSeconds().ToString();
+            }
+            var about = new FakeForm<IAbout>();
+            var offered = new FakeForm<UpdateAvailable>();
+            GUIManager.createController(GUIManager.createInvoker<IAbout>(about.Form));
+            FieldInfo factory = typeof(GUIManager).GetField("_objConcreteFactory", BindingFlags.NonPublic | BindingFlags.Static);
+            object toolkit = factory.GetValue(null);
+            var forms = new FormsToolkit();
+            forms.Forms["UpdateAvailable"] = offered.Form;
+            factory.SetValue(null, forms);
+            try
+            {
+                about.Raise("checkForUpdatesClicked");
+
+                WaitFor(() => { lock (forms.Shown) return forms.Shown.Count == 1; }, "the UpdateAvailable form was shown");
+            }
+            finally
+            {
+                factory.SetValue(null, toolkit);
+                lock (store.Gate) store.AvailableVersion = store.UpdateDeadline = "";
+            }
+            Assert.IsType<BelnoZo.Presentation.Invokers.UpdateAvailableInvoker>(forms.Shown[0]);
+            Assert.True(offered.Called("setDaysRemaining", a => (int?)a[0] == 3), "the form got the days left to the deadline");
+            Assert.True(about.Called("ClearMessage"));
+        }
+
+        [Fact]
+        public void Export_logs_from_the_About_screen_packs_the_logs_and_databases_into_an_archive()
+        {
+            // As the program's start does: the OS file system part (supplied here), the proxy creator, then the logging.
+            IO.Filesystem.Filesystem.Init(new FakeForm<IO.Filesystem.IFilesystem> { Answer = (name, args) => name == "GetFilePathFromResources" ? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, (string)args[0]) : null }.Form);
+            Utilities.ProxyManager.initialize(new ProxyCreator());
+            UsePlatform(new FakeForm<Utilities.Interfaces.IProxyDetector>().Form);
+            LoggingTask.init();
+            Logging.LogManager.GetClassLogger(typeof(PresentationLinksTests)).Error("export me"); // a line in the logs
+            var before = Directory.GetFiles(BelnoZo.Business.Settings.TempDir, "*.zip");
+            var about = new FakeForm<IAbout>();
+            GUIManager.createController(GUIManager.createInvoker<IAbout>(about.Form));
+
+            about.Raise("exportLogsClicked");
+
+            List<string> names = null;
+            WaitFor(() => (names = Entries(Directory.GetFiles(BelnoZo.Business.Settings.TempDir, "*.zip").Except(before).SingleOrDefault())) != null, "the archive was made");
+            Assert.Contains(names, n => n.StartsWith("logs/"));
+            Assert.Contains("roaming.db", names);
+        }
+
+        /// <summary>The entries of a finished zip; null while there is none or it is still being written.</summary>
+        private static List<string> Entries(string pZip)
+        {
+            try
+            {
+                using (var archive = new ZipArchive(File.OpenRead(pZip)))
+                    return archive.Entries.Select(e => e.FullName).ToList();
+            }
+            catch (Exception) { return null; }
+        }
+    }
+}
