@@ -153,6 +153,13 @@ namespace BelnoZoServer
                     ws.Locks[lockPath] = new PathLock { Path = lockPath, Email = a.Email, Location = location, Expiry = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + seconds };
                     return new object[0];
                 }
+                case "RemoveArchive": // the location's archive of the workspace: its next sync is a first, full one
+                {
+                    var ws = store.ByName(f["FileserverName"]);
+                    if (store.PermissionOf(ws, Caller(f)) == null) throw new Fail(FileserverNotFound, "Fileserver not found");
+                    store.Confirmed.Remove((ws.Name, location));
+                    return new object[0];
+                }
                 case "GetClientSettings":
                     return new object[] { SettingsElement() };
                 case "GetServiceStatus":

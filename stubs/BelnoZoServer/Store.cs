@@ -104,6 +104,7 @@ namespace BelnoZoServer
         public readonly Dictionary<Guid, SyncSession> Sessions = new Dictionary<Guid, SyncSession>();
         public readonly Dictionary<string, string> Settings = new Dictionary<string, string>();
         private long seq;
+        private static long lastName;
 
         public long NextSeq() => ++seq;
 
@@ -134,7 +135,8 @@ namespace BelnoZoServer
 
         public Workspace CreateWorkspace(Account owner, string label)
         {
-            var ws = new Workspace { Name = "fs" + (Workspaces.Count + 1), Label = label.Trim(), OwnerEmail = owner.Email };
+            // Names are unique across stand-ins in one process, as the server's are: the client's caches outlive a test's server.
+            var ws = new Workspace { Name = "fs" + System.Threading.Interlocked.Increment(ref lastName), Label = label.Trim(), OwnerEmail = owner.Email };
             ws.Permissions.Add(new Permission { Email = owner.Email });
             Workspaces.Add(ws);
             return ws;

@@ -1,0 +1,89 @@
+using System;
+using System.IO;
+using System.Linq;
+using BelnoZo.Business;
+using BelnoZo.Presentation;
+using BelnoZo.Presentation.FormInfo;
+using BelnoZo.Presentation.Interfaces;
+using Xunit;
+using static BelnoZo.Tests.PresentationTests;
+
+namespace BelnoZo.Tests
+{
+    /// <summary>The screens the Dashboard opens for a workspace (jobs 6, 7 and 8 of the presentation layer).</summary>
+    [Collection("Table databases")]
+    public class PresentationDashboardTests : IClassFixture<BusinessHome>
+    {
+        private readonly BusinessHome home;
+
+        public PresentationDashboardTests(BusinessHome pHome)
+        {
+            home = pHome;
+            home.Use();
+            TestToolkit.Install();
+        }
+
+        /// <summary>A new workspace of the logged-on account imported as a synced folder (as PresentationTests.ImportedWorkspace).</summary>
+        private BelnoZo.Business.Workspace ImportedWorkspace()
+        {
+            Account account = home.LogOn();
+            account.LogonStatus = LogonStatus.LoggedOn;
+            AccountFactory.getInstance().Update(account);
+            var created = new BelnoZo.Business.API.CreateVaultApiTask(account, "Folder" + Guid.NewGuid().ToString("N").Substring(0, 6)).send();
+            var workspace = WorkspaceTask.getInstance().CreateFromXml(created.ResponseXML, account);
+            // The program keeps one roaming.db for the business and the client layer; the tests' business layer has its own file.
+            using (var uow = new DB.Client.UoW.ClientRoamingUnitOfWork())
+            {
+                uow.Permissions.Add(new DB.Client.Entity.Permission { AccountID = account.ID.ToString(), WorkspaceID = uow.Workspaces.CreateWorkspace(workspace.ID, workspace.Name, workspace.Label).ID,
+                    Path = "", AccessType = "Allow", Status = "User", AllowInvite = "True" });
+                uow.Complete();
+            }
+            IO.Path.GlobalPathFactory.SetFactories(new IO.filesystem.windows.Path.WindowsRootlessPathFactory(), new IO.filesystem.windows.Path.WindowsRelativePathFactory());
+            LocalReplicaFactory.FileSystem = new FakeForm<IO.Filesystem.IFilesystem>().Form;
+            IO.filesystem.Watcher.FilesystemWatcherFactory.Set<IO.filesystem.windows.Watcher.WindowsFilesystemWatcher>();
+            UsePlatform(new FakeForm<Utilities.Interfaces.IShellExtensionsControl>().Form); // the Explorer overlays
+            Logging.LogManager.Initialize(new Logging.NLog.DashboardNLogManagerInitializer());
+            string folder = Directory.CreateDirectory(Path.Combine(home.Dir, workspace.Name)).FullName; // the folder the user picked
+            Assert.True(WorkspaceTask.getInstance().activateDirectory(workspace, folder));
+            WaitFor(() => VaultManager.GetAll().Any(v => v.WorkspaceName == workspace.Name), "the folder was opened as the workspace's vault");
+            return workspace;
+        }
+
+        [Fact]
+        public void Remove_a_workspace_from_the_RemoveWorkspace_screen()
+        {
+            var workspace = ImportedWorkspace();
+            Guid synchronizer = workspace.SynchronizerID;
+            var archive = (workspace.Name, BelnoZo.Business.Settings.LocationID);
+            lock (home.Server.Store.Gate) home.Server.Store.Confirmed[archive] = 0; // the server's archive of this location, as a sync leaves it
+            var screen = new FakeForm<IRemoveWorkspace>();
+            new RemoveWorkspaceController(GUIManager.createInvoker<IRemoveWorkspace>(screen.Form), new RemoveWorkspaceFormInfo(workspace));
+
+            screen.Raise("load");
+            WaitFor(() => screen.Called("SetWorkspaceLabel", a => (string)a[0] == workspace.Label), "the screen shows the workspace");
+            screen.Raise("removeWorkspaceClicked");
+
+            WaitFor(() => screen.Called("Close"), "the screen closed after the removal");
+            Assert.Equal(Client.Vault.DriveState.Unmounted, workspace.Status);
+            Assert.True(string.IsNullOrEmpty(LocalReplicaFactory.getInstance().getByWorkspace(workspace).DataLocation));
+            Assert.Null(SynchronizerFactory.getInstance().GetObject(synchronizer));
+            Assert.DoesNotContain(VaultManager.GetAll(), v => v.WorkspaceName == workspace.Name);
+            WaitFor(() => { lock (home.Server.Store.Gate) return !home.Server.Store.Confirmed.ContainsKey(archive); }, "the server dropped the location's archive");
+        }
+
+        [Fact]
+        public void Add_an_ignore_from_the_Ignores_screen()
+        {
+            var workspace = ImportedWorkspace();
+            var screen = new FakeForm<IIgnores>();
+            new IgnoresController(GUIManager.createInvoker<IIgnores>(screen.Form), new IgnoresFormInfo(workspace));
+
+            screen.Raise("load");
+            screen.Raise("addQuickIgnoreClicked", "*.tmp");
+            screen.Raise("okClicked");
+
+            WaitFor(() => screen.Called("Close"), "the screen closed after OK");
+            Assert.Contains("*.tmp", VaultManager.GetVault(workspace.Name).Ignores.GetUserIgnores().Select(i => i.Pattern));
+        }
+    }
+}
