@@ -11,10 +11,13 @@ namespace BelnoZo.Business
         Inactive = 1,
         Suspended = 2,
         // Added: names the presentation layer (068) uses (aliases where the meaning is an existing member's).
-        Accepted = 100, ActionRequired, Activated, AllowednotCreated, Applied, Born, CREATE_FOR_API_CALL, Confirmed,
-        Created, Disabled, Imported, Initialising, Invited, LOCAL, Locked, LogoffPermission, NotUpdated, Pending,
+        Accepted = 100, ActionRequired, Activated, AllowednotCreated, Born, CREATE_FOR_API_CALL, Confirmed,
+        Disabled, Imported, Initialising, Invited, LOCAL, Locked, LogoffPermission, NotUpdated, Pending,
         PendingToApply, PendingToDelete, Ready, SHREDDED, ToBeDeleted, UPTODATE, Updated, WAITING_FOR_OWNER,
-        ACTIVE = Active, ACCEPTED = Accepted
+        ACTIVE = Active, ACCEPTED = Accepted,
+        // The ACL ActivateAcls applies (068 AclTask) is the one in use the layer reads as Active; the ACL a new workspace
+        // gets (068 WorkspaceTask.CreateFromXml) is the one its setup applies with the new workspace key.
+        Applied = Active, Created = PendingToApply
     }
 
     public enum AvailabilityStatus

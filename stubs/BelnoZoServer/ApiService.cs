@@ -160,6 +160,20 @@ namespace BelnoZoServer
                     store.Confirmed.Remove((ws.Name, location));
                     return new object[0];
                 }
+                case "InviteUser": // the guests get a permission on the path; an address already on the workspace keeps its own
+                {
+                    var ws = store.ByName(f["FileserverName"]);
+                    var inviter = store.PermissionOf(ws, Caller(f));
+                    if (inviter == null) throw new Fail(FileserverNotFound, "Fileserver not found");
+                    if (!inviter.AllowInvite) throw new Fail(UnauthorizedAction, "Not allowed to invite");
+                    var emails = f.GetValues("Emails[]") ?? new string[0];
+                    if (emails.Length == 0 || emails.Any(e => !Regex.IsMatch(e, @"^[^@\s]+@[^@\s]+$"))) throw new Fail(InvalidEmailAddress, "Invalid email address");
+                    bool Allowed(string name) => bool.TryParse(f[name], out var b) && b;
+                    foreach (var email in emails.Where(e => !ws.Permissions.Any(p => string.Equals(p.Email, e, StringComparison.OrdinalIgnoreCase))))
+                        ws.Permissions.Add(new Permission { Email = email, Path = Store.Norm(f["Path"]), Access = f["Access"], Status = "Guest", AllowInvite = Allowed("AllowInvite"),
+                            AllowFolderLink = Allowed("AllowFolderLink"), AllowWidget = Allowed("AllowWidget"), AllowEmail2Folder = Allowed("OpenEmail2Folder") });
+                    return new object[0];
+                }
                 case "GetClientSettings":
                     return new object[] { SettingsElement() };
                 case "GetServiceStatus":

@@ -85,5 +85,23 @@ namespace BelnoZo.Tests
             WaitFor(() => screen.Called("Close"), "the screen closed after OK");
             Assert.Contains("*.tmp", VaultManager.GetVault(workspace.Name).Ignores.GetUserIgnores().Select(i => i.Pattern));
         }
+
+        [Fact]
+        public void Invite_a_guest_from_the_InviteNewGuest_screen()
+        {
+            var workspace = ImportedWorkspace();
+            var sent = BelnoZo.Business.API.ApiTaskFactory.getInstance().CreateGetPermissionsApiTask(home.LogOn(), workspace).send(); // as the logon fetches them
+            Assert.True(sent.Success, sent.Message);
+            var screen = new FakeForm<IInviteNewGuest> { Answer = (name, args) => name == "GetTo" ? "bob@example.org; " : name == "GetMessage" ? "Welcome" : name == "getReadOnly" ? (object)true : null };
+            new InviteNewGuestController(GUIManager.createInvoker<IInviteNewGuest>(screen.Form), new InviteNewGuestFormInfo(workspace));
+
+            screen.Raise("load");
+            WaitFor(() => screen.Called("SetDefaultMessage"), "the screen offers the invitation");
+            screen.Raise("okClicked");
+
+            WaitFor(() => screen.Called("Close"), "the screen closed after the invitation");
+            var guest = Assert.Single(home.Server.Store.ByName(workspace.Name).Permissions, p => p.Email == "bob@example.org");
+            Assert.Equal(("ReadOnly", "Guest"), (guest.Access, guest.Status));
+        }
     }
 }
