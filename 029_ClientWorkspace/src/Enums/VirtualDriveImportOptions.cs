@@ -17,8 +17,9 @@ namespace Client.Workspace.Enums
         Auto, SparseImageDrive, SparseImage, SafetySync, WindowsOnDemandFilesystem, ArchiveReadOnly, Unknown,
         // Added: names the presentation layer (068) stores and switches on; kinds of their own, but for WebDAV's spelling.
         CreateEmptyIfNotExists, DRIVE_NOT_CACHED, ExistingImage, FOLDER_SYNC_REPLICA, MacSparseImage,
-        None, SYNCED_FOLDER, VDR_NOVDRIVE, VDR_VDRIVE, VDR_VDRIVEALTERED, VDR_VDRIVEREADONLY, VDR_VDRIVEREADONLYALTERED,
+        SYNCED_FOLDER, VDR_NOVDRIVE, VDR_VDRIVE, VDR_VDRIVEALTERED, VDR_VDRIVEREADONLY, VDR_VDRIVEREADONLYALTERED,
         WEB_DRIVE, WebDav = WebDAV,
-        ActiveDirectory = Directory // the synced folder 068 imports (WorkspaceTask.setupDirectory) is the Directory drive vDriveFactory makes
+        ActiveDirectory = Directory, // the synced folder 068 imports (WorkspaceTask.setupDirectory) is the Directory drive vDriveFactory makes
+        None = Unknown // no type stored yet: what 065 LocalReplica reads then is the type 068 WorkspaceTask.setup auto-detects
     }
 }
