@@ -22,7 +22,7 @@ namespace BelnoZo.Business
         public AclState Status
         {
             get => Data.TryGetValue("Status", out string v) && Enum.TryParse(v, true, out AclState s) ? s : AclState.Active;
-            set => Data["Status"] = value.ToString();
+            set => Data["Status"] = value == AclState.Active ? nameof(AclState.Active) : value.ToString(); // Active has aliases; the table's default and the client layer (035) name it Active
         }
 
         public string WorkspaceKeyEnc
