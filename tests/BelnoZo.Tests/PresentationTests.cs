@@ -215,10 +215,19 @@ namespace BelnoZo.Tests
             // As the program's start (017 AppConfig) sets them: Windows paths, and the OS file system part (supplied here).
             IO.Path.GlobalPathFactory.SetFactories(new IO.filesystem.windows.Path.WindowsRootlessPathFactory(), new IO.filesystem.windows.Path.WindowsRelativePathFactory());
             LocalReplicaFactory.FileSystem = new FakeForm<IO.Filesystem.IFilesystem>().Form;
+            IO.filesystem.Watcher.FilesystemWatcherFactory.Set<IO.filesystem.windows.Watcher.WindowsFilesystemWatcher>();
+            UsePlatform(new FakeForm<Utilities.Interfaces.ICloudStorage>().Form);
+            UsePlatform(new FakeForm<Utilities.Interfaces.IShellExtensionsControl>().Form);
+            DaldeNor.Singleton<LocalDiskSpaceMonitorManager>.Instance.Initialize(new FakeForm<IO.filesystem.Monitor.ILocalDiskSpaceMonitor>().Form);
             Logging.LogManager.Initialize(new Logging.NLog.DashboardNLogManagerInitializer()); // as LoggingTask.init at the start: per-workspace logs
             pFolder = Directory.CreateDirectory(Path.Combine(home.Dir, workspace.Name)).FullName; // the folder the user picked
+            using (var roaming = new DB.Client.UoW.ClientRoamingUnitOfWork()) // the client layer's view of the roaming database (one file in the program)
+            {
+                roaming.Workspaces.CreateWorkspace(workspace.ID, workspace.Name, workspace.Label);
+                roaming.Complete();
+            }
             Assert.True(WorkspaceTask.getInstance().activateDirectory(workspace, pFolder));
-            WaitFor(() => LocalReplicaFactory.getInstance().getByWorkspace(workspace).Mounted, "the folder was opened as the workspace's replica");
+            WaitFor(() => VaultManager.GetAll().Any(v => v.WorkspaceName == workspace.Name), "the folder was opened as the workspace's vault");
             return workspace;
         }
 
@@ -245,6 +254,32 @@ namespace BelnoZo.Tests
 
             WaitFor(() => unlockScreen.Called("Close"), "the unlock screen closed after unlocking");
             Assert.Empty(home.Server.Store.ByName(workspace.Name).Locks);
+            WorkspaceTask.getInstance().Close(workspace);
+        }
+
+        [Fact]
+        public void Solve_a_sync_problem_from_the_SyncProblemHandler_screen()
+        {
+            var workspace = ImportedWorkspace(out string folder);
+            var vault = VaultManager.GetVault(workspace.Name);
+            var path = vault.LocalReplica.PathFactory.CreateFromRelativePath("draft?.txt");
+            vault.SyncProblems.AddSyncProblem(path, IO.NodeType.File, Problems.Sync.SyncError.InvalidCharacters, Problems.Sync.PathOrigin.Local); // as the sync engine (NewSyncJob) records it
+            var chosen = new Dictionary<ISyncProblemSolution, IO.Path.IPath>();
+            var screen = new FakeForm<ISyncProblemHandler> { Answer = (name, args) => name == "GetSyncProblemsToSolve" ? chosen : null };
+            GUIManager.createController(GUIManager.createInvoker<ISyncProblemHandler>(screen.Form));
+
+            screen.Raise("load");
+            WaitFor(() => screen.Called("AddSyncProblem", a => (GUISyncProblemType)a[4] == GUISyncProblemType.InvalidCharacters), "the screen listed the problem with its solutions");
+            var offered = (List<ISyncProblemSolution>)screen.Calls.First(c => c.Name == "AddSyncProblem").Args[5];
+            chosen[offered.Single(s => s.Type == GUISyncProblemSolutionType.Ignore)] = path;
+            screen.Raise("solveClicked");
+
+            WaitFor(() => screen.Called("Close"), "the screen closed after solving");
+            screen.Raise("closed", screen.Form); // as the toolkit reports the closed window; it reaches the controller on the main thread
+            new Threading.TypeSafeVoidThreadSwitcher<int>(Threading.ThreadSwitcherFactory.MainSwitcher).run(_ => { }, 0);
+            Assert.Empty(vault.SyncProblems.GetAll());
+            Assert.Contains(vault.Ignores.GetUserIgnores(), i => i.Pattern == "draft?.txt" && i.UserIgnoreType == Ignores.UserIgnoreType.TempIgnore);
+            WorkspaceTask.getInstance().Close(workspace);
         }
     }
 }
