@@ -264,7 +264,8 @@ namespace BelnoZo.Presentation.Interfaces
     /// <summary>
     /// Ways a sync problem can be solved.
     /// </summary>
-    public enum GUISyncProblemSolutionType { DeleteLocal, DeleteRemote, OverwriteLocal, OverwriteRemote, Rename, RenameLocal, Skip, TempIgnore, DeleteLocalIndexError, ResolveIndexError, IgnorIndexError, DeleteLocalIndex, Ignore, IgnoreIndex, MarkIndexAsResolved, OverwriteLocalWithRemote, OverwriteRemoteWithLocal, RenameFile, RenameRemote, SkipFile, TemporarilyIgnore, TemporaryIgnoreFile }
+    public enum GUISyncProblemSolutionType { DeleteLocal, DeleteRemote, OverwriteLocal, OverwriteRemote, Rename, RenameLocal, Skip, TempIgnore, DeleteLocalIndexError, ResolveIndexError, IgnorIndexError, DeleteLocalIndex, Ignore, IgnoreIndex, MarkIndexAsResolved, RenameFile, SkipFile, TemporarilyIgnore, TemporaryIgnoreFile,
+        OverwriteLocalWithRemote = OverwriteLocal, OverwriteRemoteWithLocal = OverwriteRemote, RenameRemote = Rename } // 068's names for the types its solutions (068 SyncProblemSolutions) give
 
     /// <summary>
     /// Why a form closed, passed through closedWithReason.

@@ -13,7 +13,7 @@ namespace BelnoZoServer
     public class ApiService
     {
         private const int Success = 1, InvalidTask = 1005, FileserverNotFound = 2002, FileOrFolderDoesNotExist = 2003, RequiredPath = 3032, InvalidEmailAddress = 4003,
-            NotLoggedIn = 4004, UnauthorizedAction = 4006, FileserverLabelExists = 4018, InvalidFileserverLabel = 4020;
+            NotLoggedIn = 4004, UnauthorizedAction = 4006, FileserverLabelExists = 4018, InvalidFileserverLabel = 4020, InvalidFileOrFolderName = 4029;
         private static readonly Regex LabelRule = new Regex(@"^[^\x00-\x1f/\\:*?""<>|.][^\x00-\x1f/\\:*?""<>|]{0,63}$"); // a label names a folder
         private readonly Store store;
         private readonly Func<bool> syncServerUp;
@@ -151,6 +151,19 @@ namespace BelnoZoServer
                     if (permission.Access != "ReadWrite") throw new Fail(UnauthorizedAction, "No write access");
                     if (!int.TryParse(f["Duration"], out var seconds) || seconds <= 0) throw new Fail(UnauthorizedAction, "Invalid duration");
                     ws.Locks[lockPath] = new PathLock { Path = lockPath, Email = a.Email, Location = location, Expiry = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + seconds };
+                    return new object[0];
+                }
+                case "Mv":
+                {
+                    var ws = store.ByName(f["FileserverName"]);
+                    var permission = store.PermissionOf(ws, Caller(f));
+                    if (permission == null) throw new Fail(FileserverNotFound, "Fileserver not found");
+                    if (permission.Access != "ReadWrite") throw new Fail(UnauthorizedAction, "No write access");
+                    var from = Store.Norm(f["OldPath"]);
+                    if (from == "") throw new Fail(RequiredPath, "Path required");
+                    var moved = store.Move(ws, from, Store.Norm(f["NewPath"]), location);
+                    if (moved == Messaging.Enum.ResponseCode.NodeNotFound) throw new Fail(FileOrFolderDoesNotExist, "No such path " + from);
+                    if (moved != Messaging.Enum.ResponseCode.Success) throw new Fail(InvalidFileOrFolderName, "Cannot move to " + f["NewPath"]);
                     return new object[0];
                 }
                 case "GetClientSettings":

@@ -132,9 +132,11 @@ namespace BelnoZoServer
 
         public IEnumerable<Workspace> WorkspacesOf(Account account) => Workspaces.Where(w => PermissionOf(w, account) != null);
 
+        private static int named; // names are unique in the process too: tests start several stand-ins, the client caches workspaces by name
+
         public Workspace CreateWorkspace(Account owner, string label)
         {
-            var ws = new Workspace { Name = "fs" + (Workspaces.Count + 1), Label = label.Trim(), OwnerEmail = owner.Email };
+            var ws = new Workspace { Name = "fs" + System.Threading.Interlocked.Increment(ref named), Label = label.Trim(), OwnerEmail = owner.Email };
             ws.Permissions.Add(new Permission { Email = owner.Email });
             Workspaces.Add(ws);
             return ws;
@@ -195,6 +197,25 @@ namespace BelnoZoServer
                 return ResponseCode.DirectoryNotEmpty;
             ws.Nodes.Remove(path);
             Log(ws, path, type, EventType.Deleted, location);
+            return ResponseCode.Success;
+        }
+
+        /// <summary>Moves a node and what lies under it to a free path in an existing folder; logs each old path deleted, each new one added.</summary>
+        public ResponseCode Move(Workspace ws, string from, string to, Guid location)
+        {
+            if (!ws.Nodes.ContainsKey(from))
+                return ResponseCode.NodeNotFound;
+            var parent = Parent(to);
+            if (to == "" || ws.Nodes.ContainsKey(to) || (to + "/").StartsWith(from + "/") || parent != "" && (!ws.Nodes.TryGetValue(parent, out var p) || p.Type != NodeType.Directory))
+                return ResponseCode.ParentNotFound;
+            foreach (var node in ws.Nodes.Values.Where(n => n.Path == from || n.Path.StartsWith(from + "/")).OrderBy(n => n.Path.Length).ToList())
+            {
+                ws.Nodes.Remove(node.Path);
+                Log(ws, node.Path, node.Type, EventType.Deleted, location);
+                node.Path = to + node.Path.Substring(from.Length);
+                ws.Nodes[node.Path] = node;
+                Log(ws, node.Path, node.Type, EventType.New, location);
+            }
             return ResponseCode.Success;
         }
 

@@ -257,6 +257,31 @@ namespace BelnoZo.Tests
             WorkspaceTask.getInstance().Close(workspace);
         }
 
+        /// <summary>On the SyncProblemHandler screen the user picks a solution of type pType for the problem at pPath
+        /// (pEdit: what the user sets on it) and clicks solve; the screen closes.</summary>
+        private static void SolveOnScreen(IO.Path.IPath pPath, GUISyncProblemSolutionType pType, Action<ISyncProblemSolution> pEdit = null)
+        {
+            var chosen = new Dictionary<ISyncProblemSolution, IO.Path.IPath>();
+            var screen = new FakeForm<ISyncProblemHandler> { Answer = (name, args) => name == "GetSyncProblemsToSolve" ? chosen : null };
+            GUIManager.createController(GUIManager.createInvoker<ISyncProblemHandler>(screen.Form));
+
+            try
+            {
+                screen.Raise("load");
+                WaitFor(() => screen.Called("AddSyncProblem", a => (string)a[2] == pPath.Relative), "the screen listed the problem with its solutions");
+                var solution = ((List<ISyncProblemSolution>)screen.Calls.First(c => c.Name == "AddSyncProblem" && (string)c.Args[2] == pPath.Relative).Args[5]).Single(s => s.Type == pType);
+                pEdit?.Invoke(solution);
+                chosen[solution] = pPath;
+                screen.Raise("solveClicked");
+                WaitFor(() => screen.Called("Close"), "the screen closed after solving");
+            }
+            finally
+            {
+                screen.Raise("closed", screen.Form); // as the toolkit reports the closed window; it reaches the controller on the main thread
+                new Threading.TypeSafeVoidThreadSwitcher<int>(Threading.ThreadSwitcherFactory.MainSwitcher).run(_ => { }, 0);
+            }
+        }
+
         [Fact]
         public void Solve_a_sync_problem_from_the_SyncProblemHandler_screen()
         {
@@ -264,21 +289,30 @@ namespace BelnoZo.Tests
             var vault = VaultManager.GetVault(workspace.Name);
             var path = vault.LocalReplica.PathFactory.CreateFromRelativePath("draft?.txt");
             vault.SyncProblems.AddSyncProblem(path, IO.NodeType.File, Problems.Sync.SyncError.InvalidCharacters, Problems.Sync.PathOrigin.Local); // as the sync engine (NewSyncJob) records it
-            var chosen = new Dictionary<ISyncProblemSolution, IO.Path.IPath>();
-            var screen = new FakeForm<ISyncProblemHandler> { Answer = (name, args) => name == "GetSyncProblemsToSolve" ? chosen : null };
-            GUIManager.createController(GUIManager.createInvoker<ISyncProblemHandler>(screen.Form));
 
-            screen.Raise("load");
-            WaitFor(() => screen.Called("AddSyncProblem", a => (GUISyncProblemType)a[4] == GUISyncProblemType.InvalidCharacters), "the screen listed the problem with its solutions");
-            var offered = (List<ISyncProblemSolution>)screen.Calls.First(c => c.Name == "AddSyncProblem").Args[5];
-            chosen[offered.Single(s => s.Type == GUISyncProblemSolutionType.Ignore)] = path;
-            screen.Raise("solveClicked");
+            SolveOnScreen(path, GUISyncProblemSolutionType.Ignore);
 
-            WaitFor(() => screen.Called("Close"), "the screen closed after solving");
-            screen.Raise("closed", screen.Form); // as the toolkit reports the closed window; it reaches the controller on the main thread
-            new Threading.TypeSafeVoidThreadSwitcher<int>(Threading.ThreadSwitcherFactory.MainSwitcher).run(_ => { }, 0);
             Assert.Empty(vault.SyncProblems.GetAll());
             Assert.Contains(vault.Ignores.GetUserIgnores(), i => i.Pattern == "draft?.txt" && i.UserIgnoreType == Ignores.UserIgnoreType.TempIgnore);
+            WorkspaceTask.getInstance().Close(workspace);
+        }
+
+        [Fact]
+        public void Renaming_a_remote_name_the_disk_cannot_hold_moves_it_on_the_server()
+        {
+            var workspace = ImportedWorkspace(out string folder);
+            var vault = VaultManager.GetVault(workspace.Name);
+            var stored = home.Server.Store.ByName(workspace.Name);
+            lock (home.Server.Store.Gate)
+                home.Server.Store.Put(stored, "a|b.txt", IO.NodeType.File, 0, 0, new byte[] { 1 }, "h1", Guid.Empty);
+            var path = vault.LocalReplica.PathFactory.CreateFromRelativePath("a|b.txt");
+            vault.SyncProblems.AddSyncProblem(path, IO.NodeType.File, Problems.Sync.SyncError.InvalidPathName, Problems.Sync.PathOrigin.Remote);
+
+            SolveOnScreen(path, GUISyncProblemSolutionType.Rename, s => ((IRenameSyncProblemSolution)s).NewFilename = "a-b.txt");
+
+            Assert.Empty(vault.SyncProblems.GetAll());
+            lock (home.Server.Store.Gate)
+                Assert.Equal(new[] { "a-b.txt" }, stored.Nodes.Keys);
             WorkspaceTask.getInstance().Close(workspace);
         }
     }
