@@ -98,7 +98,7 @@ namespace BelnoZo.Business
         HTTP = 1,
         None = 2,
         // Added: names the presentation layer (068) uses (aliases where the meaning is an existing member's).
-        NO_PROXY = None, NoProxy = None, AUTO_PROXY = AutoDetect, Static = HTTP
+        NO_PROXY = None, NoProxy = None, AUTO_PROXY = HTTP, Static = HTTP
     }
 
     public enum Service
