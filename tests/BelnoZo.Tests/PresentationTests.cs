@@ -215,10 +215,19 @@ namespace BelnoZo.Tests
             // As the program's start (017 AppConfig) sets them: Windows paths, and the OS file system part (supplied here).
             IO.Path.GlobalPathFactory.SetFactories(new IO.filesystem.windows.Path.WindowsRootlessPathFactory(), new IO.filesystem.windows.Path.WindowsRelativePathFactory());
             LocalReplicaFactory.FileSystem = new FakeForm<IO.Filesystem.IFilesystem>().Form;
+            IO.filesystem.Watcher.FilesystemWatcherFactory.Set<IO.filesystem.windows.Watcher.WindowsFilesystemWatcher>();
+            UsePlatform(new FakeForm<Utilities.Interfaces.ICloudStorage>().Form);
+            UsePlatform(new FakeForm<Utilities.Interfaces.IShellExtensionsControl>().Form);
+            DaldeNor.Singleton<LocalDiskSpaceMonitorManager>.Instance.Initialize(new FakeForm<IO.filesystem.Monitor.ILocalDiskSpaceMonitor>().Form);
             Logging.LogManager.Initialize(new Logging.NLog.DashboardNLogManagerInitializer()); // as LoggingTask.init at the start: per-workspace logs
             pFolder = Directory.CreateDirectory(Path.Combine(home.Dir, workspace.Name)).FullName; // the folder the user picked
+            using (var roaming = new DB.Client.UoW.ClientRoamingUnitOfWork()) // the client layer's view of the roaming database (one file in the program)
+            {
+                roaming.Workspaces.CreateWorkspace(workspace.ID, workspace.Name, workspace.Label);
+                roaming.Complete();
+            }
             Assert.True(WorkspaceTask.getInstance().activateDirectory(workspace, pFolder));
-            WaitFor(() => LocalReplicaFactory.getInstance().getByWorkspace(workspace).Mounted, "the folder was opened as the workspace's replica");
+            WaitFor(() => VaultManager.GetAll().Any(v => v.WorkspaceName == workspace.Name), "the folder was opened as the workspace's vault");
             return workspace;
         }
 
@@ -245,6 +254,66 @@ namespace BelnoZo.Tests
 
             WaitFor(() => unlockScreen.Called("Close"), "the unlock screen closed after unlocking");
             Assert.Empty(home.Server.Store.ByName(workspace.Name).Locks);
+            WorkspaceTask.getInstance().Close(workspace);
+        }
+
+        /// <summary>On the SyncProblemHandler screen the user picks a solution of type pType for the problem at pPath
+        /// (pEdit: what the user sets on it) and clicks solve; the screen closes.</summary>
+        private static void SolveOnScreen(IO.Path.IPath pPath, GUISyncProblemSolutionType pType, Action<ISyncProblemSolution> pEdit = null)
+        {
+            var chosen = new Dictionary<ISyncProblemSolution, IO.Path.IPath>();
+            var screen = new FakeForm<ISyncProblemHandler> { Answer = (name, args) => name == "GetSyncProblemsToSolve" ? chosen : null };
+            GUIManager.createController(GUIManager.createInvoker<ISyncProblemHandler>(screen.Form));
+
+            try
+            {
+                screen.Raise("load");
+                WaitFor(() => screen.Called("AddSyncProblem", a => (string)a[2] == pPath.Relative), "the screen listed the problem with its solutions");
+                var solution = ((List<ISyncProblemSolution>)screen.Calls.First(c => c.Name == "AddSyncProblem" && (string)c.Args[2] == pPath.Relative).Args[5]).Single(s => s.Type == pType);
+                pEdit?.Invoke(solution);
+                chosen[solution] = pPath;
+                screen.Raise("solveClicked");
+                WaitFor(() => screen.Called("Close"), "the screen closed after solving");
+            }
+            finally
+            {
+                screen.Raise("closed", screen.Form); // as the toolkit reports the closed window; it reaches the controller on the main thread
+                new Threading.TypeSafeVoidThreadSwitcher<int>(Threading.ThreadSwitcherFactory.MainSwitcher).run(_ => { }, 0);
+            }
+        }
+
+        [Fact]
+        public void Solve_a_sync_problem_from_the_SyncProblemHandler_screen()
+        {
+            var workspace = ImportedWorkspace(out string folder);
+            var vault = VaultManager.GetVault(workspace.Name);
+            var path = vault.LocalReplica.PathFactory.CreateFromRelativePath("draft?.txt");
+            vault.SyncProblems.AddSyncProblem(path, IO.NodeType.File, Problems.Sync.SyncError.InvalidCharacters, Problems.Sync.PathOrigin.Local); // as the sync engine (NewSyncJob) records it
+
+            SolveOnScreen(path, GUISyncProblemSolutionType.Ignore);
+
+            Assert.Empty(vault.SyncProblems.GetAll());
+            Assert.Contains(vault.Ignores.GetUserIgnores(), i => i.Pattern == "draft?.txt" && i.UserIgnoreType == Ignores.UserIgnoreType.TempIgnore);
+            WorkspaceTask.getInstance().Close(workspace);
+        }
+
+        [Fact]
+        public void Renaming_a_remote_name_the_disk_cannot_hold_moves_it_on_the_server()
+        {
+            var workspace = ImportedWorkspace(out string folder);
+            var vault = VaultManager.GetVault(workspace.Name);
+            var stored = home.Server.Store.ByName(workspace.Name);
+            lock (home.Server.Store.Gate)
+                home.Server.Store.Put(stored, "a|b.txt", IO.NodeType.File, 0, 0, new byte[] { 1 }, "h1", Guid.Empty);
+            var path = vault.LocalReplica.PathFactory.CreateFromRelativePath("a|b.txt");
+            vault.SyncProblems.AddSyncProblem(path, IO.NodeType.File, Problems.Sync.SyncError.InvalidPathName, Problems.Sync.PathOrigin.Remote);
+
+            SolveOnScreen(path, GUISyncProblemSolutionType.Rename, s => ((IRenameSyncProblemSolution)s).NewFilename = "a-b.txt");
+
+            Assert.Empty(vault.SyncProblems.GetAll());
+            lock (home.Server.Store.Gate)
+                Assert.Equal(new[] { "a-b.txt" }, stored.Nodes.Keys);
+            WorkspaceTask.getInstance().Close(workspace);
         }
     }
 }
