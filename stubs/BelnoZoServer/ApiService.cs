@@ -14,7 +14,7 @@ namespace BelnoZoServer
     public class ApiService
     {
         private const int Success = 1, InvalidTask = 1005, FileserverNotFound = 2002, FileOrFolderDoesNotExist = 2003, RequiredPath = 3032, InvalidEmailAddress = 4003,
-            NotLoggedIn = 4004, UnauthorizedAction = 4006, FileserverLabelExists = 4018, InvalidFileserverLabel = 4020;
+            NotLoggedIn = 4004, UnauthorizedAction = 4006, FileserverLabelExists = 4018, InvalidFileserverLabel = 4020, InvalidFileOrFolderName = 4029;
         private static readonly Regex LabelRule = new Regex(@"^[^\x00-\x1f/\\:*?""<>|.][^\x00-\x1f/\\:*?""<>|]{0,63}$"); // a label names a folder
         private readonly Store store;
         private readonly Func<bool> syncServerUp;
@@ -182,6 +182,40 @@ namespace BelnoZoServer
                     return new object[] { new XElement("FileInfos", listed.Select(x => new XElement("FileInfo", new XElement("Name", x.Path.Substring(x.Path.LastIndexOf('/') + 1)),
                         new XElement("Path", "/" + x.Path), new XElement("IsFolder", x.Type == NodeType.Directory), new XElement("Size", x.Data.Length),
                         new XElement("LastModifiedDstamp", x.Mtime)))) };
+                }
+                case "RemoveArchive": // the location's archive of the workspace: its next sync is a first, full one
+                {
+                    var ws = store.ByName(f["FileserverName"]);
+                    if (store.PermissionOf(ws, Caller(f)) == null) throw new Fail(FileserverNotFound, "Fileserver not found");
+                    store.Confirmed.Remove((ws.Name, location));
+                    return new object[0];
+                }
+                case "InviteUser": // the guests get a permission on the path; an address already on the workspace keeps its own
+                {
+                    var ws = store.ByName(f["FileserverName"]);
+                    var inviter = store.PermissionOf(ws, Caller(f));
+                    if (inviter == null) throw new Fail(FileserverNotFound, "Fileserver not found");
+                    if (!inviter.AllowInvite) throw new Fail(UnauthorizedAction, "Not allowed to invite");
+                    var emails = f.GetValues("Emails[]") ?? new string[0];
+                    if (emails.Length == 0 || emails.Any(e => !Regex.IsMatch(e, @"^[^@\s]+@[^@\s]+$"))) throw new Fail(InvalidEmailAddress, "Invalid email address");
+                    bool Allowed(string name) => bool.TryParse(f[name], out var b) && b;
+                    foreach (var email in emails.Where(e => !ws.Permissions.Any(p => string.Equals(p.Email, e, StringComparison.OrdinalIgnoreCase))))
+                        ws.Permissions.Add(new Permission { Email = email, Path = Store.Norm(f["Path"]), Access = f["Access"], Status = "Guest", AllowInvite = Allowed("AllowInvite"),
+                            AllowFolderLink = Allowed("AllowFolderLink"), AllowWidget = Allowed("AllowWidget"), AllowEmail2Folder = Allowed("OpenEmail2Folder") });
+                    return new object[0];
+                }
+                case "Mv":
+                {
+                    var ws = store.ByName(f["FileserverName"]);
+                    var permission = store.PermissionOf(ws, Caller(f));
+                    if (permission == null) throw new Fail(FileserverNotFound, "Fileserver not found");
+                    if (permission.Access != "ReadWrite") throw new Fail(UnauthorizedAction, "No write access");
+                    var from = Store.Norm(f["OldPath"]);
+                    if (from == "") throw new Fail(RequiredPath, "Path required");
+                    var moved = store.Move(ws, from, Store.Norm(f["NewPath"]), location);
+                    if (moved == Messaging.Enum.ResponseCode.NodeNotFound) throw new Fail(FileOrFolderDoesNotExist, "No such path " + from);
+                    if (moved != Messaging.Enum.ResponseCode.Success) throw new Fail(InvalidFileOrFolderName, "Cannot move to " + f["NewPath"]);
+                    return new object[0];
                 }
                 case "GetClientSettings":
                     return new object[] { SettingsElement() };
