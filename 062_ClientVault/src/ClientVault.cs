@@ -39,9 +39,9 @@ namespace Client.Vault
         // Added: the drive states the presentation layer (068 workspace and account tasks, sync, dashboard) sets and
         // reads; kinds of their own, but for the spellings of states above.
         AccessDenied, Active, Connected, Connecting, Encrypted, LOCAL, Locked, MountFailed, Offline, Ok, Online,
-        Running, MountingOrCreating, Failed, Mounted = mounted, MOUNTED = mounted, Unmounted = enUnmounted,
+        MountingOrCreating, Failed, Mounted = mounted, MOUNTED = mounted, Unmounted = enUnmounted,
         OPEN = Open,
-        MountedOrOpened = Initialized // an opened workspace is what 065 lists as initialized (getInitialized; 068 Connect: "before it was initialized")
+        MountedOrOpened = Initialized, Running = Initialized // an opened (running) workspace is what 065 lists as initialized (getInitialized; 068 Connect: "before it was initialized")
     } 
     /// <summary>
     /// Subclasses must set LocalReplica and Indexer before calling InitializeOfflineChanges,

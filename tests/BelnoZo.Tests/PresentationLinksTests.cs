@@ -36,13 +36,19 @@ namespace BelnoZo.Tests
             var workspace = WorkspaceTask.getInstance().CreateFromXml(created.ResponseXML, account);
             IO.Path.GlobalPathFactory.SetFactories(new IO.filesystem.windows.Path.WindowsRootlessPathFactory(), new IO.filesystem.windows.Path.WindowsRelativePathFactory());
             LocalReplicaFactory.FileSystem = new FakeForm<IO.Filesystem.IFilesystem>().Form;
-            Logging.LogManager.Initialize(new Logging.NLog.DashboardNLogManagerInitializer());
-            pFolder = Directory.CreateDirectory(Path.Combine(home.Dir, workspace.Name)).FullName;
+            IO.filesystem.Watcher.FilesystemWatcherFactory.Set<IO.filesystem.windows.Watcher.WindowsFilesystemWatcher>();
+            UsePlatform(new FakeForm<Utilities.Interfaces.ICloudStorage>().Form);
+            UsePlatform(new FakeForm<Utilities.Interfaces.IShellExtensionsControl>().Form);
+            DaldeNor.Singleton<LocalDiskSpaceMonitorManager>.Instance.Initialize(new FakeForm<IO.filesystem.Monitor.ILocalDiskSpaceMonitor>().Form);
+            Logging.LogManager.Initialize(new Logging.NLog.DashboardNLogManagerInitializer()); // as LoggingTask.init at the start: per-workspace logs
+            pFolder = Directory.CreateDirectory(Path.Combine(home.Dir, workspace.Name)).FullName; // the folder the user picked
+            using (var roaming = new DB.Client.UoW.ClientRoamingUnitOfWork()) // the client layer's view of the roaming database (one file in the program)
+            {
+                roaming.Workspaces.CreateWorkspace(workspace.ID, workspace.Name, workspace.Label);
+                roaming.Complete();
+            }
             Assert.True(WorkspaceTask.getInstance().activateDirectory(workspace, pFolder));
-            WaitFor(() => LocalReplicaFactory.getInstance().getByWorkspace(workspace).Mounted, "the folder was opened as the workspace's replica");
-            // The open goes on (vault, connect; here it fails, reported to the stand-in): ended before the test ends and the stand-in stops.
-            WaitFor(() => { lock (TestToolkit.Notified) return workspace.ConnectStatus == WorkspaceConnectState.Connected
-                || TestToolkit.Notified.OfType<BelnoZo.Presentation.Notifications.MountFailedNotification>().Any(n => n.TextFormatArgs.Contains(workspace.Label)); }, "the open of the workspace ended");
+            WaitFor(() => VaultManager.GetAll().Any(v => v.WorkspaceName == workspace.Name), "the folder was opened as the workspace's vault");
             return workspace;
         }
 
