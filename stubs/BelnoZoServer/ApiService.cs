@@ -156,20 +156,24 @@ namespace BelnoZoServer
                 }
                 case "GetPrideRia":
                 case "GetFolderLink":
+                case "SendFolderLink":
                 {
                     var a = Caller(f);
                     var ws = store.ByName(f["FileserverName"]);
                     var permission = store.PermissionOf(ws, a);
                     if (permission == null) throw new Fail(FileserverNotFound, "Fileserver not found");
                     if (!permission.AllowFolderLink) throw new Fail(UnauthorizedAction, "No link rights");
-                    var folder = task == "GetFolderLink";
+                    var folder = task != "GetPrideRia";
                     var linkPath = Store.Norm(f["Path"]);
                     if (!(ws.Nodes.TryGetValue(linkPath, out var node) ? node.Type == (folder ? NodeType.Directory : NodeType.File) : folder && linkPath == ""))
                         throw new Fail(FileOrFolderDoesNotExist, (folder ? "No folder " : "No file ") + linkPath);
                     var link = new Link { Workspace = ws.Name, Path = linkPath, Email = a.Email, Folder = folder, Password = f["AccessPassword"],
-                        ExpiryDays = int.TryParse(f["ExpiryDays"], out var days) ? days : -1, ExpiryDownloads = int.TryParse(f["ExpiryDownloads"], out var n) ? n : -1 };
-                    store.Links.Add(link);
-                    return new object[] { new XElement(folder ? "FolderLink" : "PrideRia", baseUrl + "/link/" + link.Token) };
+                        ExpiryDays = int.TryParse(f["ExpiryDays"], out var days) ? days : -1, ExpiryDownloads = int.TryParse(f["ExpiryDownloads"], out var n) ? n : -1,
+                        Recipients = f.GetValues("Emails[]") ?? new string[0] };
+                    if (task == "SendFolderLink" && (link.Recipients.Length == 0 || link.Recipients.Any(r => !Regex.IsMatch(r, @"^[^@\s]+@[^@\s]+$"))))
+                        throw new Fail(InvalidEmailAddress, "Invalid email address");
+                    store.Links.Add(link); // a sent link is mailed to its recipients by the real server
+                    return task == "SendFolderLink" ? new object[0] : new object[] { new XElement(folder ? "FolderLink" : "PrideRia", baseUrl + "/link/" + link.Token) };
                 }
                 case "ls":
                 {

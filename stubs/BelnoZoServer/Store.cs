@@ -72,10 +72,11 @@ namespace BelnoZoServer
         public long Size => Nodes.Values.Sum(n => (long)n.Data.Length);
     }
 
-    /// <summary>A share link made on a file (GetPrideRia) or folder (GetFolderLink); -1 = no limit.</summary>
+    /// <summary>A share link made on a file (GetPrideRia) or folder (GetFolderLink, SendFolderLink: sent to Recipients); -1 = no limit.</summary>
     public class Link
     {
         public string Token = Guid.NewGuid().ToString("N"), Workspace, Path, Email, Password;
+        public string[] Recipients = new string[0];
         public bool Folder;
         public int ExpiryDays = -1, ExpiryDownloads = -1;
     }

@@ -77,6 +77,30 @@ namespace BelnoZo.Tests
             Assert.True(clipboard.Called("SetText", a => ((string)a[0]).EndsWith("/link/" + link.Token)), "the link is on the clipboard");
         }
 
+        [Fact]
+        public void Send_a_folder_link_from_the_FolderLink_screen_to_a_recipient()
+        {
+            var workspace = ImportedWorkspace(out string folder);
+            string plans = Directory.CreateDirectory(Path.Combine(folder, "Plans")).FullName;
+            var store = home.Server.Store;
+            lock (store.Gate)
+                store.Put(store.ByName(workspace.Name), "Plans", IO.NodeType.Directory, 0, 0, null, null, Guid.Empty);
+            Account account = AccountFactory.getInstance().getByEmail(BusinessHome.Email); // its rights on the new workspace, as the app fetches them
+            BelnoZo.Business.API.ApiTaskFactory.getInstance().CreateGetPermissionsApiTask(account, workspace).sendAsync();
+            WaitFor(() => PermissionFactory.getInstance().getPermissionForAccountAndWorkspace(account, workspace, "") != null, "the account's rights are known");
+            var screen = new FakeForm<IFolderLink> { Answer = (name, args) => name == "GetTo" ? "bob@example.org" : null };
+            new FolderLinkController(GUIManager.createInvoker<IFolderLink>(screen.Form), new FolderLinkFormInfo(plans));
+
+            screen.Raise("load");
+            WaitFor(() => screen.Called("activate"), "the screen found the folder's workspace and an account allowed to link it");
+            screen.Raise("okClicked");
+
+            WaitFor(() => screen.Called("Close"), "the screen closed once the link was sent");
+            BelnoZoServer.Link link;
+            lock (store.Gate) link = Assert.Single(store.Links, l => l.Workspace == workspace.Name);
+            Assert.Equal(("Plans", true, "bob@example.org"), (link.Path, link.Folder, string.Join(";", link.Recipients)));
+        }
+
         /// <summary>The toolkit as WPF's is to GUIManager.show: it hands over the view named (here a test's form) and shows it.</summary>
         private class FormsToolkit : TestToolkit, IGUIManager
         {
