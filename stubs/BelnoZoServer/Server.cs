@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Reflection;
 using System.Security.Authentication;
@@ -64,6 +65,17 @@ namespace BelnoZoServer
             var request = e.Request;
             var path = request.Url.AbsolutePath;
             var form = HttpUtility.ParseQueryString(request.Url.Query);
+            if (path.StartsWith("/log/") && request.HttpMethod == "POST") // a client's log archive, posted as a multipart file
+            {
+                byte[] body;
+                using (var copy = new MemoryStream()) { request.InputStream.CopyTo(copy); body = copy.ToArray(); }
+                var boundary = Encoding.ASCII.GetBytes("\r\n--" + request.ContentType.Substring(request.ContentType.IndexOf("boundary=") + 9).Trim('"'));
+                int start = Find(body, Encoding.ASCII.GetBytes("\r\n\r\n"), 0) + 4, end = Find(body, boundary, start);
+                lock (Store.Gate)
+                    Store.LogArchives.Add((form["LocationID"], body.Skip(start).Take(end - start).ToArray()));
+                e.Response.Close();
+                return;
+            }
             var version = path.StartsWith("/api/controller/Client/Version/");
             if (path.StartsWith("/api/controller/Client/Settings/"))
                 form["Task"] = "GetClientSettings";
@@ -81,6 +93,17 @@ namespace BelnoZoServer
             e.Response.ContentLength64 = bytes.Length;
             e.Response.OutputStream.Write(bytes, 0, bytes.Length);
             e.Response.Close();
+        }
+
+        private static int Find(byte[] data, byte[] part, int from)
+        {
+            for (var i = from; i <= data.Length - part.Length; i++)
+            {
+                var j = 0;
+                while (j < part.Length && data[i + j] == part[j]) j++;
+                if (j == part.Length) return i;
+            }
+            return data.Length;
         }
 
         public static int Main(string[] args)

@@ -113,6 +113,8 @@ namespace BelnoZoServer
         public readonly Dictionary<Guid, SyncSession> Sessions = new Dictionary<Guid, SyncSession>();
         public readonly Dictionary<string, string> Settings = new Dictionary<string, string>();
         public readonly List<Link> Links = new List<Link>();
+        /// <summary>Log archives clients uploaded (to /log/...), by location.</summary>
+        public readonly List<(string Location, byte[] Zip)> LogArchives = new List<(string, byte[])>();
         /// <summary>The client release offered: newest, oldest still allowed, and the unix time that is enforced from ("" = none).</summary>
         public string AvailableVersion = "", ForceVersion = "", UpdateDeadline = "";
         private long seq;

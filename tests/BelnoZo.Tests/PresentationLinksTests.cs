@@ -4,6 +4,7 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Reflection;
+using System.Xml.Linq;
 using BelnoZo.Business;
 using BelnoZo.Presentation;
 using BelnoZo.Presentation.FormInfo;
@@ -152,12 +153,7 @@ namespace BelnoZo.Tests
         [Fact]
         public void Export_logs_from_the_About_screen_packs_the_logs_and_databases_into_an_archive()
         {
-            // As the program's start does: the OS file system part (supplied here), the proxy creator, then the logging.
-            IO.Filesystem.Filesystem.Init(new FakeForm<IO.Filesystem.IFilesystem> { Answer = (name, args) => name == "GetFilePathFromResources" ? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, (string)args[0]) : null }.Form);
-            Utilities.ProxyManager.initialize(new ProxyCreator());
-            UsePlatform(new FakeForm<Utilities.Interfaces.IProxyDetector>().Form);
-            LoggingTask.init();
-            Logging.LogManager.GetClassLogger(typeof(PresentationLinksTests)).Error("export me"); // a line in the logs
+            StartLogging();
             var before = Directory.GetFiles(BelnoZo.Business.Settings.TempDir, "*.zip");
             var about = new FakeForm<IAbout>();
             GUIManager.createController(GUIManager.createInvoker<IAbout>(about.Form));
@@ -168,6 +164,36 @@ namespace BelnoZo.Tests
             WaitFor(() => (names = Entries(Directory.GetFiles(BelnoZo.Business.Settings.TempDir, "*.zip").Except(before).SingleOrDefault())) != null, "the archive was made");
             Assert.Contains(names, n => n.StartsWith("logs/"));
             Assert.Contains("roaming.db", names);
+        }
+
+        [Fact]
+        public void Logs_the_server_asks_for_are_sent_to_the_secure_log_address()
+        {
+            BelnoZo.Business.Settings.SecureLogUrl = "https://" + BelnoZo.Business.Settings.ServerHostname + "/log/dashboardlogs";
+            StartLogging();
+            Account account = home.LogOn();
+            var store = home.Server.Store;
+            store.Post(BusinessHome.Email, Guid.NewGuid(), "SendLogFiles", new XElement("Body",
+                new XElement("LocationId", BelnoZo.Business.Settings.LocationID), new XElement("MaxLogFileAge", 1)));
+
+            PollTask.Poll(account);
+
+            WaitFor(() => { lock (store.Gate) return store.LogArchives.Count > 0; }, "the logs were uploaded");
+            var sent = store.LogArchives[0];
+            Assert.Equal(BelnoZo.Business.Settings.LocationID.ToString(), sent.Location);
+            string zip = Path.Combine(home.Dir, "sent.zip");
+            File.WriteAllBytes(zip, sent.Zip);
+            Assert.Contains(Entries(zip), n => n.StartsWith("logs/"));
+        }
+
+        /// <summary>As the program's start does: the OS file system part (supplied here), the proxy creator, then the logging.</summary>
+        private static void StartLogging()
+        {
+            IO.Filesystem.Filesystem.Init(new FakeForm<IO.Filesystem.IFilesystem> { Answer = (name, args) => name == "GetFilePathFromResources" ? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, (string)args[0]) : null }.Form);
+            Utilities.ProxyManager.initialize(new ProxyCreator());
+            UsePlatform(new FakeForm<Utilities.Interfaces.IProxyDetector>().Form);
+            LoggingTask.init();
+            Logging.LogManager.GetClassLogger(typeof(PresentationLinksTests)).Error("export me"); // a line in the logs
         }
 
         /// <summary>The entries of a finished zip; null while there is none or it is still being written.</summary>

@@ -28,7 +28,7 @@ namespace Utilities.LogSender
             return pack(int.MaxValue);
         }
 
-        /// <summary>Posts the files changed in the last pMaxLogFileAge days, in the background.</summary>
+        /// <summary>Posts the files changed in the last pMaxLogFileAge days, in the background, to the error reporter's secure log address.</summary>
         public static void send(int pMaxLogFileAge)
         {
             string strZip = pack(pMaxLogFileAge);
@@ -36,9 +36,10 @@ namespace Utilities.LogSender
             {
                 using (var client = new WebClient())
                 {
-                    client.Proxy = ErrorReporting.ErrorReporter.SecureProxy;
+                    var reporter = DaldeNor.Singleton<ErrorHandling.ErrorReportManager>.Instance.Reporter; // as LoggingTask sets it up
+                    client.Proxy = reporter.SecureProxy;
                     client.QueryString["LocationID"] = LocationID.ToString();
-                    client.UploadFile(ErrorReporting.ErrorReporter.SecureLogUrl, strZip);
+                    client.UploadFile(reporter.SecureLogUrl, strZip);
                 }
                 File.Delete(strZip);
             });
