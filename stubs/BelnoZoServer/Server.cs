@@ -1,6 +1,7 @@
 // Stand-in for the BelnoZo servers (account/storage API and sync server), which no registry serves, as one program
 // on 127.0.0.1: https + wss on the given port (API at /ctrller/api.php and /storage/api.php, the sync server at
-// /api/storage/SyncServer), and optionally the same API over plain http on a second port.
+// /api/storage/SyncServer, the client version offered at /api/controller/Client/Version/.., uploaded log archives
+// at /log/..), and optionally the same API over plain http on a second port.
 //   mono BelnoZoServer.exe <port> [--http-port N] [--data DIR] [--account email:password]... [--setting Name=Value]...
 using System;
 using System.Collections.Generic;
