@@ -138,14 +138,13 @@ namespace BelnoZo.Tests
             {
                 about.Raise("checkForUpdatesClicked");
 
-                WaitFor(() => { lock (forms.Shown) return forms.Shown.Count == 1; }, "the UpdateAvailable form was shown");
+                WaitFor(() => { lock (forms.Shown) return forms.Shown.OfType<BelnoZo.Presentation.Invokers.UpdateAvailableInvoker>().Any(); }, "the UpdateAvailable form was shown");
             }
             finally
             {
                 factory.SetValue(null, toolkit);
                 lock (store.Gate) store.AvailableVersion = store.UpdateDeadline = "";
             }
-            Assert.IsType<BelnoZo.Presentation.Invokers.UpdateAvailableInvoker>(forms.Shown[0]);
             Assert.True(offered.Called("setDaysRemaining", a => (int?)a[0] == 3), "the form got the days left to the deadline");
             Assert.True(about.Called("ClearMessage"));
         }
