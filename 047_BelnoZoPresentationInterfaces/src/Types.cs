@@ -216,7 +216,7 @@ namespace BelnoZo.Presentation.Interfaces
         AVAILABLE, AccountExists, AccountInvited, AccountNew, AccountPending, AccountUnconfirmed,
         AddBlockedUntilRePair, Create, Default, DeviceSwitchReceiveSuccess, Exists, LdapCreate, NewDevice,
         None, NotActivated, NotSet, WaitingForActivation, confirmation_expired, create, create_invited,
-        existing, existing_logged_off, undefined,
+        existing, existing_logged_off, undefined = Unknown, // undefined: the default a form opened without data has
     }
 
     public enum GUIAccessRights : byte

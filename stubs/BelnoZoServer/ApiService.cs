@@ -73,6 +73,22 @@ namespace BelnoZoServer
                         throw new Fail(NotLoggedIn, "Incorrect logon details");
                     return new object[] { new XElement("Token", store.NewToken(account)) };
                 }
+                case "CheckAccountStatus":
+                {
+                    var email = (f["Email"] ?? "").Trim();
+                    if (!Regex.IsMatch(email, @"^[^@\s]+@[^@\s]+$")) throw new Fail(InvalidEmailAddress, "Invalid email address");
+                    // Accounts here sign on with a password ("Basic"); an unknown address may sign up.
+                    return new object[] { new XElement("Email", email), new XElement("AccountStatus", store.Accounts.ContainsKey(email) ? "Existing" : "New"),
+                        new XElement("AuthMethod", "Basic"), new XElement("AllowRememberPassword", "true") };
+                }
+                case "UpdateComputerDescription":
+                {
+                    var a = Caller(f);
+                    if (a.Password != f["Password"]) throw new Fail(NotLoggedIn, "Incorrect logon details");
+                    if (string.IsNullOrWhiteSpace(f["Description"])) throw new Fail(UnauthorizedAction, "Description required");
+                    store.Locations[location] = f["Description"];
+                    return new object[0];
+                }
                 case "Logout":
                     Caller(f);
                     store.Tokens.Remove(f["Token"]);

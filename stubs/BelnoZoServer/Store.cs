@@ -103,6 +103,8 @@ namespace BelnoZoServer
         public readonly Dictionary<(string, Guid), long> Confirmed = new Dictionary<(string, Guid), long>();
         public readonly Dictionary<Guid, SyncSession> Sessions = new Dictionary<Guid, SyncSession>();
         public readonly Dictionary<string, string> Settings = new Dictionary<string, string>();
+        /// <summary>The description (computer name) each client location gave itself, by location id.</summary>
+        public readonly Dictionary<Guid, string> Locations = new Dictionary<Guid, string>();
         private long seq;
 
         public long NextSeq() => ++seq;
