@@ -54,6 +54,25 @@ namespace BelnoZo.Tests
         }
 
         [Fact]
+        public void Sign_up_a_new_account_from_the_AddAccountWizard_screen()
+        {
+            string email = "new" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.org";
+            var screen = new FakeForm<IAddAccountWizard> { Answer = (name, args) => name == "GetEmailAddress" ? email
+                : name == "GetCreatePassword" || name == "GetConfirmedPassword" ? BusinessHome.Password : name == "GetFirstName" ? "Nia" : name == "GetLastName" ? "Roe" : null };
+            new AddAccountWizardController(GUIManager.createInvoker<IAddAccountWizard>(screen.Form), new AddAccountWizardFormInfo());
+
+            screen.Raise("load");
+            screen.Raise("continueClicked");
+            WaitFor(() => screen.Called("SetAccountStatus", a => (GUIAccountStatus)a[0] == GUIAccountStatus.create), "the address is free to sign up");
+            screen.Raise("continueClicked");
+
+            WaitFor(() => screen.Called("Close"), "the wizard closed once the new account logged on");
+            lock (home.Server.Store.Gate)
+                Assert.Equal("Nia", home.Server.Store.Accounts[email].FirstName);
+            Assert.Equal(LogonStatus.LoggedOn, AccountFactory.getInstance().getByEmail(email).LogonStatus);
+        }
+
+        [Fact]
         public void Remove_an_account_from_the_RemoveAccount_screen()
         {
             string email = ServerAccount();
