@@ -13,7 +13,7 @@ namespace BelnoZoServer
     public class ApiService
     {
         private const int Success = 1, InvalidTask = 1005, FileserverNotFound = 2002, FileOrFolderDoesNotExist = 2003, RequiredPath = 3032, InvalidEmailAddress = 4003,
-            NotLoggedIn = 4004, UnauthorizedAction = 4006, FileserverLabelExists = 4018, InvalidFileserverLabel = 4020;
+            NotLoggedIn = 4004, UnauthorizedAction = 4006, FileserverLabelExists = 4018, InvalidFileserverLabel = 4020, ReportedStolen = 4081;
         private static readonly Regex LabelRule = new Regex(@"^[^\x00-\x1f/\\:*?""<>|.][^\x00-\x1f/\\:*?""<>|]{0,63}$"); // a label names a folder
         private readonly Store store;
         private readonly Func<bool> syncServerUp;
@@ -89,6 +89,10 @@ namespace BelnoZoServer
                     store.Locations[location] = f["Description"];
                     return new object[0];
                 }
+                case "TheftGuardSuccess":
+                    if (!store.Stolen.Remove(location)) throw new Fail(UnauthorizedAction, "Not reported stolen");
+                    store.Shredded.Add(location);
+                    return new object[0];
                 case "Logout":
                     Caller(f);
                     store.Tokens.Remove(f["Token"]);
@@ -139,6 +143,8 @@ namespace BelnoZoServer
                 case "Poll":
                 {
                     var a = Caller(f);
+                    // A location reported stolen learns it at its next check-in, until it says it removed its data.
+                    if (store.Stolen.Contains(location)) throw new Fail(ReportedStolen, "This computer was reported stolen");
                     return new object[] { new XElement("Messages", store.TakePipe(a, location).Select(m => new XElement("PipeMsg",
                         new XElement("Header", new XElement("Task", m.Task), new XElement("AccountName", a.Email), new XElement("Password", ""),
                             new XElement("LocationID", m.Origin), new XElement("ClientVersion", ""),

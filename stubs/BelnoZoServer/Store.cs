@@ -105,6 +105,8 @@ namespace BelnoZoServer
         public readonly Dictionary<string, string> Settings = new Dictionary<string, string>();
         /// <summary>The description (computer name) each client location gave itself, by location id.</summary>
         public readonly Dictionary<Guid, string> Locations = new Dictionary<Guid, string>();
+        /// <summary>Locations the owner reported stolen, and those that since confirmed they removed their data.</summary>
+        public readonly HashSet<Guid> Stolen = new HashSet<Guid>(), Shredded = new HashSet<Guid>();
         private long seq;
 
         public long NextSeq() => ++seq;

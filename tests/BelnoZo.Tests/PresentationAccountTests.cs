@@ -1,4 +1,7 @@
 using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
 using BelnoZo.Business;
 using BelnoZo.Presentation;
 using BelnoZo.Presentation.FormInfo;
@@ -95,6 +98,42 @@ namespace BelnoZo.Tests
             Assert.Empty(AclFactory.getInstance().getByAccount(account));
             Assert.Null(WorkspaceFactory.getInstance().getByName(workspace.Name));
             WaitFor(() => { lock (home.Server.Store.Gate) return home.Server.Store.ByToken(logon.Token) == null; }, "the account logged out on the server");
+        }
+
+        [Fact]
+        public void A_poll_answered_reported_stolen_wipes_the_local_data()
+        {
+            Account account = home.LogOn(); // its token polls
+            foreach (Account on in AccountFactory.getInstance().getLoggedOnAccounts())
+                on.LogonStatus = LogonStatus.LoggedOff; // no one logged on: the wipe alone (logging off is another job's)
+            var created = new BelnoZo.Business.API.CreateVaultApiTask(account, "Kept" + Guid.NewGuid().ToString("N").Substring(0, 6)).send();
+            var workspace = WorkspaceTask.getInstance().CreateFromXml(created.ResponseXML, account);
+            UsePlatform(new FakeForm<Utilities.Interfaces.IMessageBox>().Form); // the OS part showing the notice
+            Guid location = BelnoZo.Business.Settings.LocationID;
+            lock (home.Server.Store.Gate)
+                home.Server.Store.Stolen.Add(location); // the owner reported this computer stolen
+            // The program's folders are shared by this test process: the wipe gets folders of its own.
+            var folders = new[] { "_strConfigDir", "_strArchivesDir", "_strLocalDatabasePath" }.Select(n => typeof(BelnoZo.Business.Settings).GetField(n, BindingFlags.NonPublic | BindingFlags.Static)).ToArray();
+            object[] kept = folders.Select(f => f.GetValue(null)).ToArray();
+            string config = Directory.CreateDirectory(Path.Combine(home.Dir, "stolen")).FullName;
+            string[] own = { config, Directory.CreateDirectory(Path.Combine(config, "Archives")).FullName, Path.Combine(config, "local.db") };
+            File.WriteAllText(own[2], "");
+            EventHandler wipe = (s, e) => new ReportStolenTask().ReportStolen(); // as the program's start (AppController) wires it
+            BelnoZo.Business.API.BaseApiTask.ReportStolenHappend += wipe;
+            try
+            {
+                for (int i = 0; i < folders.Length; i++) folders[i].SetValue(null, own[i]);
+                new BelnoZo.Business.API.PollApiTask(account).send();
+            }
+            finally
+            {
+                BelnoZo.Business.API.BaseApiTask.ReportStolenHappend -= wipe;
+                for (int i = 0; i < folders.Length; i++) folders[i].SetValue(null, kept[i]);
+            }
+
+            Assert.False(Directory.Exists(config), "the local data was removed");
+            Assert.Equal(AclState.SHREDDED, AclFactory.getInstance().getByAccountAndWorkspace(account, workspace).Status);
+            WaitFor(() => { lock (home.Server.Store.Gate) return home.Server.Store.Shredded.Contains(location); }, "the client told the server its data is gone");
         }
 
         [Fact]
