@@ -11,7 +11,7 @@ using static BelnoZo.Tests.PresentationTests;
 
 namespace BelnoZo.Tests
 {
-    /// <summary>The account screens: add an account, remove it, the theft guard's computer description.</summary>
+    /// <summary>The account screens: add an account (known to the server or new), remove one; the theft guard: its computer description, the wipe of a stolen computer.</summary>
     [Collection("Table databases")]
     public class PresentationAccountTests : IClassFixture<BusinessHome>, IDisposable
     {
