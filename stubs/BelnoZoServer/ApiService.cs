@@ -14,7 +14,7 @@ namespace BelnoZoServer
     public class ApiService
     {
         private const int Success = 1, InvalidTask = 1005, FileserverNotFound = 2002, FileOrFolderDoesNotExist = 2003, RequiredPath = 3032, InvalidEmailAddress = 4003,
-            NotLoggedIn = 4004, UnauthorizedAction = 4006, FileserverLabelExists = 4018, InvalidFileserverLabel = 4020, InvalidFileOrFolderName = 4029;
+            NotLoggedIn = 4004, UnauthorizedAction = 4006, FileserverLabelExists = 4018, InvalidFileserverLabel = 4020, InvalidFileOrFolderName = 4029, ReportedStolen = 4081;
         private static readonly Regex LabelRule = new Regex(@"^[^\x00-\x1f/\\:*?""<>|.][^\x00-\x1f/\\:*?""<>|]{0,63}$"); // a label names a folder
         private readonly Store store;
         private readonly Func<bool> syncServerUp;
@@ -74,6 +74,26 @@ namespace BelnoZoServer
                         throw new Fail(NotLoggedIn, "Incorrect logon details");
                     return new object[] { new XElement("Token", store.NewToken(account)) };
                 }
+                case "CheckAccountStatus":
+                {
+                    var email = (f["Email"] ?? "").Trim();
+                    if (!Regex.IsMatch(email, @"^[^@\s]+@[^@\s]+$")) throw new Fail(InvalidEmailAddress, "Invalid email address");
+                    // Accounts here sign on with a password ("Basic"); an unknown address may sign up.
+                    return new object[] { new XElement("Email", email), new XElement("AccountStatus", store.Accounts.ContainsKey(email) ? "Existing" : "New"),
+                        new XElement("AuthMethod", "Basic"), new XElement("AllowRememberPassword", "true") };
+                }
+                case "UpdateComputerDescription":
+                {
+                    var a = Caller(f);
+                    if (a.Password != f["Password"]) throw new Fail(NotLoggedIn, "Incorrect logon details");
+                    if (string.IsNullOrWhiteSpace(f["Description"])) throw new Fail(UnauthorizedAction, "Description required");
+                    store.Locations[location] = f["Description"];
+                    return new object[0];
+                }
+                case "TheftGuardSuccess":
+                    if (!store.Stolen.Remove(location)) throw new Fail(UnauthorizedAction, "Not reported stolen");
+                    store.Shredded.Add(location);
+                    return new object[0];
                 case "Logout":
                     Caller(f);
                     store.Tokens.Remove(f["Token"]);
@@ -124,6 +144,8 @@ namespace BelnoZoServer
                 case "Poll":
                 {
                     var a = Caller(f);
+                    // A location reported stolen learns it at its next check-in, until it says it removed its data.
+                    if (store.Stolen.Contains(location)) throw new Fail(ReportedStolen, "This computer was reported stolen");
                     return new object[] { new XElement("Messages", store.TakePipe(a, location).Select(m => new XElement("PipeMsg",
                         new XElement("Header", new XElement("Task", m.Task), new XElement("AccountName", a.Email), new XElement("Password", ""),
                             new XElement("LocationID", m.Origin), new XElement("ClientVersion", ""),

@@ -117,6 +117,10 @@ namespace BelnoZoServer
         public readonly List<(string Location, byte[] Zip)> LogArchives = new List<(string, byte[])>();
         /// <summary>The client release offered: newest, oldest still allowed, and the unix time that is enforced from ("" = none).</summary>
         public string AvailableVersion = "", ForceVersion = "", UpdateDeadline = "";
+        /// <summary>The description (computer name) each client location gave itself, by location id.</summary>
+        public readonly Dictionary<Guid, string> Locations = new Dictionary<Guid, string>();
+        /// <summary>Locations the owner reported stolen, and those that since confirmed they removed their data.</summary>
+        public readonly HashSet<Guid> Stolen = new HashSet<Guid>(), Shredded = new HashSet<Guid>();
         private long seq;
 
         public long NextSeq() => ++seq;
