@@ -35,12 +35,13 @@ namespace Client.Vault
         Opening,
         OpenFailed,
         // Added: the drive states the business layer (065 workspaces, connection manager) sets and reads.
-        enUp, enUnmounted, enDisabled, mounted, outOfSpace, Initialized,
+        enUp, enUnmounted, enDisabled, mounted, outOfSpace,
         // Added: the drive states the presentation layer (068 workspace and account tasks, sync, dashboard) sets and
         // reads; kinds of their own, but for the spellings of states above.
-        AccessDenied, Active, Connected, Connecting, Encrypted, LOCAL, Locked, MountFailed, Offline, Ok, Online,
-        Running, MountingOrCreating, MountedOrOpened, Failed, Mounted = mounted, MOUNTED = mounted, Unmounted = enUnmounted,
-        OPEN = Open
+        AccessDenied, Active, Connected, Connecting, Encrypted, Locked, MountFailed, Offline, Ok, Online,
+        Running, MountingOrCreating, Failed, Mounted = mounted, MOUNTED = mounted, Unmounted = enUnmounted,
+        // The opened drive: set as MountedOrOpened (068 WorkspaceTask), read as enUp, Initialized (065), LOCAL and OPEN (068).
+        OPEN = enUp, Initialized = enUp, MountedOrOpened = enUp, LOCAL = enUp
     } 
     /// <summary>
     /// Subclasses must set LocalReplica and Indexer before calling InitializeOfflineChanges,

@@ -132,9 +132,12 @@ namespace BelnoZoServer
 
         public IEnumerable<Workspace> WorkspacesOf(Account account) => Workspaces.Where(w => PermissionOf(w, account) != null);
 
+        private static int named;
+
         public Workspace CreateWorkspace(Account owner, string label)
         {
-            var ws = new Workspace { Name = "fs" + (Workspaces.Count + 1), Label = label.Trim(), OwnerEmail = owner.Email };
+            // Names are the service's own, unique across stand-ins (one test process runs several; the client keys its replicas by name).
+            var ws = new Workspace { Name = "fs" + System.Threading.Interlocked.Increment(ref named), Label = label.Trim(), OwnerEmail = owner.Email };
             ws.Permissions.Add(new Permission { Email = owner.Email });
             Workspaces.Add(ws);
             return ws;

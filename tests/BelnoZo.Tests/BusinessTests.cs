@@ -289,7 +289,7 @@ namespace BelnoZo.Tests
         /// One sync job of the workspace, built as SyncScheduler.createJob builds it (the scheduler's own SyncJobFactory
         /// knows Windows and macOS sync settings only), run to its end: its result and the paths it synced.
         /// </summary>
-        private static (global::Sync.SyncResult, string) SyncNow(BelnoZo.Business.Workspace ws)
+        internal static (global::Sync.SyncResult, string) SyncNow(BelnoZo.Business.Workspace ws)
         {
             var replica = ReplicaManager.Get(ws.Name);
             var remote = new SyncLib.Client.Replica.ClientRemoteReplica(PersistentConnectionManager.getInstance().GetSyncClientForWorkspace(ws), replica, ws.Name, replica.IgnoreFilter);

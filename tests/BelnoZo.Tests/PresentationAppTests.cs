@@ -1,0 +1,108 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using BelnoZo.Business;
+using BelnoZo.Presentation;
+using BelnoZo.Presentation.Interfaces;
+using BelnoZo.Presentation.Notifications;
+using BelnoZo.Presentation.Tasks;
+using Xunit;
+
+namespace BelnoZo.Tests
+{
+    /// <summary>The app's tray icon (job 1) and the sync notifications (job 11), through 068 and the business layer.</summary>
+    [Collection("Table databases")]
+    public class PresentationAppTests : IClassFixture<BusinessHome>
+    {
+        private readonly BusinessHome home;
+
+        public PresentationAppTests(BusinessHome pHome)
+        {
+            home = pHome;
+            home.Use();
+            TestToolkit.Install();
+        }
+
+        /// <summary>A new workspace of the logged-on account imported as a synced folder, as the dashboard's import does (PresentationTests' pattern).</summary>
+        private BelnoZo.Business.Workspace ImportedWorkspace(out string pFolder)
+        {
+            Account account = home.LogOn();
+            account.LogonStatus = LogonStatus.LoggedOn;
+            AccountFactory.getInstance().Update(account);
+            var created = new BelnoZo.Business.API.CreateVaultApiTask(account, "Folder" + Guid.NewGuid().ToString("N").Substring(0, 6)).send();
+            var workspace = WorkspaceTask.getInstance().CreateFromXml(created.ResponseXML, account);
+            // The program keeps the business and client layers' rows in one roaming.db; here the client layer has its own.
+            using (var uow = new DB.Client.UoW.ClientRoamingUnitOfWork())
+            {
+                uow.Permissions.Add(new DB.Client.Entity.Permission { AccountID = account.ID.ToString(), WorkspaceID = uow.Workspaces.CreateWorkspace(workspace.ID, workspace.Name, workspace.Label).ID,
+                    Path = "", AccessType = "Allow", Status = "User", AllowInvite = "True" });
+                uow.Complete();
+            }
+            IO.Path.GlobalPathFactory.SetFactories(new IO.filesystem.windows.Path.WindowsRootlessPathFactory(), new IO.filesystem.windows.Path.WindowsRelativePathFactory());
+            LocalReplicaFactory.FileSystem = new FakeForm<IO.Filesystem.IFilesystem>().Form;
+            AccessControl.Client.PermissionManager.Instance.Initialize(new IO.filesystem.windows.Path.WindowsRelativePathFactory());
+            IO.filesystem.Watcher.FilesystemWatcherFactory.Set<IO.filesystem.windows.Watcher.WindowsFilesystemWatcher>();
+            ReplicaManager.Initialize(new IO.filesystem.windows.WindowsFilesystem());
+            DaldeNor.Singleton<LocalDiskSpaceMonitorManager>.Instance.Initialize(new IO.filesystem.windows.Monitor.WindowsLocalDiskSpaceMonitor(new IO.filesystem.windows.WindowsFilesystem(),
+                new IO.filesystem.Monitor.LocalDiskSpaceSettings { ElapesInMinutes = BelnoZo.Business.Settings.LocalDiskSpaceTimer, LocalDiskSpaceThresholdPercentage = BelnoZo.Business.Settings.LocalDiskSpaceThresholdPercentage }));
+            Logging.LogManager.Initialize(new Logging.NLog.DashboardNLogManagerInitializer());
+            pFolder = Directory.CreateDirectory(Path.Combine(home.Dir, workspace.Name)).FullName;
+            Assert.True(WorkspaceTask.getInstance().activateDirectory(workspace, pFolder));
+            PresentationTests.WaitFor(() => LocalReplicaFactory.getInstance().getByWorkspace(workspace).Mounted, "the folder was opened as the workspace's replica");
+            PresentationTests.WaitFor(() => VaultManager.GetAll().Any(v => v.WorkspaceName == workspace.Name) || workspace.Status == Client.Vault.DriveState.Failed, "the workspace's vault was opened");
+            Assert.True(workspace.Initialized, "the workspace was opened");
+            return workspace;
+        }
+
+        [Fact]
+        public void The_tray_icon_lists_a_workspace_quick_ignore_and_a_click_turns_it_off()
+        {
+            var workspace = ImportedWorkspace(out _);
+            var ignores = VaultManager.GetVault(workspace.Name).Ignores;
+            var ignore = ignores.AddUserIgnore("*.bak", Ignores.UserIgnoreType.QuickIgnore, Ignores.UnisonIgnoreType.Name);
+            var icon = new FakeForm<IStatusIcon>();
+            GUIManager.createController(GUIManager.createInvoker<IStatusIcon>(icon.Form));
+
+            icon.Raise("load");
+            PresentationTests.WaitFor(() => icon.Called("AddQuickIgnores", a => ((Dictionary<string, Dictionary<string, bool>>)a[0]).TryGetValue(workspace.Label, out var shown) && shown["*.bak"]),
+                "the menu lists the workspace's ignore, active");
+            icon.Raise("ignoresClicked", workspace.Name, "*.bak", true);
+
+            PresentationTests.WaitFor(() => { using (var uow = new DB.Client.UoW.ClientRoamingUnitOfWork()) return uow.UserIgnores.Get(ignore.ID.ToString()).Active == "False"; },
+                "the ignore is stored turned off");
+        }
+    
+
+        /// <summary>The toolkit's part once it has shown a notification: it says so, and GUIManager hands over the next one it queued.</summary>
+        private static int Shown<T>()
+        {
+            List<INotification> shown;
+            lock (TestToolkit.Notified) shown = TestToolkit.Notified.OfType<INotification>().ToList();
+            shown.ForEach(n => n.NotifyFinished());
+            return shown.OfType<T>().Count();
+        }
+
+        [Fact]
+        public void A_sync_that_ends_with_a_sync_problem_left_asks_the_user_to_act()
+        {
+            // As the program's start sets up syncing (017 AppConfig, 068 GUIManager.Initialize, ConnectionTask.init, continueStartUp).
+            DaldeNor.Singleton<global::Sync.SyncManager>.Instance.Initialize(new SyncLib.Client.Syncing.ClientSyncList());
+            Connection.ConnectionFactory.SetConnection<Connection.WebSocketSharp.ConnectionProvider>();
+            PersistentConnectionManager.getInstance().initialize();
+            NewSyncTask.Init();
+            var workspace = ImportedWorkspace(out _);
+            PresentationTests.WaitFor(() => PersistentConnectionManager.getInstance().IsConnectionReadyForWorkspace(workspace), "the workspace is connected to its storage server");
+            var loadable = (DaldeNor.ILoadable)ReplicaManager.Get(workspace.Name);
+            PresentationTests.WaitFor(() => loadable.IsLoaded, "the replica's events and permissions were loaded");
+            var problems = VaultManager.GetVault(workspace.Name).SyncProblems;
+            problems.AddSyncProblem(ReplicaManager.Get(workspace.Name).PathFactory.CreateFromRelativePath("a?.txt"), IO.NodeType.File, Problems.Sync.SyncError.InvalidCharacters, Problems.Sync.PathOrigin.Local);
+            int before = Shown<UserActionRequiredNotification>();
+
+            BusinessTests.SyncNow(workspace); // Connecting (Syncer's way) stops here at RegisterDriveAsCloudStorage: the test host has no entry assembly
+
+            PresentationTests.WaitFor(() => Shown<UserActionRequiredNotification>() > before, "the toolkit was asked to tell the user to act");
+            Assert.Equal(global::Sync.SyncState.USER_ACTION_REQUIRED, workspace.SyncStatus);
+        }
+    }
+}
