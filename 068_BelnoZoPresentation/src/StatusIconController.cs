@@ -461,6 +461,7 @@ namespace BelnoZo.Presentation
                             break;
 
                         case Sync.SyncState.ProblemQuotaExceeded:
+                        case Sync.SyncState.DISK_QUOTA_EXCEEDED: // as the sync tasks (068 NewSyncTask) set it
                             intOutOfQuotaCount += 1;
                             break;
 
@@ -473,6 +474,7 @@ namespace BelnoZo.Presentation
                             break;
 
                         case Sync.SyncState.Syncing:
+                        case Sync.SyncState.SYNCING: // as the sync tasks (068 NewSyncTask) set it
                             intSyncingCount += 1;
                             break;
 
@@ -485,6 +487,7 @@ namespace BelnoZo.Presentation
                             break;
 
                         case Sync.SyncState.Problems:
+                        case Sync.SyncState.USER_ACTION_REQUIRED: // as the sync tasks (068 NewSyncTask) set it
                             intProblemCount += 1;
                             break;
 

@@ -13,9 +13,10 @@ namespace BelnoZo.Tests
 {
     /// <summary>The app's tray icon (job 1) and the sync notifications (job 11), through 068 and the business layer.</summary>
     [Collection("Table databases")]
-    public class PresentationAppTests : IClassFixture<BusinessHome>
+    public class PresentationAppTests : IClassFixture<BusinessHome>, IDisposable
     {
         private readonly BusinessHome home;
+        private readonly List<BelnoZo.Business.Workspace> opened = new List<BelnoZo.Business.Workspace>();
 
         public PresentationAppTests(BusinessHome pHome)
         {
@@ -24,8 +25,11 @@ namespace BelnoZo.Tests
             TestToolkit.Install();
         }
 
+        /// <summary>Closes the test's workspaces as the dashboard does (their replica, indexer, timers and connection stop).</summary>
+        public void Dispose() => opened.ForEach(ws => { try { WorkspaceTask.getInstance().Close(ws); } catch (Exception) { } });
+
         /// <summary>A new workspace of the logged-on account imported as a synced folder, as the dashboard's import does (PresentationTests' pattern).</summary>
-        private BelnoZo.Business.Workspace ImportedWorkspace(out string pFolder)
+        private BelnoZo.Business.Workspace ImportedWorkspace()
         {
             Account account = home.LogOn();
             account.LogonStatus = LogonStatus.LoggedOn;
@@ -47,8 +51,9 @@ namespace BelnoZo.Tests
             DaldeNor.Singleton<LocalDiskSpaceMonitorManager>.Instance.Initialize(new IO.filesystem.windows.Monitor.WindowsLocalDiskSpaceMonitor(new IO.filesystem.windows.WindowsFilesystem(),
                 new IO.filesystem.Monitor.LocalDiskSpaceSettings { ElapesInMinutes = BelnoZo.Business.Settings.LocalDiskSpaceTimer, LocalDiskSpaceThresholdPercentage = BelnoZo.Business.Settings.LocalDiskSpaceThresholdPercentage }));
             Logging.LogManager.Initialize(new Logging.NLog.DashboardNLogManagerInitializer());
-            pFolder = Directory.CreateDirectory(Path.Combine(home.Dir, workspace.Name)).FullName;
-            Assert.True(WorkspaceTask.getInstance().activateDirectory(workspace, pFolder));
+            string folder = Directory.CreateDirectory(Path.Combine(home.Dir, workspace.Name)).FullName;
+            Assert.True(WorkspaceTask.getInstance().activateDirectory(workspace, folder));
+            opened.Add(workspace);
             PresentationTests.WaitFor(() => LocalReplicaFactory.getInstance().getByWorkspace(workspace).Mounted, "the folder was opened as the workspace's replica");
             PresentationTests.WaitFor(() => VaultManager.GetAll().Any(v => v.WorkspaceName == workspace.Name) || workspace.Status == Client.Vault.DriveState.Failed, "the workspace's vault was opened");
             Assert.True(workspace.Initialized, "the workspace was opened");
@@ -58,7 +63,7 @@ namespace BelnoZo.Tests
         [Fact]
         public void The_tray_icon_lists_a_workspace_quick_ignore_and_a_click_turns_it_off()
         {
-            var workspace = ImportedWorkspace(out _);
+            var workspace = ImportedWorkspace();
             var ignores = VaultManager.GetVault(workspace.Name).Ignores;
             var ignore = ignores.AddUserIgnore("*.bak", Ignores.UserIgnoreType.QuickIgnore, Ignores.UnisonIgnoreType.Name);
             var icon = new FakeForm<IStatusIcon>();
@@ -72,7 +77,6 @@ namespace BelnoZo.Tests
             PresentationTests.WaitFor(() => { using (var uow = new DB.Client.UoW.ClientRoamingUnitOfWork()) return uow.UserIgnores.Get(ignore.ID.ToString()).Active == "False"; },
                 "the ignore is stored turned off");
         }
-    
 
         /// <summary>The toolkit's part once it has shown a notification: it says so, and GUIManager hands over the next one it queued.</summary>
         private static int Shown<T>()
@@ -91,18 +95,21 @@ namespace BelnoZo.Tests
             Connection.ConnectionFactory.SetConnection<Connection.WebSocketSharp.ConnectionProvider>();
             PersistentConnectionManager.getInstance().initialize();
             NewSyncTask.Init();
-            var workspace = ImportedWorkspace(out _);
+            var workspace = ImportedWorkspace();
             PresentationTests.WaitFor(() => PersistentConnectionManager.getInstance().IsConnectionReadyForWorkspace(workspace), "the workspace is connected to its storage server");
-            var loadable = (DaldeNor.ILoadable)ReplicaManager.Get(workspace.Name);
-            PresentationTests.WaitFor(() => loadable.IsLoaded, "the replica's events and permissions were loaded");
+            ((DaldeNor.ILoadable)ReplicaManager.Get(workspace.Name)).Load(); // nothing in the program starts it (see BusinessTests.Open)
             var problems = VaultManager.GetVault(workspace.Name).SyncProblems;
             problems.AddSyncProblem(ReplicaManager.Get(workspace.Name).PathFactory.CreateFromRelativePath("a?.txt"), IO.NodeType.File, Problems.Sync.SyncError.InvalidCharacters, Problems.Sync.PathOrigin.Local);
             int before = Shown<UserActionRequiredNotification>();
+            var icon = new FakeForm<IStatusIcon>();
+            GUIManager.createController(GUIManager.createInvoker<IStatusIcon>(icon.Form));
+            icon.Raise("load");
 
             BusinessTests.SyncNow(workspace); // Connecting (Syncer's way) stops here at RegisterDriveAsCloudStorage: the test host has no entry assembly
 
             PresentationTests.WaitFor(() => Shown<UserActionRequiredNotification>() > before, "the toolkit was asked to tell the user to act");
             Assert.Equal(global::Sync.SyncState.USER_ACTION_REQUIRED, workspace.SyncStatus);
+            PresentationTests.WaitFor(() => icon.Called("updateIcon", a => (GUIStatusIconState)a[0] == GUIStatusIconState.Problem), "the tray icon shows the problem");
         }
     }
 }

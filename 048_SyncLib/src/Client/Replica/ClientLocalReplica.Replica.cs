@@ -85,9 +85,7 @@ namespace SyncLib.Client.Replica
 
         public event EventHandler<LoadedEventArgs> Loaded;
 
-        // The hybrid archive answers from its database until its cache is loaded (ReplicaComparer loads it for large
-        // syncs): what the replica loads, and 068 WorkspaceTask waits on, is its events and permissions.
-        private IEnumerable<ILoadable> Parts => new ILoadable[] { ReplicaEvents as ILoadable, PermissionUpdater }.Where(p => p != null);
+        private IEnumerable<ILoadable> Parts => new ILoadable[] { Archive, ReplicaEvents as ILoadable, PermissionUpdater }.Where(p => p != null);
 
         public bool IsLoaded => Parts.All(p => p.IsLoaded);
 
