@@ -35,13 +35,13 @@ namespace Client.Vault
         Opening,
         OpenFailed,
         // Added: the drive states the business layer (065 workspaces, connection manager) sets and reads.
-        enUp, enUnmounted, enDisabled, mounted, outOfSpace, Initialized,
+        enUp, enUnmounted, enDisabled, mounted, outOfSpace,
         // Added: the drive states the presentation layer (068 workspace and account tasks, sync, dashboard) sets and
         // reads; kinds of their own, but for the spellings of states above.
-        AccessDenied, Active, Connected, Connecting, Encrypted, LOCAL, Locked, MountFailed, Offline, Ok, Online,
+        AccessDenied, Active, Connected, Connecting, Encrypted, Locked, MountFailed, Offline, Ok, Online,
         MountingOrCreating, Failed, Mounted = mounted, MOUNTED = mounted, Unmounted = enUnmounted,
-        OPEN = Open,
-        MountedOrOpened = Initialized, Running = Initialized // an opened (running) workspace is what 065 lists as initialized (getInitialized; 068 Connect: "before it was initialized")
+        // The opened drive: set as MountedOrOpened (068 WorkspaceTask), read as enUp, Initialized (065), LOCAL, OPEN and Running (068).
+        OPEN = enUp, Initialized = enUp, MountedOrOpened = enUp, LOCAL = enUp, Running = enUp
     } 
     /// <summary>
     /// Subclasses must set LocalReplica and Indexer before calling InitializeOfflineChanges,
