@@ -10,4 +10,11 @@ if ! (echo >/dev/tcp/127.0.0.1/5672) 2>/dev/null; then
   for i in $(seq 60); do (echo >/dev/tcp/127.0.0.1/5672) 2>/dev/null && break; sleep 1; done
 fi
 export LD_LIBRARY_PATH="$out${LD_LIBRARY_PATH:+:$LD_LIBRARY_PATH}" MONO_IOMAP=all
-dotnet test tests/BelnoZo.Tests/BelnoZo.Tests.csproj --no-build -nologo
+# Mono 6.8 sometimes dies of a SIGSEGV inside Monitor.Enter at the first business fixture ("Test host process
+# crashed"); a run that crashed, and only such a run, is started again.
+for attempt in 1 2 3 4; do
+  rc=0; dotnet test tests/BelnoZo.Tests/BelnoZo.Tests.csproj --no-build -nologo 2>&1 | tee /tmp/belnozo-test.log || rc=$?
+  grep -q "Test host process crashed" /tmp/belnozo-test.log || exit $rc
+  echo "The test host crashed (attempt $attempt); running the tests again."
+done
+exit 1
