@@ -41,6 +41,7 @@ namespace BelnoZo.Tests
             IO.Path.GlobalPathFactory.SetFactories(new IO.filesystem.windows.Path.WindowsRootlessPathFactory(), new IO.filesystem.windows.Path.WindowsRelativePathFactory());
             LocalReplicaFactory.FileSystem = new FakeForm<IO.Filesystem.IFilesystem>().Form;
             IO.filesystem.Watcher.FilesystemWatcherFactory.Set<IO.filesystem.windows.Watcher.WindowsFilesystemWatcher>();
+            UsePlatform(new FakeForm<Utilities.Interfaces.ICloudStorage>().Form); // the Explorer's cloud-storage entry the close removes
             UsePlatform(new FakeForm<Utilities.Interfaces.IShellExtensionsControl>().Form); // the Explorer overlays
             Logging.LogManager.Initialize(new Logging.NLog.DashboardNLogManagerInitializer());
             string folder = Directory.CreateDirectory(Path.Combine(home.Dir, workspace.Name)).FullName; // the folder the user picked
