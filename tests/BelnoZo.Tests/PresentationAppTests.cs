@@ -95,6 +95,7 @@ namespace BelnoZo.Tests
             Connection.ConnectionFactory.SetConnection<Connection.WebSocketSharp.ConnectionProvider>();
             PersistentConnectionManager.getInstance().initialize();
             NewSyncTask.Init();
+            PersistentConnectionManager.getInstance().AuthenticateAccount(home.LogOn()); // as the program's logon (068 AccountTask) does on the connections already open
             var workspace = ImportedWorkspace();
             PresentationTests.WaitFor(() => PersistentConnectionManager.getInstance().IsConnectionReadyForWorkspace(workspace), "the workspace is connected to its storage server");
             ((DaldeNor.ILoadable)ReplicaManager.Get(workspace.Name)).Load(); // nothing in the program starts it (see BusinessTests.Open)
