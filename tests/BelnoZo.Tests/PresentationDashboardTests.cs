@@ -23,37 +23,10 @@ namespace BelnoZo.Tests
             TestToolkit.Install();
         }
 
-        /// <summary>A new workspace of the logged-on account imported as a synced folder (as PresentationTests.ImportedWorkspace).</summary>
-        private BelnoZo.Business.Workspace ImportedWorkspace()
-        {
-            Account account = home.LogOn();
-            account.LogonStatus = LogonStatus.LoggedOn;
-            AccountFactory.getInstance().Update(account);
-            var created = new BelnoZo.Business.API.CreateVaultApiTask(account, "Folder" + Guid.NewGuid().ToString("N").Substring(0, 6)).send();
-            var workspace = WorkspaceTask.getInstance().CreateFromXml(created.ResponseXML, account);
-            // The program keeps one roaming.db for the business and the client layer; the tests' business layer has its own file.
-            using (var uow = new DB.Client.UoW.ClientRoamingUnitOfWork())
-            {
-                uow.Permissions.Add(new DB.Client.Entity.Permission { AccountID = account.ID.ToString(), WorkspaceID = uow.Workspaces.CreateWorkspace(workspace.ID, workspace.Name, workspace.Label).ID,
-                    Path = "", AccessType = "Allow", Status = "User", AllowInvite = "True" });
-                uow.Complete();
-            }
-            IO.Path.GlobalPathFactory.SetFactories(new IO.filesystem.windows.Path.WindowsRootlessPathFactory(), new IO.filesystem.windows.Path.WindowsRelativePathFactory());
-            LocalReplicaFactory.FileSystem = new FakeForm<IO.Filesystem.IFilesystem>().Form;
-            IO.filesystem.Watcher.FilesystemWatcherFactory.Set<IO.filesystem.windows.Watcher.WindowsFilesystemWatcher>();
-            UsePlatform(new FakeForm<Utilities.Interfaces.ICloudStorage>().Form); // the Explorer's cloud-storage entry the close removes
-            UsePlatform(new FakeForm<Utilities.Interfaces.IShellExtensionsControl>().Form); // the Explorer overlays
-            Logging.LogManager.Initialize(new Logging.NLog.DashboardNLogManagerInitializer());
-            string folder = Directory.CreateDirectory(Path.Combine(home.Dir, workspace.Name)).FullName; // the folder the user picked
-            Assert.True(WorkspaceTask.getInstance().activateDirectory(workspace, folder));
-            WaitFor(() => VaultManager.GetAll().Any(v => v.WorkspaceName == workspace.Name), "the folder was opened as the workspace's vault");
-            return workspace;
-        }
-
         [Fact]
         public void Remove_a_workspace_from_the_RemoveWorkspace_screen()
         {
-            var workspace = ImportedWorkspace();
+            var workspace = PresentationTests.ImportedWorkspace(home, out _);
             Guid synchronizer = workspace.SynchronizerID;
             var archive = (workspace.Name, BelnoZo.Business.Settings.LocationID);
             lock (home.Server.Store.Gate) home.Server.Store.Confirmed[archive] = 0; // the server's archive of this location, as a sync leaves it
@@ -75,7 +48,7 @@ namespace BelnoZo.Tests
         [Fact]
         public void Add_an_ignore_from_the_Ignores_screen()
         {
-            var workspace = ImportedWorkspace();
+            var workspace = PresentationTests.ImportedWorkspace(home, out _);
             var screen = new FakeForm<IIgnores>();
             new IgnoresController(GUIManager.createInvoker<IIgnores>(screen.Form), new IgnoresFormInfo(workspace));
 
@@ -90,7 +63,7 @@ namespace BelnoZo.Tests
         [Fact]
         public void Invite_a_guest_from_the_InviteNewGuest_screen()
         {
-            var workspace = ImportedWorkspace();
+            var workspace = PresentationTests.ImportedWorkspace(home, out _);
             var sent = BelnoZo.Business.API.ApiTaskFactory.getInstance().CreateGetPermissionsApiTask(home.LogOn(), workspace).send(); // as the logon fetches them
             Assert.True(sent.Success, sent.Message);
             var screen = new FakeForm<IInviteNewGuest> { Answer = (name, args) => name == "GetTo" ? "bob@example.org; " : name == "GetMessage" ? "Welcome" : name == "getReadOnly" ? (object)true : null };

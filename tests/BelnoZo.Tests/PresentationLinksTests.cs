@@ -27,36 +27,10 @@ namespace BelnoZo.Tests
             TestToolkit.Install();
         }
 
-        /// <summary>A new workspace of the logged-on account imported as a synced folder (as PresentationTests.ImportedWorkspace).</summary>
-        private BelnoZo.Business.Workspace ImportedWorkspace(out string pFolder)
-        {
-            Account account = home.LogOn();
-            account.LogonStatus = LogonStatus.LoggedOn;
-            AccountFactory.getInstance().Update(account);
-            var created = new BelnoZo.Business.API.CreateVaultApiTask(account, "Folder" + Guid.NewGuid().ToString("N").Substring(0, 6)).send();
-            var workspace = WorkspaceTask.getInstance().CreateFromXml(created.ResponseXML, account);
-            IO.Path.GlobalPathFactory.SetFactories(new IO.filesystem.windows.Path.WindowsRootlessPathFactory(), new IO.filesystem.windows.Path.WindowsRelativePathFactory());
-            LocalReplicaFactory.FileSystem = new FakeForm<IO.Filesystem.IFilesystem>().Form;
-            IO.filesystem.Watcher.FilesystemWatcherFactory.Set<IO.filesystem.windows.Watcher.WindowsFilesystemWatcher>();
-            UsePlatform(new FakeForm<Utilities.Interfaces.ICloudStorage>().Form);
-            UsePlatform(new FakeForm<Utilities.Interfaces.IShellExtensionsControl>().Form);
-            DaldeNor.Singleton<LocalDiskSpaceMonitorManager>.Instance.Initialize(new FakeForm<IO.filesystem.Monitor.ILocalDiskSpaceMonitor>().Form);
-            Logging.LogManager.Initialize(new Logging.NLog.DashboardNLogManagerInitializer()); // as LoggingTask.init at the start: per-workspace logs
-            pFolder = Directory.CreateDirectory(Path.Combine(home.Dir, workspace.Name)).FullName; // the folder the user picked
-            using (var roaming = new DB.Client.UoW.ClientRoamingUnitOfWork()) // the client layer's view of the roaming database (one file in the program)
-            {
-                roaming.Workspaces.CreateWorkspace(workspace.ID, workspace.Name, workspace.Label);
-                roaming.Complete();
-            }
-            Assert.True(WorkspaceTask.getInstance().activateDirectory(workspace, pFolder));
-            WaitFor(() => VaultManager.GetAll().Any(v => v.WorkspaceName == workspace.Name), "the folder was opened as the workspace's vault");
-            return workspace;
-        }
-
         [Fact]
         public void Get_a_link_for_a_file_from_the_GetLink_screen_copies_the_link_the_server_made()
         {
-            var workspace = ImportedWorkspace(out string folder);
+            var workspace = PresentationTests.ImportedWorkspace(home, out string folder);
             string file = Path.Combine(folder, "plan.txt");
             File.WriteAllText(file, "v1");
             var store = home.Server.Store;
@@ -81,7 +55,7 @@ namespace BelnoZo.Tests
         [Fact]
         public void Send_a_folder_link_from_the_FolderLink_screen_to_a_recipient()
         {
-            var workspace = ImportedWorkspace(out string folder);
+            var workspace = PresentationTests.ImportedWorkspace(home, out string folder);
             string plans = Directory.CreateDirectory(Path.Combine(folder, "Plans")).FullName;
             var store = home.Server.Store;
             lock (store.Gate)

@@ -205,7 +205,7 @@ namespace BelnoZo.Tests
         }
 
         /// <summary>A new workspace of the logged-on account imported as a synced folder, as the dashboard's import does.</summary>
-        private BelnoZo.Business.Workspace ImportedWorkspace(out string pFolder)
+        internal static BelnoZo.Business.Workspace ImportedWorkspace(BusinessHome home, out string pFolder)
         {
             Account account = home.LogOn();
             account.LogonStatus = LogonStatus.LoggedOn;
@@ -223,7 +223,8 @@ namespace BelnoZo.Tests
             pFolder = Directory.CreateDirectory(Path.Combine(home.Dir, workspace.Name)).FullName; // the folder the user picked
             using (var roaming = new DB.Client.UoW.ClientRoamingUnitOfWork()) // the client layer's view of the roaming database (one file in the program)
             {
-                roaming.Workspaces.CreateWorkspace(workspace.ID, workspace.Name, workspace.Label);
+                roaming.Permissions.Add(new DB.Client.Entity.Permission { AccountID = account.ID.ToString(), WorkspaceID = roaming.Workspaces.CreateWorkspace(workspace.ID, workspace.Name, workspace.Label).ID,
+                    Path = "", AccessType = "Allow", Status = "User", AllowInvite = "True" });
                 roaming.Complete();
             }
             Assert.True(WorkspaceTask.getInstance().activateDirectory(workspace, pFolder));
@@ -234,7 +235,7 @@ namespace BelnoZo.Tests
         [Fact]
         public void Lock_and_unlock_an_item_from_its_screens()
         {
-            var workspace = ImportedWorkspace(out string folder);
+            var workspace = ImportedWorkspace(home, out string folder);
             string file = Path.Combine(folder, "plan.txt");
             File.WriteAllText(file, "v1");
             LockManager.Instance.Initialize(new IO.filesystem.windows.Locking.WindowsLockedPathFactory(new FakeForm<IO.Filesystem.IFilesystemLocking>().Form));
@@ -285,7 +286,7 @@ namespace BelnoZo.Tests
         [Fact]
         public void Solve_a_sync_problem_from_the_SyncProblemHandler_screen()
         {
-            var workspace = ImportedWorkspace(out string folder);
+            var workspace = ImportedWorkspace(home, out string folder);
             var vault = VaultManager.GetVault(workspace.Name);
             var path = vault.LocalReplica.PathFactory.CreateFromRelativePath("draft?.txt");
             vault.SyncProblems.AddSyncProblem(path, IO.NodeType.File, Problems.Sync.SyncError.InvalidCharacters, Problems.Sync.PathOrigin.Local); // as the sync engine (NewSyncJob) records it
@@ -300,7 +301,7 @@ namespace BelnoZo.Tests
         [Fact]
         public void Renaming_a_remote_name_the_disk_cannot_hold_moves_it_on_the_server()
         {
-            var workspace = ImportedWorkspace(out string folder);
+            var workspace = ImportedWorkspace(home, out string folder);
             var vault = VaultManager.GetVault(workspace.Name);
             var stored = home.Server.Store.ByName(workspace.Name);
             lock (home.Server.Store.Gate)
