@@ -13,12 +13,26 @@ namespace Utilities
     /// <summary>Written from its caller (068 UpdateTask): drops every factory cache, e.g. after a database upgrade.</summary>
     public static class CachedFactory
     {
-        internal static event Action CacheCleared;
+        // The factories, not delegates to their generic methods: Mono 6.8 can crash (SIGSEGV) making such a delegate.
+        private static readonly List<ICacheClearable> _lstFactories = new List<ICacheClearable>();
+
+        internal static void Register(ICacheClearable pFactory)
+        {
+            lock (_lstFactories)
+                _lstFactories.Add(pFactory);
+        }
 
         public static void clearCache()
         {
-            CacheCleared?.Invoke();
+            lock (_lstFactories)
+                foreach (ICacheClearable factory in _lstFactories)
+                    factory.ClearCache();
         }
+    }
+
+    internal interface ICacheClearable
+    {
+        void ClearCache();
     }
 
     /// <summary>
@@ -26,7 +40,7 @@ namespace Utilities
     /// and stores them through the Table named after the kind ("Workspace" is kept by WorkspaceTable, found in
     /// BelnoZo.Data or any loaded assembly). A kind without a table is kept in memory only.
     /// </summary>
-    public abstract class CachedFactory<T> : Factory<T>, ICachedFactory<T> where T : Business
+    public abstract class CachedFactory<T> : Factory<T>, ICachedFactory<T>, ICacheClearable where T : Business
     {
         private readonly object _lock = new object();
         private List<T> _lstCache;
@@ -35,7 +49,13 @@ namespace Utilities
 
         protected CachedFactory()
         {
-            CachedFactory.CacheCleared += () => { lock (_lock) _lstCache = null; };
+            CachedFactory.Register(this);
+        }
+
+        void ICacheClearable.ClearCache()
+        {
+            lock (_lock)
+                _lstCache = null;
         }
 
         public event ObjectsUpdatedEventHandler ObjectsUpdated;
@@ -50,7 +70,13 @@ namespace Utilities
                 lock (_lock)
                 {
                     if (_lstCache == null)
-                        _lstCache = Store == null ? new List<T>() : Store.getAll().Select(construct).ToList();
+                    {
+                        var lstRows = new List<T>();
+                        if (Store != null)
+                            foreach (Dictionary<string, string> row in Store.getAll())
+                                lstRows.Add(construct(row));
+                        _lstCache = lstRows;
+                    }
                     return _lstCache;
                 }
             }
