@@ -98,7 +98,7 @@ namespace BelnoZo.Tests
             PersistentConnectionManager.getInstance().AuthenticateAccount(home.LogOn()); // as the program's logon (068 AccountTask) does on the connections already open
             var workspace = ImportedWorkspace();
             PresentationTests.WaitFor(() => PersistentConnectionManager.getInstance().IsConnectionReadyForWorkspace(workspace), "the workspace is connected to its storage server");
-            ((DaldeNor.ILoadable)ReplicaManager.Get(workspace.Name)).Load(); // nothing in the program starts it (see BusinessTests.Open)
+            PresentationTests.WaitFor(() => ((DaldeNor.ILoadable)ReplicaManager.Get(workspace.Name)).IsLoaded, "the open loaded the replica's events and permissions (068 WorkspaceTask)");
             var problems = VaultManager.GetVault(workspace.Name).SyncProblems;
             problems.AddSyncProblem(ReplicaManager.Get(workspace.Name).PathFactory.CreateFromRelativePath("a?.txt"), IO.NodeType.File, Problems.Sync.SyncError.InvalidCharacters, Problems.Sync.PathOrigin.Local);
             int before = Shown<UserActionRequiredNotification>();

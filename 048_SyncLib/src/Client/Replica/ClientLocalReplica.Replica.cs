@@ -81,11 +81,13 @@ namespace SyncLib.Client.Replica
             eventSupply = eventSupplier;
         }
 
-        #region loading: the archive, the events and the permissions
+        #region loading: the events and the permissions
 
         public event EventHandler<LoadedEventArgs> Loaded;
 
-        private IEnumerable<ILoadable> Parts => new ILoadable[] { Archive, ReplicaEvents as ILoadable, PermissionUpdater }.Where(p => p != null);
+        // The hybrid archive answers from its database until its cache is loaded: what the replica loads, and 068
+        // WorkspaceTask reloads and waits on, is its events and permissions.
+        private IEnumerable<ILoadable> Parts => new ILoadable[] { ReplicaEvents as ILoadable, PermissionUpdater }.Where(p => p != null);
 
         public bool IsLoaded => Parts.All(p => p.IsLoaded);
 
