@@ -28,34 +28,14 @@ namespace BelnoZo.Tests
         /// <summary>Closes the test's workspaces as the dashboard does (their replica, indexer, timers and connection stop).</summary>
         public void Dispose() => opened.ForEach(ws => { try { WorkspaceTask.getInstance().Close(ws); } catch (Exception) { } });
 
-        /// <summary>A new workspace of the logged-on account imported as a synced folder, as the dashboard's import does (PresentationTests' pattern).</summary>
+        /// <summary>A new workspace of the logged-on account imported as a synced folder, as the dashboard's import does.</summary>
         private BelnoZo.Business.Workspace ImportedWorkspace()
         {
-            Account account = home.LogOn();
-            account.LogonStatus = LogonStatus.LoggedOn;
-            AccountFactory.getInstance().Update(account);
-            var created = new BelnoZo.Business.API.CreateVaultApiTask(account, "Folder" + Guid.NewGuid().ToString("N").Substring(0, 6)).send();
-            var workspace = WorkspaceTask.getInstance().CreateFromXml(created.ResponseXML, account);
-            // The program keeps the business and client layers' rows in one roaming.db; here the client layer has its own.
-            using (var uow = new DB.Client.UoW.ClientRoamingUnitOfWork())
-            {
-                uow.Permissions.Add(new DB.Client.Entity.Permission { AccountID = account.ID.ToString(), WorkspaceID = uow.Workspaces.CreateWorkspace(workspace.ID, workspace.Name, workspace.Label).ID,
-                    Path = "", AccessType = "Allow", Status = "User", AllowInvite = "True" });
-                uow.Complete();
-            }
-            IO.Path.GlobalPathFactory.SetFactories(new IO.filesystem.windows.Path.WindowsRootlessPathFactory(), new IO.filesystem.windows.Path.WindowsRelativePathFactory());
-            LocalReplicaFactory.FileSystem = new FakeForm<IO.Filesystem.IFilesystem>().Form;
+            // What the program's start (017 AppConfig) also sets up for syncing, beside what PresentationTests' import supplies.
             AccessControl.Client.PermissionManager.Instance.Initialize(new IO.filesystem.windows.Path.WindowsRelativePathFactory());
-            IO.filesystem.Watcher.FilesystemWatcherFactory.Set<IO.filesystem.windows.Watcher.WindowsFilesystemWatcher>();
             ReplicaManager.Initialize(new IO.filesystem.windows.WindowsFilesystem());
-            DaldeNor.Singleton<LocalDiskSpaceMonitorManager>.Instance.Initialize(new IO.filesystem.windows.Monitor.WindowsLocalDiskSpaceMonitor(new IO.filesystem.windows.WindowsFilesystem(),
-                new IO.filesystem.Monitor.LocalDiskSpaceSettings { ElapesInMinutes = BelnoZo.Business.Settings.LocalDiskSpaceTimer, LocalDiskSpaceThresholdPercentage = BelnoZo.Business.Settings.LocalDiskSpaceThresholdPercentage }));
-            Logging.LogManager.Initialize(new Logging.NLog.DashboardNLogManagerInitializer());
-            string folder = Directory.CreateDirectory(Path.Combine(home.Dir, workspace.Name)).FullName;
-            Assert.True(WorkspaceTask.getInstance().activateDirectory(workspace, folder));
+            var workspace = PresentationTests.ImportedWorkspace(home, out _);
             opened.Add(workspace);
-            PresentationTests.WaitFor(() => LocalReplicaFactory.getInstance().getByWorkspace(workspace).Mounted, "the folder was opened as the workspace's replica");
-            PresentationTests.WaitFor(() => VaultManager.GetAll().Any(v => v.WorkspaceName == workspace.Name) || workspace.Status == Client.Vault.DriveState.Failed, "the workspace's vault was opened");
             Assert.True(workspace.Initialized, "the workspace was opened");
             return workspace;
         }
