@@ -15,6 +15,7 @@ namespace BelnoZoServer
     {
         private const int Success = 1, InvalidTask = 1005, FileserverNotFound = 2002, FileOrFolderDoesNotExist = 2003, RequiredPath = 3032, InvalidEmailAddress = 4003,
             NotLoggedIn = 4004, UnauthorizedAction = 4006, FileserverLabelExists = 4018, InvalidFileserverLabel = 4020, InvalidFileOrFolderName = 4029, ReportedStolen = 4081;
+        private static readonly Regex EmailRule = new Regex(@"^[^@\s]+@[^@\s]+$");
         private static readonly Regex LabelRule = new Regex(@"^[^\x00-\x1f/\\:*?""<>|.][^\x00-\x1f/\\:*?""<>|]{0,63}$"); // a label names a folder
         private readonly Store store;
         private readonly Func<bool> syncServerUp;
@@ -59,7 +60,7 @@ namespace BelnoZoServer
                 case "CreateAccount":
                 {
                     var email = (f["Email"] ?? "").Trim();
-                    if (!Regex.IsMatch(email, @"^[^@\s]+@[^@\s]+$")) throw new Fail(InvalidEmailAddress, "Invalid email address");
+                    if (!EmailRule.IsMatch(email)) throw new Fail(InvalidEmailAddress, "Invalid email address");
                     if (store.Accounts.ContainsKey(email)) throw new Fail(UnauthorizedAction, "An account with this email exists");
                     if (string.IsNullOrEmpty(f["Password"])) throw new Fail(UnauthorizedAction, "Password required");
                     var account = store.AddAccount(email, f["Password"], f["FirstName"], f["LastName"], string.Equals(f["SkipConfirm"], "true", StringComparison.OrdinalIgnoreCase));
@@ -77,7 +78,7 @@ namespace BelnoZoServer
                 case "CheckAccountStatus":
                 {
                     var email = (f["Email"] ?? "").Trim();
-                    if (!Regex.IsMatch(email, @"^[^@\s]+@[^@\s]+$")) throw new Fail(InvalidEmailAddress, "Invalid email address");
+                    if (!EmailRule.IsMatch(email)) throw new Fail(InvalidEmailAddress, "Invalid email address");
                     // Accounts here sign on with a password ("Basic"); an unknown address may sign up.
                     return new object[] { new XElement("Email", email), new XElement("AccountStatus", store.Accounts.ContainsKey(email) ? "Existing" : "New"),
                         new XElement("AuthMethod", "Basic"), new XElement("AllowRememberPassword", "true") };
@@ -182,8 +183,7 @@ namespace BelnoZoServer
                 {
                     var a = Caller(f);
                     var ws = store.ByName(f["FileserverName"]);
-                    var permission = store.PermissionOf(ws, a);
-                    if (permission == null) throw new Fail(FileserverNotFound, "Fileserver not found");
+                    var permission = CallerPermission(ws, f);
                     if (!permission.AllowFolderLink) throw new Fail(UnauthorizedAction, "No link rights");
                     var folder = task != "GetPrideRia";
                     var linkPath = Store.Norm(f["Path"]);
@@ -192,7 +192,7 @@ namespace BelnoZoServer
                     var link = new Link { Workspace = ws.Name, Path = linkPath, Email = a.Email, Folder = folder, Password = f["AccessPassword"],
                         ExpiryDays = int.TryParse(f["ExpiryDays"], out var days) ? days : -1, ExpiryDownloads = int.TryParse(f["ExpiryDownloads"], out var n) ? n : -1,
                         Recipients = f.GetValues("Emails[]") ?? new string[0] };
-                    if (task == "SendFolderLink" && (link.Recipients.Length == 0 || link.Recipients.Any(r => !Regex.IsMatch(r, @"^[^@\s]+@[^@\s]+$"))))
+                    if (task == "SendFolderLink" && (link.Recipients.Length == 0 || link.Recipients.Any(r => !EmailRule.IsMatch(r))))
                         throw new Fail(InvalidEmailAddress, "Invalid email address");
                     store.Links.Add(link); // a sent link is mailed to its recipients by the real server
                     return task == "SendFolderLink" ? new object[0] : new object[] { new XElement(folder ? "FolderLink" : "PrideRia", baseUrl + "/link/" + link.Token) };
@@ -200,7 +200,7 @@ namespace BelnoZoServer
                 case "ls":
                 {
                     var ws = store.ByName(f["FileserverName"]);
-                    if (store.PermissionOf(ws, Caller(f)) == null) throw new Fail(FileserverNotFound, "Fileserver not found");
+                    CallerPermission(ws, f);
                     var lsPath = Store.Norm(f["Path"]);
                     var listed = ws.Nodes.TryGetValue(lsPath, out var one) && one.Type == NodeType.File ? new[] { one }
                         : lsPath == "" || one != null ? ws.Nodes.Values.Where(x => Store.Parent(x.Path) == lsPath).ToArray()
@@ -212,18 +212,17 @@ namespace BelnoZoServer
                 case "RemoveArchive": // the location's archive of the workspace: its next sync is a first, full one
                 {
                     var ws = store.ByName(f["FileserverName"]);
-                    if (store.PermissionOf(ws, Caller(f)) == null) throw new Fail(FileserverNotFound, "Fileserver not found");
+                    CallerPermission(ws, f);
                     store.Confirmed.Remove((ws.Name, location));
                     return new object[0];
                 }
                 case "InviteUser": // the guests get a permission on the path; an address already on the workspace keeps its own
                 {
                     var ws = store.ByName(f["FileserverName"]);
-                    var inviter = store.PermissionOf(ws, Caller(f));
-                    if (inviter == null) throw new Fail(FileserverNotFound, "Fileserver not found");
+                    var inviter = CallerPermission(ws, f);
                     if (!inviter.AllowInvite) throw new Fail(UnauthorizedAction, "Not allowed to invite");
                     var emails = f.GetValues("Emails[]") ?? new string[0];
-                    if (emails.Length == 0 || emails.Any(e => !Regex.IsMatch(e, @"^[^@\s]+@[^@\s]+$"))) throw new Fail(InvalidEmailAddress, "Invalid email address");
+                    if (emails.Length == 0 || emails.Any(e => !EmailRule.IsMatch(e))) throw new Fail(InvalidEmailAddress, "Invalid email address");
                     bool Allowed(string name) => bool.TryParse(f[name], out var b) && b;
                     foreach (var email in emails.Where(e => !ws.Permissions.Any(p => string.Equals(p.Email, e, StringComparison.OrdinalIgnoreCase))))
                         ws.Permissions.Add(new Permission { Email = email, Path = Store.Norm(f["Path"]), Access = f["Access"], Status = "Guest", AllowInvite = Allowed("AllowInvite"),
@@ -233,8 +232,7 @@ namespace BelnoZoServer
                 case "Mv":
                 {
                     var ws = store.ByName(f["FileserverName"]);
-                    var permission = store.PermissionOf(ws, Caller(f));
-                    if (permission == null) throw new Fail(FileserverNotFound, "Fileserver not found");
+                    var permission = CallerPermission(ws, f);
                     if (permission.Access != "ReadWrite") throw new Fail(UnauthorizedAction, "No write access");
                     var from = Store.Norm(f["OldPath"]);
                     if (from == "") throw new Fail(RequiredPath, "Path required");
@@ -285,6 +283,9 @@ namespace BelnoZoServer
         }
 
         private Account Caller(NameValueCollection f) => store.ByToken(f["Token"]) ?? throw new Fail(NotLoggedIn, "Not logged in");
+
+        /// <summary>The caller's permission on the workspace; a workspace the caller has none on is not found.</summary>
+        private Permission CallerPermission(Workspace ws, NameValueCollection f) => store.PermissionOf(ws, Caller(f)) ?? throw new Fail(FileserverNotFound, "Fileserver not found");
 
         private string FreeLabel(string label)
         {
