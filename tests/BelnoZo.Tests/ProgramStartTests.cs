@@ -39,10 +39,19 @@ namespace BelnoZo.Tests
             typeof(Utils.UtilitiesAbstractFactory<Utilities.IOSCredentialCrypter>).GetField("_objConcreteFactory",
                 System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, new Utilities.Windows.OSCredentialCrypter());
 
+        // After the start, in the program's domain: the first-run steps the GUI takes, AppController's pointing the tables
+        // at the databases the settings make on a first start, and the SetHostname screen's storing the server it checked.
+        private static void ChooseServer()
+        {
+            Utilities.Table.RoamingDatabaseLocation = BelnoZo.Business.Settings.RoamingDatabasePath;
+            Utilities.Table.LocalDatabaseLocation = BelnoZo.Business.Settings.LocalDatabasePath;
+            BelnoZo.Business.Settings.ForceSetServerHostname("127.0.0.1:8443");
+        }
+
         /// <summary>
         /// BelnoZo.exe's Main in a domain of its own (the start moves the working folder and sets process-wide
         /// factories; the entry assembly it looks for is set by running it): the configuration runs, then GUIManager
-        /// stops at the WPF toolkit, which Mono can't load. The server named in BELNOZO_SERVER is the one stored, in the
+        /// stops at the WPF toolkit, which Mono can't load. A server chosen as on the first-run screen is then stored, in the
         /// databases a first start makes (application data in a folder of its own).
         /// </summary>
         [Fact]
@@ -55,11 +64,10 @@ namespace BelnoZo.Tests
                 ConfigurationFile = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile
             });
             string home = Path.Combine(Path.GetTempPath(), "belnozo-start-" + Guid.NewGuid().ToString("N"));
-            var variables = new[] { "XDG_CONFIG_HOME", "XDG_DATA_HOME", "BELNOZO_SERVER" };
+            var variables = new[] { "XDG_CONFIG_HOME", "XDG_DATA_HOME" };
             var saved = Array.ConvertAll(variables, Environment.GetEnvironmentVariable);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(home, "config"));
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(home, "data"));
-            Environment.SetEnvironmentVariable("BELNOZO_SERVER", "127.0.0.1:8443");
             domain.DoCallBack(LoadWindowsCrypter);
             Exception error = null;
             // On a thread of its own: the start names its thread, which can be named once.
@@ -71,6 +79,7 @@ namespace BelnoZo.Tests
             });
             main.Start();
             main.Join();
+            domain.DoCallBack(ChooseServer);
             Directory.SetCurrentDirectory(dir);
             for (int i = 0; i < variables.Length; i++)
                 Environment.SetEnvironmentVariable(variables[i], saved[i]);
