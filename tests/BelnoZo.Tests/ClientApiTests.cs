@@ -15,6 +15,7 @@ using ClientAPI.Permission;
 using ClientAPI.Providers;
 using ClientAPI.Response.Pipe;
 using Xunit;
+using AccountApi = ClientAPI.Account.AccountApi;
 
 namespace BelnoZo.Tests
 {
@@ -87,6 +88,29 @@ namespace BelnoZo.Tests
                 Assert.Equal("Logon", form["Task"]);
                 Assert.Equal("ann@example.org", form["Email"]);
                 Assert.Equal("secret", form["Password"]);
+            }
+        }
+
+        /// <summary>
+        /// Against the server stand-in: the token a logon gives reads the account; a token the server doesn't know is
+        /// answered NotLoggedIn, which reaches the caller as NotLoggedOnException (ClientAccounts then logs on again).
+        /// </summary>
+        [Fact]
+        public void Logon_token_reads_the_account_and_an_unknown_token_is_not_logged_on()
+        {
+            int httpPort = ClientWorkspaceTests.FreePort();
+            using (var server = new BelnoZoServer.Server(ClientWorkspaceTests.FreePort(), httpPort))
+            {
+                server.Store.AddAccount("ann@example.org", "secret", "Ann", "Lee", true);
+                server.Start();
+                var factory = new RequestFactory(new Uri($"http://127.0.0.1:{httpPort}/ctrller/api.php"));
+                var accounts = new AccountApi(factory, Guid.NewGuid(), new Version(2, 1));
+
+                var info = accounts.GetAccountInfo(new LogonApi(factory, new ReversingDecrypter()).Logon("ann@example.org", "terces"), true);
+
+                Assert.Equal(("ann@example.org", "Ann", "Lee", true, false), (info.Email, info.FirstName, info.LastName, info.Confirmed, info.IsTrial));
+                var refused = Assert.Throws<ClientAPI.Exceptions.NotLoggedOnException>(() => accounts.GetAccountInfo("no-such-token", false));
+                Assert.Equal(Status.NotLoggedIn, refused.Status);
             }
         }
 

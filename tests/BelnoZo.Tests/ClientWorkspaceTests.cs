@@ -34,7 +34,7 @@ namespace BelnoZo.Tests
         private readonly ClientWorkspaceFactory<IClientWorkspace<IClientVault>, IClientVault> factory;
         private readonly ClientSettings settings = new ClientSettings(new ClientUnitOfWorkFactory());
 
-        private static int FreePort()
+        internal static int FreePort()
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
