@@ -146,6 +146,7 @@ namespace BelnoZoServer
                 {
                     var a = Caller(f);
                     // A location reported stolen learns it at its next check-in, until it says it removed its data.
+                    if (store.StolenAccounts.Contains(a.Email) && !store.Shredded.Contains(location)) store.Stolen.Add(location);
                     if (store.Stolen.Contains(location)) throw new Fail(ReportedStolen, "This computer was reported stolen");
                     return new object[] { new XElement("Messages", store.TakePipe(a, location).Select(m => new XElement("PipeMsg",
                         new XElement("Header", new XElement("Task", m.Task), new XElement("AccountName", a.Email), new XElement("Password", ""),

@@ -2,7 +2,7 @@
 // on 127.0.0.1: https + wss on the given port (API at /ctrller/api.php and /storage/api.php, the sync server at
 // /api/storage/SyncServer, the client version offered at /api/controller/Client/Version/.., uploaded log archives
 // at /log/..), and optionally the same API over plain http on a second port.
-//   mono BelnoZoServer.exe <port> [--http-port N] [--data DIR] [--account email:password]... [--setting Name=Value]...
+//   mono BelnoZoServer.exe <port> [--http-port N] [--data DIR] [--account email:password]... [--setting Name=Value]... [--client-version X] [--stolen EMAIL]...
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -111,13 +111,15 @@ namespace BelnoZoServer
         {
             if (args.Length == 0 || !int.TryParse(args[0], out var port))
             {
-                Console.Error.WriteLine("usage: BelnoZoServer.exe <port> [--http-port N] [--data DIR] [--account email:password]... [--setting Name=Value]...");
+                Console.Error.WriteLine("usage: BelnoZoServer.exe <port> [--http-port N] [--data DIR] [--account email:password]... [--setting Name=Value]... [--client-version X] [--stolen EMAIL]...");
                 return 2;
             }
             int httpPort = 0;
             string folder = null;
             var accounts = new List<string[]>();
             var settings = new NameValueCollection();
+            string clientVersion = "";
+            var stolen = new List<string>();
             for (var i = 1; i + 1 < args.Length; i += 2)
             {
                 var value = args[i + 1];
@@ -127,6 +129,8 @@ namespace BelnoZoServer
                     case "--data": folder = value; break;
                     case "--account": accounts.Add(value.Split(new[] { ':' }, 2)); break;
                     case "--setting": settings.Add(value.Split('=')[0], value.Substring(value.IndexOf('=') + 1)); break;
+                    case "--client-version": clientVersion = value; break;
+                    case "--stolen": stolen.Add(value); break;
                     default: Console.Error.WriteLine("unknown option " + args[i]); return 2;
                 }
             }
@@ -135,6 +139,9 @@ namespace BelnoZoServer
                 server.Store.AddAccount(account[0], account[1], "", "", true);
             foreach (string name in settings)
                 server.Store.Settings[name] = settings[name];
+            // As the service's dashboard sets them: the client release offered, and accounts whose computers were reported stolen.
+            server.Store.AvailableVersion = clientVersion;
+            server.Store.StolenAccounts.UnionWith(stolen);
             server.Start();
             Console.WriteLine($"BelnoZo stand-in: https://127.0.0.1:{port}/ctrller/api.php, wss://127.0.0.1:{port}{SyncPath}"
                 + (httpPort != 0 ? $", http://127.0.0.1:{httpPort}/ctrller/api.php" : ""));

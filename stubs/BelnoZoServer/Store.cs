@@ -121,6 +121,8 @@ namespace BelnoZoServer
         public readonly Dictionary<Guid, string> Locations = new Dictionary<Guid, string>();
         /// <summary>Locations the owner reported stolen, and those that since confirmed they removed their data.</summary>
         public readonly HashSet<Guid> Stolen = new HashSet<Guid>(), Shredded = new HashSet<Guid>();
+        /// <summary>Accounts reported stolen as a whole: each of their locations that polls is reported stolen.</summary>
+        public readonly HashSet<string> StolenAccounts = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
         private long seq;
 
         public long NextSeq() => ++seq;
