@@ -363,6 +363,11 @@ namespace BelnoZo.Presentation.macOS
 			
 		}
 
+		// Loads another nib that has this window's controls (AddExistingAccountWizardImportWorkspaces)
+		protected ActivateWorkspacesController (string pNibName) : base (pNibName)
+		{
+		}
+
 
 		public override void AwakeFromNib ()
 		{

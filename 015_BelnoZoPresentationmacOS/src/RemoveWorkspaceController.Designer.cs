@@ -27,6 +27,11 @@ namespace BelnoZo.Presentation.macOS
 		public RemoveWorkspaceController() : base("RemoveWorkspace")
 		{
 		}
+
+		// Loads another nib that has this window's controls (SuspendWorkspace)
+		protected RemoveWorkspaceController(string pNibName) : base(pNibName)
+		{
+		}
 		
 		public override void AwakeFromNib()
 		{

@@ -3,6 +3,7 @@ using Foundation;
 using System;
 using System.Globalization;
 using DaldeNor;
+using BelnoZo.Presentation.Interfaces;
 
 namespace BelnoZo.Presentation.macOS
 {
@@ -81,6 +82,25 @@ namespace BelnoZo.Presentation.macOS
         {
             foreach (IDisposable i in toDispose)
                 SafeDispose(i);
+        }
+
+        /// <summary>
+        /// Shows the one indicator that stands for a validation status: the spinner while it is being
+        /// checked, the valid or invalid image once it is known. Any other status (Neutral, Waiting, ...)
+        /// hides all three. Outlets that are not loaded yet are skipped.
+        /// </summary>
+        public static void ShowValidationStatus(this NSProgressIndicator pBusy, NSImageView pValid, NSImageView pInvalid, GUIValidationStatus pValue)
+        {
+            if (pBusy == null || pValid == null || pInvalid == null)
+                return;
+            bool blnBusy = pValue == GUIValidationStatus.Checking || pValue == GUIValidationStatus.PROCESSING || pValue == GUIValidationStatus.Loading || pValue == GUIValidationStatus.Validating || pValue == GUIValidationStatus.Busy;
+            pBusy.Hidden = !blnBusy;
+            if (blnBusy)
+                pBusy.StartAnimation(pBusy);
+            else
+                pBusy.StopAnimation(pBusy);
+            pValid.Hidden = !(pValue == GUIValidationStatus.Valid || pValue == GUIValidationStatus.VALID || pValue == GUIValidationStatus.GOOD);
+            pInvalid.Hidden = !(pValue == GUIValidationStatus.Invalid || pValue == GUIValidationStatus.INVALID || pValue == GUIValidationStatus.Error);
         }
     }
 }
