@@ -129,5 +129,13 @@ namespace BelnoZo.Presentation.WPF
         {
             return _blnClosed;
         }
+
+        /// <summary>
+        /// The visibility the views' show/hide setters give a control: hidden controls take no room.
+        /// </summary>
+        protected static Visibility Shown(bool pValue)
+        {
+            return pValue ? Visibility.Visible : Visibility.Collapsed;
+        }
     }
 }
