@@ -283,7 +283,7 @@ namespace SyncLib.Client.Syncing
                     break;
                 case ResponseCode.Error_AccountStorageQuotaExceededLocally:
                     result = SyncHandleResult.QuotaExceeded;
-                    error = SyncError.Sync_AccountStorageQuotaExceededLocally;
+                    error = SyncError.QuotaExceeded;
                     shouldTriggerSyncProblem = true;
                     break;
 

@@ -132,7 +132,7 @@ namespace Client.Vault
         private void Indexer_IndexingCompleted(object sender, IndexerCompletedEventArgs e)
         {
             // Only a successful index that is not a complete one triggers a sync.
-            if (e.Success && e.IndexType != IndexType.FullIndex) // the indexer reports a complete index as FullIndex
+            if (e.Success && e.IndexType != IndexType.Complete)
                 Sync(CALLER, "Vault indexed");
         }
 

@@ -849,12 +849,12 @@ namespace BelnoZo.Presentation
         /// <summary>
         /// A vault that loads after its row already exists sets the problem flags, seeds the
         /// ignores and attaches its handlers here. It shows quota exceeded only when one of its
-        /// sync problems has the QUOTA_EXCEEDED error.
+        /// sync problems has the QuotaExceeded error (a quota refusal, 007 SyncHandler).
         /// </summary>
         private void VaultManager_VaultAdded(object sender, DashboardVaultEventArgs e)
         {
             _GuiInterface.SetWorkspaceHasSyncProblems(e.Vault.WorkspaceName, e.Vault.SyncProblems.GetAll().Any());
-            _GuiInterface.SetWorkspaceHasQuotaExceeded(e.Vault.WorkspaceName, e.Vault.SyncProblems.GetAll().Any(x => x.SyncError == SyncError.QUOTA_EXCEEDED));
+            _GuiInterface.SetWorkspaceHasQuotaExceeded(e.Vault.WorkspaceName, e.Vault.SyncProblems.GetAll().Any(x => x.SyncError == SyncError.QuotaExceeded));
 
             var workspace = WorkspaceFactory.getByName(e.Vault.WorkspaceName);
             if(workspace != null)
@@ -872,7 +872,7 @@ namespace BelnoZo.Presentation
         private void SyncProblems_NotifyRemainingSyncProblems(IClientVault pVault, SyncProblemsEventArgs e)
         {
             _GuiInterface.SetWorkspaceHasSyncProblems(pVault.WorkspaceName, e.SyncProblems.Any());
-            _GuiInterface.SetWorkspaceHasQuotaExceeded(pVault.WorkspaceName, e.SyncProblems.Any(x => x.SyncError == SyncError.QUOTA_EXCEEDED));
+            _GuiInterface.SetWorkspaceHasQuotaExceeded(pVault.WorkspaceName, e.SyncProblems.Any(x => x.SyncError == SyncError.QuotaExceeded));
         }
         #endregion
 

@@ -29,7 +29,7 @@ namespace Problems.Sync
 		// Added: names 007 (SyncLib.Client.Syncing) reports problems with (kinds of their own: callers read the names).
 		Sync_Fail = 21, Sync_FileNameTooLong = 22, Local_InvalidCharacters = 23, Local_FileDoesntExist = 24,
 		Local_Virus = 25, Sync_PermissionsDenied = 26, Local_FileLocked = 27, Local_IncompatibleCaseSenstivity = 28,
-		Sync_AccountStorageQuotaExceededLocally = 29, CANNOT_STAGE_FILE_PATH_TOO_LONG = 30,
+		CANNOT_STAGE_FILE_PATH_TOO_LONG = 30,
 		CANNOT_STAGE_FILE_LOCKED_ON_CLIENT = 31, CANNOT_STAGE_FILE_DOESNT_EXIST = 32, CANNOT_STAGE_FILE_ACCESS_DENIED = 33,
 		CANNOT_STAGE_FILE_GENERAL_FAILURE = 34, Local_RecycleBinFull = 35,
 		CANNOT_STAGE_FILE_EXCEEDS_CONFIGURED_MAX_SYNC_FILE_SIZE = 36, CANNOT_STAGE_FILE_OUT_OF_SPACE_ON_DESTINATION = 37,
@@ -42,6 +42,6 @@ namespace Problems.Sync
 		READ_ONLY_ACCESS_ERROR = 56, VIRUS = 57, FailedToWriteDatabase = 58, IndexError = 59,
 		// Added: names the presentation layer (068) reads (kinds of their own).
 		AccessDenied = 60, DuplicateName = 61, FileAlreadyExists = 62, FileDeletedRemotely = 63, InvalidPathName = 64,
-		QUOTA_EXCEEDED = 65, TooLongPathname = 66,
+		TooLongPathname = 66,
 	}
 }

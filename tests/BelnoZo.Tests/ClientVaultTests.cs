@@ -132,9 +132,10 @@ namespace BelnoZo.Tests
             {
                 Assert.Equal(new[] { "A.txt", "C.txt", "Same.txt", "Sub" }, uow.Nodes.GetAll().Select(n => n.Path).OrderBy(p => p));
                 var events = uow.Events.GetAll().OrderBy(e => e.Path).ToList();
-                // Every change becomes a pending upward event: modified = Update, added = Fetch, removed = Remove.
-                Assert.Equal(new[] { "A.txt Update", "C.txt Fetch", "Sub/B.txt Remove" }, events.Select(e => e.Path + " " + e.EventType));
-                Assert.All(events, e => Assert.Equal("Up Pending", e.SyncDirection + " " + e.SyncStatus));
+                // Each change is stored as the watcher stores it, under the names its handler is found by
+                // (SyncHandlerFactory: Local.File.DataUpdated, ...): a pending local change to upload.
+                Assert.Equal(new[] { "A.txt DataUpdated", "C.txt New", "Sub/B.txt Deleted" }, events.Select(e => e.Path + " " + e.EventType));
+                Assert.All(events, e => Assert.Equal("LocalChange UploadToClient None", e.SyncType + " " + e.SyncDirection + " " + e.SyncStatus));
             }
             Assert.Equal(requestsAfterIndex + 1, syncRequests); // the checked changes ask the dashboard for a sync
         }
@@ -147,7 +148,9 @@ namespace BelnoZo.Tests
             Directory.Delete(Path.Combine(root, "Sub"), true);
             Write("Sub", "now a file"); // the archive's folder is a file on disk: its children cannot be listed
             vault.CheckOfflineChanges();
-            Assert.Equal(IndexStatus.NoIndex, indexer.GetIndexStatus());
+            // The indexer reads the fallback as not indexed and asks for a full (slow) index.
+            Assert.False(indexer.IsIndexed());
+            Assert.Equal((true, IndexType.Slow), indexer.GetPreferedIndexMethod());
             Assert.Equal(1, syncRequests);
         }
 

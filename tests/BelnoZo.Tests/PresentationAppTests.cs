@@ -7,11 +7,13 @@ using BelnoZo.Presentation;
 using BelnoZo.Presentation.Interfaces;
 using BelnoZo.Presentation.Notifications;
 using BelnoZo.Presentation.Tasks;
+using Unity;
 using Xunit;
 
 namespace BelnoZo.Tests
 {
-    /// <summary>The app's tray icon (job 1) and the sync notifications (job 11), through 068 and the business layer.</summary>
+    /// <summary>The app's tray icon (job 1), the sync notifications (job 11) and what a sync's end tells the workspace and the
+    /// dashboard (index, refusal, quota), through 068 and the business layer.</summary>
     [Collection("Table databases")]
     public class PresentationAppTests : IClassFixture<BusinessHome>, IDisposable
     {
@@ -67,11 +69,14 @@ namespace BelnoZo.Tests
             return shown.OfType<T>().Count();
         }
 
-        [Fact]
-        public void A_sync_that_ends_with_a_sync_problem_left_asks_the_user_to_act()
+        /// <summary>An imported workspace, connected and loaded, with syncing set up as the program's start does it.</summary>
+        private BelnoZo.Business.Workspace SyncingWorkspace()
         {
             // As the program's start sets up syncing (017 AppConfig, 068 GUIManager.Initialize, ConnectionTask.init, continueStartUp).
             DaldeNor.Singleton<global::Sync.SyncManager>.Instance.Initialize(new SyncLib.Client.Syncing.ClientSyncList());
+            SyncLib.Client.DB.DBInfoFactory.Init(BelnoZo.Business.Settings.ArchivesDir); // the archives' folder (068 AppController)
+            global::Sync.Utilities.SynclibContainer.Get().RegisterType<global::Sync.Node.ILocalFileNode, SyncLib.Client.Node.ClientLocalFileNode>("node_info", // as BusinessTests' sync
+                new Unity.Injection.InjectionConstructor(typeof(IO.IRootNode), typeof(System.IO.Abstractions.IFileInfo)));
             Connection.ConnectionFactory.SetConnection<Connection.WebSocketSharp.ConnectionProvider>();
             PersistentConnectionManager.getInstance().initialize();
             NewSyncTask.Init();
@@ -79,6 +84,13 @@ namespace BelnoZo.Tests
             var workspace = ImportedWorkspace();
             PresentationTests.WaitFor(() => PersistentConnectionManager.getInstance().IsConnectionReadyForWorkspace(workspace), "the workspace is connected to its storage server");
             PresentationTests.WaitFor(() => ((DaldeNor.ILoadable)ReplicaManager.Get(workspace.Name)).IsLoaded, "the open loaded the replica's events and permissions (068 WorkspaceTask)");
+            return workspace;
+        }
+
+        [Fact]
+        public void A_sync_that_ends_with_a_sync_problem_left_asks_the_user_to_act()
+        {
+            var workspace = SyncingWorkspace();
             var problems = VaultManager.GetVault(workspace.Name).SyncProblems;
             problems.AddSyncProblem(ReplicaManager.Get(workspace.Name).PathFactory.CreateFromRelativePath("a?.txt"), IO.NodeType.File, Problems.Sync.SyncError.InvalidCharacters, Problems.Sync.PathOrigin.Local);
             int before = Shown<UserActionRequiredNotification>();
@@ -91,6 +103,52 @@ namespace BelnoZo.Tests
             PresentationTests.WaitFor(() => Shown<UserActionRequiredNotification>() > before, "the toolkit was asked to tell the user to act");
             Assert.Equal(global::Sync.SyncState.USER_ACTION_REQUIRED, workspace.SyncStatus);
             PresentationTests.WaitFor(() => icon.Called("updateIcon", a => (GUIStatusIconState)a[0] == GUIStatusIconState.Problem), "the tray icon shows the problem");
+        }
+
+        [Fact]
+        public void A_sync_the_server_refuses_indexes_the_unindexed_workspace()
+        {
+            var workspace = SyncingWorkspace();
+            var indexer = VaultManager.GetVault(workspace.Name).Indexer;
+            Assert.False(indexer.IsIndexed()); // an imported folder has no index yet
+            var access = home.Server.Store.ByName(workspace.Name).Permissions.Single(p => p.Email == BusinessHome.Email);
+            access.Access = "None"; // the server refuses this account's syncs, giving its reason
+            try
+            {
+                // The result 068 NewSyncTask reads, with the server's reason, as a refusal (an expired licence or another).
+                Assert.Equal(global::Sync.SyncResult.LICENCE_EXPIRED, BusinessTests.SyncNow(workspace).Item1);
+            }
+            finally
+            {
+                access.Access = "ReadWrite";
+            }
+            Assert.True(indexer.IsIndexed()); // the refused job started the index (065 NewSyncJob.CheckIndexAndStartIfNeeded)
+        }
+
+        [Fact]
+        public void A_quota_refusal_marks_the_workspace_on_the_dashboard()
+        {
+            var workspace = SyncingWorkspace();
+            var dashboard = new FakeForm<IDashboard>();
+            GUIManager.createController(GUIManager.createInvoker<IDashboard>(dashboard.Form));
+            dashboard.Raise("load");
+            PresentationTests.WaitFor(() => dashboard.Called("AddWorkspace", a => (string)a[2] == workspace.Name), "the dashboard lists the workspace");
+            BusinessTests.SyncNow(workspace); // the first, full sync of the (empty) folder
+            File.WriteAllText(Path.Combine(LocalReplicaFactory.getInstance().getByWorkspace(workspace).CurrentPath, "big.txt"), "more than the quota");
+            PresentationTests.WaitFor(() => ReplicaManager.Get(workspace.Name).GetNewEvents().Any(), "the watcher stored the new file's event");
+
+            var quota = home.Server.Store.QuotaMB;
+            home.Server.Store.QuotaMB = 0;
+            try
+            {
+                BusinessTests.SyncNow(workspace);
+            }
+            finally
+            {
+                home.Server.Store.QuotaMB = quota;
+            }
+
+            PresentationTests.WaitFor(() => dashboard.Called("SetWorkspaceHasQuotaExceeded", a => (string)a[0] == workspace.Name && (bool)a[1]), "the dashboard marks the workspace's quota");
         }
     }
 }

@@ -14,7 +14,7 @@ using System;
 namespace Client.Vault.Offline
 {
     /// <summary>
-    /// Turns disk-versus-archive differences into upward Pending events. Before each batch of
+    /// Turns disk-versus-archive differences into pending local-change events. Before each batch of
     /// events is handed to the replica, the archive is brought in line for that batch.
     /// </summary>
     internal class OfflineEvents : IOfflineEvents
@@ -72,13 +72,13 @@ namespace Client.Vault.Offline
 
                 // CreateEvents is lazy, so events are built only as the batching below enumerates
                 // them.
-                var updateEntries = CreateEvents(changedItems.modified, EventType.Update);
-                var removedEntries = CreateEvents(changedItems.removed, EventType.Remove);
-                var fetchedEntries = CreateEvents(changedItems.added, EventType.Fetch);
+                var updateEntries = CreateEvents(changedItems.modified, EventType.DataUpdated);
+                var removedEntries = CreateEvents(changedItems.removed, EventType.Deleted);
+                var fetchedEntries = CreateEvents(changedItems.added, EventType.New);
 
-                UpdateEventsAndArchive(updateEntries, EventType.Update);
-                UpdateEventsAndArchive(removedEntries, EventType.Remove);
-                UpdateEventsAndArchive(fetchedEntries, EventType.Fetch);
+                UpdateEventsAndArchive(updateEntries, EventType.DataUpdated);
+                UpdateEventsAndArchive(removedEntries, EventType.Deleted);
+                UpdateEventsAndArchive(fetchedEntries, EventType.New);
 
                 // Cleared before raising Updated so a handler can start another Update.
                 IsUpdating = false;
@@ -103,8 +103,9 @@ namespace Client.Vault.Offline
         #region private methods
 
         /// <summary>
-        /// Every change becomes a non-recursive, normal-priority upload event. Added nodes use
-        /// EventType.Fetch.
+        /// Every change becomes a non-recursive, normal-priority local change, stored under the names the
+        /// watched changes are stored and their handlers found by (New, DataUpdated, Deleted; LocalChange).
+        /// Added nodes use EventType.New.
         /// </summary>
         private IEnumerable<Entry> CreateEvents(List<INodeInfo> changes, EventType eventType)
         {
@@ -113,10 +114,10 @@ namespace Client.Vault.Offline
                 
                 ClientEventInfo eventInfo = new ClientEventInfo(node.Path, eventType, node.Type)
                 {
-                    SyncDirection = SyncDirection.Up, // local
+                    SyncDirection = SyncDirection.UploadToClient, // local
                     HighPriority = false,
-                    SyncType = SyncPathType.Path,
-                    SyncStatus = SyncStatus.Pending,
+                    SyncType = SyncPathType.LocalChange,
+                    SyncStatus = SyncStatus.None,
                     RecursiveMode = RecursiveMode.None,
                     Revert = false
                     
@@ -146,13 +147,13 @@ namespace Client.Vault.Offline
                 // events are still handed on.
                 switch (eventType)
                 {
-                    case EventType.Update:
+                    case EventType.DataUpdated:
                         archive.UpdateNodes(nodes);
                         break;
-                    case EventType.Remove:
+                    case EventType.Deleted:
                         archive.RemoveNodes(nodes);
                         break;
-                    case EventType.Fetch:
+                    case EventType.New:
                         archive.AddNodes(nodes);
                         break;
                 }

@@ -15,12 +15,11 @@ namespace SyncLib.DB.Indexing
         complete,
         FULLY_INDEXED,
         incomplete,
-        InProgress,
         IsComplete,
-        NoIndex,
-        None,
-        Ready,
         Running,
         ShowStoppedIndexingError,
+        // The names first-commit readers use for the states the indexers write: not indexed (065 NewSyncJob, 062
+        // ClientVault; 068 WorkspaceTask resets an interrupted index to it), running (068 WorkspaceTask).
+        NoIndex = Incomplete, None = Incomplete, Ready = Incomplete, InProgress = Indexing,
     }
 }

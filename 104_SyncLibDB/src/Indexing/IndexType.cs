@@ -14,8 +14,8 @@ namespace SyncLib.DB.Indexing
         PathIndex,
         FilesystemIndex,
         // Added: members that callers use and no copy of this enum declared.
-        Complete,
-        Fast,
+        Complete = FullIndex, // what 062 ClientVault compares with: the full index the root indexer reports
+        Fast = 4,
         FILESYSTEM_INDEX,
         Full,
         FULL_INDEX,
