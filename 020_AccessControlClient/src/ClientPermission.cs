@@ -10,7 +10,8 @@ namespace AccessControl.Client
     {
         /// <summary>
         /// Every entity field is stored as text. Malformed IDs or enum names make the Guid and
-        /// Enum.Parse calls throw, and Enum.Parse here matches names case-sensitively.
+        /// Enum.Parse calls throw, and Enum.Parse here matches names case-sensitively. The access is
+        /// stored as the business layer names it (065 WorkspaceAccessType, any of its names).
         /// </summary>
         public ClientPermission(IRelativePathFactory pathFactory, DB.Client.Entity.Permission permissionEntity)
         {
@@ -18,7 +19,7 @@ namespace AccessControl.Client
             Path = pathFactory.Create(permissionEntity.Path);
             AccountID = new Guid(permissionEntity.AccountID);
             WorkspaceID = new Guid(permissionEntity.WorkspaceID);
-            AccessType = (AccessType)Enum.Parse(typeof(AccessType), permissionEntity.AccessType);
+            AccessType = ToGrant(permissionEntity.AccessType);
             AccountType = (AccountType)Enum.Parse(typeof(AccountType), permissionEntity.Status);
             // An unreadable or null flag becomes false rather than failing the whole permission.
             if (!bool.TryParse(permissionEntity.AllowWidget, out var allowWidget))
@@ -64,10 +65,47 @@ namespace AccessControl.Client
                 AllowInvite = AllowInvite.ToString(),
                 AllowEmail2Folder = AllowEmail2Folder.ToString(),
                 Status = AccountType.ToString(),
-                AccessType = AccessType.ToString()
+                AccessType = ToStoredName(AccessType)
             };
 
             return entity;
+        }
+
+        /// <summary>
+        /// The grant a stored access name gives: write (Allow, which covers the children of a root grant), read, or none.
+        /// </summary>
+        private static AccessType ToGrant(string accessName)
+        {
+            switch (accessName)
+            {
+                case nameof(AccessType.ReadWrite): case "READ_WRITE": case "RW": case "WRITE":
+                case "FullAccess": case "FULL": case "Owner": case "OWNER":
+                    return AccessType.Allow;
+                case nameof(AccessType.ReadOnly): case "READ": case nameof(AccessType.PreviewOnly):
+                    return AccessType.Read;
+                case nameof(AccessType.None):
+                    return AccessType.Deny;
+                default:
+                    return (AccessType)Enum.Parse(typeof(AccessType), accessName);
+            }
+        }
+
+        /// <summary>
+        /// The name the business layer reads for a grant (Allow and Write share one value, whose ToString may give either).
+        /// </summary>
+        private static string ToStoredName(AccessType grant)
+        {
+            switch (grant)
+            {
+                case AccessType.Allow:
+                    return nameof(AccessType.ReadWrite);
+                case AccessType.Read:
+                    return nameof(AccessType.ReadOnly);
+                case AccessType.Deny:
+                    return nameof(AccessType.None);
+                default:
+                    return grant.ToString();
+            }
         }
     }
 }

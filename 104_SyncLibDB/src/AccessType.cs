@@ -17,6 +17,8 @@ namespace SyncLib.DB
         Forbidden = 8,
         Invalid = -1,
         Read = 9,
-        Write = 10,
+        // The grant that lets a root permission cover its children (001 PathPermissions) is the one a logged-on
+        // write permission gives (PathPermission.HighestAccessType).
+        Write = Allow,
     }
 }
