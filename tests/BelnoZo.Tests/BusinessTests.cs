@@ -16,9 +16,10 @@ using Unity;
 namespace BelnoZo.Tests
 {
     /// <summary>
-    /// The business layer's roaming.db and local.db (the tables its factories keep) and the server stand-in on
-    /// loopback, which the controller URL (https://{ServerHostname}/ctrller/api.php) points at. Made once: the
-    /// factories and tables cache their rows and columns for the process.
+    /// A first start of the program in a home of its own: its roaming.db and local.db at the settings' paths, which the
+    /// business tables and the client layer share, and the server stand-in on loopback, which the controller URL
+    /// (https://{ServerHostname}/ctrller/api.php) points at. The factories and tables cache their rows and columns for
+    /// the process.
     /// </summary>
     public sealed class BusinessHome : IDisposable
     {
@@ -35,12 +36,18 @@ namespace BelnoZo.Tests
                 System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, new Utilities.Windows.OSCredentialCrypter());
             Dir = Path.Combine(Path.GetTempPath(), "belnozo-business-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Dir);
-            Roaming = Path.Combine(Dir, "roaming.db");
-            Local = Path.Combine(Dir, "local.db");
-            // From the program's own scripts (017 sql/), as its first start makes them.
-            Utilities.Table.CreateDatabase(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "roaming.sql"), Roaming);
-            Utilities.Table.CreateDatabase(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "local.sql"), Local);
+            // The settings find the program's folders again in this home (the process keeps them once found), and the
+            // databases are made there from the program's scripts (017 sql/, its resources: 017 AppConfig's file system).
+            ClientHome.PointAppDataAt(Dir);
+            foreach (var name in new[] { "_strConfigDir", "_strRoamingConfigDir", "_strLocalDatabasePath", "_strRoamingDatabasePath" })
+                typeof(BelnoZo.Business.Settings).GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            IO.Filesystem.Filesystem.Init(new IO.filesystem.windows.WindowsFilesystem());
+            Roaming = BelnoZo.Business.Settings.RoamingDatabasePath;
+            Local = BelnoZo.Business.Settings.LocalDatabasePath;
             Use();
+            // The replicas' file system part and the permissions' paths, as the program's start (017 AppConfig) gives them.
+            ReplicaManager.Initialize(new IO.filesystem.windows.WindowsFilesystem());
+            AccessControl.Client.PermissionManager.Instance.Initialize(new IO.filesystem.windows.Path.WindowsRelativePathFactory());
 
             int port = FreePort(), httpPort = FreePort();
             Server = new BelnoZoServer.Server(port, httpPort, Dir);
@@ -49,14 +56,15 @@ namespace BelnoZo.Tests
             // The stand-in's certificate is its own (self-signed): trusted for loopback only.
             ServicePointManager.ServerCertificateValidationCallback = (s, cert, chain, errors) =>
                 s is HttpWebRequest r && r.RequestUri.IsLoopback;
-            BelnoZo.Business.Settings.ForceSetServerHostname("127.0.0.1:" + port);
             // Errors the layer reports go to the stand-in's dashboard log, as the program's start wires it.
             DaldeNor.Singleton<ErrorReportManager>.Instance.Initialize(new DashboardLogsApi(new RequestFactory(new Uri($"http://127.0.0.1:{httpPort}/ctrller/api.php"))));
+            BelnoZo.Business.Settings.ForceSetServerHostname("127.0.0.1:" + port);
         }
 
-        /// <summary>Other tests point Table at their own files: each business test points it back.</summary>
+        /// <summary>Other tests point Table and the client layer at their own files: each business test points them back.</summary>
         public void Use()
         {
+            ClientHome.PointAppDataAt(Dir);
             Utilities.Table.RoamingDatabaseLocation = Roaming;
             Utilities.Table.LocalDatabaseLocation = Local;
         }
@@ -133,22 +141,20 @@ namespace BelnoZo.Tests
         {
             var account = home.LogOn();
             string id = account.ID.ToString();
-            using (var roaming = new DB.Client.Context.ClientRoamingContext(new DB.Data.Connection.SqliteInfo(home.Roaming)))
+            using (var roaming = new DB.Client.Context.ClientRoamingContext())
                 Assert.Equal("Ann Lee", roaming.Accounts.Single(a => a.ID == id).Name);
-            using (var local = new DB.Client.Context.Local.ClientLocalContext(new DB.Data.Connection.SqliteInfo(home.Local)))
+            using (var local = new DB.Client.Context.Local.ClientLocalContext())
                 Assert.Equal(account.PwdSalt, local.Accounts.Single(a => a.ID == id).PwdSalt);
         }
 
-        /// <summary>Creates a workspace on the server and stores it as the server lists it.</summary>
+        /// <summary>Creates a workspace on the server, listed there, and stores it with the account's ACL as the create screen does (068 WorkspaceTask).</summary>
         private static BelnoZo.Business.Workspace CreateWorkspace(Account account, string label)
         {
             var created = new CreateVaultApiTask(account, label).send();
             Assert.True(created.Success, created.Message);
             var listed = ApiTaskFactory.getInstance().CreateGetFileserversApiTask(account).send();
-            var fileserver = Assert.Single(listed.FileserversXmlNodes.Cast<System.Xml.XmlNode>(), n => n.SelectSingleNode("Name").InnerText == created.FileserverName);
-            var workspace = WorkspaceFactory.getInstance().createFromApiXml(fileserver);
-            WorkspaceFactory.getInstance().Update(workspace);
-            return workspace;
+            Assert.Single(listed.FileserversXmlNodes.Cast<System.Xml.XmlNode>(), n => n.SelectSingleNode("Name").InnerText == created.FileserverName);
+            return BelnoZo.Presentation.WorkspaceTask.getInstance().CreateFromXml(created.ResponseXML, account);
         }
 
         [Fact]
@@ -233,19 +239,6 @@ namespace BelnoZo.Tests
             Assert.Equal(4L, BusinessHome.Scalar(archive, "SELECT count(*) FROM sqlite_master WHERE name IN ('EventsToHandle', 'IgnoreEvents', 'PathsToIndex', 'FileSystemEventsToHandle')"));
             Assert.Equal(BelnoZo.Business.Settings.ClientVersion.ToString(), BusinessHome.Scalar(archive, "SELECT Value FROM Settings WHERE Name = 'Version'"));
         }
-        // What 068 (the GUI layer, not built here) gives the sync engine: SyncAuthentication, which allows a sync unless
-        // the vault's offline changes are being checked, and DashboardFilesystemWatcherFactory, which passes watcher
-        // creation to the shared factory.
-        private class Allowed : SyncLib.Client.Syncing.ISyncAuthentication
-        {
-            public (bool, string) IsSyncAllowd() => (true, "Sync Allowed");
-        }
-
-        private class Watchers : IO.filesystem.Watcher.IFilesystemWatcherFactory
-        {
-            public IO.filesystem.Watcher.IFilesystemWatcher Create(string name, IO.Path.IPath root, int buffer) => IO.filesystem.Watcher.FilesystemWatcherFactory.Get(name, root, buffer);
-        }
-
         /// <summary>Opens the workspace in a folder as 068 WorkspaceTask does: replica (ReplicaManager), vault, persistent connection.</summary>
         private static void Open(BelnoZo.Business.Workspace ws, string folder)
         {
@@ -258,7 +251,7 @@ namespace BelnoZo.Tests
             foreach (var log in names) // the workspace's text logs, as 068 WorkspaceTask makes them
                 Logging.LogManager.NamedFactory.CreateDedicatedNamedTextLog(log, Path.Combine(BelnoZo.Business.Settings.LogDir, ws.Name), log).Activate();
             var logs = Logging.LogManager.GetNamedLoggers(names.Concat(new[] { Logging.Targets.LogTargets.ApplicationLog }).ToArray());
-            ReplicaManager.Add(ws, replica, new Watchers(), null, ignores, logs); // the workspace key (from the account's ACL) is not read by Add
+            ReplicaManager.Add(ws, replica, new BelnoZo.Presentation.Factory.DashboardFilesystemWatcherFactory(), null, ignores, logs); // the workspace key (from the account's ACL) is not read by Add
             Assert.NotNull(ReplicaManager.Get(ws.Name));
             VaultManager.Add(new Client.Vault.Dashboard.DashboardVault(new Vault.VaultDescriptor { Label = ws.Label, Name = ws.Name, Logs = logs }, ReplicaManager.Get(ws.Name),
                 new BelnoZo.Business.Accounts.DashboardAccounts(ws.Name), folder, BelnoZo.Business.Settings.LocationID.ToString(), BelnoZo.Business.Settings.ClientVersion.ToString(), ws.StorageApiUrl, ignores, ReplicaManager.GetIndexer(ws.Name)));
@@ -294,7 +287,8 @@ namespace BelnoZo.Tests
             var replica = ReplicaManager.Get(ws.Name);
             var remote = new SyncLib.Client.Replica.ClientRemoteReplica(PersistentConnectionManager.getInstance().GetSyncClientForWorkspace(ws), replica, ws.Name, replica.IgnoreFilter);
             var job = new BelnoZo.Business.Syncing.NewSyncEngine.NewSyncJob(replica, VaultManager.GetVault(ws.Name).Indexer, remote, ws,
-                Logging.LogManager.GetNamedLoggers(Logging.Targets.LogTargets.SyncLog(ws.Name), Logging.Targets.LogTargets.ApplicationLog), new Allowed());
+                Logging.LogManager.GetNamedLoggers(Logging.Targets.LogTargets.SyncLog(ws.Name), Logging.Targets.LogTargets.ApplicationLog),
+                new BelnoZo.Presentation.Helper.SyncAuthentication(VaultManager.GetVault(ws.Name).OfflineEvents));
             var done = new System.Threading.Tasks.TaskCompletionSource<(global::Sync.SyncResult, string)>();
             BelnoZo.Business.Syncing.NewSyncEngine.NewSyncJob.CompletedEventHandler completed = (sender, e) =>
             {
@@ -324,7 +318,6 @@ namespace BelnoZo.Tests
             global::Sync.Utilities.SynclibContainer.Get().RegisterType<global::Sync.Node.ILocalFileNode, SyncLib.Client.Node.ClientLocalFileNode>("node_info",
                 new Unity.Injection.InjectionConstructor(typeof(IO.IRootNode), typeof(System.IO.Abstractions.IFileInfo)));
             IO.filesystem.Watcher.FilesystemWatcherFactory.Set<IO.filesystem.windows.Watcher.WindowsFilesystemWatcher>();
-            ReplicaManager.Initialize(new IO.filesystem.windows.WindowsFilesystem());
             // The program's Unix paths (081) are not built: the tests' stand-in for them (Windows paths on Linux would
             // make the replica's absolute temp folder relative).
             IO.Path.GlobalPathFactory.SetFactories(new RootedPathFactory(), new TestRelativePathFactory());
@@ -336,14 +329,21 @@ namespace BelnoZo.Tests
             var account = home.LogOn();
             account.LogonStatus = LogonStatus.LoggedOn;
             var ws = CreateWorkspace(account, "Shared");
-            using (var uow = new DB.Client.UoW.ClientRoamingUnitOfWork()) // the workspace and permission rows of the client layer (DB.Client)
+            lock (home.Server.Store.Gate) // a read-only grant on a folder, as the server keeps it
+                home.Server.Store.ByName(ws.Name).Permissions.Add(new BelnoZoServer.Permission { Email = BusinessHome.Email, Path = "Old", Access = "ReadOnly", Status = "Guest" });
+            // The permissions as log on fetches them (068 AccountTask): the client layer stores them under the names the
+            // business layer reads, and the opened replica loads them as grants.
+            Assert.True(ApiTaskFactory.getInstance().CreateGetPermissionsApiTask(account, ws).send().Success);
+            PresentationTests.WaitFor(() =>
             {
-                uow.Permissions.Add(new DB.Client.Entity.Permission { AccountID = account.ID.ToString(), WorkspaceID = uow.Workspaces.CreateWorkspace(ws.ID, ws.Name, ws.Label).ID,
-                    Path = "", AccessType = "Allow", Status = "User", AllowInvite = "True" });
-                uow.Complete();
-            }
+                using (var roaming = new DB.Client.UoW.ClientRoamingUnitOfWork())
+                    return string.Join(" ", roaming.Permissions.Find(p => p.WorkspaceID == ws.ID.ToString()).Select(p => p.Path + ":" + p.AccessType).OrderBy(p => p)) == ":ReadWrite Old:ReadOnly";
+            }, "the permissions were stored");
             var a = Path.Combine(home.Dir, "a-" + ws.Name);
             Open(ws, a);
+            var granted = ReplicaManager.Get(ws.Name).Permissions;
+            Assert.Equal(SyncLib.DB.AccessType.Write, granted.HighestAccessType(new TestRelativePathFactory().Create("Docs")));
+            Assert.Equal(SyncLib.DB.AccessType.Read, granted.HighestAccessType(new TestRelativePathFactory().Create("Old/x.txt")));
             Write(ws, a, ("A.txt", "hello"), ("Docs/B.txt", "bb"));
 
             // The first sync of a location is a full one (the folder against the server's tree). Refused by the server

@@ -21,21 +21,29 @@ namespace BelnoZo.Tests
     {
         private static readonly object sync = new object();
         private static bool started;
+        private static string root;
 
         // Set when the test assembly loads, before any test runs, so no test sees the folders move.
         [System.Runtime.CompilerServices.ModuleInitializer]
         internal static void PointAppDataAtScratch()
         {
-            var root = Path.Combine(Path.GetTempPath(), "client-home-" + Guid.NewGuid().ToString("N"));
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(root, "config"));
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(root, "data"));
+            root = Path.Combine(Path.GetTempPath(), "client-home-" + Guid.NewGuid().ToString("N"));
+            PointAppDataAt(root);
             // Class loggers too: a class whose static logger is made before the setup keeps a null one, whichever
             // test touches it first.
             Logging.LogManager.ClassLoggerSetup(new Logging.NLog.NLogLogManagerClassLogInitializer());
         }
 
+        /// <summary>The application data folders at a home of their own (a business fixture's program home).</summary>
+        public static void PointAppDataAt(string home)
+        {
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(home, "config"));
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(home, "data"));
+        }
+
         public static void Use()
         {
+            PointAppDataAt(root); // back from a business fixture's home
             lock (sync)
             {
                 if (started) return;

@@ -31,9 +31,6 @@ namespace BelnoZo.Tests
         /// <summary>A new workspace of the logged-on account imported as a synced folder, as the dashboard's import does.</summary>
         private BelnoZo.Business.Workspace ImportedWorkspace()
         {
-            // What the program's start (017 AppConfig) also sets up for syncing, beside what PresentationTests' import supplies.
-            AccessControl.Client.PermissionManager.Instance.Initialize(new IO.filesystem.windows.Path.WindowsRelativePathFactory());
-            ReplicaManager.Initialize(new IO.filesystem.windows.WindowsFilesystem());
             var workspace = PresentationTests.ImportedWorkspace(home, out _);
             opened.Add(workspace);
             Assert.True(workspace.Initialized, "the workspace was opened");

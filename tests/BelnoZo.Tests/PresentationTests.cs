@@ -221,12 +221,6 @@ namespace BelnoZo.Tests
             DaldeNor.Singleton<LocalDiskSpaceMonitorManager>.Instance.Initialize(new FakeForm<IO.filesystem.Monitor.ILocalDiskSpaceMonitor>().Form);
             Logging.LogManager.Initialize(new Logging.NLog.DashboardNLogManagerInitializer()); // as LoggingTask.init at the start: per-workspace logs
             pFolder = Directory.CreateDirectory(Path.Combine(home.Dir, workspace.Name)).FullName; // the folder the user picked
-            using (var roaming = new DB.Client.UoW.ClientRoamingUnitOfWork()) // the client layer's view of the roaming database (one file in the program)
-            {
-                roaming.Permissions.Add(new DB.Client.Entity.Permission { AccountID = account.ID.ToString(), WorkspaceID = roaming.Workspaces.CreateWorkspace(workspace.ID, workspace.Name, workspace.Label).ID,
-                    Path = "", AccessType = "Allow", Status = "User", AllowInvite = "True" });
-                roaming.Complete();
-            }
             Assert.True(WorkspaceTask.getInstance().activateDirectory(workspace, pFolder));
             WaitFor(() => VaultManager.GetAll().Any(v => v.WorkspaceName == workspace.Name), "the folder was opened as the workspace's vault");
             return workspace;
