@@ -27,7 +27,7 @@ namespace BelnoZo.Tests
             public IEnumerable<Guid> GetLoggedOffAccountIDs() => Off;
         }
 
-        private Guid StoreWorkspace(params (Guid account, string path, AccessType access)[] grants)
+        private Guid StoreWorkspace(params (Guid account, string path, string access)[] grants)
         {
             var id = Guid.NewGuid();
             using (var uow = new ClientRoamingUnitOfWork())
@@ -37,7 +37,7 @@ namespace BelnoZo.Tests
                     uow.Permissions.Add(new DBPermission
                     {
                         AccountID = account.ToString(), WorkspaceID = id.ToString(), Path = path,
-                        AccessType = access.ToString(), Status = AccountType.User.ToString(), AllowInvite = "True"
+                        AccessType = access, Status = AccountType.User.ToString(), AllowInvite = "True"
                     });
                 uow.Complete();
             }
@@ -47,7 +47,7 @@ namespace BelnoZo.Tests
         [Fact]
         public void WorkspaceAclFromRoamingDbGrantsAndDeniesPaths()
         {
-            StoreWorkspace((alice, "docs", AccessType.Allow), (bob, "docs/private", AccessType.Read));
+            StoreWorkspace((alice, "docs", "WRITE"), (bob, "docs/private", "READ")); // names the business layer stores
             loggedOn.On.Add(alice);
             loggedOn.Off.Add(bob);
             using (var updater = new PathPermissionUpdater(workspace, paths, loggedOn, 0.1))
@@ -68,7 +68,7 @@ namespace BelnoZo.Tests
         [Fact]
         public void LoggedOffAllowIsLoweredToRead()
         {
-            StoreWorkspace((alice, "docs", AccessType.Allow));
+            StoreWorkspace((alice, "docs", "FULL"));
             loggedOn.Off.Add(alice);
             using (var updater = new PathPermissionUpdater(workspace, paths, loggedOn, 0.1))
             {
@@ -84,11 +84,11 @@ namespace BelnoZo.Tests
         [Fact]
         public void UpdateStoresNewGrantsAndRemovesTheAccountsOthers()
         {
-            var ws = StoreWorkspace((alice, "docs", AccessType.Allow));
+            var ws = StoreWorkspace((alice, "docs", "ReadWrite"));
             loggedOn.On.Add(alice);
             var updater = new PathPermissionUpdater(workspace, paths, loggedOn, 0.1);
             updater.Load();
-            var result = updater.Update(Data(ws, "music", AccessType.Read));
+            var result = updater.Update(Data(ws, "music", "PreviewOnly"));
             Assert.Equal("music", Assert.Single(result.New).Path.Path);
             Assert.Equal("docs", Assert.Single(result.Removed).Path.Path);
 
@@ -96,6 +96,9 @@ namespace BelnoZo.Tests
             reloaded.Load();
             Assert.True(reloaded.PathPermissionInstance.HasPermissionForPath(paths.Create("music"), SearchOptions.ExactMatch));
             Assert.False(reloaded.PathPermissionInstance.HasPermissionForPath(paths.Create("docs"), SearchOptions.ExactMatch));
+            Assert.Equal(AccessType.Read, reloaded.PathPermissionInstance.HighestAccessType(paths.Create("music")));
+            using (var uow = new ClientRoamingUnitOfWork()) // stored under the name the business layer reads
+                Assert.Equal("ReadOnly", uow.Permissions.Find(p => p.WorkspaceID == ws.ToString() && p.Path == "music").Single().AccessType);
         }
 
         [Fact]
@@ -121,12 +124,12 @@ namespace BelnoZo.Tests
             Assert.False(manager.TryGetPermissionUpdater("no-such-" + workspace, out _));
         }
 
-        private PathPermissionUpdater.PermissionData Data(Guid ws, string path, AccessType access)
+        private PathPermissionUpdater.PermissionData Data(Guid ws, string path, string access)
         {
             var row = new DBPermission
             {
                 AccountID = alice.ToString(), WorkspaceID = ws.ToString(), Path = path,
-                AccessType = access.ToString(), Status = AccountType.User.ToString()
+                AccessType = access, Status = AccountType.User.ToString()
             };
             return new PathPermissionUpdater.PermissionData
             {
