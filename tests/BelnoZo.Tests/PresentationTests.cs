@@ -212,8 +212,6 @@ namespace BelnoZo.Tests
             AccountFactory.getInstance().Update(account);
             var created = new BelnoZo.Business.API.CreateVaultApiTask(account, "Folder" + Guid.NewGuid().ToString("N").Substring(0, 6)).send();
             var workspace = WorkspaceTask.getInstance().CreateFromXml(created.ResponseXML, account);
-            // Its permissions, as log on fetches them for the account's workspaces (068 AccountTask).
-            Assert.True(BelnoZo.Business.API.ApiTaskFactory.getInstance().CreateGetPermissionsApiTask(account, workspace).send().Success);
             // As the program's start (017 AppConfig) sets them: Windows paths, and the OS file system part (supplied here).
             IO.Path.GlobalPathFactory.SetFactories(new IO.filesystem.windows.Path.WindowsRootlessPathFactory(), new IO.filesystem.windows.Path.WindowsRelativePathFactory());
             LocalReplicaFactory.FileSystem = new FakeForm<IO.Filesystem.IFilesystem>().Form;
@@ -223,6 +221,8 @@ namespace BelnoZo.Tests
             DaldeNor.Singleton<LocalDiskSpaceMonitorManager>.Instance.Initialize(new FakeForm<IO.filesystem.Monitor.ILocalDiskSpaceMonitor>().Form);
             Logging.LogManager.Initialize(new Logging.NLog.DashboardNLogManagerInitializer()); // as LoggingTask.init at the start: per-workspace logs
             pFolder = Directory.CreateDirectory(Path.Combine(home.Dir, workspace.Name)).FullName; // the folder the user picked
+            // Its permissions, as log on fetches them for the account's workspaces (068 AccountTask).
+            Assert.True(BelnoZo.Business.API.ApiTaskFactory.getInstance().CreateGetPermissionsApiTask(account, workspace).send().Success);
             Assert.True(WorkspaceTask.getInstance().activateDirectory(workspace, pFolder));
             WaitFor(() => VaultManager.GetAll().Any(v => v.WorkspaceName == workspace.Name), "the folder was opened as the workspace's vault");
             return workspace;
