@@ -60,9 +60,6 @@ namespace BelnoZo.Tests
             var store = home.Server.Store;
             lock (store.Gate)
                 store.Put(store.ByName(workspace.Name), "Plans", IO.NodeType.Directory, 0, 0, null, null, Guid.Empty);
-            Account account = AccountFactory.getInstance().getByEmail(BusinessHome.Email); // its rights on the new workspace, as the app fetches them
-            BelnoZo.Business.API.ApiTaskFactory.getInstance().CreateGetPermissionsApiTask(account, workspace).sendAsync();
-            WaitFor(() => PermissionFactory.getInstance().getPermissionForAccountAndWorkspace(account, workspace, "") != null, "the account's rights are known");
             var screen = new FakeForm<IFolderLink> { Answer = (name, args) => name == "GetTo" ? "bob@example.org" : null };
             new FolderLinkController(GUIManager.createInvoker<IFolderLink>(screen.Form), new FolderLinkFormInfo(plans));
 
