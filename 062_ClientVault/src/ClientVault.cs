@@ -38,10 +38,11 @@ namespace Client.Vault
         enUp, enUnmounted, enDisabled, mounted, outOfSpace,
         // Added: the drive states the presentation layer (068 workspace and account tasks, sync, dashboard) sets and
         // reads; kinds of their own, but for the spellings of states above.
-        AccessDenied, Active, Connected, Connecting, Encrypted, Locked, MountFailed, Offline, Ok, Online,
+        AccessDenied, Connected, Connecting, Encrypted, Locked, MountFailed, Offline, Ok, Online,
         MountingOrCreating, Failed, Mounted = mounted, MOUNTED = mounted, Unmounted = enUnmounted,
-        // The opened drive: set as MountedOrOpened (068 WorkspaceTask), read as enUp, Initialized (065), LOCAL, OPEN and Running (068).
-        OPEN = enUp, Initialized = enUp, MountedOrOpened = enUp, LOCAL = enUp, Running = enUp
+        // The opened drive: set as MountedOrOpened (068 WorkspaceTask), read as enUp, Initialized (065), LOCAL, OPEN,
+        // Running and Active (068: a write, invite, link or widget right counts on an open workspace only).
+        OPEN = enUp, Initialized = enUp, MountedOrOpened = enUp, LOCAL = enUp, Running = enUp, Active = enUp
     } 
     /// <summary>
     /// Subclasses must set LocalReplica and Indexer before calling InitializeOfflineChanges,
