@@ -56,9 +56,9 @@ namespace BelnoZo.Tests
             // The stand-in's certificate is its own (self-signed): trusted for loopback only.
             ServicePointManager.ServerCertificateValidationCallback = (s, cert, chain, errors) =>
                 s is HttpWebRequest r && r.RequestUri.IsLoopback;
+            BelnoZo.Business.Settings.ForceSetServerHostname("127.0.0.1:" + port);
             // Errors the layer reports go to the stand-in's dashboard log, as the program's start wires it.
             DaldeNor.Singleton<ErrorReportManager>.Instance.Initialize(new DashboardLogsApi(new RequestFactory(new Uri($"http://127.0.0.1:{httpPort}/ctrller/api.php"))));
-            BelnoZo.Business.Settings.ForceSetServerHostname("127.0.0.1:" + port);
         }
 
         /// <summary>Other tests point Table and the client layer at their own files: each business test points them back.</summary>
