@@ -64,7 +64,7 @@ namespace AccessControl.Client
                 AllowFolderLink = AllowFolderLink.ToString(),
                 AllowInvite = AllowInvite.ToString(),
                 AllowEmail2Folder = AllowEmail2Folder.ToString(),
-                Status = AccountType.ToString(),
+                Status = ToStoredName(AccountType),
                 AccessType = ToStoredName(AccessType)
             };
 
@@ -105,6 +105,24 @@ namespace AccessControl.Client
                     return nameof(AccessType.None);
                 default:
                     return grant.ToString();
+            }
+        }
+
+        /// <summary>
+        /// The name the business layer stores for an account kind (Owner, Guest and Admin have aliases, whose ToString may give either).
+        /// </summary>
+        private static string ToStoredName(AccountType accountType)
+        {
+            switch (accountType)
+            {
+                case AccountType.Owner:
+                    return nameof(AccountType.Owner);
+                case AccountType.Guest:
+                    return nameof(AccountType.Guest);
+                case AccountType.Admin:
+                    return nameof(AccountType.Admin);
+                default:
+                    return accountType.ToString();
             }
         }
     }

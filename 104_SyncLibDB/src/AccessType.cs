@@ -13,8 +13,9 @@ namespace SyncLib.DB
         None = 0,
         // Added: members that callers use and no copy of this enum declared.
         Allow = 6,
-        Deny = 7,
-        Forbidden = 8,
+        // No access: the grant 001 gives a path no permission covers is the None its readers compare with.
+        Deny = None,
+        Forbidden = None,
         Invalid = -1,
         Read = 9,
         // The grant that lets a root permission cover its children (001 PathPermissions) is the one a logged-on

@@ -9,13 +9,14 @@ namespace SyncLib.DB
         Guest = 1,
         Admin = 2,
         None = 3,
-        // Added: members that callers use and no copy of this enum declared.
-        Administrator = 4,
+        // Added: members that callers use and no copy of this enum declared. The names that mean a kind the server
+        // sends (065 Permission.Status) are that kind: 001 ranks Admin > SuperUser (Owner) > User (Guest).
+        Administrator = Admin,
         ANONYMOUS = 5,
-        GUEST = 6,
+        GUEST = Guest,
         Remote = 7,
-        SuperUser = 8,
+        SuperUser = Owner,
         Unknown = 9,
-        User = 10,
+        User = Guest,
     }
 }

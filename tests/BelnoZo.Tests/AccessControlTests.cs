@@ -37,7 +37,7 @@ namespace BelnoZo.Tests
                     uow.Permissions.Add(new DBPermission
                     {
                         AccountID = account.ToString(), WorkspaceID = id.ToString(), Path = path,
-                        AccessType = access, Status = AccountType.User.ToString(), AllowInvite = "True"
+                        AccessType = access, Status = "Guest", AllowInvite = "True"
                     });
                 uow.Complete();
             }
@@ -61,7 +61,7 @@ namespace BelnoZo.Tests
                 Assert.False(acl.AllowInvite(paths.Create("docs/private")));
                 Assert.True(acl.AllowInvite(paths.Create("docs")));
                 Assert.False(acl.HasPermissionForPath(paths.Create("music")));
-                Assert.Equal(AccessType.Deny, acl.HighestAccessType(paths.Create("music")));
+                Assert.Equal(AccessType.None, acl.HighestAccessType(paths.Create("music"))); // the no-access 007 and 065 check for
             }
         }
 
@@ -129,7 +129,7 @@ namespace BelnoZo.Tests
             var row = new DBPermission
             {
                 AccountID = alice.ToString(), WorkspaceID = ws.ToString(), Path = path,
-                AccessType = access, Status = AccountType.User.ToString()
+                AccessType = access, Status = "Guest"
             };
             return new PathPermissionUpdater.PermissionData
             {

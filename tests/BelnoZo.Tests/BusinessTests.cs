@@ -179,6 +179,31 @@ namespace BelnoZo.Tests
         }
 
         [Fact]
+        public void A_guest_root_grant_from_the_server_reads_as_the_guests_read_and_not_as_an_owners_write()
+        {
+            var account = home.LogOn();
+            account.LogonStatus = LogonStatus.LoggedOn;
+            var ws = CreateWorkspace(account, "Guest");
+            lock (home.Server.Store.Gate) // the server keeps the account as a read-only guest of the root
+            {
+                var root = home.Server.Store.ByName(ws.Name).Permissions.Single(p => p.Path == "");
+                (root.Access, root.Status) = ("ReadOnly", "Guest");
+            }
+            Assert.True(ApiTaskFactory.getInstance().CreateGetPermissionsApiTask(account, ws).send().Success);
+            PresentationTests.WaitFor(() =>
+            {
+                using (var roaming = new DB.Client.UoW.ClientRoamingUnitOfWork())
+                    return roaming.Permissions.Find(p => p.WorkspaceID == ws.ID.ToString() && p.Path == "").Select(p => p.AccessType + ":" + p.Status).SingleOrDefault() == "ReadOnly:Guest";
+            }, "the guest's permission was stored under the server's names");
+            Assert.True(AccessControl.Client.PermissionManager.Instance.TryGetPermissionUpdater(ws.Name, out var updater));
+            updater.Load();
+            var (acl, paths) = (updater.PathPermissionInstance, IO.Path.GlobalPathFactory.GetRelative());
+            // Not the root-owner rule's write everywhere: a read-only root covers no child, which reads as no access.
+            Assert.Equal((SyncLib.DB.AccountType.Guest, SyncLib.DB.AccessType.Read, SyncLib.DB.AccessType.None),
+                (acl.HighestAccountType(paths.Create("")), acl.HighestAccessType(paths.Create("")), acl.HighestAccessType(paths.Create("Docs"))));
+        }
+
+        [Fact]
         public void A_poll_turns_each_server_message_into_its_pipe_message()
         {
             var account = home.LogOn();
@@ -343,7 +368,7 @@ namespace BelnoZo.Tests
             Open(ws, a);
             var granted = ReplicaManager.Get(ws.Name).Permissions;
             Assert.Equal(SyncLib.DB.AccessType.Write, granted.HighestAccessType(new TestRelativePathFactory().Create("Docs")));
-            Assert.Equal(SyncLib.DB.AccessType.Read, granted.HighestAccessType(new TestRelativePathFactory().Create("Old/x.txt")));
+            Assert.Equal(SyncLib.DB.AccessType.Write, granted.HighestAccessType(new TestRelativePathFactory().Create("Old/x.txt"))); // the root's owner writes everywhere
             Write(ws, a, ("A.txt", "hello"), ("Docs/B.txt", "bb"));
 
             // The first sync of a location is a full one (the folder against the server's tree). Refused by the server
