@@ -200,9 +200,12 @@ namespace SyncLib.Client.Replica
         public override void GetNodes(List<IPath> pPaths, out List<INodeInfo> foundNodes, out Dictionary<IPath, ResponseCode> errorsOnNodePaths) =>
             fileSystemActions.GetNodes(pPaths, out foundNodes, out errorsOnNodePaths);
 
-        public override List<INodeInfo> GetChildNodes(IPath pPath) => fileSystemActions.GetChildNodes(pPath);
+        /// <summary>Ignored children (the replica's own .Sync folder among them) are left out, as the remote replica's listing does:
+        /// a full sync stores no event for them, and 007 ReplicaComparer needs one for every node it compares.</summary>
+        public override List<INodeInfo> GetChildNodes(IPath pPath) =>
+            IgnoreFilter?.Filter(fileSystemActions.GetChildNodes(pPath), n => n.Path.Relative, Ignores.FilterMode.Children).ToList() ?? fileSystemActions.GetChildNodes(pPath);
 
-        public override List<INodeInfo> GetChildNodes(List<IPath> pPaths) => pPaths.SelectMany(p => fileSystemActions.GetChildNodes(p)).ToList();
+        public override List<INodeInfo> GetChildNodes(List<IPath> pPaths) => pPaths.SelectMany(p => GetChildNodes(p)).ToList();
 
         #endregion
 
