@@ -300,6 +300,7 @@ namespace BelnoZo.Tests
             {
                 job.Start();
                 Assert.True(done.Task.Wait(60000), "the sync job did not complete");
+                PresentationTests.WaitFor(() => !job.Busy, "the sync job finished"); // as the scheduler waits before the next job
                 return done.Task.Result;
             }
             finally
@@ -325,6 +326,7 @@ namespace BelnoZo.Tests
             SyncLib.Client.DB.DBInfoFactory.Init(BelnoZo.Business.Settings.ArchivesDir);
             Connection.ConnectionFactory.SetConnection<Connection.WebSocketSharp.ConnectionProvider>();
             PersistentConnectionManager.getInstance().initialize();
+            BelnoZo.Presentation.Tasks.NewSyncTask.Init(); // what a finished sync sets on the workspace (068 AppController)
 
             var account = home.LogOn();
             account.LogonStatus = LogonStatus.LoggedOn;
@@ -346,27 +348,31 @@ namespace BelnoZo.Tests
             Assert.Equal(SyncLib.DB.AccessType.Read, granted.HighestAccessType(new TestRelativePathFactory().Create("Old/x.txt")));
             Write(ws, a, ("A.txt", "hello"), ("Docs/B.txt", "bb"));
 
-            // The first sync of a location is a full one (the folder against the server's tree). Refused by the server
-            // (quota), the file uploads fail and their events stay for the next sync.
+            // The first sync of a location is a full one (the folder against the server's tree): the new files upload,
+            // and the full sync counts as done once 068 NewSyncTask has read its result.
+            Assert.Equal((global::Sync.SyncResult.OK, "A.txt, Docs, Docs/B.txt"), SyncNow(ws));
+            PresentationTests.WaitFor(() => ws.FullSyncStatus == FullSyncState.NotRequired, "the full sync was marked done");
+            // A later file refused by the server (quota): its upload fails and its event stays for the next sync.
+            Write(ws, a, ("C.txt", "cc"));
             var quota = home.Server.Store.QuotaMB;
             home.Server.Store.QuotaMB = 0;
             try
             {
-                Assert.Equal((global::Sync.SyncResult.Error, "Docs"), SyncNow(ws));
+                Assert.Equal((global::Sync.SyncResult.Error, ""), SyncNow(ws));
             }
             finally
             {
                 home.Server.Store.QuotaMB = quota;
             }
-            Assert.Equal((global::Sync.SyncResult.OK, "A.txt, Docs/B.txt"), SyncNow(ws));
+            Assert.Equal((global::Sync.SyncResult.OK, "C.txt"), SyncNow(ws));
 
             // Another client folder: the workspace removed from this computer (its archive dropped) and opened in a new
             // folder; the new archive's first sync is a full one, which downloads the server's tree.
             ReplicaManager.DestroyLocalArchiveDbs(ws);
             var b = Path.Combine(home.Dir, "b-" + ws.Name);
             Open(ws, b);
-            Assert.Equal((global::Sync.SyncResult.OK, "A.txt, Docs, Docs/B.txt"), SyncNow(ws));
-            Assert.Equal(("hello", "bb"), (File.ReadAllText(Path.Combine(b, "A.txt")), File.ReadAllText(Path.Combine(b, "Docs", "B.txt"))));
+            Assert.Equal((global::Sync.SyncResult.OK, "A.txt, C.txt, Docs, Docs/B.txt"), SyncNow(ws));
+            Assert.Equal(("hello", "bb", "cc"), (File.ReadAllText(Path.Combine(b, "A.txt")), File.ReadAllText(Path.Combine(b, "Docs", "B.txt")), File.ReadAllText(Path.Combine(b, "C.txt"))));
         }
     }
 }
