@@ -326,6 +326,7 @@ namespace BelnoZo.Tests
             SyncLib.Client.DB.DBInfoFactory.Init(BelnoZo.Business.Settings.ArchivesDir);
             Connection.ConnectionFactory.SetConnection<Connection.WebSocketSharp.ConnectionProvider>();
             PersistentConnectionManager.getInstance().initialize();
+            TestToolkit.Install(); // the GUI toolkit NewSyncTask's notifications go to
             BelnoZo.Presentation.Tasks.NewSyncTask.Init(); // what a finished sync sets on the workspace (068 AppController)
 
             var account = home.LogOn();
