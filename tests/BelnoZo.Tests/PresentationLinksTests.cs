@@ -67,7 +67,9 @@ namespace BelnoZo.Tests
             WaitFor(() => screen.Called("activate"), "the screen found the folder's workspace and an account allowed to link it");
             screen.Raise("okClicked");
 
-            WaitFor(() => screen.Called("Close"), "the screen closed once the link was sent");
+            // The link is sent in the background; the screen closes once it is (or earlier, should the import's open, still
+            // going on, update the workspace while the screen loads), so both are waited for.
+            WaitFor(() => { lock (store.Gate) return screen.Called("Close") && store.Links.Any(l => l.Workspace == workspace.Name); }, "the link was sent and the screen closed");
             BelnoZoServer.Link link;
             lock (store.Gate) link = Assert.Single(store.Links, l => l.Workspace == workspace.Name);
             Assert.Equal(("Plans", true, "bob@example.org"), (link.Path, link.Folder, string.Join(";", link.Recipients)));
