@@ -5,12 +5,13 @@ namespace BelnoZo.Presentation.WPF
 {
     /// <summary>
     /// Confirms that a workspace is to be removed (068 RemoveWorkspaceController). The question names the
-    /// workspace and its account, whichever setter comes first.
+    /// workspace and its account, whichever setter comes first. SuspendWorkspace is the same window under another verb.
     /// </summary>
     public partial class RemoveWorkspace : BaseWindow, IRemoveWorkspace
     {
         private string _strLabel = string.Empty;
         private string _strAccount = string.Empty;
+        protected string Verb = "Remove";
 
         public RemoveWorkspace()
         {
@@ -34,7 +35,7 @@ namespace BelnoZo.Presentation.WPF
 
         private void showQuestion()
         {
-            lblQuestion.Text = "Remove the workspace " + _strLabel + " of " + _strAccount + "?";
+            lblQuestion.Text = Verb + " the workspace " + _strLabel + " of " + _strAccount + "?";
         }
 
         private void btnRemove_Click(object sender, RoutedEventArgs e)
