@@ -207,10 +207,13 @@ namespace BelnoZo.Business
             await Task.Delay(pSecondsDelay * 1000);
             // Skips the connect if another path already created a client for this host during the
             // delay, so a host keeps at most one connection.
-            if (Connections.Keys.Where(s => s.HostName == pHostName).Any())
-                return;
+            lock (AddLock)
+            {
+                if (Connections.Keys.Where(s => s.HostName == pHostName).Any())
+                    return;
 
-            SetupConnectionForHost(pHostName);
+                SetupConnectionForHost(pHostName);
+            }
         }
 
         public void AddConnectionsForAccount(Account pAccount)
