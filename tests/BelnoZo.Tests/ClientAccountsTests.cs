@@ -64,7 +64,7 @@ namespace BelnoZo.Tests
             {
                 var ws = roaming.Workspaces.CreateWorkspace(Guid.NewGuid(), workspace, "Docs");
                 foreach (var path in new[] { "docs", "music" })
-                    roaming.Permissions.Add(new DB.Client.Entity.Permission { AccountID = id.ToString(), WorkspaceID = ws.ID, Path = path, AccessType = "Allow" });
+                    roaming.Permissions.Add(new DB.Client.Entity.Permission { AccountID = id.ToString(), WorkspaceID = ws.ID, Path = path, AccessType = "ReadWrite" });
                 roaming.Complete();
             }
 
