@@ -15,7 +15,7 @@ namespace BelnoZo.Tests
             {
                 // No Resources_fr-FR set is shipped: the probe fails and the default set answers.
                 Thread.CurrentThread.CurrentUICulture = new CultureInfo("fr-FR");
-                Assert.Equal("About_LblVersion", LocalizedStrings.About_LblVersion);
+                Assert.Equal("Version {0}", LocalizedStrings.About_LblVersion);
             }
             finally
             {
