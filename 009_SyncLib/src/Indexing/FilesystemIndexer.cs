@@ -57,7 +57,9 @@ namespace SyncLib.Indexing
 
                 indexAndSyncLog.Info("----- Start path index -----");
                 AddIndexerToIndexingWorkspaces();
-                StartIndexing(filesystemEventPath, out indexStartTimestamp);
+                // A batch of watched changes leaves the workspace's index as complete as it found it (a reset index stays
+                // to be rebuilt).
+                var statusBefore = StartIndexing(filesystemEventPath, out indexStartTimestamp);
 
                 indexAndSyncLog.Info("----- Remove double paths -----");
                 // Duplicates and special paths are removed before any disk or archive lookup, so
@@ -89,7 +91,7 @@ namespace SyncLib.Indexing
 
                     SetupBeforeIndexing();
                     var indexedEvents = IndexPaths(nodeEvents).ToList();
-                    FinishIndexing(filesystemEventPath, DB.Indexing.IndexStatus.Indexed, indexStartTimestamp);
+                    FinishIndexing(filesystemEventPath, statusBefore, indexStartTimestamp);
 
                     //***************************************************
                     // Iteration ready to sync
@@ -105,7 +107,7 @@ namespace SyncLib.Indexing
                 else
                 {
                     indexAndSyncLog.Info("----- Stop path index no paths to index -----");
-                    FinishIndexing(filesystemEventPath, DB.Indexing.IndexStatus.Indexed, indexStartTimestamp);
+                    FinishIndexing(filesystemEventPath, statusBefore, indexStartTimestamp);
                 }
                 // True only when the sync engine returned at least one event. An empty batch, or
                 // one where nothing changed, returns false.

@@ -92,7 +92,7 @@ namespace SyncLib.Indexing
 
                 // startTime is set again here, so the finish record uses the time the scan really
                 // started, not the time of the call.
-                StartIndexing(path.Relative, out startTime);
+                var statusBefore = StartIndexing(path.Relative, out startTime); // restored at the end: a path index completes no reset index
 
                 //When the path does not exist the first existing node is taken
                 //When the path exist this gets the node from the file system
@@ -113,13 +113,13 @@ namespace SyncLib.Indexing
                     SetupBeforeIndexing();
                     IndexBaseNode(nodeInfo);
 
-                    FinishIndexing(path.Relative, SyncLib.DB.Indexing.IndexStatus.Indexed, startTime);
+                    FinishIndexing(path.Relative, statusBefore, startTime);
                 }
                 else
                 {
                     indexAndSyncLog.Info("----- Stop one path index no path to index -----");
 
-                    FinishIndexing(path.Relative, SyncLib.DB.Indexing.IndexStatus.Indexed, startTime);
+                    FinishIndexing(path.Relative, statusBefore, startTime);
                 }
 
                 return true;
@@ -216,7 +216,7 @@ namespace SyncLib.Indexing
 
                 AddIndexerToIndexingWorkspaces();
 
-                StartIndexing(relativepaths, out startTime);
+                var statusBefore = StartIndexing(relativepaths, out startTime); // restored at the end: a path index completes no reset index
 
                 List<INodeInfo> nodeInfos = new List<INodeInfo>();
                 var pathsToFind = paths.ToList();
@@ -247,7 +247,7 @@ namespace SyncLib.Indexing
                 if (nodeInfos.Count == 0)
                 {
                     indexAndSyncLog.Info("----- Stop one path index no path to index -----");
-                    FinishIndexing(relativepaths, SyncLib.DB.Indexing.IndexStatus.Indexed, startTime);
+                    FinishIndexing(relativepaths, statusBefore, startTime);
                 }
                 else
                 {
@@ -265,7 +265,7 @@ namespace SyncLib.Indexing
                         IndexBaseNode(node);
                     });
 
-                    FinishIndexing(relativepaths, SyncLib.DB.Indexing.IndexStatus.Indexed, startTime);
+                    FinishIndexing(relativepaths, statusBefore, startTime);
                 }
 
                 return true;

@@ -137,8 +137,9 @@ namespace SyncLib.Client.Replica
         public void SetImported() => replicaSettings.SetByName("Imported", bool.TrueString);
 
         /// <summary>
-        /// The local side allows a sync once its stores are loaded and no index is running; the transfer type is the
-        /// server's to give (RemoteReplica.SyncRequest), Binary here.
+        /// The local side allows a sync once its stores are loaded and its index is complete (a refused sync is where
+        /// 065 NewSyncJob indexes the workspace); the transfer type is the server's to give (RemoteReplica.SyncRequest),
+        /// Binary here.
         /// </summary>
         public override Tuple<bool, string, TransferType> SyncRequest()
         {
@@ -146,6 +147,8 @@ namespace SyncLib.Client.Replica
                 return Tuple.Create(false, "Local replica of " + WorkspaceName + " is not loaded yet", TransferType.Binary);
             if (indexProvider.IsUpdating)
                 return Tuple.Create(false, "The index of " + WorkspaceName + " is being updated", TransferType.Binary);
+            if (!indexProvider.IsIndexed())
+                return Tuple.Create(false, "The index of " + WorkspaceName + " is not complete", TransferType.Binary);
             return Tuple.Create(true, string.Empty, TransferType.Binary);
         }
 

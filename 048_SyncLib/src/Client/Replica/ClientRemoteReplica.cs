@@ -147,6 +147,10 @@ namespace SyncLib.Client.Replica
             
             var nodes = response.Nodes;
 
+            if (_ignoreFilter != null)
+            {
+                nodes = _ignoreFilter.Filter(nodes, (e) => e.Path, FilterMode.Children).ToList();
+            }
             return nodes.Select(n => n.ToNodeInfo(localReplica.Root.Root)).ToList();
         }
 
