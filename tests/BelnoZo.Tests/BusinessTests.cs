@@ -264,12 +264,12 @@ namespace BelnoZo.Tests
             Assert.Equal(4L, BusinessHome.Scalar(archive, "SELECT count(*) FROM sqlite_master WHERE name IN ('EventsToHandle', 'IgnoreEvents', 'PathsToIndex', 'FileSystemEventsToHandle')"));
             Assert.Equal(BelnoZo.Business.Settings.ClientVersion.ToString(), BusinessHome.Scalar(archive, "SELECT Value FROM Settings WHERE Name = 'Version'"));
         }
-        /// <summary>Opens the workspace in a folder as 068 WorkspaceTask does: replica (ReplicaManager), vault, persistent connection.</summary>
+        /// <summary>Opens the workspace in a folder as 068 WorkspaceTask does: replica (ReplicaManager), vault, the offline-changes check, persistent connection.</summary>
         private static void Open(BelnoZo.Business.Workspace ws, string folder)
         {
             Directory.CreateDirectory(folder);
             var replica = LocalReplicaFactory.getInstance().getByWorkspace(ws);
-            replica.CurrentPath = folder;
+            (replica.Type, replica.CurrentPath) = (Client.Workspace.Enums.VirtualDriveImportOptions.ActiveDirectory, folder); // a synced folder (068 setupDirectory)
             LocalReplicaFactory.getInstance().Update(replica);
             var ignores = new Client.Ignores.ClientIgnores(ws.Name, new Client.Ignores.SystemIgnores());
             var names = new[] { Logging.Targets.LogTargets.SyncLog(ws.Name), Logging.Targets.LogTargets.IndexLog(ws.Name), Logging.Targets.LogTargets.ProblemLog(ws.Name), Logging.Targets.LogTargets.FilesystemLog(ws.Name) };
@@ -280,6 +280,11 @@ namespace BelnoZo.Tests
             Assert.NotNull(ReplicaManager.Get(ws.Name));
             VaultManager.Add(new Client.Vault.Dashboard.DashboardVault(new Vault.VaultDescriptor { Label = ws.Label, Name = ws.Name, Logs = logs }, ReplicaManager.Get(ws.Name),
                 new BelnoZo.Business.Accounts.DashboardAccounts(ws.Name), folder, BelnoZo.Business.Settings.LocationID.ToString(), BelnoZo.Business.Settings.ClientVersion.ToString(), ws.StorageApiUrl, ignores, ReplicaManager.GetIndexer(ws.Name)));
+            var vault = VaultManager.GetVault(ws.Name); // an interrupted index is reset, else the folder's offline changes are checked
+            if (vault.Indexer.GetIndexStatus() == SyncLib.DB.Indexing.IndexStatus.InProgress)
+                vault.Indexer.SetIndexStatus(SyncLib.DB.Indexing.IndexStatus.Ready);
+            else
+                vault.CheckOfflineChanges();
             ((DaldeNor.ILoadable)ReplicaManager.Get(ws.Name)).Load();
             ws.Status = Client.Vault.DriveState.enUp;
             PersistentConnectionManager.getInstance().AddConnection(ws);
@@ -288,7 +293,7 @@ namespace BelnoZo.Tests
                 System.Threading.Thread.Sleep(50);
         }
 
-        /// <summary>Writes files into the workspace folder and waits for the watcher's changes to be indexed: the replica then asks for a sync.</summary>
+        /// <summary>Writes files into the workspace folder (no text: deletes it) and waits for the watcher's changes to be indexed: the replica then asks for a sync.</summary>
         private static void Write(BelnoZo.Business.Workspace ws, string folder, params (string path, string text)[] files)
         {
             var asked = new System.Threading.ManualResetEventSlim();
@@ -297,7 +302,7 @@ namespace BelnoZo.Tests
             foreach (var (path, text) in files)
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(folder, path)));
-                File.WriteAllText(Path.Combine(folder, path), text);
+                if (text == null) File.Delete(Path.Combine(folder, path)); else File.WriteAllText(Path.Combine(folder, path), text);
             }
             Assert.True(asked.Wait(30000), "no sync was asked for");
             ReplicaManager.syncRequired -= handler;
@@ -353,6 +358,7 @@ namespace BelnoZo.Tests
             PersistentConnectionManager.getInstance().initialize();
             TestToolkit.Install(); // the GUI toolkit NewSyncTask's notifications go to
             BelnoZo.Presentation.Tasks.NewSyncTask.Init(); // what a finished sync sets on the workspace (068 AppController)
+            typeof(BelnoZo.Presentation.AppController).GetMethod("InitializeRsync", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, null); // its start's rsync settings
 
             var account = home.LogOn();
             account.LogonStatus = LogonStatus.LoggedOn;
@@ -374,10 +380,14 @@ namespace BelnoZo.Tests
             Assert.Equal(SyncLib.DB.AccessType.Write, granted.HighestAccessType(new TestRelativePathFactory().Create("Old/x.txt"))); // the root's owner writes everywhere
             Write(ws, a, ("A.txt", "hello"), ("Docs/B.txt", "bb"));
 
-            // The first sync of a location is a full one (the folder against the server's tree): the new files upload,
+            // A new folder has no index: the local replica refuses its first sync, whose job indexes it (065 NewSyncJob); the
+            // next sync (the program's timer) is a full one (the folder against the server's tree): the new files upload,
             // and the full sync counts as done once 068 NewSyncTask has read its result.
+            Assert.Equal((global::Sync.SyncResult.NoConnection, ""), SyncNow(ws));
             Assert.Equal((global::Sync.SyncResult.OK, "A.txt, Docs, Docs/B.txt"), SyncNow(ws));
             PresentationTests.WaitFor(() => ws.FullSyncStatus == FullSyncState.NotRequired, "the full sync was marked done");
+            Write(ws, a, ("A.txt", "hello again")); // an edit of a synced file
+            Assert.Equal((global::Sync.SyncResult.OK, "A.txt"), SyncNow(ws));
             // A later file refused by the server (quota): its upload fails and its event stays for the next sync.
             Write(ws, a, ("C.txt", "cc"));
             var quota = home.Server.Store.QuotaMB;
@@ -392,13 +402,28 @@ namespace BelnoZo.Tests
             }
             Assert.Equal((global::Sync.SyncResult.OK, "C.txt"), SyncNow(ws));
 
+            // Reindex from the workspace's properties: the index is reset; a file the watcher indexes meanwhile leaves it
+            // to be rebuilt by the next sync, refused; the sync after it uploads that file and a later delete.
+            var properties = new FakeForm<BelnoZo.Presentation.Interfaces.IWorkspaceProperties>();
+            new BelnoZo.Presentation.WorkspacePropertiesController(BelnoZo.Presentation.GUIManager.createInvoker<BelnoZo.Presentation.Interfaces.IWorkspaceProperties>(properties.Form), new BelnoZo.Presentation.FormInfo.WorkspacePropertiesFormInfo(ws));
+            properties.Raise("reindexClicked");
+            PresentationTests.WaitFor(() => !ReplicaManager.Get(ws.Name).IsIndexed(), "the index was reset");
+            Write(ws, a, ("D.txt", "dd"));
+            Assert.Equal((global::Sync.SyncResult.NoConnection, ""), SyncNow(ws));
+            Write(ws, a, ("C.txt", null));
+            Assert.Equal((global::Sync.SyncResult.OK, "C.txt, D.txt"), SyncNow(ws));
+            // An ignore for an item already on the server: it is left out of the server's tree.
+            VaultManager.GetVault(ws.Name).Ignores.AddUserIgnore("Docs/B.txt", Ignores.UserIgnoreType.QuickIgnore, Ignores.UnisonIgnoreType.Path);
+
             // Another client folder: the workspace removed from this computer (its archive dropped) and opened in a new
-            // folder; the new archive's first sync is a full one, which downloads the server's tree.
+            // folder; the new archive is indexed by its first sync, and the next, a full one, downloads the server's tree
+            // but for the ignored item.
             ReplicaManager.DestroyLocalArchiveDbs(ws);
             var b = Path.Combine(home.Dir, "b-" + ws.Name);
             Open(ws, b);
-            Assert.Equal((global::Sync.SyncResult.OK, "A.txt, C.txt, Docs, Docs/B.txt"), SyncNow(ws));
-            Assert.Equal(("hello", "bb", "cc"), (File.ReadAllText(Path.Combine(b, "A.txt")), File.ReadAllText(Path.Combine(b, "Docs", "B.txt")), File.ReadAllText(Path.Combine(b, "C.txt"))));
+            Assert.Equal((global::Sync.SyncResult.NoConnection, ""), SyncNow(ws));
+            Assert.Equal((global::Sync.SyncResult.OK, "A.txt, D.txt, Docs"), SyncNow(ws));
+            Assert.Equal(("hello again", "dd"), (File.ReadAllText(Path.Combine(b, "A.txt")), File.ReadAllText(Path.Combine(b, "D.txt"))));
         }
     }
 }

@@ -13,7 +13,7 @@ using Xunit;
 namespace BelnoZo.Tests
 {
     /// <summary>The app's tray icon (job 1), the sync notifications (job 11) and what a sync's end tells the workspace and the
-    /// dashboard (index, refusal, quota), through 068 and the business layer.</summary>
+    /// dashboard (refusal, quota), through 068 and the business layer.</summary>
     [Collection("Table databases")]
     public class PresentationAppTests : IClassFixture<BusinessHome>, IDisposable
     {
@@ -103,11 +103,10 @@ namespace BelnoZo.Tests
         }
 
         [Fact]
-        public void A_sync_the_server_refuses_indexes_the_unindexed_workspace()
+        public void A_sync_the_server_refuses_ends_in_its_refusal()
         {
             var workspace = SyncingWorkspace();
-            var indexer = VaultManager.GetVault(workspace.Name).Indexer;
-            Assert.False(indexer.IsIndexed()); // an imported folder has no index yet
+            BusinessTests.SyncNow(workspace); // the local replica refuses it until the imported folder is indexed: its job indexes it
             var access = home.Server.Store.ByName(workspace.Name).Permissions.Single(p => p.Email == BusinessHome.Email);
             access.Access = "None"; // the server refuses this account's syncs, giving its reason
             try
@@ -119,7 +118,6 @@ namespace BelnoZo.Tests
             {
                 access.Access = "ReadWrite";
             }
-            Assert.True(indexer.IsIndexed()); // the refused job started the index (065 NewSyncJob.CheckIndexAndStartIfNeeded)
         }
 
         [Fact]
@@ -130,7 +128,7 @@ namespace BelnoZo.Tests
             GUIManager.createController(GUIManager.createInvoker<IDashboard>(dashboard.Form));
             dashboard.Raise("load");
             PresentationTests.WaitFor(() => dashboard.Called("AddWorkspace", a => (string)a[2] == workspace.Name), "the dashboard lists the workspace");
-            BusinessTests.SyncNow(workspace); // the first, full sync of the (empty) folder
+            BusinessTests.SyncNow(workspace); // refused until the (empty) folder is indexed: its job indexes it
             File.WriteAllText(Path.Combine(LocalReplicaFactory.getInstance().getByWorkspace(workspace).CurrentPath, "big.txt"), "more than the quota");
             PresentationTests.WaitFor(() => ReplicaManager.Get(workspace.Name).GetNewEvents().Any(), "the watcher stored the new file's event");
 
