@@ -424,6 +424,7 @@ namespace BelnoZo.Tests
             Assert.Equal((global::Sync.SyncResult.NoConnection, ""), SyncNow(ws));
             Assert.Equal((global::Sync.SyncResult.OK, "A.txt, D.txt, Docs"), SyncNow(ws));
             Assert.Equal(("hello again", "dd"), (File.ReadAllText(Path.Combine(b, "A.txt")), File.ReadAllText(Path.Combine(b, "D.txt"))));
+            ReplicaManager.DestroyLocalArchiveDbs(ws); // removed again: its vault and ignore leave the process (066 Shell reads every vault's ignores)
         }
     }
 }
