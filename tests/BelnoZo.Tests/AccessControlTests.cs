@@ -13,7 +13,7 @@ namespace BelnoZo.Tests
     [Collection("ClientDatabases")]
     public class AccessControlTests
     {
-        private readonly TestRelativePathFactory paths = new TestRelativePathFactory();
+        private readonly IO.Path.IRelativePathFactory paths = new IO.filesystem.unix.mac.Path.MacRelativePathFactory();
         private readonly Guid alice = Guid.NewGuid(), bob = Guid.NewGuid();
         private readonly string workspace = "ws-" + Guid.NewGuid().ToString("N");
         private readonly Accounts loggedOn = new Accounts();

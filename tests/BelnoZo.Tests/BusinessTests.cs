@@ -349,10 +349,8 @@ namespace BelnoZo.Tests
             global::Sync.Utilities.SynclibContainer.Get().RegisterType<global::Sync.Node.ILocalFileNode, SyncLib.Client.Node.ClientLocalFileNode>("node_info",
                 new Unity.Injection.InjectionConstructor(typeof(IO.IRootNode), typeof(System.IO.Abstractions.IFileInfo)));
             IO.filesystem.Watcher.FilesystemWatcherFactory.Set<IO.filesystem.windows.Watcher.WindowsFilesystemWatcher>();
-            // The program's Unix paths (081) are not built: the tests' stand-in for them (Windows paths on Linux would
-            // make the replica's absolute temp folder relative).
-            IO.Path.GlobalPathFactory.SetFactories(new RootedPathFactory(), new TestRelativePathFactory());
-            AccessControl.Client.PermissionManager.Instance.Initialize(new TestRelativePathFactory());
+            IO.Path.GlobalPathFactory.SetFactories(new IO.filesystem.unix.mac.Path.MacRootlessPathFactory(), new IO.filesystem.unix.mac.Path.MacRelativePathFactory()); // as the macOS start (056 MainClass)
+            AccessControl.Client.PermissionManager.Instance.Initialize(IO.Path.GlobalPathFactory.GetRelative());
             SyncLib.Client.DB.DBInfoFactory.Init(BelnoZo.Business.Settings.ArchivesDir);
             Connection.ConnectionFactory.SetConnection<Connection.WebSocketSharp.ConnectionProvider>();
             PersistentConnectionManager.getInstance().initialize();
@@ -376,8 +374,8 @@ namespace BelnoZo.Tests
             var a = Path.Combine(home.Dir, "a-" + ws.Name);
             Open(ws, a);
             var granted = ReplicaManager.Get(ws.Name).Permissions;
-            Assert.Equal(SyncLib.DB.AccessType.Write, granted.HighestAccessType(new TestRelativePathFactory().Create("Docs")));
-            Assert.Equal(SyncLib.DB.AccessType.Write, granted.HighestAccessType(new TestRelativePathFactory().Create("Old/x.txt"))); // the root's owner writes everywhere
+            Assert.Equal(SyncLib.DB.AccessType.Write, granted.HighestAccessType(IO.Path.GlobalPathFactory.GetRelative().Create("Docs")));
+            Assert.Equal(SyncLib.DB.AccessType.Write, granted.HighestAccessType(IO.Path.GlobalPathFactory.GetRelative().Create("Old/x.txt"))); // the root's owner writes everywhere
             Write(ws, a, ("A.txt", "hello"), ("Docs/B.txt", "bb"));
 
             // A new folder has no index: the local replica refuses its first sync, whose job indexes it (065 NewSyncJob); the

@@ -90,21 +90,4 @@ namespace BelnoZo.Tests
 
         public void Dispose() => listener.Close();
     }
-
-    // Relative paths as the platform path libraries (not built here) give them: '/'-separated, Key = Path.
-    public class TestRelativePathFactory : IRelativePathFactory
-    {
-        public IRelativePath Create(string relativePath) => new TestRelativePath(relativePath);
-        public IPathFactory GetFactory(string pRoot) => new RootedPathFactory(pRoot);
-
-        private class TestRelativePath : IRelativePath
-        {
-            public TestRelativePath(string path) => Path = (path ?? "").Replace('\\', '/').Trim('/');
-            public string Key => Path;
-            public string Path { get; }
-            public string Name => Path.Substring(Path.LastIndexOf('/') + 1);
-            public IRelativePath Parent => new TestRelativePath(Path.Contains("/") ? Path.Substring(0, Path.LastIndexOf('/')) : "");
-            public bool IsSafePath => true;
-        }
-    }
 }

@@ -41,7 +41,7 @@ namespace BelnoZo.Tests
         private readonly string name = "vault-" + Guid.NewGuid().ToString("N");
         private readonly string root;
         private readonly ClientUnitOfWorkProvider provider;
-        private readonly RootedPathFactory paths;
+        private readonly IPathFactory paths;
         private readonly Indexer indexer;
         private readonly DashboardVault vault;
         private int syncRequests;
@@ -62,7 +62,7 @@ namespace BelnoZo.Tests
         public ClientVaultTests()
         {
             ClientHome.Use();
-            GlobalPathFactory.SetFactories(new RootedPathFactory(), null);
+            GlobalPathFactory.SetFactories(new IO.filesystem.unix.mac.Path.MacRootlessPathFactory(), new IO.filesystem.unix.mac.Path.MacRelativePathFactory()); // as the macOS start (056 MainClass)
             SynclibContainer.Get().RegisterType<ILocalFileNode, ClientLocalFileNode>("node_info", new InjectionConstructor(typeof(IRootNode), typeof(System.IO.Abstractions.IFileInfo)));
             root = Path.Combine(dir, name);
             Directory.CreateDirectory(root);
@@ -78,7 +78,7 @@ namespace BelnoZo.Tests
             var db = DBInfoFactory.Create(name);
             provider = new ClientUnitOfWorkProvider(db);
             var rootNode = new LocalRootNode(new FileSystem().DirectoryInfo.FromDirectoryName(root));
-            paths = new RootedPathFactory(root);
+            paths = new IO.filesystem.unix.mac.Path.MacPathFactory(root);
             var archive = new ClientHybridArchive(rootNode, name, db);
             var events = new CachedClientReplicaEvents(provider);
             var changes = new ClientReplicaChanges(events, filter, new IgnoredEvents(provider), new UnhandledEvents(provider), name);

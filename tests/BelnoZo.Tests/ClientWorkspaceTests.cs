@@ -61,7 +61,7 @@ namespace BelnoZo.Tests
             Assert.True(accounts.Logon(new IClientAccount[] { new ClientAccount(Guid.NewGuid(), email, password, "srv", "", "") }).Single().IsLoggedOn);
 
             var units = new ClientWorkspaceUnitOfWorkFactory();
-            factory = new ClientWorkspaceFactory<IClientWorkspace<IClientVault>, IClientVault>(new TestRelativePathFactory(), units);
+            factory = new ClientWorkspaceFactory<IClientWorkspace<IClientVault>, IClientVault>(new IO.filesystem.unix.mac.Path.MacRelativePathFactory(), units);
             workspaces = new ClientWorkspaces<IClientWorkspace<IClientVault>, IClientVault>(new Acls(log, accounts),
                 settings, log, accounts, new WorkspaceApi(log), logon, poller, null, units, factory);
         }

@@ -47,7 +47,7 @@ namespace BelnoZo.Tests
         public SyncLibTests()
         {
             LogManager.ClassLoggerSetup(new NLogLogManagerClassLogInitializer());
-            GlobalPathFactory.SetFactories(new RootedPathFactory(), null);
+            GlobalPathFactory.SetFactories(new IO.filesystem.unix.mac.Path.MacRootlessPathFactory(), new IO.filesystem.unix.mac.Path.MacRelativePathFactory()); // as the macOS start (056 MainClass)
             SynclibContainer.Get().RegisterType<ILocalFileNode, ClientLocalFileNode>("node_info", new InjectionConstructor(typeof(IRootNode), typeof(System.IO.Abstractions.IFileInfo)));
             Directory.CreateDirectory(Path.Combine(dir, "ws"));
             DBInfoFactory.Init(dir);
@@ -78,7 +78,7 @@ namespace BelnoZo.Tests
             public DB.Data.Connection.ISqlLiteInfo Db;
             public ClientUnitOfWorkProvider Provider;
             public LocalRootNode RootNode;
-            public RootedPathFactory Paths;
+            public IPathFactory Paths;
             public IClientArchive Archive;
             public CachedClientReplicaEvents Events;
             public ClientReplicaChanges Changes;
@@ -113,7 +113,7 @@ namespace BelnoZo.Tests
             var ws = new Workspace { Root = Path.Combine(dir, name), Db = DBInfoFactory.Create(name) };
             ws.Provider = new ClientUnitOfWorkProvider(ws.Db);
             ws.RootNode = new LocalRootNode(new FileSystem().DirectoryInfo.FromDirectoryName(ws.Root));
-            ws.Paths = new RootedPathFactory(ws.Root);
+            ws.Paths = new IO.filesystem.unix.mac.Path.MacPathFactory(ws.Root);
             ws.Archive = new ClientHybridArchive(ws.RootNode, name, ws.Db);
             ws.Events = new CachedClientReplicaEvents(ws.Provider);
             ws.Changes = new ClientReplicaChanges(ws.Events, filter, new IgnoredEvents(ws.Provider), new UnhandledEvents(ws.Provider), name);
@@ -127,7 +127,7 @@ namespace BelnoZo.Tests
                 Info = ws.Db, Filter = filter, TempDirectoryPath = ws.Root + "/.Sync/",
             };
             ws.Replica = new ClientLocalReplica(initializer, ws.Archive, ws.RootNode, ws.Paths, new FileSystem(), fsActions, ws.Events, ws.Changes,
-                new PathPermissionUpdater(name, new TestRelativePathFactory(), new NoAccounts(), 2), new ProgressProvider(), new IndexProvider(ws.Indexer),
+                new PathPermissionUpdater(name, new IO.filesystem.unix.mac.Path.MacRelativePathFactory(), new NoAccounts(), 2), new ProgressProvider(), new IndexProvider(ws.Indexer),
                 new WorkspaceSettings(ws.Db), new NoAccounts(), logs);
             ws.Replica.InitialiseFileSystemActions();
             return ws;

@@ -32,38 +32,6 @@ using FileSystem = System.IO.Abstractions.FileSystem;
 
 namespace BelnoZo.Tests
 {
-    // What the program's Unix path classes (081 UnixPath, whose IO.Path.Path base is in no part) give: a path under a
-    // root, relative with '/', keyed in lower case. (078's Windows paths make an absolute Unix path relative when the
-    // root is empty, as for the replica's temp folder.)
-    internal class RootedPath : IPath
-    {
-        public RootedPath(string root, string relative) { Root = root; Relative = relative.Replace('\\', '/').Trim('/'); }
-        public string Root { get; }
-        public string Relative { get; }
-        public string Key => Relative.ToLower();
-        public string Name => System.IO.Path.GetFileName(Relative);
-        public IPath Parent => Relative == "" ? null : new RootedPath(Root, System.IO.Path.GetDirectoryName(Relative) ?? "");
-        public string Absolute => Relative == "" ? Root.TrimEnd('/') : Root.TrimEnd('/') + "/" + Relative;
-        public bool IsSafePath => !Relative.Split('/').Contains("..");
-        public bool IsSpecialPath() => false;
-        public IRelativePath ToRelativePath() => null;
-        public override bool Equals(object other) => other is IPath path && path.Key == Key;
-        public override int GetHashCode() => Key.GetHashCode();
-    }
-
-    internal class RootedPathFactory : PathFactory, IRootlessPathFactory
-    {
-        public RootedPathFactory(string root = "") : base(root) { }
-        public IPath CreateFromAbsolutePath(string root, string absolutePath) => new RootedPath(root, root == "" ? absolutePath : absolutePath.Substring(root.Length));
-        public IPath CreateFromRelativePath(string root, string relativePath) => new RootedPath(root, relativePath);
-        public IPath CreateFromRelativePath(string root, IRelativePath relativePath) => new RootedPath(root, relativePath.Path);
-        public override IPath CreateFromAbsolutePath(string absolutePath) => CreateFromAbsolutePath(Root, absolutePath);
-        public override IPath CreateFromRelativePath(string relativePath) => new RootedPath(Root, relativePath);
-        public override IPath CreateFromRelativePath(IRelativePath relativePath) => new RootedPath(Root, relativePath.Path);
-        public override IRelativePath CreateRelativePath(string relativePath) => null;
-        public override IRelativePathFactory GetRelativePathFactory() => null;
-    }
-
     /// <summary>Sync (019 + 027), Sync.Archive (043) and the FileDataRequest action (039) on two local folders.</summary>
     public class SyncTests : IDisposable
     {
@@ -92,7 +60,7 @@ namespace BelnoZo.Tests
         {
             private readonly FileSystemHelper files;
             public FolderReplica(string root, IArchive archive, IIgnoreFilter filter)
-                : base(archive, filter, new LocalRootNode(new FileSystem().DirectoryInfo.FromDirectoryName(root)), new RootedPathFactory(root), new FileSystem(), null)
+                : base(archive, filter, new LocalRootNode(new FileSystem().DirectoryInfo.FromDirectoryName(root)), new IO.filesystem.unix.mac.Path.MacPathFactory(root), new FileSystem(), null)
             {
                 WorkspaceName = "ws";
                 TempDirectoryPath = root + "/.temp/";
@@ -157,7 +125,7 @@ namespace BelnoZo.Tests
         public SyncTests()
         {
             Logging.LogManager.ClassLoggerSetup(new NLogLogManagerClassLogInitializer());
-            GlobalPathFactory.SetFactories(new RootedPathFactory(), null);
+            GlobalPathFactory.SetFactories(new IO.filesystem.unix.mac.Path.MacRootlessPathFactory(), new IO.filesystem.unix.mac.Path.MacRelativePathFactory()); // as the macOS start (056 MainClass)
             SynclibContainer.Get().RegisterType<ILocalFileNode, DiskFileNode>("node_info", new InjectionConstructor(typeof(IRootNode), typeof(IFileInfo)));
             new MessageProvider().Load(new List<AssemblyName> { typeof(Sync.Messaging.Messages.Action.Request.FileDataRequest).Assembly.GetName() });
             Directory.CreateDirectory(dir);
@@ -291,9 +259,9 @@ namespace BelnoZo.Tests
         public void Sync_errors_are_counted_per_path_code_and_direction()
         {
             var errors = new SyncErrors(null, null);
-            var a = new RootedPath("/r", "A.txt");
+            var a = IO.filesystem.unix.mac.Path.MacPath.CreateFromRelativePath("/r", "A.txt");
             errors.AddError(a, ResponseCode.ParentNotFound, true);
-            errors.AddError(new RootedPath("/r", "a.TXT"), ResponseCode.ParentNotFound, true);
+            errors.AddError(IO.filesystem.unix.mac.Path.MacPath.CreateFromRelativePath("/r", "a.TXT"), ResponseCode.ParentNotFound, true);
             errors.AddError(a, ResponseCode.Locked, false);
 
             var (local, remote) = errors.GetErrorCodesForPath(a);
