@@ -60,7 +60,9 @@ namespace AccessControl.Path
 			pathPermission = new PathPermission(permission.Path);
 			pathPermission.AddOrUpdatePermission(accountID, permission);
 
-			pathPermissions.TryAdd(permission.Path.Key, pathPermission);
+			var existingPermission = pathPermissions.GetOrAdd(permission.Path.Key, pathPermission);
+			if (!ReferenceEquals(existingPermission, pathPermission))
+				return existingPermission.AddOrUpdatePermission(accountID, permission);
 
 			// Reports Added only for the path entry created here; changes to an existing entry
 			// return the inner result above.
