@@ -44,7 +44,7 @@ namespace ClientAPI.Logon
                 if (response.Status == Status.NotLoggedIn ||
                     response.Status == Status.AccountExpired)
                 {
-                    throw new NotLoggedOnException(response.Status, email, password);
+                    throw new NotLoggedOnException(response.Status, email, encryptedPassword);
                 }
 
                 if (response.Status != Status.Success)
@@ -56,8 +56,7 @@ namespace ClientAPI.Logon
             }
             catch (NotLoggedOnException exception)
             {
-                var password = encryptionProvider.Decrypt(encryptedPassword);
-                throw new NotLoggedOnException(exception.Status, email, password, exception);
+                throw new NotLoggedOnException(exception.Status, email, encryptedPassword, exception);
             }
         }
     }
