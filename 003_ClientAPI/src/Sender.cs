@@ -80,7 +80,7 @@ namespace ClientAPI
 
 
         /// <summary>
-        /// Decodes the reply as UTF-8 and parses it; an ApiException becomes an Error response.
+        /// Decodes the reply as UTF-8 and parses it; an ApiException becomes a failure response of T.
         /// </summary>
         private T GetResponse(byte[] pResponse)
         {
@@ -92,8 +92,8 @@ namespace ClientAPI
             }
             catch (ApiException exception)
             {
-                // This cast only succeeds when T is Error or a type Error derives from.
-                return (T)(IResponse)new Error(exception.Status, exception.Message);
+                // Uses the (Status, string) constructor that T must expose for the failure path.
+                return (T)Activator.CreateInstance(typeof(T), exception.Status, exception.Message);
             }
         }
     }
