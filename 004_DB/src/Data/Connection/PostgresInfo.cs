@@ -45,7 +45,7 @@ namespace DB.Data.Connection
         /// </summary>
         public PostgresInfo(string pConnectionString)
         {
-            var pieces = pConnectionString.Split(':');
+            var pieces = pConnectionString.Split(new[] { ':' }, 2);
             if (pieces[0] != "pgsql")
                 throw new NotSupportedException("Only Postgres is supported");
 
