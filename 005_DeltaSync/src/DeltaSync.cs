@@ -220,9 +220,11 @@ namespace DeltaSync
         }
         public static BraberiaFileDelta ComputeDelta(BraberiaFileSignature signature, BraberiaFile newFile)
         {
-            // The stream opened here from newFile is never disposed, so the file handle stays open
-            // until the stream is finalized.
-            return new BraberiaFileDelta(librsync.net.Librsync.ComputeDelta(new MemoryStream(signature.Signature), newFile.GetStream()));
+            // The stream opened here from newFile is disposed once the delta has been built.
+            using (var fileStream = newFile.GetStream())
+            {
+                return new BraberiaFileDelta(librsync.net.Librsync.ComputeDelta(new MemoryStream(signature.Signature), fileStream));
+            }
         }
 
         /// <summary>
