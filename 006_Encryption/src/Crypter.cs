@@ -152,7 +152,7 @@ namespace Encryption
         public static string MD5(string pString)
         {
             MD5CryptoServiceProvider md5Hasher = new MD5CryptoServiceProvider();
-            byte[] bytes = Encoding.ASCII.GetBytes(pString.ToCharArray());
+            byte[] bytes = Encoding.UTF8.GetBytes(pString.ToCharArray());
             return Bin2Hex(md5Hasher.ComputeHash(bytes));
         }
 
