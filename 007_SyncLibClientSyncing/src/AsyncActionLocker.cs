@@ -39,6 +39,7 @@ namespace SyncLib.Client.Syncing
         private ConcurrentDictionary<Guid, AsyncActionLockerBlock> _trackedActions
             = new ConcurrentDictionary<Guid, AsyncActionLockerBlock>();
         private ConcurrentQueue<Guid> _waitingActions = new ConcurrentQueue<Guid>();
+        private readonly object _trackLock = new object();
 
         private AsyncActionLocker()
         {
@@ -56,15 +57,17 @@ namespace SyncLib.Client.Syncing
             }
 
             AsyncActionLockerBlock block;
-            // Count and insert are separate steps, so simultaneous callers can both see a free
-            // slot.
-            var mustWatiForSlot = _trackedActions.Count >= MaxParallelHandlers;
-            block = new AsyncActionLockerBlock(action.UniqueId, mustWatiForSlot);
-            _trackedActions.TryAdd(action.UniqueId, block);
-
-            if (mustWatiForSlot)
+            // Count, insert and enqueue run under one lock, shared with UntrackAction.
+            lock (_trackLock)
             {
-                _waitingActions.Enqueue(action.UniqueId);
+                var mustWatiForSlot = _trackedActions.Count >= MaxParallelHandlers;
+                block = new AsyncActionLockerBlock(action.UniqueId, mustWatiForSlot);
+                _trackedActions.TryAdd(action.UniqueId, block);
+
+                if (mustWatiForSlot)
+                {
+                    _waitingActions.Enqueue(action.UniqueId);
+                }
             }
 
             return block;
@@ -80,17 +83,20 @@ namespace SyncLib.Client.Syncing
             {
                 throw new ArgumentException("handler  " + action.Handler.CompareEvent.Event.EventType + ":" + action.Handler.CompareEvent.Event.SyncDirection + " path " + action.Handler.CompareEvent.Event.Path + " is not tracked");
             }
-            if (_waitingActions.Count > 0)
+            lock (_trackLock)
             {
-                Guid guid;
-                if (_waitingActions.TryDequeue(out guid))
+                if (_waitingActions.Count > 0)
                 {
-                    // The waiting action is released first, so the tracked count stays at the
-                    // limit while the slot passes on.
-                    _trackedActions[guid].LiftWait();
+                    Guid guid;
+                    if (_waitingActions.TryDequeue(out guid))
+                    {
+                        // The waiting action is released first, so the tracked count stays at the
+                        // limit while the slot passes on.
+                        _trackedActions[guid].LiftWait();
+                    }
                 }
+                _trackedActions.TryRemove(action.UniqueId, out AsyncActionLockerBlock block);
             }
-            _trackedActions.TryRemove(action.UniqueId, out AsyncActionLockerBlock block);
         }
     }
 }
