@@ -129,6 +129,7 @@ namespace SyncLib.Client.Syncing
             if (_ThreadsInUse.Count == 0)
             {
                 _CancellationSource = new CancellationTokenSource();
+                _CompletedCancellationSource = new CancellationTokenSource();
                 var maxActions = AsyncHandlerQueueController.Instance.MaxConcurrentActions;
                 for (var i = 0; i < maxActions; i++)
                 {
@@ -147,10 +148,9 @@ namespace SyncLib.Client.Syncing
         {
             _CancellationSource.Cancel();
             _CompletedCancellationSource.Cancel();
-            // The list is cleared before the wait, so WaitAll gets an empty array and returns at
-            // once.
-            _ThreadsInUse.Clear();
+            // Waits for the workers before the list is cleared.
             Task.WaitAll(_ThreadsInUse.Select(ttu=>ttu.Thread).ToArray(), TimeSpan.FromSeconds(10));
+            _ThreadsInUse.Clear();
         }
 
         public void Clear()
@@ -194,9 +194,8 @@ namespace SyncLib.Client.Syncing
                         }
                         finally
                         {
-                            // The increment is not atomic across workers, so concurrent
-                            // completions can be lost from the count.
-                            _ExecutedHandlers++;
+                            // The increment is atomic across workers.
+                            Interlocked.Increment(ref _ExecutedHandlers);
                             if (HasCompleted)
                             {
                                 // Cancels the completed token on reaching the total so other
