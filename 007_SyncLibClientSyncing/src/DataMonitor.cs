@@ -55,11 +55,13 @@ namespace SyncLib.Client.Syncing
         public void Start()
         {
             StartTime = DateTime.Now;
+            _stopped = false;
         }
 
         public virtual void Stop()
         {
             StopTime = DateTime.Now;
+            _stopped = true;
         }
 
         public bool IsOlderThan(DateTime pTime)
@@ -70,7 +72,8 @@ namespace SyncLib.Client.Syncing
 
         #region IDisposable Support
 
-        private readonly bool _disposed = false;
+        private bool _disposed = false;
+        private bool _stopped = false;
 
         public void Dispose()
         {
@@ -81,9 +84,10 @@ namespace SyncLib.Client.Syncing
         protected void Dispose(bool disposing)
         {
             if (_disposed) { return; }
+            _disposed = true;
             // Disposing stops the clock, so StopTime marks the moment of disposal unless Stop was
             // called earlier.
-            Stop();
+            if (!_stopped) { Stop(); }
         }
 
         #endregion
