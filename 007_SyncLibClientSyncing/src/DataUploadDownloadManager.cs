@@ -146,7 +146,7 @@ namespace SyncLib.Client.Syncing
         {
             // Removal only happens when more than MIN_TIME_ITEMS_TO_RETAIN entries match; with ten
             // or fewer matches nothing is taken.
-            var removeIfOlder = DateTime.Now.AddMinutes(INVALIDATE_OLDER_THAN_N_MINUTES);
+            var removeIfOlder = DateTime.Now.AddMinutes(-INVALIDATE_OLDER_THAN_N_MINUTES);
 
             //remove old entries from Upload Bag.
             var uploadItemsToBeRemoved = _uploadTimePerByte.Where(t => t.IsOlderThan(removeIfOlder)).ToList();
