@@ -353,6 +353,9 @@ namespace SyncLib.Client.Syncing
             }
             catch (Exception)
             {
+                try { AsyncHandlerQueueController.Instance.StopQueue(uniqueSyncIde.UniqueId); } catch { }
+                try { AsyncHandlerQueueController.Instance.RemoveQueue(uniqueSyncIde.UniqueId); } catch { }
+                _Executing = false;
                 throw;
             }
             _Executing = false;
