@@ -100,13 +100,12 @@ namespace SyncLib.Client.Syncing
             {
                 return 1;
             }
-            // When both events are high priority this returns -1 both ways, so the comparison is
-            // not symmetric.
-            if (eventSecond == null || eventFirst.Event.IsHighPriority)
+            // When both events are high priority they are ordered by the rules below.
+            if (eventSecond == null || (eventFirst.Event.IsHighPriority && !eventSecond.Event.IsHighPriority))
             {
                 return -1;
             }
-            if (eventSecond.Event.IsHighPriority)
+            if (eventSecond.Event.IsHighPriority && !eventFirst.Event.IsHighPriority)
             {
                 return 1;
             }
