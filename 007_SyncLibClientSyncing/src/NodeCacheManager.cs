@@ -45,14 +45,17 @@ namespace SyncLib.Client.Syncing
                 {
                     this._nodeCacheManagers.Add( pId, new NodeCache( root ) );
                 }
-            }
 
-            return this._nodeCacheManagers[pId];
+                return this._nodeCacheManagers[pId];
+            }
         }
 
         public NodeCache Get(Guid pId)
         {
-            return this._nodeCacheManagers[pId];
+            lock (this._nodeCacheManagers)
+            {
+                return this._nodeCacheManagers[pId];
+            }
         }
 
         public NodeCache Get(Guid pId, IPath pPath, INodeInfo pNode, NodeCache.NodeLocation location)
