@@ -8,14 +8,14 @@ namespace SyncLib.Client.Syncing
     public class ProgressProvider : IProgressProvider
     {
         /// <summary>
-        /// The monitor is disposed as soon as the task is returned, not when the download finishes.
+        /// The monitor is disposed when the download finishes.
         /// </summary>
-        public Task<byte[]> GetDownloadMonitoredFile(GetFileDelegate getFileDelegate, IFileNode node, Guid syncID, long startByte, long endByte, long processedBytes)
+        public async Task<byte[]> GetDownloadMonitoredFile(GetFileDelegate getFileDelegate, IFileNode node, Guid syncID, long startByte, long endByte, long processedBytes)
         {
             // The monitored size is the byte range, e.g. bytes 100 to 400 count as 300.
             using (new DownloadDataMonitor(syncID, endByte - startByte))
             {
-                return getFileDelegate(node, startByte, endByte, processedBytes);
+                return await getFileDelegate(node, startByte, endByte, processedBytes);
             }
         }
 
