@@ -188,8 +188,8 @@ namespace SyncLib.Client.Syncing
             var keys = pathKeysWithType.Select(o => o.Key).ToList();
             var pathWithSeperator = PathHelper.EnsurePathEndsWithDirectorySeparatorIfNotEmpty(path.Key);
             // Keys only match when they start with the path plus a separator, so "a/b" does not
-            // match "a/bc". The path's own key never matches itself.
-            var directChildren = keys.Where(k => k.StartsWith(pathWithSeperator)).ToList();
+            // match "a/bc". The path's own key also matches.
+            var directChildren = keys.Where(k => k == path.Key || k.StartsWith(pathWithSeperator)).ToList();
             if (directChildren.Count == 0)
             {
                 //There is no direct child, therefore no event type was detected
