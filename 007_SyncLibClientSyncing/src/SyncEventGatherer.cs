@@ -438,8 +438,8 @@ namespace SyncLib.Client.Syncing
         }
 
         /// <summary>
-        /// Any failure is logged and treated as "no children". A failed read therefore quietly
-        /// trims that part of the local tree and also ends the walk.
+        /// Any failure is logged and passed on to the caller, so a failed read ends the
+        /// gathering instead of trimming the local tree.
         /// </summary>
         private async Task<List<INodeInfo>> GetLocalChildNodes(List<IPath> parentPaths)
         {
@@ -452,6 +452,7 @@ namespace SyncLib.Client.Syncing
             catch (Exception e)
             {
                 log?.Info("Gathering child nodes failed", e);
+                throw;
             }
 
             return localNodes;
