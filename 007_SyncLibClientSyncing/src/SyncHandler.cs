@@ -76,9 +76,11 @@ namespace SyncLib.Client.Syncing
             IsBusy = true;
             var watch = Stopwatch.StartNew();
             SyncHandleResult returnCode = SyncHandleResult.Unknown;
+            bool timingStarted = false;
             try
             {
                 EtaAndProgressManager.Instance.GetSessionByGuid(SyncId).StartTimingHandler(this);
+                timingStarted = true;
                 OnStart?.Invoke(this, SyncHandleEventArgs.GetEventArgs(CompareEvent));
             }
             catch (Exception ex)
@@ -89,6 +91,12 @@ namespace SyncLib.Client.Syncing
                 watch.Stop();
                 syncLog.Debug("Exception occured when startting the run of hander " + this.ToString(), ex);
                 syncLog.Info("[HANDLER TIME] " + this.ToString() + ": setup failed in " + watch.Elapsed.ToString() + " ", ex);
+                if (timingStarted)
+                {
+                    Completed();
+                    OnComplete?.Invoke(this, SyncHandleEventArgs.GetEventArgs(CompareEvent, returnCode));
+                    RemoveNodesForPathFromSyncCache();
+                }
                 return;
             }
 
