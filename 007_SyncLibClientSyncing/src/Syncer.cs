@@ -69,15 +69,15 @@ namespace SyncLib.Client.Syncing
         private void OnEtaChanged(object o, EtaAndProgressionArgsEventArgs e)
         {
             this.SyncInfo.UpdateEta(e.ETA, e.Progression);
-            // Raising the event throws when no subscriber is attached, since it has no default
-            // handler.
-            this.SyncInfoChanged(this, new SyncerEventArgs(this.SyncInfo));
+            // The event has no default handler, so it is raised only when a subscriber is
+            // attached.
+            this.SyncInfoChanged?.Invoke(this, new SyncerEventArgs(this.SyncInfo));
         }
 
         private void OnSyncStatusChanged(object o, Sync.SyncStatusEventArgs e)
         {
             this.SyncInfo.UpdateSyncStatus(e.State);
-            this.SyncInfoChanged(this, new SyncerEventArgs(this.SyncInfo));
+            this.SyncInfoChanged?.Invoke(this, new SyncerEventArgs(this.SyncInfo));
         }
         #endregion
 
