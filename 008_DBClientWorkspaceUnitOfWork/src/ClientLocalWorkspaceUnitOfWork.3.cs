@@ -4,7 +4,7 @@ using DB.UnifOfWork;
 
 namespace DB.Client.Workspace.UnitOfWork
 {
-    public partial class ClientLocalWorkspaceUnitOfWork : UnitOfWork
+    public partial class ClientLocalWorkspaceUnitOfWork : global::DB.UnifOfWork.UnitOfWork
     {
         /// <summary>
         /// Chains to a constructor taking a ClientLocalContext, declared elsewhere in this partial
