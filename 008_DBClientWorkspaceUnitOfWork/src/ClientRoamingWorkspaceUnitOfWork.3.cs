@@ -6,7 +6,7 @@ using DB.UnifOfWork;
 
 namespace DB.Client.Workspace.UnitOfWork
 {
-    public class ClientRoamingWorkspaceUnitOfWork : UnitOfWork
+    public partial class ClientRoamingWorkspaceUnitOfWork : global::DB.UnifOfWork.UnitOfWork
     {
         /// <summary>
         /// All four repositories share the one context, so their changes belong to the same unit of
