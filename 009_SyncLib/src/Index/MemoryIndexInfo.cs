@@ -76,16 +76,16 @@ namespace SyncLib.Index
             indexCache.AddAltKeystore(INDEX_KEYSTORE_NAME, (k, i) => i.IndexType.ToString() ?? "");
             // These composite keys are built by string concatenation, and the Get methods must
             // build exactly the same string; for example, ERROR with type File gives "ERRORFile".
-            // This key ignores the entry's real reason, so to-do entries are filed here too.
-            indexCache.AddAltKeystore(ERROR_INDEX_KEYSTORE_NAME, (k, i) => String.Format("{0}{1}",IndexReason.ERROR.ToString(), i.IndexType));
-            indexCache.AddAltKeystore(ERROR_SOLUTION_KEYSTORE_NAME, (k, i) => String.Format("{0}{1}", IndexReason.ERROR.ToString(), i.IndexSolution));
+            // The prefix is the entry's own reason, so to-do entries are not filed under ERROR.
+            indexCache.AddAltKeystore(ERROR_INDEX_KEYSTORE_NAME, (k, i) => String.Format("{0}{1}",i.IndexReason.ToString(), i.IndexType));
+            indexCache.AddAltKeystore(ERROR_SOLUTION_KEYSTORE_NAME, (k, i) => String.Format("{0}{1}", i.IndexReason.ToString(), i.IndexSolution));
             // The key ends in "True" when the solution is neither IGNORE nor RESOLVED, and in
             // "False" otherwise.
-            indexCache.AddAltKeystore(ERROR_UNRESOLVED_AND_NOT_IGNORED_KEYSTORE_NAME, (k, i) => IndexReason.ERROR.ToString() + (i.IndexSolution != IndexSolution.IGNORE && i.IndexSolution != IndexSolution.RESOLVED).ToString());
-            indexCache.AddAltKeystore(ERROR_INDEX_AND_SOLUTION_KEYSTORE_NAME, (k, i) => String.Format("{0}{1}{2}", IndexReason.ERROR.ToString(), i.IndexType, i.IndexSolution));
-            // As with the error keys, the INDEX prefix is a constant, so entries with any reason
-            // share this key.
-            indexCache.AddAltKeystore(SAVED_INDEX_KEYSTORE_NAME, (k, i) => String.Format("{0}{1}",IndexReason.INDEX.ToString(), i.IndexType));
+            indexCache.AddAltKeystore(ERROR_UNRESOLVED_AND_NOT_IGNORED_KEYSTORE_NAME, (k, i) => i.IndexReason.ToString() + (i.IndexSolution != IndexSolution.IGNORE && i.IndexSolution != IndexSolution.RESOLVED).ToString());
+            indexCache.AddAltKeystore(ERROR_INDEX_AND_SOLUTION_KEYSTORE_NAME, (k, i) => String.Format("{0}{1}{2}", i.IndexReason.ToString(), i.IndexType, i.IndexSolution));
+            // As with the error keys, the prefix is the entry's own reason, so only INDEX entries
+            // match a saved lookup.
+            indexCache.AddAltKeystore(SAVED_INDEX_KEYSTORE_NAME, (k, i) => String.Format("{0}{1}",i.IndexReason.ToString(), i.IndexType));
         }
 
         /// <summary>
