@@ -41,15 +41,17 @@ namespace SyncLib.Indexing
 
             string filesystemEventPath = filesystemEvents
                 .Select(p => p.Path.Relative)
+                .DefaultIfEmpty(string.Empty)
                 .Aggregate((p1, p2) => " " + p1 + ", " + p2 + " ");
+
+            // Only one run at a time per indexer; a run that finds the indexer busy returns
+            // false.
+            if (indexerStatus.Status != IndexerStatus.NotIndexing)
+                return false;
 
             try
             {
                 ThrowWhenCancelled();
-                // Only one run at a time per indexer; a run that finds the indexer busy returns
-                // false.
-                if (indexerStatus.Status != IndexerStatus.NotIndexing)
-                    return false;
 
                 // The status is set before any work, so a second call made during this run returns
                 // false at the check above.
@@ -124,6 +126,7 @@ namespace SyncLib.Indexing
             }
             catch (Exception ex)
             {
+                indexingSucessfull = false;
                 indexAndSyncLog.Error("----- Fatal error during fs path index -----", ex);
                 FinishIndexing(filesystemEventPath, DB.Indexing.IndexStatus.Incomplete, indexStartTimestamp);
                 return false;
@@ -146,7 +149,7 @@ namespace SyncLib.Indexing
                 {
                     InvodeIndexingCompleted(this, IndexerCompletedEventArgs.SuccessArgs(DB.Indexing.IndexType.Recover));
                 }
-                // Runs on every path, including the early busy return, so the workspace is
+                // Runs on every path after the busy check, so the workspace is
                 // deregistered and the status returns to NotIndexing.
                 RemoveIndexerFromIndexingWorkspaces();
                 indexerStatus.Status = IndexerStatus.NotIndexing;
