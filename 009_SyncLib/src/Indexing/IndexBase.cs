@@ -328,8 +328,8 @@ namespace SyncLib.Indexing
 
         protected void InvodeIndexingCompleted(object sender, IndexerCompletedEventArgs e)
         {
-            // Throws NullReferenceException if no handler is subscribed.
-            this.IndexingCompleted(sender, e);
+            // Does nothing if no handler is subscribed.
+            this.IndexingCompleted?.Invoke(sender, e);
         }
 
     }
