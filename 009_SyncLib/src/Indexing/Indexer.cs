@@ -104,6 +104,7 @@ namespace SyncLib.Indexing
             this.pathIndex.IndexingCompleted += Index_IndexingCompleted;
             this.fsIndex.IndexingStarted += Index_IndexingStarted;
             this.fsIndex.IndexingCompleted += Index_IndexingCompleted;
+            this.indexErrors.IndexError += Index_IndexError;
 
             InitializeIndexInfo();
             InitializeIndexScheduler();
@@ -146,6 +147,7 @@ namespace SyncLib.Indexing
             this.pathIndex.IndexingCompleted += Index_IndexingCompleted;
             this.fsIndex.IndexingStarted += Index_IndexingStarted;
             this.fsIndex.IndexingCompleted += Index_IndexingCompleted;
+            this.indexErrors.IndexError += Index_IndexError;
 
             // Index info must be loaded before the scheduler exists, so any status reset is in
             // place before saved work can be scheduled.
@@ -414,6 +416,7 @@ namespace SyncLib.Indexing
                 this.pathIndex.IndexingCompleted -= Index_IndexingCompleted;
                 this.fsIndex.IndexingStarted -= Index_IndexingStarted;
                 this.fsIndex.IndexingCompleted -= Index_IndexingCompleted;
+                this.indexErrors.IndexError -= Index_IndexError;
                 this.indexScheduler = null;
             }
 
