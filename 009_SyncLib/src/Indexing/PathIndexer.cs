@@ -73,15 +73,14 @@ namespace SyncLib.Indexing
 
             DateTimeOffset startTime = DateTimeOffset.UtcNow;
 
+            // Only one scan runs per status component at a time. A busy indexer returns false
+            // straight away, before the try block, so the running scan keeps its status.
+            if (indexerStatus.Status != IndexerStatus.NotIndexing)
+                return false;
+
             try
             {
                 ThrowWhenCancelled();
-
-                // Only one scan runs per status component at a time. A busy indexer returns false
-                // straight away, and the finally block still runs and resets the status to
-                // NotIndexing.
-                if (indexerStatus.Status != IndexerStatus.NotIndexing)
-                    return false;
 
                 indexerStatus.Status = IndexerStatus.PathIndex;
 
@@ -197,17 +196,17 @@ namespace SyncLib.Indexing
 
             DateTimeOffset startTime = DateTimeOffset.UtcNow;
 
-            // Aggregate without a seed throws InvalidOperationException on an empty sequence, and
-            // it runs before the try, so an empty paths list escapes with no completion event.
+            // Aggregate without a seed would throw on an empty sequence, so an empty paths list
+            // gives an empty string.
             // Each fold wraps the running text again, so "a", "b", "c" gives "  a, b , c ".
-            string relativepaths = paths.Select(p => p.Relative).Aggregate((p1, p2) => " " + p1 + ", " + p2 + " ");
+            string relativepaths = paths.Any() ? paths.Select(p => p.Relative).Aggregate((p1, p2) => " " + p1 + ", " + p2 + " ") : string.Empty;
+
+            if (indexerStatus.Status != IndexerStatus.NotIndexing)
+                return false;
 
             try
             {
                 ThrowWhenCancelled();
-
-                if (indexerStatus.Status != IndexerStatus.NotIndexing)
-                    return false;
 
                 indexerStatus.Status = IndexerStatus.PathIndex;
 
