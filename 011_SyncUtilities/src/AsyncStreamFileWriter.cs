@@ -111,6 +111,8 @@ namespace Sync.Utilities
                     return;
                 }
 
+                _FStream?.SetLength(offset);
+
                 // Any final length other than TotalSize, whether short or long, counts as a
                 // failure.
                 if(Size == TotalSize)
