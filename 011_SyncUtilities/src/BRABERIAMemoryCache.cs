@@ -20,7 +20,7 @@ namespace Sync.Utilities
 
 		public BRABERIAMemoryCache(string name, NameValueCollection config = null) : base(name, config) { }
 
-		public IEnumerable<string> Keys => _KeyCollection.Select(k => k.Key);
+		public IEnumerable<string> Keys { get { lock(_KeyCollection) return _KeyCollection.Select(k => k.Key).ToList(); } }
 
 		public override bool Add(CacheItem item, CacheItemPolicy policy)
 		{
