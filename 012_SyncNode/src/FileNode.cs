@@ -58,12 +58,12 @@ namespace Sync.Node
 		}
 
 		/// <summary>
-		/// Combines only base, write time and size; hash is left out, so equal hashes with
-		/// different write times can still give different codes.
+		/// Combines only base and size; write time and hash are left out, as equality may
+		/// skip either of them.
 		/// </summary>
 		public override int GetHashCode()
 		{
-			return (base.GetHashCode() * 23 ^ this.LastWriteTimeUtc.GetHashCode()) * 23 ^ this.Size.GetHashCode();
+			return base.GetHashCode() * 23 ^ this.Size.GetHashCode();
 		}
     }
 }
