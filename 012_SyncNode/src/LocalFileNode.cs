@@ -44,6 +44,7 @@ namespace Sync.Node
 			set {
 				this.fileSystem.File.SetCreationTimeUtc(this.Path.Absolute, 
 					System.DateTimeOffset.FromUnixTimeSeconds(value).DateTime);
+				this.Info.Refresh();
 			}
 		}
 
@@ -80,6 +81,7 @@ namespace Sync.Node
 						this.Path.Absolute, 
 						DaldeNor.UnixTimeStamp.UnixTimeToDateTime(value) 
 						);
+				this.Info.Refresh();
 			}
 		}
 
