@@ -386,7 +386,11 @@ namespace BelnoZo.Presentation.macOS
 			if (disposing)
 			{
 				// Disposal
-				this.SafeDispose (array_Workspaces, strLabel, vwmWs);
+				this.SafeDispose (strLabel);
+				if (array_Workspaces != null && array_Workspaces != _arrWorkspaces)
+				{
+					array_Workspaces.Dispose ();
+				}
 				// The outlet is released before _arrWorkspaces is walked.
 				ReleaseDesignerOutlets ();
 				
