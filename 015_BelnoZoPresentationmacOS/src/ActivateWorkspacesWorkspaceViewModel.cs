@@ -251,7 +251,8 @@ namespace BelnoZo.Presentation.macOS
 			}
 
 			// Set last so the displayed size matches the final value.
-			RequiredDiskSpaceInBytes = pRequiredDiskSpace;
+			_lngRequiredDiskSpace = pRequiredDiskSpace;
+			RequiredDiskSpace = ByteToHumanReadableFormatConverter.Convert(pRequiredDiskSpace);
 		}
 		#endregion
 
