@@ -352,15 +352,15 @@ namespace BelnoZo.Presentation.macOS
         /// </summary>
         public void Reset()
         {
-            // Every field is set to this one NSString. Each setter disposes its previous value,
-            // which after the first assignment is this same instance.
+            // Every field gets its own empty NSString, because each setter disposes its previous
+            // value.
             var reset = new NSString();
             EnterPassword = reset;
-            TwoFactorCode = reset;
-            FirstName = reset;
-            LastName = reset;
-			CreatePassword = reset;
-			ConfirmPassword = reset;
+            TwoFactorCode = new NSString();
+            FirstName = new NSString();
+            LastName = new NSString();
+			CreatePassword = new NSString();
+			ConfirmPassword = new NSString();
 
             // Returns to the first step (vwNext). Email and Username are left unchanged.
             _objAccountStatus = GUIAccountStatus.Default;
