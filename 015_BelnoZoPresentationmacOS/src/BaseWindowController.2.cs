@@ -66,7 +66,7 @@ namespace BelnoZo.Presentation.macOS
 
             // NextResponder is used without a null check, so this view is expected to sit inside a
             // responder chain whenever it receives these events.
-            this.NextResponder.BecomeFirstResponder ();
+            this.Window.MakeFirstResponder (this.NextResponder);
         }
 
         [Export ("mouseExited:")]
@@ -76,7 +76,7 @@ namespace BelnoZo.Presentation.macOS
                 mouseExited ();
             }
 
-            this.NextResponder.BecomeFirstResponder ();
+            this.Window.MakeFirstResponder (this.NextResponder);
         }
 
         [Export ("mouseUp:")]
@@ -86,7 +86,7 @@ namespace BelnoZo.Presentation.macOS
                 mouseUp ();
             }
 
-            this.NextResponder.BecomeFirstResponder ();
+            this.Window.MakeFirstResponder (this.NextResponder);
         }
 
         /// <summary>
@@ -107,7 +107,7 @@ namespace BelnoZo.Presentation.macOS
                 // handlers see the same value whatever the keyboard layout or modifiers.
                 keyDown (pEvent.KeyCode);
             }
-            this.NextResponder.BecomeFirstResponder ();
+            this.Window.MakeFirstResponder (this.NextResponder);
         }
 
         [Export("keyUp:")]
@@ -116,7 +116,7 @@ namespace BelnoZo.Presentation.macOS
             if (keyUp != null) {
                 keyUp (pEvent.KeyCode);
             }
-            this.NextResponder.BecomeFirstResponder ();
+            this.Window.MakeFirstResponder (this.NextResponder);
         }
     }
 
