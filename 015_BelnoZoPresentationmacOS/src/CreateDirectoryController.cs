@@ -74,9 +74,9 @@ namespace BelnoZo.Presentation.macOS
             }
 
             AvailableAccounts.StringValue = emails.First();
-            // The account box is enabled only when there are zero or one accounts and is disabled
-            // when there are several. For example, two emails set Enabled to false.
-            AvailableAccounts.Enabled = emails.Count() <= 1;
+            // The account box is enabled only when there are several accounts and is disabled
+            // when there are zero or one. For example, two emails set Enabled to true.
+            AvailableAccounts.Enabled = emails.Count() > 1;
         }
 
         /// <summary>
