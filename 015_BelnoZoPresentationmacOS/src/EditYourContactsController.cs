@@ -185,8 +185,7 @@ namespace BelnoZo.Presentation.macOS
                 NSString strEmail = new NSString();
                 while (nsuindex != (nuint)NSRange.NotFound)
                 {
-                    strEmail = this.Contacts.GetItem<EditYourContactsContactViewModel>(nsuindex).Email;
-                    arrSelected.Add(strEmail);
+                    arrSelected.Add(this.Contacts.GetItem<EditYourContactsContactViewModel>(nsuindex).Email);
                     nsuindex = this.SelectedContacts.IndexGreaterThan(nsuindex);
                 }
                 strEmail.Dispose();
@@ -354,8 +353,8 @@ namespace BelnoZo.Presentation.macOS
                     nuint nsuindex = nuint.Parse(this._arrSelectedContacts.FirstIndex.ToString());
                     EditYourContactsContactViewModel objContact = this.Contacts.GetItem<EditYourContactsContactViewModel>(nsuindex);
 
-                    this.Email = objContact.Email;
-                    this.Name = objContact.Name;
+                    this.Email = new NSString(objContact.Email.ToString());
+                    this.Name = new NSString(objContact.Name.ToString());
                 }
                 // Remove is enabled whenever at least one row is selected.
                 if (value.Count > 0)
