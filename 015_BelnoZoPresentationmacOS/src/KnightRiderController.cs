@@ -300,9 +300,8 @@ namespace BelnoZo.Presentation.macOS
 		protected override void Dispose (bool disposing)
 		{
 			if (disposing) {
-				// The parent window is disposed here, even though the parent was passed in from
-				// outside.
-				this.SafeDispose(this.Message, _wndParent);
+				// The parent window was passed in from outside and stays with its owner.
+				this.SafeDispose(this.Message);
 				// And finally free the dangling resources
 				ReleaseDesignerOutlets();
 			}
