@@ -124,9 +124,9 @@ namespace BelnoZo.Presentation.macOS
         public void SetTimeIntervals(Dictionary<Int32, String> intervals, Int32 index)
         {
             var position = 0;
-            // Only the combo items are cleared; durationValues keeps entries from earlier calls,
-            // so a second call shifts the key lookup.
+            // The combo items and durationValues are cleared together so the key lookup stays aligned.
             this.cbDurations.RemoveAll();
+            this.durationValues.Clear();
             foreach (KeyValuePair<Int32, String> tmps in intervals)
             {
                 this.cbDurations.Insert(new NSString(tmps.Value), position++);
