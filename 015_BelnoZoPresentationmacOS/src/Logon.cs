@@ -162,6 +162,7 @@ namespace BelnoZo.Presentation.macOS
             CGSize maxTableSize = new CGSize(accountTable.Frame.Size.Width, maxHeight);
             // Queues the table animation into _mutAnimations as a side effect, so it has to run
             // before the window entry is added.
+            _mutAnimations.Clear();
             CGRect mtxTable = RedrawAccountTable(maxTableSize, accounts, accountTable);
 
             // new height after the redraw
@@ -171,7 +172,7 @@ namespace BelnoZo.Presentation.macOS
             nfloat heightDif = curTableHeight - newTableHeight;
            
             // With no change in height, nothing is animated and the queued table entry stays in
-            // _mutAnimations until the next animation starts.
+            // _mutAnimations until the next redraw clears it.
             if (heightDif != 0)
             {
                 _animating = true;
