@@ -319,7 +319,7 @@ namespace BelnoZo.Presentation.macOS
 			set
 			{
 				this.WillChangeValue("username");
-				if (this._strUsername != null)
+				if (this._strUsername != null && !object.ReferenceEquals(this._strUsername, value))
 					this._strUsername.Dispose();
 				this._strUsername = value;
 				this.DidChangeValue("username");
