@@ -215,8 +215,8 @@ namespace BelnoZo.Presentation.macOS
         }
         public void AllowRememberPassword(string pEmail, bool pAllow)
         {
-            // The value assigned is the negation of pAllow.
-            GetAccount(pEmail).AllowRememberPassword = !pAllow;
+            // The value assigned is pAllow.
+            GetAccount(pEmail).AllowRememberPassword = pAllow;
         }
         public void SetSamlFormAuth(string pEmail, bool useFormAuth)
         {
