@@ -37,10 +37,12 @@ namespace BelnoZo.Presentation.macOS {
 		}
 
 		public void beginInvoke (Delegate pDel, params object[] pArgs) {
-			_objDel = pDel;
-			_arrArgs = pArgs;
 			// Returns at once. The result only arrives through asyncOperationCompleted.
-			PerformSelector (new ObjCRuntime.Selector ("doWorkCallBack"), NSThread.MainThread, null, false);
+			BeginInvokeOnMainThread (() => {
+				_objDel = pDel;
+				_arrArgs = pArgs;
+				doWork ();
+			});
 		}
 
 		[Export ("doWorkCallBack")]
