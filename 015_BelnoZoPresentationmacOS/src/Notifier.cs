@@ -48,9 +48,9 @@ namespace BelnoZo.Presentation.macOS
 
         public void notify(INotification pNotification)
         {
-            // The text is formatted twice: first with the app name plus the notification's args,
-            // then again with the app name alone, so literal braces must survive both passes.
-            ShowNotification(string.Format(GetLocalizedMessage(pNotification.Title), BrandSettings.AppDisplayName), string.Format(GetLocalizedMessage(pNotification.Text, pNotification.TextFormatArgs), BrandSettings.AppDisplayName), () =>
+            // The text is formatted once, with the app name plus the notification's args, so
+            // braces inside those args are kept as literal text.
+            ShowNotification(string.Format(GetLocalizedMessage(pNotification.Title), BrandSettings.AppDisplayName), GetLocalizedMessage(pNotification.Text, pNotification.TextFormatArgs), () =>
             {
                 pNotification.onClick();
                 pNotification.NotifyFinished();
