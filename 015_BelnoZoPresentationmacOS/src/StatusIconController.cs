@@ -197,8 +197,9 @@ namespace BelnoZo.Presentation.macOS
         {
             NSMenu objMenu = new NSMenu();
             NSMenuItem objItem = null;
-            // This runs on every rebuild, so the double-click handler is attached again each time.
-            // After n rebuilds, one double-click raises openClicked n times.
+            // This runs on every rebuild, so the double-click handler is detached before it is attached.
+            // One double-click raises openClicked once, however many rebuilds have run.
+            si.DoubleClick -= mnuOpen_Click;
             si.DoubleClick += mnuOpen_Click;
 
             if (!_blnExitOnly)
