@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Runtime.CompilerServices;
 using AppKit;
 using CoreFoundation;
 using CoreGraphics;
@@ -33,6 +34,7 @@ namespace BelnoZo.Presentation.macOS
 		/// </summary>
 		NSMutableArray _arrSyncProblems = null;
 		NSIndexPath _ipSelectedItem = null;
+		readonly ConditionalWeakTable<SyncProblemHandlerItemViewModel, string> _unisonFilePaths = new ConditionalWeakTable<SyncProblemHandlerItemViewModel, string> ();
 
 		// Constructors
 		public SyncProblemHandlerController (IntPtr handle) : base (handle) 
@@ -89,6 +91,7 @@ namespace BelnoZo.Presentation.macOS
 		{
 			SyncProblemHandlerItemViewModel newSyncProb = new SyncProblemHandlerItemViewModel (pSyncProblemPath, pWorkspaceLabel, new NSString (pFilePath), pSyncErrorType,
 				pSyncProblemSolutions, pSuggestedSyncProblemSolution);
+			_unisonFilePaths.Add (newSyncProb, pUnisonFilePath);
 
 			AddItem (pWorkspaceLabel, newSyncProb);
 		}
@@ -443,7 +446,7 @@ namespace BelnoZo.Presentation.macOS
 					dicret.Add (new SyncProblemData () {
 						FilePath = vm.Header,
 						SyncProblemPath = vm.SyncProblemPath,
-						UnisonFilePath = vm.Header,
+						UnisonFilePath = unisonFilePathOf (vm),
 						SyncErrorType = vm.SyncProblemType,
 						WorspaceLabel = vm.WorkspaceLabel
 					});
@@ -451,6 +454,12 @@ namespace BelnoZo.Presentation.macOS
 			}
 
 			return dicret;
+		}
+
+		private string unisonFilePathOf (SyncProblemHandlerItemViewModel pItem)
+		{
+			string path;
+			return _unisonFilePaths.TryGetValue (pItem, out path) ? path : (string)pItem.Header;
 		}
 
 		public List<SyncConflictData> GetConflicts (string pWorkspaceLabel)
