@@ -214,7 +214,7 @@ namespace Client.Accounts
                     if (string.IsNullOrEmpty(processedAccount.Token)) // When Logon is successfull the logon process save to password in db
                     {
                         // The certificate stored here is the one carried by the notice.
-                        processedAccount.ClearPassword(args.PipeMessage.SSLTunnelCertificate);
+                        account.ClearPassword(args.PipeMessage.SSLTunnelCertificate);
                     }
                 }
 
