@@ -18,7 +18,7 @@ namespace Client.Accounts
 
         /// <summary>
         /// Returns every local account that has a roaming record; local accounts without one are
-        /// kept in the map but hit a null RoamingAccount when projected.
+        /// kept in the map but skipped when projected.
         /// </summary>
         public List<LocalAccount> GetLocalAccounts()
         {
@@ -82,12 +82,12 @@ namespace Client.Accounts
         }
 
         /// <summary>
-        /// Every entry must have a RoamingAccount by now; a null one throws here. The local ID must
+        /// Entries without a RoamingAccount are skipped here. The local ID must
         /// be a parseable GUID string or Guid.Parse throws FormatException.
         /// </summary>
         private List<LocalAccount> GetLocalAccountsWithEncryptedPassword(Dictionary<string, LocalRoamingAccount> combinedAccounts)
         {
-            return combinedAccounts.Select(accountKv =>
+            return combinedAccounts.Where(accountKv => accountKv.Value.RoamingAccount != null).Select(accountKv =>
             {
                 var account = accountKv.Value;
                 return new LocalAccount(
