@@ -21,8 +21,8 @@ namespace AccessControl.Client.Path
     public class PathPermissionUpdater : IPathPermissionUpdater
     {
         /// <summary>
-        /// Static, so delayed batches from every workspace's updater run one at a time. Only
-        /// OnDelayElapsed takes it; direct Update calls do not.
+        /// Static, so delayed batches from every workspace's updater run one at a time. Both
+        /// OnDelayElapsed and direct Update calls take it.
         /// </summary>
         private static readonly object UpdateLock = new object();
         private readonly ILog log = LogManager.GetClassLogger(typeof(PathPermissionUpdater));
@@ -258,13 +258,19 @@ namespace AccessControl.Client.Path
         /// <inheritdoc/>
         public PermissionUpdateResult Update(PermissionData data)
         {
-            return HandleChanges(new List<PermissionData>() { data });
+            lock (UpdateLock)
+            {
+                return HandleChanges(new List<PermissionData>() { data });
+            }
         }
 
         /// <inheritdoc/>
         public PermissionUpdateResult Update(IEnumerable<PermissionData> dataList)
         {
-            return HandleChanges(dataList);
+            lock (UpdateLock)
+            {
+                return HandleChanges(dataList);
+            }
         }
 
         /// <inheritdoc/>
