@@ -39,14 +39,17 @@ namespace DaldeNor
         /// </summary>
         public virtual void Cancel(CancellationInfo info)
         {
-            // The event is also kept in the field, so the protected ConfirmCancel() or Dispose can
+            // The event is also kept in the field, so the protected ConfirmCancel() can
             // release the wait.
-            resetEvent = BeginCancel();
-            DoCancel(new ConfirmCancel(resetEvent), info);
-            // Blocks until the job confirms, so Cancelled is raised only after the job has
-            // actually stopped.
-            resetEvent.WaitOne();
-            EndCancel();
+            lock (cancelLock)
+            {
+                ManualResetEvent waitEvent = BeginCancel();
+                DoCancel(new ConfirmCancel(waitEvent), info);
+                // Blocks until the job confirms, so Cancelled is raised only after the job has
+                // actually stopped.
+                waitEvent.WaitOne();
+                EndCancel();
+            }
         }
 
         /// <summary>
@@ -137,6 +140,8 @@ namespace DaldeNor
 
         private ManualResetEvent resetEvent;
 
+        protected readonly object cancelLock = new object();
+
         /// <summary>
         /// Public implementation of Dispose pattern callable by consumers.
         /// </summary>
@@ -168,13 +173,16 @@ namespace DaldeNor
             // Only an explicit Dispose touches the event; the finalizer path skips it.
             if (disposing)
             {
-                // Setting the event first releases any thread blocked in Cancel. The status is
-                // then forced to Cancelled without raising the event.
-                resetEvent?.Set();
-                resetEvent?.Dispose();
+                // A running Cancel is allowed to finish first; setting the event then releases any
+                // other waiter. The status is then forced to Cancelled without raising the event.
+                lock (cancelLock)
+                {
+                    resetEvent?.Set();
+                    resetEvent?.Dispose();
 
-                Status = CanellationState.Cancelled;
-                resetEvent = null;
+                    Status = CanellationState.Cancelled;
+                    resetEvent = null;
+                }
             }
 
             disposed = true;
