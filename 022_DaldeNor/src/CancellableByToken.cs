@@ -17,8 +17,6 @@ namespace DaldeNor
 
         #region Class members 
 
-        private readonly object syncRoot = new object();
-
         private CancellationTokenSource cancelationSource;
 
         #endregion Class members 
@@ -41,12 +39,15 @@ namespace DaldeNor
         /// </summary>
         public override void Cancel(CancellationInfo info)
         {
-            // The lock serializes callers. Status is never set back to Running, not even by Reset,
-            // so only the first Cancel does anything.
-            lock (syncRoot)
+            // The lock, shared with Dispose, serializes callers. Status is never set back to Running,
+            // not even by Reset, so later calls only cancel the current token.
+            lock (cancelLock)
             {
                 if (Status != CanellationState.Running)
+                {
+                    cancelationSource?.Cancel();
                     return;
+                }
                 cancelationSource.Cancel();
                 var resetEvent = BeginCancel();
                 DoCancel(new ConfirmCancel(resetEvent), info);
@@ -58,8 +59,8 @@ namespace DaldeNor
         }
 
         /// <summary>
-        /// This replaces only the token source. Status stays as it is, so a later Cancel still
-        /// returns early.
+        /// This replaces only the token source. Status stays as it is, so a later Cancel only
+        /// cancels the new token.
         /// </summary>
         public void Reset()
         {
