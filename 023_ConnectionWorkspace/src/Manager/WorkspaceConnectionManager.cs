@@ -31,6 +31,11 @@ namespace Connection.Workspace.Manager
         private readonly IWorkspaceSubscriber subscriber;
 
         /// <summary>
+        /// Serialises access to the shared subscriber state.
+        /// </summary>
+        private readonly object subscriberLock = new object();
+
+        /// <summary>
         /// The pool
         /// </summary>
         private readonly ConnectionPool pool = new ConnectionPool();
@@ -117,6 +122,12 @@ namespace Connection.Workspace.Manager
                         // authenticated connection rather than the broken one.
                         this.pool.RemoveConnection(key);
                         this.pool.SetConnection(key, e.Connection);
+
+                        e.Connection.Connected -= this.OnConnectioConnected;
+                        e.Connection.Disconnected -= this.OnConnectionDisconnected;
+                        e.Connection.Connected += this.OnConnectioConnected;
+                        e.Connection.Disconnected += this.OnConnectionDisconnected;
+                        this.Resubscribe(key, e.Connection);
                     }
                 }
                 catch (Exception)
@@ -297,10 +308,13 @@ namespace Connection.Workspace.Manager
         {
             // Sets shared subscriber state before the call; the subscriber reads WorkspaceName and
             // Paths during Subscribe.
-            this.subscriber.WorkspaceName = workspaceName;
-            this.subscriber.Paths = pSubscribePaths;
+            lock (this.subscriberLock)
+            {
+                this.subscriber.WorkspaceName = workspaceName;
+                this.subscriber.Paths = pSubscribePaths;
 
-            this.subscriber.Subscribe(connection);
+                this.subscriber.Subscribe(connection);
+            }
         }
 
         /// <summary>
@@ -311,9 +325,12 @@ namespace Connection.Workspace.Manager
         private void Unsubscribe(string workspaceName, ISyncClient connection)
         {
             // Only the name is updated; Paths keeps whatever the last Subscribe set.
-            this.subscriber.WorkspaceName = workspaceName;
+            lock (this.subscriberLock)
+            {
+                this.subscriber.WorkspaceName = workspaceName;
 
-            this.subscriber.Unsubscribe(connection);
+                this.subscriber.Unsubscribe(connection);
+            }
         }
 
         /// <summary>
@@ -324,9 +341,12 @@ namespace Connection.Workspace.Manager
         private void Resubscribe(string workspaceName, ISyncClient connection)
         {
             // Only the name is updated; Paths keeps whatever the last Subscribe set.
-            this.subscriber.WorkspaceName = workspaceName;
+            lock (this.subscriberLock)
+            {
+                this.subscriber.WorkspaceName = workspaceName;
 
-            this.subscriber.Resubscribe(connection);
+                this.subscriber.Resubscribe(connection);
+            }
         }
 
         /// <summary>
