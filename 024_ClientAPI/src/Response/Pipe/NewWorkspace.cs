@@ -33,8 +33,8 @@ namespace ClientAPI.Response.Pipe
         public override string ToString()
         {
             string message = base.ToString();
-            // Inserts the body's InnerText, which is plain text with the element tags stripped.
-            return message.Insert(message.IndexOf(BodyTag) + BodyTag.Length + 1, body.InnerText);
+            // Inserts the body's InnerXml, which keeps the nested element tags.
+            return message.Insert(message.IndexOf(BodyTag) + BodyTag.Length + 1, body.InnerXml);
         }
     }
 }
