@@ -14,7 +14,7 @@ namespace ClientAPI.Response.Pipe {
 
         internal const String RootTag = "PipeMsg";
         /// <summary>
-        /// These *Element strings are what ToString writes, and no shown code assigns them, so they
+        /// These *Element strings are not what ToString writes, and no shown code assigns them, so they
         /// stay empty unless set elsewhere.
         /// </summary>
         internal String AccountNameElement = "";
@@ -124,8 +124,7 @@ namespace ClientAPI.Response.Pipe {
         }
 
         /// <summary>
-        /// Writes the header from the *Element fields and ClientVersion, not from the parsed
-        /// properties, with no XML escaping.
+        /// Writes the header from the properties, with no XML escaping.
         /// </summary>
         public override string ToString()
         {
@@ -139,22 +138,22 @@ namespace ClientAPI.Response.Pipe {
             messageSb.Append("<" + HeaderTag + ">");
             messageSb.Append(Environment.NewLine);
 
-            messageSb.Append("<" + AccountNameTag + ">" + AccountNameElement + "</" + AccountNameTag +">");
+            messageSb.Append("<" + AccountNameTag + ">" + this.AccountName + "</" + AccountNameTag +">");
             messageSb.Append(Environment.NewLine);
 
-            messageSb.Append("<" + PasswordTag + ">" + PasswordElement + "</" + PasswordTag + ">");
+            messageSb.Append("<" + PasswordTag + ">" + this.Password + "</" + PasswordTag + ">");
             messageSb.Append(Environment.NewLine);
 
-            messageSb.Append("<" + LocationIDTag + ">" + LocationIDElement + "</" + LocationIDTag + ">");
+            messageSb.Append("<" + LocationIDTag + ">" + this.LocationID + "</" + LocationIDTag + ">");
             messageSb.Append(Environment.NewLine);
 
             messageSb.Append("<" + ClientVersionTag + ">" + this.ClientVersion + "</" + ClientVersionTag + ">");
             messageSb.Append(Environment.NewLine);
 
-            messageSb.Append("<" + CreationDstampTag + ">" + CreationDstampElement + "</" + CreationDstampTag + ">");
+            messageSb.Append("<" + CreationDstampTag + ">" + this.CreationTimeStamp.ToString("s") + "</" + CreationDstampTag + ">");
             messageSb.Append(Environment.NewLine);
 
-            messageSb.Append("<" + TaskTag + ">" + TaskElement + "</" + TaskTag + ">");
+            messageSb.Append("<" + TaskTag + ">" + this.Task + "</" + TaskTag + ">");
             messageSb.Append(Environment.NewLine);
 
             messageSb.Append("</" + HeaderTag + ">");
