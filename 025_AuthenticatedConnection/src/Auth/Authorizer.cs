@@ -84,10 +84,13 @@ namespace AuthenticatedConnection.Auth
 
                 var authReq = new Sync.Messaging.Messages.Request.Auth(authInfo.Token);
 
-    			// Wait returns false on timeout without throwing, so a timed-out request still
-    			// counts as success here. A fault rethrows as AggregateException and is caught
+    			// Wait returns false on timeout without throwing, so a timed-out request is
+    			// turned into an exception here. A fault rethrows as AggregateException and is caught
     			// below.
-    			connection.Request<ACK>(authReq).Wait(authInfoProvider.WebRequestTimeOut);
+    			if (!connection.Request<ACK>(authReq).Wait(authInfoProvider.WebRequestTimeOut))
+    			{
+    				throw new TimeoutException("Auth request timed out");
+    			}
                 // Throws if the user name is already present in AuthContext, and that attempt is
                 // then counted as failed.
                 connection.AuthContext.Add(authInfo.UserName, authInfo.Token);
