@@ -112,9 +112,9 @@ namespace AuthenticatedConnection.Collection
             lock (this.existingSyncClients)
             {
                 // With no match FirstOrDefault yields a default pair with a null key, and
-                // TryGetValue then throws ArgumentNullException.
+                // that key is not passed on to TryGetValue.
                 var kvPair = this.existingSyncClients.FirstOrDefault((KeyValuePair<string, ISyncClient> pair) => { return pair.Value.ID == id; });
-                if (this.existingSyncClients.TryGetValue(kvPair.Key, out var cl))
+                if (kvPair.Key != null && this.existingSyncClients.TryGetValue(kvPair.Key, out var cl))
                 {
                     this.existingSyncClients.Remove(kvPair.Key);
                     return cl;
