@@ -68,6 +68,11 @@ namespace AuthenticatedConnection.Manager
                 {
                     log.Info("Connection disconnected while authenticating", exc);
                 }
+                catch (ConnectionAuthenticationException exc)
+                {
+                    log.Info("Authentication failed after reconnect", exc);
+                    pool.RemoveConnection(e.Key);
+                }
             }
         }
 
