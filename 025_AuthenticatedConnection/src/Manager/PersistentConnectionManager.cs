@@ -52,6 +52,10 @@ namespace AuthenticatedConnection.Manager
 
         private readonly ConnectionPool pool = new ConnectionPool();
 
+        private readonly ConcurrentDictionary<string, object> connectionLocks = new ConcurrentDictionary<string, object>();
+
+        private readonly ConcurrentDictionary<Guid, bool> closedConnections = new ConcurrentDictionary<Guid, bool>();
+
         /// <summary>
         /// Creation attempts per GetConnection. Each waits up to 60 s plus 1 s delay, so one call
         /// can block about 5 minutes.
@@ -70,6 +74,8 @@ namespace AuthenticatedConnection.Manager
         #region Connection Getters
         public ISyncClient GetConnection(IConnectionInfoProvider connectionInfoProvider, string key, int pKeepAliveSeconds)
         {
+            lock (this.connectionLocks.GetOrAdd(key, _ => new object()))
+            {
             // Check if key excists in pool
             if (pool.ConnectionExists(key))
             {
@@ -95,6 +101,10 @@ namespace AuthenticatedConnection.Manager
                 connection.Disconnected -= this.OnConnectionDisconnected;
 
                 this.Disconnected?.Invoke(this, new DisconnectedEventArgs(key, s));
+                if (this.closedConnections.TryRemove(connection.ID, out _))
+                {
+                    return;
+                }
                 // wait and attempt to reconnect
                 await Task.Delay(5000);
                 await this.ConnectionDisconnectedRetry(s, connectionInfoProvider, key, pKeepAliveSeconds).ConfigureAwait(false);
@@ -114,6 +124,7 @@ namespace AuthenticatedConnection.Manager
 
             // Return the new connection
             return connection;
+            }
         }
 
         public async Task<ISyncClient> GetConnectionAsync(IConnectionInfoProvider connectionInfoProvider, string key, int pKeepAliveSeconds)
@@ -139,9 +150,13 @@ namespace AuthenticatedConnection.Manager
             {
                 if (pool.ConnectionExists(key))
                 {
-                    // Removed from the pool before Close, so the retry loop that Disconnected
-                    // starts sees the key missing.
+                    // Removed from the pool and marked before Close, so the Disconnected handler
+                    // does not start the retry loop.
                     var connection = pool.RemoveConnection(key);
+                    if (connection != null)
+                    {
+                        this.closedConnections.TryAdd(connection.ID, true);
+                    }
                     connection?.Close();
                     return true;
                 }
@@ -260,7 +275,7 @@ namespace AuthenticatedConnection.Manager
 
                     reconnected = newConnection.Status == Connection.ConnectionStatus.Connected;
                 }
-                catch (ConnectionCreationFailedException exc)
+                catch (Exception exc)
 				{
                     log.Error("Retrying connection for host " + pConnection.HostName + " failed, will retry again in 5 minutes.", exc);
 				}
