@@ -14,7 +14,7 @@ namespace Logging.NLog
             // whole layout, as DoActivate uses it.
             builder.Clear();
             // hh is the 12-hour hour with no AM/PM marker, so 13:05 prints as 01:05.
-            builder.Append(string.Format("{0:dd/MM/yyyy hh:mm:ss} {1}", logEvent.TimeStamp, logEvent.Message));
+            builder.Append(string.Format("{0:dd/MM/yyyy hh:mm:ss} {1}", logEvent.TimeStamp, logEvent.FormattedMessage));
 
             if (logEvent.Exception != null)
             {
