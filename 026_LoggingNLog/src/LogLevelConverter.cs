@@ -67,14 +67,10 @@ namespace Logging.NLog
         /// <returns></returns>
         public static global::NLog.LogLevel GetMinLevel(IEnumerable<global::NLog.LogLevel> levels)
         {
-            // Off is tested before Trace, so any set that contains Off returns Off rather than its
-            // lowest logging level. Example: {Debug, Warn} gives Debug. A set with none of these
+            // Off is tested after Fatal, so Off only wins when no logging level is present.
+            // Example: {Debug, Warn} gives Debug. A set with none of these
             // levels returns Fatal, and a null set throws ArgumentNullException from Contains.
-            if (levels.Contains(global::NLog.LogLevel.Off))
-            {
-                return global::NLog.LogLevel.Off;
-            }
-            else if (levels.Contains(global::NLog.LogLevel.Trace))
+            if (levels.Contains(global::NLog.LogLevel.Trace))
             {
                 return global::NLog.LogLevel.Trace;
             }
@@ -97,6 +93,10 @@ namespace Logging.NLog
             else if (levels.Contains(global::NLog.LogLevel.Fatal))
             {
                 return global::NLog.LogLevel.Fatal;
+            }
+            else if (levels.Contains(global::NLog.LogLevel.Off))
+            {
+                return global::NLog.LogLevel.Off;
             }
             return global::NLog.LogLevel.Fatal;
         }
