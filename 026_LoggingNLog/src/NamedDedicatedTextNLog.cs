@@ -21,12 +21,16 @@ namespace Logging.NLog
 
         /// <summary>
         /// Location always ends with a separator so DoActivate can concatenate it with FileName. A
-        /// bare file name gives an empty directory, so Location becomes a lone separator.
+        /// bare file name gives an empty directory, so Location becomes "." followed by a separator.
         /// </summary>
         public NamedDedicatedTextNLog(string name, string fullFileName, global::NLog.Logger log) : base (name, log)
         {
             this.FileName = Path.GetFileName(fullFileName);
             this.Location = Path.GetDirectoryName(fullFileName);
+            if (Location.Length == 0)
+            {
+                Location = ".";
+            }
             if (!Location.EndsWith(Path.DirectorySeparatorChar.ToString()))
             {
                 Location = Location + Path.DirectorySeparatorChar.ToString();
@@ -41,6 +45,7 @@ namespace Logging.NLog
             }
             this.Location = location;
             this.FileName = fileName;
+            Activate();
         }
 
         /// <summary>
@@ -135,6 +140,7 @@ namespace Logging.NLog
             {
                 global::NLog.LogManager.Configuration.RemoveTarget(LogName);
                 global::NLog.LogManager.Configuration.RemoveRuleByName(LogName);
+                global::NLog.LogManager.ReconfigExistingLoggers();
             }
 
             return this;
