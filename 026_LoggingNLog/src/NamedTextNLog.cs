@@ -21,7 +21,7 @@ namespace Logging.NLog
             // "logs/" after the separator check.
             this.FileName = Path.GetFileName(fullFileName);
             this.Location= Path.GetDirectoryName(fullFileName);
-            if (!Location.EndsWith(Path.DirectorySeparatorChar.ToString()))
+            if (Location.Length > 0 && !Location.EndsWith(Path.DirectorySeparatorChar.ToString()))
             {
                 Location = Location + Path.DirectorySeparatorChar.ToString();
             }
