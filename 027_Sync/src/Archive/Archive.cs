@@ -614,7 +614,7 @@ namespace Sync.Archive
             if (node.Type == NodeType.File)
             {
                 var fileNode = node as IFileNode;
-                return UpdateFile(node.Path, fileNode);
+                return UpdateFile(pPath, fileNode);
             }
             {
                 var directoryNode = node as IDirectoryNode;
