@@ -109,7 +109,8 @@ namespace Sync.Archive
             cacheTimer?.Stop();
             try
             {
-                using (var uof = GetCorrectUnitOfWork(workspaceName))
+                var uof = GetCorrectUnitOfWork(workspaceName);
+                using (uof == continuousDatabaseConnection ? null : uof)
                 {
                     sw.Start();
                     // The cache is emptied before reading, so a reload replaces the cached entries
@@ -443,6 +444,7 @@ namespace Sync.Archive
                     }
 
                     node.Path = newPath.Relative;
+                    node.PathKey = newPath.Key;
 
                     if (!node_is_tracked && !unitOfWork.Nodes.IsTracked(node))
                     {
@@ -452,7 +454,8 @@ namespace Sync.Archive
                     unitOfWork.Nodes.Update(node);
                     if(unitOfWork.Complete() == 1)
                     {
-                        nodeCache.Update(node);
+                        nodeCache.Remove(oldPath.Key, out Node oldNode, false);
+                        nodeCache.Set(node);
                         nodeCache.SaveChanges();
                     }
                 }
