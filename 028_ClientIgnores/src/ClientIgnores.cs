@@ -128,7 +128,7 @@ namespace Client.Ignores
                 using (var unitOfWork = clientRoamingUnitOfWorkProvider.Get())
                 {
                     // A pattern can occur in several rows, and all of them are switched together.
-                    foundEntities = unitOfWork.UserIgnores.Find(u => u.Pattern == pPattern).ToList();
+                    foundEntities = unitOfWork.UserIgnores.Find(u => u.Pattern == pPattern).AsEnumerable().Where(u => string.Equals(u.WorkspaceID, workspaceID.ToString(), StringComparison.OrdinalIgnoreCase)).ToList();
                     if (foundEntities.Any())
                     {
                         foundEntities.ForEach(u =>
@@ -188,7 +188,7 @@ namespace Client.Ignores
             var foundEntities = new List<DB.Client.Entity.UserIgnore>();
             using (var unitOfWork = clientRoamingUnitOfWorkProvider.Get())
             {
-                foundEntities = unitOfWork.UserIgnores.Find(u => u.Pattern == pPattern).ToList();
+                foundEntities = unitOfWork.UserIgnores.Find(u => u.Pattern == pPattern).AsEnumerable().Where(u => string.Equals(u.WorkspaceID, workspaceID.ToString(), StringComparison.OrdinalIgnoreCase)).ToList();
                 if (foundEntities.Any())
                 {
                     unitOfWork.UserIgnores.RemoveRange(foundEntities);
@@ -230,9 +230,10 @@ namespace Client.Ignores
         public bool RemoveUserIgnores(IEnumerable<IUserIgnore> pUserIgnores)
         {
             var removedIgnores = new List<IUserIgnore>();
+            var ignoresToRemove = pUserIgnores.ToList();
             using (var unitOfWork = clientRoamingUnitOfWorkProvider.Get())
             {
-                foreach (var userIgnore in pUserIgnores)
+                foreach (var userIgnore in ignoresToRemove)
                 {
                     var foundEntity = unitOfWork.UserIgnores.Get(userIgnore.ID.ToString());
                     if (foundEntity != null)
@@ -249,7 +250,7 @@ namespace Client.Ignores
             // Raised even when nothing was removed, with an empty list.
             UserIgnoresRemoved?.Invoke(this, new UserIgnoresEventArgs(removedIgnores));
             // True only when every ignore passed in was found in the database.
-            if (removedIgnores.Count == pUserIgnores.Count())
+            if (removedIgnores.Count == ignoresToRemove.Count)
             {
                 return true;
             }
@@ -302,9 +303,9 @@ namespace Client.Ignores
             }
             else
             {
-                // An unknown ID is added as a new row with a fresh ID and Active true, whatever
-                // the Active value passed in.
-                AddUserIgnore(pUserIgnore.Pattern, pUserIgnore.UserIgnoreType, pUserIgnore.UnisonIgnoreType);
+                // An unknown ID is added as a new row with a fresh ID, keeping the Active value
+                // passed in.
+                AddUserIgnore(pUserIgnore.Pattern, pUserIgnore.UserIgnoreType, pUserIgnore.UnisonIgnoreType, pUserIgnore.Active);
             }
             return true;
         }
