@@ -109,9 +109,16 @@ namespace Client.Ignores
 
         public override int GetHashCode()
         {
-            // Based on reference identity, so equal ignores can hash differently; hashed
-            // collections will not treat them as duplicates.
-            return base.GetHashCode();
+            // Based on the values Equals compares, leaving out Active so the hash stays stable
+            // when it changes.
+            unchecked
+            {
+                var hash = WorkspaceID.GetHashCode();
+                hash = hash * 31 + (Pattern?.GetHashCode() ?? 0);
+                hash = hash * 31 + UserIgnoreType.GetHashCode();
+                hash = hash * 31 + UnisonIgnoreType.GetHashCode();
+                return hash;
+            }
         }
     }
 }
