@@ -25,6 +25,7 @@ namespace Client.Workspace.Acl
         public Guid AccountID { get; protected set; }
         public Guid WorkspaceID { get; protected set; }
         public string WorkspaceKey { get; protected set; }
+        private string storedCryptKey;
 
         public Acl( Guid ID, Guid accountID, Guid workspaceID, string workspaceKey, AclState state )
         {
@@ -66,7 +67,7 @@ namespace Client.Workspace.Acl
 
                     // New entries always start as Pending; no state is written to the local row
                     // here.
-                    return new Acl( ID, accountID, wokrkspaceID, workspaceKey, AclState.Pending );
+                    return new Acl( ID, accountID, wokrkspaceID, workspaceKey, AclState.Pending ) { storedCryptKey = cryptKey };
                 }
             }
             catch( Exception ex )
@@ -126,7 +127,7 @@ namespace Client.Workspace.Acl
                     }
                 }
 
-                return new Acl( ID, accountID, workspaceID, workspaceKey, state );
+                return new Acl( ID, accountID, workspaceID, workspaceKey, state ) { storedCryptKey = cryptKey };
             }
             catch( CryptographicException )
             {
@@ -171,9 +172,9 @@ namespace Client.Workspace.Acl
 
                 if( aclEntity != null )
                 {
-                    // Takes the stored key as is, still encrypted, unlike GetFromDB which decrypts
-                    // it.
-                    this.WorkspaceKey = aclEntity.WorkspaceKey;
+                    // Decrypts the stored key with the key this entry was loaded with; as in
+                    // GetFromDB, it stays empty without one.
+                    this.WorkspaceKey = string.IsNullOrEmpty( storedCryptKey ) || string.IsNullOrEmpty( aclEntity.WorkspaceKey ) ? string.Empty : Crypter.decrypt( aclEntity.WorkspaceKey, storedCryptKey );
                     this.State = aclEntity.GetStatus();
                 }
                 else
@@ -215,7 +216,11 @@ namespace Client.Workspace.Acl
                     DB.Client.Entity.Local.Acl aclEntity = localUnitOfWork.Acls.Get( this.ID.ToString() );
                     if( aclEntity != null )
                     {
-                        aclEntity.WorkspaceKey = this.WorkspaceKey.ToString();
+                        // Without a crypt key the stored key is left as it is.
+                        if( !string.IsNullOrEmpty( storedCryptKey ) )
+                        {
+                            aclEntity.WorkspaceKey = string.IsNullOrEmpty( this.WorkspaceKey ) ? this.WorkspaceKey : Crypter.encrypt( this.WorkspaceKey, storedCryptKey );
+                        }
                         aclEntity.Status = this.State.ToString();
 
                         localUnitOfWork.Complete();
