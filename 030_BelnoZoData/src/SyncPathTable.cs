@@ -109,24 +109,28 @@ namespace BelnoZo.Data {
     public int getChildPathCount(string objWSID, string strPath, string pDirection)
     {
       String query = "SELECT COUNT(Id) FROM SyncPath WHERE WorkspaceID =@0 AND Syncdirection=@1 AND " +
-                            "FileName LIKE @2";
+                            "FileName LIKE @2 ESCAPE '!'";
       List<Dictionary<string, string>> data;
       // The appended separator keeps siblings sharing a prefix out; e.g. "C:\a" becomes "C:\a\%",
       // so "C:\ab" is not counted.
-      data = getDataList(query, objWSID, pDirection, String.Format("{0}{1}%", strPath, Path.DirectorySeparatorChar));
+      data = getDataList(query, objWSID, pDirection, String.Format("{0}{1}%", escapeLike(strPath), Path.DirectorySeparatorChar));
       return Int32.Parse(data.First().Values.First());
     }
 
     public List<Dictionary<string, string>> getNonFailedChildrenByWorkspaceAndDirection(string objWSID, string strPath, string strDirection) {
       // Leaves FailedPath entries out; the separator-suffixed pattern restricts the match to
       // descendants of strPath.
-      return getDataListWithWhere("WorkspaceID=@0 AND Syncdirection=@1 AND Type != 'FailedPath' AND FileName LIKE @2", objWSID, strDirection, String.Format("{0}{1}%", strPath, Path.DirectorySeparatorChar));
+      return getDataListWithWhere("WorkspaceID=@0 AND Syncdirection=@1 AND Type != 'FailedPath' AND FileName LIKE @2 ESCAPE '!'", objWSID, strDirection, String.Format("{0}{1}%", escapeLike(strPath), Path.DirectorySeparatorChar));
     }
 
     public void deleteNonFailedChildrenByWorkspaceAndDirection(string strWSID, string strPath, string strDirection) {
       // Same filter as the query above, so this deletes exactly the rows that query returns.
-      delete("WorkspaceID=@0 AND Syncdirection=@1 AND Type != 'FailedPath' AND FileName LIKE @2",
-        strWSID, strDirection, String.Format("{0}{1}%", strPath, Path.DirectorySeparatorChar));
+      delete("WorkspaceID=@0 AND Syncdirection=@1 AND Type != 'FailedPath' AND FileName LIKE @2 ESCAPE '!'",
+        strWSID, strDirection, String.Format("{0}{1}%", escapeLike(strPath), Path.DirectorySeparatorChar));
+    }
+
+    private static string escapeLike(string value) {
+      return value.Replace("!", "!!").Replace("%", "!%").Replace("_", "!_");
     }
   }
 }
