@@ -45,6 +45,8 @@ namespace IO.filesystem.unix.mac.Filesystem
 				
 				log.Debug ("Starting process: "+cmd.StartInfo.FileName+" '"+cmd.StartInfo.Arguments+"'");
 				cmd.Start();
+				cmd.BeginOutputReadLine();
+				cmd.BeginErrorReadLine();
 				cmd.WaitForExit();
 			}
 		}
@@ -68,7 +70,6 @@ namespace IO.filesystem.unix.mac.Filesystem
 						;
 					};
 					process.EnableRaisingEvents = true;
-					process.Start();
 					output = process.StandardOutput.ReadLine();
 					process.WaitForExit();
 				}
@@ -105,7 +106,6 @@ namespace IO.filesystem.unix.mac.Filesystem
 							;
 						};
 						process.EnableRaisingEvents = true;
-						process.Start();
 						output = process.StandardOutput.ReadToEnd();
 						output = output.Replace("%", string.Empty);
 
@@ -153,7 +153,6 @@ namespace IO.filesystem.unix.mac.Filesystem
 						;
 					};
 					process.EnableRaisingEvents = true;
-					process.Start();
 					output = process.StandardOutput.ReadLine();
 					process.WaitForExit();
 				}
@@ -217,6 +216,8 @@ namespace IO.filesystem.unix.mac.Filesystem
 			cmd.ErrorDataReceived += p_ErrorDataReceived;
 			log.Debug ("Starting process: "+cmd.StartInfo.FileName+" '"+cmd.StartInfo.Arguments+"'");
 			cmd.Start();
+			cmd.BeginOutputReadLine();
+			cmd.BeginErrorReadLine();
 			cmd.WaitForExit();
 		}
 
@@ -299,6 +300,8 @@ namespace IO.filesystem.unix.mac.Filesystem
 			
 			log.Debug ("Starting process: "+cmd.StartInfo.FileName+" '"+cmd.StartInfo.Arguments+"'");
 			cmd.Start();
+			cmd.BeginOutputReadLine();
+			cmd.BeginErrorReadLine();
 			cmd.WaitForExit();
 		}
 
@@ -331,6 +334,8 @@ namespace IO.filesystem.unix.mac.Filesystem
 			
 			log.Debug ("Starting process: "+cmd.StartInfo.FileName+" '"+cmd.StartInfo.Arguments+"'");
 			cmd.Start();
+			cmd.BeginOutputReadLine();
+			cmd.BeginErrorReadLine();
 			cmd.WaitForExit();
 		}
 
@@ -372,6 +377,8 @@ namespace IO.filesystem.unix.mac.Filesystem
 				
 				log.Debug ("Starting process: "+cmd.StartInfo.FileName+" '"+cmd.StartInfo.Arguments+"'");
 				cmd.Start();
+				cmd.BeginOutputReadLine();
+				cmd.BeginErrorReadLine();
 				cmd.WaitForExit();
 
 				cmd = new Process();
@@ -385,6 +392,8 @@ namespace IO.filesystem.unix.mac.Filesystem
 
 				log.Debug ("Starting process: "+cmd.StartInfo.FileName+" '"+cmd.StartInfo.Arguments+"'");
 				cmd.Start();
+				cmd.BeginOutputReadLine();
+				cmd.BeginErrorReadLine();
 				cmd.WaitForExit();
 			}
 			else
@@ -400,6 +409,8 @@ namespace IO.filesystem.unix.mac.Filesystem
 				cmd.ErrorDataReceived += p_ErrorDataReceived;
 				log.Debug ("Starting process: "+cmd.StartInfo.FileName+" '"+cmd.StartInfo.Arguments+"'");
 				cmd.Start();
+				cmd.BeginOutputReadLine();
+				cmd.BeginErrorReadLine();
 				cmd.WaitForExit();
 			}
 		}
@@ -444,6 +455,8 @@ namespace IO.filesystem.unix.mac.Filesystem
 				
 				log.Debug ("Starting process: "+cmd.StartInfo.FileName+" '"+cmd.StartInfo.Arguments+"'");
 				cmd.Start();
+				cmd.BeginOutputReadLine();
+				cmd.BeginErrorReadLine();
 				cmd.WaitForExit();
 			}
 		}
