@@ -29,6 +29,7 @@ namespace IO.filesystem.unix.mac.Watcher
 		public int MaxRetriesOnError { get; set; }
 
 		private bool loopIsRunning;
+		private object loopToken;
         IRootlessPathFactory pathFactory;
 
 		/// <summary>
@@ -86,6 +87,8 @@ namespace IO.filesystem.unix.mac.Watcher
 						// FSEvents delivers callbacks on the run loop it is scheduled with, so a
 						// dedicated thread owns a run loop that lives for as long as loopIsRunning
 						// stays true.
+						object token = new object ();
+						loopToken = token;
 						NSThread.Start (() => {
 							using (new NSAutoreleasePool ()) {
 								loopIsRunning = true;
@@ -95,7 +98,7 @@ namespace IO.filesystem.unix.mac.Watcher
 								// Signals only after runningLoop is assigned, so the waiting
 								// caller never schedules the stream on a null loop.
 								objE.Set ();
-								while (loopIsRunning) {
+								while (loopIsRunning && loopToken == token) {
 									try {
 										// Runs in one-second slices so the loop sees loopIsRunning
 										// turn false within about a second of TearDown.
@@ -109,7 +112,9 @@ namespace IO.filesystem.unix.mac.Watcher
 
 								// Cleared after the loop exits so a stopped thread's run loop is
 								// not reused.
-								runningLoop = null;
+								if (loopToken == token) {
+									runningLoop = null;
+								}
 							}
 						});
 						// Blocks until the new thread has published its run loop.
