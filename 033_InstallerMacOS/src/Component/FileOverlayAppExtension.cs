@@ -39,7 +39,7 @@ namespace Installer.MacOS.Component
 			string result = com.Run();
 			// Counts as installed only when pluginkit lists the bundled CFBundleVersion, so a
 			// version change triggers a new registration.
-			return result.Contains(InstalledVersion.ToString());
+			return result != null && result.Contains(InstalledVersion.ToString());
 		}
 
 		private void RunInstall()
