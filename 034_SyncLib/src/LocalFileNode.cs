@@ -47,7 +47,11 @@ namespace SyncLib
             {
             // Unix seconds are cast to int, so dates past the year 2038 overflow.
             get => (int)new DateTimeOffset(Info.CreationTimeUtc).ToUnixTimeSeconds();
-            set => fileSystem.File.SetCreationTimeUtc(this.Path.Absolute, DateTimeOffset.FromUnixTimeSeconds(value).DateTime);
+            set
+                {
+                fileSystem.File.SetCreationTimeUtc(this.Path.Absolute, DateTimeOffset.FromUnixTimeSeconds(value).DateTime);
+                Info?.Refresh();
+                }
             }
 
         public override bool Hidden
@@ -66,6 +70,7 @@ namespace SyncLib
                     {
                     fileSystem.File.SetAttributes(this.Path.Absolute, attributes & ~FileAttributes.Hidden);
                     }
+                Info?.Refresh();
                 }
             }
 
@@ -104,7 +109,11 @@ namespace SyncLib
                 }
             // Unlike the other setters, this writes through the static File class and not through
             // the injected file system.
-            set => File.SetLastWriteTimeUtc(this.Path.Absolute, SyncLib.Utilities.UnixTimeStamp.UnixTimeToDateTime(value));
+            set
+                {
+                File.SetLastWriteTimeUtc(this.Path.Absolute, SyncLib.Utilities.UnixTimeStamp.UnixTimeToDateTime(value));
+                Info?.Refresh();
+                }
             }
 
         public override string Hash
