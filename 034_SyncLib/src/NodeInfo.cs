@@ -118,12 +118,12 @@ namespace SyncLib
             return true;
             }
         /// <summary>
-        /// Includes ReadOnly and Hidden, which Equals ignores, so two equal nodes with different
-        /// flags hash differently; keep this in mind when using nodes as dictionary keys.
+        /// Leaves out ReadOnly and Hidden, as Equals does, so two equal nodes with different
+        /// flags hash alike and can be used as dictionary keys.
         /// </summary>
         public override Int32 GetHashCode()
             {
-            return ((((((17 * 23 ^ this.Path.Parent.GetHashCode()) * 23 ^ this.Path.Relative.GetHashCode()) * 23 ^ this.Type.GetHashCode()) * 23 ^ this.ReadOnly.GetHashCode()) * 23 ^ this.Path.Absolute.GetHashCode()) * 23 ^ this.Path.Key.GetHashCode()) * 23 ^ this.Hidden.GetHashCode();
+            return (((17 * 23 ^ this.Path.Parent.GetHashCode()) * 23 ^ this.Path.Relative.GetHashCode()) * 23 ^ this.Type.GetHashCode()) * 23 ^ this.Path.Absolute.GetHashCode() * 23 ^ this.Path.Key.GetHashCode();
             }
         /// <inheritdoc />
         public override string ToString()
