@@ -12,11 +12,10 @@ namespace SyncLib
     public class RemoteDirectoryNode : DirectoryNode, IRemoteDirectoryNode
         {
         /// <summary>
-        /// pNode.Path is read in the base call, so the null check below can never help: a null
-        /// pNode throws first.
+        /// A null pNode, as given when deserializing, starts from an empty relative path.
         /// </summary>
         [JsonConstructor]
-        public RemoteDirectoryNode(IDirectoryNode pNode) : base(new RemoteRootNode(), pNode.Path.Relative)
+        public RemoteDirectoryNode(IDirectoryNode pNode) : base(new RemoteRootNode(), pNode?.Path.Relative ?? "")
             {
             if (pNode != null)
                 {
