@@ -24,7 +24,7 @@ namespace DB.Client.Repository
 
         /// <summary>
         /// Only accounts in pAccounts count. An empty account list yields an empty result. Ordering
-        /// uses the AccessType string, so the order is alphabetical, not by enum value.
+        /// uses the access type enum value, not the AccessType string.
         /// </summary>
         public List<Permission> GetHighestPermissionsForWorkspaceAndAccounts(Workspace pWorkspace, List<Account> pAccounts)
         {
@@ -44,7 +44,8 @@ namespace DB.Client.Repository
             {
                 members.Add(
                     qPermission.Where(p => p.Path == path) // use only the right entries for the path
-                               .OrderByDescending(p => p.AccessType) // order by access type
+                               .AsEnumerable()
+                               .OrderByDescending(p => p.GetAccessType()) // order by access type
                                .First() // take the first entry, it has the highest AccessType
                 );
             }
