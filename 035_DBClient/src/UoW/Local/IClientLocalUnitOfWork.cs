@@ -3,9 +3,9 @@ using DB.UnifOfWork;
 
 namespace DB.Client.UoW.Local {
     /// <summary>
-    /// Groups the local repositories. Unlike the roaming one it is not IDisposable.
+    /// Groups the local repositories. Like the roaming one it is an IUnitOfWork.
     /// </summary>
-    public interface IClientLocalUnitOfWork {
+    public interface IClientLocalUnitOfWork : IUnitOfWork {
         IAccountRepository Accounts { get; }
         IAclRepository Acls { get; }
         ILocalReplicaRepository LocalReplicas { get; }
