@@ -455,7 +455,7 @@ namespace Utilities.ErrorReporting
             objRequest.UserAgent = ".NET browser";
             objRequest.Method = "POST";
             // The boundary given here must be the same one used to build the body.
-            objRequest.ContentType = "multipart/form-data, boundary=" + m_strBoundary;
+            objRequest.ContentType = "multipart/form-data; boundary=" + m_strBoundary;
             objRequest.Timeout = m_iTimeOut; // 30 seconds
             objRequest.KeepAlive = false;
             // Expect100Continue is turned off so the body is sent at once, without waiting for the
