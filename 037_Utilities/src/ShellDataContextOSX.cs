@@ -627,7 +627,7 @@ namespace Utilities
                             conn.Open();
                             using (var dbContextTransaction = conn.BeginTransaction(IsolationLevel.Serializable))
                             {
-                                // A throw in any loop before the settings block skips the commit
+                                // A throw in any loop skips the commit
                                 // and ClearCache, so the pending lists stay as they are for the
                                 // next call.
                                 foreach (var item in _workspacesAdded)
@@ -730,12 +730,9 @@ namespace Utilities
                                 }
                                 catch
                                 {
+                                    throw;
                                 }
-                                finally
-                                {
-                                    // Commit runs whether or not the settings block threw.
-                                    dbContextTransaction.Commit();
-                                }
+                                dbContextTransaction.Commit();
                             }
                             // Pending lists are emptied only after a commit, so edits made after
                             // this point are recorded for the next save.
