@@ -460,22 +460,19 @@ namespace Utilities
 			{
 				Log.Error("Query Failed. Retrying " + iRetry + " more times.");
 				// With iRetry = 5 a query is tried up to 6 times, with 500 ms between tries, which
-				// adds up to about 2.5 s of waiting. The retry goes through the overload that
-				// opens its own connection, so it runs outside the caller's connection and
-				// transaction.
+				// adds up to about 2.5 s of waiting. The retry runs on the caller's connection.
 				if (iRetry > 0)
 				{
 					System.Threading.Thread.Sleep(500);
 					Log.Info("Retrying failed query...");
-					return getDataList(iRetry - 1, sql, args);
+					return getDataList(objConnection, iRetry - 1, sql, args);
 				}
 				else
 				{
-					// When the retries run out, the error is reported and an empty list is
-					// returned instead of throwing. Callers cannot tell this apart from a query
-					// that matched no rows.
+					// When the retries run out, the error is reported and rethrown, so callers
+					// can tell it apart from a query that matched no rows.
 					DaldeNor.Singleton<ErrorReportManager>.Instance.Report(LogCode.SQLITE_QUERY_FAIL, string.Format("Query failed: {0}{1}{0}With parameters: {2}{0}. Retrying doesn't help: query really failed. The DashBoard might show incorrect results.", Environment.NewLine, sql, concat(args)), err);
-					return new List<Dictionary<string, string>>();
+					throw;
 				}
 			}
 		}
@@ -486,9 +483,16 @@ namespace Utilities
 			{
 				using (var objConnection = setupConnection(Table.ConnectionString))
 				{
-					var list = getDataList(objConnection, iRetry, sql, args);
-					objConnection.Close();
-					return list;
+					try
+					{
+						var list = getDataList(objConnection, iRetry, sql, args);
+						objConnection.Close();
+						return list;
+					}
+					catch (Exception)
+					{
+						return new List<Dictionary<string, string>>();
+					}
 				}
 			}
 		}
@@ -505,7 +509,14 @@ namespace Utilities
 			{
 				using (var objConnection = setupConnection(Table.ConnectionString))
 				{
-					i = executeNonQuery(objConnection, iRetry, sql, args);
+					try
+					{
+						i = executeNonQuery(objConnection, iRetry, sql, args);
+					}
+					catch (Exception)
+					{
+						i = 0;
+					}
 					objConnection.Close();
 				}
 			}
@@ -543,10 +554,10 @@ namespace Utilities
 				}
 				else
 				{
-					// After the last retry the error is reported and 0 is returned rather than
-					// throwing, so a caller's transaction goes on to Commit.
+					// After the last retry the error is reported and rethrown, so a caller's
+					// transaction is rolled back.
 					DaldeNor.Singleton<ErrorReportManager>.Instance.Report(LogCode.SQLITE_NON_QUERY_FAIL, string.Format("SERIOUS: Non query failed: {0}{1}{0}With parameters: {2}{0}. Retrying doesn't help: query really failed. The Database might be in an inconsistent state.", Environment.NewLine, sql, concat(args)), err);
-					return 0;
+					throw;
 				}
 			}
 		}
@@ -639,8 +650,15 @@ namespace Utilities
 				using (var objConnection = setupConnection(Table.ConnectionString))
 				{
 					// The transaction-free form: each call gets its own connection, which is
-					// disposed on return.
-					return search(objConnection, Where, args);
+					// disposed on return. A query that keeps failing yields no rows here.
+					try
+					{
+						return search(objConnection, Where, args);
+					}
+					catch (Exception)
+					{
+						return new List<Dictionary<string, string>>();
+					}
 				}
 			}
 		}
@@ -731,8 +749,16 @@ namespace Utilities
 			{
 				using (var objConnection = setupConnection(Table.ConnectionString))
 				{
-					var result = getByID(objConnection, ID);
-					return result;
+					try
+					{
+						var result = getByID(objConnection, ID);
+						return result;
+					}
+					catch (Exception)
+					{
+						// A lookup that keeps failing gives the same all-empty row as a missing one.
+						return Columns.ToDictionary(col => col, col => string.Empty);
+					}
 				}
 			}
 		}
