@@ -204,10 +204,15 @@ namespace Connection.WebSocketSharp.Client
                         {
                             try
                             {
-                                // The ping result is ignored; only exceptions raise Disconnected
-                                // and close. A NullReferenceException is taken to mean the client
+                                // A failed ping or an exception raises Disconnected
+                                // and closes. A NullReferenceException is taken to mean the client
                                 // was already closed.
-                                Ping();
+                                if (!Ping())
+                                {
+                                    Disconnected?.Invoke(this, "KeepAlive ping received no pong.");
+                                    Close();
+                                    return;
+                                }
 
                                 // Reset the timer
                                 _objKeepAliveMonitor?.Reset();
