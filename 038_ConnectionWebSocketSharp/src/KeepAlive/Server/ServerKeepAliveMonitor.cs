@@ -116,7 +116,7 @@ namespace Connection.WebSocketSharp.KeepAlive.Server
         private void RemoveConnection(IClientConnection client)
         {
             expirations.TryRemove(client.ID, out SyncConnectionExpiration removedTime);
-            if (expirations.IsEmpty && keepAliveTimer.Enabled)
+            if (expirations.IsEmpty && keepAliveTimer?.Enabled == true)
                 Stop();
         }
 
