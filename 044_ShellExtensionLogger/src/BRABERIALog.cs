@@ -40,8 +40,8 @@ namespace ShellExtension.Logger
                 using (EventLog evtLog = new EventLog("Application"))
                 {
                     evtLog.Source = "Application";
-                    // Recorded as Information with event ID 101 and category 1.
-                    evtLog.WriteEntry(string.Format("{0}", r), EventLogEntryType.Information, 101, 1);
+                    // Recorded as Error with event ID 101 and category 1.
+                    evtLog.WriteEntry(string.Format("{0}{1}{2}", errormessage, Environment.NewLine, r), EventLogEntryType.Error, 101, 1);
 
 
                 }
