@@ -96,8 +96,8 @@ namespace SyncLib.Archive
 
         /// <summary>
         /// Runs at most one load at a time; a second caller blocks on the lock and then sees
-        /// IsLoaded and does nothing. If the inner Load throws, IsLoading stays true, and every
-        /// later CacheAvailable call picks the cache.
+        /// IsLoaded and does nothing. If the inner Load throws, IsLoading is still cleared, so later
+        /// CacheAvailable calls fall back to the database.
         /// </summary>
         public void Load()
         {
@@ -109,8 +109,14 @@ namespace SyncLib.Archive
                     // for the cache instead of writing to the database while the cache is being
                     // filled.
                     IsLoading = true;
-                    ((ILoadable)clientCachedArchive).Load();
-                    IsLoading = false;
+                    try
+                    {
+                        ((ILoadable)clientCachedArchive).Load();
+                    }
+                    finally
+                    {
+                        IsLoading = false;
+                    }
                 }
             }
         }
