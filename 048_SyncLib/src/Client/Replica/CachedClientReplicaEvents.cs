@@ -204,7 +204,9 @@ namespace SyncLib.Client.Replica
 
             try
             {
-                using (var work = GetPersistentUnitOfWork())
+                var work = GetPersistentUnitOfWork();
+
+                using (continuousDatabaseConnection == null ? work : null)
                 {
                     // Holding cacheLoadLock makes any access through eventCache wait until the
                     // reload has finished.
@@ -1009,10 +1011,21 @@ namespace SyncLib.Client.Replica
                             // thread do not block on writeLock.
                             if (events.Count > 1)
                             {
+                                Exception chunkError = null;
                                 foreach (var subList in events.ChunkList(events.Count / 2))
                                 {
-                                    AddRange(subList);
+                                    // A failing chunk is rethrown only after the others are tried.
+                                    try
+                                    {
+                                        AddRange(subList);
+                                    }
+                                    catch (Exception chunkEx)
+                                    {
+                                        chunkError = chunkEx;
+                                    }
                                 }
+                                if (chunkError != null)
+                                    throw chunkError;
                                 //leave this method since our only responisibility is the whole list
                                 return true;
                             }
@@ -1531,7 +1544,7 @@ namespace SyncLib.Client.Replica
                                 lastEvent = events[index_lastDeleted];
                             }
                         }
-                        else if (index_lastMoved < events.Count)
+                        else if (index_lastMoved != -1 && index_lastMoved < events.Count)
                         {
                             lastEvent = events[index_lastMoved];
                         }
@@ -1551,7 +1564,9 @@ namespace SyncLib.Client.Replica
 
                         work.Complete();
 
-                        eventCache.UpdateRange(events);
+                        eventCache.RemoveRange(events);
+
+                        eventCache.Set(lastEvent);
 
                         eventCache.SaveChanges();
 
@@ -1633,30 +1648,32 @@ namespace SyncLib.Client.Replica
         /// <returns></returns>
         public List<Event> Create(List<IClientEventInfo> eventInfoList, bool pUpdateIfExists)
         {
-
-            try
+            lock (writeLock)
             {
-                var work = GetPersistentUnitOfWork();
-
-                using (continuousDatabaseConnection == null ? work : null)
+                try
                 {
-                    var events = work.Events.Create(eventInfoList, pUpdateIfExists);
+                    var work = GetPersistentUnitOfWork();
 
-                    work.Complete();
-
-                    if (events.Count > 0)
+                    using (continuousDatabaseConnection == null ? work : null)
                     {
-                        eventCache.SetRange(events);
-                        eventCache.SaveChanges();
-                    }
+                        var events = work.Events.Create(eventInfoList, pUpdateIfExists);
 
-                    return events;
+                        work.Complete();
+
+                        if (events.Count > 0)
+                        {
+                            eventCache.SetRange(events);
+                            eventCache.SaveChanges();
+                        }
+
+                        return events;
+                    }
                 }
-            }
-            catch (Exception)
-            {
-                CachedClientReplicaEvents.log.Error("Could not add a range of events");
-                throw new EventSaveExceptions("Failed to add a range of events, these nodes cannot be synced");
+                catch (Exception)
+                {
+                    CachedClientReplicaEvents.log.Error("Could not add a range of events");
+                    throw new EventSaveExceptions("Failed to add a range of events, these nodes cannot be synced");
+                }
             }
         }
 
@@ -1672,58 +1689,61 @@ namespace SyncLib.Client.Replica
             // Rows are written and cached in chunks of at most 10000, and each chunk is committed
             // on its own. If a later chunk fails, the earlier chunks stay committed and cached.
             // For example, 25000 events go in as 10000, 10000 and 5000.
-            IEventInfo currentEventInfo = null;
-            var eventsToCreate = new List<Event>();
-            var work = GetPersistentUnitOfWork();
-
-            using (continuousDatabaseConnection == null? work : null)
+            lock (writeLock)
             {
-                try
+                IEventInfo currentEventInfo = null;
+                var eventsToCreate = new List<Event>();
+                var work = GetPersistentUnitOfWork();
+
+                using (continuousDatabaseConnection == null? work : null)
                 {
-                    foreach (var pair in eventInfoToCreate)
-                    {
-                        var key = pair.Value.PathKey;
-                        var clientInfo = pair.Value;
-
-                        if (!ignoreEvents.ContainsKey(key) || clientInfo.SyncType != ignoreEvents[key].GetSyncType())
-                        {
-                            clientInfo.SyncStatus = SyncStatus.ToSync;
-                            var dbEvent = new Event(clientInfo);
-
-                            eventsToCreate.Add(dbEvent);
-                        }
-                    }
-
                     try
                     {
-                        int tooBig = 10000;
-
-                        foreach (var data in eventsToCreate.ChunkList(tooBig))
+                        foreach (var pair in eventInfoToCreate)
                         {
-                            work.Events.AddRange(data);
-                            work.Complete();
+                            var key = pair.Value.PathKey;
+                            var clientInfo = pair.Value;
 
-                            if (data.Count > 0)
+                            if (!ignoreEvents.ContainsKey(key) || clientInfo.SyncType != ignoreEvents[key].GetSyncType())
                             {
-                                eventCache.SetRange(data);
-                                eventCache.SaveChanges();
+                                clientInfo.SyncStatus = SyncStatus.ToSync;
+                                var dbEvent = new Event(clientInfo);
+
+                                eventsToCreate.Add(dbEvent);
                             }
                         }
 
+                        try
+                        {
+                            int tooBig = 10000;
+
+                            foreach (var data in eventsToCreate.ChunkList(tooBig))
+                            {
+                                work.Events.AddRange(data);
+                                work.Complete();
+
+                                if (data.Count > 0)
+                                {
+                                    eventCache.SetRange(data);
+                                    eventCache.SaveChanges();
+                                }
+                            }
+
+                        }
+                        catch (Exception)
+                        {
+                            CachedClientReplicaEvents.log.Error("Failed to create events [EVENT] should fulll sync");
+                            throw;
+                        }
+
+                        return eventsToCreate;
                     }
                     catch (Exception)
                     {
-                        CachedClientReplicaEvents.log.Error("Failed to create events [EVENT] should fulll sync");
-                        throw;
+                        CachedClientReplicaEvents.log.Error("Could not createAndExclude a range of events");
+                        string currentEvent = currentEventInfo != null ? $" current event is {currentEventInfo.ToString()}" : "";
+                        throw new EventSaveExceptions("Failed to createAndExclude a range of events, these nodes cannot be synced " + currentEvent);
                     }
-
-                    return eventsToCreate;
-                }
-                catch (Exception)
-                {
-                    CachedClientReplicaEvents.log.Error("Could not createAndExclude a range of events");
-                    string currentEvent = currentEventInfo != null ? $" current event is {currentEventInfo.ToString()}" : "";
-                    throw new EventSaveExceptions("Failed to createAndExclude a range of events, these nodes cannot be synced " + currentEvent);
                 }
             }
         }
