@@ -90,8 +90,8 @@ namespace SyncLib.Client.Replica
         }
         /// <summary>
         /// Runs every incoming event through EventHelperOverrideNew, which decides whether it
-        /// creates, replaces or deletes an event. The shared dictionaries are keyed by path only,
-        /// so a later result for the same path overwrites an earlier one.
+        /// creates, replaces or deletes an event. The result dictionaries are keyed by path and sync
+        /// type, the processed events by path only, so a later result overwrites an earlier one.
         /// </summary>
         protected Dictionary<string, Event> AddEventToCorrectLists(List<Event> pEvents, ref Dictionary<string, EventSyncTypeLink> dbEvents, ref Dictionary<string, Event> processedEvents, ref Dictionary<string, Event> eventsToSave, ref Dictionary<string, Event> eventsToDelete, ref Dictionary<string, Event> eventsToUpdate)
         {
@@ -112,35 +112,24 @@ namespace SyncLib.Client.Replica
 
                     // Deletions and in-place updates are only queued for events that already exist
                     // in the store; results that touch only this batch need no store call.
+                    // A path can hold one event per sync type, so these lists are keyed by both.
                     if (res.Deleted != null && res.IsDatabaseEvent) {
-                        if (!eventsToDelete.Any(e => e.Key == res.Deleted.Path && e.Value.GetSyncType() == res.Deleted.GetSyncType())) {
-                            eventsToDelete.Add(res.Deleted.Path, res.Deleted);
-                        } else {
-                            eventsToDelete[res.Deleted.Path] = res.Deleted;
-                        }
+                        eventsToDelete[res.Deleted.Path + res.Deleted.GetSyncType()] = res.Deleted;
                     }
                     
                     if (res.Updated != null && res.IsDatabaseEvent) {
-                        if (!eventsToUpdate.Any(e => e.Key == res.Updated.Path && e.Value.GetSyncType() == res.Updated.GetSyncType())) {
-                            eventsToUpdate.Add(res.Updated.Path, res.Updated);
-                        } else {
-                            eventsToUpdate[res.Updated.Path] = res.Updated;
-                        }
-                    } else if (res.Updated != null && eventsToSave.Any(e => e.Key == res.Updated.Path && e.Value.GetSyncType() == res.Updated.GetSyncType())) {
-                        eventsToSave[res.Updated.Path] = res.Updated;
+                        eventsToUpdate[res.Updated.Path + res.Updated.GetSyncType()] = res.Updated;
+                    } else if (res.Updated != null && eventsToSave.ContainsKey(res.Updated.Path + res.Updated.GetSyncType())) {
+                        eventsToSave[res.Updated.Path + res.Updated.GetSyncType()] = res.Updated;
                     }
                     
                     if (res.New != null) {
-                        if (!eventsToSave.Any(e => e.Key == res.New.Path && e.Value.GetSyncType() == res.New.GetSyncType())) {
-                            eventsToSave.Add(res.New.Path, res.New);
-                        } else {
-                            eventsToSave[res.New.Path] = res.New;
-                        }
+                        eventsToSave[res.New.Path + res.New.GetSyncType()] = res.New;
                     }
 
                     Event evnt2 = res.GetProcessedEvent();
                     if (!res.NothingToDo) {
-                        if (!processedEvents.Any(e => e.Key == evnt2.Path && e.Value.GetSyncType() == evnt2.GetSyncType())) {
+                        if (!processedEvents.ContainsKey(evnt2.Path)) {
                             processedEvents.Add(evnt2.Path, evnt2);
                         } else {
                             processedEvents[evnt2.Path] = evnt2;
@@ -199,13 +188,12 @@ namespace SyncLib.Client.Replica
             return success;
         }
         /// <summary>
-        /// Only the events of the last chunk are returned, because each chunk's result replaces the
-        /// previous one.
+        /// The saved events of every chunk are returned together.
         /// </summary>
         public IEnumerable<Event> HandleEvents(List<INodeEvent> nodeEvents)
         {
             creatingEvents = true;
-            IEnumerable<Event> events = new List<Event>();
+            List<Event> events = new List<Event>();
             if (nodeEvents.Count > 0)
             {
                 // Node events flagged SkipEventCreation are removed from the caller's list itself.
@@ -225,7 +213,7 @@ namespace SyncLib.Client.Replica
                     eventInfo.HighPriority = false;
                     processedEvents.Add(new Event(eventInfo));
                 }
-                events = SaveEvents(processedEvents);
+                events.AddRange(SaveEvents(processedEvents));
             }
             creatingEvents = false;
             return events;
