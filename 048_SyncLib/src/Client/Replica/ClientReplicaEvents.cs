@@ -559,10 +559,21 @@ namespace SyncLib.Client.Replica
                             // recursive call fetches its own unit and calls Complete for its own
                             // part.
                             var chunks = events.ChunkList(events.Count / 2);
+                            Exception chunkError = null;
                             foreach (var c in chunks)
                             {
-                                AddRange(c);
+                                // A failing part is rethrown only after the others are tried.
+                                try
+                                {
+                                    AddRange(c);
+                                }
+                                catch (Exception chunkEx)
+                                {
+                                    chunkError = chunkEx;
+                                }
                             }
+                            if (chunkError != null)
+                                throw chunkError;
                         }
                         else
                         {
@@ -862,6 +873,7 @@ namespace SyncLib.Client.Replica
                         // Events are staged as one batch only after every info has passed the
                         // checks above, so one rejected info leaves none staged.
                         handler.Events.AddRange(events);
+                        handler.Complete();
                     }
                     catch (Exception)
                     {
