@@ -252,9 +252,10 @@ namespace SyncLib.Client.Replica
         /// <param name="pEvent">P event.</param>
         private void DeleteEvent(Event pEvent)
         {
-            // Removal is keyed by path only, so it also drops whatever ProcessedEvents holds for
-            // that path, whatever its sync type.
-            if (this._desc.ProcessedEvents.ContainsKey(pEvent.Path))
+            // Removal is keyed by path and only drops what ProcessedEvents holds for that path
+            // when its sync type matches.
+            if (this._desc.ProcessedEvents.ContainsKey(pEvent.Path)
+                && this._desc.ProcessedEvents[pEvent.Path].GetSyncType() == pEvent.GetSyncType())
             {
                 this._desc.ProcessedEvents.Remove(pEvent.Path);
             }
