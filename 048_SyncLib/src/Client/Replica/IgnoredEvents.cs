@@ -173,13 +173,24 @@ namespace SyncLib.Client.Replica
                          if (events.Count > 1)
                         {
                             
+                            Exception chunkError = null;
                             foreach (var list in events.ChunkList(events.Count/2))
                             {
-                                // The retry's return value is not checked. A failing part throws
-                                // EventSaveExceptions, which the outer catch wraps again.
-                                AddRange(list);
+                                // The retry's return value is not checked. A failing part's
+                                // EventSaveExceptions is held until the other parts are tried,
+                                // then rethrown, and the outer catch wraps it again.
+                                try
+                                {
+                                    AddRange(list);
+                                }
+                                catch (Exception chunkEx)
+                                {
+                                    chunkError = chunkEx;
+                                }
                    
                             }
+                            if (chunkError != null)
+                                throw chunkError;
                         }
                         else
                         {
