@@ -204,8 +204,8 @@ namespace SyncLib.FileSystem
 
           if (n != null)
           {
-            // File events are also tagged SyncPathType.Directory, the same as directory events.
-            var e = new NodeEvent(n, nodeEvent.EventType, SyncPathType.Directory, nodeEvent.IsRenameCandidate, nodeEvent.SkipEventCreation);
+            // File events are tagged SyncPathType.File.
+            var e = new NodeEvent(n, nodeEvent.EventType, SyncPathType.File, nodeEvent.IsRenameCandidate, nodeEvent.SkipEventCreation);
             res.Add(e);
           }
         }
