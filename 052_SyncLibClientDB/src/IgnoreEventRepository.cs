@@ -69,6 +69,7 @@ namespace SyncLib.Client.DB
                     {
                         var mEvent = new Event(info);
                         var ignoredEvent = new IgnoredEvent(mEvent);
+                        ignoredEvent.CloneMembersFrom(path, info);
                         this.Add(ignoredEvent);
                         yield return ignoredEvent;
                     }
