@@ -58,7 +58,7 @@ namespace SyncLib.Client.DB
         {
             // Deletes descendants through a LIKE prefix match on key plus separator. The node
             // itself is deleted next, by exact key.
-            Context.ExecuteSqlCommand($"DELETE FROM Nodes WHERE PathKey like @pathkey;", new SqliteParameter("@pathkey", pPathKey + System.IO.Path.DirectorySeparatorChar+"%"));
+            Context.ExecuteSqlCommand($"DELETE FROM Nodes WHERE PathKey like @pathkey ESCAPE '!';", new SqliteParameter("@pathkey", pPathKey.Replace("!", "!!").Replace("%", "!%").Replace("_", "!_") + System.IO.Path.DirectorySeparatorChar+"%"));
             DeleteByPathKey(pPathKey, pWorkspaceName);
         }
 
