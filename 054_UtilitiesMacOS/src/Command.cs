@@ -34,14 +34,13 @@ namespace Utilities.MacOS
 
             var result = "";
 
-            using (var process = Process.Start(processStartInfo))
+            using (var process = new Process { StartInfo = processStartInfo })
             {
 
                 process.Exited += (sender, e) => { };
 
                 process.EnableRaisingEvents = true;
-                // Process.Start above already launched the process; this call starts the same
-                // configured process again.
+                // Starts the configured process.
                 process.Start();
 
                 if (WaitForExit)
