@@ -230,7 +230,10 @@ namespace Utilities.MacOS
         {
             // These flags are part of MacOS 10.13
             FSEventStreamEventFlags pFlags = pFilesystemEvent.Flags;
-            if (pFlags.HasFlag(FSEventStreamEventFlags.ItemCreated))
+            if (pFlags.HasFlag(FSEventStreamEventFlags.ItemCreated)
+                && !(pFlags.HasFlag(FSEventStreamEventFlags.ItemRemoved)
+                     && !System.IO.File.Exists(pFilesystemEvent.Path)
+                     && !System.IO.Directory.Exists(pFilesystemEvent.Path)))
             {
                 return new FilesystemEvent(GetRelativePath(pFilesystemEvent.Path), pFilesystemEvent.Path, EVENTTYPE_NEW);
             }
