@@ -324,9 +324,9 @@ namespace SyncLib.FilesystemChanges
 
             if (disposing)
             {
-                _watcher.Dispose();
-                _dispatcher.Dispose();
-                _unhandledFileSystemEvents.Dispose();
+                _watcher?.Dispose();
+                _dispatcher?.Dispose();
+                _unhandledFileSystemEvents?.Dispose();
             }
             disposed = true;
 
