@@ -100,13 +100,16 @@ namespace SyncLib.FilesystemChanges
         {
             try
             {
-                IClientUnitOfWork unitOfWork = GetPersistentUnitOfWork();
-                // A null using resource is allowed. The unit is disposed here only when it was
-                // created for this call, and the continuous one stays open until
-                // CloseContinuousDatabaseConnection.
-                using ((continuousDatabaseConnection == null) ? unitOfWork : null)
+                lock (uowLock)
                 {
-                    return unitOfWork.UnhandledFileSystemEvents.GetAll().ToList();
+                    IClientUnitOfWork unitOfWork = GetPersistentUnitOfWork();
+                    // A null using resource is allowed. The unit is disposed here only when it was
+                    // created for this call, and the continuous one stays open until
+                    // CloseContinuousDatabaseConnection.
+                    using ((continuousDatabaseConnection == null) ? unitOfWork : null)
+                    {
+                        return unitOfWork.UnhandledFileSystemEvents.GetAll().ToList();
+                    }
                 }
             }
             catch (Exception e)
@@ -122,12 +125,15 @@ namespace SyncLib.FilesystemChanges
         {
             try
             {
-                IClientUnitOfWork unitOfWork = GetPersistentUnitOfWork();
-                using ((continuousDatabaseConnection == null) ? unitOfWork : null)
+                lock (uowLock)
                 {
-                    UnhandledFileSystemEvent result = unitOfWork.UnhandledFileSystemEvents.Create(fsEvent);
-                    unitOfWork.Complete();
-                    return result;
+                    IClientUnitOfWork unitOfWork = GetPersistentUnitOfWork();
+                    using ((continuousDatabaseConnection == null) ? unitOfWork : null)
+                    {
+                        UnhandledFileSystemEvent result = unitOfWork.UnhandledFileSystemEvents.Create(fsEvent);
+                        unitOfWork.Complete();
+                        return result;
+                    }
                 }
             }
             catch (Exception e)
@@ -144,17 +150,20 @@ namespace SyncLib.FilesystemChanges
                 // An empty list performs no creates, still calls Complete, and returns an empty
                 // list.
                 var result = new List<UnhandledFileSystemEvent>();
-                IClientUnitOfWork unitOfWork = GetPersistentUnitOfWork();
-                using ((continuousDatabaseConnection == null) ? unitOfWork : null)
+                lock (uowLock)
                 {
-                    foreach (var fsEvent in fsEvents)
+                    IClientUnitOfWork unitOfWork = GetPersistentUnitOfWork();
+                    using ((continuousDatabaseConnection == null) ? unitOfWork : null)
                     {
-                        UnhandledFileSystemEvent toCreate = unitOfWork.UnhandledFileSystemEvents.Create(fsEvent);
-                        result.Add(toCreate);
+                        foreach (var fsEvent in fsEvents)
+                        {
+                            UnhandledFileSystemEvent toCreate = unitOfWork.UnhandledFileSystemEvents.Create(fsEvent);
+                            result.Add(toCreate);
+                        }
+                        // Complete is called once after every create. If any create throws, Complete
+                        // is skipped for the whole batch.
+                        unitOfWork.Complete();
                     }
-                    // Complete is called once after every create. If any create throws, Complete
-                    // is skipped for the whole batch.
-                    unitOfWork.Complete();
                 }
                 return result;
             }
@@ -195,13 +204,16 @@ namespace SyncLib.FilesystemChanges
         {
             try
             {
-                IClientUnitOfWork uow = GetPersistentUnitOfWork();
-                using ((continuousDatabaseConnection == null) ? uow : null)
+                lock (uowLock)
                 {
-                    var UnhandledFileSystemEvents = uow.UnhandledFileSystemEvents.ClearUnhandledFileSystemEvents();
-                    uow.Complete();
+                    IClientUnitOfWork uow = GetPersistentUnitOfWork();
+                    using ((continuousDatabaseConnection == null) ? uow : null)
+                    {
+                        var UnhandledFileSystemEvents = uow.UnhandledFileSystemEvents.ClearUnhandledFileSystemEvents();
+                        uow.Complete();
 
-                    return UnhandledFileSystemEvents;
+                        return UnhandledFileSystemEvents;
+                    }
                 }
             }
             catch (Exception e)
