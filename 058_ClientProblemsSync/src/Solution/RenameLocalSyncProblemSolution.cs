@@ -96,11 +96,11 @@ namespace Client.Problems.Sync.Solution
             if (syncProblem.NodeType == NodeType.Directory)
             {
                 deletedPaths.Add(localReplica.PathFactory.CreateFromAbsolutePath(path));
-                // Each entry adds the parent directory path again, not the entry, so the list
-                // holds that directory once plus once per entry.
+                // Each entry adds its own path, so the list holds that directory once plus each
+                // of its direct entries.
                 foreach (var objectPath in Directory.GetFileSystemEntries(path))
                 {
-                    deletedPaths.Add(localReplica.PathFactory.CreateFromAbsolutePath(path));
+                    deletedPaths.Add(localReplica.PathFactory.CreateFromAbsolutePath(objectPath));
                 }
 
                 // The move is skipped when the source is gone or the target already exists, and
