@@ -3,7 +3,7 @@ using Messaging.Event.EventArgs;
 namespace Sync.Messaging.Messages.Events.EventArgs
 {
     /// <summary>
-    /// The WorkspaceName property is never set by the constructor, which hands the name only to the
+    /// The WorkspaceName property is set by the constructor, which also hands the name to the
     /// base class.
     /// </summary>
     public class WorkspaceUpdatedArgs : MessageEventArgs
@@ -18,7 +18,7 @@ namespace Sync.Messaging.Messages.Events.EventArgs
 
         public WorkspaceUpdatedArgs(string workspaceName) : base(workspaceName)
         {
-
+            _strWorkspaceName = workspaceName;
         }
     }
 }
