@@ -150,9 +150,8 @@ namespace Client.Vault.Offline
                     {
                         if (!fileNodeL.Equals(fileNodeR))
                         {
-                            // Holds the node from the looped side. That is the archive node when
-                            // the archive is the smaller map, and the disk node otherwise.
-                            modified.Add(kvPair.Value);
+                            // Always holds the disk node, whichever side is looped.
+                            modified.Add(loopingOnArchive ? node : kvPair.Value);
                         }
                     }
                 }
