@@ -58,14 +58,13 @@ namespace Client.Vault.Offline
         #region public methods
         public void Update(IPath path)
         {
+            // A call made while another Update is running returns at once and does not raise
+            // Updated.
+            if (System.Threading.Interlocked.CompareExchange(ref threadSafeBoolBackValue, 1, 0) != 0)
+                return;
 
             try
             {
-                // A call made while another Update is running returns at once and does not raise
-                // Updated.
-                if (IsUpdating)
-                    return;
-
                 IsUpdating = true;
 
                 var changedItems = offlineChanges.GetChanges(path);
