@@ -335,7 +335,7 @@ namespace BelnoZo.Upgrade
 
         private static SQLiteParameter ConvertToParameter(string value, int index)
         {
-            return new SQLiteParameter(string.Format("@{0}", index), System.Data.DbType.String) { Value = value };
+            return new SQLiteParameter(string.Format("@{0}", index), System.Data.DbType.String) { Value = (object)value ?? DBNull.Value };
         }
 
         /// <summary>
@@ -357,9 +357,9 @@ namespace BelnoZo.Upgrade
                 Dictionary<string, string> dictionaryRow = new Dictionary<string, string>();
                 foreach (DataColumn col in dt.Columns)
                 {
-                    // A database NULL arrives as DBNull and converts to an empty string, so NULLs
-                    // are written back as "".
-                    dictionaryRow.Add(col.ColumnName, (dr[col.ColumnName] ?? string.Empty).ToString());
+                    // A database NULL arrives as DBNull and is kept as null, so NULLs
+                    // are written back as NULL.
+                    dictionaryRow.Add(col.ColumnName, dr[col.ColumnName] == DBNull.Value ? null : dr[col.ColumnName].ToString());
                 }
                 result.Add(dictionaryRow);
             }
