@@ -26,9 +26,9 @@ public class EncFSUpgrade {
 				var lStatementList = new List<KeyValuePair<string, string>>();
 				foreach(DataRow lRow in lTable.Rows) {
 					string lVersion;
-					// A blank DataPath stops the whole loop, so rows after it get no version.
+					// A blank DataPath skips that row, so it gets no version.
 					if(string.IsNullOrEmpty(lRow["DataPath"].ToString().Trim()))
-						break;
+						continue;
 					// The .encfs6.xml file inside the data directory marks the 1.x format.
 					if(Directory.Exists(lRow["DataPath"].ToString()) && File.Exists(lRow["DataPath"] + "/.encfs6.xml")) { //check if encfs61 version or not
 						lVersion = "1.x";
