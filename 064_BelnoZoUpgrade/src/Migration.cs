@@ -152,6 +152,7 @@ namespace BelnoZo.Upgrade
                             Log.Error("Failed to get data from an table: ");
                             Log.Error(ex.Message);
                             Log.Info(ex.StackTrace);
+                            throw;
                         }
                         Log.Info("Retrieved all data from roaming, local and old database");
 
