@@ -120,6 +120,7 @@ namespace BelnoZo.Upgrade
                 sqlStatements.Add("INSERT INTO SystemIgnore(ID, FSWatcherPattern, UnisonPattern, CreationDstamp) VALUES ('84f93e01-2f52-427a-bc90-17b91ea17423','\\..*\\.swp$','Name .*.swp','1');");
                 sqlStatements.Add("DELETE FROM SystemIgnore WHERE FSWatcherPattern = '^\\$AVG';");
                 sqlStatements.Add("INSERT INTO SystemIgnore(ID, FSWatcherPattern, UnisonPattern, CreationDstamp) VALUES ('84f93e01-2f52-427a-bc90-17b91ea17424','^\\$AVG','Name $AVG','1');");
+                sqlStatements.Add("DELETE FROM SystemIgnore WHERE FSWatcherPattern = '^Quarantined Items';");
                 sqlStatements.Add("INSERT INTO SystemIgnore(ID, FSWatcherPattern, UnisonPattern, CreationDstamp) VALUES ('84f93e01-2f52-427a-bc90-17b91ea17425','^Quarantined Items','Name Quarantined Items','1');");
                 sqlInsertStatements.Add("INSERT INTO Setting(ID, Name, Value, CreationDstamp) VALUES ('e6480138-662f-41ee-8937-8e90fcd50b06', 'TrialApplicable', 'zBtR9DgDU9iZ6vi45n4aAA==', '1');");
 
