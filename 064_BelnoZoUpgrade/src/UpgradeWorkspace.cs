@@ -350,7 +350,7 @@ namespace BelnoZo.Upgrade
             try
             {
                 using (var cmd = new SQLiteCommand(
-                    "INSERT INTO Event SELECT ID, SyncType, SyncStatus, SyncDirection, HighPriority, EventType, NodeType, Path, Parent FROM event_temp",
+                    "INSERT INTO Event (ID, SyncType, SyncStatus, SyncDirection, HighPriority, EventType, NodeType, Path, Parent) SELECT ID, SyncType, SyncStatus, SyncDirection, HighPriority, EventType, NodeType, Path, Parent FROM event_temp",
                     connection))
                 {
                     cmd.ExecuteNonQuery();
@@ -358,6 +358,7 @@ namespace BelnoZo.Upgrade
             }
             catch
             {
+                throw;
             }
 
             try
