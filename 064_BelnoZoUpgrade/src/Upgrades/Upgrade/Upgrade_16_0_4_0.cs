@@ -21,10 +21,10 @@ namespace BelnoZo.Upgrade.Upgrades.Upgrade
             List<string> queries = new List<string>();
             queries.Add("BEGIN TRANSACTION;");
             queries.Add("ALTER TABLE Workspace RENAME TO Workspace_backup;");
-            // Name is UNIQUE, so duplicate names in the backup fail the copy with an error that is
-            // tolerated, and those rows are left out.
+            // Name is UNIQUE, so only the first backup row of each name is copied, and the later
+            // rows with that name are left out.
             queries.Add("CREATE TABLE Workspace (ID TEXT PRIMARY KEY NOT NULL, AllowManualRevisions TEXT NOT NULL DEFAULT 'True', AutoConnect TEXT NOT NULL DEFAULT 'True', Email2FolderOnlyAllowTeamMembers TEXT NOT NULL DEFAULT 'False', Label TEXT NOT NULL, Name TEXT UNIQUE NOT NULL, LocalReplicaID TEXT, CreationDstamp TEXT, StorageApiUrl TEXT, WebdavUrl TEXT);");
-            queries.Add("INSERT INTO Workspace (ID, AllowManualRevisions, AutoConnect, Email2FolderOnlyAllowTeamMembers, Label, Name, LocalReplicaID, CreationDstamp, StorageApiUrl, WebdavUrl) SELECT ID, AllowManualRevisions, AutoConnect, Email2FolderOnlyAllowTeamMembers, Label, Name, LocalReplicaID, CreationDstamp, StorageApiUrl, WebdavUrl FROM Workspace_backup;");
+            queries.Add("INSERT INTO Workspace (ID, AllowManualRevisions, AutoConnect, Email2FolderOnlyAllowTeamMembers, Label, Name, LocalReplicaID, CreationDstamp, StorageApiUrl, WebdavUrl) SELECT ID, AllowManualRevisions, AutoConnect, Email2FolderOnlyAllowTeamMembers, Label, Name, LocalReplicaID, CreationDstamp, StorageApiUrl, WebdavUrl FROM Workspace_backup WHERE rowid IN (SELECT MIN(rowid) FROM Workspace_backup GROUP BY Name);");
             queries.Add("COMMIT;");
             return RunQueries(queries, DatabaseType.Roaming);
         }
