@@ -10,7 +10,7 @@ namespace BelnoZo.Upgrade.Upgrades.Upgrade {
         /// </summary>
         protected override bool LocalUpgrade () { return true; }
 
-        protected override bool RoaminUpgrade () {
+        protected override bool RoamingUpgrade () {
             // Both options get the same stored value; each UPDATE changes only rows already
             // present, so a missing setting is not created.
             return RunQueries( new List<string>() {
