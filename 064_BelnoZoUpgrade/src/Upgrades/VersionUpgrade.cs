@@ -34,7 +34,7 @@ namespace BelnoZo.Upgrade.Upgrades {
         /// is not retried on the next start.
         /// </summary>
         public bool Run() {
-            bool retVal = false;
+            bool retVal = true;
             if(this.VersionInfo.RoamingVersion < this.GetVersion()) {
                 retVal = this.RoamingUpgrade();
                 Business.Settings.RoamingDatabaseVersion = this.GetVersion();
@@ -42,8 +42,8 @@ namespace BelnoZo.Upgrade.Upgrades {
 
             if(this.VersionInfo.LocalVersion < this.GetVersion()) {
                 // Calling LocalUpgrade first keeps it running even after a roaming failure. If
-                // only the local database needs this step, retVal starts false, so the result is
-                // false even when LocalUpgrade succeeds.
+                // only the local database needs this step, retVal starts true, so the result is
+                // that of LocalUpgrade alone.
                 retVal = this.LocalUpgrade() && retVal;
                 Business.Settings.LocalDatabaseVersion = this.GetVersion();
             }
