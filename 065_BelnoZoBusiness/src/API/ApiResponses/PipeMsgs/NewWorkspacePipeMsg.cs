@@ -57,9 +57,9 @@ namespace BelnoZo.Business.API.ApiResponses.PipeMsgs
         public override string ToString()
         {
             string xml = base.ToString();
-            // This inserts the body's InnerText, not its markup, so the tags inside Body are lost
+            // This inserts the body's markup, so the tags inside Body are kept
             // when written back out.
-            string newXml = xml.Insert(xml.IndexOf(_strBodyTag) + _strBodyTag.Length + 1, (Body as XmlNode).InnerText);
+            string newXml = xml.Insert(xml.IndexOf(_strBodyTag) + _strBodyTag.Length + 1, (Body as XmlNode).InnerXml);
             return newXml;
         }
     }

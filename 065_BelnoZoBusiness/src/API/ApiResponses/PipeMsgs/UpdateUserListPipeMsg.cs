@@ -42,7 +42,7 @@ namespace BelnoZo.Business.API.ApiResponses.PipeMsgs
         public override string ToString()
         {
             string xml = base.ToString();
-            // InnerXml keeps the child markup, unlike the InnerText used by NewWorkspacePipeMsg.
+            // InnerXml keeps the child markup.
             string newXml = xml.Insert(xml.IndexOf(_strBodyTag) + _strBodyTag.Length + 1, Body.InnerXml);
             return newXml;
         }
