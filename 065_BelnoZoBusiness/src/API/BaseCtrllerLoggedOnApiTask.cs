@@ -16,6 +16,8 @@ namespace BelnoZo.Business.API
             StringArguments["Token"] = Account.Token;
         }
 
+        private bool _blnTokenRenewed;
+
         public Account Account
         {
             get
@@ -74,8 +76,9 @@ namespace BelnoZo.Business.API
         /// </summary>
         public override void handle(BaseApiResponse pResponse, string pResponseUrl)
         {
-            if (!pResponse.Success && pResponse.Status == (int)ResultCode.InvalidToken)
+            if (!pResponse.Success && pResponse.Status == (int)ResultCode.InvalidToken && !_blnTokenRenewed)
             {
+                _blnTokenRenewed = true;
              
                 // This is a request that requires a token but we seem to have used an invalid one. Request a new token and then try again.
                 LogonApiTask objLogonApiTask = ApiTaskFactory.getInstance().CreateLogonApiTask(Account);
@@ -84,8 +87,8 @@ namespace BelnoZo.Business.API
                     if (e.Response.Success)
                     {
                         this.StringArguments["Token"] = this.Account.Token;
-                        // The resend comes back through handle, so a token rejected again starts
-                        // another logon.
+                        // The resend comes back through handle; a token rejected again goes to
+                        // the normal handling.
                         this.sendAsync();
                     }
                     else
