@@ -28,18 +28,18 @@ namespace BelnoZo.Business.API
         }
 
         /// <summary>
-        /// FileserverName is set before the lookup check, but the constructor throws anyway when no
-        /// workspace matches.
+        /// FileserverName is set from the resolved workspace after the lookup check; the constructor
+        /// throws when no workspace matches.
         /// </summary>
         protected BaseStorageApiTask(string pWorkspaceName)
         {
             _objWorkspace = WorkspaceFactory.getInstance().getByName(pWorkspaceName);
-            StringArguments["FileserverName"] = pWorkspaceName;
             
             if(_objWorkspace == null)
             {
                 throw new ArgumentException("No workspace found with Name or Label " + pWorkspaceName);
             }
+            StringArguments["FileserverName"] = _objWorkspace.Name;
         }
 
 
@@ -129,14 +129,18 @@ namespace BelnoZo.Business.API
             }
         }
 
+        private bool _blnTokenRenewed;
+
         /// <summary>
-        /// Same retry as the controller task: one logon per rejection, then a resend through
-        /// sendAsync. A logon failure is reported with the logon's status and message.
+        /// Same retry as the controller task: one logon, then a resend through sendAsync; a token
+        /// rejected again goes to the normal handling. A logon failure is reported with the logon's
+        /// status and message.
         /// </summary>
         public override void handle(BaseApiResponse pResponse, string pResponseUrl)
         {
-            if (!pResponse.Success && pResponse.Status == (int)ResultCode.InvalidToken && _objAccount != null)
+            if (!pResponse.Success && pResponse.Status == (int)ResultCode.InvalidToken && _objAccount != null && !_blnTokenRenewed)
             {
+                _blnTokenRenewed = true;
                
                 // This is a request that requires a token but we seem to have used an invalid one. Request a new token and then try again.
                 LogonApiTask objLogonApiTask = ApiTaskFactory.getInstance().CreateLogonApiTask(_objAccount);
