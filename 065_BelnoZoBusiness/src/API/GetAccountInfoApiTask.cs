@@ -23,8 +23,8 @@ namespace BelnoZo.Business.API
 
 
         /// <summary>
-        /// The samlType parameter is not stored, so _samlType stays SamlType.None for every
-        /// instance.
+        /// The samlType parameter is stored in _samlType and used when a new SAML account is
+        /// created.
         /// </summary>
         public GetAccountInfoApiTask(string pToken, string pPassword, Accounts.AuthMethod authmethod, bool pExtendedInfo, string pCertKey = null, string salt = null, Accounts.SamlType samlType = Accounts.SamlType.None)
         {
@@ -32,6 +32,7 @@ namespace BelnoZo.Business.API
             _authmethod = authmethod;
             _certKey = pCertKey;
             _salt = salt;
+            _samlType = samlType;
 
             StringArguments["Task"] = "GetAccountInfo";
             StringArguments["Token"] = pToken;
