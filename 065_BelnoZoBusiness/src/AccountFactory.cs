@@ -535,9 +535,8 @@ namespace BelnoZo.Business
                 pWorkspace, WorkspaceAccessType.ReadWrite);
             foreach (Permission objPerm in objPermissions)
             {
-                // Looks up the account by the permission's own ID, so this expects a permission to
-                // share its ID with its account.
-                objAccount = GetObject(objPerm.ID);
+                // Looks up the account by the permission's account ID.
+                objAccount = GetObject(objPerm.AccountID);
                 if ((objAccount != null && objAccount.LogonStatus == pLogonStatus)
                     || pLogonStatus == LogonStatus.AnyLogonStatus)
                 {
@@ -549,7 +548,7 @@ namespace BelnoZo.Business
                 pWorkspace, WorkspaceAccessType.ReadOnly);
             foreach (Permission objPerm in objPermissions)
             {
-                objAccount = GetObject(objPerm.ID);
+                objAccount = GetObject(objPerm.AccountID);
                 if ((objAccount != null && objAccount.LogonStatus == pLogonStatus)
                     || pLogonStatus == LogonStatus.AnyLogonStatus)
                 {
