@@ -27,6 +27,10 @@ namespace BelnoZo.Business.Accounts
             // The workspace is fetched again on every call, so a rename after construction is seen
             // only if the name still matches.
             Workspace workspace = WorkspaceFactory.getInstance().getByName(this.workspaceName);
+            if (workspace == null)
+            {
+                return ret;
+            }
 
             // Logged-off accounts come back as IDs first and are then loaded in one batch through
             // GetByIDs.
@@ -51,6 +55,10 @@ namespace BelnoZo.Business.Accounts
             List<IClientAccount> ret = new List<IClientAccount>();
 
             Workspace workspace = WorkspaceFactory.getInstance().getByName(this.workspaceName);
+            if (workspace == null)
+            {
+                return ret;
+            }
 
             List<Account> accounts = AccountFactory.getInstance().getAllLoggedOnAccountsByWorkspace(workspace);
 
