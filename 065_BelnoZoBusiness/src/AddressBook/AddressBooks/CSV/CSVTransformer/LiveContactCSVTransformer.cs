@@ -47,11 +47,12 @@ namespace BelnoZo.Business.AddressBook.AddressBooks.CSV.CSVTransformer
                 {
                     arr.Add(l);
                 }
+                while (arr.Count < headerParts.Length) { arr.Add(""); }
 
                 string displayname = "";
-                // Assumes every data line has at least as many fields as the header; a quoted
+                // Data lines shorter than the header are padded with empty fields; a quoted
                 // comma inside a value shifts later columns.
-                string email = arr[MailPos];
+                string email = arr[MailPos].Trim();
                 if (!String.IsNullOrEmpty(email))
                 {
                     // Name is first, middle and last joined by spaces, e.g. "Ann", "", "Lee" gives
