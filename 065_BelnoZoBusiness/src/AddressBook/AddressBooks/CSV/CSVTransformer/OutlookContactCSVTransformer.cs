@@ -51,10 +51,11 @@ namespace BelnoZo.Business.AddressBook.AddressBooks.CSV.CSVTransformer
                 {
                     arr.Add(l);
                 }
+                while (arr.Count < headerParts.Length) { arr.Add(""); }
 
                 string displayname = "";
                 // Lines with an empty e-mail field are skipped.
-                string email = arr[MailPos];
+                string email = arr[MailPos].Trim();
                 if (!String.IsNullOrEmpty(email))
                 {
                     if (FirstnamePos != -1) { displayname += arr[FirstnamePos].Trim(); }
