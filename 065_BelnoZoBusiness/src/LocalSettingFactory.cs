@@ -63,7 +63,7 @@ namespace BelnoZo.Business
             LocalSetting vLocalSetting = getByName(sName, sValue);
             // Fetching with the new value as the default means a new or blank setting is already
             // set to that value, so the second save is skipped.
-            if (!vLocalSetting.Value.Equals(sValue))
+            if (!string.Equals(vLocalSetting.Value, sValue))
             {
                 vLocalSetting.Value = sValue;
                 Update(vLocalSetting);
