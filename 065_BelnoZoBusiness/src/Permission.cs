@@ -10,6 +10,18 @@ namespace BelnoZo.Business
     {
         private IPath path;
 
+        private string RawValue(string key)
+        {
+            try
+            {
+                return Data[key];
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+        }
+
         public Permission(Dictionary<string, string> pData) : base(pData)
         {
             FromDatabase = true;
@@ -55,7 +67,7 @@ namespace BelnoZo.Business
                 {
                     DaldeNor.Singleton<ErrorReportManager>.Instance.Report(LogCode.EXCEPTION_HANDLED, "An exception occurred when getting the AccessType value for a user. Handled by returning ReadWrite!"
                         + Environment.NewLine
-                        + " The AccessType value in the database was: \"" + Data["AccessType"].ToString() + "\"", ex);
+                        + " The AccessType value in the database was: \"" + RawValue("AccessType") + "\"", ex);
                     return WorkspaceAccessType.ReadWrite;
                 }
             }
@@ -74,7 +86,7 @@ namespace BelnoZo.Business
                 {
                     DaldeNor.Singleton<ErrorReportManager>.Instance.Report(LogCode.EXCEPTION_HANDLED, "An exception occurred when getting the AllowInvite value for a user. Handled by returning False!"
                         + Environment.NewLine
-                        + " The AllowInvite value in the database was: \"" + Data["AllowInvite"].ToString() + "\"", ex);
+                        + " The AllowInvite value in the database was: \"" + RawValue("AllowInvite") + "\"", ex);
                     return false;
                 }
             }
@@ -93,7 +105,7 @@ namespace BelnoZo.Business
                 {
                     DaldeNor.Singleton<ErrorReportManager>.Instance.Report(LogCode.EXCEPTION_HANDLED, "An exception occurred when getting the AllowFolderLink value for a user. Handled by returning False!"
                         + Environment.NewLine
-                        + " The AllowFolderLink value in the database was: \"" + Data["AllowFolderLink"].ToString() + "\"", ex);
+                        + " The AllowFolderLink value in the database was: \"" + RawValue("AllowFolderLink") + "\"", ex);
                     return false;
                 }
             }
@@ -112,7 +124,7 @@ namespace BelnoZo.Business
                 {
                     DaldeNor.Singleton<ErrorReportManager>.Instance.Report(LogCode.EXCEPTION_HANDLED, "An exception occurred when getting the AllowWidget value for a user. Handled by returning False!"
                         + Environment.NewLine
-                        + " The AllowWidget value in the database was: \"" + Data["AllowWidget"].ToString() + "\"", ex);
+                        + " The AllowWidget value in the database was: \"" + RawValue("AllowWidget") + "\"", ex);
                     return false;
                 }
             }
@@ -131,7 +143,7 @@ namespace BelnoZo.Business
                 {
                     DaldeNor.Singleton<ErrorReportManager>.Instance.Report(LogCode.EXCEPTION_HANDLED, "An exception occurred when getting the AllowEmail2Folder value for a user. Handled by returning False!"
                         + Environment.NewLine
-                        + " The AllowEmail2Folder value in the database was: \"" + Data["AllowEmail2Folder"].ToString() + "\"", ex);
+                        + " The AllowEmail2Folder value in the database was: \"" + RawValue("AllowEmail2Folder") + "\"", ex);
                     return false;
                 }
             }
