@@ -188,7 +188,7 @@ namespace BelnoZo.Business
 			// Element and field lookups throw if a child element is missing or a value does not
 			// parse; nothing here catches that.
 			var objAccount = AccountFactory.getByEmail(permissionElement.Element("Email").Value);
-			var path = permissionElement.Element("Path").Value;
+			var path = permissionElement.Element("Path").Value.Replace('\\', '/');
 
 			// Identity is the triple workspace, path and account, so a repeated import does not
 			// create duplicates.
