@@ -124,6 +124,11 @@ namespace BelnoZo.Business.Pipe
                 Password = objHeaderNode.SelectSingleNode(_strPasswordTag).InnerText;
                 LocationID = objHeaderNode.SelectSingleNode(_strLocationIDTag).InnerText;
                 CreationDstamp = objHeaderNode.SelectSingleNode(_strCreationDstampTag).InnerText;
+                System.Xml.XmlNode objTaskNode = objHeaderNode.SelectSingleNode(_strTaskTag);
+                if (objTaskNode != null)
+                {
+                    Task = objTaskNode.InnerText;
+                }
             }
             catch (Exception objE)
             {
