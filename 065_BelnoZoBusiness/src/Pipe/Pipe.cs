@@ -57,6 +57,7 @@ namespace BelnoZo.Business.Pipe
         private WebProxy _objProxy;
         private IPipeMsgHandler _objPipeHandler;
         private IPollMsgHandler _objPollHandler;
+        private readonly object _objHandlerLock = new object();
 
         /// <summary>
         /// Pipe to a specific server
@@ -97,11 +98,12 @@ namespace BelnoZo.Business.Pipe
         /// <param name="pHandler">PipeHandler</param>
         public void SendAsync(BasePipeMsg pPipeMsg, IPipeMsgHandler pHandler)
         {
-            // Only the last handler is kept. A second SendAsync on the same Pipe before the first
-            // one finishes sends the first reply to the second handler.
-            _objPipeHandler = pHandler;
+            // Each send keeps its own handler, which is set just before its completion runs.
             WebRequestWorker<BasePipeMsg, String> worker = new WebRequestWorker<BasePipeMsg, String>();
-            worker.executeOnComplete(new WebRequestWorker<BasePipeMsg, string>.CompleteDelegate(SendComplete));
+            worker.executeOnComplete(new WebRequestWorker<BasePipeMsg, string>.CompleteDelegate(delegate(string pResponseXml, Exception pEx)
+            {
+                lock (_objHandlerLock) { _objPipeHandler = pHandler; SendComplete(pResponseXml, pEx); }
+            }));
             worker.RunAsync(new WebRequestWorker<BasePipeMsg, string>.DoWorkDelegate(Send), pPipeMsg);
         }
 
@@ -213,10 +215,12 @@ namespace BelnoZo.Business.Pipe
         /// <param name="pHandler">Handler for the response</param>
         public void PollAsync(PollMsg pPollMsg, IPollMsgHandler pHandler)
         {
-            // As with sends, only one poll handler is kept per Pipe.
-            _objPollHandler = pHandler;
+            // As with sends, each poll keeps its own handler until its completion runs.
             WebRequestWorker<PollMsg, String> worker = new WebRequestWorker<PollMsg, String>();
-            worker.executeOnComplete(new WebRequestWorker<PollMsg, string>.CompleteDelegate(PollComplete));
+            worker.executeOnComplete(new WebRequestWorker<PollMsg, string>.CompleteDelegate(delegate(string pReturnXml, Exception pEx)
+            {
+                lock (_objHandlerLock) { _objPollHandler = pHandler; PollComplete(pReturnXml, pEx); }
+            }));
             worker.RunAsync(new WebRequestWorker<PollMsg, string>.DoWorkDelegate(Poll), pPollMsg);
         }
 
