@@ -79,8 +79,8 @@ namespace BelnoZo.Business.Pipe.PipeMsgs.Receive
         {
             string s = base.ToString();
 
-            // Inserts only the Body's inner text, so the child element tags are not written back.
-            s = s.Insert(s.IndexOf(BasePipeMsg._strBodyTag) + BasePipeMsg._strBodyTag.Length + 1, Body.InnerText);
+            // Inserts the Body's inner XML, so the child elements are written back as received.
+            s = s.Insert(s.IndexOf(BasePipeMsg._strBodyTag) + BasePipeMsg._strBodyTag.Length + 1, Body.InnerXml);
 
             return s;
         }
