@@ -73,9 +73,9 @@ namespace BelnoZo.Business.Pipe.PipeMsgs.Response
 
             int idx = rtn.IndexOf(_strBodyTag) + _strBodyTag.Length + 1;
 
-            // This reads Body.InnerXml, so Body must be set before ToString is called. The stored
+            // When Body is set its InnerXml is inserted; otherwise the base text is returned. The stored
             // body markup is reinserted as is, without escaping.
-            return rtn.Insert(idx, Body.InnerXml);
+            return Body == null ? rtn : rtn.Insert(idx, Body.InnerXml);
         }
     }
 }
