@@ -97,9 +97,9 @@ namespace BelnoZo.Business.Pipe.PipeMsgs.Response
 
             int idx = rtn.IndexOf(_strBodyTag) + _strBodyTag.Length + 1;
 
-            // ToString needs Body to be non-null. The body markup is inserted verbatim, so
+            // When Body is set, the body markup is inserted verbatim, so
             // WorkspaceLabel and WorkspaceName are not written separately.
-            return rtn.Insert(idx, Body.InnerXml);
+            return Body == null ? rtn : rtn.Insert(idx, Body.InnerXml);
         }
     }
 }
