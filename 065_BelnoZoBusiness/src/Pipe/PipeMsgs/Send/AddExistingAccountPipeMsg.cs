@@ -30,11 +30,11 @@ namespace BelnoZo.Business.Pipe.PipeMsgs.Send
         {
             set
             {
-                // Unlike Email, the description is stored exactly as given, so ToString writes it
-                // without escaping.
-                _strComputerDescriptionElement = value;
+                // Like Email, the description is stored escaped, so ToString writes it
+                // as XML text.
+                _strComputerDescriptionElement = EscapeXml.escapeIllegalXml(value);
             }
-            get { return _strComputerDescriptionElement; }
+            get { return EscapeXml.unEscapeIllegalXml(_strComputerDescriptionElement); }
         }
         private string _strEmailElement = "";
         private string _strComputerDescriptionElement = "";
