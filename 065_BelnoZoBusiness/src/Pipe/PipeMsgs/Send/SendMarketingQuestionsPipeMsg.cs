@@ -30,13 +30,13 @@ namespace BelnoZo.Business.Pipe.PipeMsgs.Send
 			string strReturnContents = base.ToString();
 
 			StringBuilder strbldInsertContents = new StringBuilder();
-			// Questions and answers are written without escaping. An empty dictionary inserts
+			// Questions and answers are written with XML escaping. An empty dictionary inserts
 			// nothing.
 			foreach (KeyValuePair<string, string> kvpItem in _dicMarketingQuestions)
 			{
 				strbldInsertContents.Append(string.Format("<{0}>", _strMarketingTag));
-				strbldInsertContents.Append(string.Format("<{0}>{1}</{0}>", _strMarketingQuestionTag, kvpItem.Key));
-				strbldInsertContents.Append(string.Format("<{0}>{1}</{0}>", _strMarketingAnswerTag, kvpItem.Value));
+				strbldInsertContents.Append(string.Format("<{0}>{1}</{0}>", _strMarketingQuestionTag, EscapeXml.escapeIllegalXml(kvpItem.Key)));
+				strbldInsertContents.Append(string.Format("<{0}>{1}</{0}>", _strMarketingAnswerTag, EscapeXml.escapeIllegalXml(kvpItem.Value)));
 				strbldInsertContents.Append(string.Format("</{0}>", _strMarketingTag));
 			}
 
