@@ -41,10 +41,10 @@ namespace BelnoZo.Business.Pipe.PipeMsgs.Send
 
             StringBuilder strbldInsertContents = new StringBuilder();
             
-            // The unescaped getters are used here, so stored text such as &amp; goes out as raw &
-            // in the XML. The other messages write the escaped fields instead.
-            strbldInsertContents.Append(string.Format("<{0}>{1}</{0}>", _strWorkspaceNameTag, WorkspaceName));
-            strbldInsertContents.Append(string.Format("<{0}>{1}</{0}>", _strTypeTag, Type));
+            // The escaped fields are used here, so stored text such as &amp; stays escaped
+            // in the XML, as in the other messages.
+            strbldInsertContents.Append(string.Format("<{0}>{1}</{0}>", _strWorkspaceNameTag, _strWorkspaceName));
+            strbldInsertContents.Append(string.Format("<{0}>{1}</{0}>", _strTypeTag, _strType));
 
             strReturnContents = strReturnContents.Insert(strReturnContents.IndexOf(_strBodyTag) + _strBodyTag.Length + 1, strbldInsertContents.ToString());
             return strReturnContents;
