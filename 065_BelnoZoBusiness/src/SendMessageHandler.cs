@@ -144,11 +144,11 @@ namespace BelnoZo.Business
                             // over any grant further up.
                             return permissions.Where(p => p.RelativePath == paths[i]).Any(predicate);
                         }
-                        else if (permissions.Any(p => !string.IsNullOrWhiteSpace(p.RelativePath) && p.RelativePath.EndsWith(paths[i])))
+                        else if (!string.IsNullOrEmpty(paths[i]) && permissions.Any(p => !string.IsNullOrWhiteSpace(p.RelativePath) && p.RelativePath.EndsWith(Path.DirectorySeparatorChar + paths[i])))
                         {
                             // A suffix match can only grant, not deny; when it does not grant, the
                             // walk continues upward.
-                            if (permissions.Where(p => !string.IsNullOrWhiteSpace(p.RelativePath) && p.RelativePath.EndsWith(paths[i])).Any(predicate))
+                            if (permissions.Where(p => !string.IsNullOrWhiteSpace(p.RelativePath) && p.RelativePath.EndsWith(Path.DirectorySeparatorChar + paths[i])).Any(predicate))
                             {
                                 return true;
                             }
