@@ -96,24 +96,43 @@ namespace BelnoZo.Business.ServiceMonitor
             }
             else
             {
-                if (_dicCache.ContainsKey(pService))
+                lock (_dicCache)
                 {
-                    _dicCache[pService] = pAvailabilityStatus;
-                    return;
+                    if (_dicCache.ContainsKey(pService))
+                    {
+                        _dicCache[pService] = pAvailabilityStatus;
+                        return;
+                    }
+                    _dicCache.Add(pService, pAvailabilityStatus);
                 }
-                _dicCache.Add(pService, pAvailabilityStatus);
             }
         }
 
         public AvailabilityStatus getStatus(Service pService)
         {
-            if (_dicCache.ContainsKey(pService))
+            lock (_dicCache)
             {
-                return _dicCache[pService];
+                if (_dicCache.ContainsKey(pService))
+                {
+                    return _dicCache[pService];
+                }
             }
             log.Error("Service Not Found: " + pService.ToString());
 
             return AvailabilityStatus.Unknown;
+        }
+
+        private AvailabilityStatus getCachedStatus(Service pService)
+        {
+            if (pService != Service.All)
+            {
+                return getStatus(pService);
+            }
+            lock (_dicCache)
+            {
+                List<AvailabilityStatus> lstStatuses = _dicCache.Values.Distinct().ToList();
+                return lstStatuses.Count == 1 ? lstStatuses[0] : AvailabilityStatus.Unknown;
+            }
         }
 
         //zet de status per service
@@ -232,7 +251,7 @@ namespace BelnoZo.Business.ServiceMonitor
                     objInputService = AvailabilityStatus.Unknown;
                 }
                 
-                AvailabilityStatus objCachedService = getStatus(objService);
+                AvailabilityStatus objCachedService = getCachedStatus(objService);
                 
                 if (objInputService != objCachedService)
                 {
@@ -254,8 +273,8 @@ namespace BelnoZo.Business.ServiceMonitor
                     updateCache(objService, objStatus);
                     
                 }
-                // Uses the reported status, not the tested one, to decide whether to keep polling.
-                if (objInputService != AvailabilityStatus.Available)
+                // Uses both the reported and the cached status to decide whether to keep polling.
+                if (objInputService != AvailabilityStatus.Available || getCachedStatus(objService) != AvailabilityStatus.Available)
                 {
                     
                     bolSomeServiceIsUnavailable = true; //starttimer only if at least one service is unavailable
@@ -298,9 +317,12 @@ namespace BelnoZo.Business.ServiceMonitor
             if (lstChangedServices.Contains(Service.All))
             {
                 lstChangedServices.RemoveRange(0, lstChangedServices.Count);
-                foreach (Service objService in _dicCache.Keys)
+                lock (_dicCache)
                 {
-                    lstChangedServices.Add(objService);
+                    foreach (Service objService in _dicCache.Keys)
+                    {
+                        lstChangedServices.Add(objService);
+                    }
                 }
             }
             if (lstChangedServices.Count > 0 && AvailabilityChanged != null)
