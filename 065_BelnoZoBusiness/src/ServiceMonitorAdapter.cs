@@ -283,8 +283,8 @@ namespace BelnoZo.Business
 
         /// <summary>
         /// Handles three cases: a workspace newly initialized, one no longer initialized, and one
-        /// whose storage URL moved. Each branch returns, so only the first workspace that needs a
-        /// change is handled per call.
+        /// whose storage URL moved. Each branch moves on to the next workspace, so every workspace
+        /// that needs a change is handled per call.
         /// </summary>
         protected virtual void WorkspaceFactory_ObjectsUpdated(List<Workspace> arrObjects)
         {
@@ -309,7 +309,7 @@ namespace BelnoZo.Business
 
                     _dicCache[objNewServer].Add(objWorkSpace);
 
-                    return;
+                    continue;
                 }
                 else if (objServer != null && !getWorkSpaceFactory().getInitialized().Contains(objWorkSpace))//remove
                 {
@@ -320,7 +320,7 @@ namespace BelnoZo.Business
                         _objServiceMonitor.remove(objServer);
                     }
 
-                    return;
+                    continue;
                 }
                 else if (objServer != null && getWorkSpaceFactory().getInitialized().Contains(objWorkSpace) && !(new Uri(objWorkSpace.StorageApiUrl)).Equals(objServer.ApiUrl))//switch
                 {
@@ -333,17 +333,16 @@ namespace BelnoZo.Business
                         bolShutDownServer = true;
                     }
 
-                    // When the old server still has other workspaces, objServer stays the old
-                    // server, so the workspace goes back into the old list rather than onto the
-                    // new URL.
-                    if (bolShutDownServer)
+                    // The workspace always moves onto the server for its new URL; addServer hands
+                    // back the registered server when that URL is already known.
+                    objServer = _objServiceMonitor.addServer(new Uri(objWorkSpace.StorageApiUrl), "Storage" + (_intStorageCounter++), _intInterval);
+                    if (!_dicCache.ContainsKey(objServer))
                     {
-                        objServer = _objServiceMonitor.addServer(new Uri(objWorkSpace.StorageApiUrl), "Storage" + (_intStorageCounter++), _intInterval);
                         _dicCache.Add(objServer, new List<Workspace>());
                     }
 
                     _dicCache[objServer].Add(objWorkSpace);
-                    return;
+                    continue;
                 }
             }
         }
