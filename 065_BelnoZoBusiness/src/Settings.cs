@@ -179,8 +179,9 @@ namespace BelnoZo.Business
                             Log.Error(ex.Message);
                             Log.Info(ex.StackTrace);
                             // Creation errors are logged and rethrown as ArgumentException with
-                            // the original as inner exception. The cached path stays set, so a
-                            // later read skips this block and returns the path.
+                            // the original as inner exception. The cached path is cleared, so a
+                            // later read runs this block again.
+                            _strRoamingDatabasePath = "";
                             throw new ArgumentException("Roaming Database not found", ex);
                         }
 
@@ -189,6 +190,7 @@ namespace BelnoZo.Business
                         if (!File.Exists(_strRoamingDatabasePath))
                         {
                             Log.Error("Exception during copy! Database was not found in " + _strRoamingDatabasePath);
+                            _strRoamingDatabasePath = "";
                             throw new ArgumentException("Roaming database not found");
                         }
 
@@ -274,12 +276,14 @@ namespace BelnoZo.Business
                             Log.Info(anyException.StackTrace);
                             // Rethrown as ArgumentException without the inner exception. Details
                             // exist only in the log lines above.
+                            _strLocalDatabasePath = "";
                             throw new ArgumentException("Local Database not found");
                         }
 
                         if (!File.Exists(_strLocalDatabasePath))
                         {
                             Log.Error("Exception during copy! Database was not found in " + _strLocalDatabasePath);
+                            _strLocalDatabasePath = "";
                             throw new ArgumentException("Database not found");
                         }
                         // Set only when this getter built the database. Callers can use it to tell
