@@ -229,7 +229,7 @@ namespace BelnoZo.Business.Syncing.NewSyncEngine
 
                 OnFinish();
                 _syncLog.Info("Sync finished");
-            }, m_objCancellationToken);
+            });
         }
 
         private bool IsSyncAllowed()
@@ -506,9 +506,12 @@ namespace BelnoZo.Business.Syncing.NewSyncEngine
                 this.m_objCancellationSource.Cancel();
                 _retryPaths.Clear();
 
-                if (!Settings.ForceLegacySync)
+                if (!Settings.ForceLegacySync && !this._busy)
                 {
-                    completed?.Invoke(this, new CompletedEventArgs(_enmSyncResult, _workspace, _successEvents, _syncNotAllowedReason));
+                    lock (_successEvents)
+                    {
+                        completed?.Invoke(this, new CompletedEventArgs(_enmSyncResult, _workspace, new List<SyncLib.DB.Models.Event>(_successEvents), _syncNotAllowedReason));
+                    }
                     this.OnFinish();
                 }
             }
@@ -1271,7 +1274,7 @@ namespace BelnoZo.Business.Syncing.NewSyncEngine
                             this._syncLog.Info("Canceling SyncJob");
                             this._oldSyncJob.cancel();
                             this._syncLog.Info("Sync canceled");
-                        }, m_objCancellationToken);
+                        });
                     }
                     else
                     {
