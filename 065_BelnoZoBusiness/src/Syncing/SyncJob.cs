@@ -92,6 +92,8 @@ namespace BelnoZo.Business.Syncing
         /// <param name="pFailedPaths">list of failed paths</param>
         private void onSyncCompleted(int pResult, bool pArchiveRemovalRequired, bool pNewFullSyncRequired, Dictionary<String,FailedPathInfo> pFailedPaths, List<ConflictInfo> pConflicts)
         {
+            // Only the first completion of a job is reported.
+            if (Interlocked.Exchange(ref _iCompletionReported, 1) == 1) return;
             // Duration is split into whole hours, minutes and seconds. For example, 1h 2m 3.7s
             // logs as 1, 2 and 3. Hours wrap at days, so a 25-hour run logs as 1 hour.
             TimeSpan  lSpan     = DateTime.Now.Subtract(_dtmStartTime);
@@ -355,7 +357,7 @@ namespace BelnoZo.Business.Syncing
                 if (_objSyncLog != null) _objSyncLog.writeLine(e.StackTrace);
 
                 // If Start succeeded but a reader thread failed to start, the process keeps
-                // running. Its Exited handler can then report completion a second time.
+                // running. Its Exited handler then finds the completion already reported.
                 onSyncCompleted((int) SyncResult.Cancelled, false, false, new Dictionary<string, FailedPathInfo>(), new List<ConflictInfo>());
             }
         }
@@ -922,6 +924,7 @@ namespace BelnoZo.Business.Syncing
         private bool _bCollected;
         private bool _blnNewFullSyncRequired;
         private bool _blnArchiveRemovalRequired;
+        private int _iCompletionReported;
         private String _strLastConflict;
         
         #endregion variables
