@@ -142,7 +142,7 @@ namespace BelnoZo.Business.Syncing
         /// </summary>
         private static void StartJobIfRequired(string workspaceName)
         {
-            if (ReplicaManager.Get(workspaceName).GetIndexStatus() ==
+            if (ReplicaManager.Get(workspaceName)?.GetIndexStatus() ==
                 IndexStatus.FULLY_INDEXED)
             {
                 return;
