@@ -9,10 +9,10 @@ namespace BelnoZo.Business.Syncing.UnisonHandlers
     public class ChangesMadeWhileSyncingHandler : RegexHandler
     {
         /// <summary>
-        /// The pattern is greedy, so the captured path also takes any trailing text on the same
+        /// The pattern is lazy, so the captured path stops before the trailing explanation on the same
         /// line.
         /// </summary>
-        protected override string Pattern => @"Failed: The source file (.*)";
+        protected override string Pattern => @"(?m)Failed: The source file (.*?)(?: has been modified|\r?$)";
 
         protected override void executeMatch(IHandlerCallback pHandlerCallback, Match match)
         {
