@@ -158,7 +158,7 @@ namespace BelnoZo.Business
 			var isDir = CheckIfDirectory(strPattern);
 			var ws = GetWorkspaceByPath(strPattern);
 			strPattern = GetRelativePath(strPattern, ws);
-			strPattern = strPattern.EndsWith(Path.DirectorySeparatorChar.ToString()) && strPattern.EndsWith("/")
+			strPattern = strPattern.EndsWith(Path.DirectorySeparatorChar.ToString()) || strPattern.EndsWith("/")
 				? strPattern.Substring(0, strPattern.Length - 1)
 				: strPattern;
 
@@ -192,7 +192,7 @@ namespace BelnoZo.Business
 			var isDir = CheckIfDirectory(strPattern);
 			var ws = GetWorkspaceByPath(strPattern);
 			strPattern = GetRelativePath(strPattern, ws);
-			strPattern = strPattern.EndsWith(Path.DirectorySeparatorChar.ToString()) && strPattern.EndsWith("/")
+			strPattern = strPattern.EndsWith(Path.DirectorySeparatorChar.ToString()) || strPattern.EndsWith("/")
 				? strPattern.Substring(0, strPattern.Length - 1)
 				: strPattern;
 
