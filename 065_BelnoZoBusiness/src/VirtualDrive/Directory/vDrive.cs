@@ -164,8 +164,9 @@ namespace BelnoZo.Business.VirtualDrive.Directory
                 if (objSynchronizer != null && !string.IsNullOrWhiteSpace(
                     objSynchronizer.WorkspaceArchiveDir))
 				{
-                    System.IO.Directory.Delete(
-                        objSynchronizer.WorkspaceArchiveDir, true);
+                    if (System.IO.Directory.Exists(objSynchronizer.WorkspaceArchiveDir))
+                        System.IO.Directory.Delete(
+                            objSynchronizer.WorkspaceArchiveDir, true);
 
                     log.Info("The folder will FullSync " + objWorkspace.Label + " (" + objWorkspace.Name 
                         + "), because directory was deleted.");
