@@ -30,6 +30,7 @@ namespace BelnoZo.Business.VirtualDrive.EncFS
         private string _strKey;
         private bool _blnReadOnly;
         private bool _blnUnmountExpected;
+        private bool _blnMountConfirmed;
         private string _strIconPath;
         private string _strGetPassPath;
         private readonly string _strEncFSLocationSnowLeopard;
@@ -105,12 +106,11 @@ namespace BelnoZo.Business.VirtualDrive.EncFS
                 objInfo.RedirectStandardOutput = true;
                 objInfo.UseShellExecute = false;
 
-                using (Process objProcess = Process.Start(objInfo))
+                using (Process objProcess = new Process { StartInfo = objInfo })
                 {
                     objProcess.Exited += (sender, e) => { };
                     objProcess.EnableRaisingEvents = true;
-                    // Process.Start(ProcessStartInfo) has already launched the process, so this
-                    // call only returns false and starts nothing new.
+                    // The process is started here, once.
                     objProcess.Start();
                     strSize = objProcess.StandardOutput.ReadLine();
                     objProcess.WaitForExit();
@@ -503,10 +503,11 @@ namespace BelnoZo.Business.VirtualDrive.EncFS
 
             bool blnResult = true;
             _blnUnmountExpected = false;
+            _blnMountConfirmed = false;
             {
                 // Runs asynchronously as the main process, so stdout and stderr stay redirected
                 // and the log thread runs. Its exit goes to unmount_Completed, which remounts when
-                // the exit was not expected.
+                // the exit was not expected and the mount had been confirmed.
                 blnResult = startProcess(
                     filesystem.GetFilePathFromResources("./encfs-wrapper"),
                     string.Format(
@@ -538,6 +539,7 @@ namespace BelnoZo.Business.VirtualDrive.EncFS
                         ErrorHandling.LogCode.VirtualDriveMountFailed,
                         "Failed to mount the Workspace, EncFS installed?, can also happen if the mounting was very slow.");
                 }
+                _blnMountConfirmed = blnResult;
             }
 
             return blnResult;
@@ -680,6 +682,8 @@ namespace BelnoZo.Business.VirtualDrive.EncFS
                 }
                 if (mainProcess)
                 {
+                    objProcess.ErrorDataReceived += (sender, e) => { if (!string.IsNullOrWhiteSpace(e.Data)) log.Debug("encfs-wrapper: " + e.Data); };
+                    objProcess.BeginErrorReadLine();
                     new System.Threading.Thread(new System.Threading.ThreadStart(outputHandler(objProcess))).Start();
                 }
 
@@ -736,7 +740,7 @@ namespace BelnoZo.Business.VirtualDrive.EncFS
                 log.Error("Mountpoint didn't exist!");
                 return;
             }
-            if (!_blnUnmountExpected)
+            if (!_blnUnmountExpected && _blnMountConfirmed)
             {
                 DaldeNor.Singleton<ErrorHandling.ErrorReportManager>.Instance.Report(ErrorHandling.LogCode.VirtualDriveUnexpectedUnmount,
                     "EncFS drive was unexpectedly unmounted. Either the user ejected, or EncFS/MacFuse crashed.");
@@ -748,7 +752,7 @@ namespace BelnoZo.Business.VirtualDrive.EncFS
                 startProcess("umount", "-f " + QuoteArgument(_strMountPoint), null, false, null);
 
                 // open() sets _blnUnmountExpected back to false and hooks this handler again, so
-                // every unexpected exit triggers another remount.
+                // every unexpected exit after a confirmed mount triggers another remount.
                 open();
             }
             else
