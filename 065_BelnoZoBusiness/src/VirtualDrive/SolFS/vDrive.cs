@@ -414,7 +414,7 @@ namespace BelnoZo.Business.VirtualDrive.SolFS
             {
                 string mountpoint = string.Empty;
                 mountingPointCount = _objStorage.GetMountingPointCount() - 1;
-                for (int i = 0; i < mountingPointCount; i++)
+                for (int i = mountingPointCount; i >= 0; i--)
                 {
                     _objStorage.GetMountingPoint(i, ref mountpoint);
                     _objStorage.DeleteMountingPoint(mountpoint);
