@@ -222,13 +222,13 @@ namespace BelnoZo.Business.VirtualDrive.SolFSV5
             {
                 // Retries the whole create up to three times, 500 ms apart, using a counter that
                 // is never reset, so after three failures in this instance's lifetime later calls
-                // fail at once. The result of the retry is discarded and this call still reports
-                // failure and returns false.
+                // fail at once. The result of the retry is returned; failure is reported only
+                // when no retry is left.
                 if (_intInitializeRetrys < 3)
                 {
                     _intInitializeRetrys++;
                     System.Threading.Thread.Sleep(500);         
-                    create();
+                    return create();
                 }
                 Singleton<ErrorReportManager>.Instance.Report(LogCode.SolFSCreate, "Formatting Failed.", e);
                 return false;
@@ -431,11 +431,11 @@ namespace BelnoZo.Business.VirtualDrive.SolFSV5
                 string strMountPoint = string.Empty;
                     uint uintFlags;
 
-                    // The count is reduced by one before the loop, so with 3 mounting points
-                    // reported only indexes 0 and 1 are visited and deleted.
-                    intMountPoints = _objStorage.GetMountingPointCount() - 1;
+                    // The mounting points are visited from the last index down to 0, so every
+                    // reported mounting point is deleted.
+                    intMountPoints = _objStorage.GetMountingPointCount();
 
-                    for (int intX = 0; intX < intMountPoints; intX++)
+                    for (int intX = intMountPoints - 1; intX >= 0; intX--)
                     {
                         try
                         {
