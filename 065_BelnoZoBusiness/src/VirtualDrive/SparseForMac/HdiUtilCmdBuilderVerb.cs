@@ -85,13 +85,14 @@ namespace BelnoZo.Business.VirtualDrive.SparseForMac
         }
 
         /// <summary>
-        /// When skip is true the option is not added, and _LastOption still points at the previous
-        /// option, so a following AddVar attaches to that one instead.
+        /// When skip is true the option is not added, and _LastOption is cleared, so a following
+        /// AddVar is dropped instead of attaching to another option.
         /// </summary>
         public virtual HdiUtilVerb AddOption(HduUtilOption option, bool skip = false)
         {
             if (skip)
             {
+                _LastOption = null;
                 return this;
             }
 
@@ -177,8 +178,10 @@ namespace BelnoZo.Business.VirtualDrive.SparseForMac
             StringBuilder sb = new StringBuilder();
             sb.Append(Enum.GetName(typeof(Verb), _Verb).ToString().ToLower());
             // Enum names cannot contain '-', so an underscore stands in for it, for example
-            // internet_enabele becomes "internet-enabele".
+            // internet_enabele becomes "internet-enable", with its spelling set right as well.
             sb.Replace('_', '-');
+            sb.Replace("checksun", "checksum");
+            sb.Replace("internet-enabele", "internet-enable");
             sb.Append(" ");
          
             foreach(var vari in _vars)
