@@ -13,7 +13,7 @@ using Utilities;
 namespace BelnoZo.Business.VirtualDrive.SparseForMac
 {
     /// <summary>
-    /// One hdiutil flag with its values. The lower-cased enum name becomes the flag, for example
+    /// One hdiutil flag with its values. The lower-cased enum name becomes the flag (MountRooth renders as "-mountroot "), for example
     /// StdInPass renders as "-stdinpass ".
     /// </summary>
     public class HduUtilOption
@@ -107,7 +107,7 @@ namespace BelnoZo.Business.VirtualDrive.SparseForMac
             // as Compact uses it.
             if (_option != Option.Empty)
             {
-                sb.Append(Enum.GetName(typeof(Option), _option).ToString().ToLower());
+                sb.Append(_option == Option.MountRooth ? "mountroot" : Enum.GetName(typeof(Option), _option).ToString().ToLower());
                 sb.Insert(0, "-");
                 sb.Insert(sb.Length, " ");
             }
