@@ -57,11 +57,11 @@ namespace BelnoZo.Business.VirtualDrive.SparseForMac
                 String sizeStr = String.Empty;
 
                 var psi = new ProcessStartInfo("du", $"-sk \"{MountPoint}\"") { RedirectStandardOutput = true, UseShellExecute = false };
-                using (var process = Process.Start(psi))
+                using (var process = new Process { StartInfo = psi })
                 {
                     process.Exited += (sender, e) => { };
                     process.EnableRaisingEvents = true;
-                    // The process was already started by Process.Start(psi).
+                    // The process is started here, once.
                     process.Start();
                     sizeStr = process.StandardOutput.ReadLine()?.Split('\t')[0];
                     process.WaitForExit();
