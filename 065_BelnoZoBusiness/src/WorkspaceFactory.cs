@@ -309,21 +309,44 @@ namespace BelnoZo.Business
         }
 
         /// <summary>
-        /// Prefix match on the replica's current path, so a sibling folder whose name starts with
-        /// the same text also matches; the first mounted match wins. A null path throws.
+        /// Prefix match on the replica's current path, ending at a folder boundary so a sibling
+        /// folder whose name starts with the same text does not match; the first mounted match
+        /// wins. A null path throws.
         /// </summary>
         public Workspace getByFilePath(string pPath)
         {
             foreach (var objLocalReplica in LocalReplicaFactory.GetAll())
             {
                 // Empty current paths are skipped because every path starts with an empty string.
-                if (!string.IsNullOrEmpty(objLocalReplica.CurrentPath) && pPath.StartsWith(objLocalReplica.CurrentPath) && objLocalReplica.Mounted)
+                if (!string.IsNullOrEmpty(objLocalReplica.CurrentPath) && IsPathUnder(pPath, objLocalReplica.CurrentPath) && objLocalReplica.Mounted)
                 {
                     return getInstance().getByLocalReplica(objLocalReplica);
                 }
             }
 
             return null;
+        }
+
+        private static bool IsPathUnder(string pPath, string pRoot)
+        {
+            if (!pPath.StartsWith(pRoot))
+            {
+                return false;
+            }
+
+            if (pPath.Length == pRoot.Length)
+            {
+                return true;
+            }
+
+            char last = pRoot[pRoot.Length - 1];
+            if (last == '\\' || last == '/')
+            {
+                return true;
+            }
+
+            char next = pPath[pRoot.Length];
+            return next == '\\' || next == '/';
         }
 
         public void onWorkspaceLabelChanged(string pOldValue, string pNewValue, string vaultName)
