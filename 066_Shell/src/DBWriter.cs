@@ -32,9 +32,17 @@ namespace Shell
             {
                 ShellDataContext.Init(Settings.ShellDBPath, Settings.ShellDBCreateScriptPath);
                 using var context = new ShellDataContext();
-                // This adds the AllowFolderSync row on every construction. UpdateSetting only
+                // This adds the AllowFolderSync row when it is missing, or refreshes its value. UpdateSetting only
                 // edits an existing row and never creates one.
-                context.ShellSetting.Add(new ShellSetting() { Name = "AllowFolderSync", Value = Settings.AllowFolderSync.ToString() });
+                var existingSetting = context.ShellSetting.FirstOrDefault(s => s.Name == "AllowFolderSync");
+                if (existingSetting == null)
+                {
+                    context.ShellSetting.Add(new ShellSetting() { Name = "AllowFolderSync", Value = Settings.AllowFolderSync.ToString() });
+                }
+                else
+                {
+                    existingSetting.Value = Settings.AllowFolderSync.ToString();
+                }
                 context.SaveChanges();
             }
             else
