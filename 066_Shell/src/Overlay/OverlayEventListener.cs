@@ -70,6 +70,10 @@ namespace Shell.Overlay
                 {
                     // A locked path stays Locked, so a sync event never hides the lock.
                     var newEnuStatus = objHandler.GetStatus(pEvent.Path) == Overlay.Locked ? Overlay.Locked : OverlayConverter.Get(pEvent);
+                    if (dic.TryGetValue(pEvent.Path, out Overlay oldEnuStatus))
+                    {
+                        overlays[oldEnuStatus].Remove(pEvent.Path);
+                    }
                     dic[pEvent.Path] = newEnuStatus;
 
                     if (!overlays.ContainsKey(newEnuStatus))
