@@ -41,7 +41,7 @@ namespace Shell.Overlay
                 {
                     // The longest matching mount point wins, so a nested workspace takes
                     // precedence over its parent.
-                    var it = context.Workspaces.Where(ws => path.StartsWith(ws.MountPoint)).OrderByDescending(ws => ws.MountPoint.Length).FirstOrDefault();
+                    var it = context.Workspaces.Where(ws => path == ws.MountPoint || path.StartsWith(ws.MountPoint + "/")).OrderByDescending(ws => ws.MountPoint.Length).FirstOrDefault();
                     if (it != null)
                     {
                         if (it.MountPoint == path)
@@ -73,7 +73,7 @@ namespace Shell.Overlay
                                 {
                                     // With no exact entry, a folder takes the highest status among
                                     // its descendants, e.g. a child Syncing beats a child InSync.
-                                    localPath = localPaths.Where(p => p.SyncPath.StartsWith(relativePath)).OrderByDescending(p => p.SyncPathStatus).FirstOrDefault();
+                                    localPath = localPaths.Where(p => p.SyncPath.StartsWith(relativePath + "/")).OrderByDescending(p => p.SyncPathStatus).FirstOrDefault();
                                     if (localPath != null)
                                     {
                                         status = localPath.SyncPathStatus;
@@ -82,7 +82,7 @@ namespace Shell.Overlay
                                     {
                                         // Otherwise the path inherits from an ancestor: highest
                                         // status first, then the deepest ancestor.
-                                        localPath = localPaths.Where(p => relativePath.StartsWith(p.SyncPath)).OrderByDescending(p => p.SyncPathStatus).ThenByDescending(p => p.SyncPath.Length).FirstOrDefault();
+                                        localPath = localPaths.Where(p => relativePath.StartsWith(p.SyncPath + "/")).OrderByDescending(p => p.SyncPathStatus).ThenByDescending(p => p.SyncPath.Length).FirstOrDefault();
                                         if (localPath != null)
                                         {
                                             status = localPath.SyncPathStatus;
