@@ -101,6 +101,11 @@ namespace Shell.Overlay
                     _objTimer.Stop();
                 try
                 {
+                    if (_globalRefresh)
+                    {
+                        _globalRefresh = false;
+                        RefreshExplorer();
+                    }
                     if (DaldeNor.CurrentEnvironment.Platform == OSPlatform.OSX)
                     {
                         foreach (var drive in _lstDrives)
