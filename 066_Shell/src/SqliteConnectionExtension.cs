@@ -13,7 +13,8 @@ namespace Shell
             cmd.Parameters.Clear();
 
 
-            return cmd.ExecuteNonQuery() == 1;
+            cmd.ExecuteNonQuery();
+            return true;
         }
     }
 }
