@@ -79,6 +79,7 @@ namespace BelnoZo.Presentation
 
       this._GuiInterface.closed -= new ClosedEventHandler(_GuiInterface_closed);
       this._GuiInterface.load -= new LoadEventHandler(_GuiInterface_load);
+      AccountTask.AccountLoggedOnEvent -= AccountTask_AccountLogedOnEvent;
     }
 
     /// <summary>
@@ -160,14 +161,16 @@ namespace BelnoZo.Presentation
     private void btnContinue_Click()
     {
       _GuiInterface.SetMessage(GUIMessageCode.Connecting, GUIKnightRiderType.None);
-      // This handler is never removed, so every click on continue adds another one and each logon
-      // event then opens the next window that many times.
+      // The handler is removed before it is added, so repeated clicks keep only one; it is removed
+      // again on logon or when the form closes.
+      AccountTask.AccountLoggedOnEvent -= AccountTask_AccountLogedOnEvent;
       AccountTask.AccountLoggedOnEvent += AccountTask_AccountLogedOnEvent;
       AccountTask.logonAccount(MyFormInfo.Account);
     }
 
     private void AccountTask_AccountLogedOnEvent(string accountEmail)
     {
+      AccountTask.AccountLoggedOnEvent -= AccountTask_AccountLogedOnEvent;
       // The next window opens before this one closes, so the application never has zero forms open
       // in between.
       AccountTask.openNextWindow(accountEmail, false);
