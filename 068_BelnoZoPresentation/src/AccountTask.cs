@@ -471,6 +471,8 @@ namespace BelnoZo.Presentation
             _logoutApiTask.OnApiMsgHandled += this._logoutApiTask_OnApiMsgHandled;
             _logoutApiTask.sendAsync();
 
+	        LogoutAccountRemote(objAcc);
+
             objAcc.Token = null;
 	        objAcc.Password = null;
 
@@ -482,8 +484,6 @@ namespace BelnoZo.Presentation
             }
 
             AccountFactory.Update(objAcc);
-
-	        LogoutAccountRemote(objAcc);
 	        
 	        UpdateLogOffPermissions(objAcc, lstWorkspaces);
 
@@ -499,12 +499,13 @@ namespace BelnoZo.Presentation
 
         private async void LogoutAccountRemote(Account account)
         {
+	        var token = account.Token;
 	        foreach (var item in PersistentConnectionManager.getInstance().GetConnectedClients())
 	        {
 		        var client = (SyncClient)(object)item;
 		        try
 		        {
-                    await client.Request<ResponseMessage>(new Sync.Messaging.Messages.Request.Logout(account.Token));
+                    await client.Request<ResponseMessage>(new Sync.Messaging.Messages.Request.Logout(token));
 		        }
                 catch (Exception)
 		        {
