@@ -81,9 +81,9 @@ namespace BelnoZo.Presentation
             {
                 objWorkspace = WorkspaceFactory.getByAcl(objAcl);
                 // Adds only workspaces not yet listed that have a logged-on account and at least
-                // one ACTIVE or WAITING_FOR_OWNER ACL.
+                // one UPTODATE or WAITING_FOR_OWNER ACL.
                 if (!_lstWorkspaces.Contains(objWorkspace) && AccountFactory.getAllLoggedOnAccountsByWorkspace(objWorkspace).Count > 0 &&
-                    (AclFactory.getByStatusAndWorkspace(AclState.ACTIVE, objWorkspace).Count + AclFactory.getByStatusAndWorkspace(AclState.WAITING_FOR_OWNER, objWorkspace).Count > 0))
+                    (AclFactory.getByStatusAndWorkspace(AclState.UPTODATE, objWorkspace).Count + AclFactory.getByStatusAndWorkspace(AclState.WAITING_FOR_OWNER, objWorkspace).Count > 0))
                 {
                     AddWorkspace(objWorkspace);
                 }
