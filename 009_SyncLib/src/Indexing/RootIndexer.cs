@@ -64,12 +64,13 @@ namespace SyncLib.Indexing
 
             DateTimeOffset startTime = DateTimeOffset.UtcNow;
 
+            // A busy indexer returns before the try block, so the running scan keeps its status.
+            if (indexerStatus.Status != IndexerStatus.NotIndexing)
+                return false;
+
             try
             {
                 ThrowWhenCancelled();
-
-                if (indexerStatus.Status != IndexerStatus.NotIndexing)
-                    return false;
 
                 indexerStatus.Status = IndexerStatus.FullIndex;
 
