@@ -683,17 +683,15 @@ namespace SyncLib.Index
         private bool RunIndex()
         {
             bool cancelled = false;
+            // Checked before the try block, so a busy call leaves the running scan's status and
+            // raises no IndexingCompleted.
+            if (indexerStatus != IndexerStatus.NotIndexing)
+            {
+                return false;
+            }
             try
             {
-                // Checked before the status guard, so a cancel still passes through finally and
-                // resets indexerStatus, even if another scan is running. In that case, the finally
-                // of this call also raises IndexingCompleted and sets the status back to
-                // NotIndexing while the other scan is still working.
                 ThrowWhenCancelled();
-                if (indexerStatus != IndexerStatus.NotIndexing)
-                {
-                    return false;
-                }
 
                 indexerStatus = IndexerStatus.FullIndex;
 
@@ -768,13 +766,13 @@ namespace SyncLib.Index
         private bool RunIndexPath(IPath path)
         {
             bool cancelled = false;
+            if (indexerStatus != IndexerStatus.NotIndexing)
+            {
+                return false;
+            }
             try
             {
                 ThrowWhenCancelled();
-                if (indexerStatus != IndexerStatus.NotIndexing)
-                {
-                    return false;
-                }
 
                 this.indexerStatus = IndexerStatus.PathIndex;
 
@@ -857,13 +855,13 @@ namespace SyncLib.Index
         private bool RunIndexPaths(IEnumerable<IPath> paths)
         {
             bool cancelled = false;
+            if (indexerStatus != IndexerStatus.NotIndexing)
+            {
+                return false;
+            }
             try
             {
                 ThrowWhenCancelled();
-                if (indexerStatus != IndexerStatus.NotIndexing)
-                {
-                    return false;
-                }
 
                 this.indexerStatus = IndexerStatus.PathIndex;
 
@@ -976,13 +974,13 @@ namespace SyncLib.Index
 
             var operationFailed = false;
             List<DB.Models.Event> retVal = new List<DB.Models.Event>();
+            if (this.indexerStatus != IndexerStatus.NotIndexing)
+            {
+                return false;
+            }
             try
             {
                 ThrowWhenCancelled();
-                if (this.indexerStatus != IndexerStatus.NotIndexing)
-                {
-                    return false;
-                }
 
                 this.indexerStatus = IndexerStatus.ReplicaIndex;
 
