@@ -56,24 +56,24 @@ namespace SyncLib.Index
             // must build the same string to find entries. For example, with type X and solution Y
             // this gives "ErrorX" here and "ErrorXY" in the combined store.
             indexCache.AddAltKeystore(ERROR_INDEX_KEYSTORE_NAME, (k, i) =>
-                $"{DB.Indexing.IndexReason.Error.ToString()}{i.IndexType}"
+                $"{i.IndexReason.ToString()}{i.IndexType}"
             );
             indexCache.AddAltKeystore(ERROR_SOLUTION_KEYSTORE_NAME, (k, i) =>
-                $"{DB.Indexing.IndexReason.Error.ToString()}{i.IndexSolution}"
+                $"{i.IndexReason.ToString()}{i.IndexSolution}"
             );
             // Key is "Error" followed by "True" when the solution is neither CauseNothing nor
             // Ignore, otherwise "False". GetUnresolvedAndNotIgnoredErrors asks for the "True"
             // bucket.
             indexCache.AddAltKeystore(ERROR_UNRESOLVED_AND_NOT_IGNORED_KEYSTORE_NAME, (k, i) =>
-                $"{DB.Indexing.IndexReason.Error.ToString()}{(i.IndexSolution != DB.Indexing.IndexSolution.CauseNothing && i.IndexSolution != DB.Indexing.IndexSolution.Ignore).ToString()}"
+                $"{i.IndexReason.ToString()}{(i.IndexSolution != DB.Indexing.IndexSolution.CauseNothing && i.IndexSolution != DB.Indexing.IndexSolution.Ignore).ToString()}"
             );
             indexCache.AddAltKeystore(ERROR_INDEX_AND_SOLUTION_KEYSTORE_NAME, (k, i) => 
-                $"{DB.Indexing.IndexReason.Error.ToString()}{i.IndexType}{i.IndexSolution}"
+                $"{i.IndexReason.ToString()}{i.IndexType}{i.IndexSolution}"
             );
-            // Uses the fixed ChangesSaved prefix whatever the entry's reason, so errors are also
-            // found here by index type.
+            // Each prefix is the entry's own reason, so only ChangesSaved entries are found here
+            // and only Error entries under the error keys.
             indexCache.AddAltKeystore(SAVED_INDEX_KEYSTORE_NAME, (k, i) =>
-                $"{DB.Indexing.IndexReason.ChangesSaved.ToString()}{i.IndexType}"
+                $"{i.IndexReason.ToString()}{i.IndexType}"
             );
         }
 
