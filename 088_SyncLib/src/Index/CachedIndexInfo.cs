@@ -73,16 +73,17 @@ namespace SyncLib.Index
             indexCache.AddAltKeystore(SOLUTION_KEYSTORE_NAME, (k, i) => i.IndexSolution);
             indexCache.AddAltKeystore(INDEX_KEYSTORE_NAME, (k, i) => i.IndexType);
 
-            // Composite keys join the ERROR prefix with the enum name, so the lookup methods below
-            // must build the same string; for example, a type named FILE gives "ERRORFILE".
-            indexCache.AddAltKeystore(ERROR_INDEX_KEYSTORE_NAME, (k, i) => $"{IndexReason.ERROR.ToString()}{i.IndexType.ToString()}");
-            indexCache.AddAltKeystore(ERROR_SOLUTION_KEYSTORE_NAME, (k, i) => $"{IndexReason.ERROR.ToString()}{i.IndexSolution.ToString()}");
+            // Composite keys join the entry's own reason with the enum name, so the lookup methods
+            // below must build the same string; for example, an ERROR of a type named FILE gives
+            // "ERRORFILE".
+            indexCache.AddAltKeystore(ERROR_INDEX_KEYSTORE_NAME, (k, i) => $"{i.IndexReason.ToString()}{i.IndexType.ToString()}");
+            indexCache.AddAltKeystore(ERROR_SOLUTION_KEYSTORE_NAME, (k, i) => $"{i.IndexReason.ToString()}{i.IndexSolution.ToString()}");
             // The key ends in "True" or "False"; GetUnresolvedAndNotIgnoredErrors looks up the
             // "True" form.
-            indexCache.AddAltKeystore(ERROR_UNRESOLVED_AND_NOT_IGNORED_KEYSTORE_NAME, (k, i) => $"{IndexReason.ERROR.ToString()}{i.IndexSolution != IndexSolution.RESOLVED && i.IndexSolution != IndexSolution.IGNORE}");
-            indexCache.AddAltKeystore(ERROR_INDEX_AND_SOLUTION_KEYSTORE_NAME, (k, i) => $"{IndexReason.ERROR.ToString()}{i.IndexType.ToString()}{i.IndexSolution.ToString()}");
+            indexCache.AddAltKeystore(ERROR_UNRESOLVED_AND_NOT_IGNORED_KEYSTORE_NAME, (k, i) => $"{i.IndexReason.ToString()}{i.IndexSolution != IndexSolution.RESOLVED && i.IndexSolution != IndexSolution.IGNORE}");
+            indexCache.AddAltKeystore(ERROR_INDEX_AND_SOLUTION_KEYSTORE_NAME, (k, i) => $"{i.IndexReason.ToString()}{i.IndexType.ToString()}{i.IndexSolution.ToString()}");
 
-            indexCache.AddAltKeystore(SAVED_INDEX_KEYSTORE_NAME, (k, i) => $"{IndexReason.TODO.ToString()}{i.IndexType.ToString()}");
+            indexCache.AddAltKeystore(SAVED_INDEX_KEYSTORE_NAME, (k, i) => $"{i.IndexReason.ToString()}{i.IndexType.ToString()}");
         }
 
         // Cache.
