@@ -218,23 +218,29 @@ namespace SyncLib.Syncing
             this.IsBusy = true;
             Stopwatch sw = Stopwatch.StartNew();
             var syncHandleResult = SyncHandleResult.Unknown;
+            bool timingStarted = false;
             try
             {
                 // Subscribe handler to speed calculation
                 EtaAndProgressManager.Instance.GetSessionByGuid(SyncId).StartTimingHandler(this);
+                timingStarted = true;
                 OnStart?.Invoke(this, SyncHandleEventArgs.GetEventArgs(CompareEvent));
             }
             catch (Exception ex)
             {
-                // A failed setup returns without calling Completed or OnComplete, so the ETA
-                // timing started above is not stopped here and listeners waiting for completion
-                // are never told.
+                // Once the ETA timing has started, a failed setup still stops it and tells the
+                // listeners waiting for completion.
                 syncHandleResult = SyncHandleResult.HandlerRunStartFailed;
                 IsBusy = false;
                 IsCompleted = true;
                 sw.Stop();
                 syncLog.Debug($"Exception occured when startting the run of hander {ToString()}", ex);
                 syncLog.Info($"[HANDLER TIME] {ToString()}: setup failed in {sw.Elapsed.ToString()} ", ex);
+                if (timingStarted)
+                {
+                    Completed();
+                    OnComplete?.Invoke(this, SyncHandleEventArgs.GetEventArgs(CompareEvent, syncHandleResult));
+                }
                 return;
             }
             try
