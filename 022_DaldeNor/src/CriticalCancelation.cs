@@ -46,10 +46,13 @@ namespace DaldeNor
         /// </summary>
         public override void Cancel(CancellationInfo info)
         {
-            var resetEvent = BeginCancel();
-            DoCancel(new ConfirmCancel(resetEvent), info);
-            resetEvent.WaitOne();
-            EndCancel();
+            lock (cancelLock)
+            {
+                var resetEvent = BeginCancel();
+                DoCancel(new ConfirmCancel(resetEvent), info);
+                resetEvent.WaitOne();
+                EndCancel();
+            }
             // The manager's Cancelled handler has usually removed the entry already. TryRemove on
             // a missing key just returns false.
             Unregister();
