@@ -49,10 +49,13 @@ namespace DaldeNor
             // The token is cancelled before Canceling is raised. The job's loop therefore sees the
             // request while Cancel waits for its confirmation.
             cancelationSource.Cancel();
-            var resetEvent = BeginCancel();
-            DoCancel(new ConfirmCancel(resetEvent), info);
-            resetEvent.WaitOne();
-            EndCancel();
+            lock (cancelLock)
+            {
+                var resetEvent = BeginCancel();
+                DoCancel(new ConfirmCancel(resetEvent), info);
+                resetEvent.WaitOne();
+                EndCancel();
+            }
             Unregister();
         }
 
