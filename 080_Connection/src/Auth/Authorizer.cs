@@ -68,11 +68,14 @@ namespace Connection.Auth
                     throw new Exception("Account Logon token was not set yet");
                 }
 
-                // Wait's result is ignored, so a timed-out request still counts as success.
-                connection.Request<ACK>(new SyncLib.Messaging.Messages.Request.Auth(
+                // A timed-out request is turned into an exception, so it counts as a failed attempt.
+                if (!connection.Request<ACK>(new SyncLib.Messaging.Messages.Request.Auth(
                 authInfo.UserName,
                 authInfo.Token
-                )).Wait(authInfoProvider.WebRequestTimeOut);
+                )).Wait(authInfoProvider.WebRequestTimeOut))
+                {
+                    throw new TimeoutException("Auth request timed out");
+                }
 
                 // Adding a user name already in AuthContext may throw, which turns into a failed
                 // attempt.
