@@ -86,15 +86,15 @@ namespace Connection.Collection
         }
 
         /// <summary>
-        /// With no match FirstOrDefault yields a default pair whose key is null, and TryGetValue
-        /// throws ArgumentNullException on it.
+        /// With no match FirstOrDefault yields a default pair whose key is null, and that key is
+        /// not passed on to TryGetValue.
         /// </summary>
         internal ISyncClient RemoveConnectionByID(Guid id)
         {
             lock (existingSyncClients)
             {
                 KeyValuePair<string, ISyncClient> key = existingSyncClients.FirstOrDefault((pair) => pair.Value.ID == id);
-                if (existingSyncClients.TryGetValue(key.Key, out ISyncClient syncClient))
+                if (key.Key != null && existingSyncClients.TryGetValue(key.Key, out ISyncClient syncClient))
                 {
                     existingSyncClients.Remove(key.Key);
                     return syncClient;
