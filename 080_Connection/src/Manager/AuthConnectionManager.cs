@@ -61,6 +61,11 @@ namespace Connection.Manager
                     // manager retries on its own.
                     log.Info("Connection disconnected while authenticating", exc);
                 }
+                catch (ConnectionAuthenticationException exc)
+                {
+                    log.Info("Authentication failed after reconnect", exc);
+                    pool.RemoveConnection(e.Key);
+                }
             }
         }
 
