@@ -38,6 +38,8 @@ namespace Connection.Manager
         /// </summary>
         private readonly ConcurrentDictionary<Guid, AutoResetEvent> connectionSynchronization = new ConcurrentDictionary<Guid, AutoResetEvent>();
         private readonly ConnectionPool pool = new ConnectionPool();
+        private readonly ConcurrentDictionary<string, object> connectionLocks = new ConcurrentDictionary<string, object>();
+        private readonly ConcurrentDictionary<Guid, bool> closedConnections = new ConcurrentDictionary<Guid, bool>();
 
         public PersistentConnectionManager(IConnectionFactory connectionFacory, IProxySettingsProvider proxyProvider, IClientInfoProvider clientInfoProvider)
         {
@@ -52,6 +54,8 @@ namespace Connection.Manager
         /// </summary>
         public ISyncClient GetConnection(IConnectionInfoProvider connectionInfoProvider, string key, int pKeepAliveSeconds)
         {
+            lock (connectionLocks.GetOrAdd(key, _ => new object()))
+            {
             if (pool.ConnectionExists(key))
             {
                 return pool.GetConnection(key);
@@ -69,6 +73,10 @@ namespace Connection.Manager
                     {
                         s.Disconnected -= ch;
                         Disconnected?.Invoke(this, new DisconnectedEventArgs(key, s));
+                        if (closedConnections.TryRemove(s.ID, out _))
+                        {
+                            return;
+                        }
                         await ConnectionDisconnectedRetry(s, connectionInfoProvider, key, pKeepAliveSeconds).ConfigureAwait(false);
                     };
                     combinedConnection.Disconnected += ch;
@@ -88,6 +96,7 @@ namespace Connection.Manager
                     throw new ConnectionCreationDissabledException();
                 }
             }
+            }
         }
 
         public async Task<ISyncClient> GetConnectionAsync(IConnectionInfoProvider connectionInfoProvider, string key, int pKeepAliveSeconds)
@@ -101,9 +110,14 @@ namespace Connection.Manager
             {
                 if (pool.ConnectionExists(key))
                 {
-                    // The connection is closed after leaving the pool, so its Disconnected handler
-                    // finds no entry to remove.
-                    pool.RemoveConnection(key)?.Close();
+                    // Removed from the pool and marked before Close, so the Disconnected handler
+                    // does not start the retry loop.
+                    var connection = pool.RemoveConnection(key);
+                    if (connection != null)
+                    {
+                        closedConnections.TryAdd(connection.ID, true);
+                    }
+                    connection?.Close();
                     return true;
                 }
                 else
@@ -208,9 +222,8 @@ namespace Connection.Manager
                     ISyncClient newConnection = GetConnection(pConnectionInfoProvider, pKey, pKeepAliveSeconds);
                     reconnected = newConnection.Status == ConnectionStatus.CONNECTED;
                 }
-                catch (ConnectionCreationFailedException e)
+                catch (Exception e)
                 {
-                    // Only creation failure is caught; any other exception ends this loop.
                     log.Error("Retrying connection for host " + pConnection.HostName + " failed, will retry again in 5 minutes.", e);
                 }
             }
