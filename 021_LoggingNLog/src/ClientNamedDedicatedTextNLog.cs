@@ -107,6 +107,7 @@ namespace Logging.NLog
                 // This expects LogManager.Configuration to be set, as activation does.
                 LogManager.Configuration.RemoveTarget(LogName);
                 LogManager.Configuration.RemoveRuleByName(LogName);
+                LogManager.ReconfigExistingLoggers();
                 return this;
             }
         }
