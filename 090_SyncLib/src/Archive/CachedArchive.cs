@@ -126,7 +126,8 @@ namespace SyncLib.Archive
             var stopWatch = new System.Diagnostics.Stopwatch();
             try
             {
-                using (IWorkspaceUnitOfWork uow = GetCorrectUnitOfWork(workspaceName))
+                IWorkspaceUnitOfWork uow = GetCorrectUnitOfWork(workspaceName);
+                using (continuousDatabaseConnection == null ? uow : null)
                 {
                     // IsLoaded is cleared before reading so observers never see true while the
                     // cache is being refilled; it stays false if every attempt fails.
@@ -371,10 +372,10 @@ namespace SyncLib.Archive
                         throw new ArchiveNodeNotFoundExceptions("Couldn't find the node " + oldPath.Relative + " in the cache or in the database " + workspaceName);
                     }
 
-                    // Only Path is changed; the cache is updated under the node's current default
-                    // key, so whether the entry moves to the new key depends on how Path relates
-                    // to PathKey in Node.
+                    // Path and PathKey change together, and the entry moves from the old key to
+                    // the new one.
                     node.Path = newPath.Relative;
+                    node.PathKey = newPath.Key;
 
                     if (!tracked && !unitOfWork.Nodes.IsTracked(node))
                         unitOfWork.Nodes.TryTracking(node);
@@ -383,7 +384,8 @@ namespace SyncLib.Archive
 
                     if (unitOfWork.Complete() == 1)
                     {
-                        nodeCache.Update(node);
+                        nodeCache.Remove(oldPath.Key, out Node oldNode, false);
+                        nodeCache.Set(node);
                         nodeCache.SaveChanges();
                     }
                 }
