@@ -653,9 +653,7 @@ namespace SyncLib.Archive
             if (node.Type == NodeType.FILE)
             {
                 var fileNode = node as IFileNode;
-                // Files are looked up by node.Path, ignoring pPath, while directories use pPath;
-                // the two differ whenever the caller passes a path that is not the node's own.
-                return UpdateFile(node.Path, fileNode);
+                return UpdateFile(pPath, fileNode);
             }
             else
             {
