@@ -129,8 +129,8 @@ namespace SyncLib.Events {
 
         /// <summary>
         /// Sorts each incoming event into the save, update or delete dictionaries, which are all
-        /// keyed by path. An event that fails is logged and skipped, so the rest of the batch still
-        /// gets processed.
+        /// keyed by path and sync type. An event that fails is logged and skipped, so the rest of
+        /// the batch still gets processed.
         /// </summary>
         protected Dictionary<string, Event> AddEventToCorrectLists(
             List<Event> pEvents,
@@ -168,40 +168,26 @@ namespace SyncLib.Events {
 
                     // Only results that refer to stored records are removed. An entry with the
                     // same path and sync type is overwritten, so the last result for it wins.
-                    if (res.Deleted != null && res.IsDatabaseEvent) {
-                        if (!eventsToDelete.Any(e => e.Key == res.Deleted.Path && e.Value.GetSyncType() == res.Deleted.GetSyncType()))
-                            eventsToDelete.Add(res.Deleted.Path, res.Deleted);
-                        else
-                            eventsToDelete[res.Deleted.Path] = res.Deleted;
-                    }
+                    if (res.Deleted != null && res.IsDatabaseEvent)
+                        eventsToDelete[res.Deleted.Path + res.Deleted.GetSyncType()] = res.Deleted;
 
                     // Stored records go to the update list, and a repeat for the same path and
                     // sync type replaces the earlier one.
                     if (res.Updated != null && res.IsDatabaseEvent) {
-                        if (!eventsToUpdate.Any(e => e.Key == res.Updated.Path && e.Value.GetSyncType() == res.Updated.GetSyncType()))
-                            eventsToUpdate.Add(res.Updated.Path, res.Updated);
-                        else {
-                            eventsToUpdate[res.Updated.Path] = res.Updated;
-                        }
-                    } else if (res.Updated != null && eventsToSave.Any(e => e.Key == res.Updated.Path && e.Value.GetSyncType() == res.Updated.GetSyncType())) {
+                        eventsToUpdate[res.Updated.Path + res.Updated.GetSyncType()] = res.Updated;
+                    } else if (res.Updated != null && eventsToSave.ContainsKey(res.Updated.Path + res.Updated.GetSyncType())) {
                         // incoming event is in the list of events to save => has same path and syncType => same object => replace in list
-                        eventsToSave[res.Updated.Path] = res.Updated;
+                        eventsToSave[res.Updated.Path + res.Updated.GetSyncType()] = res.Updated;
                     }
                     // A repeated new event with the same path and sync type replaces the earlier
                     // one, so each is added to storage only once.
-                    if (res.New != null) {
-                        if (!eventsToSave.Any(e => e.Key == res.New.Path && e.Value.GetSyncType() == res.New.GetSyncType()))
-                            eventsToSave.Add(res.New.Path, res.New);
-                        else
-                            eventsToSave[res.New.Path] = res.New;
-                    }
+                    if (res.New != null)
+                        eventsToSave[res.New.Path + res.New.GetSyncType()] = res.New;
 
                     Event processedEvent = res.GetProcessedEvent();
                     // Results marked NothingToDo are left out of the processed set. Otherwise the
-                    // latest processed event for a path and sync type wins.
-                    if (!res.NothingToDo && !processedEvents.Any(e => e.Key == processedEvent.Path && e.Value.GetSyncType() == processedEvent.GetSyncType()))
-                        processedEvents.Add(processedEvent.Path, processedEvent);
-                    else if (!res.NothingToDo)
+                    // latest processed event for a path wins.
+                    if (!res.NothingToDo)
                         processedEvents[processedEvent.Path] = processedEvent;
                 }
                 catch (Exception e) {
