@@ -233,8 +233,10 @@ namespace SyncLib.Client.Replica
         /// <param name="pEvent">P event.</param>
         private void DeleteEvent(Event pEvent)
         {
-            // Keyed by path alone, so any in-memory event for this path is dropped.
-            if (this.desc.ProcessedEvents.ContainsKey(pEvent.Path))
+            // Keyed by path, so the in-memory event for this path is dropped only when its sync
+            // type matches.
+            if (this.desc.ProcessedEvents.ContainsKey(pEvent.Path)
+                && this.desc.ProcessedEvents[pEvent.Path].GetSyncType() == pEvent.GetSyncType())
             {
                 this.desc.ProcessedEvents.Remove(pEvent.Path);
             }
