@@ -172,7 +172,7 @@ namespace SyncLib.Client.Syncing
 
 		private void DeleteEvent(Event pEvent)
 		{
-			if (desc.ProcessedEvents.ContainsKey(pEvent.Path))
+			if (desc.ProcessedEvents.ContainsKey(pEvent.Path) && desc.ProcessedEvents[pEvent.Path].GetSyncType() == pEvent.GetSyncType())
 			{
 				desc.ProcessedEvents.Remove(pEvent.Path);
 			}
