@@ -186,11 +186,11 @@ namespace SyncLib.Client.Syncing
         }
 
         /// <summary>
-        /// Removing a path that is not in the processed set does nothing.
+        /// Removing a path that is not in the processed set, or holds another sync type, does nothing.
         /// </summary>
         private void DeleteEvent(Event pEvent)
         {
-            if (_desc.ProcessedEvents.ContainsKey(pEvent.Path))
+            if (_desc.ProcessedEvents.ContainsKey(pEvent.Path) && _desc.ProcessedEvents[pEvent.Path].GetSyncType() == pEvent.GetSyncType())
             {
                 _desc.ProcessedEvents.Remove(pEvent.Path);
             }
