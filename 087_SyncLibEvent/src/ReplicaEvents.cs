@@ -460,13 +460,23 @@ namespace SyncLib.Event
                             //in case of a failure
                             //try saving the events again in two halves
                             var batches = events.ChunkList(events.Count / 2);
+                            Exception batchError = null;
                             foreach (var batch in batches)
                             {
                                 // Each half goes back through AddRange, so it gets its own unit of
                                 // work, or uses the shared one if it is open, and may split again
-                                // on failure.
-                                AddRange(batch);
+                                // on failure. A failing half is rethrown after the others are tried.
+                                try
+                                {
+                                    AddRange(batch);
+                                }
+                                catch (Exception batchEx)
+                                {
+                                    batchError = batchEx;
+                                }
                             }
+                            if (batchError != null)
+                                throw batchError;
                         }
                         else
                         {
