@@ -156,7 +156,6 @@ namespace Utilities {
             startInfo.RedirectStandardOutput = true;
             startInfo.UseShellExecute = false;
             using (Process process = Process.Start(startInfo)) {
-                process.Start();
                 _strUnameRelease = process.StandardOutput.ReadLine();
                 process.WaitForExit();
             }
@@ -179,7 +178,6 @@ namespace Utilities {
             startInfo.RedirectStandardOutput = true;
             startInfo.UseShellExecute = false;
             using (Process process = Process.Start(startInfo)) {
-                process.Start();
                 _strUname = process.StandardOutput.ReadLine();
                 process.WaitForExit();
             }
