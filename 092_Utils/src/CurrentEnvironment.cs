@@ -252,10 +252,6 @@ namespace Utils
 
             using (System.Diagnostics.Process process = System.Diagnostics.Process.Start(startInfo))
             {
-                // Process.Start(startInfo) has already started the process; Start() on that
-                // instance does not launch a second one while it is still running.
-                process.Start();
-
                 // Only the first line of output is kept, and it may be null if uname writes
                 // nothing.
                 unameRelease = process.StandardOutput.ReadLine();
@@ -294,8 +290,6 @@ namespace Utils
 
             using (System.Diagnostics.Process process = System.Diagnostics.Process.Start(startInfo))
             {
-                process.Start();
-
                 unameArch = process.StandardOutput.ReadLine();
 
                 process.WaitForExit();
@@ -322,8 +316,6 @@ namespace Utils
 
             using (System.Diagnostics.Process process = System.Diagnostics.Process.Start(startInfo))
             {
-                process.Start();
-
                 uname = process.StandardOutput.ReadLine();
 
                 process.WaitForExit();
