@@ -9,7 +9,7 @@ namespace Sync.Node
 	public class RemoteDirectoryNode : DirectoryNode, IRemoteDirectoryNode
 	{
         [JsonConstructor]
-		public RemoteDirectoryNode( IO.IDirectoryNode pNode ) : base(new RemoteRootNode(), pNode.Path.Relative) {
+		public RemoteDirectoryNode( IO.IDirectoryNode pNode ) : base(new RemoteRootNode(), pNode?.Path.Relative ?? "") {
 			if(pNode != null)
 				SetPathFromAbsolutePath(Root.Path, pNode.Path.Absolute);
 		}
