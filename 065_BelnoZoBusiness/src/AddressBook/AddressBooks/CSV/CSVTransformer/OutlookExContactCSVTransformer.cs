@@ -47,6 +47,7 @@ namespace BelnoZo.Business.AddressBook.AddressBooks.CSV.CSVTransformer
                 {
                     arr.Add(l);
                 }
+                while (arr.Count < headerParts.Length) { arr.Add(""); }
 
                 string displayname = "";
                 string email = arr[MailPos];
