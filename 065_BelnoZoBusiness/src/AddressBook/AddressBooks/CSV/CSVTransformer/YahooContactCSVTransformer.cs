@@ -44,6 +44,7 @@ namespace BelnoZo.Business.AddressBook.AddressBooks.CSV.CSVTransformer
                 {
                     arr.Add(l);
                 }
+                while (arr.Count < headerParts.Length) { arr.Add(""); }
 
                 string displayname = "";
                 // Unlike the other layouts every data line is added, including ones with an empty
