@@ -171,7 +171,7 @@ namespace BelnoZo.Business
 			}
 
 			// Settings fixed by policy are never overwritten locally.
-			if (!setting.Value.Equals(sValue) && !isFixed(sName))
+			if (!string.Equals(setting.Value, sValue) && !isFixed(sName))
 			{
 				setting.Value = sValue;
 				this.Update(setting);
@@ -182,7 +182,7 @@ namespace BelnoZo.Business
 		{
 			var setting = getByName(sName, false, sValue);
 
-			if (!setting.Value.Equals(sValue) && !isFixed(sName))
+			if (!string.Equals(setting.Value, sValue) && !isFixed(sName))
 			{
 				setting.Value = sValue;
 				this.Update(setting);
