@@ -89,7 +89,7 @@ namespace BelnoZo.Business
                 catch (Exception ex)
                 {
                     ErrorReporter.report(LogCode.GeneralException, "An exception occurred when getting the AllowInvite value for a user. Handled by returning False!" +
-                        Environment.NewLine + " The AllowInvite value in the database was: \"" + Data["AllowInvite"].ToString() + "\"", ex);
+                        Environment.NewLine + " The AllowInvite value in the database was: \"" + (Data.TryGetValue("AllowInvite", out var strValue) ? strValue : null) + "\"", ex);
                     return false;
                 }
             }
@@ -113,7 +113,7 @@ namespace BelnoZo.Business
                 catch (Exception ex)
                 {
                     ErrorReporter.report(LogCode.GeneralException, "An exception occurred when getting the AllowFolderLink value for a user. Handled by returning False!" +
-                        Environment.NewLine + " The AllowFolderLink value in the database was: \"" + Data["AllowFolderLink"].ToString() + "\"", ex);
+                        Environment.NewLine + " The AllowFolderLink value in the database was: \"" + (Data.TryGetValue("AllowFolderLink", out var strValue) ? strValue : null) + "\"", ex);
                     return false;
                 }
             }
@@ -137,7 +137,7 @@ namespace BelnoZo.Business
                 catch (Exception ex)
                 {
                     ErrorReporter.report(LogCode.GeneralException, "An exception occurred when getting the AllowWidget value for a user. Handled by returning False!" +
-                        Environment.NewLine + " The AllowWidget value in the database was: \"" + Data["AllowWidget"].ToString() + "\"", ex);
+                        Environment.NewLine + " The AllowWidget value in the database was: \"" + (Data.TryGetValue("AllowWidget", out var strValue) ? strValue : null) + "\"", ex);
                     return false;
                 }
             }
@@ -162,7 +162,7 @@ namespace BelnoZo.Business
                 catch (Exception ex)
                 {
                     ErrorReporter.report(LogCode.GeneralException, "An exception occurred when getting the AllowEmail2Folder value for a user. Handled by returning True!" +
-                        Environment.NewLine + " The AllowEmail2Folder value in the database was: \"" + Data["AllowEmail2Folder"].ToString() + "\"", ex);
+                        Environment.NewLine + " The AllowEmail2Folder value in the database was: \"" + (Data.TryGetValue("AllowEmail2Folder", out var strValue) ? strValue : null) + "\"", ex);
                     return true;
                 }
             }
@@ -187,7 +187,7 @@ namespace BelnoZo.Business
                 catch (Exception ex)
                 {
                     ErrorReporter.report(LogCode.GeneralException, "An exception occurred when getting the AccessType value for a user. Handled by returning ReadWrite!" +
-                        Environment.NewLine + " The AccessType value in the database was: \"" + Data["AccessType"].ToString() + "\"", ex);
+                        Environment.NewLine + " The AccessType value in the database was: \"" + (Data.TryGetValue("AccessType", out var strValue) ? strValue : null) + "\"", ex);
                     return WorkspaceAccessType.ReadWrite;
                 }
             }
