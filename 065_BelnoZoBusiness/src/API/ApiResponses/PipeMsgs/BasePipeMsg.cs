@@ -86,6 +86,11 @@ namespace BelnoZo.Business.API.ApiResponses.PipeMsgs
                 Password = header.SelectSingleNode(_strPasswordTag).InnerText;
                 LocationID = header.SelectSingleNode(_strLocationIDTag).InnerText;
                 CreationDstamp = header.SelectSingleNode(_strCreationDstampTag).InnerText;
+                XmlNode taskNode = header.SelectSingleNode(_strTaskTag);
+                if (taskNode != null)
+                {
+                    Task = taskNode.InnerText;
+                }
 
             }
             catch (Exception e)
