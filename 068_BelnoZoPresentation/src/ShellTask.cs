@@ -464,7 +464,7 @@ namespace BelnoZo.Presentation
                             var path = e.Path.EndsWith("/") ? e.Path.Substring(0, e.Path.Length - 1) : e.Path;
                             // Among the mount points that prefix the path, the longest one wins,
                             // so a workspace nested inside another answers for its own files.
-                            var result = ctx.Workspaces.Where(ws => path.StartsWith(ws.MountPoint)).OrderByDescending(ws => ws.MountPoint.Length).FirstOrDefault();
+                            var result = ctx.Workspaces.Where(ws => path == ws.MountPoint || path.StartsWith(ws.MountPoint + "/")).OrderByDescending(ws => ws.MountPoint.Length).FirstOrDefault();
                             if (result != null)
                             {
                                 // The mount point itself reports the workspace status, not a
@@ -496,7 +496,7 @@ namespace BelnoZo.Presentation
                                             // status value among the rows below it. The order is
                                             // the numeric order of Status, so that enum's member
                                             // order decides which child state shows on the folder.
-                                            spath = syncPaths.Where(p => p.SyncPath.StartsWith(relativePath)).OrderByDescending(p => p.SyncPathStatus).FirstOrDefault();
+                                            spath = syncPaths.Where(p => p.SyncPath.StartsWith(relativePath + "/")).OrderByDescending(p => p.SyncPathStatus).FirstOrDefault();
                                             if (spath != null)
                                                 resultStatus = spath.SyncPathStatus;
                                             else
@@ -505,7 +505,7 @@ namespace BelnoZo.Presentation
                                                 // highest status first and then the deepest
                                                 // ancestor. A path with no matching row at any level
                                                 // reports InSync.
-                                                spath = syncPaths.Where(p => relativePath.StartsWith(p.SyncPath)).OrderByDescending(p => p.SyncPathStatus).ThenByDescending(p => p.SyncPath.Length).FirstOrDefault();
+                                                spath = syncPaths.Where(p => relativePath.StartsWith(p.SyncPath + "/")).OrderByDescending(p => p.SyncPathStatus).ThenByDescending(p => p.SyncPath.Length).FirstOrDefault();
                                                 if (spath != null)
                                                     resultStatus = spath.SyncPathStatus;
                                                 else
