@@ -70,6 +70,7 @@ namespace BelnoZo.Presentation
             this._GuiInterface.resendConfirmationMailClicked -= new ClickEventHandler(_GuiInterface_resendConfirmationMailClicked);
             this._GuiInterface.termsOfServiceClicked -= new ClickEventHandler(_GuiInterface_termsOfServiceClicked);
             this._GuiInterface.closed -= new ClosedEventHandler(_GuiInterface_closed);
+            AccountTask.getInstance().AccountLoggedOnEvent -= new AccountLogedOn(AddAccountWizardController_AccountLogedOnEvent);
 
             // Exit Client if user closes the form
             if (AccountFactory.GetAll().Count == 0)
