@@ -56,6 +56,7 @@ namespace BelnoZo.Presentation
             _GuiInterface.retryClicked -= _GuiInterface_retryClicked;
             _GuiInterface.searchAccountClicked -= _GuiInterface_searchAccountClicked;
             _GuiInterface.closed -= _GuiInterface_closed;
+            AccountTask.getInstance().AccountLoggedOnEvent -= new AccountLogedOn(AddAccountWizardController_AccountLogedOnEvent);
 
             // Closing the wizard with no accounts configured leaves nothing for the client to do,
             // so the application exits.
