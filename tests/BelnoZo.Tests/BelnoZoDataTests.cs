@@ -64,5 +64,19 @@ namespace BelnoZo.Tests
             Assert.Equal(3, table.getNonFailedChildrenByWorkspaceAndDirection(ws, "a", "TwoWay").Count);
             Assert.Empty(table.getNonFailedChildrenByWorkspaceAndDirection(ws, "a", "ServerToClient"));
         }
+
+        [Fact]
+        public void SyncPathTable_deletes_the_children_of_a_folder_with_an_underscore_only()
+        {
+            useDatabases();
+            string ws = Guid.NewGuid().ToString();
+            add(ws, "a_b" + sep + "c.txt", "TwoWay");
+            add(ws, "axb" + sep + "d.txt", "TwoWay");
+            var table = SyncPathTable.getInstance();
+
+            table.deleteNonFailedChildrenByWorkspaceAndDirection(ws, "a_b", "TwoWay");
+            Assert.Equal(0, table.getChildPathCount(ws, "a_b", "TwoWay"));
+            Assert.Equal(1, table.getChildPathCount(ws, "axb", "TwoWay"));
+        }
     }
 }

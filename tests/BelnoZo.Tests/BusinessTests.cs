@@ -179,6 +179,15 @@ namespace BelnoZo.Tests
         }
 
         [Fact]
+        public void The_account_with_the_highest_rights_on_a_workspace_is_found_by_its_permission()
+        {
+            var account = home.LogOn();
+            var workspace = CreateWorkspace(account, "Holder");
+            Assert.True(ApiTaskFactory.getInstance().CreateGetPermissionsApiTask(account, workspace).send().Success);
+            Assert.Equal(account.ID, AccountFactory.getInstance().getHighestPermissionsForWorkspace(workspace, LogonStatus.AnyLogonStatus)?.ID);
+        }
+
+        [Fact]
         public void A_guest_root_grant_from_the_server_reads_as_the_guests_read_and_not_as_an_owners_write()
         {
             var account = home.LogOn();
@@ -218,6 +227,17 @@ namespace BelnoZo.Tests
         }
 
         [Fact]
+        public void A_contacts_file_is_imported_without_its_blank_lines_and_rows_without_an_email()
+        {
+            string file = Path.Combine(home.Dir, "contacts.csv");
+            File.WriteAllLines(file, new[] { "\"First Name\",\"Last Name\",\"E-mail Address\"", "\"Ann\",\"Lee\",\"ann@example.org\"", "", "\"Bob\",\"Roe\",\"\"", "\"Cy\",\"Doe\",\"cy@example.org\"" });
+            var settings = BelnoZo.Business.AddressBook.AddressBook.getSettings();
+            ((BelnoZo.Business.AddressBook.AddressBooks.CSV.DBSettings)settings["CSV"]).FilePath = file;
+            var entries = BelnoZo.Business.AddressBook.AddressBook.getEntries(settings.Where(s => s.Key == "CSV").ToDictionary(s => s.Key, s => s.Value));
+            Assert.Equal(new[] { "Ann Lee <ann@example.org>", "Cy Doe <cy@example.org>" }, entries.Select(e => e.Name + " <" + e.Email + ">"));
+        }
+
+        [Fact]
         public void A_setting_is_stored_encrypted_and_read_back_after_the_cache_is_dropped()
         {
             BelnoZo.Business.Settings.ReplicaWatcherBufferSize = 100000;
@@ -248,6 +268,21 @@ namespace BelnoZo.Tests
         }
 
         [Fact]
+        public void A_file_in_a_sibling_folder_starting_with_a_replicas_folder_name_is_not_in_that_workspace()
+        {
+            var workspace = CreateWorkspace(home.LogOn(), "Sibling");
+            string folder = Path.Combine(home.Dir, "sib-" + workspace.Name), sibling = folder + "2";
+            Directory.CreateDirectory(folder);
+            var replica = LocalReplicaFactory.getInstance().getByWorkspace(workspace);
+            (replica.Type, replica.CurrentPath) = (Client.Workspace.Enums.VirtualDriveImportOptions.Directory, folder);
+            replica.continueOpen(); // the drive opened in its folder, as the workspace's open records it
+
+            Assert.Equal(workspace.Name, WorkspaceFactory.getInstance().getByFilePath(Path.Combine(folder, "a.txt"))?.Name);
+            Assert.Null(WorkspaceFactory.getInstance().getByFilePath(Path.Combine(sibling, "a.txt")));
+            Assert.Null(WorkspaceFactory.getInstance().getByPath(Path.Combine(sibling, "a.txt"))); // the replica looked up by path
+        }
+
+        [Fact]
         public void An_old_archive_database_is_upgraded_to_the_client_version()
         {
             string archive = Path.Combine(home.Dir, "old-archive.db");
@@ -263,6 +298,54 @@ namespace BelnoZo.Tests
             BusinessHome.Run(archive, "INSERT INTO Event VALUES ('b', 'Delta', 'Open', 'Up', 'Delete', 'File', 'x.txt', '')");
             Assert.Equal(4L, BusinessHome.Scalar(archive, "SELECT count(*) FROM sqlite_master WHERE name IN ('EventsToHandle', 'IgnoreEvents', 'PathsToIndex', 'FileSystemEventsToHandle')"));
             Assert.Equal(BelnoZo.Business.Settings.ClientVersion.ToString(), BusinessHome.Scalar(archive, "SELECT Value FROM Settings WHERE Name = 'Version'"));
+        }
+
+        [Fact]
+        public void An_archive_from_before_5_6_keeps_its_events_through_the_upgrade()
+        {
+            var workspace = CreateWorkspace(home.LogOn(), "Archived");
+            string archive = Path.Combine(home.Dir, "old-archive-5.db");
+            // A 5.5 archive: events without a parent, nodes without keys.
+            BusinessHome.Run(archive, "CREATE TABLE Settings (ID TEXT, Name TEXT, Value TEXT); INSERT INTO Settings VALUES ('1', 'Version', '5.5.0.0');" +
+                "CREATE TABLE nodes (id TEXT, path TEXT, Parent TEXT);" +
+                "CREATE TABLE Event (ID CHAR(36), SyncType TEXT, SyncStatus TEXT, SyncDirection TEXT, HighPriority TEXT, EventType TEXT, NodeType TEXT, Path TEXT);" +
+                "INSERT INTO Event VALUES ('a', 'Delta', 'Open', 'Up', 'False', 'Conflict', 'File', 'x.txt');");
+
+            BelnoZo.Upgrade.UpgradeWorkspace.Upgrade(workspace, archive);
+
+            Assert.Equal("DataUpdated", BusinessHome.Scalar(archive, "SELECT EventType FROM Event WHERE ID = 'a'"));
+            Assert.Equal(BelnoZo.Business.Settings.ClientVersion.ToString(), BusinessHome.Scalar(archive, "SELECT Value FROM Settings WHERE Name = 'Version'"));
+        }
+
+        [Fact]
+        public void The_settings_upgrade_succeeds_when_only_the_local_database_is_behind()
+        {
+            // The roaming database already has step 16.0.4.0 (which changes it alone); the local one does not.
+            Assert.True(new BelnoZo.Upgrade.Upgrade().upgrade(new Version("16.0.4.0"), new Version("16.0.2.0")));
+        }
+
+        [Fact]
+        public void The_workspace_table_rebuild_of_16_0_4_keeps_the_workspaces_when_two_share_a_name()
+        {
+            var workspace = CreateWorkspace(home.LogOn(), "Twice");
+            string roaming = Path.Combine(home.Dir, "roaming-16.0.2.db");
+            File.Copy(home.Roaming, roaming);
+            // An older client stored the workspace a second time under the same name.
+            BusinessHome.Run(roaming, "INSERT INTO Workspace (ID, Name, Label, AutoConnect, AllowManualRevisions, Email2FolderOnlyAllowTeamMembers) " +
+                "SELECT 'copy', Name, Label, AutoConnect, AllowManualRevisions, Email2FolderOnlyAllowTeamMembers FROM Workspace WHERE Name = '" + workspace.Name + "'");
+            long before = (long)BusinessHome.Scalar(roaming, "SELECT count(*) FROM Workspace");
+            Utilities.Table.RoamingDatabaseLocation = roaming;
+            try
+            {
+                new BelnoZo.Upgrade.Upgrade().upgrade(new Version("16.0.2.0"), new Version("16.0.4.0"));
+            }
+            finally
+            {
+                home.Use();
+            }
+
+            Assert.Equal(before - 1, BusinessHome.Scalar(roaming, "SELECT count(*) FROM Workspace"));
+            Assert.Equal(workspace.ID.ToString(), BusinessHome.Scalar(roaming, "SELECT ID FROM Workspace WHERE Name = '" + workspace.Name + "'"));
         }
         /// <summary>Opens the workspace in a folder as 068 WorkspaceTask does: replica (ReplicaManager), vault, the offline-changes check, persistent connection.</summary>
         private static void Open(BelnoZo.Business.Workspace ws, string folder)

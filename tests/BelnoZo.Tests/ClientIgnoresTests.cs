@@ -56,6 +56,29 @@ namespace BelnoZo.Tests
         }
 
         [Fact]
+        public void ChangesByPatternStayInTheirWorkspace()
+        {
+            var other = "ws-" + Guid.NewGuid().ToString("N");
+            using (var uow = new ClientRoamingUnitOfWork())
+            {
+                uow.Workspaces.CreateWorkspace(Guid.NewGuid(), other, "Other");
+                uow.Complete();
+            }
+            new ClientIgnores(other, new SystemIgnores()).AddUserIgnore("*.tmp", UserIgnoreType.QuickIgnore, UnisonIgnoreType.Name);
+            new ClientIgnores(other, new SystemIgnores()).AddUserIgnore("*.old", UserIgnoreType.QuickIgnore, UnisonIgnoreType.Name);
+            var ignores = new ClientIgnores(workspace, new SystemIgnores());
+            ignores.AddUserIgnore("*.tmp", UserIgnoreType.QuickIgnore, UnisonIgnoreType.Name);
+            ignores.AddUserIgnore("*.old", UserIgnoreType.QuickIgnore, UnisonIgnoreType.Name);
+
+            Assert.True(ignores.RemoveUserIgnore("*.tmp"));
+            Assert.True(ignores.UpdateUserIgnore("*.old", false));
+
+            var kept = new ClientIgnores(other, new SystemIgnores()).GetUserIgnores().ToList();
+            Assert.Equal(new[] { "*.old", "*.tmp" }, kept.Select(i => i.Pattern).OrderBy(p => p));
+            Assert.All(kept, i => Assert.True(i.Active));
+        }
+
+        [Fact]
         public void UnknownWorkspaceIsRefused()
         {
             Assert.ThrowsAny<Exception>(() => new ClientIgnores("no-such-" + workspace, new SystemIgnores()));

@@ -141,6 +141,19 @@ namespace BelnoZo.Tests
         }
 
         [Fact]
+        public void AFileChangedOfflineIsStoredInTheArchiveWithItsNewSize()
+        {
+            Write("A.txt", "a");
+            Assert.True(indexer.Index());
+            Write("A.txt", "changed");
+            Write("C.txt", "c"); // more entries on disk than in the archive
+            vault.CheckOfflineChanges();
+
+            using (var uow = provider.Get())
+                Assert.Equal(7L, uow.Nodes.GetAll().Single(n => n.Path == "A.txt").Size);
+        }
+
+        [Fact]
         public void AFailedScanFallsBackToAFullIndexAndStillAsksForASync()
         {
             Write("Sub/B.txt", "b");

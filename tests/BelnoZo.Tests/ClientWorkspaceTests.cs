@@ -75,6 +75,16 @@ namespace BelnoZo.Tests
         }
 
         [Fact]
+        public void AnAclKeepsItsWorkspaceKeyThroughSaveAndReload()
+        {
+            var acl = Acl.Create(Guid.NewGuid(), Guid.NewGuid(), "workspace key", "crypt key");
+            acl.UpdateChanges();
+            acl.ReLoad();
+            Assert.Equal("workspace key", acl.WorkspaceKey);
+            Assert.Equal("workspace key", Acl.GetFromDB(acl.ID, "crypt key").WorkspaceKey);
+        }
+
+        [Fact]
         public void ServerWorkspacesAreStoredWithAnAclAndFollowALabelChange()
         {
             var ws = server.Store.CreateWorkspace(owner, "Docs " + email);

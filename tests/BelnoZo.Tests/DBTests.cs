@@ -123,6 +123,9 @@ namespace BelnoZo.Tests
             Assert.Equal(5433, pg.Port);
             Assert.Contains("Database=braberia", pg.GetConnectionString());
             Assert.Throws<NotSupportedException>(() => new PostgresInfo("mysql:host=db"));
+            // A colon in a value does not cut the string there.
+            var colon = new PostgresInfo("pgsql:host=db;password=a:b;port=5433");
+            Assert.Equal(("a:b", 5433), (colon.Password, colon.Port));
         }
     }
 }

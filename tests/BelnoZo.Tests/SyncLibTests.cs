@@ -213,6 +213,22 @@ namespace BelnoZo.Tests
         }
 
         [Fact]
+        public void High_priority_events_are_still_ordered_among_themselves()
+        {
+            var ws = Open();
+            Event High(string path, NodeType node) =>
+                new Event(path, new ClientEventInfo(path, EventType.New, node) { SyncDirection = SyncDirection.LocalToRemote, SyncType = SyncPathType.LocalChange, SyncStatus = SyncStatus.None, HighPriority = true });
+            var compared = new EventComparer(null, ws.Replica, null).Compare(new NewPathEntries
+            {
+                LocalEvents = new List<Event> { High("Docs/A.txt", NodeType.File), High("Docs", NodeType.Directory) },
+                RemoteEvents = new List<Event>(),
+            });
+
+            // The new folder is still created before the new file in it.
+            Assert.Equal(new[] { "Docs", "Docs/A.txt" }, new EventOrderer().SortEvents(compared).Select(c => c.Event.Path));
+        }
+
+        [Fact]
         public void A_conflict_is_recorded_with_both_sides_and_only_safe_conflicts_are_solved_without_the_user()
         {
             var ws = Open();
@@ -280,6 +296,15 @@ namespace BelnoZo.Tests
             // A change over a pending create keeps the create, now both ways; a delete replaces it.
             var stored = ws.StoredEvents().OrderBy(e => e.Path).Select(e => (e.Path, e.EventType, e.SyncDirection)).ToList();
             Assert.Equal(new[] { ("A.txt", "New", "Both"), ("B.txt", "Deleted", "UploadToClient") }, stored);
+        }
+
+        [Fact]
+        public void A_local_and_a_remote_change_of_one_path_in_one_batch_are_both_stored()
+        {
+            var ws = Open();
+            ws.Changes.HandleEvents(new List<Event> { Local("A.txt", EventType.DataUpdated), Remote("A.txt", EventType.DataUpdated) });
+
+            Assert.Equal(new[] { "LocalChange", "RemoteChange" }, ws.StoredEvents().Select(e => e.SyncType).OrderBy(t => t));
         }
 
         [Fact]

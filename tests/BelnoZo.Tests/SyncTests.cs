@@ -198,6 +198,13 @@ namespace BelnoZo.Tests
             Assert.True(cached.RemoveDirectory(b.Path.Parent));
             Assert.False(cached.TryGetFileNode(b.Path, out _));
             Assert.True(cached.TryGetFileNode(a.Path, out _));
+
+            // A renamed file is found at its new path only.
+            var renamed = replica.PathFactory.CreateFromRelativePath("Docs/C.txt");
+            Assert.True(cached.RenameFile(a.Path, renamed));
+            Assert.False(cached.TryGetFileNode(a.Path, out _));
+            Assert.True(cached.TryGetFileNode(renamed, out var moved));
+            Assert.Equal("Docs/C.txt", moved.Path.Relative);
         }
 
         private (FolderReplica client, ServerSide remote) Connect(FolderReplica server, Guid syncId)

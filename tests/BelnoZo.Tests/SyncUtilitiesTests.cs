@@ -51,6 +51,21 @@ namespace BelnoZo.Tests
         }
 
         [Fact]
+        public async Task Stream_writer_over_a_longer_file_leaves_only_the_new_content()
+        {
+            var path = Path.GetTempFileName();
+            File.WriteAllBytes(path, new byte[] { 9, 9, 9, 9, 9, 9 });
+            var node = new RemoteFileNode((IO.IRootNode)null, new JsonNodeInfo { Size = 3 }, null);
+            using (var writer = new AsyncFileWriterFactory().GetStreamWriterInstance("ws", path, node, new List<CancellationToken> { CancellationToken.None }, new MemoryStream(new byte[] { 1, 2, 3 })))
+            {
+                writer.Write(0);
+                await writer.WaitForCompletion();
+            }
+            Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(path));
+            File.Delete(path);
+        }
+
+        [Fact]
         public async Task Replica_writer_fails_when_more_bytes_arrive_than_the_file_has()
         {
             var (writer, path) = Writer(4);
