@@ -61,7 +61,7 @@ namespace BelnoZo.Business
         public LocalReplica getMountedByCurrentPath(string sPath)
         {
             // we should get only one result ideally
-            var result = this.CachedObjects.Where((l) => l.Mounted && IsPathUnder(sPath, l.CurrentPath)).OrderByDescending((l) => l.CurrentPath.Length);
+            var result = this.CachedObjects.Where((l) => l.Mounted && WorkspaceFactory.IsPathUnder(sPath, l.CurrentPath)).OrderByDescending((l) => l.CurrentPath.Length);
             return result.FirstOrDefault();
         }
 
@@ -73,15 +73,9 @@ namespace BelnoZo.Business
             // A prefix match ending at a folder boundary, so "C:\\Data" does not match "C:\\Data2\\x";
             // the longest matching path wins, and blank paths are skipped so they do not match everything.
             var result = this.CachedObjects.Where((l) =>
-                    !string.IsNullOrWhiteSpace(l.CurrentPath) && IsPathUnder(sPath, l.CurrentPath)).OrderByDescending(
+                    !string.IsNullOrWhiteSpace(l.CurrentPath) && WorkspaceFactory.IsPathUnder(sPath, l.CurrentPath)).OrderByDescending(
                     (l) => l.CurrentPath.Length);
             return result.FirstOrDefault();
-        }
-
-        private static bool IsPathUnder(string pPath, string pRoot)
-        {
-            return pPath.StartsWith(pRoot) && (pPath.Length == pRoot.Length || pRoot.Length == 0
-                || "\\/".IndexOf(pRoot[pRoot.Length - 1]) >= 0 || "\\/".IndexOf(pPath[pRoot.Length]) >= 0);
         }
         
         public void UpdateSingle(LocalReplica localReplica)

@@ -327,14 +327,14 @@ namespace BelnoZo.Business
             return null;
         }
 
-        private static bool IsPathUnder(string pPath, string pRoot)
+        internal static bool IsPathUnder(string pPath, string pRoot)
         {
             if (!pPath.StartsWith(pRoot))
             {
                 return false;
             }
 
-            if (pPath.Length == pRoot.Length)
+            if (pPath.Length == pRoot.Length || pRoot.Length == 0)
             {
                 return true;
             }
