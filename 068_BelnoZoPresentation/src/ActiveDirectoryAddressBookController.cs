@@ -14,6 +14,7 @@ namespace BelnoZo.Presentation
     public class ActiveDirectoryAddressBookController : BaseController<IActiveDirectoryAddressBook, ActiveDirectoryAddressBookFormInfo>
     {
         protected Boolean _blnSearchingForGroups;
+        protected int _intSearchId;
         protected List<ActiveDirectoryContact> _lstAvailableContacts= new List<ActiveDirectoryContact>();
 
         /// <summary>
@@ -102,8 +103,9 @@ namespace BelnoZo.Presentation
                     // Raised before the worker starts, so searchUsersComplete cannot merge users
                     // into the list before searchGroups has replaced it.
                     _blnSearchingForGroups = true;
+                    _intSearchId++;
                     DelegateWorker<String, List<ActiveDirectoryContact>, String> objWorker = new DelegateWorker<string, List<ActiveDirectoryContact>, string>();
-                    objWorker.executeOnComplete(new DelegateWorker<string, List<ActiveDirectoryContact>, string>.CompleteDelegate(this.searchUsersComplete), null);
+                    objWorker.executeOnComplete(new DelegateWorker<string, List<ActiveDirectoryContact>, string>.CompleteDelegate(this.searchUsersComplete), _intSearchId.ToString());
                     objWorker.RunAsync(new DelegateWorker<string, List<ActiveDirectoryContact>, string>.DoWorkDelegate(searchUsersAsync), pQuery);
                     // Replaces the list with group results. User results are appended to it later
                     // in searchUsersComplete.
@@ -130,7 +132,7 @@ namespace BelnoZo.Presentation
         }
 
         /// <summary>
-        /// pExtra is the null passed to executeOnComplete. A failed user search only shows a
+        /// pExtra is the search id passed to executeOnComplete. A failed user search only shows a
         /// message, and the group results are not displayed.
         /// </summary>
         protected void searchUsersComplete(List<ActiveDirectoryContact> pResult, Exception pEx, String pExtra)
@@ -154,6 +156,10 @@ namespace BelnoZo.Presentation
                 {
                     Thread.Sleep(50);
                 };
+                if (pExtra != _intSearchId.ToString())
+                {
+                    return;
+                }
                 _lstAvailableContacts.AddRange(pResult);
                 // Sorting relies on ActiveDirectoryContact being comparable, and it orders groups
                 // and users as one list.
