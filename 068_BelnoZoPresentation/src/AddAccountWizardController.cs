@@ -198,7 +198,8 @@ namespace BelnoZo.Presentation
         {
             if (this._blnHasInitialData) return;
 
-            this._GuiInterface.SetAccountStatus(GUIAccountStatus.undefined);
+            this._objAccountStatus = GUIAccountStatus.undefined;
+            this._GuiInterface.SetAccountStatus(this._objAccountStatus);
 
             if (String.IsNullOrEmpty(pValue))
             {
@@ -495,12 +496,11 @@ namespace BelnoZo.Presentation
                     else
                     {
                         AccountTask.getInstance().logonAccount(objAccount);
+                        AccountTask.getInstance().openNextWindow(objAccount, false);
+
+                        this._GuiInterface.ClearMessage();
+                        this._GuiInterface.Close();
                     }
-
-                    AccountTask.getInstance().openNextWindow(objAccount, false);
-
-                    this._GuiInterface.ClearMessage();
-                    this._GuiInterface.Close();
 
                     return;
                 }
@@ -814,6 +814,7 @@ namespace BelnoZo.Presentation
 
         private void AddAccountWizardController_AccountLogedOnEvent(String accountEmail)
         {
+            AccountTask.getInstance().AccountLoggedOnEvent -= new AccountLogedOn(AddAccountWizardController_AccountLogedOnEvent);
             AccountTask.getInstance().openNextWindow(accountEmail, false);
 
             this._GuiInterface.ClearMessage();
