@@ -226,7 +226,7 @@ namespace BelnoZo.Presentation
 
             // When the upgrader returns false, only the replica sync hookup at the end of this
             // method runs.
-            if (blnContinueStartup)
+            if (blnContinueStartup || excUpgradeException != null)
             {
                 InitializeProxyManager();
                 try
