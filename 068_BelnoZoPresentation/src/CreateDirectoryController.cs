@@ -222,9 +222,8 @@ namespace BelnoZo.Presentation
                 p.Status = "Admin";
                 PermissionFactory.Update(p);
 
-                // ActivateDirectory closes the form, but the permission request still goes out
-                // afterwards. Its callback then calls SetMessage or Close on a form that is
-                // already closed.
+                // ActivateDirectory closes the form; the permission request still goes out
+                // afterwards, so its callback does not close the form again.
                 ActivateDirectory(createdWorkspace);
 
                 Shell.Provider.MarkAsFreshImport(createdWorkspace);
@@ -249,8 +248,6 @@ namespace BelnoZo.Presentation
             if (e.Response.Success)
             {
                 GUIManager.show(new DashboardFormInfo());
-                _GuiInterface.ClearMessage();
-                _GuiInterface.Close();
             }
             else
             {
