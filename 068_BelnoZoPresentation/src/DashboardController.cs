@@ -562,7 +562,7 @@ namespace BelnoZo.Presentation
         /// </summary>
         private void WorkspaceFactory_AllObjectsDeleted()
         {
-            RemoveWorkspacesFromDashboard(_lstWorkspaces);
+            RemoveWorkspacesFromDashboard(new List<Workspace>(_lstWorkspaces));
             _lstWorkspaces.Clear();
             _dicWorkspaceIgnores.Clear();
         }
@@ -615,7 +615,6 @@ namespace BelnoZo.Presentation
                             SetMainImportDescription();
                             SetWorkspaceAccess(objWorkspace);
                             // No import type is pushed when the workspace has no local replica.
-                            // The add path reads the replica type without such a check.
                             var objLocalReplica = LocalReplicaFactory.getByWorkspace(objWorkspace);
 
                             if (objLocalReplica != null)
@@ -714,7 +713,7 @@ namespace BelnoZo.Presentation
                 objWorkspace.Label,
                 objWorkspace.Name,
                 strDriveLetter,
-                GetGUIImportType(objLocalRepplica.Type),
+                objLocalRepplica != null ? GetGUIImportType(objLocalRepplica.Type) : GUIImportType.SyncedVault,
                 GetGUISyncStatus(objWorkspace.SyncStatus),
                 objWorkspace.LastUpdateDstamp,
                 objWorkspace.Progress,
@@ -723,7 +722,7 @@ namespace BelnoZo.Presentation
                 hasShareAccess,
                 Settings.EnableManageExternalClientAccess,
                 hasRenameAccess,
-                objLocalRepplica.Type != VirtualDriveImportOptions.SYNCED_FOLDER,
+                objLocalRepplica == null || objLocalRepplica.Type != VirtualDriveImportOptions.SYNCED_FOLDER,
                 hasSyncProblems);
 
             // The workspace is tracked only after the GUI row exists, because the ignore seeding
