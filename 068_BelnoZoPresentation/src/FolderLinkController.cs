@@ -104,7 +104,7 @@ namespace BelnoZo.Presentation
         {
             // Only an update to this dialog's workspace triggers the recheck. The path is
             // recomputed from the form info on each event.
-            if (arrObjects.Any(w => w.ID == _objWorkspace.ID))
+            if (_objWorkspace != null && arrObjects.Any(w => w.ID == _objWorkspace.ID))
             {
                 var strPath = MyFormInfo.FolderPath.Remove(0, _objLR.CurrentPath.Length);
                 if (CurrentEnvironment.Platform == OSPlatform.Windows && strPath.StartsWith("/"))
@@ -138,6 +138,8 @@ namespace BelnoZo.Presentation
         /// </summary>
         private void AccountFactory_ObjectsUpdated(List<Account> arrObjects)
         {
+            if (_objLR == null)
+                return;
             var strPath = MyFormInfo.FolderPath.Remove(0, _objLR.CurrentPath.Length);
 
             if (CurrentEnvironment.Platform == OSPlatform.Windows && strPath.StartsWith("/"))
@@ -169,6 +171,8 @@ namespace BelnoZo.Presentation
         /// </summary>
         private void PermissionFactory_ObjectsUpdated(List<Permission> arrObjects)
         {
+            if (_objLR == null)
+                return;
             var strPath = MyFormInfo.FolderPath.Remove(0, _objLR.CurrentPath.Length);
 
             if (CurrentEnvironment.Platform == OSPlatform.Windows && strPath.StartsWith("/"))
@@ -180,6 +184,8 @@ namespace BelnoZo.Presentation
 
         private void PermissionFactory_ObjectsDeleted(List<Permission> arrObjects)
         {
+            if (_objLR == null)
+                return;
             var strPath = MyFormInfo.FolderPath.Remove(0, _objLR.CurrentPath.Length);
             if (CurrentEnvironment.Platform == OSPlatform.Windows && strPath.StartsWith("/"))
                 strPath = strPath.Remove(0, 1);
@@ -230,14 +236,15 @@ namespace BelnoZo.Presentation
                 _GuiInterface.SetNumberOfDownloads(7); // 7 downloads by default
                 _GuiInterface.SetMaxDaysAvailable(Settings.MaxExpiryDays);
                 _GuiInterface.SetNotifyMe(false);
-                _GuiInterface.SetExpireChecked(false);
+                _GuiInterface.SetExpireChecked(Settings.ForceFolderLinkExpiry);
                 _GuiInterface.SetMaxDownloadsChecked(false);
                 _GuiInterface.SetPasswordProtectChecked(false);
                 _GuiInterface.SetAllowChangesChecked(false);
 
                 // The mounted replica is found from the parent folder, and the folder's own name
                 // is kept apart so it can be appended to the relative parent path when sending.
-                _strFolderPath = Directory.GetParent(MyFormInfo.FolderPath).FullName;
+                DirectoryInfo objParent = Directory.GetParent(MyFormInfo.FolderPath);
+                _strFolderPath = objParent != null ? objParent.FullName : MyFormInfo.FolderPath;
                 _strFolderName = Path.GetFileName(MyFormInfo.FolderPath);
 
                 _objLR = LocalReplicaFactory.getMountedByCurrentPath(_strFolderPath);
