@@ -207,7 +207,8 @@ namespace BelnoZo.Presentation
             {
                 _GuiInterface.SetName(this.MyFormInfo.Path);
 
-                _strPath = Directory.GetParent(MyFormInfo.Path).FullName;
+                DirectoryInfo objParent = Directory.GetParent(MyFormInfo.Path);
+                _strPath = objParent != null ? objParent.FullName : MyFormInfo.Path;
                 _strName = Path.GetFileName(MyFormInfo.Path);
 
                 string strRootPath = Path.GetPathRoot(_strPath);
@@ -271,8 +272,12 @@ namespace BelnoZo.Presentation
                 }
             }
 
-            // This overwrites any name set above, so the final label is always NotNormalPath.
-            _GuiInterface.SetName(MyFormInfo.NotNormalPath);
+            // This overwrites any name set above, so the final label is NotNormalPath whenever
+            // form info is present.
+            if (MyFormInfo != null)
+            {
+                _GuiInterface.SetName(MyFormInfo.NotNormalPath);
+            }
             this._GuiInterface.activate();
         }
 
@@ -287,8 +292,7 @@ namespace BelnoZo.Presentation
             // "Docs\", then "Docs/", and finally "Docs/a.txt". An item directly in the root leaves
             // this empty, so only the name is sent.
             string strRelativePath = _strPath.Substring(_objLR.CurrentPath.Length);
-            // Only a leading forward slash is stripped here.
-            if (strRelativePath.StartsWith("/"))
+            if (strRelativePath.StartsWith("/") || strRelativePath.StartsWith(@"\"))
             {
                 strRelativePath = strRelativePath.Substring(1);
             }
