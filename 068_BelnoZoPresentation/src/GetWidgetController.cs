@@ -175,7 +175,8 @@ namespace BelnoZo.Presentation
                 // The widget covers the selected folder itself: the parent path and leaf name are
                 // kept apart and joined again on OK, for example "X:\a\b" gives parent "X:\a" and
                 // name "b".
-                _strFolderPath = System.IO.Directory.GetParent(_FormInfo.FolderPath).FullName;
+                System.IO.DirectoryInfo objParent = System.IO.Directory.GetParent(_FormInfo.FolderPath);
+                _strFolderPath = objParent != null ? objParent.FullName : _FormInfo.FolderPath;
                 _strFolderName = System.IO.Path.GetFileName(_FormInfo.FolderPath);
                 string pathRoot = Path.GetPathRoot(_strFolderPath);
                 // With no drive root, or a "/" root, the replica cannot be found by root, so the
@@ -267,7 +268,7 @@ namespace BelnoZo.Presentation
             // root, assuming the folder lies under the replica; an empty result means the folder
             // is at the root.
             string strFolderPath = _strFolderPath.Substring(_objLR.CurrentPath.Length);
-            if (strFolderPath.StartsWith("/"))
+            if (strFolderPath.StartsWith("/") || strFolderPath.StartsWith("\\"))
             {
                 strFolderPath = strFolderPath.Substring(1);
             }
