@@ -220,10 +220,11 @@ namespace BelnoZo.Presentation
                     {
                         if (EmailValidator.Validate(pEntries[i].Email))
                         {
-                            // Duplicates are only checked against stored contacts, not against
-                            // earlier entries in this batch, so two sources giving one address can
-                            // both be added.
-                            if (((BelnoZo.Business.Contact)ContactFactory.getByEmailAndAccount(pEntries[i].Email, _FormInfo.Account)) == null)
+                            // Duplicates are checked against stored contacts and against
+                            // earlier entries in this batch.
+                            string sEmail = pEntries[i].Email;
+                            if (((BelnoZo.Business.Contact)ContactFactory.getByEmailAndAccount(pEntries[i].Email, _FormInfo.Account)) == null
+                                && !arrContacts.Exists(delegate(BelnoZo.Business.Contact pContact) { return string.Equals(pContact.Email, sEmail, StringComparison.OrdinalIgnoreCase); }))
                             {
                                 BelnoZo.Business.Contact Contact = ContactFactory.Create();
                                 Contact.Email = pEntries[i].Email;
