@@ -140,6 +140,7 @@ namespace BelnoZo.Presentation
             if (!_objAccountTask.canInviteOnWorkspace(_objAccount, MyFormInfo.Workspace, MyFormInfo.Path))
             {
                 _GuiInterface.Close();
+                return;
             }
 
             UpdateSettings();
@@ -164,8 +165,8 @@ namespace BelnoZo.Presentation
         }
 
         /// <summary>
-        /// Only updates to this dialog's workspace are handled; settings are refreshed even when
-        /// Close was just called.
+        /// Only updates to this dialog's workspace are handled; settings are refreshed only while
+        /// invite rights remain.
         /// </summary>
         private void WorkspaceFactory_ObjectsUpdated(List<Workspace> arrObjects)
         {
@@ -178,6 +179,7 @@ namespace BelnoZo.Presentation
                     ))
                 {
                     _GuiInterface.Close();
+                    return;
                 }
                 UpdateSettings();
             }
@@ -204,7 +206,7 @@ namespace BelnoZo.Presentation
             _GuiInterface.SetMessage(GUIMessageCode.CHECKING_INPUT, GUIKnightRiderType.Normal);
 
             List<String> lstEmails = new List<string>(_GuiInterface.GetTo().Replace(" ", "").Split(new char[] { ';', ',' }));
-            lstEmails.Remove("");
+            lstEmails.RemoveAll(s => s == "");
             string message = _GuiInterface.GetMessage();
 
             if (_objAccount == null)
