@@ -69,10 +69,9 @@ namespace BelnoZo.Presentation.Invokers
             // raises workspaceManageIgnoresClicked.
             _objGuiInterface.workspaceManageIgnoresClicked += _objGuiInterface_workspaceIgnoreFilesClicked;
             _objGuiInterface.workspaceHandleSyncProblemsClicked += _objGuiInterface_workspaceHandleSyncProblemsClicked;
-            // The quota-exceeded click of the form is routed to the same handler as sync problems.
-            // It therefore surfaces to subscribers as workspaceHandleSyncProblemsClicked with the
-            // same string argument.
-            _objGuiInterface.workspaceHandleQuotaExceededClicked += _objGuiInterface_workspaceHandleSyncProblemsClicked;
+            // The quota-exceeded click of the form has its own handler, which raises
+            // workspaceHandleQuotaExceededClicked with the same string argument.
+            _objGuiInterface.workspaceHandleQuotaExceededClicked += _objGuiInterface_workspaceHandleQuotaExceededClicked;
             _objGuiInterface.workspaceSyncNowClicked += _objGuiInterface_workspaceSyncNowClicked;
             _objGuiInterface.workspaceConnectClicked += _objGuiInterface_workspaceConnectClicked;
             _objGuiInterface.workspaceDisconnectClicked += _objGuiInterface_workspaceDisconnectClicked;
@@ -268,8 +267,8 @@ namespace BelnoZo.Presentation.Invokers
         }
 
         /// <summary>
-        /// Shared by the sync-problems and quota-exceeded form events. Changing its signature or
-        /// the event it raises affects both.
+        /// Handles the sync-problems form event. The quota-exceeded form event has its own handler
+        /// below.
         /// </summary>
         void _objGuiInterface_workspaceHandleSyncProblemsClicked(string pLabel)
         {
@@ -281,6 +280,18 @@ namespace BelnoZo.Presentation.Invokers
             }
             if (workspaceHandleSyncProblemsClicked != null)
                 workspaceHandleSyncProblemsClicked(pLabel);
+        }
+
+        private void _objGuiInterface_workspaceHandleQuotaExceededClicked(string pLabel)
+        {
+            var switcher = new TypeSafeAsyncThreadSwitcher<string>(MainSwitcher);
+            if (switcher.SwitchRequired)
+            {
+                switcher.runAsync(_objGuiInterface_workspaceHandleQuotaExceededClicked, pLabel);
+                return;
+            }
+            if (workspaceHandleQuotaExceededClicked != null)
+                workspaceHandleQuotaExceededClicked(pLabel);
         }
 
         void _objGuiInterface_workspaceIgnoreFilesClicked(string vaultName)
