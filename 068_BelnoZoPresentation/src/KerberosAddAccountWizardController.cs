@@ -220,7 +220,8 @@ namespace BelnoZo.Presentation
             // Any edit clears the previous server result, so Continue cannot act on a status that
             // belonged to an earlier address.
             _GuiInterface.SetValidationStatus(GUIValidationStatus.Neutral);            
-            _GuiInterface.SetAccountStatus(GUIAccountStatus.None);
+            _objAccountStatus = GUIAccountStatus.None;
+            _GuiInterface.SetAccountStatus(_objAccountStatus);
 
             if (string.IsNullOrEmpty(pValue))
             {
