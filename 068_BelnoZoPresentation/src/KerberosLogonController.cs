@@ -25,6 +25,9 @@ namespace BelnoZo.Presentation
         // Keep track of if we should dispose GUIManager after showing error or close this window.
         private bool _blnContinue = false;
 
+        // Set once a fresh certificate has been fetched, so the logon is retried only one time.
+        private bool _blnCertificateFetched = false;
+
         private ILog log = LogManager.GetLogger("KerberosLogonController");
         #endregion
         #endregion
@@ -52,6 +55,7 @@ namespace BelnoZo.Presentation
             _GuiInterface.closed += new ClosedEventHandler(Form_Closed);
             _GuiInterface.load += new LoadEventHandler(_GuiInterface_load);
             _blnContinue = false;
+            _blnCertificateFetched = false;
         }
         #endregion
         #region Private...
@@ -89,8 +93,8 @@ namespace BelnoZo.Presentation
 
         /// <summary>
         /// Opens the stored certificate and logs on with it. If that fails, a fresh certificate is
-        /// requested and this method runs again from the response handler. This repeats for as long
-        /// as the server reports success but the certificate still cannot be used.
+        /// requested and this method runs again from the response handler. This happens only once;
+        /// if the certificate still cannot be used after that, an error is shown.
         /// </summary>
         private void attemptLogon(Account objAcc)
         {
@@ -175,9 +179,10 @@ namespace BelnoZo.Presentation
             // On success the fetched certificate is expected in the account record, so the logon
             // is tried again with the same Account object. A failure leaves the form open with an
             // error message.
-            if (e.Response.Success)
+            if (e.Response.Success && !_blnCertificateFetched)
             {
                 //==> Certificate exists on server.. Certificate is stored in the Factory, log on again ;-)
+                _blnCertificateFetched = true;
                 attemptLogon(objAcc);
                 return;
             }
