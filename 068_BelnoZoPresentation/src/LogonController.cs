@@ -209,6 +209,9 @@ namespace BelnoZo.Presentation
 
         private void continueLogon(Account objAcc)
         {
+            // Removed first, so logons in one session keep a single subscription of each handler.
+            AccountTask.getInstance().AccountLoggedOnEvent -= LogonController_AccountLogedOnEvent;
+            AccountTask.getInstance().AccountInValidLogOnEvent -= LogonController_AccountInValidLogOnEvent;
             AccountTask.getInstance().AccountLoggedOnEvent += LogonController_AccountLogedOnEvent;
             AccountTask.getInstance().AccountInValidLogOnEvent += LogonController_AccountInValidLogOnEvent;
             AccountTask.getInstance().logonAccount(objAcc);
@@ -232,6 +235,8 @@ namespace BelnoZo.Presentation
 
             _GuiInterface.SetLogonStatus(objAcc.Email, GUILogonState.Missing);
 
+            displayErrorMessageAccordingToAccount(objAcc);
+
             if (!_backupDic.ContainsKey(objAcc.Email) || _backupDic[objAcc.Email] == objAcc.AuthMethod)
             {
                 if (objAcc.PasswordExpired)
@@ -241,8 +246,6 @@ namespace BelnoZo.Presentation
                     _GuiInterface.ClearTwoFactorAuthCode(objAcc.Email);
                 }
             }
-
-            displayErrorMessageAccordingToAccount(objAcc);
 
             if (objAcc.AuthMethod == AuthMethod.Saml)
             {
@@ -495,14 +498,14 @@ namespace BelnoZo.Presentation
                                 {
                                     objAcc.MissingTwoFactorSecret = true;
                                     Continue_AccountInValidLogOnEvent(objAcc.Email);
-                                    throw new Exception("Incorrect two-factor auth code");
+                                    return;
                                 }
 
                                 if (!GoogleAuthenticator.IsValid(objAcc.TwoFactorSecret, objAcc.TwoFactorCode, 4))
                                 {
                                     objAcc.InvalidTwoFactorCode = true;
                                     Continue_AccountInValidLogOnEvent(objAcc.Email);
-                                    throw new Exception("Incorrect two-factor auth code");
+                                    return;
                                 }
                             }
                         }
