@@ -16,6 +16,7 @@ namespace BelnoZo.Presentation.PipeMsgHandlers
     public class ReportedStolenPipeMsgHandler : BasePipeMsgHandler
     {
         private TheftGuardSuccessPipeTask _objPipeTask;
+        private bool _blnDeleteFailed;
         private IAccountFactory AccountFactory { get { return Business.AccountFactory.getInstance(); } }
         private ISettingFactory SettingFactory { get { return Business.SettingFactory.getInstance(); } }
         private ILocalReplicaFactory LocalReplicaFactory { get { return Business.LocalReplicaFactory.getInstance(); } }
@@ -56,7 +57,7 @@ namespace BelnoZo.Presentation.PipeMsgHandlers
                 //Delete Archives dir. 
                 if (Directory.Exists(Settings.ArchivesDir))
                     try { Directory.Delete(Settings.ArchivesDir, true); }
-                    catch { }
+                    catch (Exception exDel) { _blnDeleteFailed = true; ErrorReporter.report(LogCode.TheftGuardRelated, "Error while deleting the archives dir.", exDel); }
                 
                 //Delete all LocalReplica files.
                 List<LocalReplica> objLocalReplicas = LocalReplicaFactory.GetAll();
@@ -64,13 +65,13 @@ namespace BelnoZo.Presentation.PipeMsgHandlers
                 {
                     if (File.Exists(objLocalReplicas[i].DataLocation))
                         try { File.Delete(objLocalReplicas[i].DataLocation); }
-                        catch { }
+                        catch (Exception exDel) { _blnDeleteFailed = true; ErrorReporter.report(LogCode.TheftGuardRelated, "Error while deleting a local replica file.", exDel); }
                 }
                 LocalReplicaFactory.DeleteAll();
 
                 //Delete config dir.
                 try { Directory.Delete(Settings.ConfigDir, true); }
-                catch { }
+                catch (Exception exDel) { _blnDeleteFailed = true; ErrorReporter.report(LogCode.TheftGuardRelated, "Error while deleting the config dir.", exDel); }
 
                 //Try to build a response message and send it to the SM.
                 try
@@ -84,7 +85,7 @@ namespace BelnoZo.Presentation.PipeMsgHandlers
                     //Delete setting for LocationID
                     SettingFactory.DeleteAll();
 
-                    MessageBox.show("This Dashboard has been reported as stolen!" + Environment.NewLine + "All data has been removed.", "DorneVio® TheftGuard", MessageBoxButtons.OK);
+                    MessageBox.show("This Dashboard has been reported as stolen!" + Environment.NewLine + (_blnDeleteFailed ? "Not all data could be removed." : "All data has been removed."), "DorneVio® TheftGuard", MessageBoxButtons.OK);
                     GUIManager.exit(false);
                 }
             }
@@ -106,7 +107,7 @@ namespace BelnoZo.Presentation.PipeMsgHandlers
             Setting objSetting = SettingFactory.getByName("LocationID", false, Settings.LocationID.ToString());
             SettingFactory.Delete(objSetting);
 
-            MessageBox.show("This Dashboard has been reported as stolen!" + Environment.NewLine + "All data has been removed.", "Error", MessageBoxButtons.OK);
+            MessageBox.show("This Dashboard has been reported as stolen!" + Environment.NewLine + (_blnDeleteFailed ? "Not all data could be removed." : "All data has been removed."), "Error", MessageBoxButtons.OK);
             GUIManager.exit(false);
         }
     }
