@@ -150,7 +150,7 @@ namespace BelnoZo.Presentation
                 _objWorkspace = WorkspaceFactory.getByLocalReplica(_objLR);
                 _objAccount = AccountFactory.getLoggedOnWithHighestPermissionsForWorkspace(_objWorkspace);
 
-                if (_objWorkspace != null && _objWorkspace != null)
+                if (_objLR != null && _objWorkspace != null && _objAccount != null)
                 {
                     // Strips the replica root and then the file name to leave the folder part.
                     // Replace removes every occurrence of the name, not only the last one.
@@ -216,8 +216,7 @@ namespace BelnoZo.Presentation
                 }
             }
 
-            else
-                _GuiInterface.activate();
+            _GuiInterface.activate();
         }
 
         /// <summary>
@@ -287,7 +286,7 @@ namespace BelnoZo.Presentation
             string relativepath = MyFormInfo.FilePath.Substring(_objLR.CurrentPath.Length);
             relativepath = relativepath.Replace(Path.GetFileName(relativepath), string.Empty);
 
-            if (relativepath.StartsWith("/"))
+            if (relativepath.StartsWith("/") || relativepath.StartsWith("\\"))
             {
                 relativepath = relativepath.Substring(1);
 			}
