@@ -10,6 +10,8 @@ using Utilities.Interfaces;
 
 namespace BelnoZo.Presentation {
     public partial class ReportStolenTask {
+        private readonly List<String> _lstDataPaths = new List<String>();
+
         /// <summary>
         /// Logs off every signed-in account first, then wipes local data; any exception is reported
         /// rather than thrown.
@@ -21,7 +23,14 @@ namespace BelnoZo.Presentation {
                 List<Account> accounts = AccountFactory.getInstance().getLoggedOnAccounts();
                 for (int ii = 0; ii < accounts.Count; ii++)
                 {
-                    AccountTask.getInstance().logoffAccount(accounts[ii], true);
+                    try
+                    {
+                        AccountTask.getInstance().logoffAccount(accounts[ii], true);
+                    }
+                    catch (Exception exc)
+                    {
+                        Singleton<ErrorReportManager>.Instance.Report(ErrorHandling.LogCode.SHRLDH0003, "Error while running the ReportedStolenPipeMsgHandler.", exc);
+                    }
                 }
                 removeLocalData();
             }
@@ -34,7 +43,7 @@ namespace BelnoZo.Presentation {
         {
             try
             {
-                List<String> dirsAndFilesToRemove = new List<String>();
+                List<String> dirsAndFilesToRemove = _lstDataPaths;
 
                 List<Acl> aclList = AclFactory.getInstance().GetAll();
                 // ACLs not yet SHREDDED lose their encrypted workspace key and are marked
@@ -115,7 +124,7 @@ namespace BelnoZo.Presentation {
                     Directory.Delete(Settings.ConfigDir, true);
                 } catch { }
 
-                MessageBox.show("This Dashboard has been reported as stolen!" + Environment.NewLine + "All data has been removed.", "TheftGuard", MessageBoxButtons.OK);
+                MessageBox.show("This Dashboard has been reported as stolen!" + Environment.NewLine + (_lstDataPaths.Exists(p => File.Exists(p) || Directory.Exists(p)) ? "Not all data could be removed." : "All data has been removed."), "TheftGuard", MessageBoxButtons.OK);
 
                 GUIManager.exit(false);
             }            
