@@ -91,7 +91,7 @@ namespace BelnoZo.Presentation
 
           
             // The hostname and "ctrller" fill the placeholders of Settings.ApiUrlFormat; the
-            // country path passes only the hostname.
+            // country path passes the same two.
             IApiTask<GetServiceStatusApiResponse> getServiceStatusTask = ApiTaskFactory.getInstance().CreateGetServiceStatusApiTask(string.Format(Settings.ApiUrlFormat, _hostname, "ctrller"));
             getServiceStatusTask.OnApiMsgHandled += GetServiceStatusTask_OnApiMsgHandled;
             getServiceStatusTask.sendAsync();
@@ -108,7 +108,7 @@ namespace BelnoZo.Presentation
                     _hostname = countryArgs.Country.HostName;
                     _GuiInterface.SetMessage(GUIMessageCode.CheckingConnection);
                     _GuiInterface.SetValidationStatus(GUIValidationStatus.Checking);
-                    var getServiceStatusTask = ApiTaskFactory.getInstance().CreateGetServiceStatusApiTask(string.Format(Settings.ApiUrlFormat, _hostname));
+                    var getServiceStatusTask = ApiTaskFactory.getInstance().CreateGetServiceStatusApiTask(string.Format(Settings.ApiUrlFormat, _hostname, "ctrller"));
                     getServiceStatusTask.OnApiMsgHandled += GetServiceStatusTask_OnApiMsgHandled;
                     getServiceStatusTask.sendAsync();
                 }
