@@ -85,13 +85,13 @@ namespace BelnoZo.Presentation
                 _objAccount = AccountFactory.getLoggedOnWithHighestPermissionsForWorkspace(_objWorkspace);                
             }
 
-            // When no account is found, the error is reported and shown, but execution still
-            // continues to the request below.
+            // When no account is found, the error is reported and shown, and no request is sent.
             if (_objAccount == null)
             {
                 ErrorReporter.report(LogCode.AccountsFactoryCouldNotReturnLoggedOnWithHighestPermissions, "Error in getLoggedOnWithHighestPermissionsForWorkspace: There is no account logged on with permissions for "
                     + _objWorkspace.Label + ". This should never happen!! If it does, there is something wrong with the database!!", null);
                 _GuiInterface.SetMessage(LogCode.AccountsFactoryCouldNotReturnLoggedOnWithHighestPermissions, GUIKnightRiderType.CommandError);
+                return;
             }
 
             LocalReplica objLocalReplica = LocalReplicaFactory.getByWorkspace(_objWorkspace);
@@ -103,13 +103,12 @@ namespace BelnoZo.Presentation
             if (MyFormInfo.Path.StartsWith(objLocalReplica.CurrentPath))
             {
                 strFileOrFolderName = MyFormInfo.Path.Substring(objLocalReplica.CurrentPath.Length);
-                if (strFileOrFolderName.StartsWith("/"))
+                if (strFileOrFolderName.StartsWith("/") || strFileOrFolderName.StartsWith("\\"))
                 {
-                    strFileOrFolderName = strFileOrFolderName.Remove(0, 1); // remove leading "/"
+                    strFileOrFolderName = strFileOrFolderName.Remove(0, 1); // remove leading separator
                 }
             }
-            // Backslashes become forward slashes after the prefix is cut, so a Windows
-            // "\docs\a.txt" remainder keeps its leading slash as "/docs/a.txt".
+            // Backslashes become forward slashes after the prefix and leading separator are cut.
             strFileOrFolderName = strFileOrFolderName.Replace("\\", "/");
 
             IApiTask<CreateNotificationApiResponse> objCreateNotificationTask = ApiTaskFactory.getInstance().CreateNotificationApiTask(_objAccount, _objWorkspace, NotificationType.Watch, strFileOrFolderName);
