@@ -127,7 +127,7 @@ namespace BelnoZo.Presentation {
             bool isDirectory = CheckIfDirectory(fullPath);
             Workspace workspace = GetWorkspaceByPath(fullPath);
             fullPath = GetRelativePath(fullPath, workspace);
-            fullPath = fullPath.EndsWith("" + Path.DirectorySeparatorChar) && fullPath.EndsWith("/") ? fullPath.Substring(0, fullPath.Length - 1) : fullPath;
+            fullPath = fullPath.EndsWith("" + Path.DirectorySeparatorChar) || fullPath.EndsWith("/") ? fullPath.Substring(0, fullPath.Length - 1) : fullPath;
             try {
                 IDashboardVault vault = VaultManager.GetVault(workspace.Name);
                 vault.Ignores.RemoveUserIgnore(fullPath);
@@ -255,7 +255,7 @@ namespace BelnoZo.Presentation {
             bool isDirectory = CheckIfDirectory(fullPath);
             Workspace workspace = GetWorkspaceByPath(fullPath);
             fullPath = GetRelativePath(fullPath, workspace);
-            fullPath = fullPath.EndsWith("" + Path.DirectorySeparatorChar) && fullPath.EndsWith("/") ? fullPath.Substring(0, fullPath.Length - 1) : fullPath;
+            fullPath = fullPath.EndsWith("" + Path.DirectorySeparatorChar) || fullPath.EndsWith("/") ? fullPath.Substring(0, fullPath.Length - 1) : fullPath;
             try {
                 IDashboardVault vault = VaultManager.GetVault(workspace.Name);
 
