@@ -893,9 +893,9 @@ namespace BelnoZo.Presentation
                         {
                             var workspace = WorkspaceFactoryInstance.GetObject(ui.WorkspaceID);
                             var ws = ctx.Workspaces.First(w => w.Name == workspace.Name);
-                            // All ignore rows of the workspace are removed, not only the one for
-                            // the deleted rule. No rule is added back here.
-                            ctx.Ignores.RemoveRange(ctx.Ignores.Where(i => i.WorkspaceID == ws.Name));
+                            // Only the ignore rows of the workspace that match the deleted rule
+                            // are removed. No rule is added back here.
+                            ctx.Ignores.RemoveRange(ctx.Ignores.Where(i => i.WorkspaceID == ws.Name && i.Pattern == ui.RegexPattern));
 
                             // Rules with '*' or '?' refresh the whole mount point; plain ones
                             // refresh only the named path.
@@ -919,7 +919,7 @@ namespace BelnoZo.Presentation
                     {
                         var workspace = WorkspaceFactoryInstance.GetObject(ui.WorkspaceID);
                         var ws = ctx.Workspaces.First(w => w.Name == workspace.Name);
-                        ctx.Ignores.RemoveRange(ctx.Ignores.Where(i => i.WorkspaceID == ws.Name));
+                        ctx.Ignores.RemoveRange(ctx.Ignores.Where(i => i.WorkspaceID == ws.Name && i.Pattern == ui.RegexPattern));
 
                         if (!ui.Pattern.Contains('*') && !ui.Pattern.Contains('?'))
                         {
@@ -1035,9 +1035,11 @@ namespace BelnoZo.Presentation
                                 }
                                 else
                                 {
-                                    // Unmounting removes the workspace row. The ignore and path
-                                    // rows that name it are not removed here.
+                                    // Unmounting removes the workspace row together with the
+                                    // ignore and path rows that name it.
                                     ctx.Workspaces.RemoveRange(ctx.Workspaces.Where(ws => workspace.Name == ws.Name));
+                                    ctx.Ignores.RemoveRange(ctx.Ignores.Where(i => i.WorkspaceID == workspace.Name));
+                                    ctx.PathStatuses.RemoveRange(ctx.PathStatuses.Where(ps => ps.WorkspaceID == workspace.Name));
                                 }
                             }
                             catch
@@ -1097,6 +1099,8 @@ namespace BelnoZo.Presentation
                             else
                             {
                                 ctx.Workspaces.Where(ws => workspace.Name == ws.Name).ToList().ForEach(ws => ctx.Workspaces.Remove(ws));
+                                ctx.Ignores.RemoveRange(ctx.Ignores.Where(i => i.WorkspaceID == workspace.Name));
+                                ctx.PathStatuses.RemoveRange(ctx.PathStatuses.Where(ps => ps.WorkspaceID == workspace.Name));
                             }
                         }
                         catch
@@ -1518,21 +1522,22 @@ namespace BelnoZo.Presentation
 
         private static void HandleInvite(string path)
         {
+            // On Linux a single backslash is dropped and a doubled one is kept as one
+            // backslash. For example "my\ dir" becomes "my dir" and "a\\b" becomes "a\b". The
+            // placeholder must not occur in a real path, or it would be turned into a
+            // backslash.
+            if (CurrentEnvironment.Platform == Utilities.Environment.OSPlatform.Linux)
+            {
+                if (!string.IsNullOrEmpty(path))
+                {
+                    path = path.Replace(@"\\", "~+-+~");
+                    path = path.Replace(@"\", "");
+                    path = path.Replace("~+-+~", @"\");
+                }
+            }
+
             if (ShellExtensionTask.IsFolder(path))
             {
-                // On Linux a single backslash is dropped and a doubled one is kept as one
-                // backslash. For example "my\ dir" becomes "my dir" and "a\\b" becomes "a\b". The
-                // placeholder must not occur in a real path, or it would be turned into a
-                // backslash.
-                if (CurrentEnvironment.Platform == Utilities.Environment.OSPlatform.Linux)
-                {
-                    if (!string.IsNullOrEmpty(path))
-                    {
-                        path = path.Replace(@"\\", "~+-+~");
-                        path = path.Replace(@"\", "");
-                        path = path.Replace("~+-+~", @"\");
-                    }
-                }
 
                 var workspace = WorkspaceFactory.getInstance().getByPath(path);
                 var localReplica = LocalReplicaFactory.getInstance().getByWorkspace(workspace);
