@@ -26,7 +26,7 @@ namespace BelnoZo.Presentation
         /// <summary>
         /// This holds the workspaces whose quick-ignore entries are in the menu. It stays null
         /// until AddQuickIgnores first finds initialised workspaces, so handlers that read it
-        /// before then will meet null. It is a private copy, so removing items never touches the
+        /// check it for null first. It is a private copy, so removing items never touches the
         /// factory's cached list.
         /// </summary>
         private List<Workspace> workspaces;
@@ -172,7 +172,7 @@ namespace BelnoZo.Presentation
 
             // Only workspaces already in the menu trigger a rebuild. Contains uses Workspace
             // equality, and a null from getByName simply matches nothing.
-            if (workspaces.Contains(workspace))
+            if (workspaces != null && workspaces.Contains(workspace))
             {
                 update = true;
             }
@@ -189,7 +189,7 @@ namespace BelnoZo.Presentation
             IIgnores ign = sender as IIgnores;
             Workspace workspace = WorkspaceFactory.getByName(ign.WorkspaceName);
 
-            if (workspaces.Contains(workspace))
+            if (workspaces != null && workspaces.Contains(workspace))
             {
                 update = true;
             }
@@ -215,7 +215,7 @@ namespace BelnoZo.Presentation
 
             for (int i = 0; i < arrObjects.Count; i++)
             {
-                if (workspaces.Contains(arrObjects[i]))
+                if (workspaces != null && workspaces.Contains(arrObjects[i]))
                 {
                     for (int j = 0; j < workspaces.Count; j++)
                     {
@@ -249,6 +249,15 @@ namespace BelnoZo.Presentation
         {
             refreshSyncState();
 
+            if (workspaces != null)
+            {
+                foreach (Workspace deleted in workspaces)
+                {
+                    RemoveQuickIgnores(deleted.Label);
+                }
+                workspaces = null;
+            }
+
             AddQuickIgnores();
 
             calculateShowSyncAll();
@@ -265,7 +274,14 @@ namespace BelnoZo.Presentation
 
             // Workspaces the menu knows are compared by ID against the cached copy. When the
             // status changes and the new status is not Online, the workspace is taken out of the
-            // list. Unknown workspaces join only when they arrive Online.
+            // list. Unknown workspaces join only when they arrive Online. Until the list exists, it
+            // is built from the initialised workspaces.
+            if (workspaces == null)
+            {
+                AddQuickIgnores();
+                calculateShowSyncAll();
+                return;
+            }
             for (int i = 0; i < changedWorkspaces.Count; i++)
             {
                 Workspace workspace = changedWorkspaces[i];
@@ -615,6 +631,7 @@ namespace BelnoZo.Presentation
                 }
                 else
                 {
+                    workspaces = null;
                     return;
                 }
             }
