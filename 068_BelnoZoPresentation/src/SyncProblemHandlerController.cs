@@ -32,6 +32,8 @@ namespace BelnoZo.Presentation
     {
         private static readonly Logging.ILog log = Logging.LogManager.GetClassLogger(typeof(SyncProblemHandlerController));
 
+        private readonly List<Action> _vaultUnsubscribers = new List<Action>();
+
         #region Constructor
 
         public SyncProblemHandlerController(ISyncProblemHandler pGuiInterface) : base(pGuiInterface) { }
@@ -131,6 +133,13 @@ namespace BelnoZo.Presentation
             WorkspaceFactory.AllObjectsDeleted -= OnWorkspaceAllObjectsDeleted;
             WorkspaceFactory.ObjectsDeleted -= OnWorkspaceObjectDeleted;
 
+            //Vaults
+            foreach (Action unsubscribe in _vaultUnsubscribers)
+            {
+                unsubscribe();
+            }
+            _vaultUnsubscribers.Clear();
+
             #endregion
         }
 
@@ -157,10 +166,11 @@ namespace BelnoZo.Presentation
                 try
                 {
                     vault = BelnoZo.Business.VaultManager.GetVault(workspace.Name);
-                    // This lambda captures the vault, so the handler can find the workspace again
-                    // by name. It is never unsubscribed, and each load adds another handler to the
-                    // same vault.
-                    vault.SyncProblems.NotifyRemainingSyncProblems += (o, args) => SyncProblems_NotifyRemainingSyncProblems(vault, args);
+                    // This handler captures the vault, so the handler can find the workspace again
+                    // by name. It is unsubscribed in the closed handler.
+                    void onRemainingSyncProblems(object o, SyncProblemsEventArgs args) => SyncProblems_NotifyRemainingSyncProblems(vault, args);
+                    vault.SyncProblems.NotifyRemainingSyncProblems += onRemainingSyncProblems;
+                    _vaultUnsubscribers.Add(() => vault.SyncProblems.NotifyRemainingSyncProblems -= onRemainingSyncProblems);
                     List<IClientSyncProblem> ldSyncProblems = vault.SyncProblems.GetAll().ToList();
 
                     foreach (ISyncProblem objSyncProblem in ldSyncProblems)
@@ -292,9 +302,17 @@ namespace BelnoZo.Presentation
         /// </summary>
         private void UpdateSyncProblemsForWorkspace(Workspace pWorkspace)
         {
-            // GetVault can throw here for an unknown workspace. Unlike load, nothing catches that
-            // exception in this method.
-            List<IClientSyncProblem> lstSyncProblems = BelnoZo.Business.VaultManager.GetVault(pWorkspace.Name).SyncProblems.GetAll().ToList();
+            // GetVault can throw here for an unknown workspace. Like load, such a workspace is
+            // skipped.
+            List<IClientSyncProblem> lstSyncProblems;
+            try
+            {
+                lstSyncProblems = BelnoZo.Business.VaultManager.GetVault(pWorkspace.Name).SyncProblems.GetAll().ToList();
+            }
+            catch (KeyNotFoundException)
+            {
+                return;
+            }
 
             // An empty list clears every row of the workspace without doing any matching.
             if (lstSyncProblems.Count() == 0)
