@@ -54,7 +54,7 @@ namespace BelnoZo.Presentation
                 try
                 {
                     ConflictSyncProblem conflictSyncProblem = (ConflictSyncProblem)pSyncProblem;
-                    if (conflictSyncProblem.LocalEvent == FileEvent.Deleted || conflictSyncProblem.RemoteEvent == FileEvent.Deleted)
+                    if (conflictSyncProblem.LocalEvent == FileEvent.DirectoryDeleted || conflictSyncProblem.RemoteEvent == FileEvent.DirectoryDeleted)
                     {
                         autoSolveDirectoryConflict(conflictSyncProblem);
                     }
@@ -125,7 +125,7 @@ namespace BelnoZo.Presentation
 
                     log.Debug("Autosolved DirectoryConflict SyncProblem. (start new sync for directory contents + show notifier)");
 
-                    // Runs for both branches, and also when neither event was DirectoryDeleted.
+                    // Runs for both branches.
                     Syncer.sync(workspace);
                 }
             }
