@@ -199,7 +199,8 @@ namespace BelnoZo.Presentation
 
         /// <summary>
         /// This handler is attached without a thread switch, so it runs on the job's thread. It
-        /// marks every pending event BUSY so that completion can remove or reset them as a group.
+        /// marks the events this job handles BUSY (every pending event for a full sync) so that
+        /// completion can remove or reset them as a group.
         /// </summary>
         private void _objSyncJob_started(object sender, EventArgs e)
         {
@@ -216,7 +217,10 @@ namespace BelnoZo.Presentation
             }
             else
             {
-                LocalSyncReplica.ReplicaEvents.UpdateStatusForAll(SyncStatus.BUSY);
+                foreach (Event objEvent in _lstSyncPaths ?? new List<Event>())
+                {
+                    LocalSyncReplica.ReplicaEvents.UpdateStatus(objEvent.Path, SyncStatus.BUSY);
+                }
             }
         }
 
@@ -409,7 +413,7 @@ namespace BelnoZo.Presentation
                                 GUIManager.notify<ActionRequiredNotification>();
                                 Singleton<ErrorReportManager>.Instance.Report(LogCode.ERROR_SYNCING, "Unison returned code 2 or 3, retrying " + Settings.MaxSyncErrorCount + " times didn't help. Workspace now has the ActionRequired status.", null);
                             }
-                            else if (objVault.SyncProblems.GetAll().Count() == 0 && e.Conflicts.Count == 0 && e.FailedPaths.Count == 0)
+                            else if (objVault.SyncProblems.GetAll().Count() == 0 && (e.Conflicts == null || e.Conflicts.Count == 0) && (e.FailedPaths == null || e.FailedPaths.Count == 0))
                             {   // if we got a 2 or 3 without mentioning any files in the debug.txt, dont know what we should do
                                 log.Info("Sync for " + Ws.Label + " (" + Ws.Name + ") ended with status: " + e.Result.ToString() + " - but no SyncProblems or failed paths reported. Setting workspace status to NotInSync.");
                                 Ws.SyncStatus = SyncState.NOT_IN_SYNC;
@@ -569,6 +573,8 @@ namespace BelnoZo.Presentation
 
             foreach (ConflictInfo objCi in pConflicts)
             {
+                cEvent.Clear();
+                conflictBothNewEvents.Clear();
                 EventType localEventtype = ConflictSyncProblem.ParseEvent(objCi.LocalEventType);
                 EventType remoteEventtype = ConflictSyncProblem.ParseEvent(objCi.RemoteEventType);
 
@@ -586,10 +592,9 @@ namespace BelnoZo.Presentation
                     CreateConflictEvents(ref conflictBothNewEvents, objCi, localEventtype, remoteEventtype, oldConflictsPathEventes);
                 }
 
-                // The lists keep growing across loop passes. Each pass adds all events so far
-                // again, so later conflicts also re-add sync problems for earlier paths, with this
-                // conflict's sizes and timestamps.
-                cEvent.AddRange(LocalSyncReplica.ReplicaChanges.CreateEvents(oldConflicts, true));
+                // The lists are emptied at the start of each pass, so only this conflict's events
+                // are created and get sync problems with this conflict's sizes and timestamps.
+                cEvent.AddRange(LocalSyncReplica.ReplicaChanges.CreateEvents(oldConflictsPathEventes, true));
                 cEvent.AddRange(LocalSyncReplica.ReplicaChanges.CreateEvents(conflictBothNewEvents, false));
 
                 if (cEvent.Count > 0)
