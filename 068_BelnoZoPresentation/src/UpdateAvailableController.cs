@@ -161,7 +161,7 @@ namespace BelnoZo.Presentation {
 
             if (Directory.Exists(appPath))
             {
-                Process.Start(new ProcessStartInfo("open", "'" + appPath + "'"));
+                Process.Start(new ProcessStartInfo("open", "\"" + appPath + "\""));
             }
         }
     }
