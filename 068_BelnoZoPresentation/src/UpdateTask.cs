@@ -93,6 +93,7 @@ namespace BelnoZo.Presentation
                 log.Error(ex.Message);
                 log.Info(ex.StackTrace);
                 objRes = false;
+                GUIManager.exit(false);
             }
 
             return objRes;
