@@ -56,7 +56,8 @@ namespace BelnoZo.Presentation
         {                   
             _GuiInterface.setFileserverLabel(MyFormInfo.Workspace.Label);
             _GuiInterface.setAutoLogon(MyFormInfo.Workspace.AutoConnect);
-            _GuiInterface.IsDirectory = LocalReplicaFactory.getByWorkspace(MyFormInfo.Workspace).Type == Client.Workspace.Enums.VirtualDriveImportOptions.Directory;
+            LocalReplica objTypeReplica = LocalReplicaFactory.getByWorkspace(MyFormInfo.Workspace);
+            _GuiInterface.IsDirectory = objTypeReplica != null && objTypeReplica.Type == Client.Workspace.Enums.VirtualDriveImportOptions.Directory;
             IWorkspaceTask workspaceTask = WorkspaceTask.getInstance();
             _GuiInterface.EnableResize = workspaceTask.IsResizable(MyFormInfo.Workspace);
             _GuiInterface.EnableCompact = workspaceTask.IsCompactable(MyFormInfo.Workspace);
