@@ -349,10 +349,9 @@ namespace BelnoZo.Presentation
 				{
 					System.Threading.Tasks.Task.Run<bool>(() => objLR.Open()).ContinueWith((task) =>
 					{
-						// task.Result rethrows (as AggregateException) if Open threw; that
-						// exception escapes the continuation and is not routed to the failure
-						// branch below.
-						continueOpen(task.Result, null, pWs);
+						// If Open threw, its exception is routed to the failure branch below.
+						if (task.IsFaulted) continueOpen(false, task.Exception, pWs);
+						else continueOpen(task.Result, null, pWs);
 					});
 				}
 				else
