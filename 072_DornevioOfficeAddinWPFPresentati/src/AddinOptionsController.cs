@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace Dornevio.OfficeAddin.WPFPresentation
 {
     /// <summary>
-    /// Owns one options view and one model for its lifetime; the view edits the model it is given,
+    /// Owns one model for its lifetime and a fresh options view for each dialog; the view edits the model it is given,
     /// and saved values are copied back into it by the save handler.
     /// </summary>
     public class AddinOptionsController
@@ -69,7 +69,10 @@ namespace Dornevio.OfficeAddin.WPFPresentation
             model.IsAskSettingsAlways = askSettingsAlways;
             view.Fileservers = fileServers;
             // True only when the user confirmed with OK; read the result through GetModel.
-            return view.ShowOptions(model);
+            bool result = view.ShowOptions(model);
+            view = new AddinOptionsView();
+            view.AddinOptionSave += new AddinOptionSaveEventHandler(view_AddinOptionSave);
+            return result;
         }
 
         public OptionsModel GetModel()
