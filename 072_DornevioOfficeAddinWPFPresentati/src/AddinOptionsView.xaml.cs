@@ -88,8 +88,8 @@ namespace Dornevio.OfficeAddin.WPFPresentation
 
             cboMB.Text = model.MinFileSize.ToString();
             cboMB.IsEnabled = (bool)rdoForSize.IsChecked;
-            // Without a file server label there is no destination, so OK stays disabled; only the
-            // max-downloads text check enables it again.
+            // Without a file server label there is no destination, so OK stays disabled until a
+            // destination is chosen.
             if (!String.IsNullOrEmpty(model.FileServerLabel))
                 txtFileDestination.Content = model.FileServerLabel + "\\" + model.DestinationFolderPath;
             else
@@ -135,6 +135,7 @@ namespace Dornevio.OfficeAddin.WPFPresentation
                 model.FileServerName = frm.FileServerName;
                 model.FileServerLabel = frm.FileServerLabel;
                 model.DestinationFolderPath = frm.FolderPath;
+                btnOk.IsEnabled = IsMaxDownloadValid() && !String.IsNullOrEmpty(model.FileServerLabel);
             }
         }
 
@@ -160,6 +161,19 @@ namespace Dornevio.OfficeAddin.WPFPresentation
 
         private void btnOk_Click(object sender, RoutedEventArgs e)
         {
+            // A days entry that is not a number keeps the dialog open while the link expires;
+            // without expiry the stored days are kept.
+            int days;
+            if (!int.TryParse(cboDays.Text, out days))
+            {
+                if ((bool)chkExpireLink.IsChecked)
+                {
+                    cboDays.Focus();
+                    return;
+                }
+                days = model.ExpiryDays;
+            }
+
             if ((bool)rdoAlways.IsChecked)
                 model.Option = ReplaceOption.Always;
             else if ((bool)rdoAlwaysAsk.IsChecked)
@@ -169,14 +183,14 @@ namespace Dornevio.OfficeAddin.WPFPresentation
             else if ((bool)rdoNever.IsChecked)
                 model.Option = ReplaceOption.Never;
 
-            // int.Parse throws on non-numeric text; these three fields rely on the list items and
+            // int.Parse throws on non-numeric text; these two fields rely on the list items and
             // the text check having left digits.
             model.MinFileSize = int.Parse(cboMB.Text);
             model.IsNotifiedOnAccess = (bool)chkNotifyOnAccess.IsChecked;
             model.IsLinkExpires = (bool)chkExpireLink.IsChecked;
             model.IsRestrictNumberOfDownloads = (bool)chkMaxDownloads.IsChecked;
             model.IsPasswordProtected = (bool)chkPassword.IsChecked;
-            model.ExpiryDays = int.Parse(cboDays.Text);
+            model.ExpiryDays = days;
             model.MaxDownloadsAllowed = int.Parse(txtMaxDownloads.Text);
             model.IsAskSettingsAlways = (bool)chkAlwaysAsk.IsChecked;
 
@@ -194,12 +208,12 @@ namespace Dornevio.OfficeAddin.WPFPresentation
 
         private void txtMaxDownloads_TextChanged(object sender, TextChangedEventArgs e)
         {
-            // Validity controls OK in both directions, including the case where a missing
-            // destination disabled it.
+            // Validity controls OK in both directions, but OK stays disabled while there is no
+            // destination.
             if (IsMaxDownloadValid())
             {
                 lblMaximumDownloadError.Visibility = Visibility.Hidden;
-                btnOk.IsEnabled = true;
+                btnOk.IsEnabled = model == null || !String.IsNullOrEmpty(model.FileServerLabel);
             }
             else
             {
