@@ -90,7 +90,7 @@ namespace Dornevio.OfficeAddin.WPFPresentation
                 try
                 {
                     // The test path has a backslash between root and folder but the preset does
-                    // not; the folder text starts with a backslash when it came from this dialog.
+                    // not, so it fits only roots that end with a backslash.
                     if (System.IO.Directory.Exists(((Dornevio.DashboardApi.Fileserver)(cboFileserver.SelectedItem)).Path + "\\" + txtDirectory.Text))
                         folderBrowser.SelectedPath = ((Dornevio.DashboardApi.Fileserver)(cboFileserver.SelectedItem)).Path + txtDirectory.Text;
                     else
@@ -111,9 +111,9 @@ namespace Dornevio.OfficeAddin.WPFPresentation
                         LocalMsgBox.Show(LocalizedStrings.DestinationView_FolderNotInFS + " : " + cboFileserver.Text, LocalizedStrings.DestinationView_MsgBoxTitle, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                         return;
                     }
-                    // Removes the first three characters, as in "C:\"; for D:\Share\Docs it stores
-                    // "Share\Docs", so the result fits only roots that sit just below a drive.
-                    txtDirectory.Text = folderBrowser.SelectedPath.Substring(3);
+                    // Removes the selected server's root and the separator after it, so the stored
+                    // folder is relative to that root.
+                    txtDirectory.Text = folderBrowser.SelectedPath.Substring(dir.Length).TrimStart('\\');
                 }
             }
             else
