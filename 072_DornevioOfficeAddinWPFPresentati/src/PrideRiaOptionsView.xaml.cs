@@ -102,13 +102,26 @@ namespace Dornevio.OfficeAddin.WPFPresentation
             if (getDestinationPath && !DestinationExist())
                 return;
             
+            // A days entry that is not a number keeps the dialog open and the model untouched
+            // while the link expires; without expiry the stored days are kept.
+            int days;
+            if (!Int32.TryParse(cboDays.Text, out days))
+            {
+                if (chkExpireLink.IsChecked.Value)
+                {
+                    cboDays.Focus();
+                    return;
+                }
+                days = model.ExpiryDays;
+            }
+
             model.IsNotifiedOnAccess = chkNotifyOnAccess.IsChecked.Value;
             model.IsLinkExpires = chkExpireLink.IsChecked.Value;
             model.IsRestrictNumberOfDownloads = chkMaxDownloads.IsChecked.Value;
             model.IsPasswordProtected = chkPassword.IsChecked.Value;
-            // Int32.Parse throws if the combo text is not a number. The downloads box is guarded
-            // only because OK is disabled while its text fails TryParse.
-            model.ExpiryDays = Int32.Parse(cboDays.Text);
+            // The days were checked above. The downloads box is guarded because OK is
+            // disabled while its text fails TryParse.
+            model.ExpiryDays = days;
             model.MaxDownloadsAllowed = Int32.Parse(txtMaxDownloads.Text);
             model.IsAskSettingsAlways = chkAskAlways.IsChecked.Value;
 
