@@ -77,10 +77,9 @@ namespace Dornevio.PrideRia2007 {
                 if (GetWordEditor() != null && attachment.Type == Outlook.OlAttachmentType.olFile) {
                     // The shape for an attachment appears only after it has been added, so the
                     // previous attachment's shape is resolved when the next one arrives, before
-                    // the new one replaces it.
-                    if (lastAttachment != null) {
-                        SetPreviousAttachmentShape();
-                    }
+                    // the new one replaces it. The shapes already in the body are claimed here
+                    // too, so none of them is taken for the new one.
+                    SetPreviousAttachmentShape();
 
                     XAttachment xAttachment = new XAttachment(attachment, attachment.DisplayName);
                     manager.mailItem_BeforeAttachmentAdd(xAttachment);
@@ -97,18 +96,17 @@ namespace Dornevio.PrideRia2007 {
         #endregion
 
         private void SetPreviousAttachmentShape() {
-            // Inline attachment shapes are looked up only for rich text bodies, and only once per
-            // attachment.
-            if (IsRtfDocument() && lastAttachment != null && lastAttachment.InlineShape == null) {
+            // Inline attachment shapes are looked up only for rich text bodies.
+            if (IsRtfDocument()) {
                 // Word collections are 1-based, so the loop runs from 1 through Count.
                 for (int i = 1; i <= wordEditor.InlineShapes.Count; i++) {
                     Word.InlineShape shape = wordEditor.InlineShapes[i];
                     if (shape.OLEFormat != null && shape.OLEFormat.ClassType == "Outlook.FileAttach" && !existingShapes.Contains(shape)) {
                         existingShapes.Add(shape);
-                        // The loop does not stop at the first match, so if several new file shapes
-                        // exist, the last unclaimed one becomes this attachment's shape and all of
-                        // them are marked as claimed.
-                        lastAttachment.InlineShape = shape;
+                        // Every unclaimed file shape is claimed; the first one, new since the
+                        // previous attachment arrived, becomes that attachment's shape.
+                        if (lastAttachment != null && lastAttachment.InlineShape == null)
+                            lastAttachment.InlineShape = shape;
                     }
                 }
             }
