@@ -111,9 +111,8 @@ namespace IO.Path
 
             if (!string.IsNullOrEmpty(root))
             {
-                // Contains, not StartsWith, so root is cut from the front by length even when it
-                // matches elsewhere in fullPath.
-                if (fullPath.Contains(root))
+                // Root is cut from the front only when fullPath starts with it at a segment boundary.
+                if (fullPath.StartsWith(root, StringComparison.Ordinal) && (fullPath.Length == root.Length || fullPath[root.Length] == System.IO.Path.DirectorySeparatorChar))
                 {
                     relativePath = fullPath.Substring(root.Length, fullPath.Length - root.Length);
                 }
