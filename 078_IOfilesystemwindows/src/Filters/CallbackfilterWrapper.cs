@@ -145,9 +145,9 @@ namespace IO.filesystem.windows.Filters
             }
             else
             {
-                // Removes read-only and delete-protect from the mask before granting plain access
-                // to it.
-                _objCallbackFilter.DeleteFilterRule(absPath,
+                // Removes read-only and delete-protect from the legacySyncer-scoped mask before
+                // granting plain access to the mask.
+                _objCallbackFilter.DeleteFilterRule($"~{legacySyncer}|{absPath}",
                     CbFltAccessFlags.CBFLT_ACCESS_READ_ONLY | CbFltAccessFlags.CBFLT_ACCESS_DELETE_PROTECT);
                 System.Console.WriteLine("Adding read write access to path: " + absPath);
                 _objCallbackFilter.AddFilterAccessRule(absPath);
