@@ -56,6 +56,7 @@ namespace IO.filesystem.windows.Watcher
             {
                 // Handlers stay off until Start attaches them after this returns.
                 TearDown();
+                filesystemWatcher?.Dispose();
                 filesystemWatcher = new FileSystemWatcher();
 
                 // Overflows of this buffer come back through the Error event, which HandleError
