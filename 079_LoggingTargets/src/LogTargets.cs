@@ -65,7 +65,7 @@ namespace Logging.Targets
 
         public static string FilesystemLog(string id)
         {
-            return $"FilesystemLog_{id}";
+            return $"{FilesystemLogTag}_{id}";
         }
 
         public static string ApplicationLog
