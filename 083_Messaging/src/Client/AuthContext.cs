@@ -9,8 +9,8 @@ namespace Messaging.Client
     public delegate void AuthContextRemoved(ISyncClient pClient);
 
     /// <summary>
-    /// Account-to-token map for one client. Writers lock the map; GetAccounts and ContainsAccount
-    /// read it without the lock.
+    /// Account-to-token map for one client. Writers and GetAccounts lock the map; ContainsAccount
+    /// reads it without the lock.
     /// </summary>
     public class AuthContext
     {
@@ -71,11 +71,14 @@ namespace Messaging.Client
         public List<string> GetAccounts()
         {
             var accounts = new List<string>();
-            if (_dicAuthInfo.Count > 0)
+            lock (_dicAuthInfo)
             {
-                foreach (KeyValuePair<string, string> keyValuePair in _dicAuthInfo)
+                if (_dicAuthInfo.Count > 0)
                 {
-                    accounts.Add(keyValuePair.Key);
+                    foreach (KeyValuePair<string, string> keyValuePair in _dicAuthInfo)
+                    {
+                        accounts.Add(keyValuePair.Key);
+                    }
                 }
             }
             return accounts;
