@@ -33,8 +33,7 @@ namespace Messaging
                 Log.Debug("Creating subscription handler for type " + type.ToString());
                 // Activator.CreateInstance needs a public parameterless constructor on T.
                 handler = (T)Activator.CreateInstance(type);
-                while (!_dicHandlers.TryAdd(type, handler))
-                    Thread.Sleep(100);
+                _dicHandlers.TryAdd(type, handler);
 
                 return GetHandler<T>();
             }
