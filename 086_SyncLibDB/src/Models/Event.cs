@@ -150,12 +150,12 @@ namespace SyncLib.DB.Models
         }
         /// <summary>
         /// Includes Parent and PathKey even though Equals may skip them, so two equal events with
-        /// different Parent values can hash differently. Throws if any hashed field is null.
+        /// different Parent values can hash differently. Throws if any hashed field other than Parent or PathKey is null.
         /// </summary>
         public override int GetHashCode()
         {
             return (((((((((((unchecked(17 * 23) ^ NodeType.GetHashCode()) * 23 ^ EventType.GetHashCode()) * 23 ^
-                   Path.GetHashCode()) * 23 ^ Parent.GetHashCode()) * 23 ^ PathKey.GetHashCode()) * 23 ^ SyncStatus.GetHashCode())
+                   Path.GetHashCode()) * 23 ^ (Parent == null ? 0 : Parent.GetHashCode())) * 23 ^ (PathKey == null ? 0 : PathKey.GetHashCode())) * 23 ^ SyncStatus.GetHashCode())
                    * 23 ^ SyncDirection.GetHashCode()) * 23 ^ HighPriority.GetHashCode()) * 23 ^ WorkspaceName.GetHashCode())
                    * 23 ^ LocationId.GetHashCode()) * 23 ^ Revert.GetHashCode()) * 23 ^ RecursiveMode.GetHashCode();
         }
