@@ -313,14 +313,14 @@ namespace SyncLib.DB.Models
             return false;
         }
         /// <summary>
-        /// Hashes Path, Parent and Hash, which Equals handles loosely, so equal nodes can produce
-        /// different hash codes.
+        /// Hashes only fields that Equals compares exactly; Hash is left out because Equals
+        /// handles it loosely.
         /// </summary>
         public override int GetHashCode()
         {
-            return (((((((((((unchecked(28 * 27) ^ WorkspaceName.GetHashCode()) * 27 ^ Path.GetHashCode()) * 27 ^ Hash.GetHashCode()) * 27 ^
+            return (((((((((((unchecked(28 * 27) ^ WorkspaceName.GetHashCode()) * 27 ^ PathKey.GetHashCode()) * 27 ^ 0) * 27 ^
                    Mtime.GetHashCode()) * 27 ^ Ctime.GetHashCode()) * 27 ^ Hidden.GetHashCode()) * 27 ^ Size.GetHashCode()) * 27
-                         ^ Type.GetHashCode()) * 27 ^ ReadOnly.GetHashCode()) * 27 ^ Parent.GetHashCode()) * 27 ^ PathKey.GetHashCode()) * 27
+                         ^ Type.GetHashCode()) * 27 ^ ReadOnly.GetHashCode()) * 27 ^ ParentKey.GetHashCode()) * 27 ^ PathKey.GetHashCode()) * 27
                          ^ ParentKey.GetHashCode();
         }
         public override string ToString()
