@@ -14,14 +14,16 @@ namespace SyncLib.DB.Repository
         { }
 
         /// <summary>
-        /// An empty result or any root-level ACL (null, empty or "/") collapses to a single empty
-        /// string, meaning the whole workspace is visible.
+        /// An empty result gives no paths; any root-level ACL (null, empty or "/") collapses to a
+        /// single empty string, meaning the whole workspace is visible.
         /// </summary>
         public List<string> GetPaths(List<string> pAccountNames, string pWorkspaceName)
         {
             List<Acl> acls = Get(pAccountNames, pWorkspaceName);
             List<string> returnList = acls.Select(a => a.Path).ToList();
-            if ((acls.Count() == 0) || (returnList.Any(a => a == null || a == "/" || a == String.Empty)))
+            if (acls.Count() == 0)
+                return new List<string>();
+            if (returnList.Any(a => a == null || a == "/" || a == String.Empty))
                 return new List<string>() { "" };
             return returnList;
         }
@@ -131,9 +133,6 @@ namespace SyncLib.DB.Repository
             if (pAcls.Count() == 0)
                 return acclName;
 
-            // Only '/' splits here, so backslash-separated paths yield a single segment.
-            string[] RelativeSplits = pRelativePath.Split(new char[] { '/' });
-
             var max1 = pAcls.Where(a => a.AccessType == "ReadWrite"); ;
             acclName = max1.Where(a => a.Path == null || a.Path == "/" || a.Path == String.Empty).Select(a => a.AccountName).FirstOrDefault() ?? "";
             if (acclName != "")
@@ -141,10 +140,9 @@ namespace SyncLib.DB.Repository
 
             foreach (Acl acl in max1)
             {
-                // Matches when the trimmed ACL path equals one whole segment, e.g. "/docs/"
-                // matches "a/docs/b.txt". Multi-segment ACL paths never match, and a null Path
-                // throws here.
-                if (RelativeSplits.Contains(acl.Path.Trim(new char[] { '/' })))
+                // Matches when the trimmed ACL path is the path or one of its leading folders,
+                // e.g. "/docs/" matches "docs/b.txt" but not "a/docs/b.txt".
+                if (IsWithinAclPath(pRelativePath.Trim('/'), acl.Path?.Trim('/')))
                 {
                     return acl.AccountName;
                 }
@@ -152,7 +150,7 @@ namespace SyncLib.DB.Repository
 
             foreach (Acl acl in pAcls.Where(a => a.AccessType == "ReadOnly"))
             {
-                if (RelativeSplits.Contains(acl.Path.Trim(new char[] { '/' })))
+                if (IsWithinAclPath(pRelativePath.Trim('/'), acl.Path?.Trim('/')))
                 {
                     return acl.AccountName;
                 }
@@ -160,7 +158,7 @@ namespace SyncLib.DB.Repository
 
             foreach (Acl acl in pAcls.Where(a => a.AccessType == "PreviewOnly"))
             {
-                if (RelativeSplits.Contains(acl.Path.Trim(new char[] { '/' })))
+                if (IsWithinAclPath(pRelativePath.Trim('/'), acl.Path?.Trim('/')))
                 {
                     return acl.AccountName;
                 }
