@@ -758,6 +758,7 @@ namespace SyncLib.Event
                     try
                     {
                         uow.Events.AddRange(candidates);
+                        uow.Complete();
 
                     }
                     catch (Exception)
