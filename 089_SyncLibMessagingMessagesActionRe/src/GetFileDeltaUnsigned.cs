@@ -8,6 +8,7 @@ using SyncLib.Exceptions;
 using Messaging.Client;
 using Messaging.Tasks;
 using System;
+using System.Runtime.CompilerServices;
 using Messaging.Request;
 using SyncLib.DB;
 using SyncLib.DB.OptionActions;
@@ -24,9 +25,16 @@ namespace SyncLib.Messaging.Messages.Action.Request
 	{
 		private readonly IPath _path;
 		private readonly IIdentifiable _identifier;
+		private readonly ISyncClient _client;
+		private static readonly ConditionalWeakTable<ISyncClient, string> ClientCacheKeys = new ConditionalWeakTable<ISyncClient, string>();
+
+		private string GetCacheKey() {
+			return ClientCacheKeys.GetValue(_client, c => Guid.NewGuid().ToString("N")) + "|" + Request.RelativePath;
+		}
 
 		public GetFileDeltaUnsigned(ISyncClient pClient, Messages.Request.GetFileDeltaUnsigned pRequestMessage) : base(pClient, pRequestMessage) {
 			RequiredAccess = AccessType.Read;
+			_client = pClient;
 			_path = LocalReplica.PathFactory.CreateFromRelativePath(Request.RelativePath);
 			if (LocalReplica.Archive.TryGetNode(_path, out INodeInfo n)) {
 				_path = n.Path;
@@ -48,19 +56,20 @@ namespace SyncLib.Messaging.Messages.Action.Request
 			if (part < 0) throw new ArgumentOutOfRangeException(nameof(Request.Part));
 			if (chunkSize <= 0) throw new ArgumentOutOfRangeException(nameof(Request.ChunkSize));
 			BraberiaFileDelta delta = new BraberiaFileDelta();
-			if (part == 0 || !BraberiaFileDeltaCache.Instance.Contains(Request.RelativePath))
+			string cacheKey = GetCacheKey();
+			if (part == 0 || !BraberiaFileDeltaCache.Instance.Contains(cacheKey))
 			{
-				if (BraberiaFileDeltaCache.Instance.Contains(Request.RelativePath))
+				if (BraberiaFileDeltaCache.Instance.Contains(cacheKey))
 				{
-					BraberiaFileDeltaCache.Instance.RemoveFromCache(Request.RelativePath);
+					BraberiaFileDeltaCache.Instance.RemoveFromCache(cacheKey);
 				}
 				BraberiaFileSignature signature = RemoteReplica.GetFileSignature(_path);
 				delta = LocalReplica.GetFileDelta(_path, signature);
-				BraberiaFileDeltaCache.Instance.AddToCache(Request.RelativePath, delta);
+				BraberiaFileDeltaCache.Instance.AddToCache(cacheKey, delta);
 			}
 			else
 			{
-				delta = BraberiaFileDeltaCache.Instance.GetDelta(Request.RelativePath);
+				delta = BraberiaFileDeltaCache.Instance.GetDelta(cacheKey);
 			}
 			int parts = (int)Math.Ceiling((double)delta.Delta.Length / (double)chunkSize);
 			if (part > 0 && part >= parts) throw new ArgumentOutOfRangeException(nameof(Request.Part));
@@ -69,7 +78,7 @@ namespace SyncLib.Messaging.Messages.Action.Request
 			Array.Copy(delta.Delta, (long)part * chunkSize, deltaPart, 0, bytesLeft);
 			if (part == parts - 1)
 			{
-				BraberiaFileDeltaCache.Instance.RemoveFromCache(Request.RelativePath);
+				BraberiaFileDeltaCache.Instance.RemoveFromCache(cacheKey);
 			}
 			return new Messages.Response.GetFileDelta(Request.ID, deltaPart, parts, ResponseCode.Success);
 		}
