@@ -144,8 +144,8 @@ namespace SyncLib.Index
 
 
 		/// <summary>
-		/// The isRunning check is made outside the lock and isRunning is only set once the new
-		/// thread runs, so close concurrent calls can each start a thread.
+		/// The isRunning check is repeated inside the lock and isRunning is set before the new
+		/// thread starts, so close concurrent calls start only one thread.
 		/// </summary>
 		void StartIndexThreadIfNeeded()
 		{
@@ -154,6 +154,11 @@ namespace SyncLib.Index
 
 			lock (syncRoot)
 			{
+				if (isRunning)
+					return;
+
+				isRunning = true;
+
 				// With no external token, an own source is created so that Dispose can stop the
 				// loop through cancelSource.
 				if (cancelToken.Equals(CancellationToken.None))
@@ -164,7 +169,8 @@ namespace SyncLib.Index
 
 				indexThread = new Thread(RunScheduler)
 				{
-					Name = $"IndexSchedulerThread: {WorkspaceName}"
+					Name = $"IndexSchedulerThread: {WorkspaceName}",
+					IsBackground = true
 				};
 
 				indexThread.Start();
@@ -260,8 +266,8 @@ namespace SyncLib.Index
 				var result = eventIndexFunc(paths);
 				indexResults.TryAdd(scheduled.ScheduleId, result);
 
-				// If the index function throws, the reset event is not set in either method, so a
-				// caller waiting on it is not released by this code.
+				// If the index function throws, the reset event is set in the catch block, so a
+				// caller waiting on it is still released.
 				try { SetResetEvent(scheduled.ResetEvent); }
 				catch { }
 			}
@@ -269,6 +275,9 @@ namespace SyncLib.Index
 			{
 				indexResults.TryAdd(scheduled.ScheduleId, false);
 				log.Error("Exception wile indexing events", ex);
+
+				try { SetResetEvent(scheduled.ResetEvent); }
+				catch { }
 
 			}
 			finally { activeIndex = null; }
@@ -327,6 +336,9 @@ namespace SyncLib.Index
 				{
 					indexResults.TryAdd(scheduled.ScheduleId, false);
 					log.Error($"Exception wile indexing {scheduled.ActionType.ToString()}", ex);
+
+					try { SetResetEvent(scheduled.ResetEvent); }
+					catch { }
 				}
 				finally { activeIndex = null; }
 			}
