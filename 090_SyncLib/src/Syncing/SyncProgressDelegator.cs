@@ -113,11 +113,13 @@ namespace SyncLib.Client.Syncing
         /// <param name="processedData">the amount of processed bytes</param>
         public void SendProgressToHandler(SyncDataDirection direction, string filePath, long processedData)
         {
-            // Reads the maps without taking _syncroot, so it can run at the same time as Subscribe
-            // or Unsubscribe on another thread.
-            if (!_FileListeners.ContainsKey(filePath)) return;
-
-            ISyncDataHandler handler = _FileListeners[filePath];
+            // Looks up the handler under _syncroot so Subscribe or Unsubscribe on another thread
+            // cannot change the map during the read; the handler is called outside the lock.
+            ISyncDataHandler handler;
+            lock (_syncroot)
+            {
+                if (!_FileListeners.TryGetValue(filePath, out handler)) return;
+            }
             if (handler != null)
             {
                 if (handler is IUploadDataHandler)
