@@ -98,9 +98,10 @@ namespace SyncLib.Utilities
             {
                 if (_FStream == null)
                 {
-                    // OpenOrCreate does not truncate, so an existing file keeps its bytes;
+                    // An existing file is cut back to the current Size so no older bytes remain;
                     // WriteBlock places each block by the current Size.
                     _FStream = new FileStream(_Path, FileMode.OpenOrCreate, FileAccess.Write, FileShare.Read);
+                    _FStream.SetLength(this.Size);
                     File.SetAttributes(_Path, FileAttributes.Hidden);
                 }
             }
@@ -126,13 +127,12 @@ namespace SyncLib.Utilities
 
                     try
                     {
-                        // When Take is cancelled, _CurrentBlock keeps its previous value, so the
-                        // following WriteBlock call gets that block or null.
+                        // When Take is cancelled, the loop ends without writing any block.
                         _CurrentBlock = _Blocks.Take((_TakeBlockCancelationSource.Token));
                     }
                     catch (OperationCanceledException)
                     {
-
+                        break;
                     }
 
                     this.WriteBlock(_CurrentBlock);
