@@ -47,8 +47,16 @@ namespace SyncLib.Utilities
                 // Keeps the first event for each key; later events on the same path are dropped.
                 pPaths = pPaths.GroupBy(x => x.Path.Key).Select(x => x.First()).ToList();
 
-                // Keys of 248 characters or more are left out, so their events never come back in
-                // the result. Files are grouped by parent directory, and groups whose directory is
+                // A key of 248 characters or more cannot be placed in the directory tree, so the
+                // whole sync falls back to a full sync of the root.
+                if (pPaths.Any(p => p.Path.Key.Length >= 248))
+                {
+                    Log.Error("List of paths to optimize contained a path that is too long: Will FullSync");
+                    return new List<IReplicaEvent>() { new ReplicaEvent("", "", ReplicaEventType.FullSync) };
+                }
+
+                // Keys of 248 characters or more have already led to a full sync above. Files are
+                // grouped by parent directory, and groups whose directory is
                 // itself in the list are dropped because that directory's own event covers them.
                 // Sorting deepest paths first is what the parent search below relies on.
                 var structures = new List<DirectoryStructure>(pPaths.Where(p => p.Path.Key.Length < 248).GroupBy(x => Path.GetDirectoryName(x.Path.Key)).Select(gd => new DirectoryStructure { Files = gd, DirectoryPath = gd.Key }).Where(ds => !pPaths.Any(y => y.Path.Key == ds.DirectoryPath)).OrderByDescending(ds => ds.DirectoryPath));
