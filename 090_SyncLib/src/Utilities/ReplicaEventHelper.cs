@@ -201,9 +201,9 @@ namespace SyncLib.Utilities
 			foreach (var node in childNodes) {
 				// Did I hit a directory? Get all events for this directory
 				if (node.Type == IO.NodeType.Directory) {
-					// The node type passed for a directory here is File, the same as for files
+					// The node type passed for a directory here is Directory, unlike for files
 					// below.
-					SyncLib.Event.ReplicaEvent replicaEvent = new SyncLib.Event.ReplicaEvent (_Replica.Root.Path.Absolute, node.Path.Relative, DB.ReplicaEventType.Deleted, DB.SyncPathType.Regular, IO.NodeType.File);
+					SyncLib.Event.ReplicaEvent replicaEvent = new SyncLib.Event.ReplicaEvent (_Replica.Root.Path.Absolute, node.Path.Relative, DB.ReplicaEventType.Deleted, DB.SyncPathType.Regular, IO.NodeType.Directory);
 					children.Add (replicaEvent);
 					children.AddRange (this.FindChildrenInArchive (replicaEvent));
 				} 
