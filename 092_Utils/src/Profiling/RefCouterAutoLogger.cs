@@ -38,10 +38,11 @@ namespace Utils.Profiling
         /// </summary>
         public List<Type> TypesToLog { get; set; } = new List<Type>();
         /// <summary>
-        /// The filePath argument is ignored, and with a zero interval the timer is never started.
+        /// With a zero interval the timer is never started.
         /// </summary>
         public RefCouterAutoLogger(String filePath)
         {
+            StringFilePath = filePath;
             LogInterval = TimeSpan.Zero;
             InitTimer();
         }
@@ -142,8 +143,8 @@ namespace Utils.Profiling
             // second. Prints within the same second overwrite one another.
             string date = OverrideFile ? "" : (DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
 
-            // The file goes to the current working directory; StringFilePath is not used.
-            using (StreamWriter file = System.IO.File.CreateText(string.Format("Refcounters{0}.txt", date.Replace(":", "-"))))
+            // The file goes to StringFilePath, with the date appended to the file name.
+            using (StreamWriter file = System.IO.File.CreateText(Path.Combine(Path.GetDirectoryName(StringFilePath), Path.GetFileNameWithoutExtension(StringFilePath) + date.Replace(":", "-") + Path.GetExtension(StringFilePath))))
             {
                 string line = string.Format("--[REF-COUNTS] on {0}------------------------------------------------------------", date);
                 file.WriteLine(line);
