@@ -143,9 +143,8 @@ namespace Dornevio.DashboardApi
                 builder.Append(Environment.NewLine);
                 builder.AppendFormat("<{0}>{1}</{0}>", _cstrStatusTag, Status);
                 builder.Append(Environment.NewLine);
-                // Message is already decoded here, so a message containing < or & produces XML
-                // that does not parse.
-                builder.AppendFormat("<{0}>{1}</{0}>", _cstrMessageTag, Message);
+                // The stored message is already encoded, so markup characters in it stay as text.
+                builder.AppendFormat("<{0}>{1}</{0}>", _cstrMessageTag, _strMessageElement);
                 builder.Append(Environment.NewLine);
                 builder.AppendFormat("</{0}>", _cstrRootTag);
 
