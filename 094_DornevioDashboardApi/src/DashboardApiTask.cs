@@ -259,7 +259,10 @@ namespace Dornevio.DashboardApi
 
             // Add throws if this id is already waiting, so the same request cannot be in flight
             // twice at once.
-            _dicWaitingRequests.Add(_objRequest.RequestId, null);
+            lock (_dicWaitingRequests)
+            {
+                _dicWaitingRequests.Add(_objRequest.RequestId, null);
+            }
 
             // sending and listening.. 
             IpcListener objListener = new IpcListener();
@@ -302,11 +305,10 @@ namespace Dornevio.DashboardApi
                         IDashboardApiRequest pReq = _objRequest;
                         _objRequest = null;
                         // A timeout that is retried raises no event now; the event fires when the
-                        // retry finishes. When no retries are left, a timed-out reply raises no
-                        // event.
+                        // retry finishes. When no retries are left, the timed-out reply is raised.
                         sendRequestAsync(pReq);
+                        return;
                     }
-                    return;
                 }
             }
             if (this.ResponseReceived != null)
@@ -364,9 +366,12 @@ namespace Dornevio.DashboardApi
         {
             // Replies with ids that are not waiting are ignored, so a late or unknown reply cannot
             // add an entry.
-            if (_dicWaitingRequests.ContainsKey(pResponse.RequestId))
+            lock (_dicWaitingRequests)
             {
-                _dicWaitingRequests[pResponse.RequestId] = pResponse;
+                if (_dicWaitingRequests.ContainsKey(pResponse.RequestId))
+                {
+                    _dicWaitingRequests[pResponse.RequestId] = pResponse;
+                }
             }
         }
 
@@ -385,7 +390,10 @@ namespace Dornevio.DashboardApi
             while ((intWaitingSoFar < TimeOut) && (objResponse == null))
             {
                 Thread.Sleep(10);
-                objResponse = _dicWaitingRequests[_objRequest.RequestId];
+                lock (_dicWaitingRequests)
+                {
+                    objResponse = _dicWaitingRequests[_objRequest.RequestId];
+                }
                 intWaitingSoFar += 10;
             }
 
@@ -398,7 +406,10 @@ namespace Dornevio.DashboardApi
 
             // The entry is always removed, whether a reply came or not, so a reply arriving after
             // this is dropped.
-            _dicWaitingRequests.Remove(_objRequest.RequestId);
+            lock (_dicWaitingRequests)
+            {
+                _dicWaitingRequests.Remove(_objRequest.RequestId);
+            }
             return objResponse;
         }
         #endregion Private Methods
