@@ -20,7 +20,7 @@ namespace SSLTunnel
 			TcpClient tcp_socket = new TcpClient(proxyAdress, proxyPort);
 
 			//get ip addresses of the destination
-			IPAddress[] DNS_list = Dns.GetHostAddresses(destAddress);
+			IPAddress[] DNS_list = Array.FindAll(Dns.GetHostAddresses(destAddress), a => a.AddressFamily == AddressFamily.InterNetwork);
 			byte[] IP = DNS_list[0].GetAddressBytes();
 
 			byte[] nport = BitConverter.GetBytes(destPort);
@@ -56,7 +56,7 @@ namespace SSLTunnel
 			IP.CopyTo(tmp_rq, 4);
 			tmp_rq[8] = 0;
 
-			tcp_socket.GetStream().Write(tmp_rq, 0, tmp_rq.Length);
+			tcp_socket.GetStream().Write(tmp_rq, 0, 9);
 
 			int nb = tcp_socket.GetStream().Read(tmp_rp, 0, 257);
 
@@ -146,7 +146,7 @@ namespace SSLTunnel
 							tmp_rq[2 + userName.Length] = (byte)password.Length;
 							((System.Text.UTF8Encoding)System.Text.Encoding.UTF8).GetBytes(password).CopyTo(tmp_rq, 2 + userName.Length + 1);
 
-							tcp_socket.GetStream().Write(tmp_rq, 0, 2 + userName.Length + 1 + password.Length + 1);
+							tcp_socket.GetStream().Write(tmp_rq, 0, 2 + userName.Length + 1 + password.Length);
 							nb = tcp_socket.GetStream().Read(tmp_rp, 0, 257);
 							if (nb != 2)
 								errormsg = "SOCKS5 Protocol error : Response (username/password authentication) should be 2 bytes long";
