@@ -160,7 +160,9 @@ namespace SSLTunnel
 				X509Certificate2Collection clientCertifacates = new X509Certificate2Collection();
 				try
 				{
-					X509Certificate2 cert = new X509Certificate2(Convert.FromBase64String(clientCert), clientCertPass);
+					X509Certificate2 cert = (String.IsNullOrEmpty(clientCert) && !String.IsNullOrEmpty(clientCertFile))
+						? new X509Certificate2(clientCertFile, clientCertPass)
+						: new X509Certificate2(Convert.FromBase64String(clientCert), clientCertPass);
 					clientCertifacates.Add(cert);
 				}
 				catch (System.Security.Cryptography.CryptographicException e)
