@@ -14,8 +14,7 @@ namespace BelnoZo.Presentation.WPF.CommandBehaviours
       public object RelayCommandParameter { get; set; }
     }
     /// <summary>
-    /// Entries are keyed by element Name plus DataContext hash and are never removed, so two
-    /// unnamed elements sharing one DataContext share one entry.
+    /// Entries are keyed by element Name, DataContext hash and element hash and are never removed.
     /// </summary>
     private static readonly Dictionary<string, CommandHolder> _commandRepository = new Dictionary<string, CommandHolder>();
    
@@ -46,7 +45,7 @@ namespace BelnoZo.Presentation.WPF.CommandBehaviours
       if (e.NewValue != null)
       {
         int intDataContextCode = (d as FrameworkElement).DataContext.GetHashCode() ;
-        string strKey = (d as FrameworkElement).Name + "-" + intDataContextCode;
+        string strKey = (d as FrameworkElement).Name + "-" + intDataContextCode + "-" + d.GetHashCode();
 
         if (_commandRepository.ContainsKey(strKey))
         {
@@ -95,7 +94,7 @@ namespace BelnoZo.Presentation.WPF.CommandBehaviours
         // At the time of this event handler's invocation FrameworkElement does not have "CommandParameter" attached property attached.
         // So the CommandParameter associated with this particular Button or Selector has to be fetched later
         int intDataContextCode = (d as FrameworkElement).DataContext.GetHashCode();
-        string strKey = (d as FrameworkElement).Name + "-" + intDataContextCode;
+        string strKey = (d as FrameworkElement).Name + "-" + intDataContextCode + "-" + d.GetHashCode();
 
         _commandRepository[strKey] = objCommand;
         // Removing before adding keeps one handler per element when the command is set again.
@@ -135,7 +134,7 @@ namespace BelnoZo.Presentation.WPF.CommandBehaviours
     private static void ExecuteCommand(System.Windows.DependencyObject dependencyObject)
     {
       int intDataContextCode = (dependencyObject as FrameworkElement).DataContext.GetHashCode();
-      string key = (dependencyObject as FrameworkElement).Name + "-" + intDataContextCode;
+      string key = (dependencyObject as FrameworkElement).Name + "-" + intDataContextCode + "-" + dependencyObject.GetHashCode();
 
       CommandHolder objCommand ;
       if (_commandRepository.TryGetValue(key, out objCommand))
