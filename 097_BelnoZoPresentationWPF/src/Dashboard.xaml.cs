@@ -202,7 +202,7 @@ namespace BelnoZo.Presentation.WPF
             // model.
             if (sender is MenuItem menuItem && menuItem.DataContext is DashboardWorkspaceViewModel vwmWorkspace)
             {
-                workspaceOpenClicked?.Invoke(vwmWorkspace.Label);
+                workspaceOpenClicked?.Invoke(vwmWorkspace.Name);
             }
         }
 
@@ -250,7 +250,7 @@ namespace BelnoZo.Presentation.WPF
         {
             if (sender is MenuItem menuItem && menuItem.DataContext is DashboardWorkspaceViewModel vwmWorkspace)
             {
-                workspaceGetHelpClicked?.Invoke(vwmWorkspace.Label);
+                workspaceGetHelpClicked?.Invoke(vwmWorkspace.Name);
             }
         }
 
