@@ -287,7 +287,7 @@ namespace BelnoZo.Presentation.WPF
                     _arrLoggedOffAccounts.Remove(vwmAccount);
                     _arrLoggedOnAccounts.Add(vwmAccount);
                 }
-                else if ((pLogonStatus == GUILogonState.LoggedOff) && (vwmAccount.LogonStatus != GUILogonState.LoggedOff))
+                else if ((pLogonStatus != GUILogonState.MainOffline) && (vwmAccount.LogonStatus == GUILogonState.MainOffline))
                 {
                     _arrLoggedOnAccounts.Remove(vwmAccount);
                     _arrLoggedOffAccounts.Add(vwmAccount);
