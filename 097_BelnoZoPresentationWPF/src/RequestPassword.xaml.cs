@@ -62,9 +62,9 @@ namespace BelnoZo.Presentation.WPF
         /// <returns></returns>
         public string GetPassword()
         {
-            // The PasswordBox in the XAML has no binding to Password, so this returns whatever was
-            // last assigned to the view model, initially an empty string.
-            return _vwmRequestPassword.Password;
+            // The PasswordBox in the XAML has no binding to Password, so the typed text is read
+            // from the box itself.
+            return txtPassword.Password;
         }
 
         /// <summary>
