@@ -158,7 +158,7 @@ namespace BelnoZo.Presentation.WPF {
       while (tEnumerator.MoveNext()) {
         SyncProblemHandlerItemViewModel tCurrent = tEnumerator.Current;
         // Every item with this path is taken, not only the first.
-        if (tCurrent.SyncProblemPath == pSyncProblemPath) {
+        if (object.Equals(tCurrent.SyncProblemPath, pSyncProblemPath)) {
           lToRemove.Add(tCurrent);
         }//if
       }//while
