@@ -70,7 +70,7 @@ namespace BelnoZo.Presentation.WPF
         public static readonly DependencyProperty StrokeThicknessProperty =
             DependencyProperty.Register("StrokeThickness",
                          typeof(int), typeof(ucProgressBar),
-                         new PropertyMetadata((int)5));
+                         new PropertyMetadata((int)5, OnPropertyChanged));
 
         public static readonly DependencyProperty SegmentColorProperty =
             DependencyProperty.Register("SegmentColor",
