@@ -28,10 +28,10 @@ public class Logger
                 if (fiLog.Length > (1024 * 1024))
                 {
                     File.Delete(fiLog.FullName);
+                    fiLog.Refresh();
                 }
-                // fiLog.Length is a cached snapshot from before the delete, so this still sees the
-                // old size.
-                while (fiLog.Length > (1024 * 1024))
+                // fiLog is refreshed after the delete, so a removed file ends the loop.
+                while (fiLog.Exists && fiLog.Length > (1024 * 1024))
                 {
                     fiLog = new FileInfo(Settings.ShellExtLogFile + i);
                     i++;
