@@ -28,7 +28,8 @@ namespace ShellExtension.Base
 
                 var assembly = typeof(ResourceProvider).Assembly;
                 using var stream = assembly.GetManifestResourceStream(assembly.GetName().Name + ".Resources." + pName.ToString() + ".ico");
-                var iconResult = new Bitmap(stream);
+                using var loaded = new Bitmap(stream);
+                var iconResult = new Bitmap(loaded);
                 // TryAdd keeps the first entry when two threads load the same key at once. The
                 // duplicate object is still returned to its own caller.
                 _cacheBitmaps.TryAdd(pName.ToString(), iconResult);
