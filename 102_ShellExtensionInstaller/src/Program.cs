@@ -34,8 +34,8 @@ namespace ShellExtension.Installer
                         break;
                 }
             }
-            // Exits with zero even after a failure has set Environment.ExitCode to 1.
-            Environment.Exit(0);
+            // Exits with Environment.ExitCode, which a failure sets to 1.
+            Environment.Exit(Environment.ExitCode);
         }
 
         private static void ShowOptions()
