@@ -126,6 +126,7 @@ namespace InstallSolFS
 				catch (Exception e)
 				{
 					Console.WriteLine(e.Message);
+					Environment.ExitCode = 1;
 				}
 			}
 			else
