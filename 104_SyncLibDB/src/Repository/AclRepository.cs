@@ -33,10 +33,14 @@ namespace SyncLib.DB.Repository
             var acls = Get(pAccountNames, pWorkspaceName);
             var paths = acls.Select(a => a.Path).ToList();
             //für User mit null Wert bei einem Pfad in Liste soll die Root gesendet werden
-            if (acls.Count() == 0 || paths.Any(a => a == null || a == "/" || a == string.Empty))
+            if (acls.Count() == 0)
             {
-                // A single empty string stands for the root. It is returned when no entries match
-                // and when any matching entry has a null, empty or "/" path, so one root grant
+                return new List<string>();
+            }
+            if (paths.Any(a => a == null || a == "/" || a == string.Empty))
+            {
+                // A single empty string stands for the root. It is returned
+                // when any matching entry has a null, empty or "/" path, so one root grant
                 // hides all narrower paths.
                 return new List<string>() { "" };
             }
@@ -78,9 +82,10 @@ namespace SyncLib.DB.Repository
             if (acls.Count == 0)
                 return false;
 
-            // An entry applies when its path is empty or is a string prefix of pPath. The match is
-            // case-sensitive, and "/a" also matches "/ab".
-            acls = acls.Where(a => string.IsNullOrEmpty(a.Path) || pPath.StartsWith(a.Path, StringComparison.CurrentCulture)).ToList();
+            // An entry applies when its path is empty or is a prefix of pPath ending at a "/". The match is
+            // case-sensitive, and "/a" does not match "/ab".
+            acls = acls.Where(a => string.IsNullOrEmpty(a.Path) || pPath.StartsWith(a.Path, StringComparison.CurrentCulture)
+                && (pPath.Length == a.Path.Length || a.Path.EndsWith("/") || pPath[a.Path.Length] == '/')).ToList();
 
             foreach (var acl in acls)
             {
@@ -165,10 +170,7 @@ namespace SyncLib.DB.Repository
                 return username;
             }
 
-            // The path is split on "/", so a segment like "b" in "a/b/c" is compared with each
-            // entry's path after its slashes are trimmed.
-            var paths = pRelativePath.Split('/');
-
+            // The path and each entry's path are compared after their outer slashes are trimmed.
             var readWrite = pAcls.Where(a => a.AccessType == AccessType.ReadWrite.ToString());
             username = readWrite.Where(a => a.Path == null || a.Path == "/" || a.Path == string.Empty).Select(a => a.AccountName).FirstOrDefault() ?? "";
             if (username != "")
@@ -176,10 +178,9 @@ namespace SyncLib.DB.Repository
 
             foreach (Acl acl in readWrite)
             {
-                // An entry matches only when its whole trimmed path equals a single segment. For
-                // example, entry "/b/" matches "a/b/c", but entry "a/b" does not, because no
-                // segment equals it.
-                if (paths.Contains((acl.Path ?? string.Empty).Trim('/')))
+                // An entry matches when its trimmed path equals the path or is a leading run of
+                // whole segments of it. For example, entry "a/b" matches "a/b/c", but "/b/" does not.
+                if (IsPathWithin(pRelativePath, acl.Path))
                 {
                     return acl.AccountName;
                 }
@@ -187,7 +188,7 @@ namespace SyncLib.DB.Repository
 
             foreach (Acl acl in pAcls.Where(a => a.AccessType == AccessType.ReadOnly.ToString()))
             {
-                if (paths.Contains((acl.Path ?? string.Empty).Trim('/')))
+                if (IsPathWithin(pRelativePath, acl.Path))
                 {
                     return acl.AccountName;
                 }
@@ -195,12 +196,19 @@ namespace SyncLib.DB.Repository
 
             foreach (Acl acl in pAcls.Where(a => a.AccessType == AccessType.PreviewOnly.ToString()))
             {
-                if (paths.Contains((acl.Path ?? string.Empty).Trim('/')))
+                if (IsPathWithin(pRelativePath, acl.Path))
                 {
                     return acl.AccountName;
                 }
             }
             return username;
+        }
+
+        private static bool IsPathWithin(string pPath, string pAclPath)
+        {
+            var aclPath = (pAclPath ?? string.Empty).Trim('/');
+            var path = (pPath ?? string.Empty).Trim('/');
+            return aclPath.Length == 0 || path == aclPath || path.StartsWith(aclPath + "/", StringComparison.CurrentCulture);
         }
     }
 }
