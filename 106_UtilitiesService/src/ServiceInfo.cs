@@ -25,6 +25,8 @@ namespace Utilities.Service {
 		public ServiceInfo(string serviceName, int timeIntervalInSeconds) {
 			this.Name = serviceName;
 			SetController();
+			oldActiveStatus = Status;
+			oldInstallStatus = IsInstalled;
 			GetServiceInfo();
 			// An interval of 0 means no polling. Changes are then reported only when Refresh is
 			// called.
@@ -39,7 +41,7 @@ namespace Utilities.Service {
 		public bool IsInstalled {
 			get {
 				if (serviceController == null)
-					return false;
+					return oldInstallStatus = false;
 				// A disabled service counts as not installed. Reading this property also records
 				// the value that Refresh compares against.
 				return oldInstallStatus = (serviceController.StartType != ServiceStartMode.Disabled);
@@ -49,7 +51,7 @@ namespace Utilities.Service {
 		public ServiceControllerStatus Status {
 			get {
 				if (serviceController == null)
-					return ServiceControllerStatus.Stopped;
+					return oldActiveStatus = ServiceControllerStatus.Stopped;
 				// Reading this property records the status that Refresh compares against.
 				return oldActiveStatus = serviceController.Status;
 			}
