@@ -20,6 +20,12 @@ namespace Utilities.Windows
         private Regex regex = new Regex(@"^[-_a-zA-Z0-9\s]{1,40}$");
 
         /// <summary>
+        /// Distinguished names of the groups currently being expanded on this thread.
+        /// </summary>
+        [ThreadStatic]
+        private static HashSet<string> visitedGroups;
+
+        /// <summary>
         /// Users come first and groups are appended, then the whole list is ordered by
         /// ActiveDirectoryContact's own comparison, so the two kinds end up interleaved.
         /// </summary>
@@ -69,10 +75,10 @@ namespace Utilities.Windows
 
             if (pOnlyOne)
             {
-                // FindOne returns null when nothing matches, and the member accesses below then
-                // throw NullReferenceException.
+                // FindOne returns null when nothing matches, and the list is then returned empty.
                 Principal oFirst = oPrincipalSearcher.FindOne();
                 UserPrincipal oUser = (UserPrincipal)oFirst;
+                if (oUser == null) return lstContacts;
 
                 ActiveDirectoryContact oContact = new ActiveDirectoryContact(oUser.Name, oUser.EmailAddress );     
                 oContact.GivenName = oUser.GivenName;
@@ -125,6 +131,7 @@ namespace Utilities.Windows
             {
                 Principal oFirst = oPrincipalSearcher.FindOne();
                 GroupPrincipal oGroup = (GroupPrincipal)oFirst;
+                if (oGroup == null) return lstContacts;
 
                 ActiveDirectoryContact oContact = new ActiveDirectoryContact(oGroup.Name);
                 oContact.Children = buildRecursiveContacts(oGroup);
@@ -147,15 +154,15 @@ namespace Utilities.Windows
             return lstContacts;
         }
         /// <summary>
-        /// Members whose distinguished name contains "OU=GROUPS" (compared case-insensitively) are
-        /// treated as groups and expanded. Anything else is cast to UserPrincipal, which throws for
-        /// other principal types such as computers in other OUs. Users without an e-mail address
-        /// are dropped. A group that contains itself, directly or through other groups, recurses
-        /// without end.
+        /// Members that are groups are expanded. Members that are neither groups nor users, such
+        /// as computers, are skipped. Users without an e-mail address are dropped. A group that
+        /// contains itself, directly or through other groups, is not expanded again.
         /// </summary>
         protected List<ActiveDirectoryContact> buildRecursiveContacts( GroupPrincipal pOFirst )
         {
             List<ActiveDirectoryContact> lstContacts = new List<ActiveDirectoryContact>();
+            if (visitedGroups == null) visitedGroups = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+            if (!visitedGroups.Add(pOFirst.DistinguishedName)) return lstContacts;
             try
             {
                 foreach (Principal oItem in pOFirst.Members)
@@ -163,7 +170,7 @@ namespace Utilities.Windows
                     // The name of the enclosing group is only a placeholder here; both branches
                     // overwrite it with the member's account name.
                     ActiveDirectoryContact oContact = new ActiveDirectoryContact(pOFirst.Name);
-                    if (oItem.DistinguishedName.ToUpper().Contains("OU=GROUPS"))
+                    if (oItem is GroupPrincipal)
                     {
                         GroupPrincipal oGroup = (GroupPrincipal)oItem;
                         oContact.Children = buildRecursiveContacts(oGroup);
@@ -172,9 +179,9 @@ namespace Utilities.Windows
                     }
                     else
                     {
-                        UserPrincipal oUser = (UserPrincipal)oItem;
+                        UserPrincipal oUser = oItem as UserPrincipal;
 
-                        if (!string.IsNullOrEmpty(oUser.EmailAddress))
+                        if (oUser != null && !string.IsNullOrEmpty(oUser.EmailAddress))
                         {
                             oContact.Email = oUser.EmailAddress;
                             oContact.Name = oUser.SamAccountName;
@@ -188,6 +195,10 @@ namespace Utilities.Windows
             {
                 // Rethrowing this way resets the exception's stack trace to this line.
                 throw ex;
+            }
+            finally
+            {
+                visitedGroups.Remove(pOFirst.DistinguishedName);
             }
             return lstContacts;
         }
