@@ -140,6 +140,8 @@ namespace Utilities.Windows
             {
                 _objCallbackFilter.DeleteFilterRule(pathWithWildCard,
                     CbFltAccessFlags.AccessFlagRead | CbFltAccessFlags.AccessFlagDelete, CbFltCallbackFlags.CbFltNone);
+                _objCallbackFilter.DeleteFilterRule(string.Format("~{0}|{1}", syncer, pathWithWildCard),
+                    CbFltAccessFlags.AccessFlagRead | CbFltAccessFlags.AccessFlagDelete, CbFltCallbackFlags.CbFltNone);
                 Console.WriteLine("Adding read write access to path: " + pathWithWildCard);
                 _objCallbackFilter.AddFilterAccessRule(pathWithWildCard, CbFltAccessFlags.AccessFlagNone);
                 // Making a path writable also drops its delete flag. If the path starts with a
