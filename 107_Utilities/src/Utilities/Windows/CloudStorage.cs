@@ -291,9 +291,9 @@ namespace Utilities.Windows
 
             // [HKEY_CURRENT_USER\Software\Classes\CLSID\{GUID}\InproServer32]
             RegistryKey InproServer32 = key.CreateSubKey("InProcServer32");
-            // "%%" does not get the string.Format treatment here, so the doubled percent signs are
-            // stored as written.
-            InproServer32.SetValue("", @"%%systemroot%%\system32\shell32.dll", RegistryValueKind.ExpandString);
+            // The value is not passed through string.Format, so single percent signs mark the
+            // variable that is expanded when the value is read.
+            InproServer32.SetValue("", @"%systemroot%\system32\shell32.dll", RegistryValueKind.ExpandString);
             InproServer32.Close();
 
             // mysterious keys
