@@ -57,16 +57,27 @@ namespace Utilities.Windows
             // Messages with any other label are received and dropped.
             if (e.Message.Label == "Context")
             {
-                XmlSerializer ser = new XmlSerializer(typeof(ContextEventMessage));
-                // DTDs are ignored and no resolver is set, so external entities in the body are
-                // not loaded.
-                XmlReaderSettings settings = new XmlReaderSettings { DtdProcessing = DtdProcessing.Ignore, XmlResolver = null };
-                var m = ser.Deserialize(XmlReader.Create(e.Message.BodyStream, settings)) as ContextEventMessage;
-                OnContextmessageReceived(m);
+                ContextEventMessage m = null;
+                try
+                {
+                    XmlSerializer ser = new XmlSerializer(typeof(ContextEventMessage));
+                    // DTDs are ignored and no resolver is set, so external entities in the body are
+                    // not loaded.
+                    XmlReaderSettings settings = new XmlReaderSettings { DtdProcessing = DtdProcessing.Ignore, XmlResolver = null };
+                    m = ser.Deserialize(XmlReader.Create(e.Message.BodyStream, settings)) as ContextEventMessage;
+                }
+                catch (Exception exc)
+                {
+                    log.Error("Failed to read a Context message", exc);
+                }
+                if (m != null)
+                {
+                    OnContextmessageReceived(m);
+                }
             }
 
-            // EndReceive must come before the next BeginReceive; an exception thrown while
-            // deserialising skips both and stops receiving.
+            // EndReceive must come before the next BeginReceive; a body that cannot be read is
+            // logged and dropped, and receiving continues.
             _queue.EndReceive(e.AsyncResult);
             _queue.BeginReceive();
         }
