@@ -124,7 +124,7 @@ namespace Utilities.Windows
                             string urlAddr = pUrl.Replace("http://", "");
                             urlAddr = urlAddr.Replace("https://", "");
 
-                            foreach (string bypass in IeProxyConfig.proxyBypass.Split(';'))
+                            foreach (string bypass in IeProxyConfig.proxyBypass.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
                             {
                                 string testpattern = bypass;
                                 testpattern = testpattern.Replace("http://", "");
@@ -143,11 +143,11 @@ namespace Utilities.Windows
                             }
                         }
 
-                        if (IeProxyConfig.autoDetect)
+                        if (IeProxyConfig.autoDetect && pUseAutoDetect)
                         {
                             AutoProxyOptions.dwFlags = AUTOPROXY.AUTO_DETECT;
-                            // With auto-detect enabled but pUseAutoDetect false, the AUTO_DETECT
-                            // flag is still set while the DHCP/DNS flags stay zero.
+                            // The AUTO_DETECT flag is only set together with the DHCP/DNS flags,
+                            // i.e. when pUseAutoDetect is true.
                             if (pUseAutoDetect)
                             {
                                 AutoProxyOptions.dwAutoDetectFlags = AUTODETECT_TYPE.DHCP | AUTODETECT_TYPE.DNS_A;
@@ -206,7 +206,7 @@ namespace Utilities.Windows
                                 {
                                     var urlAddr = pUrl.Replace("http://", string.Empty);
                                     urlAddr = urlAddr.Replace("https://", string.Empty);
-                                    foreach (string bypass in IeProxyConfig.proxyBypass.Split(';'))
+                                    foreach (string bypass in IeProxyConfig.proxyBypass.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
                                     {
                                         string testpattern = bypass;
                                         testpattern = testpattern.Replace("http://", string.Empty);
@@ -351,7 +351,7 @@ namespace Utilities.Windows
                         {
                             string proxyAddress = proxyLine.Replace("https=", "");
                             proxyAddress = proxyAddress.Replace("https://", "");
-                            return new System.Net.WebProxy("https://" + proxyAddress);
+                            return new System.Net.WebProxy("http://" + proxyAddress);
                         }
                     }
                 }
