@@ -194,9 +194,9 @@ namespace BelnoZo.Presentation.WPF
         /// </summary>
         public string GetPassword()
         {
-            // The getter returns the view model's Password. The PasswordBox is not bound to it, so
-            // text the user types in the box is not reflected here.
-            return _vwmPrideRia.Password;
+            // The PasswordBox is not bound to the view model, so the typed text is read from the
+            // box itself.
+            return txtPassword.Password;
         }
 
         /// <summary>
