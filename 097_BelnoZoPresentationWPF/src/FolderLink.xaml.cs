@@ -125,7 +125,7 @@ namespace BelnoZo.Presentation.WPF
 
         public string GetPassword()
         {
-            return _vwmFolderLink.Password;
+            return txtPassword.Password;
         }
 
         public void SetAllowChangesChecked(bool pValue)
