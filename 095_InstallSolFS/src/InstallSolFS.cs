@@ -68,6 +68,7 @@ namespace InstallSolFS
 				catch (Exception e)
 				{
 					Console.WriteLine(e.Message);
+					Environment.ExitCode = 1;
 				}
 			}
 		}
