@@ -41,8 +41,7 @@ namespace InstallSolFSV5 {
                 uint restart = 0;
                 // The same brand + "-solfs-5" name must be used by uninstallDrivers and
                 // uninstallIcon, or they act on a different registration. Exceptions here are
-                // printed, not rethrown, so callers cannot tell a failed install from a successful
-                // one.
+                // printed, not rethrown; a failed install sets the process exit code to 1.
                 SolFSDrv.SolFSStorage.Install(CabFile, brand + "-solfs-5", InstallDir, false, 0x00020000 | 0x00000006, out restart);
                 if (restart != 0) {
                     Console.WriteLine("System restart is required before you can mount SolFS storages");
@@ -52,6 +51,7 @@ namespace InstallSolFSV5 {
             }
             catch (Exception ex) {
                 Console.WriteLine(ex.Message);
+                Environment.ExitCode = 1;
             }
         }
 
