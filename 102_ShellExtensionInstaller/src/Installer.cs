@@ -37,8 +37,7 @@ namespace ShellExtension.Installer
                 }
                 catch (Exception ex)
                 {
-                    // Sets the failure code but keeps going; Main later calls Environment.Exit(0),
-                    // which overrides this value.
+                    // Sets the failure code but keeps going; Main exits with it.
                     Environment.ExitCode = 1;
 
                     // The exception goes to both streams so it shows whether the caller reads
