@@ -8,6 +8,7 @@ using SyncLib.Exceptions;
 using Messaging.Client;
 using Messaging.Tasks;
 using System;
+using System.Runtime.CompilerServices;
 using Messaging.Request;
 using SyncLib.DB;
 using SyncLib.DB.OptionActions;
@@ -22,6 +23,7 @@ namespace SyncLib.Messaging.Messages.Action.Request
 	public class GetFileDelta : SyncAction<Messages.Request.GetFileDelta, Messages.Response.GetFileDelta>
 	{
 		private readonly IPath _path;
+		private static readonly ConditionalWeakTable<ISyncClient, string> ClientCacheKeys = new ConditionalWeakTable<ISyncClient, string>();
 
 		public GetFileDelta(ISyncClient pClient, Messages.Request.GetFileDelta pRequestMessage) : base(pClient, pRequestMessage) {
 			RequiredAccess = AccessType.Read;
@@ -46,18 +48,19 @@ namespace SyncLib.Messaging.Messages.Action.Request
 			if (part < 0) throw new ArgumentOutOfRangeException(nameof(Request.Part));
 			if (chunkSize <= 0) throw new ArgumentOutOfRangeException(nameof(Request.ChunkSize));
 			BraberiaFileDelta delta = new BraberiaFileDelta();
-			if (part == 0 || !BraberiaFileDeltaCache.Instance.Contains(Request.RelativePath))
+			string cacheKey = ClientCacheKeys.GetValue(Client, c => Guid.NewGuid().ToString("N")) + "|" + Request.RelativePath;
+			if (part == 0 || !BraberiaFileDeltaCache.Instance.Contains(cacheKey))
 			{
-				if (BraberiaFileDeltaCache.Instance.Contains(Request.RelativePath))
+				if (BraberiaFileDeltaCache.Instance.Contains(cacheKey))
 				{
-					BraberiaFileDeltaCache.Instance.RemoveFromCache(Request.RelativePath);
+					BraberiaFileDeltaCache.Instance.RemoveFromCache(cacheKey);
 				}
 				delta = LocalReplica.GetFileDelta(_path, new BraberiaFileSignature(Request.Signature));
-				BraberiaFileDeltaCache.Instance.AddToCache(Request.RelativePath, delta);
+				BraberiaFileDeltaCache.Instance.AddToCache(cacheKey, delta);
 			}
 			else
 			{
-				delta = BraberiaFileDeltaCache.Instance.GetDelta(Request.RelativePath);
+				delta = BraberiaFileDeltaCache.Instance.GetDelta(cacheKey);
 			}
 			int parts = (int)Math.Ceiling((double)delta.Delta.Length / (double)chunkSize);
 			if (part > 0 && part >= parts) throw new ArgumentOutOfRangeException(nameof(Request.Part));
@@ -66,7 +69,7 @@ namespace SyncLib.Messaging.Messages.Action.Request
 			Array.Copy(delta.Delta, (long)part * chunkSize, deltaPart, 0, bytesLeft);
 			if (part == parts - 1)
 			{
-				BraberiaFileDeltaCache.Instance.RemoveFromCache(Request.RelativePath);
+				BraberiaFileDeltaCache.Instance.RemoveFromCache(cacheKey);
 			}
 			return new Messages.Response.GetFileDelta(Request.ID, deltaPart, parts, ResponseCode.Success);
 		}
