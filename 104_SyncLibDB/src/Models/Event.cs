@@ -226,10 +226,9 @@ namespace SyncLib.DB.Models
             hash = hash * 23 ^ NodeType.GetHashCode();
             hash = hash * 23 ^ EventType.GetHashCode();
             hash = hash * 23 ^ Path.GetHashCode();
-            // Parent and PathKey are hashed even when null, so a null one throws here even though
-            // Equals tolerates it.
-            hash = hash * 23 ^ Parent.GetHashCode();
-            hash = hash * 23 ^ PathKey.GetHashCode();
+            // Parent and PathKey may be null, as Equals tolerates.
+            hash = hash * 23 ^ (Parent?.GetHashCode() ?? 0);
+            hash = hash * 23 ^ (PathKey?.GetHashCode() ?? 0);
             hash = hash * 23 ^ SyncStatus.GetHashCode();
             hash = hash * 23 ^ SyncDirection.GetHashCode();
             hash = hash * 23 ^ HighPriority.GetHashCode();
