@@ -216,7 +216,7 @@ namespace SyncLib.DB.Models
         }
 
         /// <summary>
-        /// Mixes Path, Parent and Hash as well, which Equals does not compare the same way.
+        /// Hashes only fields that Equals compares exactly; Path, Parent and Hash are left out.
         /// </summary>
         public override int GetHashCode()
         {
@@ -225,13 +225,10 @@ namespace SyncLib.DB.Models
                 var hash = 28;
 
                 hash = (hash * 27) ^ WorkspaceName.GetHashCode();
-                hash = (hash * 27) ^ Path.GetHashCode();
-                hash = (hash * 27) ^ Hash.GetHashCode();
                 hash = (hash * 27) ^ Mtime.GetHashCode();
                 hash = (hash * 27) ^ Ctime.GetHashCode();
                 hash = (hash * 27) ^ Size.GetHashCode();
                 hash = (hash * 27) ^ Type.GetHashCode();
-                hash = (hash * 27) ^ Parent.GetHashCode();
                 hash = (hash * 27) ^ PathKey.GetHashCode();
                 hash = (hash * 27) ^ ParentKey.GetHashCode();
 
