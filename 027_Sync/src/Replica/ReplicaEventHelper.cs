@@ -324,10 +324,10 @@ namespace Sync.Replica
                     // Path is relative to replica
                     path = path.TrimStart('/', '\\');
                     
-                    // The child event is created with NodeType.FILE even for a directory, and the
-                    // recursion then looks up archived children by that child's path.
+                    // The child event is created with NodeType.Directory, and the recursion then
+                    // looks up archived children by that child's path.
                     var subEvent = new ReplicaEvent(_Replica.Root.Path.Absolute, node.Path.Relative, ReplicaEventType.Deleted,
-                        SyncPathType.FILE, NodeType.File);
+                        SyncPathType.FILE, NodeType.Directory);
                     events.Add(subEvent);
                     events.AddRange(this.FindChildrenInArchive(subEvent));
                 }
