@@ -380,6 +380,28 @@ namespace SyncLib.Index
             IndexError?.Invoke(this, new IndexerErrorEventArgs(indexData));
         }
 
+        /// <summary>
+        /// Replica-event variant, for lookups that pass the replica event as their info.
+        /// </summary>
+        private void OnNodeIndexError(Event.IReplicaEvent replicaEvent)
+        {
+            if (this.indexInfo == null)
+            {
+                return;
+            }
+            //Save error to database
+            Shared.Index.IndexData indexData = new Shared.Index.IndexData
+            {
+                RelativePath = replicaEvent.Path.Relative,
+                Parent = replicaEvent.Path.Parent.Relative,
+                IndexType = Convert(this.indexerStatus),
+                NodeType = replicaEvent.NodeType,
+                EventType = null
+            };
+            indexInfo.AddError(indexData);
+            IndexError?.Invoke(this, new IndexerErrorEventArgs(indexData));
+        }
+
         private void OnNodeIndexErrors(IEnumerable<INodeEvent> nodes)
         {
             if (this.indexInfo == null)
@@ -1573,7 +1595,7 @@ namespace SyncLib.Index
                 {
                     if (ex.HasInfo)
                     {
-                        this.OnNodeIndexError(ex.Info[0] as INodeEvent);
+                        this.OnNodeIndexError(ex.Info[0] as Event.IReplicaEvent);
                     }
                     continue;
                 }
@@ -1642,7 +1664,7 @@ namespace SyncLib.Index
                 {
                     if (ex.HasInfo)
                     {
-                        this.OnNodeIndexError(ex.Info[0] as INodeEvent);
+                        this.OnNodeIndexError(ex.Info[0] as Event.IReplicaEvent);
                     }
                 }
             }
