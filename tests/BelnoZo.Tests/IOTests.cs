@@ -18,6 +18,12 @@ namespace BelnoZo.Tests
         }
 
         [Fact]
+        public void PathInASiblingFolderNamedLikeTheRootIsNotCutByTheRoot()
+        {
+            Assert.Equal("rootOld" + S + "a.txt", PathHelper.GetRelativePath("/root", "/rootOld/a.txt"));
+        }
+
+        [Fact]
         public void UnsafePathsAreFoundAndSanitized()
         {
             Assert.True(PathHelper.IsSafePath("A" + S + "b.txt"));

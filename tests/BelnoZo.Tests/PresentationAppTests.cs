@@ -57,6 +57,20 @@ namespace BelnoZo.Tests
                 "the ignore is stored turned off");
         }
 
+        [Fact]
+        public void A_workspace_opened_after_the_tray_icon_loaded_joins_its_menu()
+        {
+            WorkspaceFactory.getInstance().getInitialized().ForEach(ws => WorkspaceTask.getInstance().Close(ws)); // none open at the icon's load
+            var icon = new FakeForm<IStatusIcon>();
+            GUIManager.createController(GUIManager.createInvoker<IStatusIcon>(icon.Form));
+            icon.Raise("load");
+
+            var workspace = ImportedWorkspace();
+
+            PresentationTests.WaitFor(() => icon.Called("AddQuickIgnores", a => ((Dictionary<string, Dictionary<string, bool>>)a[0]).ContainsKey(workspace.Label)),
+                "the menu lists the workspace opened later");
+        }
+
         /// <summary>The toolkit's part once it has shown a notification: it says so, and GUIManager hands over the next one it queued.</summary>
         private static int Shown<T>()
         {

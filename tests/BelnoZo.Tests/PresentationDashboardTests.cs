@@ -77,5 +77,22 @@ namespace BelnoZo.Tests
             var guest = Assert.Single(home.Server.Store.ByName(workspace.Name).Permissions, p => p.Email == "bob@example.org");
             Assert.Equal(("ReadOnly", "Guest"), (guest.Access, guest.Status));
         }
+
+        [Fact]
+        public void Invite_a_guest_typed_with_a_doubled_separator_from_the_InviteNewGuest_screen()
+        {
+            var workspace = PresentationTests.ImportedWorkspace(home, out _);
+            var sent = BelnoZo.Business.API.ApiTaskFactory.getInstance().CreateGetPermissionsApiTask(home.LogOn(), workspace).send(); // as the logon fetches them
+            Assert.True(sent.Success, sent.Message);
+            var screen = new FakeForm<IInviteNewGuest> { Answer = (name, args) => name == "GetTo" ? "carl@example.org;;" : name == "GetMessage" ? "Welcome" : name == "getReadOnly" ? (object)true : null };
+            new InviteNewGuestController(GUIManager.createInvoker<IInviteNewGuest>(screen.Form), new InviteNewGuestFormInfo(workspace));
+
+            screen.Raise("load");
+            WaitFor(() => screen.Called("SetDefaultMessage"), "the screen offers the invitation");
+            screen.Raise("okClicked");
+
+            WaitFor(() => screen.Called("Close"), "the screen closed after the invitation");
+            Assert.Single(home.Server.Store.ByName(workspace.Name).Permissions, p => p.Email == "carl@example.org");
+        }
     }
 }

@@ -53,6 +53,20 @@ namespace BelnoZo.Tests
         }
 
         [Fact]
+        public void The_PrideRia_screen_for_a_file_of_a_workspace_comes_to_the_front()
+        {
+            PresentationTests.ImportedWorkspace(home, out string folder);
+            string file = Path.Combine(folder, "plan.txt");
+            File.WriteAllText(file, "v1");
+            var screen = new FakeForm<IPrideRia>();
+            new PrideRiaController(GUIManager.createInvoker<IPrideRia>(screen.Form), new PrideRiaFormInfo(file));
+
+            screen.Raise("load");
+
+            WaitFor(() => screen.Called("activate"), "the screen found the file's workspace and account and came to the front");
+        }
+
+        [Fact]
         public void Send_a_folder_link_from_the_FolderLink_screen_to_a_recipient()
         {
             var workspace = PresentationTests.ImportedWorkspace(home, out string folder);
@@ -73,6 +87,27 @@ namespace BelnoZo.Tests
             BelnoZoServer.Link link;
             lock (store.Gate) link = Assert.Single(store.Links, l => l.Workspace == workspace.Name);
             Assert.Equal(("Plans", true, "bob@example.org"), (link.Path, link.Folder, string.Join(";", link.Recipients)));
+        }
+
+        [Fact]
+        public void A_FolderLink_screen_that_found_no_workspace_lets_a_logon_store_the_account()
+        {
+            Account account = home.LogOn();
+            string elsewhere = Directory.CreateDirectory(Path.Combine(home.Dir, "Elsewhere", "Plans")).FullName;
+            var screen = new FakeForm<IFolderLink>();
+            new FolderLinkController(GUIManager.createInvoker<IFolderLink>(screen.Form), new FolderLinkFormInfo(elsewhere));
+
+            screen.Raise("load");
+            WaitFor(() => screen.Called("SetMessage"), "the screen found no workspace for the folder");
+            try
+            {
+                account.LogonStatus = LogonStatus.LoggedOn;
+                AccountFactory.getInstance().Update(account); // as the logon stores it: the screen hears of it
+            }
+            finally
+            {
+                screen.Raise("closed", screen.Form);
+            }
         }
 
         /// <summary>The toolkit as WPF's is to GUIManager.show: it hands over the view named (here a test's form) and shows it.</summary>

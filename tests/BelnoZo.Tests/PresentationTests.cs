@@ -295,6 +295,26 @@ namespace BelnoZo.Tests
         }
 
         [Fact]
+        public void A_closed_SyncProblemHandler_screen_is_not_told_of_later_problems()
+        {
+            var workspace = ImportedWorkspace(home, out _);
+            var vault = VaultManager.GetVault(workspace.Name);
+            vault.SyncProblems.AddSyncProblem(vault.LocalReplica.PathFactory.CreateFromRelativePath("a?.txt"), IO.NodeType.File, Problems.Sync.SyncError.InvalidCharacters, Problems.Sync.PathOrigin.Local);
+            var screen = new FakeForm<ISyncProblemHandler>();
+            GUIManager.createController(GUIManager.createInvoker<ISyncProblemHandler>(screen.Form));
+            screen.Raise("load");
+            WaitFor(() => screen.Called("AddSyncProblem"), "the screen listed the problem");
+            screen.Raise("closed", screen.Form); // the user closed the window
+            new Threading.TypeSafeVoidThreadSwitcher<int>(Threading.ThreadSwitcherFactory.MainSwitcher).run(_ => { }, 0);
+            int calls = screen.Calls.Count;
+
+            vault.SyncProblems.AddSyncProblem(vault.LocalReplica.PathFactory.CreateFromRelativePath("b?.txt"), IO.NodeType.File, Problems.Sync.SyncError.InvalidCharacters, Problems.Sync.PathOrigin.Local);
+
+            Assert.Equal(calls, screen.Calls.Count);
+            WorkspaceTask.getInstance().Close(workspace);
+        }
+
+        [Fact]
         public void Renaming_a_remote_name_the_disk_cannot_hold_moves_it_on_the_server()
         {
             var workspace = ImportedWorkspace(home, out string folder);

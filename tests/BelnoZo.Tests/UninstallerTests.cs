@@ -100,5 +100,27 @@ namespace BelnoZo.Tests
             Assert.Contains("cbfltfs4.sys as DorneVio", output);
             Directory.Delete(dir, true);
         }
+
+        [Fact]
+        public void AnInstallTheDriversRefuseEndsWithExitCodeOne()
+        {
+            // The driver stand-ins refuse every install, as a system without the rights would.
+            var dir = Path.Combine(Path.GetTempPath(), "solfs-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(dir, "windir"));
+            foreach (var f in new[] { "InstallSolFS.exe", "InstallSolFSV5.dll", "SolFS.dll", "CallbackFilter.dll" })
+                File.Copy(Path.Combine(AppContext.BaseDirectory, f), Path.Combine(dir, f));
+            foreach (var f in new[] { "soldisk.sys", "solfs.sys", "cbfltfs4.sys", "solfs.cab" })
+                File.WriteAllText(Path.Combine(dir, f), f);
+
+            var start = new ProcessStartInfo("mono", "\"" + Path.Combine(dir, "InstallSolFS.exe") + "\" /i") { UseShellExecute = false };
+            start.EnvironmentVariables["MONO_IOMAP"] = "all";
+            start.EnvironmentVariables["windir"] = Path.Combine(dir, "windir");
+            using (var p = Process.Start(start))
+            {
+                p.WaitForExit();
+                Assert.Equal(1, p.ExitCode);
+            }
+            Directory.Delete(dir, true);
+        }
     }
 }
