@@ -8,7 +8,6 @@ using SyncLib.Exceptions;
 using Messaging.Client;
 using Messaging.Tasks;
 using System;
-using System.Runtime.CompilerServices;
 using Messaging.Request;
 using SyncLib.DB;
 using SyncLib.DB.OptionActions;
@@ -23,7 +22,6 @@ namespace SyncLib.Messaging.Messages.Action.Request
 	public class GetFileDelta : SyncAction<Messages.Request.GetFileDelta, Messages.Response.GetFileDelta>
 	{
 		private readonly IPath _path;
-		private static readonly ConditionalWeakTable<ISyncClient, string> ClientCacheKeys = new ConditionalWeakTable<ISyncClient, string>();
 
 		public GetFileDelta(ISyncClient pClient, Messages.Request.GetFileDelta pRequestMessage) : base(pClient, pRequestMessage) {
 			RequiredAccess = AccessType.Read;
@@ -48,7 +46,7 @@ namespace SyncLib.Messaging.Messages.Action.Request
 			if (part < 0) throw new ArgumentOutOfRangeException(nameof(Request.Part));
 			if (chunkSize <= 0) throw new ArgumentOutOfRangeException(nameof(Request.ChunkSize));
 			BraberiaFileDelta delta = new BraberiaFileDelta();
-			string cacheKey = ClientCacheKeys.GetValue(Client, c => Guid.NewGuid().ToString("N")) + "|" + Request.RelativePath;
+			string cacheKey = Client.Unique.ToString("N") + "|" + Request.RelativePath;
 			if (part == 0 || !BraberiaFileDeltaCache.Instance.Contains(cacheKey))
 			{
 				if (BraberiaFileDeltaCache.Instance.Contains(cacheKey))

@@ -8,7 +8,6 @@ using SyncLib.Exceptions;
 using Messaging.Client;
 using Messaging.Tasks;
 using System;
-using System.Runtime.CompilerServices;
 using Messaging.Request;
 using SyncLib.DB;
 using SyncLib.DB.OptionActions;
@@ -25,16 +24,9 @@ namespace SyncLib.Messaging.Messages.Action.Request
 	{
 		private readonly IPath _path;
 		private readonly IIdentifiable _identifier;
-		private readonly ISyncClient _client;
-		private static readonly ConditionalWeakTable<ISyncClient, string> ClientCacheKeys = new ConditionalWeakTable<ISyncClient, string>();
-
-		private string GetCacheKey() {
-			return ClientCacheKeys.GetValue(_client, c => Guid.NewGuid().ToString("N")) + "|" + Request.RelativePath;
-		}
 
 		public GetFileDeltaUnsigned(ISyncClient pClient, Messages.Request.GetFileDeltaUnsigned pRequestMessage) : base(pClient, pRequestMessage) {
 			RequiredAccess = AccessType.Read;
-			_client = pClient;
 			_path = LocalReplica.PathFactory.CreateFromRelativePath(Request.RelativePath);
 			if (LocalReplica.Archive.TryGetNode(_path, out INodeInfo n)) {
 				_path = n.Path;
@@ -56,7 +48,7 @@ namespace SyncLib.Messaging.Messages.Action.Request
 			if (part < 0) throw new ArgumentOutOfRangeException(nameof(Request.Part));
 			if (chunkSize <= 0) throw new ArgumentOutOfRangeException(nameof(Request.ChunkSize));
 			BraberiaFileDelta delta = new BraberiaFileDelta();
-			string cacheKey = GetCacheKey();
+			string cacheKey = Client.Unique.ToString("N") + "|" + Request.RelativePath;
 			if (part == 0 || !BraberiaFileDeltaCache.Instance.Contains(cacheKey))
 			{
 				if (BraberiaFileDeltaCache.Instance.Contains(cacheKey))
