@@ -88,7 +88,7 @@ namespace BelnoZoServer
 
     public class SyncService
     {
-        private const long Part = 10 * 1024 * 1024;
+        private const long PartSize = 10 * 1024 * 1024;
         private readonly Store store;
         private readonly List<SyncSocket> sockets = new List<SyncSocket>();
 
@@ -316,9 +316,9 @@ namespace BelnoZoServer
         private static async Task<byte[]> Pull(SyncSocket socket, SyncSession session, string path, long size)
         {
             var data = new byte[size];
-            for (long start = 0; start < size; start += Part)
+            for (long start = 0; start < size; start += PartSize)
             {
-                var stop = Math.Min(size, start + Part);
+                var stop = Math.Min(size, start + PartSize);
                 var part = await socket.Client.Request<Resp.FileDataRequest>(new Req.FileDataRequest(session.Id, path, start, stop, session.Workspace.Name));
                 if (part.Data?.Length != stop - start)
                     throw new SyncException(ResponseCode.FileContentDifferent, $"{path}: asked for {stop - start} bytes, got {part.Data?.Length}");
