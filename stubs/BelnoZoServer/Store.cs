@@ -152,11 +152,11 @@ namespace BelnoZoServer
 
         public IEnumerable<Workspace> WorkspacesOf(Account account) => Workspaces.Where(w => PermissionOf(w, account) != null);
 
-        private static int named; // names are unique in the process too: tests start several stand-ins, the client caches workspaces by name
+        private static int lastWorkspaceNumber; // names are unique in the process too: tests start several stand-ins, the client caches workspaces by name
 
         public Workspace CreateWorkspace(Account owner, string label)
         {
-            var ws = new Workspace { Name = "fs" + System.Threading.Interlocked.Increment(ref named), Label = label.Trim(), OwnerEmail = owner.Email };
+            var ws = new Workspace { Name = "fs" + System.Threading.Interlocked.Increment(ref lastWorkspaceNumber), Label = label.Trim(), OwnerEmail = owner.Email };
             ws.Permissions.Add(new Permission { Email = owner.Email });
             Workspaces.Add(ws);
             return ws;
