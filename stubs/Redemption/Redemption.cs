@@ -62,7 +62,7 @@ namespace Redemption
                     else if (cls != null && cls.StartsWith("IPM.Contact", StringComparison.OrdinalIgnoreCase))
                         yield return new RDOContactItem(item);
                     else
-                        yield return (object)item;
+                        yield return item;
                 }
             }
         }
