@@ -1067,7 +1067,7 @@ namespace AppKit
 
         public NSButton AddButton(string title)
         {
-            var b = new NSButton { Title = title, Tag = 1000 + buttons.Count };
+            var b = new NSButton { Title = title, Tag = (nint)NSAlertButtonReturn.First + buttons.Count };
             buttons.Add(b);
             return b;
         }
