@@ -794,7 +794,7 @@ namespace AppKit
             if (initialized) return;
             initialized = true;
             NSObject.SetMainContext(System.Threading.SynchronizationContext.Current);
-            var unused = NSThread.MainThread;
+            _ = NSThread.MainThread;
         }
 
         public static void Main(string[] args) => throw Cocoa.Missing("The application's event loop");
