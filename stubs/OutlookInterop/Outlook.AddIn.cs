@@ -48,7 +48,7 @@ namespace Microsoft.Office.Interop.Outlook
         internal Inspector(object pCom) { com = pCom; }
 
         /// <summary>The item shown: a MailItem for a mail, otherwise Outlook's own object.</summary>
-        public object CurrentItem => Items.Wrap(com.CurrentItem);
+        public object CurrentItem => ItemWrapper.Wrap(com.CurrentItem);
 
         /// <summary>The Word document that edits the body (Outlook 2007 and later edit mail with Word).</summary>
         public object WordEditor => new Microsoft.Office.Interop.Word.Document(com.WordEditor);
@@ -62,7 +62,7 @@ namespace Microsoft.Office.Interop.Outlook
         internal Explorer(object pCom) { com = pCom; }
     }
 
-    internal static class Items
+    internal static class ItemWrapper
     {
         const int olMail = 43; // OlObjectClass of a mail item
 
