@@ -43,7 +43,7 @@ namespace SolFSDrv
             throw new IOException(string.Format("SolFS stand-in: no SolFS library is installed on this system to create '{0}' ({1} byte pages, label {2})", fileName, pageSize, logo));
         }
 
-        /// <summary>Module pModule (2: driver, 4: helper) of the product: never installed here.</summary>
+        /// <summary>The module (2: driver, 4: helper) of the product: never installed here.</summary>
         public static void GetModuleStatus(string productName, int module, out bool installed, out uint latestVersion, out uint currentVersion, out ModuleStatus status)
         {
             installed = false;
