@@ -1,5 +1,5 @@
 // Stand-in for ObjCRuntime of Xamarin.Mac (not served by any registry): Runtime.GetNSObject, Selector, Class,
-// ArgumentSemantic and the native float nfloat, as the macOS parts call them. Handles are numbers this stand-in
+// and ArgumentSemantic, as the macOS parts call them. Handles are numbers this stand-in
 // hands out to its own objects (there is no Objective-C runtime here); GetNSObject finds the object behind one.
 using System;
 using System.Collections.Generic;
