@@ -50,7 +50,7 @@ namespace BelnoZo.Tests
                 }
             }
             var report = Assert.Single(reports);
-            Assert.Equal(902, report.Code);
+            Assert.Equal((int)LogCode.EX_InvocationException, report.Code);
             Assert.Contains("Test Worker", report.Message);
             Assert.IsType<InvalidOperationException>(report.Ex.InnerException ?? report.Ex);
         }
@@ -61,10 +61,10 @@ namespace BelnoZo.Tests
             var api = new RecordingLogsApi();
             Singleton<ErrorReportManager>.Instance.Initialize(api);
 
-            Singleton<ErrorReportManager>.Instance.Report(902, "switch failed", new Exception("outer", new IOException("disk gone")));
+            Singleton<ErrorReportManager>.Instance.Report((int)LogCode.EX_InvocationException, "switch failed", new Exception("outer", new IOException("disk gone")));
 
             var call = Assert.Single(api.Calls);
-            Assert.Equal(902, call.code);
+            Assert.Equal((int)LogCode.EX_InvocationException, call.code);
             Assert.Equal(nameof(LogCode.EX_InvocationException), call.description);
             Assert.StartsWith("switch failed", call.message);
             Assert.Contains("IOException: disk gone", call.message);
