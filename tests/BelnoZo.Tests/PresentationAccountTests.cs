@@ -105,7 +105,7 @@ namespace BelnoZo.Tests
         {
             Account account = home.LogOn(); // its token polls
             foreach (Account on in AccountFactory.getInstance().getLoggedOnAccounts())
-                on.LogonStatus = LogonStatus.LoggedOff; // no one logged on: the wipe alone (logging off is another job's)
+                on.LogonStatus = LogonStatus.LoggedOff; // no one logged on: the wipe alone (logging off is not checked here)
             var created = new BelnoZo.Business.API.CreateVaultApiTask(account, "Kept" + Guid.NewGuid().ToString("N").Substring(0, 6)).send();
             var workspace = WorkspaceTask.getInstance().CreateFromXml(created.ResponseXML, account);
             UsePlatform(new FakeForm<Utilities.Interfaces.IMessageBox>().Form); // the OS part showing the notice

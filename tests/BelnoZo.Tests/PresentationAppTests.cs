@@ -12,7 +12,7 @@ using Xunit;
 
 namespace BelnoZo.Tests
 {
-    /// <summary>The app's tray icon (job 1), the sync notifications (job 11) and what a sync's end tells the workspace and the
+    /// <summary>The app's tray icon, the sync notifications and what a sync's end tells the workspace and the
     /// dashboard (refusal, quota), through 068 and the business layer.</summary>
     [Collection("Table databases")]
     public class PresentationAppTests : IClassFixture<BusinessHome>, IDisposable

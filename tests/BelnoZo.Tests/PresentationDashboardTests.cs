@@ -10,7 +10,7 @@ using static BelnoZo.Tests.PresentationTests;
 
 namespace BelnoZo.Tests
 {
-    /// <summary>The screens the Dashboard opens for a workspace (jobs 6, 7 and 8 of the presentation layer).</summary>
+    /// <summary>The screens the Dashboard opens for a workspace.</summary>
     [Collection("Table databases")]
     public class PresentationDashboardTests : IClassFixture<BusinessHome>
     {

@@ -14,7 +14,7 @@ using static BelnoZo.Tests.PresentationTests;
 
 namespace BelnoZo.Tests
 {
-    /// <summary>Screen jobs of links (job 9), client updates (16) and logs (17), through their controllers and the business layer.</summary>
+    /// <summary>The screens of links, client updates and logs, through their controllers and the business layer.</summary>
     [Collection("Table databases")]
     public class PresentationLinksTests : IClassFixture<BusinessHome>
     {
