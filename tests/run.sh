@@ -10,8 +10,8 @@ if ! (echo >/dev/tcp/127.0.0.1/5672) 2>/dev/null; then
   for i in $(seq 60); do (echo >/dev/tcp/127.0.0.1/5672) 2>/dev/null && break; sleep 1; done
 fi
 export LD_LIBRARY_PATH="$out${LD_LIBRARY_PATH:+:$LD_LIBRARY_PATH}" MONO_IOMAP=all
-# Mono 6.8 can die of a SIGSEGV while making a delegate to a generic class's method ("Test host process crashed";
-# CachedFactory no longer makes such delegates); a run that crashed, and only such a run, is started again.
+# Mono 6.8 can die of a SIGSEGV while making a delegate to a generic class's method ("Test host process crashed");
+# a run that crashed, and only such a run, is started again.
 for attempt in 1 2 3 4; do
   rc=0; dotnet test tests/BelnoZo.Tests/BelnoZo.Tests.csproj --no-build -nologo 2>&1 | tee /tmp/belnozo-test.log || rc=$?
   grep -q "Test host process crashed" /tmp/belnozo-test.log || exit $rc

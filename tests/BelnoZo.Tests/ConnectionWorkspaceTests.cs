@@ -50,7 +50,7 @@ namespace BelnoZo.Tests
             }
         }
 
-        /// <summary>The program's provider (061 AuthInfoProvider) reads the accounts of Client.Accounts, not built yet.</summary>
+        /// <summary>A stand-in for the program's provider (061 AuthInfoProvider), which reads the accounts of Client.Accounts.</summary>
         private class TokenProvider : AuthInfoProvider
         {
             private readonly string token;

@@ -79,7 +79,7 @@ namespace BelnoZo.Tests
                 PresentationTests.WaitFor(() => Read(db, "SELECT WorkspaceStatus " + row) == ((int)ShellExtension.Data.Status.Syncing).ToString(),
                     "the row took the workspace's status");
 
-                // The setting the folder menu reads (it went to the AllowFolderSync row before).
+                // The setting the folder menu reads.
                 SettingFactory.getInstance().updateByName("EnableImportThisFolder", "True");
                 Assert.Equal("True", Read(db, "SELECT Value FROM ShellSetting WHERE Name = 'EnableImportThisFolder'"));
             }

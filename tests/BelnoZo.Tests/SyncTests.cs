@@ -35,8 +35,8 @@ namespace BelnoZo.Tests
     /// <summary>Sync (019 + 027), Sync.Archive (043) and the FileDataRequest action (039) on two local folders.</summary>
     public class SyncTests : IDisposable
     {
-        // Stand-ins for the client layer's concrete classes, not built yet: 067 ClientLocalFileNode, 048 ClientArchive,
-        // 048 ClientLocalReplica (missing in the tree), 048 ClientRemoteReplica, 007 ClientSyncList.
+        // Stand-ins for the client layer's concrete classes: 067 ClientLocalFileNode, 048 ClientArchive,
+        // 048 ClientLocalReplica, 048 ClientRemoteReplica, 007 ClientSyncList.
         public class DiskFileNode : LocalFileNode
         {
             public DiskFileNode(IRootNode root, IFileInfo info) : base(root, info) { }
