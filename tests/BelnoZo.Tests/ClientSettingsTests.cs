@@ -8,7 +8,6 @@ using Xunit;
 
 namespace BelnoZo.Tests
 {
-    using Settings = Client.Settings.Settings; // the shell extension (098) declares a global Settings
     [Collection("ClientDatabases")]
     public class ClientSettingsTests
     {

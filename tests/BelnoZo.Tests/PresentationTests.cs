@@ -282,7 +282,7 @@ namespace BelnoZo.Tests
         [Fact]
         public void Solve_a_sync_problem_from_the_SyncProblemHandler_screen()
         {
-            var workspace = ImportedWorkspace(home, out string folder);
+            var workspace = ImportedWorkspace(home, out _);
             var vault = VaultManager.GetVault(workspace.Name);
             var path = vault.LocalReplica.PathFactory.CreateFromRelativePath("draft?.txt");
             vault.SyncProblems.AddSyncProblem(path, IO.NodeType.File, Problems.Sync.SyncError.InvalidCharacters, Problems.Sync.PathOrigin.Local); // as the sync engine (NewSyncJob) records it
@@ -317,7 +317,7 @@ namespace BelnoZo.Tests
         [Fact]
         public void Renaming_a_remote_name_the_disk_cannot_hold_moves_it_on_the_server()
         {
-            var workspace = ImportedWorkspace(home, out string folder);
+            var workspace = ImportedWorkspace(home, out _);
             var vault = VaultManager.GetVault(workspace.Name);
             var stored = home.Server.Store.ByName(workspace.Name);
             lock (home.Server.Store.Gate)
