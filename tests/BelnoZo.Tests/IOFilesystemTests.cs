@@ -74,7 +74,7 @@ namespace BelnoZo.Tests
             public string Name => "test";
             public int MaxRetriesOnError { get; set; }
             public void Raise(params string[] relatives) =>
-                PathsChanged?.Invoke(this, new FSChangeEventArgs(relatives.Select(r => (IFilesystemEvent)new FilesystemEvent(new TestPath("/ws/.Sync", r), FilesystemEventType.New))));
+                PathsChanged?.Invoke(this, new FSChangeEventArgs(relatives.Select(r => new FilesystemEvent(new TestPath("/ws/.Sync", r), FilesystemEventType.New))));
             public void Start() { } public void Stop() { } public void Pauze() { } public void Flush() { } public void Dispose() { }
         }
 

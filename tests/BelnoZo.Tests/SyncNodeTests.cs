@@ -24,7 +24,7 @@ namespace BelnoZo.Tests
         private static readonly IPath Path = new SamePath();
 
         private static RemoteFileNode Node(long mtime, string hash) =>
-            new RemoteFileNode((IO.IRootNode)null, new JsonNodeInfo { Path = "a.txt", Size = 5, Mtime = mtime, Hash = hash, Type = IO.NodeType.File }, Path, true);
+            new RemoteFileNode(null, new JsonNodeInfo { Path = "a.txt", Size = 5, Mtime = mtime, Hash = hash, Type = IO.NodeType.File }, Path, true);
 
         [Fact]
         public void File_nodes_are_equal_by_hash_when_both_have_one_else_by_write_time()

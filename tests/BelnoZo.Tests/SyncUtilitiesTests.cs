@@ -30,7 +30,7 @@ namespace BelnoZo.Tests
         private static (IAsyncReplicaFileWriter writer, string path) Writer(long size)
         {
             var path = Path.GetTempFileName();
-            var node = new RemoteFileNode((IO.IRootNode)null, new JsonNodeInfo { Size = size }, null);
+            var node = new RemoteFileNode(null, new JsonNodeInfo { Size = size }, null);
             return (new AsyncFileWriterFactory().GetReplicaWriterInstance("ws", path, node, new List<CancellationToken> { CancellationToken.None }), path);
         }
 
@@ -55,7 +55,7 @@ namespace BelnoZo.Tests
         {
             var path = Path.GetTempFileName();
             File.WriteAllBytes(path, new byte[] { 9, 9, 9, 9, 9, 9 });
-            var node = new RemoteFileNode((IO.IRootNode)null, new JsonNodeInfo { Size = 3 }, null);
+            var node = new RemoteFileNode(null, new JsonNodeInfo { Size = 3 }, null);
             using (var writer = new AsyncFileWriterFactory().GetStreamWriterInstance("ws", path, node, new List<CancellationToken> { CancellationToken.None }, new MemoryStream(new byte[] { 1, 2, 3 })))
             {
                 writer.Write(0);
