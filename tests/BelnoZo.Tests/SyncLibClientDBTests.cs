@@ -20,8 +20,7 @@ namespace BelnoZo.Tests
         {
             Directory.CreateDirectory(dir);
             DBInfoFactory.Init(dir);
-            var info = DBInfoFactory.Create("Docs");
-            provider = new ClientUnitOfWorkProvider(info);
+            provider = new ClientUnitOfWorkProvider(DBInfoFactory.Create("Docs"));
         }
 
         public void Dispose()
