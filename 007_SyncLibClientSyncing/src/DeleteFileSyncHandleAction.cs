@@ -65,7 +65,7 @@ namespace SyncLib.Client.Syncing
         /// </summary>
         public void AddToChildActions(ISyncHandleActionBeforeParent action)
         {
-            this._ChildActions.Add((ISyncHandleAction)action);
+            this._ChildActions.Add(action);
         }
     }
 }

@@ -73,7 +73,7 @@ namespace SyncLib.Client.Syncing
 
         public void AddToChildActions(ISyncHandleActionBeforeParent action)
         {
-            this._ChildActions.Add((ISyncHandleAction)action);
+            this._ChildActions.Add(action);
         }
 
         public void AddDepeningPath(string path)
@@ -100,7 +100,7 @@ namespace SyncLib.Client.Syncing
             {
                 return;
             }
-            this._DependingPaths.Remove(((ISyncHandleAction)action).Handler.CompareEvent.Event.Path);
+            this._DependingPaths.Remove(action.Handler.CompareEvent.Event.Path);
 
         }
 
@@ -111,7 +111,7 @@ namespace SyncLib.Client.Syncing
         public void LinkChild(ISyncHandleActionBeforeParent action)
         {
             this.Linked = true;
-            this._DependingPaths.Add(((ISyncHandleAction)action).Handler.CompareEvent.Event.Path);
+            this._DependingPaths.Add(action.Handler.CompareEvent.Event.Path);
             action.AddToChildActions(this);
         }
     }

@@ -114,7 +114,7 @@ namespace SyncLib.Client.Syncing.Local.Directory
                     LocalReplica.CreateParentsForNode(remoteNode.Path);
                     // The cast assumes the node returned for a directory lookup is always an
                     // IDirectoryNode.
-                    LocalReplica.AddDirectory((IDirectoryNode)remoteNode);
+                    LocalReplica.AddDirectory(remoteNode);
                     syncLog.Info("-----> Revert local directory: Create local directory to match server " +
                                  $"{CompareEvent.Event.Path}");
 

@@ -107,7 +107,7 @@ namespace SyncLib.Client.Syncing.Local.Directory
                     // We have no local nod on server, local deleted, create local directory according to remote
                     LocalReplica.CreateParentsForNode(remoteNode.Path);
                     // The cast assumes the directory lookup always yields an IDirectoryNode.
-                    LocalReplica.AddDirectory((IDirectoryNode)remoteNode);
+                    LocalReplica.AddDirectory(remoteNode);
                     syncLog.Info("-----> Revert local directory: Create local directory to match server " +
                                  $"{CompareEvent.Event.Path}");
 
