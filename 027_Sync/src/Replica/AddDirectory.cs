@@ -39,10 +39,10 @@ namespace Sync.Replica
             }
 
             var mDirectoryInfo = FileSystem.Directory.Exists(pNode.Path.Absolute) ?
-                     ((IDirectoryInfoFactory)FileSystem.DirectoryInfo).FromDirectoryName(pNode.Path.Absolute)
+                     FileSystem.DirectoryInfo.FromDirectoryName(pNode.Path.Absolute)
                     : FileSystem.Directory.CreateDirectory(pNode.Path.Absolute);
 
-            var node = new LocalDirectoryNode(new LocalRootNode(((IDirectoryInfoFactory)FileSystem.DirectoryInfo).FromDirectoryName(Replica.Root.Path.Absolute)), mDirectoryInfo);
+            var node = new LocalDirectoryNode(new LocalRootNode(FileSystem.DirectoryInfo.FromDirectoryName(Replica.Root.Path.Absolute)), mDirectoryInfo);
             UpdateNode(node, pNode);
         }
     }

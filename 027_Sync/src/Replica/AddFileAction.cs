@@ -43,7 +43,7 @@ namespace Sync.Replica
             {
                 await TransferData(pNode, pRemoteReplica, transferType);
             }
-            var node = global::Sync.Utilities.SynclibContainer.Get().Resolve<ILocalFileNode>("node_info", new Unity.Resolution.DependencyOverride(typeof(IRootNode), new LocalRootNode(((IDirectoryInfoFactory)FileSystem.DirectoryInfo).FromDirectoryName(Replica.Root.Path.Absolute))), new Unity.Resolution.DependencyOverride(typeof(IFileInfo), ((IFileInfoFactory)FileSystem.FileInfo).FromFileName(pNode.Path.Absolute)));
+            var node = global::Sync.Utilities.SynclibContainer.Get().Resolve<ILocalFileNode>("node_info", new Unity.Resolution.DependencyOverride(typeof(IRootNode), new LocalRootNode(FileSystem.DirectoryInfo.FromDirectoryName(Replica.Root.Path.Absolute))), new Unity.Resolution.DependencyOverride(typeof(IFileInfo), FileSystem.FileInfo.FromFileName(pNode.Path.Absolute)));
             UpdateNode(node, pNode);
         }
 
