@@ -31,9 +31,9 @@ namespace SyncLib.Archive
         /// </summary>
         private IClientCachedArchive clientCachedArchive;
 
-        public bool IsLoaded => ((ILoadable)clientCachedArchive).IsLoaded;
+        public bool IsLoaded => clientCachedArchive.IsLoaded;
 
-        public IEnumerable<LoadStateResult> LoadingState => ((ILoadable)clientCachedArchive).LoadingState;
+        public IEnumerable<LoadStateResult> LoadingState => clientCachedArchive.LoadingState;
 
         // need to be placed here so multiple hybrid archives could exist
         private readonly object cacheLoadLock = new object();
@@ -53,7 +53,7 @@ namespace SyncLib.Archive
         {
             clientArchive = pRegularArchive;
             clientCachedArchive = pCachedArchive;
-            ((ILoadable)clientCachedArchive).Loaded += ClientCachedArchive_Loaded;
+            clientCachedArchive.Loaded += ClientCachedArchive_Loaded;
         }
 
         /// <summary>
@@ -64,7 +64,7 @@ namespace SyncLib.Archive
         {
             clientArchive = new ClientArchive(pRootPath, pWorkspaceName, pDBInfo);
             clientCachedArchive = new ClientCachedArchive(pRootPath, pWorkspaceName, pDBInfo, 300000); //5 min default
-            ((ILoadable)clientCachedArchive).Loaded += ClientCachedArchive_Loaded;
+            clientCachedArchive.Loaded += ClientCachedArchive_Loaded;
         }
 
         /// <summary>
@@ -111,7 +111,7 @@ namespace SyncLib.Archive
                     IsLoading = true;
                     try
                     {
-                        ((ILoadable)clientCachedArchive).Load();
+                        clientCachedArchive.Load();
                     }
                     finally
                     {
@@ -635,7 +635,7 @@ namespace SyncLib.Archive
         /// </summary>
         public void Dispose()
         {
-            ((ILoadable)clientCachedArchive).Loaded -= ClientCachedArchive_Loaded;
+            clientCachedArchive.Loaded -= ClientCachedArchive_Loaded;
             clientCachedArchive.Dispose();
             clientArchive.Dispose();
         }
