@@ -684,7 +684,7 @@ namespace SyncLib.Client.Syncing
                     newlyHashedLocalNodes = await localReplica.CalculateFileHash(needsLocalHashCalculation.Select(l => l.Path).ToList());
                     foreach (var nodeInfo in newlyHashedLocalNodes)
                     {
-                        pLocalNodesDict[nodeInfo.Path.Key] = nodeInfo as IO.INodeInfo;
+                        pLocalNodesDict[nodeInfo.Path.Key] = nodeInfo;
                     }
                 }
                 if (needsRemoteHashCalculation.Any())
@@ -692,7 +692,7 @@ namespace SyncLib.Client.Syncing
                     newlyHashedRemoteNodes = await remoteReplica.CalculateFileHash(needsRemoteHashCalculation.Select(r => r.Path).ToList());
                     foreach (var nodeInfo in newlyHashedRemoteNodes)
                     {
-                        pRemoteNodesDict[nodeInfo.Path.Key] = nodeInfo as IO.INodeInfo;
+                        pRemoteNodesDict[nodeInfo.Path.Key] = nodeInfo;
                     }
                 }
 

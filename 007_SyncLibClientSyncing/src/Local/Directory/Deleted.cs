@@ -28,9 +28,9 @@ namespace SyncLib.Client.Syncing.Local.Directory
         /// </summary>
         protected override async Task<SyncHandleResult> Handle()
         {
-            IO.Path.IPath localPath = (this.LocalReplica as ILocalReplica).PathFactory.CreateFromRelativePath(this.CompareEvent.Event.Path);
+            IO.Path.IPath localPath = this.LocalReplica.PathFactory.CreateFromRelativePath(this.CompareEvent.Event.Path);
 
-            await (this.RemoteReplica as IRemoteReplica).Delete(localPath, NodeType.Directory);
+            await this.RemoteReplica.Delete(localPath, NodeType.Directory);
 
             syncLog.Info("-----> Deleted remote directory " + this.CompareEvent.Event.Path);
 

@@ -23,12 +23,12 @@ namespace SyncLib.Client.Syncing.Local.Directory
 
         protected override async Task<SyncHandleResult> Handle()
         {
-            IO.Path.IPath localPath = (this.LocalReplica as ILocalReplica).PathFactory.CreateFromRelativePath(this.CompareEvent.Event.Path);
+            IO.Path.IPath localPath = this.LocalReplica.PathFactory.CreateFromRelativePath(this.CompareEvent.Event.Path);
 
             IDirectoryNode localDirectoryNode = null;
 
             //Target directory or file was removed on local replica
-            if (false == (LocalReplica as IReplica).TryGetDirectoryNode(localPath, out localDirectoryNode))
+            if (false == LocalReplica.TryGetDirectoryNode(localPath, out localDirectoryNode))
             {
                 syncLog.Info("-----> Can't create remote directory: local does not exist " + this.CompareEvent.Event.Path);
                 return SyncHandleResult.Success;
@@ -63,7 +63,7 @@ namespace SyncLib.Client.Syncing.Local.Directory
                     return SyncHandleResult.ConflictRemoteNewDirectoryAlreadyExists;
                 }
 
-                await (this.RemoteReplica as IRemoteReplica).AddDirectory(localDirectoryNode);
+                await this.RemoteReplica.AddDirectory(localDirectoryNode);
 
                 syncLog.Info("-----> Created remote directory " + this.CompareEvent.Event.Path);
 
@@ -76,7 +76,7 @@ namespace SyncLib.Client.Syncing.Local.Directory
                 return SyncHandleResult.Success;
             }
 
-            await (this.RemoteReplica as IRemoteReplica).AddDirectory(localDirectoryNode);
+            await this.RemoteReplica.AddDirectory(localDirectoryNode);
 
             syncLog.Info("-----> Created remote directory " + this.CompareEvent.Event.Path);
 
@@ -91,7 +91,7 @@ namespace SyncLib.Client.Syncing.Local.Directory
         {
             var dbEvent = this.CompareEvent.Event;
             //Creating me event to notify the local replica that something changed.
-            IReplicaEvent event_ = new ReplicaEvent(((LocalReplica as ILocalReplica).Root as INodeInfo).Path.Absolute,
+            IReplicaEvent event_ = new ReplicaEvent(LocalReplica.Root.Path.Absolute,
                 dbEvent.Path,
                 SyncLib.DB.EventTypeConverter.Convert(dbEvent.GetEventType()),
                 SyncLib.DB.SyncPathType.RemoteChange,

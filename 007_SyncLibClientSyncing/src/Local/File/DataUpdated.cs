@@ -32,7 +32,7 @@ namespace SyncLib.Client.Syncing.Local.File
             try
             {
                 //Get the File Node for this file
-                IO.Path.IPath localPath = (this.LocalReplica as ILocalReplica).PathFactory.CreateFromRelativePath(this.CompareEvent.Event.Path);
+                IO.Path.IPath localPath = this.LocalReplica.PathFactory.CreateFromRelativePath(this.CompareEvent.Event.Path);
                 IFileNode local_filenode =  this.nodeCache.GetLocalFile(localPath);
                  
                  if(local_filenode != null)
@@ -42,7 +42,7 @@ namespace SyncLib.Client.Syncing.Local.File
                 }
                 else
                 {
-                        if((this.LocalReplica as IReplica).TryGetFileNode(localPath, out local_filenode) == true)
+                        if(this.LocalReplica.TryGetFileNode(localPath, out local_filenode) == true)
                     {
                         // A node read from the replica is cached so that Handle can reuse it
                         // without a second lookup.
@@ -88,19 +88,19 @@ namespace SyncLib.Client.Syncing.Local.File
 
             try
             {
-                IO.Path.IPath localPath = (this.LocalReplica as ILocalReplica).PathFactory.CreateFromRelativePath(this.CompareEvent.Event.Path);
+                IO.Path.IPath localPath = this.LocalReplica.PathFactory.CreateFromRelativePath(this.CompareEvent.Event.Path);
                                 
                 //Get the File Node for this file
                 local_filenode = nodeCache.GetLocalFile(localPath);
                 if(local_filenode == null)
                 {
-                    (this.LocalReplica as IReplica).TryGetFileNode(localPath, out local_filenode);
+                    this.LocalReplica.TryGetFileNode(localPath, out local_filenode);
                 }
 
                 IFileNode remote_filenode = this.nodeCache.GetRemoteFile(localPath);
                 if(remote_filenode == null)
                 {
-                    (this.RemoteReplica as IReplica).TryGetFileNode(localPath, out remote_filenode);
+                    this.RemoteReplica.TryGetFileNode(localPath, out remote_filenode);
                 }
 
                 //Target directory or file was removed on replica
@@ -159,7 +159,7 @@ namespace SyncLib.Client.Syncing.Local.File
                     using (new UploadDataMonitor(this.SyncId, local_filenode.Size))
                     {
                         //Sync to remote replica
-                        await (this.RemoteReplica as IRemoteReplica).UpdateFile(local_filenode, this.LocalReplica as ILocalReplica);
+                        await this.RemoteReplica.UpdateFile(local_filenode, this.LocalReplica);
                     }
 
                     // Progress is marked complete only on the rsync path.
@@ -173,7 +173,7 @@ namespace SyncLib.Client.Syncing.Local.File
                     {
                         local_filenode.Hash = HashCalculator.CalculateHashForFile(local_filenode.Path.Absolute);
                         //Sync to remote replica
-                        await (this.RemoteReplica as IRemoteReplica).UpdateFile(local_filenode, this.LocalReplica as ILocalReplica);
+                        await this.RemoteReplica.UpdateFile(local_filenode, this.LocalReplica);
                         local_filenode.Hash = String.Empty;
                     }
                 }

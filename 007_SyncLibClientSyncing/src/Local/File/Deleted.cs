@@ -30,9 +30,9 @@ namespace SyncLib.Client.Syncing.Local.File
         /// </summary>
         protected override async Task<SyncHandleResult> Handle()
         {
-            IO.Path.IPath localPath = (this.LocalReplica as ILocalReplica).PathFactory.CreateFromRelativePath(this.CompareEvent.Event.Path);
+            IO.Path.IPath localPath = this.LocalReplica.PathFactory.CreateFromRelativePath(this.CompareEvent.Event.Path);
 
-            await (this.RemoteReplica as IRemoteReplica).Delete(localPath, NodeType.File);
+            await this.RemoteReplica.Delete(localPath, NodeType.File);
 
             syncLog.Info("-----> Deleted remote file " + localPath.Relative);
 

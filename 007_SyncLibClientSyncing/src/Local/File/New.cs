@@ -30,7 +30,7 @@ namespace SyncLib.Client.Syncing.Local.File
             try
             {
                 //Get the File Node for this file
-                IO.Path.IPath localPath = (this.LocalReplica as ILocalReplica).PathFactory.CreateFromRelativePath(this.CompareEvent.Event.Path);
+                IO.Path.IPath localPath = this.LocalReplica.PathFactory.CreateFromRelativePath(this.CompareEvent.Event.Path);
                 IFileNode local_filenode = this.nodeCache.GetLocalFile(localPath);
 
                 if(local_filenode != null)
@@ -39,9 +39,9 @@ namespace SyncLib.Client.Syncing.Local.File
                 }
                 else               
                 {
-                    IO.Path.IPath path = (LocalReplica as ILocalReplica).PathFactory.CreateFromRelativePath(CompareEvent.Event.Path);
+                    IO.Path.IPath path = LocalReplica.PathFactory.CreateFromRelativePath(CompareEvent.Event.Path);
 
-                    if ((LocalReplica as IReplica).TryGetFileNode(path, out local_filenode))
+                    if (LocalReplica.TryGetFileNode(path, out local_filenode))
                     {
                         nodeCache.AddLocal(local_filenode);
                         TotalDataSize = local_filenode.Size;
@@ -82,12 +82,12 @@ namespace SyncLib.Client.Syncing.Local.File
 
             try
             {
-                IO.Path.IPath localPath = (this.LocalReplica as ILocalReplica).PathFactory.CreateFromRelativePath(this.CompareEvent.Event.Path);
+                IO.Path.IPath localPath = this.LocalReplica.PathFactory.CreateFromRelativePath(this.CompareEvent.Event.Path);
 
                 localFileNode = this.nodeCache.GetLocalFile(localPath);
                 if(localFileNode == null)
                 {
-                    (this.LocalReplica as IReplica).TryGetFileNode(localPath, out localFileNode);
+                    this.LocalReplica.TryGetFileNode(localPath, out localFileNode);
                 }
 
                 IFileNode remoteFileNode = this.nodeCache.GetRemoteFile(localPath);
@@ -135,7 +135,7 @@ namespace SyncLib.Client.Syncing.Local.File
                     // UpdateFile needs a current hash. The finally block clears it afterwards.
                     localFileNode.Hash = HashCalculator.CalculateHashForFile(localFileNode.Path.Absolute);
                     //Sync to remote replica
-                    await (this.RemoteReplica as IRemoteReplica).UpdateFile(localFileNode, this.LocalReplica as ILocalReplica);
+                    await this.RemoteReplica.UpdateFile(localFileNode, this.LocalReplica);
 
                     this.syncLog.Info("-----> Updated remote file data for " + this.CompareEvent.Event.Path);
                     return SyncHandleResult.Success;
@@ -148,7 +148,7 @@ namespace SyncLib.Client.Syncing.Local.File
                 using (new UploadDataMonitor(this.SyncId, localFileNode.Size))
                 {
                     //Sync to remote replica
-                    await (this.RemoteReplica as IRemoteReplica).AddFile(localFileNode, this.LocalReplica as ILocalReplica);
+                    await this.RemoteReplica.AddFile(localFileNode, this.LocalReplica);
                 }
 
                 this.syncLog.Info("-----> Created remote file " + this.CompareEvent.Event.Path);

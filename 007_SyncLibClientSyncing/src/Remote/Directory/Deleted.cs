@@ -32,13 +32,13 @@ namespace SyncLib.Client.Syncing.Remote.Directory
         {
             return await Task.Run(() => 
             {
-                IO.Path.IPath localPath = (this.LocalReplica as ILocalReplica).PathFactory.CreateFromRelativePath(this.CompareEvent.Event.Path);
+                IO.Path.IPath localPath = this.LocalReplica.PathFactory.CreateFromRelativePath(this.CompareEvent.Event.Path);
 
                 //Get the Directory Node for this directory
                 IDirectoryNode localFileNode = this.nodeCache.GetLocalDirectory(localPath);
                 if(localFileNode == null)
                 {
-                    (this.LocalReplica as IReplica).TryGetDirectoryNode(localPath, out localFileNode);
+                    this.LocalReplica.TryGetDirectoryNode(localPath, out localFileNode);
                 }
 
                 //Already deleted
@@ -48,7 +48,7 @@ namespace SyncLib.Client.Syncing.Remote.Directory
                     return SyncHandleResult.Success;
                 }
 
-                (this.LocalReplica as ILocalReplica).Delete(localPath, NodeType.Directory);
+                this.LocalReplica.Delete(localPath, NodeType.Directory);
 
                 syncLog.Info("-----> Deleted local directory " + this.CompareEvent.Event.Path);
 

@@ -30,13 +30,13 @@ namespace SyncLib.Client.Syncing.Remote.Directory
         {
             return await Task.Run<SyncHandleResult>(() =>
             {
-                IO.Path.IPath localPath = (this.LocalReplica as ILocalReplica).PathFactory.CreateFromRelativePath(this.CompareEvent.Event.Path);
+                IO.Path.IPath localPath = this.LocalReplica.PathFactory.CreateFromRelativePath(this.CompareEvent.Event.Path);
 
                 //Get the File Node for this directory
                 IDirectoryNode remoteDirectoryNode = this.nodeCache.GetRemoteDirectory(localPath);
                 if(remoteDirectoryNode == null)
                 {
-                    (this.RemoteReplica as IReplica).TryGetDirectoryNode(localPath, out remoteDirectoryNode);
+                    this.RemoteReplica.TryGetDirectoryNode(localPath, out remoteDirectoryNode);
                 }
 
                 //Target directory or file was removed on replica
@@ -48,7 +48,7 @@ namespace SyncLib.Client.Syncing.Remote.Directory
                 }
                 
                 //Unchanged, nothing to do
-                if ((this.LocalReplica as IReplica).TryGetDirectoryNode(localPath, out IDirectoryNode node) == true)
+                if (this.LocalReplica.TryGetDirectoryNode(localPath, out IDirectoryNode node) == true)
                 {
                     //Custom Equal compares only two way sync fields
                     if (node.Equals(remoteDirectoryNode))
@@ -68,16 +68,16 @@ namespace SyncLib.Client.Syncing.Remote.Directory
                         return SyncHandleResult.ConflictRemoteNewDirectoryAlreadyExists;
                     }
 
-                    (this.LocalReplica as ILocalReplica).CreateParentsForNode(remoteDirectoryNode.Path);
-                    (this.LocalReplica as ILocalReplica).AddDirectory(remoteDirectoryNode);
+                    this.LocalReplica.CreateParentsForNode(remoteDirectoryNode.Path);
+                    this.LocalReplica.AddDirectory(remoteDirectoryNode);
 
                     this.syncLog.Info("-----> Created local directory " + this.CompareEvent.Event.Path);
                     return SyncHandleResult.Success;
                 }
 
-                (this.LocalReplica as ILocalReplica).CreateParentsForNode(remoteDirectoryNode.Path);
+                this.LocalReplica.CreateParentsForNode(remoteDirectoryNode.Path);
 
-                (this.LocalReplica as ILocalReplica).AddDirectory(remoteDirectoryNode);
+                this.LocalReplica.AddDirectory(remoteDirectoryNode);
 
                 syncLog.Info("-----> Created local directory " + this.CompareEvent.Event.Path);
 
@@ -94,7 +94,7 @@ namespace SyncLib.Client.Syncing.Remote.Directory
         {
             var dbEvent = this.CompareEvent.Event;
             //Creating an event to notify the local replica that something changed.
-            IReplicaEvent event_ = new ReplicaEvent(((LocalReplica as ILocalReplica).Root as INodeInfo).Path.Absolute,
+            IReplicaEvent event_ = new ReplicaEvent(LocalReplica.Root.Path.Absolute,
                 dbEvent.Path,
                 SyncLib.DB.EventTypeConverter.Convert(dbEvent.GetEventType()),
                 SyncLib.DB.SyncPathType.LocalChange,

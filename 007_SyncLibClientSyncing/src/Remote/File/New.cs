@@ -35,13 +35,13 @@ namespace SyncLib.Client.Syncing.Remote.File
             // completed transfer and an exception from the replica calls.
             try
             {
-                IO.Path.IPath localPath = (this.LocalReplica as Sync.Replica.ILocalReplica).PathFactory.CreateFromRelativePath(this.CompareEvent.Event.Path);
+                IO.Path.IPath localPath = this.LocalReplica.PathFactory.CreateFromRelativePath(this.CompareEvent.Event.Path);
 
                 //Get the File Node for this file (local)
                 local_filenode = this.nodeCache.GetLocalFile(localPath);
                 if(local_filenode == null)
                 {
-                    (this.LocalReplica as Sync.Replica.IReplica).TryGetFileNode(localPath, out local_filenode);
+                    this.LocalReplica.TryGetFileNode(localPath, out local_filenode);
                 }
 
                 //Get the File Node for the file from remote                
@@ -50,7 +50,7 @@ namespace SyncLib.Client.Syncing.Remote.File
                 // are addressed by the same relative path.
                 if(remote_filenode == null)
                 {
-                    (this.RemoteReplica as Sync.Replica.IReplica).TryGetFileNode(localPath, out remote_filenode);
+                    this.RemoteReplica.TryGetFileNode(localPath, out remote_filenode);
                 }
 
                 //Target directory or file was removed on replica
@@ -71,13 +71,13 @@ namespace SyncLib.Client.Syncing.Remote.File
                     var calculatelocal = string.IsNullOrEmpty(local_filenode.Hash);
                     if (calculatelocal)
                     {
-                        local_filenode.Hash = (await (this.LocalReplica as Sync.Replica.IReplica).CalculateFileHash(new List<IO.Path.IPath>() { local_filenode.Path })).FirstOrDefault()?.Hash ?? String.Empty;
+                        local_filenode.Hash = (await this.LocalReplica.CalculateFileHash(new List<IO.Path.IPath>() { local_filenode.Path })).FirstOrDefault()?.Hash ?? String.Empty;
                     }
 
                     var calculateremote = string.IsNullOrEmpty(remote_filenode.Hash);
                     if (calculateremote)
                     {
-                        remote_filenode.Hash = (await (this.RemoteReplica as Sync.Replica.IReplica).CalculateFileHash(new List<IO.Path.IPath>() { remote_filenode.Path })).FirstOrDefault()?.Hash ?? String.Empty;
+                        remote_filenode.Hash = (await this.RemoteReplica.CalculateFileHash(new List<IO.Path.IPath>() { remote_filenode.Path })).FirstOrDefault()?.Hash ?? String.Empty;
                     }
 
                     //Identical file already exists locally, dont bother
@@ -89,9 +89,9 @@ namespace SyncLib.Client.Syncing.Remote.File
 
                     syncLog.Info("-----> Remote.File.New handler: file already exists locally, updating local file data for " + this.CompareEvent.Event.Path);
 
-                    (this.LocalReplica as ILocalReplica).CreateParentsForNode(remote_filenode.Path);
+                    this.LocalReplica.CreateParentsForNode(remote_filenode.Path);
 
-                    await (this.LocalReplica as ILocalReplica).UpdateFile(remote_filenode, _transferType, this.RemoteReplica as Sync.Replica.IRemoteReplica);
+                    await this.LocalReplica.UpdateFile(remote_filenode, _transferType, this.RemoteReplica);
 
                     syncLog.Info("-----> Updated local file data for " + this.CompareEvent.Event.Path);
 
@@ -99,9 +99,9 @@ namespace SyncLib.Client.Syncing.Remote.File
                 }
 
                 syncLog.Info("-----> Creating local file " + this.CompareEvent.Event.Path);
-                (this.LocalReplica as Sync.Replica.ILocalReplica).CreateParentsForNode(remote_filenode.Path);
+                this.LocalReplica.CreateParentsForNode(remote_filenode.Path);
 
-                await (this.LocalReplica as Sync.Replica.ILocalReplica).AddFile(remote_filenode, _transferType, this.RemoteReplica as Sync.Replica.IRemoteReplica);
+                await this.LocalReplica.AddFile(remote_filenode, _transferType, this.RemoteReplica);
 
                 syncLog.Info("-----> Created local file " + this.CompareEvent.Event.Path);
 

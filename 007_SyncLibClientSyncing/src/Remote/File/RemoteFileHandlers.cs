@@ -39,10 +39,10 @@ namespace SyncLib.Client.Syncing.Remote.File
         protected override async Task<SyncHandleResult> Handle()
         {
             var watch = Stopwatch.StartNew();
-            IO.Path.IPath path = (this.LocalReplica as Sync.Replica.ILocalReplica).PathFactory.CreateFromRelativePath(this.CompareEvent.Event.Path);
+            IO.Path.IPath path = this.LocalReplica.PathFactory.CreateFromRelativePath(this.CompareEvent.Event.Path);
             IO.IFileNode remote = this.nodeCache.GetRemoteFile(path);
             if (remote == null)
-                (this.RemoteReplica as Sync.Replica.IReplica).TryGetFileNode(path, out remote);
+                this.RemoteReplica.TryGetFileNode(path, out remote);
             if (remote == null)
             {
                 this.syncLog?.Info("-----> Updating local file: remote file does not exist anymore, nothing to do for " + this.CompareEvent.Event.Path);
@@ -50,14 +50,14 @@ namespace SyncLib.Client.Syncing.Remote.File
             }
             IO.IFileNode local = this.nodeCache.GetLocalFile(path);
             if (local == null)
-                (this.LocalReplica as Sync.Replica.IReplica).TryGetFileNode(path, out local);
+                this.LocalReplica.TryGetFileNode(path, out local);
 
             this.TotalDataSize = remote.Size;
-            (this.LocalReplica as Sync.Replica.ILocalReplica).CreateParentsForNode(remote.Path);
+            this.LocalReplica.CreateParentsForNode(remote.Path);
             if (local == null)
-                await (this.LocalReplica as Sync.Replica.ILocalReplica).AddFile(remote, _transferType, this.RemoteReplica);
+                await this.LocalReplica.AddFile(remote, _transferType, this.RemoteReplica);
             else
-                await (this.LocalReplica as Sync.Replica.ILocalReplica).UpdateFile(remote, _transferType, this.RemoteReplica);
+                await this.LocalReplica.UpdateFile(remote, _transferType, this.RemoteReplica);
             this.syncLog?.Info("-----> Updated local file data for " + this.CompareEvent.Event.Path);
 
             lock (_LastHandleCompletionTimes)
