@@ -199,7 +199,7 @@ namespace SyncLib.Indexing
                         {
                             // If the first info entry is not an INodeInfo, ni is null and the log
                             // text reads "event was null".
-                            INodeInfo ni = (e.Info as object[])[0] as INodeInfo;
+                            INodeInfo ni = e.Info[0] as INodeInfo;
                             string errorNode = (ni == null) ? "event was null" : ni.Path.Relative;
                             indexAndSyncLog.Info("Exception CreateNodeEventsFromFilesystemEvents -> TryGetNode [Path] " + errorNode + " [Message:] " + e.ToString());
                             if (e.HasInfo)
@@ -253,7 +253,7 @@ namespace SyncLib.Indexing
                     }
                     catch (TryExecute.ExecutionFailedException e)
                     {
-                        INodeInfo ni = (e.Info as object[])[0] as INodeInfo;
+                        INodeInfo ni = e.Info[0] as INodeInfo;
                         string errorNode = (ni == null) ? "event was null" : ni.Path.Relative;
                         indexAndSyncLog.Info("Exception RenameDeleteIsStillOnFileSysteMCaseInsensitive -> TryGetNode [Path] " + errorNode + " [Message:] " + e.ToString());
                         if (e.HasInfo)
@@ -398,7 +398,7 @@ namespace SyncLib.Indexing
                         }
                         catch (TryExecute.ExecutionFailedException e)
                         {
-                            INodeEvent ni = (e.Info as object[])[0] as INodeEvent;
+                            INodeEvent ni = e.Info[0] as INodeEvent;
                             string errorNode = (ni == null) ? "event was null" : ni.Node.Path.Relative;
                             indexAndSyncLog.Info("Exception GetRenameEvents -> AddRange [Path] " + errorNode + " [Message:] " + e.ToString());
                             if (e.HasInfo)

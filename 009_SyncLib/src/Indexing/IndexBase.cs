@@ -179,7 +179,7 @@ namespace SyncLib.Indexing
                     }
                     catch (TryExecute.ExecutionFailedException ex)
                     {
-                        var info = ex.Info as object[];
+                        var info = ex.Info;
                         var ne = info[0] as INodeEvent;
                         var path = (ne == null) ? "event was null" : ne.Node.Path.Relative;
                         indexAndSyncLog.Info("Exception IndexPaths -> IndexNodeEvent [Path] " + path + " [Message:] " + ex.ToString());
