@@ -87,7 +87,7 @@ namespace SyncLib.FileSystem
         node = new ClientLocalFileNode(root, this.Filesystem.FileInfo.FromFileName(path.Absolute));
         return true;
       }
-      node = (INodeInfo)null;
+      node = null;
       return false;
     }
 
@@ -98,8 +98,8 @@ namespace SyncLib.FileSystem
     public List<INodeInfo> GetChildNodes(IPath path)
     {
       // Files are listed before directories, so the returned list keeps that order.
-      List<string> stringList = new List<string>((IEnumerable<string>)this.Filesystem.Directory.GetFiles(path.Absolute));
-      stringList.AddRange((IEnumerable<string>)new List<string>((IEnumerable<string>)this.Filesystem.Directory.GetDirectories(path.Absolute)));
+      List<string> stringList = new List<string>(this.Filesystem.Directory.GetFiles(path.Absolute));
+      stringList.AddRange(new List<string>(this.Filesystem.Directory.GetDirectories(path.Absolute)));
       List<INodeInfo> nodeInfoList = new List<INodeInfo>();
       foreach (string path1 in stringList)
       {
@@ -107,14 +107,14 @@ namespace SyncLib.FileSystem
         INodeInfo nodeInfo;
         if (this.DirectoryExists(path2))
         {
-          nodeInfo = (INodeInfo)new LocalDirectoryNode(root, this.Filesystem.DirectoryInfo.FromDirectoryName(path2.Absolute));
+          nodeInfo = new LocalDirectoryNode(root, this.Filesystem.DirectoryInfo.FromDirectoryName(path2.Absolute));
         }
         else
         {
           // Entries that no longer exist as either type are skipped instead of throwing.
           if (!this.FileExists(path2))
             continue;
-          nodeInfo = (INodeInfo)new ClientLocalFileNode(root, this.Filesystem.FileInfo.FromFileName(path2.Absolute));
+          nodeInfo = new ClientLocalFileNode(root, this.Filesystem.FileInfo.FromFileName(path2.Absolute));
         }
         nodeInfoList.Add(nodeInfo);
       }
