@@ -179,7 +179,7 @@ namespace SyncLib.Client.Replica
 
         /// <summary>Creates the missing parent folders; each one created is recorded in the archive unless told not to.</summary>
         public override void CreateParentsForNode(IPath pPath, bool skipNodeCreation = false) =>
-            fileSystemActions.CreateParentsForNode(pPath, skipNodeCreation ? (Action<IDirectoryNode, string>)null : (dir, _) => Archive.AddDirectory(dir));
+            fileSystemActions.CreateParentsForNode(pPath, skipNodeCreation ? null : (dir, _) => Archive.AddDirectory(dir));
 
         /// <summary>Copies the given node's times onto the file on disk.</summary>
         public void UpdateNode(INodeInfo pNode) => fileSystemActions.UpdateNode(pNode);
