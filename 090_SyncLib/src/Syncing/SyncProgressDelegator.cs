@@ -62,12 +62,10 @@ namespace SyncLib.Client.Syncing
                 // wins.
                 if (_RegisteredHandlers.ContainsKey(subscriber.UniqueId))
                     _RegisteredHandlers.Remove(subscriber.UniqueId);
-                // The subscriber must also be an ISyncHandler; the cast throws
-                // InvalidCastException otherwise, before anything is added.
-                if (_FileListeners.ContainsKey(((ISyncHandler)subscriber).CompareEvent.Event.Path))
-                    _FileListeners.Remove(((ISyncHandler)subscriber).CompareEvent.Event.Path);
+                if (_FileListeners.ContainsKey(subscriber.CompareEvent.Event.Path))
+                    _FileListeners.Remove(subscriber.CompareEvent.Event.Path);
                 this._RegisteredHandlers.Add(subscriber.UniqueId, subscriber);
-                this._FileListeners.Add(((ISyncHandler)subscriber).CompareEvent.Event.Path, subscriber);
+                this._FileListeners.Add(subscriber.CompareEvent.Event.Path, subscriber);
             }
         }
 
@@ -84,7 +82,7 @@ namespace SyncLib.Client.Syncing
                     _RegisteredHandlers.Remove(subscriber.UniqueId);
                     // Removes the path entry even if another handler has since taken that path
                     // over.
-                    _FileListeners.Remove(((ISyncHandler)subscriber).CompareEvent.Event.Path);
+                    _FileListeners.Remove(subscriber.CompareEvent.Event.Path);
                 }
             }
         }
@@ -97,10 +95,10 @@ namespace SyncLib.Client.Syncing
         {
             lock (_syncroot)
             {
-                foreach (var handler in _RegisteredHandlers.Values.Where(h => ((ISyncHandler)h).LocalReplica?.WorkspaceName == workspaceName).ToList())
+                foreach (var handler in _RegisteredHandlers.Values.Where(h => h.LocalReplica?.WorkspaceName == workspaceName).ToList())
                 {
                     _RegisteredHandlers.Remove(handler.UniqueId);
-                    _FileListeners.Remove(((ISyncHandler)handler).CompareEvent.Event.Path);
+                    _FileListeners.Remove(handler.CompareEvent.Event.Path);
                 }
             }
         }
@@ -129,7 +127,7 @@ namespace SyncLib.Client.Syncing
 
                 // Assumes a session exists for the handler's SyncId; the result is used without a
                 // null check.
-                EtaAndProgressManager.Instance.GetSessionByGuid(((ISyncHandler)handler).SyncId).UpdateHandler(handler);
+                EtaAndProgressManager.Instance.GetSessionByGuid(handler.SyncId).UpdateHandler(handler);
             }
         }
     }
