@@ -152,7 +152,7 @@ namespace SyncLib.Indexing
             foreach (var nodeChunk in chunkedNodeEvents)
             {
                 ThrowWhenCancelled();
-                foreach (var nodeEvent in (nodeChunk as List<INodeEvent>))
+                foreach (var nodeEvent in nodeChunk)
                 {
                     ThrowWhenCancelled();
 
