@@ -14,7 +14,7 @@ namespace BelnoZo.Business
         User getOwnerByWorkspace(Workspace objWS);
         List<User> getPendingByWorkspace(Workspace objWS);
         void deleteEmptyAccountNames(Workspace objWorkspace);
-        User getByWorkspaceAndAccountName(Workspace objWorkspace, string p);
+        User getByWorkspaceAndAccountName(Workspace objWorkspace, string pAccountName);
         User createUserFromXml(Workspace pWs, XmlNode objUserXmlNode);
         void updateFromXml(Workspace pWs, XmlNode objUserXmlNode, User objUser);
     }

@@ -36,8 +36,8 @@ namespace BelnoZo.Business
         public User GetByEmailAndWorkspace(string pEmail, Workspace pWorkspace) =>
             getByWorkspace(pWorkspace).FirstOrDefault(u => string.Equals(u.Email, pEmail, StringComparison.OrdinalIgnoreCase));
 
-        public User getByWorkspaceAndAccountName(Workspace objWorkspace, string p) =>
-            getByWorkspace(objWorkspace).FirstOrDefault(u => u.AccountName == p);
+        public User getByWorkspaceAndAccountName(Workspace objWorkspace, string pAccountName) =>
+            getByWorkspace(objWorkspace).FirstOrDefault(u => u.AccountName == pAccountName);
 
         public void deleteByWorkspace(Workspace objWorkspace) => getByWorkspace(objWorkspace).ForEach(Delete);
 
