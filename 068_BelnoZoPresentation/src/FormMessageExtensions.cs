@@ -13,7 +13,7 @@ namespace BelnoZo.Presentation
         {
             ErrorHandling.LogCode code;
             if (!Enum.TryParse(pCode.ToString(), out code))
-                code = (ErrorHandling.LogCode)(int)pCode;
+                code = (ErrorHandling.LogCode)pCode;
             pForm.SetMessage(code, pType);
         }
     }
