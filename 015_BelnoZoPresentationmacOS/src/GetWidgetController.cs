@@ -80,9 +80,6 @@ namespace BelnoZo.Presentation.macOS
         public event ClickEventHandler cancelClicked;
 
         /// <summary>
-        /// Throws if Title has been set to null.
-        /// </summary>
-        /// <summary>
         /// The site the widget is for, as bound to "website".
         /// </summary>
         public string GetWebsite()
@@ -90,6 +87,9 @@ namespace BelnoZo.Presentation.macOS
             return this.Website.ToString();
         }
 
+        /// <summary>
+        /// Throws if Title has been set to null.
+        /// </summary>
         public string GetTitle()
         {
             return this.Title.ToString();

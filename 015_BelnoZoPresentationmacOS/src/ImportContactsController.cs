@@ -91,9 +91,6 @@ namespace BelnoZo.Presentation.macOS
         public event BelnoZo.Presentation.Interfaces.ClickEventHandler importClicked;
         public event BelnoZo.Presentation.Interfaces.ClickEventHandler cancelClicked;
 
-        /// <summary>
-        /// Returns the bound path; when no file has been chosen it is the initial empty string.
-        /// </summary>
         // This window offers the CSV import only: no Outlook, Outlook Express or Gmail source, so no Gmail
         // credentials; the CSV import is chosen once a file has been picked.
         public bool ImportOutlook() { return false; }
@@ -103,6 +100,9 @@ namespace BelnoZo.Presentation.macOS
         public string GetGmailUserName() { return null; }
         public string GetGmailPassword() { return null; }
 
+        /// <summary>
+        /// Returns the bound path; when no file has been chosen it is the initial empty string.
+        /// </summary>
         public string GetCSVPath()
         {
             return this.CSVPath;
