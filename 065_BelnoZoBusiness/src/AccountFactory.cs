@@ -39,14 +39,14 @@ namespace BelnoZo.Business
 
         private IPermissionFactory PermissionFactory => Business.PermissionFactory.getInstance();
 
+        // Added: the name the presentation's account wizards (068) create an account from a reply body by.
+        public Account createFromXml(XmlNode pXmlNode, string pPassword = null) => createFromApiXml(pXmlNode, pPassword);
+
         /// <summary>
         /// Builds an account from a logon reply that has an AccountInfo child and an optional
         /// ServerInfo child, then stores it in the cache. Email, FirstName, LastName, Name and
         /// ConfirmationExpiryDateSeconds must be present or this throws; other fields are optional.
         /// </summary>
-        // Added: the name the presentation's account wizards (068) create an account from a reply body by.
-        public Account createFromXml(XmlNode pXmlNode, string pPassword = null) => createFromApiXml(pXmlNode, pPassword);
-
         public Account createFromApiXml(XmlNode pXmlNode, string pPassword, string salt = null, AuthMethod authmethod = AuthMethod.Unknown, SamlType samlType = SamlType.NotSpecified)
         {
             XmlNode accInfo = pXmlNode.SelectSingleNode("AccountInfo");
