@@ -12,7 +12,7 @@ namespace BelnoZo.Business
         /// <returns>SyncProblem</returns>
         public static Sync.Messaging.Objects.SyncProblem GetMessagingSyncProblem(this IClientSyncProblem problem)
         {
-            return new Sync.Messaging.Objects.SyncProblem(((ISyncProblem)problem).SyncError.ToString(), ((ISyncProblem)problem).Path.Relative);
+            return new Sync.Messaging.Objects.SyncProblem(problem.SyncError.ToString(), problem.Path.Relative);
         }
     }
 }

@@ -57,7 +57,7 @@ namespace BelnoZo.Business
                     catch ( Exception ex )
                     {
                         // The message carries only the setting's Name, never the stored value.
-                        Singleton<ErrorReportManager>.Instance.Report( ( LogCode )ErrorCodes_Client.Data_Internal, String.Format( "Failed to decrypt LocalSetting Value for Key {0}", Name ), ex );
+                        Singleton<ErrorReportManager>.Instance.Report( ErrorCodes_Client.Data_Internal, String.Format( "Failed to decrypt LocalSetting Value for Key {0}", Name ), ex );
                     }
                 }
                 
@@ -73,7 +73,7 @@ namespace BelnoZo.Business
                 }
                 catch ( Exception ex )
                 {
-                    Singleton<ErrorReportManager>.Instance.Report( ( LogCode )ErrorCodes_Client.Data_Internal, String.Format( "Failed to encrypt LocalSetting Value for Key {0}", Name ), ex );
+                    Singleton<ErrorReportManager>.Instance.Report( ErrorCodes_Client.Data_Internal, String.Format( "Failed to encrypt LocalSetting Value for Key {0}", Name ), ex );
                 }
             }
         }

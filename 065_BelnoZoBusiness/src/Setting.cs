@@ -35,7 +35,7 @@ namespace BelnoZo.Business
                 }
                 catch (Exception ex)
                 {
-                    Singleton<ErrorReportManager>.Instance.Report((LogCode)ErrorCodes_Client.Data_Internal, String.Format("Failed to decrypt Setting Value for Key {0}", Name), ex);
+                    Singleton<ErrorReportManager>.Instance.Report(ErrorCodes_Client.Data_Internal, String.Format("Failed to decrypt Setting Value for Key {0}", Name), ex);
                     return null;
                 }
             }

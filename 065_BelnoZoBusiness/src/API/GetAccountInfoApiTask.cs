@@ -217,7 +217,7 @@ namespace BelnoZo.Business.API
                 });
                 if (_objAccount.AuthMethod == Accounts.AuthMethod.SAML && !DaldeNor.CurrentEnvironment.IsPartOfActiveDirectoryDomain)
                 {
-                    (logonTask as LogonApiTask).sendAsync(_objAccount.SamlUsername, _objAccount.Password);
+                    logonTask.sendAsync(_objAccount.SamlUsername, _objAccount.Password);
                 }
                 else
                 {

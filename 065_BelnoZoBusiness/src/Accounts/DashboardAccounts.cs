@@ -69,7 +69,7 @@ namespace BelnoZo.Business.Accounts
                 ClientAccount acc = new ClientAccount(account.ID, account.Email, account.Password, account.ServerUserName, "", "");
                 acc.SetToken(account.Token);
                
-                ret.Add((IClientAccount)acc);
+                ret.Add(acc);
             }
 
             return ret;

@@ -30,7 +30,7 @@ namespace BelnoZo.Business.Syncing
                     // && binds tighter than ||. The test is therefore: a drive-letter path such as
                     // "C:/x" or "C:\x" of length over 3, OR a path under the mount directory.
                     // Either marks the path PERMISSION_DENIED; anything else is marked read-only.
-                    if (permissionDeniedPath.Length > 3 && permissionDeniedPath.Substring(1, 2).Replace("\\", "/").Equals(":/") || permissionDeniedPath.StartsWith(((IFilesystemInfo)Filesystem.Instance).GetMountDir()))
+                    if (permissionDeniedPath.Length > 3 && permissionDeniedPath.Substring(1, 2).Replace("\\", "/").Equals(":/") || permissionDeniedPath.StartsWith(Filesystem.Instance.GetMountDir()))
                     {
                         pHandlerCallback.addFailedPath(permissionDeniedPath, Problems.Sync.SyncError.PERMISSION_DENIED);
 

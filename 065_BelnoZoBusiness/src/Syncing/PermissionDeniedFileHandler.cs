@@ -27,7 +27,7 @@ namespace BelnoZo.Business.Syncing
 
                     // Same drive-letter or mount-dir test as FilePermissionDeniedHandler, but
                     // other paths here get GENERIC_ERROR rather than read-only.
-                    if (permissionDeniedPath.Length > 3 && permissionDeniedPath.Substring(1, 2).Replace("\\", "/").Equals(":/") || permissionDeniedPath.StartsWith(((IFilesystemInfo)Filesystem.Instance).GetMountDir()))
+                    if (permissionDeniedPath.Length > 3 && permissionDeniedPath.Substring(1, 2).Replace("\\", "/").Equals(":/") || permissionDeniedPath.StartsWith(Filesystem.Instance.GetMountDir()))
                     {
                         pHandlerCallback.addFailedPath(permissionDeniedPath, Problems.Sync.SyncError.PERMISSION_DENIED);
 

@@ -689,7 +689,7 @@ namespace BelnoZo.Business.Syncing
                 lRelativePath = lRelativePath.Substring(1);
             }
             // Workspace is read here without a null check, unlike onFinished.
-            Sync.Replica.ILocalReplica lReplica = (Sync.Replica.ILocalReplica)ReplicaManager.Get(Workspace.Name);
+            Sync.Replica.ILocalReplica lReplica = ReplicaManager.Get(Workspace.Name);
 
             if (! string.IsNullOrEmpty(lRelativePath) 
                 && ( null!=lReplica ) )

@@ -102,7 +102,7 @@ namespace BelnoZo.Business.Syncing.NewSyncEngine
 
             if (this._localReplica != null)
             {
-                ILoadable loadable = this._localReplica as ILoadable;
+                ILoadable loadable = this._localReplica;
                 if (loadable != null)
                 {
                     this._loadableLocalReplica = loadable;

@@ -48,8 +48,8 @@ namespace BelnoZo.Business.API.ApiResponses.PipeMsgs
             xmlDoc.LoadXml(xml);
 
             // The DOM nodes stay alive for the lifetime of this object.
-            this.Body = xmlDoc.SelectSingleNode("/PipeMsg/Body") as XmlNode;
-            this.Workspace = xmlDoc.SelectSingleNode("/PipeMsg/Body/Workspace") as XmlNode;
+            this.Body = xmlDoc.SelectSingleNode("/PipeMsg/Body");
+            this.Workspace = xmlDoc.SelectSingleNode("/PipeMsg/Body/Workspace");
             this.WorkspaceName = xmlDoc.SelectSingleNode("/PipeMsg/Body/Workspace/WorkspaceName").InnerText;
             this.WorkspaceLabel = xmlDoc.SelectSingleNode("/PipeMsg/Body/Workspace/Label").InnerText;
         }
@@ -59,7 +59,7 @@ namespace BelnoZo.Business.API.ApiResponses.PipeMsgs
             string xml = base.ToString();
             // This inserts the body's markup, so the tags inside Body are kept
             // when written back out.
-            string newXml = xml.Insert(xml.IndexOf(_strBodyTag) + _strBodyTag.Length + 1, (Body as XmlNode).InnerXml);
+            string newXml = xml.Insert(xml.IndexOf(_strBodyTag) + _strBodyTag.Length + 1, Body.InnerXml);
             return newXml;
         }
     }

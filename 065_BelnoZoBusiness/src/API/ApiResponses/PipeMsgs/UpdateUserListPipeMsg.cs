@@ -36,7 +36,7 @@ namespace BelnoZo.Business.API.ApiResponses.PipeMsgs
             xmlDoc.LoadXml(xml);
 
             this.WorkspaceName = xmlDoc.SelectSingleNode("/PipeMsg/Body/WorkspaceName").InnerText;
-            this.Body = xmlDoc.SelectSingleNode("/PipeMsg/Body") as XmlNode;
+            this.Body = xmlDoc.SelectSingleNode("/PipeMsg/Body");
         }
 
         public override string ToString()
