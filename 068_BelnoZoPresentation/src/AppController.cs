@@ -657,7 +657,7 @@ namespace BelnoZo.Presentation
         {
             try
             {
-                ((IFilesystemAccessibility)Filesystem.Instance).StartReadOnlyDrive();
+                Filesystem.Instance.StartReadOnlyDrive();
             }
             catch (Exception ex)
             {
@@ -875,7 +875,7 @@ namespace BelnoZo.Presentation
 
                         try
                         {
-                            ((IFilesystemAccessibility)Filesystem.Instance).ExitReadOnlyDrive();
+                            Filesystem.Instance.ExitReadOnlyDrive();
                         }
                         catch { }
 

@@ -596,7 +596,7 @@ namespace BelnoZo.Presentation
         {
             // The cast picks the private ISpecificNotification overload over the public
             // INotification one, so this call bypasses the queue.
-            notify((ISpecificNotification)new SpecificNotification { Title = pTitle, Text = pMessage, Wait = pWait, Url = pUrl });
+            notify(new SpecificNotification { Title = pTitle, Text = pMessage, Wait = pWait, Url = pUrl });
         }
 
 

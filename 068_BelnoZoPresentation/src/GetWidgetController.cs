@@ -31,10 +31,10 @@ namespace BelnoZo.Presentation
 
         protected override void initialise()
         {
-            ((IForm)_GuiInterface).load += new LoadEventHandler(GuiInterface_load);
+            _GuiInterface.load += new LoadEventHandler(GuiInterface_load);
             _GuiInterface.cancelClicked += new ClickEventHandler(btnCancel_Click);
             _GuiInterface.okClicked += new ClickEventHandler(btnOK_Click);
-            ((IForm)_GuiInterface).closed += new ClosedEventHandler(_GuiInterface_closed);
+            _GuiInterface.closed += new ClosedEventHandler(_GuiInterface_closed);
         }
 
         /// <summary>
@@ -53,10 +53,10 @@ namespace BelnoZo.Presentation
             AccountFactory.AllObjectsDeleted -= new CachedFactory<Account>.AllObjectsDeletedEventHandler(AccountFactory_AllObjectsDeleted);
             AccountFactory.ObjectsDeleted -= new CachedFactory<Account>.ObjectsDeletedEventHandler(AccountFactory_ObjectsDeleted);
             AccountFactory.ObjectsUpdated -= new CachedFactory<Account>.ObjectsUpdatedEventHandler(AccountFactory_ObjectsUpdated);
-            ((IForm)_GuiInterface).load -= new LoadEventHandler(GuiInterface_load);
+            _GuiInterface.load -= new LoadEventHandler(GuiInterface_load);
             _GuiInterface.cancelClicked -= new ClickEventHandler(btnCancel_Click);
             _GuiInterface.okClicked -= new ClickEventHandler(btnOK_Click);
-            ((IForm)_GuiInterface).closed -= new ClosedEventHandler(_GuiInterface_closed);
+            _GuiInterface.closed -= new ClosedEventHandler(_GuiInterface_closed);
 
 
         }
@@ -197,7 +197,7 @@ namespace BelnoZo.Presentation
                 }
                 else
                 {
-                    _objLR = (LocalReplica)LocalReplicaFactory.getMountedByCurrentPath(pathRoot);
+                    _objLR = LocalReplicaFactory.getMountedByCurrentPath(pathRoot);
                 }
                 // Each failed lookup leaves a message and returns before activate, so the OK
                 // handler checks the same fields again.

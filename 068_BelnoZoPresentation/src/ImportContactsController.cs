@@ -27,14 +27,14 @@ namespace BelnoZo.Presentation
         {
             _GuiInterface.cancelClicked += new ClickEventHandler(GuiInterface_cancelClicked);
             _GuiInterface.importClicked += new ClickEventHandler(GuiInterface_importClicked);
-            ((IForm)_GuiInterface).closed += new ClosedEventHandler(_GuiInterface_closed);
+            _GuiInterface.closed += new ClosedEventHandler(_GuiInterface_closed);
         }
 
         private void _GuiInterface_closed(IForm sender)
         {
             _GuiInterface.cancelClicked -= new ClickEventHandler(GuiInterface_cancelClicked);
             _GuiInterface.importClicked -= new ClickEventHandler(GuiInterface_importClicked);
-            ((IForm)_GuiInterface).closed -= new ClosedEventHandler(_GuiInterface_closed);
+            _GuiInterface.closed -= new ClosedEventHandler(_GuiInterface_closed);
 
         }
 
@@ -223,7 +223,7 @@ namespace BelnoZo.Presentation
                             // Duplicates are checked against stored contacts and against
                             // earlier entries in this batch.
                             string sEmail = pEntries[i].Email;
-                            if (((BelnoZo.Business.Contact)ContactFactory.getByEmailAndAccount(pEntries[i].Email, _FormInfo.Account)) == null
+                            if (ContactFactory.getByEmailAndAccount(pEntries[i].Email, _FormInfo.Account) == null
                                 && !arrContacts.Exists(delegate(BelnoZo.Business.Contact pContact) { return string.Equals(pContact.Email, sEmail, StringComparison.OrdinalIgnoreCase); }))
                             {
                                 BelnoZo.Business.Contact Contact = ContactFactory.Create();

@@ -29,7 +29,7 @@ namespace BelnoZo.Presentation
         /// </summary>
         public WebProxy create(string pUrl, bool pCheckReachability, bool pAutoDetect)
         {
-            var vMainFormThreadSwitcher = new TypeSafeThreadSwitcher<WebProxy, string, bool, bool>((ThreadSwitcher)ThreadSwitcherFactory.MainSwitcher);
+            var vMainFormThreadSwitcher = new TypeSafeThreadSwitcher<WebProxy, string, bool, bool>(ThreadSwitcherFactory.MainSwitcher);
             // The whole lookup runs on the main switcher's thread, so the cache and the logon
             // dialog are only touched there; other threads block on the switched call and get its
             // result.

@@ -27,7 +27,7 @@ namespace BelnoZo.Presentation
           }
           else
           {
-            ((IForm)pGuiInterface).SetMessage(GUIMessageCode.WORKSPACE_LABEL_CONTAINS_UNVALID_CHARACTERS, GUIKnightRiderType.STOP);
+            pGuiInterface.SetMessage(GUIMessageCode.WORKSPACE_LABEL_CONTAINS_UNVALID_CHARACTERS, GUIKnightRiderType.STOP);
             // The invalid-characters case reports the same TOO_SHORT status as a short label, and
             // the specific reason goes only through the SetMessage call, which needs the interface
             // to also be an IForm.

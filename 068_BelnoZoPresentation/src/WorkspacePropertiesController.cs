@@ -46,8 +46,8 @@ namespace BelnoZo.Presentation
             this._GuiInterface.okClicked += btnOK_Click;
             this._GuiInterface.resizeClicked += btnResize_Click;
             this._GuiInterface.compactClicked += btnCompact_Click;
-            ((IForm)this._GuiInterface).closed += _GuiInterface_closed;
-            ((IForm)this._GuiInterface).load += _GuiInterface_load;
+            this._GuiInterface.closed += _GuiInterface_closed;
+            this._GuiInterface.load += _GuiInterface_load;
             this._GuiInterface.reindexClicked += btnReindex_Click;
 
         }
@@ -91,8 +91,8 @@ namespace BelnoZo.Presentation
             this._GuiInterface.okClicked -= btnOK_Click;
             this._GuiInterface.resizeClicked -= btnResize_Click;
             this._GuiInterface.compactClicked -= btnCompact_Click;
-            ((IForm)this._GuiInterface).closed -= _GuiInterface_closed;
-            ((IForm)this._GuiInterface).load -= _GuiInterface_load;
+            this._GuiInterface.closed -= _GuiInterface_closed;
+            this._GuiInterface.load -= _GuiInterface_load;
             this._GuiInterface.reindexClicked -= btnReindex_Click;
         }
 

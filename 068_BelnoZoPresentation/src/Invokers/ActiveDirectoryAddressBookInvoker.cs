@@ -21,7 +21,7 @@ namespace BelnoZo.Presentation.Invokers
       _objGuiInterface.okClicked += _objGuiInterface_okClicked;
       _objGuiInterface.cancelClicked += _objGuiInterface_cancelClicked;
       _objGuiInterface.helpClicked += _objGuiInterface_helpClicked;
-      ((IForm)_objGuiInterface).closed += _objGuiInterface_closed;
+      _objGuiInterface.closed += _objGuiInterface_closed;
     }
 
     /// <summary>
@@ -34,7 +34,7 @@ namespace BelnoZo.Presentation.Invokers
       _objGuiInterface.okClicked -= _objGuiInterface_okClicked;
       _objGuiInterface.cancelClicked -= _objGuiInterface_cancelClicked;
       _objGuiInterface.helpClicked -= _objGuiInterface_helpClicked;
-      ((IForm)_objGuiInterface).closed -= _objGuiInterface_closed;
+      _objGuiInterface.closed -= _objGuiInterface_closed;
     }
 
 

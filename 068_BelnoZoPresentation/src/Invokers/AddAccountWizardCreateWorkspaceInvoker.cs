@@ -23,7 +23,7 @@ namespace BelnoZo.Presentation.Invokers
       // validate request and read no value.
       _objGuiInterface.validateTeamFileserver += _objGuiInterface_getTeamFileserver;
       _objGuiInterface.validatePersonalFileserver += _objGuiInterface_getPersonalFileserver;
-      ((IForm)_objGuiInterface).closed += _objGuiInterface_closed;
+      _objGuiInterface.closed += _objGuiInterface_closed;
     }
 
     /// <summary>
@@ -39,7 +39,7 @@ namespace BelnoZo.Presentation.Invokers
       _objGuiInterface.personalFileserverLabelChanged -= _objGuiInterface_personalFileserverLabelChanged;
       _objGuiInterface.validateTeamFileserver -= _objGuiInterface_getTeamFileserver;
       _objGuiInterface.validatePersonalFileserver -= _objGuiInterface_getPersonalFileserver;
-      ((IForm)_objGuiInterface).closed -= _objGuiInterface_closed;
+      _objGuiInterface.closed -= _objGuiInterface_closed;
     }
 
 

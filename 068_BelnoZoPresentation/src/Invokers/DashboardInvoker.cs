@@ -81,7 +81,7 @@ namespace BelnoZo.Presentation.Invokers
             _objGuiInterface.workspaceManageExternalClientAccessClicked += _objGuiInterface_workspaceManageExternalClientAccessClicked;
             _objGuiInterface.accountPurchaseClicked += _objGuiInterface_accountPurchaseClicked;
 
-            ((IForm)_objGuiInterface).closed += _objGuiInterface_closed;
+            _objGuiInterface.closed += _objGuiInterface_closed;
         }
 
         /// <summary>
@@ -114,7 +114,7 @@ namespace BelnoZo.Presentation.Invokers
             _objGuiInterface.workspaceToggleIgnoreClicked -= _objGuiInterface_workspaceToggleIgnoreClicked;
             _objGuiInterface.workspaceManageExternalClientAccessClicked -= _objGuiInterface_workspaceManageExternalClientAccessClicked;
             _objGuiInterface.accountPurchaseClicked -= _objGuiInterface_accountPurchaseClicked;
-            ((IForm)_objGuiInterface).closed -= _objGuiInterface_closed;
+            _objGuiInterface.closed -= _objGuiInterface_closed;
         }
 
 

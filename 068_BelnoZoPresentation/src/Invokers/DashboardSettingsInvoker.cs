@@ -24,7 +24,7 @@ namespace BelnoZo.Presentation.Invokers
             _objGuiInterface.checkPollMessagesNowClicked += _objGuiInterface_checkPollMessagesNowClicked;
             _objGuiInterface.closeClicked += _objGuiInterface_closeClicked;
             _objGuiInterface.proxySettingsClicked += _objGuiInterface_proxySettingsClicked;
-            ((IForm)_objGuiInterface).closed += _objGuiInterface_closed;
+            _objGuiInterface.closed += _objGuiInterface_closed;
         }
 
         /// <summary>
@@ -38,7 +38,7 @@ namespace BelnoZo.Presentation.Invokers
             _objGuiInterface.checkPollMessagesNowClicked -= _objGuiInterface_checkPollMessagesNowClicked;
             _objGuiInterface.closeClicked -= _objGuiInterface_closeClicked;
             _objGuiInterface.proxySettingsClicked -= _objGuiInterface_proxySettingsClicked;
-            ((IForm)_objGuiInterface).closed -= _objGuiInterface_closed;
+            _objGuiInterface.closed -= _objGuiInterface_closed;
         }
 
         #region IDashboardSettings Members

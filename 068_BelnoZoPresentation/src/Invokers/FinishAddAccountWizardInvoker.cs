@@ -17,7 +17,7 @@ namespace BelnoZo.Presentation.Invokers
             // Subscriptions made here are removed in the closed handler, so the invoker stays
             // attached only while the form is open.
             _objGuiInterface.closeClicked += new ClickEventHandler(_objGuiInterface_closeClicked);
-            ((IForm)_objGuiInterface).closed += new ClosedEventHandler(_objGuiInterface_closed);
+            _objGuiInterface.closed += new ClosedEventHandler(_objGuiInterface_closed);
         }
 
         private void _objGuiInterface_closed(IForm sender)
@@ -25,7 +25,7 @@ namespace BelnoZo.Presentation.Invokers
             // A newly built delegate still removes the earlier subscription, because delegates
             // compare equal by target and method.
             _objGuiInterface.closeClicked -= new ClickEventHandler(_objGuiInterface_closeClicked);
-            ((IForm)_objGuiInterface).closed -= new ClosedEventHandler(_objGuiInterface_closed);
+            _objGuiInterface.closed -= new ClosedEventHandler(_objGuiInterface_closed);
         }
 
         public event ClickEventHandler closeClicked;

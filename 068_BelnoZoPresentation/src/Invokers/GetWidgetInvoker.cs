@@ -18,7 +18,7 @@ namespace BelnoZo.Presentation.Invokers
             // new view event subscribed here needs a removal there too.
             _objGuiInterface.cancelClicked += new ClickEventHandler(_objGuiInterface_cancelClicked);
             _objGuiInterface.okClicked += new ClickEventHandler(_objGuiInterface_okClicked);
-            ((IForm)_objGuiInterface).closed += new ClosedEventHandler(_objGuiInterface_closed);
+            _objGuiInterface.closed += new ClosedEventHandler(_objGuiInterface_closed);
         }
 
         /// <summary>
@@ -29,7 +29,7 @@ namespace BelnoZo.Presentation.Invokers
         {
             _objGuiInterface.cancelClicked -= new ClickEventHandler(_objGuiInterface_cancelClicked);
             _objGuiInterface.okClicked -= new ClickEventHandler(_objGuiInterface_okClicked);
-            ((IForm)_objGuiInterface).closed -= new ClosedEventHandler(_objGuiInterface_closed);
+            _objGuiInterface.closed -= new ClosedEventHandler(_objGuiInterface_closed);
         }
 
         public event ClickEventHandler okClicked;

@@ -17,7 +17,7 @@ namespace BelnoZo.Presentation.Invokers
             // These subscriptions are paired with the removals in the closed handler.
             _objGuiInterface.importClicked += new ClickEventHandler(_objGuiInterface_importClicked);
             _objGuiInterface.cancelClicked += new ClickEventHandler(_objGuiInterface_cancelClicked);
-            ((IForm)_objGuiInterface).closed += new ClosedEventHandler(_objGuiInterface_closed);
+            _objGuiInterface.closed += new ClosedEventHandler(_objGuiInterface_closed);
         }
 
         /// <summary>
@@ -28,7 +28,7 @@ namespace BelnoZo.Presentation.Invokers
         {
             _objGuiInterface.importClicked -= new ClickEventHandler(_objGuiInterface_importClicked);
             _objGuiInterface.cancelClicked -= new ClickEventHandler(_objGuiInterface_cancelClicked);
-            ((IForm)_objGuiInterface).closed -= new ClosedEventHandler(_objGuiInterface_closed);
+            _objGuiInterface.closed -= new ClosedEventHandler(_objGuiInterface_closed);
         }
 
         public event ClickEventHandler importClicked;

@@ -25,7 +25,7 @@ namespace BelnoZo.Presentation.Invokers
         {
             _objGuiInterface.cancelClicked += _objGuiInterface_cancelClicked;
             _objGuiInterface.okClicked += _objGuiInterface_okClicked;
-            ((IForm)_objGuiInterface).closed += _objGuiInterface_closed;
+            _objGuiInterface.closed += _objGuiInterface_closed;
         }
 
         /// <summary>
@@ -35,7 +35,7 @@ namespace BelnoZo.Presentation.Invokers
         {
             _objGuiInterface.cancelClicked -= _objGuiInterface_cancelClicked;
             _objGuiInterface.okClicked -= _objGuiInterface_okClicked;
-            ((IForm)_objGuiInterface).closed -= _objGuiInterface_closed;
+            _objGuiInterface.closed -= _objGuiInterface_closed;
         }
 
         #region IPrideRia Members

@@ -18,7 +18,7 @@ namespace BelnoZo.Presentation.Invokers
             // both sides.
             _objGuiInterface.cancelClicked += new ClickEventHandler(_objGuiInterface_cancelClicked);
             _objGuiInterface.okClicked += new ClickEventHandler(_objGuiInterface_okClicked);
-            ((IForm)_objGuiInterface).closed += new ClosedEventHandler(_objGuiInterface_closed);
+            _objGuiInterface.closed += new ClosedEventHandler(_objGuiInterface_closed);
         }
 
         private void _objGuiInterface_closed(IForm sender)
@@ -27,7 +27,7 @@ namespace BelnoZo.Presentation.Invokers
             // so this detaches the handler added in the constructor.
             _objGuiInterface.cancelClicked -= new ClickEventHandler(_objGuiInterface_cancelClicked);
             _objGuiInterface.okClicked -= new ClickEventHandler(_objGuiInterface_okClicked);
-            ((IForm)_objGuiInterface).closed -= new ClosedEventHandler(_objGuiInterface_closed);
+            _objGuiInterface.closed -= new ClosedEventHandler(_objGuiInterface_closed);
         }
 
         /// <summary>

@@ -14,7 +14,7 @@ namespace BelnoZo.Presentation.Invokers
             // keeps this invoker reachable through its events.
             _objGuiInterface.quitClicked += new ClickEventHandler(_objGuiInterface_quitClicked);
             _objGuiInterface.rebootClicked += new ClickEventHandler(_objGuiInterface_rebootClicked);
-            ((IForm)_objGuiInterface).closed += new ClosedEventHandler(_objGuiInterface_closed);
+            _objGuiInterface.closed += new ClosedEventHandler(_objGuiInterface_closed);
         }
 
         /// <summary>
@@ -24,7 +24,7 @@ namespace BelnoZo.Presentation.Invokers
         {
             _objGuiInterface.quitClicked -= new ClickEventHandler(_objGuiInterface_quitClicked);
             _objGuiInterface.rebootClicked -= new ClickEventHandler(_objGuiInterface_rebootClicked);
-            ((IForm)_objGuiInterface).closed -= new ClosedEventHandler(_objGuiInterface_closed);
+            _objGuiInterface.closed -= new ClosedEventHandler(_objGuiInterface_closed);
         }
 
         // ReSharper disable once EventNeverSubscribedTo.Global

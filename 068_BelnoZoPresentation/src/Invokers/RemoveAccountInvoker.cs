@@ -15,14 +15,14 @@ namespace BelnoZo.Presentation.Invokers
             // only while the dialog is open.
             _objGuiInterface.okClicked += new ClickEventHandler(_objGuiInterface_okClicked);
             _objGuiInterface.cancelClicked += new ClickEventHandler(_objGuiInterface_cancelClicked);
-            ((IForm)_objGuiInterface).closed += new ClosedEventHandler(_objGuiInterface_closed);
+            _objGuiInterface.closed += new ClosedEventHandler(_objGuiInterface_closed);
         }
 
         private void _objGuiInterface_closed(IForm sender)
         {
             _objGuiInterface.okClicked -= new ClickEventHandler(_objGuiInterface_okClicked);
             _objGuiInterface.cancelClicked -= new ClickEventHandler(_objGuiInterface_cancelClicked);
-            ((IForm)_objGuiInterface).closed -= new ClosedEventHandler(_objGuiInterface_closed);
+            _objGuiInterface.closed -= new ClosedEventHandler(_objGuiInterface_closed);
         }
 
         #region IRemoveAccount Members

@@ -15,7 +15,7 @@ namespace BelnoZo.Presentation.Invokers
             // Every handler added here has a matching removal in the closed handler. Add any new
             // event in both places.
             _objGuiInterface.removeWorkspaceClicked += new ClickEventHandler(_objGuiInterface_removeWorkspaceClicked);
-            ((IForm)_objGuiInterface).closed += new ClosedEventHandler(_objGuiInterface_closed);
+            _objGuiInterface.closed += new ClosedEventHandler(_objGuiInterface_closed);
         }
 
         /// <summary>
@@ -26,7 +26,7 @@ namespace BelnoZo.Presentation.Invokers
         {
             _objGuiInterface.cancelClicked -= new ClickEventHandler(_objGuiInterface_cancelClicked);
             _objGuiInterface.removeWorkspaceClicked -= new ClickEventHandler(_objGuiInterface_removeWorkspaceClicked);
-            ((IForm)_objGuiInterface).closed -= new ClosedEventHandler(_objGuiInterface_closed);
+            _objGuiInterface.closed -= new ClosedEventHandler(_objGuiInterface_closed);
         }
 
         #region IRemoveWorkspace Members

@@ -15,14 +15,14 @@ namespace BelnoZo.Presentation.Invokers
             // dialog is open.
             _objGuiInterface.cancelClicked += new ClickEventHandler(_objGuiInterface_cancelClicked);
             _objGuiInterface.okClicked += new ClickEventHandler(_objGuiInterface_okClicked);
-            ((IForm)_objGuiInterface).closed += new ClosedEventHandler(_objGuiInterface_closed);
+            _objGuiInterface.closed += new ClosedEventHandler(_objGuiInterface_closed);
         }
 
         private void _objGuiInterface_closed(IForm sender)
         {
             _objGuiInterface.cancelClicked -= new ClickEventHandler(_objGuiInterface_cancelClicked);
             _objGuiInterface.okClicked -= new ClickEventHandler(_objGuiInterface_okClicked);
-            ((IForm)_objGuiInterface).closed -= new ClosedEventHandler(_objGuiInterface_closed);
+            _objGuiInterface.closed -= new ClosedEventHandler(_objGuiInterface_closed);
         }
         #region IRequestPassword Members
 

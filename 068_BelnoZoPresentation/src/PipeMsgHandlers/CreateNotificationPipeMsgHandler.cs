@@ -28,7 +28,7 @@ namespace BelnoZo.Presentation.PipeMsgHandlers
                 Notification objNotification = NotificationFactory.getByNameAndWorkspaceNameAndStorageNode(_objPipeMsg.Name, _objPipeMsg.WorkspaceName, _objPipeMsg.StorageNode);
                 if (objNotification == null)
                 {
-                    objNotification = (Notification)NotificationFactory.Create();
+                    objNotification = NotificationFactory.Create();
                     objNotification.Name = _objPipeMsg.Name;
                     objNotification.Type = _objPipeMsg.Type;
                     objNotification.Path = _objPipeMsg.Path;
