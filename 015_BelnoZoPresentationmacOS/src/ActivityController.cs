@@ -64,7 +64,7 @@ namespace BelnoZo.Presentation.macOS
         /// </summary>
         public void ClearText()
         {
-            (txtActivity.TextStorage as NSMutableAttributedString).MutableString.SetString(new NSString());
+            txtActivity.TextStorage.MutableString.SetString(new NSString());
         }
 
         /// <summary>

@@ -27,7 +27,7 @@ namespace BelnoZo.Presentation.macOS {
 		public event genericEventHandler<String, String> servicesCalled;
 
 		public App () {
-			_objController = BelnoZo.Presentation.GUIManager.createController(BelnoZo.Presentation.GUIManager.createInvoker<IApp>((IApp)this));
+			_objController = BelnoZo.Presentation.GUIManager.createController(BelnoZo.Presentation.GUIManager.createInvoker<IApp>(this));
 
 		}
 

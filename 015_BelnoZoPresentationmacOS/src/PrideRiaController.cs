@@ -90,7 +90,7 @@ namespace BelnoZo.Presentation.macOS
 			// The handler is attached before SelectItem(0), so the initial selection also runs it
 			// and sets AccessType to "ReadOnly".
 			cbAccessType.SelectionChanged += CbAccessType_SelectionChanged;
-			((NSTextField)cbAccessType).Editable = false;
+			cbAccessType.Editable = false;
             cbAccessType.SelectItem(0);
 		}
 
