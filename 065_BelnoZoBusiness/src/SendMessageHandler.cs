@@ -485,20 +485,20 @@ namespace BelnoZo.Business
                 }
                 else if (data.Split('|').Length > 2)
                 {
-                    string t4 = "";
+                    string value = "";
                     var sp = data.Split('|').ToList();
                     // Dispose last element -> unique process id
                     sp.RemoveAt(sp.Count - 1);
                     for (int i = 0; i <= sp.Count - 1; i++)
                     {
-                        t4 += sp[i];
+                        value += sp[i];
                         // Concat value separator as long is no the last element
                         if (i != sp.Count - 1)
                         {
-                            t4 += "|";
+                            value += "|";
                         }
                     }
-                    return t4;
+                    return value;
                 }
                 return data;
             }
