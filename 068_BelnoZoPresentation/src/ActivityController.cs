@@ -97,8 +97,8 @@ namespace BelnoZo.Presentation
 
         // The sync log path uses the same layout under LogDir: logs/Docs/synclog.Docs.txt for a
         // workspace named Docs.
-        string filename2 = String.Format("{0}{1}{2}{1}synclog.{2}.txt", Settings.LogDir, System.IO.Path.DirectorySeparatorChar, MyFormInfo.Workspace.Name);
-        this._objSyncLogTail = new Tail(filename2);
+        string syncLogFilename = String.Format("{0}{1}{2}{1}synclog.{2}.txt", Settings.LogDir, System.IO.Path.DirectorySeparatorChar, MyFormInfo.Workspace.Name);
+        this._objSyncLogTail = new Tail(syncLogFilename);
         this._objSyncLogTail.tail += new TailEventHandler(objTail_tail);
         this._objSyncLogTail.run();
 
