@@ -6,10 +6,10 @@ namespace BelnoZo.Business.API
 
     public enum ResponseCode
     {
-        OK = 1,
+        OK = ApiStatusCode.ApiSuccess,
         Success = OK,
-        WrongPasswordOrUsername = 4004,
-        AccountIsBanned = 4026,
+        WrongPasswordOrUsername = ApiStatusCode.ApiError_NotLoggedIn,
+        AccountIsBanned = ApiStatusCode.ApiError_AccountBlocked,
         AccountDeletedPendingRemoval = 9001,
         CertificateOrPrivateKeyNotValid = 9002,
         AuthenticationFailed = 9003,
@@ -18,13 +18,13 @@ namespace BelnoZo.Business.API
     /// <summary>Int constants: the rename controller uses them as case labels of the int status.</summary>
     public static class ApiResponseCode
     {
-        public const int INVALID_WORKSPACE_LABEL = 4020;
-        public const int UNABLE_TO_VALIDATE_LABEL_UNIQUENESS = 4018;
+        public const int INVALID_WORKSPACE_LABEL = (int)ApiStatusCode.ApiError_InvalidFileserverLabel;
+        public const int UNABLE_TO_VALIDATE_LABEL_UNIQUENESS = (int)ApiStatusCode.ApiError_FileserverLabelExists;
     }
 
     public enum ApiStatus
     {
-        InvalidEmailError = 4003,
-        InviteNotExistingError = 4112,
+        InvalidEmailError = ApiStatusCode.ApiError_InvalidEmailAddress,
+        InviteNotExistingError = ApiStatusCode.ApiError_InviteNotExistingAccount,
     }
 }
