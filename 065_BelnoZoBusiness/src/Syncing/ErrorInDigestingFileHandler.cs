@@ -16,7 +16,7 @@ namespace BelnoZo.Business.Syncing
                 return pInfo.Equals("Error in digesting file:");
             }
 
-            protected override void execute(IHandlerCallback pHandlerCallback, string p)
+            protected override void execute(IHandlerCallback pHandlerCallback, string pInfo)
             {
                 //NOP: Warning anyway
             }

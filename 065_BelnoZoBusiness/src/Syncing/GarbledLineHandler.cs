@@ -16,7 +16,7 @@ namespace BelnoZo.Business.Syncing
                 return pInfo.Equals("Garbled line (no '='):");
             }
 
-            protected override void execute(IHandlerCallback pHandlerCallback, string p)
+            protected override void execute(IHandlerCallback pHandlerCallback, string pInfo)
             {
                 pHandlerCallback.onErrorReport(ErrorHandling.LogCode.UNISON_GARBLED_LINE, "Garbled Line error: archive/default.prf is corrupt. It is regenerated on every Sync, so this should auto-resolve itself.");
             }
