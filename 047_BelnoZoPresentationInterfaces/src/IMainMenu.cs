@@ -48,6 +48,6 @@ namespace BelnoZo.Presentation.Interfaces
         /// Accounts listed here appear as logged on.
         /// </summary>
         void SetLoggedOnAccounts(List<string> pAccounts);
-        void SetHasAccounts(bool p);
+        void SetHasAccounts(bool pHasAccounts);
     }
 }

@@ -865,7 +865,7 @@ namespace BelnoZo.Presentation.WPF
         /// </summary>
         public IForm WrappedInterface => this;
 
-        public void SetHasAccounts(bool p)
+        public void SetHasAccounts(bool pHasAccounts)
         {
             
         }
