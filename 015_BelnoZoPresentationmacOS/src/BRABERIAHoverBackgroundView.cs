@@ -57,12 +57,12 @@ namespace BelnoZo.Presentation.macOS
             UpdateMouseOver(false);
         }
 
-        private void UpdateMouseOver(bool v)
+        private void UpdateMouseOver(bool pHovering)
         {
             // Redraws only when the hover state really changes.
-            if (v != Hovering)
+            if (pHovering != Hovering)
             {
-                Hovering = v;
+                Hovering = pHovering;
                 NeedsDisplay = true;
             }
         }
