@@ -22,7 +22,7 @@ namespace BelnoZo.Business.Syncing
         /// <summary>
         /// Conflict details come in later through the two update methods below.
         /// </summary>
-        void addConflictPath(string pFilename, string pLocalEvent, string p);
+        void addConflictPath(string pFilename, string pLocalEvent, string pRemoteEvent);
 
         void addRemotePathToLong(string pFileNameRemoteEvent);
 
