@@ -586,7 +586,7 @@ namespace BelnoZo.Presentation
                                 case GUISyncProblemSolutionType.OverwriteLocalWithRemote:
                                 case GUISyncProblemSolutionType.DeleteLocal:
                                 {
-                                    var solutionInfo = new SyncProblemSolutionInfo(SyncProblemSolutionType.NonProblematival);
+                                    var solutionInfo = new SyncProblemSolutionInfo(SyncProblemSolutionType.Conflict);
                                     solutionInfo.SetElectedOrigin(PathOrigin.Remote);
                                     objSyncProblem.SetSolutionInfo(solutionInfo);
                                     objSyncProblem.Solve(false);
@@ -597,7 +597,7 @@ namespace BelnoZo.Presentation
                                 case GUISyncProblemSolutionType.OverwriteRemoteWithLocal:
                                 case GUISyncProblemSolutionType.DeleteRemote:
                                 {
-                                    var solutionInfo = new SyncProblemSolutionInfo(SyncProblemSolutionType.NonProblematival);
+                                    var solutionInfo = new SyncProblemSolutionInfo(SyncProblemSolutionType.Conflict);
                                     solutionInfo.SetElectedOrigin(PathOrigin.Local);
                                     objSyncProblem.SetSolutionInfo(solutionInfo);
                                     objSyncProblem.Solve(false);
@@ -609,7 +609,7 @@ namespace BelnoZo.Presentation
                                 case GUISyncProblemSolutionType.RenameRemote:
                                 {
                                     var renameSolution = (IRenameSyncProblemSolution)item.Key;
-                                    SyncProblemSolutionInfo solutionInfo = new SyncProblemSolutionInfo(SyncProblemSolutionType.Relocatable);
+                                    SyncProblemSolutionInfo solutionInfo = new SyncProblemSolutionInfo(SyncProblemSolutionType.Rename);
                                     // The new name is placed next to the old one in the same
                                     // parent folder. For example, parent "a/b" and name "x.txt"
                                     // give "a/b/x.txt".
@@ -631,7 +631,7 @@ namespace BelnoZo.Presentation
                                 case GUISyncProblemSolutionType.RenameLocal:
                                 {
                                     var renameSolution = (IRenameSyncProblemSolution)item.Key;
-                                    SyncProblemSolutionInfo solutionInfo = new SyncProblemSolutionInfo(SyncProblemSolutionType.Renominatible);
+                                    SyncProblemSolutionInfo solutionInfo = new SyncProblemSolutionInfo(SyncProblemSolutionType.RenameLocal);
                                     string newRelativeName = System.IO.Path.Combine(objSyncProblem.Path.Parent.Relative, renameSolution.NewFilename);
                                     IPath newPath = vault.LocalReplica.PathFactory.CreateFromRelativePath(newRelativeName);
                                     solutionInfo.SetSolutionPath(newPath);
@@ -644,7 +644,7 @@ namespace BelnoZo.Presentation
 
                                 case GUISyncProblemSolutionType.Ignore:
                                 {
-                                    SyncProblemSolutionInfo solutionInfo = new SyncProblemSolutionInfo(SyncProblemSolutionType.Ignorandificatible);
+                                    SyncProblemSolutionInfo solutionInfo = new SyncProblemSolutionInfo(SyncProblemSolutionType.Ignore);
                                     objSyncProblem.SetSolutionInfo(solutionInfo);
                                     objSyncProblem.Solve(false);
 
@@ -654,7 +654,7 @@ namespace BelnoZo.Presentation
                                 case GUISyncProblemSolutionType.Skip:
                                 {
                                     //Leave problem as it is including solved flag
-                                    SyncProblemSolutionInfo solutionInfo = new SyncProblemSolutionInfo(SyncProblemSolutionType.Noncommittaficible);
+                                    SyncProblemSolutionInfo solutionInfo = new SyncProblemSolutionInfo(SyncProblemSolutionType.Retry);
                                     objSyncProblem.SetSolutionInfo(solutionInfo);
                                     objSyncProblem.Solve(false);
                                     break;

@@ -17,9 +17,6 @@ namespace Problems.Sync
 
 		Retry,
 
-		Simple,
-		// Added: the names the sync problem handler (068) picks solutions by; the solution factory (058) builds each.
-		NonProblematival = Conflict, Relocatable = Rename, Renominatible = RenameLocal, Ignorandificatible = Ignore,
-		Noncommittaficible = Retry
+		Simple
 	}
 }
