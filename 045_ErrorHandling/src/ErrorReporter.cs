@@ -356,7 +356,7 @@ namespace ErrorHandling
         UNISON_DANGER_README = Unison_DangerReadme, UNISON_GARBLED_LINE = Unison_GarbledLine,
         UNISON_NO_SUCH_FILE = Unison_NoSuchFile, UNISON_NO_SUCH_FILE_OR_DIRECTORY = Unison_NoSuchFile,
         UNISON_ERROR_IN_GET_LOGCH = Unison_LogError, UNISON_PATH_NOT_VALID = Unison_PathNotValid,
-        PERMISSION_DENIED = Unison_PermissionDenied, UNISON_Synchroniq_Archives_failed = Unison_ArchiveInconsistentState,
+        PERMISSION_DENIED = Unison_PermissionDenied,
         UNISON_COMMIT_LOG_ERROR = Unison_ErrorWritingCommitLog, UNISON_FILENAME_NOT_ALLOWED_ON_CILENT = Unison_UnixFileNameNotAllowedInWindows,
         UNISON_FILENAME_NOT_ALLOWED_UNDER_WINDOWS = Unison_FileNameNotAllowedUnderWindows, UNISON_FILENAME_NOT_UTF_8 = Unison_FileNameNotUnicode,
         UNISON_ARCHIVE_DAMAGED = Unison_ArchiveDamaged, UNISON_CORRUPT_ARCHIVE = Unison_ArchiveDamaged, VIRUS_DETECTED = Unison_VirusDetected,

@@ -19,7 +19,7 @@ namespace BelnoZo.Business.Syncing.UnisonHandlers
         /// </summary>
         protected override void execute(IHandlerCallback pHandlerCallback, string pInfo = "")
         {
-            pHandlerCallback.onErrorReport(LogCode.UNISON_Synchroniq_Archives_failed,
+            pHandlerCallback.onErrorReport(LogCode.Unison_ArchiveInconsistentState,
                 $"Unison reported: \"Fatal error: Warning: inconsistent state.\" for. A new full sync will be scheduled after sync completion.");
             pHandlerCallback.requestArchiveRemoval();
         }
