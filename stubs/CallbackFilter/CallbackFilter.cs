@@ -1,5 +1,5 @@
 // Stand-in for CbFlt.CallbackFilter of the CallbackFilter library (EldoS/nsoftware, not served by any registry): only
-// the driver install/uninstall members 095_InstallSolFS calls and the filter/rule members 078's CallbackfilterWrapper
+// the driver install/uninstall members InstallSolFS calls and the filter/rule members 078's CallbackfilterWrapper
 // calls. It is no driver: there is no filter driver on this system, so an install is refused with the request in the
 // message, uninstall answers that nothing is installed, and attaching the filter fails. Access rules are kept per mask
 // in memory (added flags are joined, deleted flags removed; a rule without flags is an allow rule) and enforce nothing.

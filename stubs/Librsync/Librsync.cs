@@ -1,5 +1,5 @@
 // Stand-in for librsync.net's Librsync class (package not served): ComputeSignature, ComputeDelta and ApplyDelta
-// as 005_DeltaSync calls them. Written from those callers with its own byte layout (not librsync's):
+// as DeltaSync calls them. Written from those callers with its own byte layout (not librsync's):
 //   signature = magic, block length, strong sum length, old length, then per block: weak sum, strong sum (Blake2b);
 //   delta     = delta magic, then commands: 1 = literal (length, bytes), 2 = copy (old offset, length), 0 = end.
 using System;

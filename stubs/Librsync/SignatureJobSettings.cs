@@ -1,4 +1,4 @@
-// Stand-in for librsync.net's SignatureJobSettings and MagicNumber (package not served): only what 005_DeltaSync sets.
+// Stand-in for librsync.net's SignatureJobSettings and MagicNumber (package not served): only what DeltaSync sets.
 namespace librsync.net
 {
     /// <summary>Kind of strong sum a signature uses; 005 only asks for Blake2.</summary>

@@ -1,5 +1,5 @@
 // Stand-in for SolFSDrv.SolFSStorage of the SolFS library (EldoS/nsoftware, not served by any registry): only the
-// driver install/uninstall members 075_InstallSolFSV5 calls. It is no driver: there is no SolFS kernel driver on this
+// driver install/uninstall members InstallSolFSV5 calls. It is no driver: there is no SolFS kernel driver on this
 // system, so an install is refused with the request in the message, and uninstall answers that nothing is installed.
 using System;
 using System.IO;
