@@ -71,7 +71,7 @@ namespace IO.filesystem.windows.Watcher
                 if (reties == MaxRetriesOnError)
                 {
                     Singleton<ErrorReportManager>.Instance.Report(
-                        2001,
+                        (int)LogCode.FSW_FailedToStart,
                         $"Enableling windows filesysten watcher failed after {MaxRetriesOnError} tries",
                         ex);
 
@@ -134,19 +134,19 @@ namespace IO.filesystem.windows.Watcher
                         SendChange(new FilesystemEvent(WindowsPath.CreateFromRelativePath(rootPath.Absolute, relPath), FilesystemEventType.DataUpdated));
                         break;
                     default:
-                        Singleton<ErrorReportManager>.Instance.Report(2000,
+                        Singleton<ErrorReportManager>.Instance.Report((int)LogCode.FileSystemWatcher,
                             $"An unknown file action occurred on the file \"{relPath}\"", null);
 
-                        OnError(2000, $"An unknown file action occurred on the file \"{relPath}\"");
+                        OnError((int)LogCode.FileSystemWatcher, $"An unknown file action occurred on the file \"{relPath}\"");
                         break;
                 }
             }
             catch (Exception ex)
             {
-                Singleton<ErrorReportManager>.Instance.Report(2000,
+                Singleton<ErrorReportManager>.Instance.Report((int)LogCode.FileSystemWatcher,
                     $"An error occurred on the file \"{e.Name}\"", ex);
 
-                OnError(2000, $"An error occurred on the file \"{e.Name}\"", ex);
+                OnError((int)LogCode.FileSystemWatcher, $"An error occurred on the file \"{e.Name}\"", ex);
             }
         }
 
@@ -208,10 +208,10 @@ namespace IO.filesystem.windows.Watcher
             }
             catch (Exception ex)
             {
-                Singleton<ErrorReportManager>.Instance.Report(2000,
+                Singleton<ErrorReportManager>.Instance.Report((int)LogCode.FileSystemWatcher,
                     $"Error occurred while detecting renamed file.", ex);
 
-                OnError(2000, $"Error occurred while detecting renamed file.");
+                OnError((int)LogCode.FileSystemWatcher, $"Error occurred while detecting renamed file.");
             }
         }
 
@@ -220,10 +220,10 @@ namespace IO.filesystem.windows.Watcher
         /// </summary>
         private void HandleError(object sender, System.IO.ErrorEventArgs e)
         {
-            Singleton<ErrorReportManager>.Instance.Report(2002,
+            Singleton<ErrorReportManager>.Instance.Report((int)LogCode.FSW_BufferOverflow,
                 "An error occurred in the FileSystemWatcher. Probably just too many files changed. A fullSync will be scheduled.", e.GetException());
 
-            OnError(2002, "An error occurred in the FileSystemWatcher. Probably just too many files changed. A fullSync will be scheduled.");
+            OnError((int)LogCode.FSW_BufferOverflow, "An error occurred in the FileSystemWatcher. Probably just too many files changed. A fullSync will be scheduled.");
         }
 
         public void Start()
