@@ -106,7 +106,7 @@ namespace IO.filesystem.unix.mac.Watcher
 									} catch (Exception ex) {
 										Singleton<ErrorReportManager>.Instance.Report (2004, "Exception in FSEvents runloop for " + rootPath.Absolute + ".", ex);
 										log.Error ("Exception in FSEvents runloop for " + rootPath.Absolute + ".", ex);
-										OnError (2000, "Exception in FSEvents runloop for " + rootPath.Absolute + ".", ex);
+										OnError ((int)LogCode.FileSystemWatcher, "Exception in FSEvents runloop for " + rootPath.Absolute + ".", ex);
 									}
 								}
 
@@ -129,7 +129,7 @@ namespace IO.filesystem.unix.mac.Watcher
 				// Retries recursively with a growing delay: retry 0 waits 100 ms, retry 10 waits
 				// 600 ms. Reaching MaxRetriesOnError only logs, so the stream field may stay null.
 				if (reties == this.MaxRetriesOnError) {
-					Singleton<ErrorReportManager>.Instance.Report (2001, String.Format ("Enableling windows filesysten watcher failed after {0} tries", MaxRetriesOnError), ex);
+					Singleton<ErrorReportManager>.Instance.Report ((int)LogCode.FSW_FailedToStart, String.Format ("Enableling windows filesysten watcher failed after {0} tries", MaxRetriesOnError), ex);
 					log.Fatal (String.Format ("Enableling windows filesysten watcher failed after {0} tries", MaxRetriesOnError), ex);
 				} else {
 					log.Debug (String.Format ("Enableling windows filesysten watcher failed retry for {0} time(s)", reties), ex);
@@ -192,8 +192,8 @@ namespace IO.filesystem.unix.mac.Watcher
 		/// <param name="e">Arguments</param>
 		private void HandleError (object sender, System.IO.ErrorEventArgs e)
 		{
-			Singleton<ErrorReportManager>.Instance.Report (2002, "An error occurred in the FileSystemWatcher. Probably just too many files changed. A fullSync will be scheduled.", e.GetException ());
-			OnError (2002, "An error occurred in the FileSystemWatcher. Probably just too many files changed. A fullSync will be scheduled.");
+			Singleton<ErrorReportManager>.Instance.Report ((int)LogCode.FSW_BufferOverflow, "An error occurred in the FileSystemWatcher. Probably just too many files changed. A fullSync will be scheduled.", e.GetException ());
+			OnError ((int)LogCode.FSW_BufferOverflow, "An error occurred in the FileSystemWatcher. Probably just too many files changed. A fullSync will be scheduled.");
 		}
 
 		/// <summary>
@@ -262,14 +262,14 @@ namespace IO.filesystem.unix.mac.Watcher
                     catch (Exception broadEx)
                     {
                         log.Error("Exception occurred while creating ReplicaEvent for FilesystemEvent from path :" + logPath + ". ", broadEx);
-                        OnError(2000, "Exception occurred while creating ReplicaEvent for FilesystemEvent from path :" + logPath + ". ", broadEx);
+                        OnError((int)LogCode.FileSystemWatcher, "Exception occurred while creating ReplicaEvent for FilesystemEvent from path :" + logPath + ". ", broadEx);
                     }
                 }
             }
             catch (Exception ex)
             {
                 log.Error("Exception occurred when receiving events. Reporting Error.", ex);
-                OnError(2000, "Exception occurred when receiving events. Reporting Error.", ex);
+                OnError((int)LogCode.FileSystemWatcher, "Exception occurred when receiving events. Reporting Error.", ex);
             }
         }
 
