@@ -99,8 +99,7 @@ namespace Client.Settings
         {
             get
             {
-                var value = new Uri("https://" + HostName + "/ctrller/api.php");
-                return value;
+                return new Uri("https://" + HostName + "/ctrller/api.php");
             }
         }
 
