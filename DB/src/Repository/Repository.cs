@@ -94,8 +94,7 @@ namespace DB.Repository
         public virtual Boolean IsTracked(T entity)
         {
             // Compares by reference, so an equal copy of a tracked entity reports false.
-            var lPoppedEntity = Context.Set<T>().Local.Any(e => e == entity);
-            return lPoppedEntity;
+            return Context.Set<T>().Local.Any(e => e == entity);
         }
 
         public virtual void TryTracking(T entity)
