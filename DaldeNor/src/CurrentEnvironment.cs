@@ -249,14 +249,12 @@ namespace DaldeNor
             {
                 try
                 {
-                    string versions = GetDotNetVersions(GetDotNetInstallationPath());
-                    return versions;
+                    return GetDotNetVersions(GetDotNetInstallationPath());
                 }
                 catch (Exception exception)
                 {
-                    string errorMessage = "Error occurred while detecting frameworks: " +
-                                          exception.Message + Environment.NewLine + exception.StackTrace;
-                    return errorMessage;
+                    return "Error occurred while detecting frameworks: " +
+                           exception.Message + Environment.NewLine + exception.StackTrace;
                 }
             }
         }
