@@ -182,8 +182,7 @@ namespace DeltaSync.DornevioFile
             {
                 // The queued pieces are joined in the order they were added, then the queue is
                 // cleared. If the write throws, the queue is kept for the next Flush.
-                var result = this._LinesToAppend.Aggregate(string.Empty, (current, next) => current + next);
-                sw.Write(result);
+                sw.Write(this._LinesToAppend.Aggregate(string.Empty, (current, next) => current + next));
 
                 _LinesToAppend.Clear();
             }

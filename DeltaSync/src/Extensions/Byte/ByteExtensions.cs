@@ -22,8 +22,7 @@ namespace DeltaSync.Extensions.Byte
         {
             // BitConverter gives "0A-FF"; removing the dashes leaves "0AFF", two uppercase hex
             // digits per byte.
-            var hex = BitConverter.ToString(bytes).Replace("-", string.Empty);
-            return hex;
+            return BitConverter.ToString(bytes).Replace("-", string.Empty);
         }
 
         public static String ToSeparatedBitString(this byte[] bytes)
