@@ -72,8 +72,7 @@ namespace Encryption.OS.Win
                 }
 
                 // Malformed base64 throws here and is rewrapped below.
-                byte[] tmp = Convert.FromBase64String( pBase64CipherText );
-                byte[] data = decrypt( tmp );
+                byte[] data = decrypt( Convert.FromBase64String( pBase64CipherText ) );
 
                 return ( UnicodeEncoding.Unicode.GetString( data ));
             }
