@@ -44,8 +44,7 @@ namespace IO.Filesystem.Locking
 
         public bool TryGetLock(string key, string relativePath, out ILockedPath lockPath)
         {
-            bool result = lockedPaths.TryGetValue(new Tuple<string, string>(key, relativePath), out lockPath);
-            return result;
+            return lockedPaths.TryGetValue(new Tuple<string, string>(key, relativePath), out lockPath);
         }
 
         /// <summary>
@@ -54,8 +53,7 @@ namespace IO.Filesystem.Locking
         /// </summary>
         public bool TryAddLock(string key, string relativePath, ILockedPath lockPath)
         {
-            bool result = lockedPaths.TryAdd(new Tuple<string, string>(key, relativePath), lockPath);
-            return result;
+            return lockedPaths.TryAdd(new Tuple<string, string>(key, relativePath), lockPath);
         }
 
         /// <summary>
@@ -63,8 +61,7 @@ namespace IO.Filesystem.Locking
         /// </summary>
         public bool TryRemoveLock(string key, string relativePath, out ILockedPath lockPath)
         {
-            bool result = lockedPaths.TryRemove(new Tuple<string, string>(key, relativePath), out lockPath);
-            return result;
+            return lockedPaths.TryRemove(new Tuple<string, string>(key, relativePath), out lockPath);
         }
     }
 }
