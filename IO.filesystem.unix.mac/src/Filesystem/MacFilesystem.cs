@@ -111,8 +111,7 @@ namespace IO.filesystem.unix.mac.Filesystem
 
 						process.WaitForExit();
 					}
-					int result = int.Parse(output);
-					return 100 - result;
+					return 100 - int.Parse(output);
 				}
 
 				return 101;
