@@ -126,8 +126,7 @@ namespace SendMessageUtilities.WinForms {
 			Byte[] lparray = new Byte[cdata.cbData.ToInt32()]                                                          ;
 			Marshal.Copy(cdata.lpData,lparray,0,cdata.cbData.ToInt32())                                                ;
 			// Decoded as UTF-16, matching the sender's StringToHGlobalUni.
-			string lpstring = Encoding.Unicode.GetString(lparray)                                                      ;
-			return lpstring                                                                                            ;
+			return Encoding.Unicode.GetString(lparray)                                                                 ;
 		}
 		#endregion protected
 	}
