@@ -78,8 +78,7 @@ namespace ShellExtension.ContextMenu {
 		/// Opened read-only, so the menu only reads state the client writes.
 		/// </summary>
 		protected SqliteConnection CreateConnection() {
-			var connection = new SqliteConnection { ConnectionString = new SqliteConnectionStringBuilder { DataSource = DataSource, Mode = SqliteOpenMode.ReadOnly }.ConnectionString };
-			return connection;
+			return new SqliteConnection { ConnectionString = new SqliteConnectionStringBuilder { DataSource = DataSource, Mode = SqliteOpenMode.ReadOnly }.ConnectionString };
 		}
 
 		protected void CreateDirectory_Click(object sender, EventArgs e) {
