@@ -168,8 +168,7 @@ namespace Sync.Replica
                 }
             }
 
-            INodeEvent nodeEvent = new NodeEvent(nodeInfo, eventType, SyncPathType.AbsoluteLocal, pReplicaEvent.IsRenameCandidate, toDelete);
-            return nodeEvent;
+            return new NodeEvent(nodeInfo, eventType, SyncPathType.AbsoluteLocal, pReplicaEvent.IsRenameCandidate, toDelete);
         }
 
         private bool TryGetNodeFromFilesystem(IReplicaEvent pReplicaEvent, out INodeInfo node)

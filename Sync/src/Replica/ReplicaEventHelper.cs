@@ -410,8 +410,7 @@ namespace Sync.Replica
             {
                 if (pProccessedEvents.ContainsKey(pReplicaEvent.Path.Relative))
                 {
-                    var node = pProccessedEvents[pReplicaEvent.Path.Relative].GetNodeType();
-                    return node;
+                    return pProccessedEvents[pReplicaEvent.Path.Relative].GetNodeType();
                 }
                 if (this._Replica.TryGetNode(pReplicaEvent.Path, out var pNode))
                 {
@@ -434,8 +433,7 @@ namespace Sync.Replica
             notFound = true;
             if (pProccessedEvents.ContainsKey(pReplicaEvent.Path.Relative))
             {
-                var node = pProccessedEvents[pReplicaEvent.Path.Relative].GetNodeType();
-                return node;
+                return pProccessedEvents[pReplicaEvent.Path.Relative].GetNodeType();
             }
             if (this._Replica.TryGetNode(pReplicaEvent.Path, out var nodeFromArchive))
             {
