@@ -116,8 +116,7 @@ namespace SyncLib.Client.Indexing
                                 // Event entries keep node, sync path, event type and
                                 // rename-candidate data so the event can be rebuilt exactly on
                                 // reload.
-                                IndexPath o = new IndexPath(evnt.Path, evnt.EventType, evnt.IsRenameCandidate);
-                                toIndexPaths.Add(o);
+                                toIndexPaths.Add(new IndexPath(evnt.Path, evnt.EventType, evnt.IsRenameCandidate));
                             });
                         }
                         break;
