@@ -215,9 +215,8 @@ namespace SyncLib.Client.Syncing
 
         private Dictionary<string, DB.Models.Event> ConvertToDictionaryByPathKey(List<DB.Models.Event> pEvents)
         {
-            var eventsDictionary = pEvents.GroupBy(e => RelativePathCompare.Trim(e.PathKey))
-                                          .ToDictionary(k => k.Key, v => v.Last());
-            return eventsDictionary;
+            return pEvents.GroupBy(e => RelativePathCompare.Trim(e.PathKey))
+                          .ToDictionary(k => k.Key, v => v.Last());
         }
 
 

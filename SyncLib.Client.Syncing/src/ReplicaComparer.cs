@@ -104,8 +104,7 @@ namespace SyncLib.Client.Syncing
 
             // Direct changes come first; recursive changes for the same PathKey were already
             // dropped, so each path appears once.
-            var newCompareEvents = comparedEvents.Concat(recursiveChanges).ToList();
-            return newCompareEvents;
+            return comparedEvents.Concat(recursiveChanges).ToList();
         }
 
         /// <summary>

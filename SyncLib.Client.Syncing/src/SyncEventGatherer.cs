@@ -94,8 +94,7 @@ namespace SyncLib.Client.Syncing
             try
             {
                 IsGathering = true;
-                var result = this.GetEventsForAllNodeInPath(path);  
-                return result;
+                return this.GetEventsForAllNodeInPath(path);
             }
             catch
             {
@@ -116,8 +115,7 @@ namespace SyncLib.Client.Syncing
             try
             {
                 IsGathering = true;
-                var result = GetChangesAsEventsFromPath(path);
-                return result;
+                return GetChangesAsEventsFromPath(path);
             }
             catch
             {
