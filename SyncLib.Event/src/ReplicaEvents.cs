@@ -643,8 +643,7 @@ namespace SyncLib.Event
 
                 // Reads do not call Complete and do not catch errors, so exceptions reach the
                 // caller unwrapped.
-                var result = uow.Events.GetByPath(relativePath);
-                return result;
+                return uow.Events.GetByPath(relativePath);
             }
         }
 
@@ -653,8 +652,7 @@ namespace SyncLib.Event
             var uow = GetPersistentUnitOfWork();
             using (continuousDatabaseConnection == null ? uow : null)
             {
-                var result = uow.Events.GetAll().ToList();
-                return result;
+                return uow.Events.GetAll().ToList();
             }
         }
 
@@ -663,8 +661,7 @@ namespace SyncLib.Event
             var uow = GetPersistentUnitOfWork();
             using (continuousDatabaseConnection == null ? uow : null)
             {
-                var results = uow.Events.GetAllByPath(relativePath);
-                return results;
+                return uow.Events.GetAllByPath(relativePath);
             }
         }
 
@@ -673,8 +670,7 @@ namespace SyncLib.Event
             var uow = GetPersistentUnitOfWork();
             using (continuousDatabaseConnection == null ? uow : null)
             {
-                var results = uow.Events.GetAllByPathKey(pathKey);
-                return results;
+                return uow.Events.GetAllByPathKey(pathKey);
             }
         }
 
@@ -785,8 +781,7 @@ namespace SyncLib.Event
             var uow = GetPersistentUnitOfWork();
             using (continuousDatabaseConnection == null ? uow : null)
             {
-                var events = uow.Events.Count();
-                return events;
+                return uow.Events.Count();
             }
 
         }
@@ -795,8 +790,7 @@ namespace SyncLib.Event
             var uow = GetPersistentUnitOfWork();
             using (continuousDatabaseConnection == null ? uow : null)
             {
-                var evnts = uow.Events.Count(predicate);
-                return evnts;
+                return uow.Events.Count(predicate);
             }
         }
 
