@@ -56,8 +56,7 @@ namespace Utilities
                 Type[] aTypes = objAssembly.GetTypes();
 
                 Type T = objAssembly.GetType( pAssInfo.ClassName, true /* THROW ON ERROR! */ );
-                I objObject = (I) Activator.CreateInstance( T );
-                return objObject;
+                return (I) Activator.CreateInstance( T );
             }
             catch( Exception ex )
             {

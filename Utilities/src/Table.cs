@@ -673,8 +673,7 @@ namespace Utilities
 		{
 			// Where is appended as raw SQL. Values belong in args and are referenced as @0, @1,
 			// ... For shared tables, Where sees the joined columns.
-			var list = getDataList(objConnection, 5, getSelectStatement() + " WHERE " + Where, args);
-            return list;
+			return getDataList(objConnection, 5, getSelectStatement() + " WHERE " + Where, args);
 		}
 
 		/// <summary>
@@ -751,8 +750,7 @@ namespace Utilities
 				{
 					try
 					{
-						var result = getByID(objConnection, ID);
-						return result;
+						return getByID(objConnection, ID);
 					}
 					catch (Exception)
 					{
@@ -789,8 +787,7 @@ namespace Utilities
 		/// <returns>A list of dictionaries with the keys as column names</returns>
 		public List<Dictionary<string, string>> getAll()
 		{
-			var list = getDataList(5, getSelectStatement());
-			return list;
+			return getDataList(5, getSelectStatement());
 		}
 
 		/// <summary>
