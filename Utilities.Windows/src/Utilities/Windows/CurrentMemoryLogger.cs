@@ -41,8 +41,7 @@ namespace Utilities.Windows
                 {
                     if (oItem.Name == "MemoryAppender")
                     {
-                        MemoryAppender oMemoryAppender = (MemoryAppender)oItem;
-                        return oMemoryAppender;
+                        return (MemoryAppender)oItem;
                     }
                 }
             }

@@ -88,8 +88,7 @@ namespace Utilities.Windows
                 var bytes = new byte[copyData.cbData.ToInt64()];
                 Marshal.Copy(copyData.lpData, bytes, 0, (int)copyData.cbData);
 
-                var returnValue = System.Text.Encoding.Unicode.GetString(bytes);
-                return returnValue;
+                return System.Text.Encoding.Unicode.GetString(bytes);
             }
             catch
             {
