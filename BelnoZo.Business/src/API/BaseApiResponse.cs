@@ -33,7 +33,7 @@ namespace BelnoZo.Business.API
         {
             get
             {
-                return (Status == 1);
+                return (Status == (int)ApiStatusCode.ApiSuccess);
             }
         }
 

@@ -191,7 +191,7 @@ namespace BelnoZo.Business.API
         {
             // Status 4004 with a known account triggers a fresh logon and a full resend; any other
             // failure goes straight to the base handler.
-            if (pResponse.Success == false && pResponse.Status == 4004 && _objAccount != null)
+            if (pResponse.Success == false && pResponse.Status == (int)ApiStatusCode.ApiError_NotLoggedIn && _objAccount != null)
             {
                 
                 var logonTask = _objAccount.AuthMethod == Accounts.AuthMethod.SAML

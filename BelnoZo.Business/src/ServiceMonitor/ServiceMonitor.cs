@@ -146,7 +146,7 @@ namespace BelnoZo.Business.ServiceMonitor
             {
                 // Status 3801 is the code the response handler maps to Service.All Unavailable, so
                 // with no network the server is marked down without sending.
-                ApiMsgHandledEventArgs<GetServiceStatusApiResponse> objArgs = new ApiMsgHandledEventArgs<GetServiceStatusApiResponse>(new GetServiceStatusApiResponse(3801, "The server is unreachable, or a server error has occurred. Please check your internet connection, and try again later."));
+                ApiMsgHandledEventArgs<GetServiceStatusApiResponse> objArgs = new ApiMsgHandledEventArgs<GetServiceStatusApiResponse>(new GetServiceStatusApiResponse((int)ApiStatusCode.ApiError_ServerUnreachable, "The server is unreachable, or a server error has occurred. Please check your internet connection, and try again later."));
                 GetServiceStatusApiTask_OnApiMsgHandled(objGetServiceStatusApiTask, objArgs);
                 return;
             }
@@ -216,7 +216,7 @@ namespace BelnoZo.Business.ServiceMonitor
             else
             {
                 dicInitializedServices = new Dictionary<Service, Dictionary<string, string>>();
-                if (e.Response.Status == 3801)
+                if (e.Response.Status == (int)ApiStatusCode.ApiError_ServerUnreachable)
                 {
                     Dictionary<string, string> objInitializedSingleService = new Dictionary<string, string>();
                     objInitializedSingleService.Add("Type", Service.All.ToString("G"));

@@ -44,7 +44,7 @@ namespace BelnoZo.Business.API.ApiResponses
 
                 // A missing or non-integer status keeps the default of 1, so an envelope without a
                 // status is read as success.
-                if (jsonResponse.Status != 1)
+                if (jsonResponse.Status != (int)ApiStatusCode.ApiSuccess)
                 {
                     return jsonResponse;
                 }
@@ -175,7 +175,7 @@ namespace BelnoZo.Business.API.ApiResponses
             }
         }
 
-        public int Status { get; private set; } = 1;
+        public int Status { get; private set; } = (int)ApiStatusCode.ApiSuccess;
 
         public string Message { get; private set; } = string.Empty;
 

@@ -27,7 +27,7 @@ namespace BelnoZo.Business.API.ApiResponses
 
         // Parse either XML or JSON
         public GetClientSettingsApiResponse(string response)
-            : base(1, string.Empty)
+            : base((int)ApiStatusCode.ApiSuccess, string.Empty)
         {
             Settings = new Dictionary<string, string>();
 
