@@ -124,8 +124,8 @@ namespace BelnoZo.Presentation
                     else
                     {
                         objAcc.PasswordExpired = e.Response.Status == 4302;
-                        objAcc.InvalidTwoFactorCode = e.Response.Status == 4306;
-                        objAcc.MissingTwoFactorSecret = e.Response.Status == 4305;
+                        objAcc.InvalidTwoFactorCode = e.Response.Status == (int)ApiStatusCode.ApiError_InvalidTwoFactorCode;
+                        objAcc.MissingTwoFactorSecret = e.Response.Status == (int)ApiStatusCode.ApiError_TwoFactorSecret;
 
                         if (AccountInValidLogOnEvent != null)
                         {
@@ -163,7 +163,7 @@ namespace BelnoZo.Presentation
 			                    }
 			                    else
 			                    {
-				                    if (response.Status == 4287)
+				                    if (response.Status == (int)ApiStatusCode.ApiError_InvalidAuthMethod)
 				                    {
 					                    if (AccountInValidLogOnEvent != null)
 					                    {
@@ -518,7 +518,7 @@ namespace BelnoZo.Presentation
         {
             _logoutApiTask.OnApiMsgHandled -= _logoutApiTask_OnApiMsgHandled;
 
-            if (!e.Response.Success && e.Response.Status != 4004)
+            if (!e.Response.Success && e.Response.Status != (int)ApiStatusCode.ApiError_NotLoggedIn)
             {
                 log.Error("Logout returned unexpected result: " + e.Response.Message);
             }

@@ -236,7 +236,7 @@ namespace BelnoZo.Presentation
                          e.Response.Success);
 
                 // Status 4004 logs the account off instead of retrying.
-                if (e.Response.Status == 4004)
+                if (e.Response.Status == (int)ApiStatusCode.ApiError_NotLoggedIn)
                 {
                     var at = AccountTask.getInstance();
                     at.logoffAccount(pAccount, true);

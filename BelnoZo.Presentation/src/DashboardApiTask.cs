@@ -100,7 +100,7 @@ namespace BelnoZo.Presentation
 
             // Starts as the unknown-task error (1005), so a Task matching none of the branches
             // below answers with that error instead of null.
-            IDashboardApiResponse oResponse = new ErrorDashboardApiResponse(pRequest.RequestId, 1005, string.Format("Unknown Task {0} Requested", pRequest.Task));
+            IDashboardApiResponse oResponse = new ErrorDashboardApiResponse(pRequest.RequestId, ApiStatusCode.ApiError_InvalidTask, string.Format("Unknown Task {0} Requested", pRequest.Task));
             try
             {
                 if (pRequest.Task.Equals("GetActiveFileservers"))
@@ -132,7 +132,7 @@ namespace BelnoZo.Presentation
             {
                 // Any exception from a handler turns into a generic 999 error; the details go only
                 // to the error report, not to the dashboard.
-                oResponse = new ErrorDashboardApiResponse(pRequest.RequestId, 999, "An error occurred while responding to the Request.");
+                oResponse = new ErrorDashboardApiResponse(pRequest.RequestId, ApiStatusCode.ApiError_Exception, "An error occurred while responding to the Request.");
                 DaldeNor.Singleton<ErrorReportManager>.Instance.Report(LogCode.DashboardApiGuiError, string.Format("An error occurred while responding to a DashboardApiRequest with Task {0}", pRequest.Task), ex);
             }
             return oResponse;
@@ -178,10 +178,10 @@ namespace BelnoZo.Presentation
                 }
                 else
                 {
-                    return new ErrorDashboardApiResponse(pRequest.RequestId, 2001, "No Account found that can send priderias for this fileserver.");
+                    return new ErrorDashboardApiResponse(pRequest.RequestId, ApiStatusCode.ApiError_AccountNotFound, "No Account found that can send priderias for this fileserver.");
                 }
             }
-            return new ErrorDashboardApiResponse(pRequest.RequestId, 2002, "The Fileserver was not found in the client.");
+            return new ErrorDashboardApiResponse(pRequest.RequestId, ApiStatusCode.ApiError_FileserverNotFound, "The Fileserver was not found in the client.");
         }
 
         private static void GetPrideRiaTask_OnApiMsgHandled(object sender, ApiMsgHandledEventArgs<GetPrideRiaApiResponse> e)
@@ -282,7 +282,7 @@ namespace BelnoZo.Presentation
 
 			if (lobjWorkspace == null)
 			{
-				return new ErrorDashboardApiResponse(pRequest.RequestId, (ApiStatusCode)2002, "Fileserver not found.");
+				return new ErrorDashboardApiResponse(pRequest.RequestId, ApiStatusCode.ApiError_FileserverNotFound, "Fileserver not found.");
 			}
 
 			try
@@ -304,7 +304,7 @@ namespace BelnoZo.Presentation
 				string strError = "Failed to remove an ignore for pattern " + strPattern + " on workspace: [" + lobjWorkspace.Name + "]: " + lobjWorkspace.Label + " --> " + ex.Message;
 				log?.Error("Failed to remove an ignore for pattern " + strPattern + " on workspace: [" + lobjWorkspace.Name + "]: " + lobjWorkspace.Label + ".", ex);
 
-				return new ErrorDashboardApiResponse(pRequest.RequestId, (ApiStatusCode)999, strError);
+				return new ErrorDashboardApiResponse(pRequest.RequestId, ApiStatusCode.ApiError_Exception, strError);
 			}
 			return new SuccessDashboardApiResponse(pRequest.RequestId);
 		}
@@ -336,7 +336,7 @@ namespace BelnoZo.Presentation
 
 			if (lobjWorkspace == null)
 			{
-				return new ErrorDashboardApiResponse(pRequest.RequestId, (ApiStatusCode)2002, "Fileserver not found.");
+				return new ErrorDashboardApiResponse(pRequest.RequestId, ApiStatusCode.ApiError_FileserverNotFound, "Fileserver not found.");
 			}
 
 			try
@@ -403,7 +403,7 @@ namespace BelnoZo.Presentation
 
 			if (lobjWorkspace == null)
 			{
-				return new ErrorDashboardApiResponse(pRequest.RequestId, (ApiStatusCode)2002, "Fileserver not found.");
+				return new ErrorDashboardApiResponse(pRequest.RequestId, ApiStatusCode.ApiError_FileserverNotFound, "Fileserver not found.");
 			}
 			try
 			{
@@ -420,7 +420,7 @@ namespace BelnoZo.Presentation
 			{
 				string strError = "Failed to add an ignore for pattern " + strPattern + " on workspace: [" + lobjWorkspace.Name + "]: " + lobjWorkspace.Label + " --> " + ex.Message;
 				log?.Error("Failed to add an ignore for pattern " + strPattern + " on workspace: [" + lobjWorkspace.Name + "]: " + lobjWorkspace.Label + ".", ex);
-				return new ErrorDashboardApiResponse(pRequest.RequestId, (ApiStatusCode)999, strError);
+				return new ErrorDashboardApiResponse(pRequest.RequestId, ApiStatusCode.ApiError_Exception, strError);
 			}
 			return new SuccessDashboardApiResponse(pRequest.RequestId);
 		}
@@ -446,7 +446,7 @@ namespace BelnoZo.Presentation
 
             if (lobjWorkspace == null)
             {
-                return new ErrorDashboardApiResponse(pRequest.RequestId, (ApiStatusCode)2002, "Fileserver not found.");
+                return new ErrorDashboardApiResponse(pRequest.RequestId, ApiStatusCode.ApiError_FileserverNotFound, "Fileserver not found.");
             }
 
             // Only a Connected workspace is moved to SyncRequested; other states such as errors or
