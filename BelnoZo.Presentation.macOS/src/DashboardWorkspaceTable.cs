@@ -154,7 +154,7 @@ namespace BelnoZo.Presentation.macOS
 			mniContextProperties.Title=LocalizedStrings.Dashboard_mniContextProperties;
 
 			ProgressItem(mniContextOpen,dwm.OpenCommand);
-			mniContextOpen.State=0;
+			mniContextOpen.State=NSCellStateValue.Off;
 			ProgressItem(mniContextOpenWebInterface,dwm.OpenWebInterfaceCommand);
 			// The synced folder item is wired and added only when folder sync is allowed. The
 			// guard here and the one on AddItem further down must match.

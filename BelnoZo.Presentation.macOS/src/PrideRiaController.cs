@@ -252,12 +252,12 @@ namespace BelnoZo.Presentation.macOS
         {
             // Maps true to 1 (on) and false to 0 (off) in the checkbox state; GetAllowDownload
             // reads only state 1 as allowed.
-            allowDownloadingCheckBox.State = (NSCellStateValue) ((pAllowDownload == true) ? 1 : 0);
+            allowDownloadingCheckBox.State = (pAllowDownload == true) ? NSCellStateValue.On : NSCellStateValue.Off;
         }
 
         public bool GetAllowDownload()
         {
-            return (allowDownloadingCheckBox.State == (NSCellStateValue)1);
+            return (allowDownloadingCheckBox.State == NSCellStateValue.On);
         }
 
         public void SetEnableAllowDownload(bool pEnableAllowDownload)

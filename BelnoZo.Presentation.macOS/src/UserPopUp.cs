@@ -45,7 +45,7 @@ namespace BelnoZo.Presentation.macOS
             };
 			objPopup.AddButton(BelnoZo.Presentation.Interfaces.Properties.LocalizedStrings.btnOk);
 			objPopup.AddButton(BelnoZo.Presentation.Interfaces.Properties.LocalizedStrings.btnCancel);
-            return objPopup.RunModal() == 1000;
+            return objPopup.RunModal() == (int)NSAlertButtonReturn.First;
 		}
 
 		/// <summary>
