@@ -181,8 +181,7 @@ namespace BelnoZo.Business.DashboardApi
             }
             xmlBuilder.AppendFormat("</{0}>", _cstrFileserversTag);
 
-            string strXml = xmlBuilder.ToString();
-            return strXml;
+            return xmlBuilder.ToString();
         }
     }
 

@@ -91,8 +91,7 @@ namespace BelnoZo.Business.Pipe.PipeTasks
 
         private Pipe CreatePipe(BasePipeMsg pMsg)
         {
-            string strPipeUrl = GetPipeUrl(pMsg);
-            return new Pipe(strPipeUrl);
+            return new Pipe(GetPipeUrl(pMsg));
         }
         /// <summary>
         /// Every message goes to the same default URL. The message argument is not used.

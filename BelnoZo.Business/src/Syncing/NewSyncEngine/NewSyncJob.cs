@@ -1250,8 +1250,7 @@ namespace BelnoZo.Business.Syncing.NewSyncEngine
                 {
                     if (e is AggregateException)
                     {
-                        string message = ((AggregateException)e).LogFlatten();
-                        this._syncLog.Error(message);
+                        this._syncLog.Error(((AggregateException)e).LogFlatten());
                     }
 
                     log.Error("SyncReport failed: ", e);
