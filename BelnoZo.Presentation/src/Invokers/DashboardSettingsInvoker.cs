@@ -141,13 +141,11 @@ namespace BelnoZo.Presentation.Invokers
                 {
                     // Re-enters this getter on the GUI thread, where SwitchRequired is false and
                     // the control is read directly.
-                    bool res = runner.run(() => { return AutoSolveConflict; });
-                    return (res);
+                    return runner.run(() => { return AutoSolveConflict; });
                 }
                 else
                 {
-                    bool res = _objGuiInterface.AutoSolveConflict;
-                    return (res);
+                    return _objGuiInterface.AutoSolveConflict;
                 }
             }
         }
@@ -175,13 +173,11 @@ namespace BelnoZo.Presentation.Invokers
                 var runner = new TypeSafeThreadSwitcher<bool>(GuiSwitcher);
                 if (runner.SwitchRequired)
                 {
-                    var res = runner.run(() => { return AllowImportAsWebDrive; });
-                    return (res);
+                    return runner.run(() => { return AllowImportAsWebDrive; });
                 }
                 else
                 {
-                    var res = _objGuiInterface.AllowImportAsWebDrive;
-                    return (res);
+                    return _objGuiInterface.AllowImportAsWebDrive;
                 }
             }
         }
@@ -205,13 +201,11 @@ namespace BelnoZo.Presentation.Invokers
                 var runner = new TypeSafeThreadSwitcher<bool>(GuiSwitcher);
                 if (runner.SwitchRequired)
                 {
-                    bool res = runner.run(() => { return EnableBandwidthControl; });
-                    return (res);
+                    return runner.run(() => { return EnableBandwidthControl; });
                 }
                 else
                 {
-                    bool res = _objGuiInterface.EnableBandwidthControl;
-                    return (res);
+                    return _objGuiInterface.EnableBandwidthControl;
                 }
             }
         }
@@ -235,13 +229,11 @@ namespace BelnoZo.Presentation.Invokers
                 var runner = new TypeSafeThreadSwitcher<bool>(GuiSwitcher);
                 if (runner.SwitchRequired)
                 {
-                    bool res = runner.run(() => { return EnableBandwidthUpload; });
-                    return (res);
+                    return runner.run(() => { return EnableBandwidthUpload; });
                 }
                 else
                 {
-                    bool res = _objGuiInterface.EnableBandwidthUpload;
-                    return (res);
+                    return _objGuiInterface.EnableBandwidthUpload;
                 }
             }
         }
@@ -265,13 +257,11 @@ namespace BelnoZo.Presentation.Invokers
                 var runner = new TypeSafeThreadSwitcher<bool>(GuiSwitcher);
                 if (runner.SwitchRequired)
                 {
-                    bool res = runner.run(() => { return EnableBandwidthDownload; });
-                    return (res);
+                    return runner.run(() => { return EnableBandwidthDownload; });
                 }
                 else
                 {
-                    bool res = _objGuiInterface.EnableBandwidthDownload;
-                    return (res);
+                    return _objGuiInterface.EnableBandwidthDownload;
                 }
             }
         }
@@ -299,13 +289,11 @@ namespace BelnoZo.Presentation.Invokers
                 var runner = new TypeSafeThreadSwitcher<long>(GuiSwitcher);
                 if (runner.SwitchRequired)
                 {
-                    long res = runner.run(() => { return BandwidthUploadSpeedInBytesPerSecond; });
-                    return (res);
+                    return runner.run(() => { return BandwidthUploadSpeedInBytesPerSecond; });
                 }
                 else
                 {
-                    long res = _objGuiInterface.BandwidthUploadSpeedInBytesPerSecond;
-                    return (res);
+                    return _objGuiInterface.BandwidthUploadSpeedInBytesPerSecond;
                 }
             }
         }
@@ -333,13 +321,11 @@ namespace BelnoZo.Presentation.Invokers
                 var runner = new TypeSafeThreadSwitcher<long>(GuiSwitcher);
                 if (runner.SwitchRequired)
                 {
-                    long res = runner.run(() => { return BandwidthDownloadSpeedInBytesPerSecond; });
-                    return (res);
+                    return runner.run(() => { return BandwidthDownloadSpeedInBytesPerSecond; });
                 }
                 else
                 {
-                    long res = _objGuiInterface.BandwidthDownloadSpeedInBytesPerSecond;
-                    return (res);
+                    return _objGuiInterface.BandwidthDownloadSpeedInBytesPerSecond;
                 }
             }
         }
@@ -363,13 +349,11 @@ namespace BelnoZo.Presentation.Invokers
                 var runner = new TypeSafeThreadSwitcher<bool>(GuiSwitcher);
                 if (runner.SwitchRequired)
                 {
-                    bool res = runner.run(() => { return AllowFolderSync; });
-                    return (res);
+                    return runner.run(() => { return AllowFolderSync; });
                 }
                 else
                 {
-                    bool res = _objGuiInterface.AllowFolderSync;
-                    return (res);
+                    return _objGuiInterface.AllowFolderSync;
                 }
             }
         }
@@ -393,13 +377,11 @@ namespace BelnoZo.Presentation.Invokers
                 var runner = new TypeSafeThreadSwitcher<bool>(GuiSwitcher);
                 if (runner.SwitchRequired)
                 {
-                    bool res = runner.run(() => { return MountForAllUsers; });
-                    return (res);
+                    return runner.run(() => { return MountForAllUsers; });
                 }
                 else
                 {
-                    bool res = _objGuiInterface.MountForAllUsers;
-                    return (res);
+                    return _objGuiInterface.MountForAllUsers;
                 }
             }
         }
@@ -417,13 +399,11 @@ namespace BelnoZo.Presentation.Invokers
             if (runner.SwitchRequired)
             {
                 // The method group re-enters GetLanguage on the GUI thread.
-                GUILanguage res = runner.run(GetLanguage);
-                return (res);
+                return runner.run(GetLanguage);
             }
             else
             {
-                GUILanguage res = _objGuiInterface.GetLanguage();
-                return (res);
+                return _objGuiInterface.GetLanguage();
             }
         }
 

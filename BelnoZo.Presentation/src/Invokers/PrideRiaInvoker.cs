@@ -258,13 +258,11 @@ namespace BelnoZo.Presentation.Invokers
             var runner = new TypeSafeThreadSwitcher<string>(GuiSwitcher);
             if (runner.SwitchRequired)
             {
-                string res = runner.run(GetTo);
-                return (res);
+                return runner.run(GetTo);
             }
             else
             {
-                string res = _objGuiInterface.GetTo();
-                return (res);
+                return _objGuiInterface.GetTo();
             }
         }
 
@@ -273,13 +271,11 @@ namespace BelnoZo.Presentation.Invokers
             var runner = new TypeSafeThreadSwitcher<string>(GuiSwitcher);
             if (runner.SwitchRequired)
             {
-                string res = runner.run(GetMessage);
-                return (res);
+                return runner.run(GetMessage);
             }
             else
             {
-                string res = _objGuiInterface.GetMessage();
-                return (res);
+                return _objGuiInterface.GetMessage();
             }
         }
 
@@ -288,13 +284,11 @@ namespace BelnoZo.Presentation.Invokers
             var runner = new TypeSafeThreadSwitcher<bool>(GuiSwitcher);
             if (runner.SwitchRequired)
             {
-                bool res = runner.run(GetNotifyMe);
-                return (res);
+                return runner.run(GetNotifyMe);
             }
             else
             {
-                bool res = _objGuiInterface.GetNotifyMe();
-                return (res);
+                return _objGuiInterface.GetNotifyMe();
             }
         }
 
@@ -318,13 +312,11 @@ namespace BelnoZo.Presentation.Invokers
             var runner = new TypeSafeThreadSwitcher<int>(GuiSwitcher);
             if (runner.SwitchRequired)
             {
-                int res = runner.run(GetNumberOfDownloads);
-                return (res);
+                return runner.run(GetNumberOfDownloads);
             }
             else
             {
-                int res = _objGuiInterface.GetNumberOfDownloads();
-                return (res);
+                return _objGuiInterface.GetNumberOfDownloads();
             }
         }
 
@@ -333,13 +325,11 @@ namespace BelnoZo.Presentation.Invokers
             var runner = new TypeSafeThreadSwitcher<bool>(GuiSwitcher);
             if (runner.SwitchRequired)
             {
-                bool res = runner.run(GetMaxDownloadsChecked);
-                return (res);
+                return runner.run(GetMaxDownloadsChecked);
             }
             else
             {
-                bool res = _objGuiInterface.GetMaxDownloadsChecked();
-                return (res);
+                return _objGuiInterface.GetMaxDownloadsChecked();
             }
         }
 
@@ -363,13 +353,11 @@ namespace BelnoZo.Presentation.Invokers
             var runner = new TypeSafeThreadSwitcher<string>(GuiSwitcher);
             if (runner.SwitchRequired)
             {
-                string res = runner.run(GetPassword);
-                return (res);
+                return runner.run(GetPassword);
             }
             else
             {
-                string res = _objGuiInterface.GetPassword();
-                return (res);
+                return _objGuiInterface.GetPassword();
             }
         }
 
@@ -378,13 +366,11 @@ namespace BelnoZo.Presentation.Invokers
             var runner = new TypeSafeThreadSwitcher<bool>(GuiSwitcher);
             if (runner.SwitchRequired)
             {
-                bool res = runner.run(GetPasswordProtectChecked);
-                return (res);
+                return runner.run(GetPasswordProtectChecked);
             }
             else
             {
-                bool res = _objGuiInterface.GetPasswordProtectChecked();
-                return (res);
+                return _objGuiInterface.GetPasswordProtectChecked();
             }
         }
 
@@ -431,13 +417,11 @@ namespace BelnoZo.Presentation.Invokers
             var runner = new TypeSafeThreadSwitcher<string>(GuiSwitcher);
             if (runner.SwitchRequired)
             {
-                string res = runner.run(GetAccessType);
-                return (res);
+                return runner.run(GetAccessType);
             }
             else
             {
-                string res = _objGuiInterface.GetAccessType();
-                return (res);
+                return _objGuiInterface.GetAccessType();
             }
 
         }
