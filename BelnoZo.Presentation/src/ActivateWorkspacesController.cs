@@ -243,8 +243,7 @@ namespace BelnoZo.Presentation
                {//acls available but account not logged on
                    Workspace tmpWs = WorkspaceFactory.getByAcl(arrAcls[0]);
                    Account tmpAcc = AccountFactory.GetObject(arrAcls[0].AccountID);
-                   RequestPasswordFormInfo objInfo = new RequestPasswordFormInfo(tmpAcc, tmpWs, pDriveLetter);
-                   GUIManager.show(objInfo);
+                   GUIManager.show(new RequestPasswordFormInfo(tmpAcc, tmpWs, pDriveLetter));
                } else{
                    // No ACL in a usable state for any account, so the workspace is set up on the
                    // chosen drive letter before it is initialised.

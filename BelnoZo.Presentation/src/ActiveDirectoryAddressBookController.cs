@@ -127,8 +127,7 @@ namespace BelnoZo.Presentation
 
         protected List<ActiveDirectoryContact> searchUsersAsync(String pQuery)
         {
-            List<ActiveDirectoryContact> arrTemp = ActiveDirectoryContactManager.searchUsers(pQuery);
-            return arrTemp;
+            return ActiveDirectoryContactManager.searchUsers(pQuery);
         }
 
         /// <summary>

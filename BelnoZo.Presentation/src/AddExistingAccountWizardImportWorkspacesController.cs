@@ -200,8 +200,7 @@ namespace BelnoZo.Presentation
 		{
 			Workspace objWorkspace = WorkspaceFactory.getByAcl(pAcl);
 			Account objAccount = AccountFactory.GetObject(pAcl.AccountID);
-			RequestPasswordFormInfo objRequestPasswordFormInfo = new RequestPasswordFormInfo(objAccount, objWorkspace, pDriveLetter);
-			GUIManager.show(objRequestPasswordFormInfo);
+			GUIManager.show(new RequestPasswordFormInfo(objAccount, objWorkspace, pDriveLetter));
 		}
 	}
 }

@@ -520,8 +520,7 @@ namespace BelnoZo.Presentation
                     
                     // The import step always receives AccountExists, even when the wizard status
                     // was AccountInvited.
-                    AddExistingAccountWizardImportWorkspacesFormInfo objFormInfo = new AddExistingAccountWizardImportWorkspacesFormInfo(objAccount, GUIAccountStatus.AccountExists);
-                    GUIManager.show(objFormInfo);
+                    GUIManager.show(new AddExistingAccountWizardImportWorkspacesFormInfo(objAccount, GUIAccountStatus.AccountExists));
                     _GuiInterface.ClearMessage();
                     _GuiInterface.Close();
                 }

@@ -386,8 +386,7 @@ namespace BelnoZo.Presentation
 
         protected void lnkForgotPassword_Clicked(string pEmail)
         {
-            string strLink = Settings.ForgotPasswordUrl + "&EmailAddress=" + pEmail;
-            BrowseTo(strLink);
+            BrowseTo(Settings.ForgotPasswordUrl + "&EmailAddress=" + pEmail);
         }
 
         private void btnLogoff_Clicked(string pEmail)

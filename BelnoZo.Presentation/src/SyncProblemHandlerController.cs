@@ -644,8 +644,7 @@ namespace BelnoZo.Presentation
 
                                 case GUISyncProblemSolutionType.Ignore:
                                 {
-                                    SyncProblemSolutionInfo solutionInfo = new SyncProblemSolutionInfo(SyncProblemSolutionType.Ignore);
-                                    objSyncProblem.SetSolutionInfo(solutionInfo);
+                                    objSyncProblem.SetSolutionInfo(new SyncProblemSolutionInfo(SyncProblemSolutionType.Ignore));
                                     objSyncProblem.Solve(false);
 
                                     break;
@@ -654,8 +653,7 @@ namespace BelnoZo.Presentation
                                 case GUISyncProblemSolutionType.Skip:
                                 {
                                     //Leave problem as it is including solved flag
-                                    SyncProblemSolutionInfo solutionInfo = new SyncProblemSolutionInfo(SyncProblemSolutionType.Retry);
-                                    objSyncProblem.SetSolutionInfo(solutionInfo);
+                                    objSyncProblem.SetSolutionInfo(new SyncProblemSolutionInfo(SyncProblemSolutionType.Retry));
                                     objSyncProblem.Solve(false);
                                     break;
                                 }
