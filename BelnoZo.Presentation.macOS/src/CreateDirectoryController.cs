@@ -69,8 +69,7 @@ namespace BelnoZo.Presentation.macOS
 
             foreach (var email in emails)
             {
-                var mail = (NSString)email;
-                AvailableAccounts.Add(mail);
+                AvailableAccounts.Add((NSString)email);
             }
 
             AvailableAccounts.StringValue = emails.First();
@@ -88,8 +87,7 @@ namespace BelnoZo.Presentation.macOS
 
             foreach (var item in labels)
             {
-                var label = (NSString)item;
-                AvailableVaults.Add(label);
+                AvailableVaults.Add((NSString)item);
             }
 
             AvailableVaults.StringValue = labels.First();

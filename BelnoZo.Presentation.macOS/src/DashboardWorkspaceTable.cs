@@ -236,8 +236,7 @@ namespace BelnoZo.Presentation.macOS
 					
 				}
 			
-				NSMenuItem separator = NSMenuItem.SeparatorItem;
-				dashboard_mniContextIgnoreFiles.Submenu.AddItem(separator);
+				dashboard_mniContextIgnoreFiles.Submenu.AddItem(NSMenuItem.SeparatorItem);
 				
 			}
 			

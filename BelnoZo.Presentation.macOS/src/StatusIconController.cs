@@ -305,8 +305,7 @@ namespace BelnoZo.Presentation.macOS
                         objNsItem.Activated += new EventHandler(mnuIgnore_ActionEvent);
                         objMenu.AddItem(objNsItem);
                     }
-                    NSMenuItem objSeparator = NSMenuItem.SeparatorItem;
-                    objMenu.AddItem(objSeparator);
+                    objMenu.AddItem(NSMenuItem.SeparatorItem);
                 }
                 NSMenuItem objManageItem = new NSMenuItem();
                 objManageItem.Title = BelnoZo.Presentation.Interfaces.Properties.LocalizedStrings.StatusIcon_Manange;
