@@ -217,8 +217,8 @@ namespace BelnoZo.Presentation
                     
                     bool blnReadOnly = false;
                     // Without a logged-on write account, a READ permission gives the first path by
-                    // RelativePath order as the file path and readOnly stays false; only when none
-                    // exists is the fileserver marked read-only.
+                    // RelativePath order as the file path; either way the fileserver is marked
+                    // read-only.
                     if (lobjAccount == null)
                     {
                         Permission lobjPerm = BelnoZo.Business.PermissionFactory.getInstance().getHighestPermissionsForWorkspace(lobjWorkspace)
@@ -226,7 +226,7 @@ namespace BelnoZo.Presentation
                             .OrderBy(p => p.RelativePath).FirstOrDefault();
                         if (lobjPerm != null)
                         {
-                            blnReadOnly = false;
+                            blnReadOnly = true;
                             strFilepath = lobjPerm.RelativePath;
                         }
                         else

@@ -80,7 +80,7 @@ namespace BelnoZo.Presentation
             }
 
             // Without invite rights the dialog only shows a warning and keeps its settings
-            // uninitialised; OK rechecks the account and stops there.
+            // uninitialised; OK rechecks both and stops there.
             if (!Settings.AllowInviteGuests || _objAccount == null)
             {
                 _GuiInterface.SetMessage(LogCode.NO_PERMISSION_TO_INVITE, GUIKnightRiderType.Warning);
@@ -209,7 +209,7 @@ namespace BelnoZo.Presentation
             lstEmails.RemoveAll(s => s == "");
             string message = _GuiInterface.GetMessage();
 
-            if (_objAccount == null)
+            if (!Settings.AllowInviteGuests || _objAccount == null)
             {
                 _GuiInterface.SetMessage(LogCode.NO_PERMISSION_TO_INVITE, GUIKnightRiderType.Warning);
                 return;

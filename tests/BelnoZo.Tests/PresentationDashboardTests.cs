@@ -61,6 +61,31 @@ namespace BelnoZo.Tests
         }
 
         [Fact]
+        public void A_workspace_the_account_may_only_read_is_listed_read_only_to_the_dashboard()
+        {
+            var workspace = PresentationTests.ImportedWorkspace(home, out _);
+            lock (home.Server.Store.Gate) home.Server.Store.ByName(workspace.Name).Permissions.Single().Access = "ReadOnly"; // as a reader of it
+            var sent = BelnoZo.Business.API.ApiTaskFactory.getInstance().CreateGetPermissionsApiTask(home.LogOn(), workspace).send(); // as the logon fetches them
+            Assert.True(sent.Success, sent.Message);
+            var window = new FakeForm<Utilities.Interfaces.IIpcListener>();
+            var dashboard = new FakeForm<Utilities.Interfaces.IIpcClient>();
+            UsePlatform(window.Form);
+            UsePlatform(dashboard.Form);
+            DashboardApiTask.initialize();
+            try
+            {
+                WaitFor(() => window.Called("activate"), "the client's message window is open");
+                var request = new Dornevio.DashboardApi.GetActiveFileserversDashboardApiRequest();
+                window.Raise("ipcData", new Utilities.Interfaces.IpcData(BelnoZo.Business.DashboardApi.DashboardApi.MessageCode, request.toXml()));
+
+                WaitFor(() => dashboard.Called("sendTo"), "the client answered the dashboard");
+                var answer = new Dornevio.DashboardApi.GetActiveFileserversDashboardApiResponse(request.RequestId, ((Utilities.Interfaces.IpcData)dashboard.Calls.First(c => c.Name == "sendTo").Args[2]).Data);
+                Assert.True(answer.Fileservers.Single(f => f.Name == workspace.Name).ReadOnly);
+            }
+            finally { DashboardApiTask.shutDown(); }
+        }
+
+        [Fact]
         public void Invite_a_guest_from_the_InviteNewGuest_screen()
         {
             var workspace = PresentationTests.ImportedWorkspace(home, out _);
@@ -93,6 +118,29 @@ namespace BelnoZo.Tests
 
             WaitFor(() => screen.Called("Close"), "the screen closed after the invitation");
             Assert.Single(home.Server.Store.ByName(workspace.Name).Permissions, p => p.Email == "carl@example.org");
+        }
+
+        [Fact]
+        public void No_guest_is_invited_from_the_InviteNewGuest_screen_while_guest_invites_are_turned_off()
+        {
+            var workspace = PresentationTests.ImportedWorkspace(home, out _);
+            var sent = BelnoZo.Business.API.ApiTaskFactory.getInstance().CreateGetPermissionsApiTask(home.LogOn(), workspace).send(); // as the logon fetches them
+            Assert.True(sent.Success, sent.Message);
+            var screen = new FakeForm<IInviteNewGuest> { Answer = (name, args) => name == "GetTo" ? "dora@example.org" : name == "GetMessage" ? "Welcome" : null };
+            new InviteNewGuestController(GUIManager.createInvoker<IInviteNewGuest>(screen.Form), new InviteNewGuestFormInfo(workspace));
+            BelnoZo.Business.Settings.AllowInviteGuests = false;
+            try
+            {
+                Func<object[], bool> refused = a => Equals(a[0], ErrorHandling.LogCode.NO_PERMISSION_TO_INVITE);
+                screen.Raise("load");
+                WaitFor(() => screen.Called("SetMessage", refused), "the screen says no guest may be invited");
+                screen.Calls.Clear();
+                screen.Raise("okClicked");
+
+                WaitFor(() => screen.Called("SetMessage", refused), "OK was refused as well");
+                Assert.DoesNotContain(home.Server.Store.ByName(workspace.Name).Permissions, p => p.Email == "dora@example.org");
+            }
+            finally { BelnoZo.Business.Settings.AllowInviteGuests = true; }
         }
     }
 }
