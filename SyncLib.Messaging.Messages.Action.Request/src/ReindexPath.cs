@@ -22,9 +22,14 @@ namespace SyncLib.Messaging.Messages.Action.Request
 			}
 		}
 
+		protected override bool CheckSafePath()
+		{
+			return _path.IsSafePath;
+		}
+
 		protected override PermissionResult Authorize()
 		{
-			return LocalReplica.HasAnyAccess(RequiredAccess);
+			return LocalReplica.HasAccess(_path, RequiredAccess);
 		}
 
 		protected override ACK Run() {

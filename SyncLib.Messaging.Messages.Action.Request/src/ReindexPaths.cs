@@ -6,6 +6,7 @@ using SyncLib.DB.OptionActions;
 using SyncLib.IO;
 using SyncLib.IO.Path;
 using SyncLib.Replica;
+using SyncLib.Utilities;
 using System.Collections.Generic;
 
 namespace SyncLib.Messaging.Messages.Action.Request
@@ -16,9 +17,29 @@ namespace SyncLib.Messaging.Messages.Action.Request
 			RequiredAccess = AccessType.Read;
 		}
 
+		protected override bool CheckSafePath()
+		{
+			var result = true;
+			foreach (var s in Request.RelativePaths)
+			{
+				if (!LocalReplica.PathFactory.CreateFromRelativePath(s).IsSafePath)
+				{
+					result = false;
+					ProblemPaths.Add(s, ResponseCode.BadPath);
+				}
+			}
+			return result;
+		}
+
 		protected override PermissionResult Authorize()
 		{
-			return LocalReplica.HasAnyAccess(RequiredAccess);
+			var perm = PermissionResult.Denied;
+			foreach (var s in Request.RelativePaths)
+			{
+				perm = LocalReplica.HasAccess(LocalReplica.PathFactory.CreateFromRelativePath(s), RequiredAccess);
+				if (!PermissionHelper.IsRequiredAccess(RequiredAccess, perm)) return perm;
+			}
+			return perm;
 		}
 
 		protected override ACK Run() {
