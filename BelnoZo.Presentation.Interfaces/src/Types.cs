@@ -197,8 +197,8 @@ namespace BelnoZo.Presentation.Interfaces
     {
         Cache,
         NonCache,
-        // Names the callers (097) use.
-        NoCache, winfsp_non_cache,
+        // Names the callers (097) use for the non-cache type.
+        NoCache = NonCache, winfsp_non_cache = NonCache,
     }
 
     /// <summary>
