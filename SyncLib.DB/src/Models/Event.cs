@@ -217,8 +217,8 @@ namespace SyncLib.DB.Models
         }
 
         /// <summary>
-        /// Unlike Equals, this hashes Parent and PathKey even when only one side has them, so
-        /// events that compare equal can still have different hashes.
+        /// Parent and PathKey are left out, as Equals skips them when one side lacks them, so
+        /// events that compare equal have equal hashes.
         /// </summary>
         public override int GetHashCode()
         {
@@ -226,9 +226,6 @@ namespace SyncLib.DB.Models
             hash = hash * 23 ^ NodeType.GetHashCode();
             hash = hash * 23 ^ EventType.GetHashCode();
             hash = hash * 23 ^ Path.GetHashCode();
-            // Parent and PathKey may be null, as Equals tolerates.
-            hash = hash * 23 ^ (Parent?.GetHashCode() ?? 0);
-            hash = hash * 23 ^ (PathKey?.GetHashCode() ?? 0);
             hash = hash * 23 ^ SyncStatus.GetHashCode();
             hash = hash * 23 ^ SyncDirection.GetHashCode();
             hash = hash * 23 ^ HighPriority.GetHashCode();

@@ -149,13 +149,13 @@ namespace SyncLib.DB.Models
             return result;
         }
         /// <summary>
-        /// Includes Parent and PathKey even though Equals may skip them, so two equal events with
-        /// different Parent values can hash differently. Throws if any hashed field other than Parent or PathKey is null.
+        /// Leaves out Parent and PathKey, as Equals may skip them, so equal events hash equally.
+        /// Throws if any hashed field is null.
         /// </summary>
         public override int GetHashCode()
         {
-            return (((((((((((unchecked(17 * 23) ^ NodeType.GetHashCode()) * 23 ^ EventType.GetHashCode()) * 23 ^
-                   Path.GetHashCode()) * 23 ^ (Parent == null ? 0 : Parent.GetHashCode())) * 23 ^ (PathKey == null ? 0 : PathKey.GetHashCode())) * 23 ^ SyncStatus.GetHashCode())
+            return (((((((((unchecked(17 * 23) ^ NodeType.GetHashCode()) * 23 ^ EventType.GetHashCode()) * 23 ^
+                   Path.GetHashCode()) * 23 ^ SyncStatus.GetHashCode())
                    * 23 ^ SyncDirection.GetHashCode()) * 23 ^ HighPriority.GetHashCode()) * 23 ^ WorkspaceName.GetHashCode())
                    * 23 ^ LocationId.GetHashCode()) * 23 ^ Revert.GetHashCode()) * 23 ^ RecursiveMode.GetHashCode();
         }
