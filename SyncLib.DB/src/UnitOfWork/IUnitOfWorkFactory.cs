@@ -1,9 +1,5 @@
 namespace SyncLib.DB.UnitOfWork
 {
-    /// <summary>
-    /// Both methods return the base contract, so callers of GetWorkspace cannot reach Nodes through
-    /// this type.
-    /// </summary>
     public interface IUnitOfWorkFactory
     {
         /// <summary>
@@ -14,6 +10,6 @@ namespace SyncLib.DB.UnitOfWork
         /// <summary>
         /// Get an instance of a workspace unit of work
         /// </summary>
-        IBaseUnitOfWork GetWorkspace();
+        IWorkspaceUnitOfWork GetWorkspace();
     }
 }
