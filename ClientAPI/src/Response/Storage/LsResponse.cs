@@ -41,11 +41,10 @@ namespace ClientAPI.Response.Storage
             }
 
             // Folders always report size 0.
-            int size = 0;
+            long size = 0;
             if (!isFolder)
             {
-                // Size is an int, so files over int.MaxValue bytes fail to parse and throw.
-                if (!int.TryParse(item.SelectSingleNode("Size")?.InnerText, out size))
+                if (!long.TryParse(item.SelectSingleNode("Size")?.InnerText, out size))
                 {
                     throw new System.Exception("Invalid Size value for " + name);
                 }

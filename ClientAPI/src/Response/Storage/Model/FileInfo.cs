@@ -11,7 +11,7 @@ namespace ClientAPI.Response.Storage.Model
         /// </summary>
         public string Path { get; set; }
         public bool IsFolder { get; set; }
-        public int Size { get; set; }
+        public long Size { get; set; }
         public long LastModificationUnixDstamp { get; set; }
     }
 }
