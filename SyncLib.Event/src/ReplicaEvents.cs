@@ -240,9 +240,9 @@ namespace SyncLib.Event
             {
                 try
                 {
-                    // Excludes events whose EventType text equals the name of the Syncing status.
+                    // Excludes events whose SyncStatus is Syncing.
                     // Paths are matched exactly as given.
-                    return uow.Events.Find(dbEvent => relativePaths.Contains(dbEvent.Path) && dbEvent.EventType != SyncStatus.Syncing.ToString()).ToList();
+                    return uow.Events.Find(dbEvent => relativePaths.Contains(dbEvent.Path) && dbEvent.SyncStatus != SyncStatus.Syncing.ToString()).ToList();
 
                 }
                 catch (Exception ex)

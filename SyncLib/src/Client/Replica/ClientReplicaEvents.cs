@@ -324,7 +324,7 @@ namespace SyncLib.Client.Replica
                 try
                 {
                     // Paths are compared with the Path column, not the lowercased PathKey.
-                    return handler.Events.Find(dbEvent => relativePaths.Contains(dbEvent.Path) && dbEvent.EventType != SyncStatus.Syncing.ToString()).ToList();
+                    return handler.Events.Find(dbEvent => relativePaths.Contains(dbEvent.Path) && dbEvent.SyncStatus != SyncStatus.Syncing.ToString()).ToList();
                 }
                 catch (Exception e)
                 {
