@@ -66,7 +66,7 @@ namespace SyncLib.Client.Syncing
 
                 if( pNode is IFileNode )
                 {
-                    pNode = pNode as IFileNode;
+                    lFileNode = pNode as IFileNode;
                 }
 
                 if( pNode is JsonNodeInfo )
@@ -92,7 +92,7 @@ namespace SyncLib.Client.Syncing
                 IDirectoryNode lDirectoryNode = null;
                 if( pNode is IDirectoryNode )
                 {
-                    pNode = pNode as IDirectoryNode;
+                    lDirectoryNode = pNode as IDirectoryNode;
                 }
 
                 if( pNode is JsonNodeInfo )
@@ -122,7 +122,7 @@ namespace SyncLib.Client.Syncing
 
                 if( pNode is IFileNode )
                 {
-                    pNode = pNode as IFileNode;
+                    lFileNode = pNode as IFileNode;
                 }
 
                 if( pNode is JsonNodeInfo )
@@ -148,7 +148,7 @@ namespace SyncLib.Client.Syncing
                 IDirectoryNode lDirectoryNode = null;
                 if( pNode is IDirectoryNode )
                 {
-                    pNode = pNode as IDirectoryNode;
+                    lDirectoryNode = pNode as IDirectoryNode;
                 }
 
                 if( pNode is JsonNodeInfo )

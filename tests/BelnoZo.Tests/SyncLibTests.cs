@@ -339,6 +339,22 @@ namespace BelnoZo.Tests
             Assert.Empty(result.RemoteNodes);
         }
 
+        [Fact]
+        public void A_gathered_local_file_node_is_kept_in_the_node_cache()
+        {
+            var ws = Open();
+            ws.Write("Docs/A.txt", "a");
+            ws.Changes.HandleEvents(new List<Event> { Local("Docs/A.txt", EventType.Create) });
+            var node = Assert.Single(new SyncLib.Client.EventSupply.ClientEventSupplier(ws.Replica, null).GetRecursiveEventsFromPath(ws.P("Docs")).LocalNodes);
+
+            var cache = new NodeCache(ws.RootNode);
+            cache.Add(node.Path, node, NodeCache.NodeLocation.Local);
+            cache.Add(node.Path, node, NodeCache.NodeLocation.Remote);
+
+            Assert.Same(node, cache.GetLocalFile(node.Path));
+            Assert.Same(node, cache.GetRemoteFile(node.Path));
+        }
+
         // The platform watcher (055 IFilesystemWatcher) the program's watcher factory would give.
         private class TestWatcher : IFilesystemWatcher
         {
