@@ -13,19 +13,19 @@ namespace SyncLib.Client.Syncing
         public event EventHandler<EtaAndProgressionArgsEventArgs> EtaChanged = delegate { };
 
         /// <summary>
-        /// Raises SyncStatusChanged, not EtaChanged, and with null arguments.
+        /// Raises EtaChanged with null arguments, so subscribers must accept a null argument.
         /// </summary>
         public void UpdateEta(TimeSpan eta)
         {
-            SyncStatusChanged(this, null);
+            EtaChanged(this, null);
         }
 
         /// <summary>
-        /// Raises EtaChanged with null arguments, so subscribers must accept a null argument.
+        /// Raises SyncStatusChanged with null arguments, so subscribers must accept a null argument.
         /// </summary>
         public void UpdateSyncState(TimeSpan eta)
         {
-            EtaChanged(this, null);
+            SyncStatusChanged(this, null);
         }
     }
 }

@@ -355,6 +355,20 @@ namespace BelnoZo.Tests
             Assert.Same(node, cache.GetRemoteFile(node.Path));
         }
 
+        [Fact]
+        public void An_eta_update_raises_the_eta_event_and_a_state_update_the_status_event()
+        {
+            var info = new SyncInfoHandler();
+            var raised = new List<string>();
+            info.EtaChanged += (s, e) => raised.Add("eta");
+            info.SyncStatusChanged += (s, e) => raised.Add("status");
+
+            info.UpdateEta(TimeSpan.FromSeconds(5));
+            info.UpdateSyncState(TimeSpan.Zero);
+
+            Assert.Equal(new[] { "eta", "status" }, raised);
+        }
+
         // The platform watcher (055 IFilesystemWatcher) the program's watcher factory would give.
         private class TestWatcher : IFilesystemWatcher
         {
