@@ -172,9 +172,12 @@ namespace SyncLib.Client.Syncing
 
         public IFileNode GetLocalFile( IPath path )
         {
-            if( this._LocalFileNodes.ContainsKey( path.Key ) )
+            lock( this._LocalFileNodes )
             {
-                return this._LocalFileNodes[path.Key];
+                if( this._LocalFileNodes.ContainsKey( path.Key ) )
+                {
+                    return this._LocalFileNodes[path.Key];
+                }
             }
 
             return null;
@@ -182,9 +185,12 @@ namespace SyncLib.Client.Syncing
 
         public IDirectoryNode GetLocalDirectory( IPath path )
         {
-            if( this._LocalDirectoryNodes.ContainsKey( path.Key ) )
+            lock( this._LocalDirectoryNodes )
             {
-                return this._LocalDirectoryNodes[path.Key];
+                if( this._LocalDirectoryNodes.ContainsKey( path.Key ) )
+                {
+                    return this._LocalDirectoryNodes[path.Key];
+                }
             }
 
             return null;
@@ -192,9 +198,12 @@ namespace SyncLib.Client.Syncing
 
         public IFileNode GetRemoteFile( IPath path )
         {
-            if( this._RemoteFileNodes.ContainsKey( path.Key ) )
+            lock( this._RemoteFileNodes )
             {
-                return this._RemoteFileNodes[path.Key];
+                if( this._RemoteFileNodes.ContainsKey( path.Key ) )
+                {
+                    return this._RemoteFileNodes[path.Key];
+                }
             }
 
             return null;
@@ -202,9 +211,12 @@ namespace SyncLib.Client.Syncing
 
         public IDirectoryNode GetRemoteDirectory( IPath path )
         {
-            if( this._RemoteDirectoryNodes.ContainsKey( path.Key ) )
+            lock( this._RemoteDirectoryNodes )
             {
-                return this._RemoteDirectoryNodes[path.Key];
+                if( this._RemoteDirectoryNodes.ContainsKey( path.Key ) )
+                {
+                    return this._RemoteDirectoryNodes[path.Key];
+                }
             }
 
             return null;
