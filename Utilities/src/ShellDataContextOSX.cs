@@ -627,9 +627,9 @@ namespace Utilities
                             conn.Open();
                             using (var dbContextTransaction = conn.BeginTransaction(IsolationLevel.Serializable))
                             {
-                                // A throw in any loop skips the commit
-                                // and ClearCache, so the pending lists stay as they are for the
-                                // next call.
+                                // A throw in any loop skips the commit; the catch below then
+                                // drops the pending lists, so a change that cannot be written
+                                // does not fail every later save.
                                 foreach (var item in _workspacesAdded)
                                 {
                                     using (var command = WorkspaceToInsertStatement(item, conn))
@@ -734,9 +734,14 @@ namespace Utilities
                                 }
                                 dbContextTransaction.Commit();
                             }
-                            // Pending lists are emptied only after a commit, so edits made after
+                            // Pending lists are emptied after the commit, so edits made after
                             // this point are recorded for the next save.
                             ClearCache();
+                        }
+                        catch
+                        {
+                            ClearCache();
+                            throw;
                         }
                         finally
                         {

@@ -172,6 +172,32 @@ namespace BelnoZo.Tests
             Assert.Equal(1L, count(db, "ShellSetting"));
         }
 
+        /// <summary>A new shell database made by the client's create script (shell.sql); returns its file.</summary>
+        private static string initShellDb()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "utilities-shell-" + Guid.NewGuid());
+            Directory.CreateDirectory(dir);
+            string db = Path.Combine(dir, "shell.db");
+            Assert.True(ShellDataContextOSX.Init(db, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "shell.sql")));
+            return db;
+        }
+
+        [Fact]
+        public void ShellDataContextOSX_saves_again_after_a_save_that_failed()
+        {
+            string db = initShellDb();
+            var context = ShellDataContextOSX.Instance;
+            // The same workspace name twice: its second insert fails and that save writes nothing.
+            context.Workspaces.Add(new ShellExtension.Data.Workspace { Name = "Twice", MountPoint = "/Volumes/Twice" });
+            context.Workspaces.Add(new ShellExtension.Data.Workspace { Name = "Twice", MountPoint = "/Volumes/Twice" });
+            context.SaveChanges();
+
+            context.ShellSettings.Add(new ShellExtension.Data.ShellSetting { Name = "ShowOverlays", Value = "True" });
+            context.SaveChanges();
+
+            Assert.Equal(1L, count(db, "ShellSetting"));
+        }
+
         private static long count(string db, string table)
         {
             using (var connection = new SQLiteConnection("Data Source=" + db))
