@@ -157,269 +157,336 @@ namespace SyncLib.Archive
 
         /// <summary>
         /// Like the other mutators below, writes only to the backend chosen for this call; nothing
-        /// here copies the change to the other backend.
+        /// here copies the change to the other backend. The choice and the write are both made under
+        /// cacheLoadLock, so a Load cannot start between them and fill the cache without the change.
         /// </summary>
         public bool AddFile(IFileNode fileNode)
         {
-            if (CacheAvailable())
+            lock (cacheLoadLock)
             {
-                return clientCachedArchive.AddFile(fileNode);
-            }
-            else
-            {
-                return clientArchive.AddFile(fileNode);
+                if (CacheAvailable())
+                {
+                    return clientCachedArchive.AddFile(fileNode);
+                }
+                else
+                {
+                    return clientArchive.AddFile(fileNode);
+                }
             }
         }
 
         public bool UpdateFile(IPath pPath, IFileNode fileNode)
         {
-            if (CacheAvailable())
+            lock (cacheLoadLock)
             {
-                return clientCachedArchive.UpdateFile(pPath, fileNode);
-            }
-            else
-            {
-                return clientArchive.UpdateFile(pPath, fileNode);
+                if (CacheAvailable())
+                {
+                    return clientCachedArchive.UpdateFile(pPath, fileNode);
+                }
+                else
+                {
+                    return clientArchive.UpdateFile(pPath, fileNode);
+                }
             }
         }
 
         public bool RenameFile(IPath pOldPath, IPath pNewPath)
         {
-            if (CacheAvailable())
+            lock (cacheLoadLock)
             {
-                return clientCachedArchive.RenameFile(pOldPath, pNewPath);
-            }
-            else
-            {
-                return clientArchive.RenameFile(pOldPath, pNewPath);
+                if (CacheAvailable())
+                {
+                    return clientCachedArchive.RenameFile(pOldPath, pNewPath);
+                }
+                else
+                {
+                    return clientArchive.RenameFile(pOldPath, pNewPath);
+                }
             }
         }
 
         public bool RemoveFile(IPath pPath)
         {
-            if (CacheAvailable())
+            lock (cacheLoadLock)
             {
-                return clientCachedArchive.RemoveFile(pPath);
-            }
-            else
-            {
-                return clientArchive.RemoveFile(pPath);
+                if (CacheAvailable())
+                {
+                    return clientCachedArchive.RemoveFile(pPath);
+                }
+                else
+                {
+                    return clientArchive.RemoveFile(pPath);
+                }
             }
         }
 
         public bool AddFiles(IEnumerable<IFileNode> fileNodes)
         {
-            if (CacheAvailable())
+            lock (cacheLoadLock)
             {
-                return clientCachedArchive.AddFiles(fileNodes);
-            }
-            else
-            {
-                return clientArchive.AddFiles(fileNodes);
+                if (CacheAvailable())
+                {
+                    return clientCachedArchive.AddFiles(fileNodes);
+                }
+                else
+                {
+                    return clientArchive.AddFiles(fileNodes);
+                }
             }
         }
 
         public bool UpdateFiles(IEnumerable<KeyValuePair<IPath, IFileNode>> filesToUpdate)
         {
-            if (CacheAvailable())
+            lock (cacheLoadLock)
             {
-                return clientCachedArchive.UpdateFiles(filesToUpdate);
-            }
-            else
-            {
-                return clientArchive.UpdateFiles(filesToUpdate);
+                if (CacheAvailable())
+                {
+                    return clientCachedArchive.UpdateFiles(filesToUpdate);
+                }
+                else
+                {
+                    return clientArchive.UpdateFiles(filesToUpdate);
+                }
             }
         }
 
         public bool RemoveFiles(IEnumerable<IPath> pPaths)
         {
-            if (CacheAvailable())
+            lock (cacheLoadLock)
             {
-                return clientCachedArchive.RemoveFiles(pPaths);
-            }
-            else
-            {
-                return clientArchive.RemoveFiles(pPaths);
+                if (CacheAvailable())
+                {
+                    return clientCachedArchive.RemoveFiles(pPaths);
+                }
+                else
+                {
+                    return clientArchive.RemoveFiles(pPaths);
+                }
             }
         }
 
         public bool AddDirectory(IDirectoryNode directoryNode)
         {
-            if (CacheAvailable())
+            lock (cacheLoadLock)
             {
-                return clientCachedArchive.AddDirectory(directoryNode);
-            }
-            else
-            {
-                return clientArchive.AddDirectory(directoryNode);
+                if (CacheAvailable())
+                {
+                    return clientCachedArchive.AddDirectory(directoryNode);
+                }
+                else
+                {
+                    return clientArchive.AddDirectory(directoryNode);
+                }
             }
         }
 
         public bool UpdateDirectory(IPath pPath, IDirectoryNode directoryNode)
         {
-            if (CacheAvailable())
+            lock (cacheLoadLock)
             {
-                return clientCachedArchive.UpdateDirectory(pPath, directoryNode);
-            }
-            else
-            {
-                return clientArchive.UpdateDirectory(pPath, directoryNode);
+                if (CacheAvailable())
+                {
+                    return clientCachedArchive.UpdateDirectory(pPath, directoryNode);
+                }
+                else
+                {
+                    return clientArchive.UpdateDirectory(pPath, directoryNode);
+                }
             }
         }
 
         public bool RenameDirectory(IPath pOldPath, IPath pNewPath)
         {
-            if (CacheAvailable())
+            lock (cacheLoadLock)
             {
-                return clientCachedArchive.RenameDirectory(pOldPath, pNewPath);
-            }
-            else
-            {
-                return clientArchive.RenameDirectory(pOldPath, pNewPath);
+                if (CacheAvailable())
+                {
+                    return clientCachedArchive.RenameDirectory(pOldPath, pNewPath);
+                }
+                else
+                {
+                    return clientArchive.RenameDirectory(pOldPath, pNewPath);
+                }
             }
         }
 
         public bool RemoveDirectory(IPath pPath)
         {
-            if (CacheAvailable())
+            lock (cacheLoadLock)
             {
-                return clientCachedArchive.RemoveDirectory(pPath);
-            }
-            else
-            {
-                return clientArchive.RemoveDirectory(pPath);
+                if (CacheAvailable())
+                {
+                    return clientCachedArchive.RemoveDirectory(pPath);
+                }
+                else
+                {
+                    return clientArchive.RemoveDirectory(pPath);
+                }
             }
         }
 
         public bool AddDirectories(IEnumerable<IDirectoryNode> directoryNodes)
         {
-            if (CacheAvailable())
+            lock (cacheLoadLock)
             {
-                return clientCachedArchive.AddDirectories(directoryNodes);
-            }
-            else
-            {
-                return clientArchive.AddDirectories(directoryNodes);
+                if (CacheAvailable())
+                {
+                    return clientCachedArchive.AddDirectories(directoryNodes);
+                }
+                else
+                {
+                    return clientArchive.AddDirectories(directoryNodes);
+                }
             }
         }
 
         public bool UpdateDirectories(IEnumerable<KeyValuePair<IPath, IDirectoryNode>> directoriesToUpdate)
         {
-            if (CacheAvailable())
+            lock (cacheLoadLock)
             {
-                return clientCachedArchive.UpdateDirectories(directoriesToUpdate);
-            }
-            else
-            {
-                return clientArchive.UpdateDirectories(directoriesToUpdate);
+                if (CacheAvailable())
+                {
+                    return clientCachedArchive.UpdateDirectories(directoriesToUpdate);
+                }
+                else
+                {
+                    return clientArchive.UpdateDirectories(directoriesToUpdate);
+                }
             }
         }
 
         public bool RemoveDirectories(IEnumerable<IPath> pPaths)
         {
-            if (CacheAvailable())
+            lock (cacheLoadLock)
             {
-                return clientCachedArchive.RemoveDirectories(pPaths);
-            }
-            else
-            {
-                return clientArchive.RemoveDirectories(pPaths);
+                if (CacheAvailable())
+                {
+                    return clientCachedArchive.RemoveDirectories(pPaths);
+                }
+                else
+                {
+                    return clientArchive.RemoveDirectories(pPaths);
+                }
             }
         }
 
         public bool AddNode(INodeInfo node)
         {
-            if (CacheAvailable())
+            lock (cacheLoadLock)
             {
-                return clientCachedArchive.AddNode(node);
-            }
-            else
-            {
-                return clientArchive.AddNode(node);
+                if (CacheAvailable())
+                {
+                    return clientCachedArchive.AddNode(node);
+                }
+                else
+                {
+                    return clientArchive.AddNode(node);
+                }
             }
         }
 
         public bool UpdateNode(INodeInfo node)
         {
-            if (CacheAvailable())
+            lock (cacheLoadLock)
             {
-                return clientCachedArchive.UpdateNode(node);
-            }
-            else
-            {
-                return clientArchive.UpdateNode(node);
+                if (CacheAvailable())
+                {
+                    return clientCachedArchive.UpdateNode(node);
+                }
+                else
+                {
+                    return clientArchive.UpdateNode(node);
+                }
             }
         }
 
         public bool UpdateNode(IPath pPath, INodeInfo node)
         {
-            if (CacheAvailable())
+            lock (cacheLoadLock)
             {
-                return clientCachedArchive.UpdateNode(pPath, node);
-            }
-            else
-            {
-                return clientArchive.UpdateNode(pPath, node);
+                if (CacheAvailable())
+                {
+                    return clientCachedArchive.UpdateNode(pPath, node);
+                }
+                else
+                {
+                    return clientArchive.UpdateNode(pPath, node);
+                }
             }
         }
 
         public bool RemoveNode(INodeInfo node)
         {
-            if (CacheAvailable())
+            lock (cacheLoadLock)
             {
-                return clientCachedArchive.RemoveNode(node);
-            }
-            else
-            {
-                return clientArchive.RemoveNode(node);
+                if (CacheAvailable())
+                {
+                    return clientCachedArchive.RemoveNode(node);
+                }
+                else
+                {
+                    return clientArchive.RemoveNode(node);
+                }
             }
         }
 
         public bool AddNodes(IEnumerable<INodeInfo> nodes)
         {
-            if (CacheAvailable())
+            lock (cacheLoadLock)
             {
-                return clientCachedArchive.AddNodes(nodes);
-            }
-            else
-            {
-                return clientArchive.AddNodes(nodes);
+                if (CacheAvailable())
+                {
+                    return clientCachedArchive.AddNodes(nodes);
+                }
+                else
+                {
+                    return clientArchive.AddNodes(nodes);
+                }
             }
         }
 
         public bool UpdateNodes(IEnumerable<INodeInfo> nodes)
         {
-            if (CacheAvailable())
+            lock (cacheLoadLock)
             {
-                return clientCachedArchive.UpdateNodes(nodes);
-            }
-            else
-            {
-                return clientArchive.UpdateNodes(nodes);
+                if (CacheAvailable())
+                {
+                    return clientCachedArchive.UpdateNodes(nodes);
+                }
+                else
+                {
+                    return clientArchive.UpdateNodes(nodes);
+                }
             }
         }
 
         public bool UpdateNodes(IEnumerable<KeyValuePair<IPath, INodeInfo>> nodes)
         {
-            if (CacheAvailable())
+            lock (cacheLoadLock)
             {
-                return clientCachedArchive.UpdateNodes(nodes);
-            }
-            else
-            {
-                return clientArchive.UpdateNodes(nodes);
+                if (CacheAvailable())
+                {
+                    return clientCachedArchive.UpdateNodes(nodes);
+                }
+                else
+                {
+                    return clientArchive.UpdateNodes(nodes);
+                }
             }
         }
 
         public bool RemoveNodes(IEnumerable<INodeInfo> nodes)
         {
-            if (CacheAvailable())
+            lock (cacheLoadLock)
             {
-                return clientCachedArchive.RemoveNodes(nodes);
-            }
-            else
-            {
-                return clientArchive.RemoveNodes(nodes);
+                if (CacheAvailable())
+                {
+                    return clientCachedArchive.RemoveNodes(nodes);
+                }
+                else
+                {
+                    return clientArchive.RemoveNodes(nodes);
+                }
             }
         }
 
@@ -540,13 +607,16 @@ namespace SyncLib.Archive
         /// </summary>
         public bool Clear()
         {
-            if (CacheAvailable())
+            lock (cacheLoadLock)
             {
-                return clientCachedArchive.Clear();
-            }
-            else
-            {
-                return clientArchive.Clear();
+                if (CacheAvailable())
+                {
+                    return clientCachedArchive.Clear();
+                }
+                else
+                {
+                    return clientArchive.Clear();
+                }
             }
         }
 
