@@ -24,10 +24,12 @@ namespace Utilities
             base.OnCollectionChanged(e);
         }
 
+        // Clear removes the items one at a time, so each removal names its item (a Reset names none) and
+        // ShellDataContextOSX records it for deleting.
         protected override void ClearItems()
         {
             foreach (var item in Items.OfType<INotifyPropertyChanged>()) item.PropertyChanged -= Item_PropertyChanged;
-            base.ClearItems();
+            while (Count > 0) RemoveAt(Count - 1);
         }
 
         // Written from the shell's writer (066 DBWriter), which uses the collections of ShellDataContextOSX as it uses

@@ -198,6 +198,21 @@ namespace BelnoZo.Tests
             Assert.Equal(1L, count(db, "ShellSetting"));
         }
 
+        [Fact]
+        public void ShellDataContextOSX_deletes_the_rows_of_a_cleared_list()
+        {
+            string db = initShellDb();
+            var context = ShellDataContextOSX.Instance;
+            context.PathStatuses.Add(new ShellExtension.Data.PathStatus { WorkspaceID = "Team", SyncPath = "a.txt" });
+            context.SaveChanges();
+            Assert.Equal(1L, count(db, "PathStatus"));
+
+            context.PathStatuses.Clear();
+            context.SaveChanges();
+
+            Assert.Equal(0L, count(db, "PathStatus"));
+        }
+
         private static long count(string db, string table)
         {
             using (var connection = new SQLiteConnection("Data Source=" + db))
