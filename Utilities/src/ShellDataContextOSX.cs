@@ -6,6 +6,7 @@ using System.Data;
 using System.Data.SQLite;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using ShellExtension.Data;
 using Logging;
 
@@ -36,6 +37,8 @@ namespace Utilities
         private List<Ignore> _ignoresRemoved;
         private List<Ignore> _ignoresUpdated;
         private List<Ignore> _ignoresAdded;
+        // The pattern and workspace of each ignore as its row holds them, by which its update finds the row.
+        private ConditionalWeakTable<Ignore, Ignore> _ignoresStored;
 
         private List<ShellSetting> _shellSettingsRemoved;
         private List<ShellSetting> _shellSettingsUpdated;
@@ -171,6 +174,7 @@ namespace Utilities
             _ignoresRemoved = new List<Ignore>();
             _ignoresUpdated = new List<Ignore>();
             _ignoresAdded = new List<Ignore>();
+            _ignoresStored = new ConditionalWeakTable<Ignore, Ignore>();
             Ignores = new ObservableCollectionEx<Ignore>();
 
             _shellSettingsRemoved = new List<ShellSetting>();
@@ -438,6 +442,7 @@ namespace Utilities
                     Pattern = row["Pattern"] as string,
                     WorkspaceID = row["WorkspaceID"] as string
                 };
+                _ignoresStored.Add(ignore, new Ignore(ignore.WorkspaceID, ignore.Pattern));
                 result.Add(ignore);
             }
             return result;
@@ -445,9 +450,14 @@ namespace Utilities
 
         private SQLiteCommand IgnoreToUpdateStatement(Ignore ignore, SQLiteConnection connection)
         {
-            var command = new SQLiteCommand(connection) { CommandText = "UPDATE Ignore SET Pattern = @Pattern, WorkspaceID = @WorkspaceID WHERE Pattern = @Pattern AND WorkspaceID = @WorkspaceID" };
+            // An ignore not yet stored was inserted with its current values in this save.
+            Ignore stored;
+            if (!_ignoresStored.TryGetValue(ignore, out stored)) stored = ignore;
+            var command = new SQLiteCommand(connection) { CommandText = "UPDATE Ignore SET Pattern = @Pattern, WorkspaceID = @WorkspaceID WHERE Pattern = @StoredPattern AND WorkspaceID = @StoredWorkspaceID" };
             command.Parameters.Add(new SQLiteParameter("@Pattern", ignore.Pattern));
             command.Parameters.Add(new SQLiteParameter("@WorkspaceID", ignore.WorkspaceID));
+            command.Parameters.Add(new SQLiteParameter("@StoredPattern", stored.Pattern));
+            command.Parameters.Add(new SQLiteParameter("@StoredWorkspaceID", stored.WorkspaceID));
             return command;
         }
 
@@ -733,6 +743,12 @@ namespace Utilities
                                     throw;
                                 }
                                 dbContextTransaction.Commit();
+                            }
+                            // The committed rows now hold these ignores' current values.
+                            foreach (var item in _ignoresAdded.Concat(_ignoresUpdated))
+                            {
+                                _ignoresStored.Remove(item);
+                                _ignoresStored.Add(item, new Ignore(item.WorkspaceID, item.Pattern));
                             }
                             // Pending lists are emptied after the commit, so edits made after
                             // this point are recorded for the next save.

@@ -213,6 +213,26 @@ namespace BelnoZo.Tests
             Assert.Equal(0L, count(db, "PathStatus"));
         }
 
+        [Fact]
+        public void ShellDataContextOSX_saves_an_edited_ignore_pattern()
+        {
+            string db = initShellDb();
+            var context = ShellDataContextOSX.Instance;
+            var ignore = new ShellExtension.Data.Ignore("Team", @"\.tmp$");
+            context.Ignores.Add(ignore);
+            context.SaveChanges();
+
+            ignore.Pattern = @"\.bak$";
+            context.SaveChanges();
+
+            using (var connection = new SQLiteConnection("Data Source=" + db))
+            using (var command = new SQLiteCommand("SELECT Pattern FROM Ignore", connection))
+            {
+                connection.Open();
+                Assert.Equal(@"\.bak$", command.ExecuteScalar());
+            }
+        }
+
         private static long count(string db, string table)
         {
             using (var connection = new SQLiteConnection("Data Source=" + db))
