@@ -453,7 +453,7 @@ namespace Utilities
             // An ignore not yet stored was inserted with its current values in this save.
             Ignore stored;
             if (!_ignoresStored.TryGetValue(ignore, out stored)) stored = ignore;
-            var command = new SQLiteCommand(connection) { CommandText = "UPDATE Ignore SET Pattern = @Pattern, WorkspaceID = @WorkspaceID WHERE Pattern = @StoredPattern AND WorkspaceID = @StoredWorkspaceID" };
+            var command = new SQLiteCommand(connection) { CommandText = "UPDATE Ignore SET Pattern = @Pattern, WorkspaceID = @WorkspaceID WHERE Pattern = @StoredPattern AND WorkspaceID IS @StoredWorkspaceID" };
             command.Parameters.Add(new SQLiteParameter("@Pattern", ignore.Pattern));
             command.Parameters.Add(new SQLiteParameter("@WorkspaceID", ignore.WorkspaceID));
             command.Parameters.Add(new SQLiteParameter("@StoredPattern", stored.Pattern));
@@ -464,7 +464,7 @@ namespace Utilities
         private SQLiteCommand IgnoreToDeleteStatement(Ignore ignore, SQLiteConnection connection)
         {
             var command = new SQLiteCommand(connection);
-            command.CommandText = "DELETE FROM Ignore WHERE Pattern = @Pattern AND WorkspaceID = @WorkspaceID";
+            command.CommandText = "DELETE FROM Ignore WHERE Pattern = @Pattern AND WorkspaceID IS @WorkspaceID";
             command.Parameters.Add(new SQLiteParameter("@Pattern", ignore.Pattern));
             command.Parameters.Add(new SQLiteParameter("@WorkspaceID", ignore.WorkspaceID));
             return command;

@@ -233,6 +233,22 @@ namespace BelnoZo.Tests
             }
         }
 
+        [Fact]
+        public void ShellDataContextOSX_deletes_an_ignore_of_every_workspace()
+        {
+            string db = initShellDb();
+            var context = ShellDataContextOSX.Instance;
+            var ignore = new ShellExtension.Data.Ignore { Pattern = @"\.part$" };
+            context.Ignores.Add(ignore);
+            context.SaveChanges();
+            Assert.Equal(1L, count(db, "Ignore"));
+
+            context.Ignores.Remove(ignore);
+            context.SaveChanges();
+
+            Assert.Equal(0L, count(db, "Ignore"));
+        }
+
         private static long count(string db, string table)
         {
             using (var connection = new SQLiteConnection("Data Source=" + db))
