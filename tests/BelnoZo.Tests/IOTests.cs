@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using IO.Path;
 using Xunit;
 using SysPath = System.IO.Path;
@@ -32,6 +33,14 @@ namespace BelnoZo.Tests
             Assert.Equal("A_" + S + "b_.txt", PathHelper.Sanitize("A " + S + "b*.txt"));
             Assert.Equal("A" + S + "b:c", PathHelper.GetPathWithInvalidChar("A" + S + "b:c" + S + "d"));
             Assert.Throws<ArgumentException>(() => PathHelper.GetPathWithInvalidChar("A" + S + "b"));
+        }
+
+        [Fact]
+        public void InvalidCharPathsUnderADriveAreOnlyThoseWithABadCharacter()
+        {
+            var good = IO.filesystem.windows.Path.WindowsPath.CreateFromRelativePath(@"C:\Work", "a.txt");
+            var bad = IO.filesystem.windows.Path.WindowsPath.CreateFromRelativePath(@"C:\Work", "b?.txt");
+            Assert.Equal(new IPath[] { bad }, PathHelper.GetInvalidCharPaths(new List<IPath> { good, bad }));
         }
     }
 }

@@ -348,9 +348,8 @@ namespace IO.Path
 
             foreach (var path in paths)
             {
-                // Tests the absolute path, so a drive colon such as "C:" also counts as invalid
-                // here.
-                if (InvalidCharacters.Any(c => path.Absolute.Contains(c)))
+                // Tests the path below its root, so a drive colon such as "C:" does not count.
+                if (InvalidCharacters.Any(c => path.Relative.Contains(c)))
                 {
                     pathsWithInvalidChars.Add(path);
                 }
