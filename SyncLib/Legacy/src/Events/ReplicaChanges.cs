@@ -243,12 +243,14 @@ namespace SyncLib.Events {
         /// </summary>
         /// <param name="relativePath">File path from which the event should be removed.</param>
         public virtual List<Event> DeleteEventsRecursive(string relativePath) {
-            // A null or empty path first clears the whole store. Listeners are told only about
-            // what DeleteRecursive returns afterwards.
+            // A null or empty path first clears the whole store. Listeners are told about the
+            // cleared events and what DeleteRecursive returns afterwards.
+            var clearedEvents = new List<Event>();
             if (string.IsNullOrEmpty(relativePath)) {
+                clearedEvents = this.replicaEvents.GetAll();
                 this.replicaEvents.Clear();
             }
-            var deletedEvents = this.replicaEvents.DeleteRecursive(relativePath);
+            var deletedEvents = clearedEvents.Concat(this.replicaEvents.DeleteRecursive(relativePath)).ToList();
             this.InvokeEventDeletes(deletedEvents);
             return deletedEvents;
         }

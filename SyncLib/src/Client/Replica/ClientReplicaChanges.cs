@@ -489,14 +489,16 @@ namespace SyncLib.Client.Replica
 
         /// <summary>
         /// An empty path first clears both stores, and then the recursive delete still runs with
-        /// the empty path.
+        /// the empty path. The cleared events are returned and announced with what it deletes.
         /// </summary>
         public List<Event> DeleteEventsRecursive(string relativePath) {
+            var cleared = new List<Event>();
             if (string.IsNullOrEmpty(relativePath)) {
+                cleared = clientReplicaEvents.GetAll();
                 clientReplicaEvents.Clear();
                 ignoredEvents.Clear();
             }
-            var events = clientReplicaEvents.DeleteRecursive(relativePath);
+            var events = cleared.Concat(clientReplicaEvents.DeleteRecursive(relativePath)).ToList();
             ignoredEvents.DeleteRecursive(relativePath);
             InvokeEventDeletes(events);
             return events;
