@@ -39,7 +39,7 @@ namespace SyncLib.Client.Syncing
         #region Methods
 
         /// <summary>
-        /// processedData is a byte count added to the handler's processed total.
+        /// processedData is the running total of bytes processed so far, not the size of one chunk.
         /// </summary>
         void OnSyncDataProcessed(SyncDataDirection direction, Int64 processedData);
 
