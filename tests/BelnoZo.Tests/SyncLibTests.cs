@@ -308,6 +308,18 @@ namespace BelnoZo.Tests
         }
 
         [Fact]
+        public void Deleting_events_recursively_from_the_root_returns_every_removed_event()
+        {
+            var ws = Open();
+            ws.Changes.HandleEvents(new List<Event> { Local("Docs/A.txt", EventType.Create), Local("B.txt", EventType.Create) });
+
+            var deleted = ws.Changes.DeleteEventsRecursive("");
+
+            Assert.Equal(new[] { "B.txt", "Docs/A.txt" }, deleted.Select(e => e.Path).OrderBy(p => p));
+            Assert.Empty(ws.StoredEvents());
+        }
+
+        [Fact]
         public void Index_work_saved_in_the_workspace_database_is_replayed_when_the_indexer_loads()
         {
             var ws = Open();

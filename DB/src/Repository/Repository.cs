@@ -128,8 +128,8 @@ namespace DB.Repository
 
         public void Clear()
         {
-            // Assumes the table name equals the class name; runs immediately.
-            Context.RunSql("DELETE FROM " + typeof(T).Name);
+            // Deletes from the table the model maps the class to; runs immediately.
+            Context.RunSql("DELETE FROM " + Context.Model.FindEntityType(typeof(T)).GetTableName());
         }
     }
 }
