@@ -14,7 +14,7 @@ namespace Utilities.Windows
         /// Flag 2 is SMTO_ABORTIFHUNG.
         /// </summary>
         [DllImport("user32.dll")]
-        static extern IntPtr SendMessageTimeout(IntPtr hWnd, WndMsg Msg, IntPtr wParam, ref CopyDataStruct lParam, uint fuFlags, uint uTimeout, out int lpdwResult);
+        static extern IntPtr SendMessageTimeout(IntPtr hWnd, WndMsg Msg, IntPtr wParam, ref CopyDataStruct lParam, uint fuFlags, uint uTimeout, out IntPtr lpdwResult);
 
 
         [DllImport("user32.dll")]
@@ -55,7 +55,7 @@ namespace Utilities.Windows
                     // 10. The receiver decodes exactly that many bytes as UTF-16.
                     copyData.cbData = (IntPtr)(pIpcData.Data == null ? 0 : pIpcData.Data.Length * Marshal.SystemDefaultCharSize);
 
-                    int lpdwResult;
+                    IntPtr lpdwResult;
                     try
                     {
                         // An IpcMessages value missing from the map throws KeyNotFoundException,
