@@ -26,8 +26,9 @@ namespace BelnoZo.Presentation
             {
                 try
                 {
-                    //move to quarantine and sync the workspace
-                    solveWithMoveToQuarantine(pSyncProblem);
+                    //move to quarantine and sync the workspace; a failed move keeps the problem
+                    if (!solveWithMoveToQuarantine(pSyncProblem))
+                        return;
                     // Resyncing after the move lets the workspace see the file as gone from the
                     // replica before the problem record is removed.
                     Workspace workspace = WorkspaceFactory.getInstance().GetObject(pSyncProblem.SyncPath.WorkspaceID);
@@ -133,9 +134,9 @@ namespace BelnoZo.Presentation
 
         /// <summary>
         /// Moves the local file into the workspace quarantine folder. Any failure is reported here
-        /// and never rethrown to the caller.
+        /// and never rethrown; false tells the caller the file was not moved.
         /// </summary>
-        public static void solveWithMoveToQuarantine(SyncProblem pSyncProblem)
+        public static bool solveWithMoveToQuarantine(SyncProblem pSyncProblem)
         {
             if (pSyncProblem.SyncPath != null)
             {
@@ -177,7 +178,7 @@ namespace BelnoZo.Presentation
                     GUIManager.notify(new VirusDetectedNotification(workspace));
 
                     log.Debug("Solved Virus SyncProblem with MoveToQuarantine.");
-
+                    return true;
 
                 }
                 catch (Exception ex)
@@ -185,6 +186,7 @@ namespace BelnoZo.Presentation
                     ErrorReporter.report(LogCode.SyncProblems, "An error occurred while moving virus to quarantine.", ex);
                 }
             }
+            return false;
         }
 
         /// <summary>
