@@ -89,7 +89,7 @@ namespace BelnoZo.Tests
             }
         }
 
-        static int FreePort()
+        internal static int FreePort()
         {
             var probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
             probe.Start();
@@ -224,6 +224,50 @@ namespace BelnoZo.Tests
             Assert.Equal("ws-shared", message.WorkspaceName);
             Assert.Equal("Shared & Co", message.WorkspaceLabel);
             Assert.Empty(new PollApiTask(account).send().Messages);
+        }
+
+        [Fact]
+        public void A_pipe_answer_that_is_no_message_reaches_the_task_as_a_failed_post()
+        {
+            var server = new HttpListener(); // the pipe's server, answering with a page that is no pipe message
+            string prefix = $"http://127.0.0.1:{BusinessHome.FreePort()}/";
+            server.Prefixes.Add(prefix);
+            server.Start();
+            server.BeginGetContext(r =>
+            {
+                var context = server.EndGetContext(r);
+                byte[] page = System.Text.Encoding.UTF8.GetBytes("<html><body>Down for maintenance</body></html>");
+                context.Response.OutputStream.Write(page, 0, page.Length);
+                context.Response.Close();
+            }, null);
+            PresentationTests.UsePlatform(new FakeForm<Utilities.Interfaces.IProxyDetector>().Form); // the OS finds no proxy
+            string pipeUrl = BelnoZo.Business.Settings.DefaultPipeUrl;
+            BelnoZo.Business.Settings.DefaultPipeUrl = prefix + "ctrller/index.php?TaskNavigator::Task=";
+            int failed = 0, succeeded = 0;
+            BelnoZo.Business.Pipe.Pipe.PipePostFailed onFailed = s => failed++;
+            BelnoZo.Business.Pipe.Pipe.PipePostSuccess onSuccess = s => succeeded++;
+            BelnoZo.Business.Pipe.Pipe.OnPipePostFailed += onFailed;
+            BelnoZo.Business.Pipe.Pipe.OnPipePostSuccess += onSuccess;
+            try
+            {
+                var task = new BelnoZo.Business.Pipe.PipeTasks.CheckAccountStatusPipeTask(BusinessHome.Email);
+                var handled = new System.Threading.Tasks.TaskCompletionSource<BelnoZo.Business.Pipe.PipeMsgs.Response.CheckAccountStatusPipeMsgResponse>();
+                task.OnPipeMsgHandled += (sender, e) => handled.TrySetResult(e.Response);
+                // Sent from the main thread, as the screens send their pipe tasks.
+                new Threading.TypeSafeVoidThreadSwitcher<int>(Threading.ThreadSwitcherFactory.MainSwitcher).run(_ => task.SendAsync(), 0);
+
+                Assert.True(handled.Task.Wait(30000), "the task got no answer");
+                Assert.NotNull(handled.Task.Result);
+                Assert.Equal((int)Utilities.ErrorReporting.LogCode.PipeError, handled.Task.Result.Code);
+                Assert.Equal((1, 0), (failed, succeeded));
+            }
+            finally
+            {
+                BelnoZo.Business.Pipe.Pipe.OnPipePostFailed -= onFailed;
+                BelnoZo.Business.Pipe.Pipe.OnPipePostSuccess -= onSuccess;
+                BelnoZo.Business.Settings.DefaultPipeUrl = pipeUrl;
+                server.Close();
+            }
         }
 
         [Fact]

@@ -159,11 +159,18 @@ namespace BelnoZo.Business.Pipe
             else
             {
                 // No Errors
+                // Create the pipemessage from the return string
+                BasePipeMsgResponse objBasePipeMsgResponse = PipeMsgResponseFactory.CreateFromXml(pResponseXml);
+                // A body that is no response message (the factory reports why and returns null) is
+                // a failed post: the handler gets the generic error and the failure is raised.
+                if (objBasePipeMsgResponse == null)
+                {
+                    SendComplete(pResponseXml, new FormatException("The response is no PipeMsgResponse."));
+                    return;
+                }
+
                 try
                 {
-                    // Create the pipemessage from the return string
-                    BasePipeMsgResponse objBasePipeMsgResponse = PipeMsgResponseFactory.CreateFromXml(pResponseXml);
-
                     // Execute response pipemessage
                     _objPipeHandler.Handle(objBasePipeMsgResponse);
                 }
@@ -172,8 +179,8 @@ namespace BelnoZo.Business.Pipe
                     ErrorReporter.report(LogCode.PipeError, "Error occurred when handling Pipe Msg. XML: " + pResponseXml, exc);
                 }
 
-                // This fires even when parsing or handling failed, because the post itself reached
-                // the server.
+                // This fires even when handling failed, because the post itself reached the
+                // server with a readable answer.
                 if (OnPipePostSuccess != null)
                 {
                     OnPipePostSuccess(this);
@@ -253,11 +260,20 @@ namespace BelnoZo.Business.Pipe
             else
             {
                 // No Errors
+                PollMsgResponse objPollMsgResponse;
                 try
                 {
                     // Create the response from the return xml.
-                    PollMsgResponse objPollMsgResponse = new PollMsgResponse(pReturnXml);
-
+                    objPollMsgResponse = new PollMsgResponse(pReturnXml);
+                }
+                catch (Exception exc)
+                {
+                    // A body that is no poll response is a failed poll, as in SendComplete.
+                    PollComplete(pReturnXml, exc);
+                    return;
+                }
+                try
+                {
                     // Execute response pollmessage
                     _objPollHandler.Handle(objPollMsgResponse);
                 }

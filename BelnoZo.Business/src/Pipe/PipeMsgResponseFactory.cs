@@ -111,8 +111,7 @@ namespace BelnoZo.Business.Pipe
             {
                 ErrorReporter.report(LogCode.PipeMsgResponseCreationError, "Error while trying to create a PipeMsgResponse from XML.", exc);
 
-                // Returns null on failure. SendComplete hands that null to the handler, whose
-                // exception is then reported.
+                // Returns null on failure. SendComplete then treats the post as failed.
                 return null;
             }
         }
