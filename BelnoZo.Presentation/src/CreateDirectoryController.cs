@@ -93,12 +93,12 @@ namespace BelnoZo.Presentation
 
             if (e.Response.Success)
             {
-                // If the server returns the same label as the one entered, that label is in use,
-                // so it is marked as an error. A different label means the text changed during the
-                // request, so checking starts again.
+                // The server echoes the label it found free. If it is the one entered, that label
+                // is valid. A different label means the text changed during the request, so
+                // checking starts again.
                 if (e.Response.FileserverLabel.Equals(_GuiInterface.NewVaultLabel))
                 {
-                    MyGui.ValidationStatus = GUIValidationStatus.Error;
+                    MyGui.ValidationStatus = GUIValidationStatus.Valid;
                 }
                 else
                 {

@@ -170,6 +170,19 @@ namespace BelnoZo.Tests
         }
     
         [Fact]
+        public void A_free_label_on_the_CreateDirectory_screen_is_valid()
+        {
+            string label = "Notes" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            var screen = new FakeForm<ICreateDirectory> { Answer = (name, args) => name == "get_NewVaultLabel" ? label : null };
+            new CreateDirectoryController(GUIManager.createInvoker<ICreateDirectory>(screen.Form), new BelnoZo.Presentation.FormInfo.CreateDirectoryFormInfo(Path.Combine(home.Dir, label)));
+
+            screen.Raise("vaultLabelChanged");
+
+            WaitFor(() => screen.Called("set_ValidationStatus", a => (GUIValidationStatus)a[0] != GUIValidationStatus.Checking && (GUIValidationStatus)a[0] != GUIValidationStatus.NotChecking), "the server checked the label");
+            Assert.Equal(GUIValidationStatus.Valid, screen.Calls.Last(c => c.Name == "set_ValidationStatus").Args[0]);
+        }
+
+        [Fact]
         public void An_account_with_a_stored_password_logs_on_at_start_without_the_logon_screen()
         {
             Account account = home.LogOn();
