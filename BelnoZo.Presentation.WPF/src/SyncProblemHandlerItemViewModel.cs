@@ -10,6 +10,7 @@ namespace BelnoZo.Presentation.WPF
     {
         protected IPath _syncProblemPath;
         protected string _strWorkspaceLabel = string.Empty;
+        protected string _strFileName;
         /// <summary>
         /// The constructor always replaces this default.
         /// </summary>
@@ -23,6 +24,7 @@ namespace BelnoZo.Presentation.WPF
         public SyncProblemHandlerItemViewModel(IPath pSyncProblemPath, string pWorkspaceLabel, string pFileName, string pUnisonFileName, GUISyncProblemType pSyncErrorType)
         {
             _strWorkspaceLabel = pWorkspaceLabel;
+            _strFileName = pFileName;
 
             // Header prefers the unison file name; null or empty falls back to pFileName.
             Header = string.IsNullOrEmpty(pUnisonFileName) ? pFileName : pUnisonFileName;
@@ -37,6 +39,17 @@ namespace BelnoZo.Presentation.WPF
             get
             {
                 return _syncProblemPath;
+            }
+        }
+
+        /// <summary>
+        /// The file name given, which Header shows only when no unison file name was given.
+        /// </summary>
+        public string FileName
+        {
+            get
+            {
+                return _strFileName;
             }
         }
 

@@ -218,8 +218,9 @@ namespace BelnoZo.Presentation.WPF {
         // Items of type INVALID_EVENT are left out of the result.
         if (tCurrent.SyncProblemTypeEnum != GUISyncProblemType.INVALID_EVENT) {
           tToReturn.Add(new SyncProblemData() {
-            FilePath = tCurrent.Header,
+            FilePath = tCurrent.FileName,
             SyncProblemPath = tCurrent.SyncProblemPath,
+            // Header holds the unison file name, or the file name when none was given.
             UnisonFilePath = tCurrent.Header,
             SyncErrorType = tCurrent.SyncProblemTypeEnum,
             WorspaceLabel = tCurrent.WorkspaceLabel
