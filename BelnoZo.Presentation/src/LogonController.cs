@@ -560,8 +560,11 @@ namespace BelnoZo.Presentation
                         {
                             case SamlType.Form:
                                 bool loggedOn = false;
+                                // Kept so the handlers can be removed once this attempt's browser closes.
+                                genericEventHandler<string> onSamlResponse = null, onPassword = null;
+                                ClosingEventHandler onBrowserClosed = null;
 
-                                SamlBrowserController.samlResponseReceived += samlResponse =>
+                                SamlBrowserController.samlResponseReceived += onSamlResponse = samlResponse =>
                                 {
                                     loggedOn = true;
                                     LogonApiResponse logonApiResponse = new LogonApiResponse(samlResponse);
@@ -581,13 +584,19 @@ namespace BelnoZo.Presentation
                                     }
                                 };
 
-                                SamlBrowserController.passwordReceived += password =>
+                                SamlBrowserController.passwordReceived += onPassword = password =>
                                 {
                                     objAcc.StoredPwdEnc = objAcc.Password = password;
                                 };
 
-                                SamlBrowserController.browserClosed += () =>
+                                SamlBrowserController.browserClosed += onBrowserClosed = () =>
                                 {
+                                    // The static events outlive this controller, so a later attempt's
+                                    // browser must not reach these handlers.
+                                    SamlBrowserController.samlResponseReceived -= onSamlResponse;
+                                    SamlBrowserController.passwordReceived -= onPassword;
+                                    SamlBrowserController.browserClosed -= onBrowserClosed;
+
                                     if (!loggedOn)
                                     {
                                         this._GuiInterface.ClearMessage();
@@ -683,10 +692,13 @@ namespace BelnoZo.Presentation
                         {
                             case SamlType.Form:
                                 bool loggedOn = false;
+                                // Kept so the handlers can be removed once this attempt's browser closes.
+                                genericEventHandler<string> onSamlResponse = null, onPassword = null;
+                                ClosingEventHandler onBrowserClosed = null;
 
                                 GUIManager.show(new SamlBrowserFormInfo(new Uri(LogonApiTask.samlAuhtUrl(objAcc.Email, !String.IsNullOrEmpty(objAcc.Password))), objAcc.StoredPwdEnc));
 
-                                SamlBrowserController.samlResponseReceived += samlResponse =>
+                                SamlBrowserController.samlResponseReceived += onSamlResponse = samlResponse =>
                                 {
                                     LogonApiResponse logonApiResponse = new LogonApiResponse(samlResponse);
 
@@ -707,13 +719,19 @@ namespace BelnoZo.Presentation
                                     }
                                 };
 
-                                SamlBrowserController.passwordReceived += password =>
+                                SamlBrowserController.passwordReceived += onPassword = password =>
                                 {
                                     objAcc.StoredPwdEnc = objAcc.Password = password;
                                 };
 
-                                SamlBrowserController.browserClosed += () =>
+                                SamlBrowserController.browserClosed += onBrowserClosed = () =>
                                 {
+                                    // The static events outlive this controller, so a later attempt's
+                                    // browser must not reach these handlers.
+                                    SamlBrowserController.samlResponseReceived -= onSamlResponse;
+                                    SamlBrowserController.passwordReceived -= onPassword;
+                                    SamlBrowserController.browserClosed -= onBrowserClosed;
+
                                     if (!loggedOn)
                                     {
                                         this._GuiInterface.ClearMessage();

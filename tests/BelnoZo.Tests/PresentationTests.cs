@@ -217,6 +217,49 @@ namespace BelnoZo.Tests
             Assert.Equal("CN=" + BusinessHome.Email, account.Certificate.Subject);
         }
 
+        [Fact]
+        public void A_second_SAML_form_logon_is_not_answered_by_the_first_attempts_handlers()
+        {
+            Account account = home.LogOn();
+            var (authMethod, samlType) = (account.AuthMethod, account.SamlType);
+            (account.AuthMethod, account.SamlType) = (Accounts.AuthMethod.Saml, Accounts.SamlType.Form); // an account that signs on in the SAML browser
+            account.Token = account.ClientCertificate = null;
+            account.LogonStatus = LogonStatus.LoggedOff;
+            AccountFactory.getInstance().Update(account);
+            DaldeNor.CurrentEnvironment.InitializeDomainProvider(new FakeForm<DaldeNor.IActiveDirectoryDomainProvider>().Form);
+            var screen = new FakeForm<ILogon>();
+            GUIManager.createController(GUIManager.createInvoker<ILogon>(screen.Form));
+            Action settle = () =>
+            {
+                new Threading.TypeSafeVoidThreadSwitcher<int>(Threading.ThreadSwitcherFactory.MainSwitcher).run(_ => { }, 0);
+                new Threading.TypeSafeVoidThreadSwitcher<int>(TestToolkit.Gui).run(_ => { }, 0);
+            };
+            Func<int> refusals = () => screen.Calls.Count(c => c.Name == "SetMessage" && Equals(c.Args[0], ErrorHandling.LogCode.LogonPasswordNotCorrect));
+            try
+            {
+                var counts = new List<int>();
+                for (int attempt = 0; attempt < 2; attempt++)
+                {
+                    screen.Raise("logonClicked", BusinessHome.Email, "", null, false);
+                    settle();
+                    // The browser the attempt opened (the toolkit here has no window for it), closed by the user unsigned.
+                    var browser = new FakeForm<ISamlBrowser>();
+                    new SamlBrowserController(GUIManager.createInvoker<ISamlBrowser>(browser.Form), new BelnoZo.Presentation.FormInfo.SamlBrowserFormInfo(new Uri("https://idp.example.org/")));
+                    browser.Raise("closing");
+                    browser.Raise("closed", browser.Form);
+                    settle();
+                    counts.Add(refusals());
+                }
+
+                Assert.Equal(new[] { 1, 2 }, counts);
+            }
+            finally
+            {
+                (account.AuthMethod, account.SamlType) = (authMethod, samlType);
+                AccountFactory.getInstance().Update(account);
+            }
+        }
+
         /// <summary>A new workspace of the logged-on account imported as a synced folder, as the dashboard's import does.</summary>
         internal static BelnoZo.Business.Workspace ImportedWorkspace(BusinessHome home, out string pFolder)
         {
