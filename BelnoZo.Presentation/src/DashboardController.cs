@@ -43,6 +43,8 @@ namespace BelnoZo.Presentation
         private List<Workspace> _lstWorkspaces;
         private List<Account> _lstAccounts;
         private Dictionary<Workspace, List<IUserIgnore>> _dicWorkspaceIgnores;
+        // Every vault with handlers attached, with its sync problem handler, so both can be removed.
+        private readonly Dictionary<IDashboardVault, EventHandler<SyncProblemsEventArgs>> _dicVaultSyncProblemHandlers = new Dictionary<IDashboardVault, EventHandler<SyncProblemsEventArgs>>();
         private IAccountTask _objAccountTask;
 
         private List<Workspace> _updatedWorkspaces;
@@ -139,8 +141,9 @@ namespace BelnoZo.Presentation
         }
 
         /// <summary>
-        /// Unhooks every handler that the load handler and initialise attached. The factories and
-        /// VaultManager are static, so handlers left attached would keep this controller alive and
+        /// Unhooks every handler that the load handler and initialise attached, and the vault
+        /// handlers. The factories and VaultManager are static and the vaults outlive the form, so
+        /// handlers left attached would keep this controller alive and
         /// keep it receiving events after the form is gone. Any new subscription added in load must
         /// also be removed here.
         /// </summary>
@@ -164,6 +167,14 @@ namespace BelnoZo.Presentation
 
             // Vault Events
             VaultManager.VaultAdded -= VaultManager_VaultAdded;
+            foreach (var vaultHandler in _dicVaultSyncProblemHandlers)
+            {
+                vaultHandler.Key.SyncProblems.NotifyRemainingSyncProblems -= vaultHandler.Value;
+                vaultHandler.Key.Ignores.UserIgnoresAdded -= Ignores_UserIgnoresAdded;
+                vaultHandler.Key.Ignores.UserIgnoresRemoved -= Ignores_UserIgnoresRemoved;
+                vaultHandler.Key.Ignores.UserIgnoresUpdated -= Ignores_UserIgnoresUpdate;
+            }
+            _dicVaultSyncProblemHandlers.Clear();
 
             // SettingFactory Events
             SettingFactory.ObjectsUpdated      -= SettingFactory_ObjectsUpdated;
@@ -746,18 +757,19 @@ namespace BelnoZo.Presentation
         }
 
         /// <summary>
-        /// Ignore handlers are removed and then added again, which keeps one subscription per vault
-        /// even when this runs twice. The sync problem lambda is a new delegate on each call, so
-        /// its "-=" matches nothing and every call adds another subscription.
+        /// Handlers are removed and then added again, which keeps one subscription per vault even
+        /// when this runs twice. The sync problem lambda is a new delegate on each call, so it is
+        /// kept per vault to be removed again, here and when the form closes.
         /// </summary>
         private void AttachVaultEventHandlers(IDashboardVault pVault)
         {
-            pVault.SyncProblems.NotifyRemainingSyncProblems -= (o, args) => SyncProblems_NotifyRemainingSyncProblems(pVault, args);
+            if (_dicVaultSyncProblemHandlers.TryGetValue(pVault, out EventHandler<SyncProblemsEventArgs> attachedHandler))
+                pVault.SyncProblems.NotifyRemainingSyncProblems -= attachedHandler;
             pVault.Ignores.UserIgnoresAdded -= Ignores_UserIgnoresAdded;
             pVault.Ignores.UserIgnoresRemoved -= Ignores_UserIgnoresRemoved;
             pVault.Ignores.UserIgnoresUpdated -= Ignores_UserIgnoresUpdate;
 
-            pVault.SyncProblems.NotifyRemainingSyncProblems += (o, args) => SyncProblems_NotifyRemainingSyncProblems(pVault, args);
+            pVault.SyncProblems.NotifyRemainingSyncProblems += _dicVaultSyncProblemHandlers[pVault] = (o, args) => SyncProblems_NotifyRemainingSyncProblems(pVault, args);
             pVault.Ignores.UserIgnoresAdded += Ignores_UserIgnoresAdded;
             pVault.Ignores.UserIgnoresRemoved += Ignores_UserIgnoresRemoved;
             pVault.Ignores.UserIgnoresUpdated += Ignores_UserIgnoresUpdate;

@@ -46,6 +46,34 @@ namespace BelnoZo.Tests
         }
 
         [Fact]
+        public void A_closed_Dashboard_is_not_told_of_later_sync_problems()
+        {
+            var screen = new FakeForm<IDashboard>();
+            new DashboardController(GUIManager.createInvoker<IDashboard>(screen.Form), new DashboardFormInfo());
+            screen.Raise("load");
+            var workspace = PresentationTests.ImportedWorkspace(home, out _); // imported while the dashboard is open
+            var vault = VaultManager.GetVault(workspace.Name);
+            Action settle = () =>
+            {
+                new Threading.TypeSafeVoidThreadSwitcher<int>(Threading.ThreadSwitcherFactory.MainSwitcher).run(_ => { }, 0);
+                new Threading.TypeSafeVoidThreadSwitcher<int>(TestToolkit.Gui).run(_ => { }, 0);
+            };
+            Func<int> told = () => screen.Calls.Count(c => c.Name == "SetWorkspaceHasSyncProblems" && (string)c.Args[0] == workspace.Name && (bool)c.Args[1]);
+            WaitFor(() => screen.Called("AddWorkspace", a => (string)a[2] == workspace.Name), "the dashboard lists the workspace");
+            settle();
+
+            vault.SyncProblems.AddSyncProblem(vault.LocalReplica.PathFactory.CreateFromRelativePath("a?.txt"), IO.NodeType.File, Problems.Sync.SyncError.InvalidCharacters, Problems.Sync.PathOrigin.Local);
+            WaitFor(() => told() == 1, "the open dashboard was told of the problem");
+            screen.Raise("closed", screen.Form); // the user closed the window
+            settle();
+            vault.SyncProblems.AddSyncProblem(vault.LocalReplica.PathFactory.CreateFromRelativePath("b?.txt"), IO.NodeType.File, Problems.Sync.SyncError.InvalidCharacters, Problems.Sync.PathOrigin.Local);
+            settle();
+
+            Assert.Equal(1, told());
+            WorkspaceTask.getInstance().Close(workspace);
+        }
+
+        [Fact]
         public void Add_an_ignore_from_the_Ignores_screen()
         {
             var workspace = PresentationTests.ImportedWorkspace(home, out _);
