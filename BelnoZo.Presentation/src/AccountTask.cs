@@ -151,8 +151,11 @@ namespace BelnoZo.Presentation
 				                    new Uri(LogonApiTask.samlAuhtUrl(objAcc.Email, !string.IsNullOrEmpty(objAcc.Password)))));
                             
 		                    bool succes = false;
+		                    // Kept so the handlers can be removed once this logon's browser closes.
+		                    genericEventHandler<string> onSamlResponse = null, onPassword = null;
+		                    ClosingEventHandler onBrowserClosed = null;
 
-		                    SamlBrowserController.samlResponseReceived += (samlResponse) =>
+		                    SamlBrowserController.samlResponseReceived += onSamlResponse = (samlResponse) =>
 		                    {
 			                    var response = new LogonApiResponse(samlResponse);
 			                    if (response.Success)
@@ -178,12 +181,16 @@ namespace BelnoZo.Presentation
 				                    this.handleInvalidCredentials(objAcc);
 			                    }
 		                    };
-		                    SamlBrowserController.passwordReceived += password =>
+		                    SamlBrowserController.passwordReceived += onPassword = password =>
 		                    {
 			                    objAcc.StoredPwdEnc = objAcc.Password = password;
 		                    };
-		                    SamlBrowserController.browserClosed += () =>
+		                    SamlBrowserController.browserClosed += onBrowserClosed = () =>
 		                    {
+		                        // The static events outlive this logon, so a later logon's browser must not reach these handlers.
+		                        SamlBrowserController.samlResponseReceived -= onSamlResponse;
+		                        SamlBrowserController.passwordReceived -= onPassword;
+		                        SamlBrowserController.browserClosed -= onBrowserClosed;
                
 			                    if (!succes)
 			                    {
