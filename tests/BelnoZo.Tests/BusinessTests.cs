@@ -89,7 +89,7 @@ namespace BelnoZo.Tests
             }
         }
 
-        internal static int FreePort()
+        static int FreePort()
         {
             var probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
             probe.Start();
@@ -229,20 +229,10 @@ namespace BelnoZo.Tests
         [Fact]
         public void A_pipe_answer_that_is_no_message_reaches_the_task_as_a_failed_post()
         {
-            var server = new HttpListener(); // the pipe's server, answering with a page that is no pipe message
-            string prefix = $"http://127.0.0.1:{BusinessHome.FreePort()}/";
-            server.Prefixes.Add(prefix);
-            server.Start();
-            server.BeginGetContext(r =>
-            {
-                var context = server.EndGetContext(r);
-                byte[] page = System.Text.Encoding.UTF8.GetBytes("<html><body>Down for maintenance</body></html>");
-                context.Response.OutputStream.Write(page, 0, page.Length);
-                context.Response.Close();
-            }, null);
             PresentationTests.UsePlatform(new FakeForm<Utilities.Interfaces.IProxyDetector>().Form); // the OS finds no proxy
             string pipeUrl = BelnoZo.Business.Settings.DefaultPipeUrl;
-            BelnoZo.Business.Settings.DefaultPipeUrl = prefix + "ctrller/index.php?TaskNavigator::Task=";
+            // The stand-in server has no pipe: its API answers the post with a page that is no pipe message.
+            BelnoZo.Business.Settings.DefaultPipeUrl = BelnoZo.Business.Settings.ApiUrl + "?TaskNavigator::Task=";
             int failed = 0, succeeded = 0;
             BelnoZo.Business.Pipe.Pipe.PipePostFailed onFailed = s => failed++;
             BelnoZo.Business.Pipe.Pipe.PipePostSuccess onSuccess = s => succeeded++;
@@ -266,7 +256,6 @@ namespace BelnoZo.Tests
                 BelnoZo.Business.Pipe.Pipe.OnPipePostFailed -= onFailed;
                 BelnoZo.Business.Pipe.Pipe.OnPipePostSuccess -= onSuccess;
                 BelnoZo.Business.Settings.DefaultPipeUrl = pipeUrl;
-                server.Close();
             }
         }
 
