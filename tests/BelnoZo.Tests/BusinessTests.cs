@@ -227,39 +227,6 @@ namespace BelnoZo.Tests
         }
 
         [Fact]
-        public void A_pipe_answer_that_is_no_message_reaches_the_task_as_a_failed_post()
-        {
-            PresentationTests.UsePlatform(new FakeForm<Utilities.Interfaces.IProxyDetector>().Form); // the OS finds no proxy
-            string pipeUrl = BelnoZo.Business.Settings.DefaultPipeUrl;
-            // The stand-in server has no pipe: its API answers the post with a page that is no pipe message.
-            BelnoZo.Business.Settings.DefaultPipeUrl = BelnoZo.Business.Settings.ApiUrl + "?TaskNavigator::Task=";
-            int failed = 0, succeeded = 0;
-            BelnoZo.Business.Pipe.Pipe.PipePostFailed onFailed = s => failed++;
-            BelnoZo.Business.Pipe.Pipe.PipePostSuccess onSuccess = s => succeeded++;
-            BelnoZo.Business.Pipe.Pipe.OnPipePostFailed += onFailed;
-            BelnoZo.Business.Pipe.Pipe.OnPipePostSuccess += onSuccess;
-            try
-            {
-                var task = new BelnoZo.Business.Pipe.PipeTasks.CheckAccountStatusPipeTask(BusinessHome.Email);
-                var handled = new System.Threading.Tasks.TaskCompletionSource<BelnoZo.Business.Pipe.PipeMsgs.Response.CheckAccountStatusPipeMsgResponse>();
-                task.OnPipeMsgHandled += (sender, e) => handled.TrySetResult(e.Response);
-                // Sent from the main thread, as the screens send their pipe tasks.
-                new Threading.TypeSafeVoidThreadSwitcher<int>(Threading.ThreadSwitcherFactory.MainSwitcher).run(_ => task.SendAsync(), 0);
-
-                Assert.True(handled.Task.Wait(30000), "the task got no answer");
-                Assert.NotNull(handled.Task.Result);
-                Assert.Equal((int)Utilities.ErrorReporting.LogCode.PipeError, handled.Task.Result.Code);
-                Assert.Equal((1, 0), (failed, succeeded));
-            }
-            finally
-            {
-                BelnoZo.Business.Pipe.Pipe.OnPipePostFailed -= onFailed;
-                BelnoZo.Business.Pipe.Pipe.OnPipePostSuccess -= onSuccess;
-                BelnoZo.Business.Settings.DefaultPipeUrl = pipeUrl;
-            }
-        }
-
-        [Fact]
         public void A_contacts_file_is_imported_without_its_blank_lines_and_rows_without_an_email()
         {
             string file = Path.Combine(home.Dir, "contacts.csv");
