@@ -24,11 +24,10 @@ namespace Utilities
             base.OnCollectionChanged(e);
         }
 
-        // Clear removes the items one at a time, so each removal names its item (a Reset names none) and
-        // ShellDataContextOSX records it for deleting.
+        // Clear removes the items one at a time, so each removal names its item (a Reset names none),
+        // ShellDataContextOSX records it for deleting and OnCollectionChanged unhooks it.
         protected override void ClearItems()
         {
-            foreach (var item in Items.OfType<INotifyPropertyChanged>()) item.PropertyChanged -= Item_PropertyChanged;
             while (Count > 0) RemoveAt(Count - 1);
         }
 
